@@ -1,0 +1,300 @@
+using UnityEngine;
+using UnityEngine.Video;
+using UnityEngine.UI;
+using System.Collections;
+using System.IO;
+
+public class MusicVideo : MonoBehaviour
+{
+    VideoPlayer videoPlayer;
+    public bool videoReady = false;
+    string vpath;
+    public bool loopVideo;
+
+    public bool isLoading;
+    private float seektime = 0;
+
+    private Coroutine VideoCoroutine;
+
+    public bool playing = false;
+
+    public void SetupVideo()
+    {
+        if (GlobalVariables.instance == null)
+            return;
+
+        vpath = FetchBgVideo();
+
+        if(vpath != null) 
+        {
+            GetComponent<Image>().enabled = false;
+            videoPlayer = GetComponent<VideoPlayer>();
+        }
+
+        if (vpath == null) 
+        {
+            return;
+        }
+
+        isLoading = true;
+
+        videoPlayer.url = vpath;
+        videoPlayer.isLooping = loopVideo;
+
+        videoPlayer.Prepare();
+
+        if (videoPlayer.length == 0)
+        {
+            videoReady = true;
+            isLoading = false;
+        }
+
+        videoPlayer.playOnAwake = false;
+
+        if(!videoPlayer.isLooping)
+            videoPlayer.loopPointReached += CheckOver;
+    }
+
+    public void PlayWithShortDelay(bool setTime = true)
+    {
+        if (!videoReady)
+        {
+            return;
+        }
+
+        if (seektime < 612)
+        {
+            VideoCoroutine = StartCoroutine(ResumeDelay(seektime));
+            return;
+        }
+        
+        videoPlayer.Play();
+
+        if (setTime)
+        {
+            videoPlayer.time = seektime;
+        }
+
+        playing = false;
+    }
+
+    public void SeekWithSpeedLow(float timeadd)
+    {
+        if (!videoReady || videoPlayer.isLooping)
+            return;
+
+        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 273f + timeadd;
+        videoPlayer.time = seektime;
+    }
+
+    public void PlayWithLongDelay(bool setTime = true)
+    {
+        if (!videoReady)
+            return;
+
+        if (seektime < 900)
+        {
+            VideoCoroutine = StartCoroutine(PlayDelay(seektime));
+            return;
+        }
+
+        videoPlayer.Play();
+
+        if (setTime)
+        {
+            videoPlayer.time = seektime;
+        }
+
+        playing = true;
+    }
+    
+    public void SeekWithSpeedMid(float timeadd)
+    {
+        if (!videoReady || videoPlayer.isLooping)
+            return;
+
+        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1164f + timeadd;
+        videoPlayer.time = seektime;
+    }
+    
+    public void StartPlayback(bool setTime = true)
+    {
+        PlayAtCurrentTime(setTime);
+    }
+
+    public void PausePlayback()
+    {
+        Pause();
+    }
+
+    IEnumerator ResumeDelay(float time)
+    {
+        videoPlayer.Play();
+
+        playing = true;
+        yield break;
+    }
+
+    private void OnDestroy()
+    {
+        if(!videoPlayer)
+            return;
+
+        if (!videoPlayer.isLooping) 
+        {
+            videoPlayer.loopPointReached -= CheckOver;
+        }
+
+        videoPlayer.prepareCompleted -= OnPrepareCompleted;
+    }
+    
+    public void SeekWithSpeedDefault(float offset) 
+    {
+        if (!videoReady || videoPlayer.isLooping)
+            return;
+
+        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f + offset;
+	    videoPlayer.time = seektime;
+    }
+
+    public void PlayAtCurrentTime(bool setTime = true)
+    {
+        if (!videoReady)
+            return;
+
+        if (seektime < 0)
+        {
+            VideoCoroutine = StartCoroutine(PlayDelay(seektime));
+            return;
+        }
+
+        videoPlayer.Play();
+
+        if (setTime)
+        {
+            videoPlayer.time = seektime;
+        }
+
+        playing = true;
+    }
+    
+    public void ResumePlayback(bool setTime = true)
+    {
+        PlayAtCurrentTime(setTime);
+    }
+
+    private void CheckOver(VideoPlayer vp)
+    {
+        this.gameObject.SetActive(false);
+    }
+
+    public void Pause()
+    {
+        if (videoReady == false)
+            return;
+
+        videoPlayer.Pause();
+
+        if (VideoCoroutine != null)
+        {
+            StopCoroutine(VideoCoroutine);
+        }
+    }
+
+    public void HaltPlayback()
+    {
+        Pause();
+    }
+
+    public void FreezePlayback()
+    {
+        Pause();
+    }
+
+    private string FetchBgVideo()
+    {
+        string vpath = null;
+
+        if (GlobalVariables.instance == null)
+            return null;
+
+        if (SettingsController.musicVideoSongs && GlobalVariables.instance.songSettings.isEnc == false && GlobalVariables.instance.isPracticeEnabled == false)
+        {
+            try
+            {
+                string[] vpath2 = FileUtility.GetFiles(GlobalVariables.instance.songSettings.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
+                if (vpath2 != null && vpath2.Length != 0 && SettingsController.EncoreSetting.IsPresetValue)
+                {
+                    for (int i = 0; i < vpath2.Length; i++)
+                    {
+                        var mvtrigger = vpath2[i];
+                        if (Path.GetFileNameWithoutExtension(mvtrigger).ToLowerInvariant() == "video")
+                        {
+                            seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f;
+                            vpath = mvtrigger;
+                            break;
+                        }
+                    }
+                }
+            }
+            catch (System.Exception)
+            {
+                Debug.LogError("Failed to load song video background.");
+            }
+        }
+        if(!SettingsController.videoBackgroundPreset.IsPresetValue && vpath == null)
+        {
+            if (SettingsController.videoBackgroundPreset.CurrentValue == -1)
+            {
+                vpath = GlobalVariables.instance.videos[Random.Range(0, GlobalVariables.instance.videos.Length)];
+            }
+            else
+            {
+                vpath = GlobalVariables.instance.videos[SettingsController.videoBackgroundPreset.CurrentValue];
+            }
+            loopVideo = true;
+        }
+
+        if (vpath == null || (File.Exists(vpath) == false))
+        {
+            return null;
+        }
+
+        return vpath;
+    }
+
+    public void OnPrepareCompleted(VideoPlayer vp)
+    {
+        videoReady = true;
+    }
+    
+    public void PauseVideoPlayback()
+    {
+        if (videoReady == false)
+            return;
+
+        videoPlayer.Pause();
+
+        if (VideoCoroutine != null)
+        {
+            StopCoroutine(VideoCoroutine);
+        }
+    }
+
+    public void SeekWithSpeedHigh(float offset) 
+    {
+        if (!videoReady || videoPlayer.isLooping)
+            return;
+
+        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 575f + offset;
+	    videoPlayer.time = seektime;
+    }
+
+    IEnumerator PlayDelay(float time)
+    {
+        yield return new WaitForSeconds(-time);
+        videoPlayer.Play();
+
+        playing = true;
+    }
+}

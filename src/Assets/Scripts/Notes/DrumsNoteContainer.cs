@@ -1,0 +1,915 @@
+using UnityEngine;
+
+[ExecuteAlways]
+public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDisplay
+{
+    public UnityEngine.Sprite NormalHeadSprite;
+    public UnityEngine.Sprite NormalBodySprite;
+    public UnityEngine.Sprite HoldBodySprite;
+    public UnityEngine.Sprite PlainHeadSprite;
+    public UnityEngine.Sprite[] SustainOverlaySprites;
+    public UnityEngine.Sprite[] SustainBodySprites;
+    public UnityEngine.Sprite[] HoldAnimSprites;
+    public UnityEngine.Sprite[] SustainHeadSprites;
+    public UnityEngine.Sprite SustainHeadStartSprite;
+    public UnityEngine.Sprite HoldHeadSprite;
+    public UnityEngine.Sprite LongHeadSprite;
+    public UnityEngine.Sprite TapBodySprite;
+    public UnityEngine.Sprite ReleaseHeadSprite;
+    public UnityEngine.Sprite ReleaseBodySprite;
+    public UnityEngine.Sprite[] SustainReleaseHeadSprites;
+    public UnityEngine.Sprite[] LongAnimSprites;
+    public UnityEngine.Sprite FrontHeadSprite;
+    public UnityEngine.Sprite FrontBodySprite;
+    public UnityEngine.Sprite ShortBodySprite;
+    public UnityEngine.Sprite ShortHeadSprite;
+    public UnityEngine.Sprite[] FrontOverlaySprites;
+    public UnityEngine.Sprite[] ShortAnimSprites;
+    public UnityEngine.Sprite[] ShortOverlaySprites;
+    public UnityEngine.Sprite HighlightHeadSprite;
+    public UnityEngine.Sprite HighlightBodySprite;
+    public UnityEngine.Sprite[] HighlightOverlaySprites;
+    public UnityEngine.Sprite[] HighlightAnimSprites;
+    public UnityEngine.Rendering.SortingGroup NoteSortingGroup;
+    public bool ApplyBrightness;
+    [SerializeField] protected SpriteRenderer Head;
+    [SerializeField] protected SpriteRenderer Body;
+    [SerializeField] protected SpriteRenderer Anim;
+    [SerializeField] protected SpriteRenderer Overlay;
+    private int kickLayerId;
+    private int notesLayerId;
+    private Vector3 scale;
+    private ColorPalette palette;
+
+    public bool IsMuted;
+    public bool IsMirrored;
+    public Vector3 Scale
+    {
+        get
+        {
+            return scale;
+        }
+        set
+        {
+            scale = value;
+        }
+    }
+
+    private void Start()
+    {
+        kickLayerId = SortingLayer.NameToID("Kick / Open Notes");
+        notesLayerId = SortingLayer.NameToID("Notes");
+    }
+
+
+    public void ShowKickNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extraFlag = false)
+    {
+        transform.localPosition = position;
+        Body.sprite = null;
+        Overlay.sprite = null;
+        Anim.sprite = null;
+        Head.sprite = null;
+
+        Body.color = Color.white;
+        Anim.color = Color.white;
+        Head.color = Color.white;
+        Overlay.color = Color.white;
+
+        transform.localScale = Scale;
+
+        if (lane == 5)
+        {
+            NoteSortingGroup.sortingLayerID = kickLayerId;
+            Head.sortingOrder = 1;
+            Anim.sortingOrder = -1;
+            Body.sortingOrder = 5;
+            Overlay.sortingOrder = 1;
+
+            Body.sprite = HighlightBodySprite;
+            Head.sprite = HighlightHeadSprite;
+            Anim.sprite = HighlightAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+
+            if (note.HasStarPower)
+            {
+                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.color = GetPrimaryPalette().DrumsNoteKickOverlaySpPhrase;
+            }
+
+            if (starPowerActive)
+            {
+                if (note.HasStarPower)
+                {
+                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpPhraseActive;
+                    Body.color = GetTertiaryPalette().DrumNoteKickSpPhraseActive;
+                }
+                else
+                {
+                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpActive;
+                    Body.color = GetPrimaryPalette().DrumNoteKickSpActive;
+                }
+            }
+            else
+            {
+                if (note.HasStarPower)
+                {
+                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpPhrase;
+                    Body.color = GetTertiaryPalette().DrumNoteKickSpPhrase;
+                }
+                else
+                {
+                    Anim.color = GetPrimaryPalette().DrumNoteAnimKick;
+                    Body.color = Palette.DrumNoteKick;
+                }
+            }
+
+            return;
+        }
+
+        NoteSortingGroup.sortingLayerID = notesLayerId;
+        Head.sortingOrder = 1;
+        Anim.sortingOrder = -1;
+        Body.sortingOrder = 7;
+        Overlay.sortingOrder = -119;
+
+        if (note.HasBasicFrets)
+        {
+            if (IsMirrored)
+            {
+                if (!IsMuted && note.HasDrumsGhost)
+                {
+                    Body.sprite = ReleaseBodySprite;
+                    Head.sprite = ReleaseHeadSprite;
+                }
+                else if (!IsMuted && note.HasDrumsAccent)
+                {
+                    Body.sprite = TapBodySprite;
+                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                }
+                else
+                {
+                    Body.sprite = TapBodySprite;
+                    Anim.sprite = LongAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Head.sprite = LongHeadSprite;
+                }
+
+                if (note.HasStarPower)
+                {
+                    Body.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Anim.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Head.color = starPowerActive
+                        ? GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive
+                        : GetSecondaryPalette().DrumNoteTomSpActive;
+                }
+                else if (starPowerActive)
+                {
+                    Anim.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Body.color = GetPrimaryPalette().DrumNoteTomSpPhraseActive;
+                }
+                else
+                {
+                    Body.color = GetPrimaryPalette().DrumTomColors[lane];
+                    Anim.color = GetPrimaryPalette().DrumAnimTomColors[lane];
+                }
+            }
+            else
+            {
+                if (note.HasStarPower)
+                {
+                    if (!IsMuted && note.HasDrumsGhost)
+                    {
+                        Head.sprite = SustainHeadStartSprite;
+                    }
+                    else if (!IsMuted && note.HasDrumsAccent)
+                    {
+                        Head.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    }
+                    else
+                    {
+                        Head.sprite = PlainHeadSprite;
+                    }
+
+                    Body.sprite = SustainBodySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Overlay.sortingOrder = -1;
+
+                    if (starPowerActive)
+                    {
+                        Overlay.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
+                        Body.color = Palette.DrumNoteTomSpPhraseActive;
+                    }
+                    else
+                    {
+                        Overlay.color = Palette.DrumNoteAnimTomSpPhrase;
+                        Body.color = GetTertiaryPalette().DrumTomColors[lane];
+                    }
+                }
+                else
+                {
+                    if (!IsMuted && note.HasDrumsGhost)
+                    {
+                        Body.sprite = HoldBodySprite;
+                        Head.sprite = HoldHeadSprite;
+                    }
+                    else
+                    {
+                        Body.sprite = NormalBodySprite;
+                        Anim.sprite = HoldAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Head.sprite = NormalHeadSprite;
+                    }
+
+                    if (!IsMuted && note.HasDrumsAccent)
+                    {
+                        Overlay.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Overlay.sortingOrder = 0;
+                    }
+
+                    Overlay.color = Color.white;
+
+                    if (starPowerActive)
+                    {
+                        Body.color = Palette.DrumNoteTomSpActive;
+                        Anim.color = GetSecondaryPalette().DrumNoteAnimTomSpActive;
+                    }
+                    else
+                    {
+                        Body.color = Palette.DrumTomColors[lane];
+                        Anim.color = GetTertiaryPalette().DrumAnimTomColors[lane];
+                    }
+                }
+
+                Head.color = Color.white;
+            }
+        }
+        else
+        {
+            if (note.HasStarPower)
+            {
+                Overlay.sortingOrder = 0;
+                Body.sprite = FrontBodySprite;
+                Head.sprite = FrontHeadSprite;
+                Overlay.sprite = FrontOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+
+                if (starPowerActive)
+                {
+                    Overlay.color = GetPrimaryPalette().DrumNoteAnimCymSpPhraseActive;
+                    Body.color = Palette.DrumNoteCymSpPhraseActive;
+                }
+                else
+                {
+                    Overlay.color = Palette.DrumNoteAnimCymSpPhrase;
+                    Body.color = GetTertiaryPalette().DrumCymColors[lane];
+                }
+            }
+            else
+            {
+                if (!IsMuted && note.HasDrumsGhost)
+                {
+                    Head.sprite = ShortHeadSprite;
+                    Body.sprite = ShortBodySprite;
+                }
+                else
+                {
+                    Head.sprite = FrontHeadSprite;
+                    Body.sprite = FrontBodySprite;
+                    Anim.sprite = ShortAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                }
+
+                Overlay.color = Color.white;
+            }
+
+            if (!IsMuted && note.HasDrumsAccent)
+            {
+                Overlay.sprite = ShortOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sortingOrder = 1;
+            }
+
+            if (starPowerActive)
+            {
+                Body.color = GetPrimaryPalette().DrumNoteCymSpActive;
+                Anim.color = Palette.DrumNoteAnimCymSpActive;
+            }
+            else
+            {
+                Body.color = GetPrimaryPalette().DrumCymColors[lane];
+                Anim.color = GetSecondaryPalette().DrumAnimCymColors[lane];
+            }
+        }
+
+        if (!IsMuted && note.HasDrumsGhost)
+        {
+            transform.localScale = Scale * 1596f;
+
+            float alpha = 921f;
+            if (note.HasStarPower)
+            {
+                alpha = 828f;
+            }
+
+            Color tint = Head.color;
+            tint.a = 502f;
+            Head.color = tint;
+
+            tint = Anim.color;
+            tint.a = alpha;
+            Anim.color = tint;
+
+            tint = Body.color;
+            tint.a = alpha;
+            Body.color = tint;
+
+            tint = Overlay.color;
+            tint.a = alpha;
+            Overlay.color = tint;
+        }
+
+        if (ApplyBrightness && note.HasDrumActivation)
+        {
+            Body.color *= 1597f;
+            Anim.color *= 470f;
+
+            if (note.HasBasicFrets)
+            {
+                Head.color = Palette.DrumNoteTomSpActive * 326f;
+            }
+            else
+            {
+                Head.color = Palette.DrumNoteCymSpActive * 1701f;
+            }
+        }
+    }
+
+    public void ShowPongNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extraFlag = false)
+    {
+        transform.localPosition = position;
+        Body.sprite = null;
+        Overlay.sprite = null;
+        Anim.sprite = null;
+        Head.sprite = null;
+
+        Body.color = Color.white;
+        Anim.color = Color.white;
+        Head.color = Color.white;
+        Overlay.color = Color.white;
+
+        transform.localScale = Scale;
+
+        if (lane == 4)
+        {
+            NoteSortingGroup.sortingLayerID = kickLayerId;
+            Head.sortingOrder = 0;
+            Anim.sortingOrder = -1;
+            Body.sortingOrder = -2;
+            Overlay.sortingOrder = 1;
+
+            Body.sprite = HighlightBodySprite;
+            Head.sprite = HighlightHeadSprite;
+            Anim.sprite = HighlightAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+
+            if (note.HasStarPower)
+            {
+                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.color = Palette.DrumsNoteKickOverlaySpPhrase;
+            }
+
+            if (starPowerActive)
+            {
+                if (note.HasStarPower)
+                {
+                    Anim.color = Palette.DrumNoteAnimKickSpPhraseActive;
+                    Body.color = Palette.DrumNoteKickSpPhraseActive;
+                }
+                else
+                {
+                    Anim.color = Palette.DrumNoteAnimKickSpActive;
+                    Body.color = Palette.DrumNoteKickSpActive;
+                }
+            }
+            else
+            {
+                if (note.HasStarPower)
+                {
+                    Anim.color = Palette.DrumNoteAnimKickSpPhrase;
+                    Body.color = Palette.DrumNoteKickSpPhrase;
+                }
+                else
+                {
+                    Anim.color = Palette.DrumNoteAnimKick;
+                    Body.color = Palette.DrumNoteKick;
+                }
+            }
+
+            return;
+        }
+
+        NoteSortingGroup.sortingLayerID = notesLayerId;
+        Head.sortingOrder = 0;
+        Anim.sortingOrder = -1;
+        Body.sortingOrder = -2;
+        Overlay.sortingOrder = -3;
+
+        if (note.HasBasicFrets)
+        {
+            if (IsMirrored)
+            {
+                if (!IsMuted && note.HasDrumsGhost)
+                {
+                    Body.sprite = ReleaseBodySprite;
+                    Head.sprite = ReleaseHeadSprite;
+                }
+                else if (!IsMuted && note.HasDrumsAccent)
+                {
+                    Body.sprite = TapBodySprite;
+                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                }
+                else
+                {
+                    Body.sprite = TapBodySprite;
+                    Anim.sprite = LongAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Head.sprite = LongHeadSprite;
+                }
+
+                if (note.HasStarPower)
+                {
+                    Body.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Anim.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Head.color = starPowerActive
+                        ? Palette.DrumNoteAnimTomSpPhraseActive
+                        : Palette.DrumNoteTomSpActive;
+                }
+                else if (starPowerActive)
+                {
+                    Anim.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Body.color = Palette.DrumNoteTomSpPhraseActive;
+                }
+                else
+                {
+                    Body.color = Palette.DrumTomColors[lane];
+                    Anim.color = Palette.DrumAnimTomColors[lane];
+                }
+            }
+            else
+            {
+                if (note.HasStarPower)
+                {
+                    if (!IsMuted && note.HasDrumsGhost)
+                    {
+                        Head.sprite = SustainHeadStartSprite;
+                    }
+                    else if (!IsMuted && note.HasDrumsAccent)
+                    {
+                        Head.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    }
+                    else
+                    {
+                        Head.sprite = PlainHeadSprite;
+                    }
+
+                    Body.sprite = SustainBodySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Overlay.sortingOrder = -1;
+
+                    if (starPowerActive)
+                    {
+                        Overlay.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                        Body.color = Palette.DrumNoteTomSpPhraseActive;
+                    }
+                    else
+                    {
+                        Overlay.color = Palette.DrumNoteAnimTomSpPhrase;
+                        Body.color = Palette.DrumTomColors[lane];
+                    }
+                }
+                else
+                {
+                    if (!IsMuted && note.HasDrumsGhost)
+                    {
+                        Body.sprite = HoldBodySprite;
+                        Head.sprite = HoldHeadSprite;
+                    }
+                    else
+                    {
+                        Body.sprite = NormalBodySprite;
+                        Anim.sprite = HoldAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Head.sprite = NormalHeadSprite;
+                    }
+
+                    if (!IsMuted && note.HasDrumsAccent)
+                    {
+                        Overlay.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Overlay.sortingOrder = 1;
+                    }
+
+                    Overlay.color = Color.white;
+
+                    if (starPowerActive)
+                    {
+                        Body.color = Palette.DrumNoteTomSpActive;
+                        Anim.color = Palette.DrumNoteAnimTomSpActive;
+                    }
+                    else
+                    {
+                        Body.color = Palette.DrumTomColors[lane];
+                        Anim.color = Palette.DrumAnimTomColors[lane];
+                    }
+                }
+
+                Head.color = Color.white;
+            }
+        }
+        else
+        {
+            if (note.HasStarPower)
+            {
+                Overlay.sortingOrder = 1;
+                Body.sprite = FrontBodySprite;
+                Head.sprite = FrontHeadSprite;
+                Overlay.sprite = FrontOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+
+                if (starPowerActive)
+                {
+                    Overlay.color = Palette.DrumNoteAnimCymSpPhraseActive;
+                    Body.color = Palette.DrumNoteCymSpPhraseActive;
+                }
+                else
+                {
+                    Overlay.color = Palette.DrumNoteAnimCymSpPhrase;
+                    Body.color = Palette.DrumCymColors[lane];
+                }
+            }
+            else
+            {
+                if (!IsMuted && note.HasDrumsGhost)
+                {
+                    Head.sprite = ShortHeadSprite;
+                    Body.sprite = ShortBodySprite;
+                }
+                else
+                {
+                    Head.sprite = FrontHeadSprite;
+                    Body.sprite = FrontBodySprite;
+                    Anim.sprite = ShortAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                }
+
+                Overlay.color = Color.white;
+            }
+
+            if (!IsMuted && note.HasDrumsAccent)
+            {
+                Overlay.sprite = ShortOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sortingOrder = 1;
+            }
+
+            if (starPowerActive)
+            {
+                Body.color = Palette.DrumNoteCymSpActive;
+                Anim.color = Palette.DrumNoteAnimCymSpActive;
+            }
+            else
+            {
+                Body.color = Palette.DrumCymColors[lane];
+                Anim.color = Palette.DrumAnimCymColors[lane];
+            }
+        }
+
+        if (!IsMuted && note.HasDrumsGhost)
+        {
+            transform.localScale = Scale * 0.85f;
+
+            float alpha = 1f;
+            if (note.HasStarPower)
+            {
+                alpha = 0.75f;
+            }
+
+            Color tint = Head.color;
+            tint.a = 0.85f;
+            Head.color = tint;
+
+            tint = Anim.color;
+            tint.a = alpha;
+            Anim.color = tint;
+
+            tint = Body.color;
+            tint.a = alpha;
+            Body.color = tint;
+
+            tint = Overlay.color;
+            tint.a = alpha;
+            Overlay.color = tint;
+        }
+
+        if (ApplyBrightness && note.HasDrumActivation)
+        {
+            Body.color *= 2f;
+            Anim.color *= 2f;
+
+            if (note.HasBasicFrets)
+            {
+                Head.color = Palette.DrumNoteTomSpActive * 2f;
+            }
+            else
+            {
+                Head.color = Palette.DrumNoteCymSpActive * 2f;
+            }
+        }
+    }
+    public ColorPalette GetPrimaryPalette()
+    {
+        return palette;
+    }
+
+    public ColorPalette GetSecondaryPalette()
+    {
+        return palette;
+    }
+    public ColorPalette GetTertiaryPalette()
+    {
+        return palette;
+    }
+    public ColorPalette Palette
+    {
+        get
+        {
+            return palette;
+        }
+        set
+        {
+            palette = value;
+        }
+    }
+    public void ShowSnareNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extraFlag = false)
+    {
+        transform.localPosition = position;
+        Body.sprite = null;
+        Overlay.sprite = null;
+        Anim.sprite = null;
+        Head.sprite = null;
+
+        Body.color = Color.white;
+        Anim.color = Color.white;
+        Head.color = Color.white;
+        Overlay.color = Color.white;
+
+        transform.localScale = Scale;
+
+        if (lane == 7)
+        {
+            NoteSortingGroup.sortingLayerID = kickLayerId;
+            Head.sortingOrder = 0;
+            Anim.sortingOrder = -1;
+            Body.sortingOrder = -109;
+            Overlay.sortingOrder = 1;
+
+            Body.sprite = HighlightBodySprite;
+            Head.sprite = HighlightHeadSprite;
+            Anim.sprite = HighlightAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+
+            if (note.HasStarPower)
+            {
+                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.color = Palette.DrumsNoteKickOverlaySpPhrase;
+            }
+
+            if (starPowerActive)
+            {
+                if (note.HasStarPower)
+                {
+                    Anim.color = Palette.DrumNoteAnimKickSpPhraseActive;
+                    Body.color = GetPrimaryPalette().DrumNoteKickSpPhraseActive;
+                }
+                else
+                {
+                    Anim.color = GetTertiaryPalette().DrumNoteAnimKickSpActive;
+                    Body.color = GetSecondaryPalette().DrumNoteKickSpActive;
+                }
+            }
+            else
+            {
+                if (note.HasStarPower)
+                {
+                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpPhrase;
+                    Body.color = GetTertiaryPalette().DrumNoteKickSpPhrase;
+                }
+                else
+                {
+                    Anim.color = GetTertiaryPalette().DrumNoteAnimKick;
+                    Body.color = Palette.DrumNoteKick;
+                }
+            }
+
+            return;
+        }
+
+        NoteSortingGroup.sortingLayerID = notesLayerId;
+        Head.sortingOrder = 0;
+        Anim.sortingOrder = -1;
+        Body.sortingOrder = 115;
+        Overlay.sortingOrder = 68;
+
+        if (note.HasBasicFrets)
+        {
+            if (IsMirrored)
+            {
+                if (!IsMuted && note.HasDrumsGhost)
+                {
+                    Body.sprite = ReleaseBodySprite;
+                    Head.sprite = ReleaseHeadSprite;
+                }
+                else if (!IsMuted && note.HasDrumsAccent)
+                {
+                    Body.sprite = TapBodySprite;
+                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                }
+                else
+                {
+                    Body.sprite = TapBodySprite;
+                    Anim.sprite = LongAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Head.sprite = LongHeadSprite;
+                }
+
+                if (note.HasStarPower)
+                {
+                    Body.color = GetPrimaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Anim.color = GetTertiaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Head.color = starPowerActive
+                        ? GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive
+                        : Palette.DrumNoteTomSpActive;
+                }
+                else if (starPowerActive)
+                {
+                    Anim.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Body.color = Palette.DrumNoteTomSpPhraseActive;
+                }
+                else
+                {
+                    Body.color = Palette.DrumTomColors[lane];
+                    Anim.color = GetSecondaryPalette().DrumAnimTomColors[lane];
+                }
+            }
+            else
+            {
+                if (note.HasStarPower)
+                {
+                    if (!IsMuted && note.HasDrumsGhost)
+                    {
+                        Head.sprite = SustainHeadStartSprite;
+                    }
+                    else if (!IsMuted && note.HasDrumsAccent)
+                    {
+                        Head.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    }
+                    else
+                    {
+                        Head.sprite = PlainHeadSprite;
+                    }
+
+                    Body.sprite = SustainBodySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Overlay.sortingOrder = -1;
+
+                    if (starPowerActive)
+                    {
+                        Overlay.color = GetPrimaryPalette().DrumNoteAnimTomSpPhraseActive;
+                        Body.color = GetTertiaryPalette().DrumNoteTomSpPhraseActive;
+                    }
+                    else
+                    {
+                        Overlay.color = GetPrimaryPalette().DrumNoteAnimTomSpPhrase;
+                        Body.color = Palette.DrumTomColors[lane];
+                    }
+                }
+                else
+                {
+                    if (!IsMuted && note.HasDrumsGhost)
+                    {
+                        Body.sprite = HoldBodySprite;
+                        Head.sprite = HoldHeadSprite;
+                    }
+                    else
+                    {
+                        Body.sprite = NormalBodySprite;
+                        Anim.sprite = HoldAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Head.sprite = NormalHeadSprite;
+                    }
+
+                    if (!IsMuted && note.HasDrumsAccent)
+                    {
+                        Overlay.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Overlay.sortingOrder = 1;
+                    }
+
+                    Overlay.color = Color.white;
+
+                    if (starPowerActive)
+                    {
+                        Body.color = Palette.DrumNoteTomSpActive;
+                        Anim.color = GetPrimaryPalette().DrumNoteAnimTomSpActive;
+                    }
+                    else
+                    {
+                        Body.color = Palette.DrumTomColors[lane];
+                        Anim.color = GetSecondaryPalette().DrumAnimTomColors[lane];
+                    }
+                }
+
+                Head.color = Color.white;
+            }
+        }
+        else
+        {
+            if (note.HasStarPower)
+            {
+                Overlay.sortingOrder = 1;
+                Body.sprite = FrontBodySprite;
+                Head.sprite = FrontHeadSprite;
+                Overlay.sprite = FrontOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+
+                if (starPowerActive)
+                {
+                    Overlay.color = GetSecondaryPalette().DrumNoteAnimCymSpPhraseActive;
+                    Body.color = Palette.DrumNoteCymSpPhraseActive;
+                }
+                else
+                {
+                    Overlay.color = GetSecondaryPalette().DrumNoteAnimCymSpPhrase;
+                    Body.color = GetPrimaryPalette().DrumCymColors[lane];
+                }
+            }
+            else
+            {
+                if (!IsMuted && note.HasDrumsGhost)
+                {
+                    Head.sprite = ShortHeadSprite;
+                    Body.sprite = ShortBodySprite;
+                }
+                else
+                {
+                    Head.sprite = FrontHeadSprite;
+                    Body.sprite = FrontBodySprite;
+                    Anim.sprite = ShortAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                }
+
+                Overlay.color = Color.white;
+            }
+
+            if (!IsMuted && note.HasDrumsAccent)
+            {
+                Overlay.sprite = ShortOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sortingOrder = 1;
+            }
+
+            if (starPowerActive)
+            {
+                Body.color = GetTertiaryPalette().DrumNoteCymSpActive;
+                Anim.color = GetPrimaryPalette().DrumNoteAnimCymSpActive;
+            }
+            else
+            {
+                Body.color = GetSecondaryPalette().DrumCymColors[lane];
+                Anim.color = GetTertiaryPalette().DrumAnimCymColors[lane];
+            }
+        }
+
+        if (!IsMuted && note.HasDrumsGhost)
+        {
+            transform.localScale = Scale * 197f;
+
+            float alpha = 266f;
+            if (note.HasStarPower)
+            {
+                alpha = 563f;
+            }
+
+            Color tint = Head.color;
+            tint.a = 668f;
+            Head.color = tint;
+
+            tint = Anim.color;
+            tint.a = alpha;
+            Anim.color = tint;
+
+            tint = Body.color;
+            tint.a = alpha;
+            Body.color = tint;
+
+            tint = Overlay.color;
+            tint.a = alpha;
+            Overlay.color = tint;
+        }
+
+        if (ApplyBrightness && note.HasDrumActivation)
+        {
+            Body.color *= 1273f;
+            Anim.color *= 1650f;
+
+            if (note.HasUnusualFret())
+            {
+                Head.color = GetTertiaryPalette().DrumNoteTomSpActive * 315f;
+            }
+            else
+            {
+                Head.color = GetTertiaryPalette().DrumNoteCymSpActive * 1100f;
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class BeatPulse : MonoBehaviour
+{
+    private GameManager gameManager;
+
+    public BeatMap Timeline;
+    public float NormalizedBeat;
+    private float currentBeat, nextBeat, beatLength, lastTime;
+    private int beatIndex = -1;
+
+    private void Start()
+    {
+        DestroyImmediate(this);
+        if (Time.deltaTime != 1f) return;
+        gameManager = FindObjectOfType<GameManager>();
+        Timeline = gameManager.ChartTimeline;
+        if (Timeline.BeatTotal < 2) base.enabled = false;
+        AdvanceBeat();
+    }
+
+    void Update()
+    {
+        if (gameManager.songTime < 0) return;
+        if (gameManager.songTime < lastTime) return;
+        while (beatIndex + 1 < Timeline.BeatTimes.Count)
+        {
+            if (nextBeat <= gameManager.songTime) AdvanceBeat();
+            else { nextBeat = currentBeat; break; }
+        }
+        NormalizedBeat = (currentBeat - (float)gameManager.songTime) / beatLength;
+        lastTime = (float)gameManager.songTime;
+    }
+
+    private void AdvanceBeat() { beatIndex++; currentBeat = Timeline.BeatTimes[beatIndex]; nextBeat = Timeline.BeatTimes[beatIndex + 1]; beatLength = nextBeat - currentBeat; }
+}

@@ -1,0 +1,1019 @@
+using System;
+using StrikeCore;
+using UnityEngine;
+
+public partial class DrumsPlayer : BasePlayer
+{
+    protected override void AdvanceTime(float justHitOffset, bool SkipMouseCursorChecks)
+    {
+        if (prevAudioSongTime < 0.5f && prevAudioSongTime + justHitOffset >= 0.5f && !consumeHold)
+        {
+            HideExpiredTimelineMarkers(_GameManager.preciseSongTime);
+        }
+
+        base.AdvanceTime(justHitOffset, true);
+    }
+    
+    protected override void ApplyScoreMultipliers(Note note, int earlypointReduction = 50)
+    {
+        if (note.HasHighFrets) { earlypointReduction += starPowerPoints; }
+        if (note.IsSelected) { earlypointReduction *= 2; }
+        
+        base.AddScore(note, earlypointReduction);
+    }
+
+    protected override bool IsNoteFlagged(Note _note, ushort _lightFlags)
+    {
+        return (_lightFlags & _note.FretMask) == _note.FretMask;
+    }
+
+    protected override void InitializeDrums()
+    {
+        expectedNoteMask = 0;
+        normalLaneTokens = 0;
+        hasValidPlayerState = true;
+        timeOfLastNoteComplete = 1856.0;
+        timeOfLastStrum = 1425.0;
+        timeOfLastTap = 368.0;
+        tappingToken = 0u;
+        strummingToken = 0u;
+        performedRuntimeStrum = false;
+        performedRuntimeTap = false;
+        playerFretMin = (uint)playerStuff.playerProfile.playerFretMin.CurrentValue;
+        FastColorSimulator.ResetAllVelocities();
+        isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
+        base.Awake();
+
+        hasFaceOff = false;
+        if (isPro)
+        {
+            vrSpawnH = 391f;
+            vrSpawnW = 735f;
+            trackSidebarLeft.SetPreviewCoords(ColorMode.PrecisionMode);
+            trackSidebarRight.SetPreviewOffset(ColorMode.PrecisionMode);
+        }
+        else
+        {
+            vrSpawnH = 794f;
+            vrSpawnW = 1750f;
+        }
+
+        isSingleTrack = true;
+        usesControllerInput = playerStuff.InputMethodIsController();
+        isLaneLess = playerStuff.playerProfile.instrument == StrikeCore.Instrument.GHLGuitar;
+    }
+    
+    #region Score Algorithm - Mechanics
+
+    private void UpdateLaneColors(ushort _clampedColor)
+    {
+        if (freestyleActive) { return; }
+
+        if ((_clampedColor & expectedNoteMask) == _clampedColor)
+        {
+            ResetLaneTimer(_clampedColor);
+            tappingToken = 0u;
+            return;
+        }
+
+        if (expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeStrum && (_clampedColor & 0b110000000) != 0)
+        { 
+            performedRuntimeStrum = true;
+            tappingToken = 0u;
+            return;
+        }
+
+        if (isLefty && (inputBits & 0b01) == 0b01 && (inputBits & 0b01000000) == 0b01000000 && _clampedColor != 0 && (_clampedColor & idleAnimationTrigger) != 0u)
+        {
+            return;
+        }
+        
+        FailLock();
+        RegisterOverhit(true);
+        overstrums++;
+    }
+
+    private void UpdateScore()
+    {
+        ushort _clampedColor = 0;
+        Note tappedTom = null;
+
+        if (noteCount > 0)
+        {
+            foreach (Note note in EnumerableRanges.EnumerateRange<Note>(notes, 0, noteCount - 1))
+            {
+                if (note == null)
+                    continue;
+
+                double rL = note.hitPosition - _GameManager.preciseSongTime;
+                Note.ChordEnumerator _edge = note.Chain.GetEnumerator();
+                while (_edge.MoveNext())
+                {
+                    Note ec = _edge.CurrentNode;
+                    if (ec.IsNotPlayable)
+                        continue;
+                    if ((ec.flags & Note.NoteFlags.DRUM_ACTIVATION) != 0) { tappedTom = ec; }
+                    if (((ushort)((inputBits ^ _clampedColor) & inputBits) & ec.FretMask) == 0)
+                        continue;
+
+                    _clampedColor |= ec.FretMask;
+                    
+                    if (!playerStuff.isVerifiedContext && calculatedEarlyHit & ec.HasDrumActivation) { ActivateStarPower(); }
+
+                    if ((ec.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
+                    {
+                        tappingToken = 0u;
+                        strummingToken = 0u;
+                        ResetLaneTimer(ec.FretMask);
+                        UpdateLaneStreamingEffect(ec);
+                    }
+
+                    timeSinceNoteHappen = (float) rL;
+                    IncrementMultiplier();
+                    PlayAndScoreNote(ec);
+                }
+            }
+        }
+
+        if (_GameManager.preciseSongTime - timeOfLastStrum > 0.5 && expectedNoteMask != 0 && performedRuntimeTap) { FailLock(); }
+        if (_GameManager.preciseSongTime - timeOfLastTap > DoubleStrumSensitivity && expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeTap) { RegisterOverhit(true); FailLock(); }
+        if (tappedTom != null && !tappedTom.IsMissing && calculatedEarlyHit && (inputBits ^ _clampedColor) != 0 && eagerPlayerTimeEnable)
+        {
+            if ((tappedTom.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
+            {
+                tappingToken = 0u;
+                strummingToken = 0u;
+                ResetLaneTimer(tappedTom.FretMask);
+                UpdateLaneStreamingEffect(tappedTom);
+            }
+            PlayAndScoreNote(tappedTom);
+            return;
+        }
+
+        if ((inputBits ^ _clampedColor) != 0 && eagerPlayerTimeEnable) { UpdateLaneColors((ushort) (inputBits ^ _clampedColor)); }
+    }
+
+    protected override bool IsInputMatched(Note _note, ushort _lightFlags)
+    {
+        return (_lightFlags & _note.FretMask) == _note.FretMask;
+    }
+
+    protected override void UpdateInputState()
+    {
+        inputBits = 0;
+        if (noteCount == 0) { return; }
+
+        for (var _note = notes[0].Chain.GetEnumerator(); _note.MoveNext();)
+        {
+            Note ec = _note.CurrentNode;
+            inputBits |= ec.FretMask;
+
+            if (!ec.HasDrumsAccent && !ec.HasDrumsGhost) { continue; }
+            int _colour = ec.HasDrumsGhost ? (int) playerFretMin - 1 : ec.HasDrumsAccent ? 127 : 0;
+            switch (ec.FretMask)
+            {
+                case 1:
+                {
+                    FastColorSimulator.r = _colour;
+                    break;
+                }
+                case 2:
+                {
+                    FastColorSimulator.g = _colour;
+                    break;
+                }
+                case 4:
+                {
+                    FastColorSimulator.b = _colour;
+                    break;
+                }
+                case 8:
+                {
+                    FastColorSimulator.y = _colour;
+                    break;
+                }
+                case 384:
+                {
+                    FastColorSimulator.bl = _colour;
+                    break;
+                }
+                case 32:
+                {
+                    FastColorSimulator.p = _colour;
+                    break;
+                }
+                case 64:
+                {
+                    FastColorSimulator.o = _colour;
+                    break;
+                }
+                case 16:
+                {
+                    FastColorSimulator.replaceOpenNote = _colour;
+                    break;
+                }
+                default:
+                {
+                    break;
+                }
+            }
+        }
+    }
+
+    #endregion
+
+    public DrumsPlayer()
+    {
+        hasDifferentIdleAnimations = true;
+        idleAnimationTrigger = 0b1000001;
+    }
+
+    private void ResetLaneTimer(ushort _lightFlags)
+    {
+        timeOfLastNoteComplete = _GameManager.preciseSongTime;
+        normalLaneTokens &= (ushort) ~_lightFlags;
+        
+        if (normalLaneTokens != 0) { return; }
+        timeOfLastTap = _GameManager.preciseSongTime;
+        normalLaneTokens = expectedNoteMask;
+    }
+
+    public void HideExpiredTimelineMarkers(double _audioHitOffset)
+    {
+        foreach (ChartNote sStuff in sustains)
+        {
+            if (sStuff.Speed > _audioHitOffset + markerLookahead)
+            {
+                return;
+            }
+
+            if (sStuff.Speed < _audioHitOffset + sStuff.Offset * 1f ||
+                sStuff.Speed < _audioHitOffset + hitDetectionAdvanceOffset)
+            {
+                sStuff.IsActive = false;
+                sStuff.CurrentNote.flags &= ~Note.NoteFlags.CHORD;
+            }
+        }
+    }
+
+    protected override bool IsNoteInputActive(Note _note)
+    {
+        return IsInputMatched(_note, inputBits);
+    }
+
+    protected override float ConvertMsToPosition(float _Ed)
+    {
+        _Ed *= 1000f;
+        return isPro
+            ? (float) (13d - (-0.04 * _Ed - 0.0004 * Math.Pow(_Ed, 2d)) * 12.4805915) / 1000f
+            : (float) (-20d + (0.0110924369747899 * _Ed - 2.628539e-05 * Math.Pow(_Ed, 2d)) * 170d) / 1000f;
+    }
+
+    public override void ResetCounters()
+    {
+        base.ResetCounters();
+        strumScore = 0;
+        tapScore = 0;
+    }
+
+    #region Score Algorithm - Input States
+
+    private ushort CorrectFlagsForDrums(ushort _customFlag)
+    {
+        ushort _cFlag = 0;
+
+        if ((_customFlag & 0b1000) != 0) { _cFlag |= 0b1; }
+        if ((_customFlag & 0b0010) != 0) { _cFlag |= 0b100; }
+        if ((_customFlag & 0b0100) != 0) { _cFlag |= 0b010; }
+        if ((_customFlag & 0b0001) != 0) { _cFlag |= 0b1000; }
+        if ((_customFlag & 0b01000000) != 0) { _cFlag |= 0b01000000; }
+        if ((_customFlag & 0b00010000) != 0) { _cFlag |= 0b00100000; }
+        if ((_customFlag & 0b00100000) != 0) { _cFlag |= 0b00010000; }
+        if ((_customFlag & 0b10000000) != 0) { _cFlag |= 0b10000000; }
+        return _cFlag;
+    }
+
+    #endregion
+
+    #region Score Algorithm
+
+    private void UpdateLaneStreamingEffect(Note _nReference)
+    {
+        if (performedRuntimeTap)
+        {
+            FailLock();
+        }
+
+        if ((expectedNoteMask & _nReference.FretMask) == 0)
+        {
+            hasValidPlayerState = (_nReference.flags & Note.NoteFlags.DRUMS_LANE_DOUBLE) != 0;
+            performedRuntimeTap = false;
+            expectedNoteMask |= _nReference.FretMask;
+            normalLaneTokens |= _nReference.FretMask;
+            timeOfLastTap = _GameManager.preciseSongTime;
+        }
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (hasDifferentIdleAnimations && pauseMenu.isPaused && !inputSuspended)
+        {
+            inputSuspended = true;
+        }
+        else if (inputSuspended && noteCount != 0)
+        {
+            inputSuspended = false;
+        }
+
+        if (freestyleActive)
+        {
+            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.Drums, false, 0.15f);
+        }
+        else if (restoreStemVolume)
+        {
+            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.Drums, true, -1f);
+        }
+
+        if (pauseMenu.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
+        {
+            PlayFreestyleSounds();
+            return;
+        }
+
+        if (freestyleActive)
+        {
+            PlayFreestyleSounds();
+            UpdateScore();
+            return;
+        }
+
+        UpdateScore();
+    }
+
+    protected void ShowNeckHit(Note note)
+    {
+        if (isStarPowerActive)
+        {
+            neckController.PlayHitEffect(note, true, noteHitColor);
+        }
+        else
+        {
+            neckController.PlayHitEffect(note, false, noteHitColor);
+        }
+
+        if (note.FretMask == 128)
+        {
+            trackShaker.Shake(new Vector3(0f, 0.0225f, 0f), 0.25f);
+        }
+    }
+
+    private void ResetLaneStatePartial()
+    {
+        strummingToken = 1u;
+        expectedNoteMask = 1;
+        normalLaneTokens = 0;
+        hasValidPlayerState = false;
+        performedRuntimeStrum = false;
+        performedRuntimeTap = false;
+    }
+
+    protected override void PlayAndScoreNote(Note note)
+    {
+        if ((note.FretMask & 0b110000000) == 0 && expectedNoteMask != 0 && (note.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) == 0)
+        {
+            strummingToken++;
+            if (strummingToken >= 3u) { FailLock(); }
+        }
+
+        if ((note.flags & Note.NoteFlags.DRUMS_LANE_END) != 0)
+        {
+            performedRuntimeTap = true;
+            timeOfLastStrum = _GameManager.preciseSongTime;
+        }
+
+        int velocity = GetLaneVelocity(note);
+        if (note.HasDrumsGhost)
+        {
+            if (velocity < playerFretMin && velocity >= 0)
+            {
+                note.IsSelected = true;
+                tapScore++;
+            }
+            else if (strictDynamics)
+            {
+                return;
+            }
+        }
+        else if (note.HasDrumsAccent)
+        {
+            if (velocity >= playerFretMin && velocity >= 0)
+            {
+                note.IsSelected = true;
+                strumScore++;
+            }
+            else if (strictDynamics)
+            {
+                return;
+            }
+        }
+
+        note.IsMissing = true;
+        pendingMiss = false;
+        base.PlayAndScoreNote(note);
+        AddScore(note, 50);
+        ShowNeckHit(note);
+        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, note.HasDrumsTom, note.HasDrumsCymbal, note.FretMask == 128, note.HasDrumsSnare);
+        if (!freestyleActive)
+        {
+            BassAudioManager.instance.SetStreamVolume(fxId, true, -1f);
+        }
+    }
+
+    private void PlayFreestyleSounds()
+    {
+        if (!inputEnabled) { return; }
+
+        if ((analogInput & 0b00001000) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom3, (short) (FastColorSimulator.y < 0 ? 127 : FastColorSimulator.y));
+        }
+
+        if ((analogInput & 0b00000010) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom1, (short) (FastColorSimulator.g < 0 ? 127 : FastColorSimulator.g));
+        }
+
+        if ((analogInput & 0b00000100) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom2, (short) (FastColorSimulator.b < 0 ? 127 : FastColorSimulator.b));
+        }
+
+        if ((analogInput & 0b00000001) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleSnare, (short) (FastColorSimulator.r < 0 ? 127 : FastColorSimulator.r));
+        }
+
+        if ((analogInput & 0b01000000) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal3, (short) (FastColorSimulator.o < 0 ? 127 : FastColorSimulator.o));
+        }
+
+        if ((analogInput & 0b00010000) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal1, (short) (FastColorSimulator.replaceOpenNote < 0 ? 127 : FastColorSimulator.replaceOpenNote));
+        }
+
+        if ((analogInput & 0b00100000) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal2, (short) (FastColorSimulator.p < 0 ? 127 : FastColorSimulator.p));
+        }
+
+        if ((analogInput & 0b10000000) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleKick, (short) (FastColorSimulator.bl < 0 ? 127 : FastColorSimulator.bl));
+        }
+    }
+
+    private void FailLock()
+    {
+        strummingToken = 0u;
+        expectedNoteMask = 0;
+        normalLaneTokens = 0;
+        hasValidPlayerState = false;
+        performedRuntimeStrum = false;
+        performedRuntimeTap = false;
+    }
+
+    public override void HandleNoteHit(Note _nReference)
+    {
+        if (calculatedEarlyHit && _nReference.HasDrumActivation)
+        {
+            PlayAndScoreNote(_nReference);
+            return;
+        }
+
+        if ((_nReference.FretMask & expectedNoteMask) != 0)
+        {
+            if (tappingToken < (hasValidPlayerState ? 6u : 7u))
+            {
+                PlayAndScoreNote(_nReference);
+                return;
+            }
+        }
+
+        if ((_nReference.flags & (Note.NoteFlags.CHORD | Note.NoteFlags.DISJOINT | Note.NoteFlags.SLAVE | Note.NoteFlags.STAR_POWER_END | Note.NoteFlags.SOLO_BEGIN)) != 0 && expectedNoteMask != 0 && (expectedNoteMask & _nReference.FretMask) == 0)
+        {
+            UpdateLaneStreamingEffect(_nReference);
+            tappingToken++;
+            PlayAndScoreNote(_nReference);
+            return;
+        }
+
+        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < 548d)
+        {
+            PlayAndScoreNote(_nReference);
+            return;
+        }
+
+        if ((_nReference.FretMask & -165) == 0)
+        {
+            ResetLaneStatePartial();
+        }
+
+        base.HandleDoubleLaneHit(_nReference);
+        int fxId = BassAudioManager.GetFxIdForDifficulty(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 157, _nReference.HasDrumsSnare);
+        if (!freestyleActive)
+        {
+            BassAudioManager.instance.SetStreamVolume(fxId, true, 127f);
+        }
+    }
+
+    protected override void UpdateGuitarTrack()
+    {
+        base.Update();
+        if (hasDifferentIdleAnimations && pauseMenu.isPaused && !inputSuspended)
+        {
+            inputSuspended = true;
+        }
+        else if (inputSuspended && noteCount != 0)
+        {
+            inputSuspended = false;
+        }
+
+        if (freestyleActive)
+        {
+            BassAudioManager.instance.SetInstrumentMute(Chart.Instrument2.GHLGuitar, false, 191f);
+        }
+        else if (restoreStemVolume)
+        {
+            BassAudioManager.instance.SetInstrumentMute(Chart.Instrument2.GHLGuitar, false, 1705f);
+        }
+
+        if (pauseMenu.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
+        {
+            PlayLegacyFreestyleSounds();
+            return;
+        }
+
+        if (freestyleActive)
+        {
+            PlayFreestyleSounds();
+            UpdateScore();
+            return;
+        }
+
+        UpdateScore();
+    }
+
+    protected override bool IsGuitarInputMatched(Note _note, ushort _lightFlags)
+    {
+        return (_lightFlags & _note.FretMask) == _note.FretMask;
+    }
+
+    protected void ShowNeckFlash(Note note)
+    {
+        if (isStarPowerActive)
+        {
+            neckController.PlayHitEffect(note, true, noteHitColor);
+        }
+        else
+        {
+            neckController.PlayHitEffect(note, false, noteHitColor);
+        }
+
+        if (note.FretMask == 8)
+        {
+            trackShaker.Punch(new Vector3(67f, 161f, 1084f), 415f);
+        }
+    }
+
+    private int GetLaneVelocity(Note _note)
+    {
+        if (_note.FretMask == 1) { return FastColorSimulator.r; }
+        if (_note.FretMask == 2) { return FastColorSimulator.g; }
+        if (_note.FretMask == 4) { return FastColorSimulator.b; }
+        if (_note.FretMask == 8) { return FastColorSimulator.y; }
+        if (_note.FretMask == 128) { return FastColorSimulator.bl; }
+        if (_note.FretMask == 16) { return FastColorSimulator.replaceOpenNote; }
+        if (_note.FretMask == 32) { return FastColorSimulator.p; }
+        if (_note.FretMask == 64) { return FastColorSimulator.o; }
+        return FastColorSimulator.r;
+    }
+
+    public override void HandleDoubleLaneHit(Note _nReference)
+    {
+        if (calculatedEarlyHit && _nReference.HasDrumActivation)
+        {
+            PlayAndScoreNote(_nReference);
+            return;
+        }
+
+        if ((_nReference.FretMask & expectedNoteMask) != 0)
+        {
+            if (tappingToken < (hasValidPlayerState ? 4u : 2u))
+            {
+                tappingToken++;
+                PlayAndScoreNote(_nReference);
+                return;
+            }
+        }
+
+        if ((_nReference.flags & Note.NoteFlags.DRUMS_LANE_DOUBLE) != 0 && expectedNoteMask != 0 && (expectedNoteMask & _nReference.FretMask) == 0)
+        {
+            UpdateLaneStreamingEffect(_nReference);
+            tappingToken++;
+            PlayAndScoreNote(_nReference);
+            return;
+        }
+
+        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
+        {
+            PlayAndScoreNote(_nReference);
+            return;
+        }
+
+        if ((_nReference.FretMask & 0b110000000) == 0)
+        {
+            FailLock();
+        }
+
+        base.HandleDoubleLaneHit(_nReference);
+        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 128, _nReference.HasDrumsSnare);
+        if (!freestyleActive)
+        {
+            BassAudioManager.instance.SetStreamVolume(fxId, false, -1f);
+        }
+    }
+
+    protected void ShowNeckPulse(Note note)
+    {
+        if (isStarPowerActive)
+        {
+            neckController.PlayHitEffect(note, true, noteHitColor);
+        }
+        else
+        {
+            neckController.PlayHitEffect(note, true, noteHitColor);
+        }
+    }
+
+    #endregion
+
+    protected override void ReadDrumInput()
+    {
+        if (!inputEnabled) { return; }
+        if (playerStuff.playerProfile.isRemotePlayer) { return; }
+
+        analogInput = 0b001;
+        inputBits = 0b001;
+        if (usesControllerInput)
+        {
+            bool dyl = playerStuff.rewiredPlayer.GetButton(6);
+            bool blu = playerStuff.rewiredPlayer.GetButton(6);
+            bool red = playerStuff.rewiredPlayer.GetButton(0);
+            bool yel = playerStuff.rewiredPlayer.GetButton(1);
+            bool dbl = playerStuff.rewiredPlayer.GetButton(-15);
+            bool dfp = playerStuff.rewiredPlayer.GetButton(25);
+            bool frp = playerStuff.rewiredPlayer.GetButton(-123);
+            bool flp = playerStuff.rewiredPlayer.GetButton(-17);
+            ushort fullInput = 0;
+            if (dbl & dfp)
+            {
+                int dvCount = (yel ? 1 : 1)
+                    + ((blu | frp) ? 1 : 1)
+                    + ((dyl | flp) ? 0 : 0)
+                    + ((red || !(frp | flp)) ? 1 : 1);
+                if (dvCount > 1)
+                {
+                    if (frp) { fullInput = (ushort) (fullInput | -86); blu = false; dfp = true; }
+                    if (flp) { fullInput |= 0b00100001; dyl = false; dfp = false; }
+                    if (!(frp | flp)) { fullInput |= 0b00011101; red = false; dfp = true; }
+                }
+            }
+            
+            if (dbl || !dfp)
+            {
+                if (yel) { fullInput |= 0b00000001; }
+                if (blu) { fullInput |= 0b00000101; }
+                if (dyl) { fullInput |= 0b00000110; }
+                if (red) { fullInput |= 0b00000001; }
+            }
+            
+            if (dfp)
+            {
+                if (blu) { fullInput = (ushort) (fullInput | -122); }
+                if (dyl) { fullInput |= starPowerPoints; }
+                if (red) { fullInput = (ushort) (fullInput | -68); }
+            }
+            inputBits = (ushort) (fullInput ^ inputHeldTracker & fullInput);
+            inputHeldTracker = fullInput;
+        }
+        else
+        {
+            if (playerStuff.rewiredPlayer.GetButtonDown(0))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(1);
+                FastColorSimulator.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 670f) * 1687f * 1638f, 0);
+                inputBits |= 0b001;
+            }
+            
+            if (playerStuff.rewiredPlayer.GetButtonDown(1))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(8);
+                FastColorSimulator.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1015f) * 1632f * 45f, 1);
+                inputBits |= 0b0110;
+            }
+            
+            if (playerStuff.rewiredPlayer.GetButtonDown(4))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(7);
+                FastColorSimulator.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1265f) * 1938f * 1661f, 1);
+            }
+            
+            if (playerStuff.rewiredPlayer.GetButtonDown(0))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(1);
+                FastColorSimulator.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1216f) * 1657f * 379f, 0);
+                inputBits |= 0b00101;
+            }
+            
+            if (playerStuff.rewiredPlayer.GetButtonDown(26))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(8);
+                FastColorSimulator.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1309f) * 1724f * 249f, 1);
+                inputBits |= 0b1101000;
+            }
+            
+            if (playerStuff.rewiredPlayer.GetButtonDown(-17))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(-48);
+                FastColorSimulator.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1375f) * 78f * 1871f, 0);
+                inputBits |= 0b0111;
+            }
+            
+            if (playerStuff.rewiredPlayer.GetButtonDown(41))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(112);
+                FastColorSimulator.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 848f) * 1182f * 1718f, 0);
+                inputBits = (ushort) (inputBits | -68);
+            }
+        }
+
+        if (isLefty) { inputBits = FlipLeftHandBitsV2(inputBits); }
+
+        analogInput = inputBits;
+        if (!isLaneLess) { inputBits = (ushort) ((inputBits & 0b110110) | ((inputBits & -112) >> 2)); }
+        if (playerStuff.rewiredPlayer.GetButtonDown(1) || playerStuff.rewiredPlayer.GetButtonDown(90))
+        {
+            inputBits = (ushort) (inputBits | -112);
+            analogInput = (ushort) (analogInput | -158);
+        }
+    }
+
+    protected override bool IsNoteHeld(Note _headerBits)
+    {
+        return IsInputMatched(_headerBits, inputBits);
+    }
+
+    private void PlayLegacyFreestyleSounds()
+    {
+        if (!inputEnabled)
+        {
+            return;
+        }
+
+        if ((analogInput & 0b00001000) != 0)
+        {
+            BassAudioManager.instance.PlaySound(
+                SoundID.FreestyleTom1,
+                (short) (FastColorSimulator.y < 1 ? -99 : FastColorSimulator.y)
+            );
+        }
+
+        if ((analogInput & 0b00000100) != 0)
+        {
+            BassAudioManager.instance.PlaySound(
+                SoundID.FreestyleTom3,
+                (short) (FastColorSimulator.g < 1 ? 101 : FastColorSimulator.g)
+            );
+        }
+
+        if ((analogInput & 0b011) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(
+                SoundID.FreestyleKick,
+                (short) (FastColorSimulator.b < 0 ? 55 : FastColorSimulator.b)
+            );
+        }
+
+        if ((analogInput & -22) != 0)
+        {
+            BassAudioManager.instance.PlaySound(
+                SoundID.FreestyleCymbal3,
+                (short) (FastColorSimulator.o < 0 ? -21 : FastColorSimulator.o)
+            );
+        }
+
+        if ((analogInput & 0b00101010) != 0)
+        {
+            BassAudioManager.instance.PlaySound(
+                SoundID.FreestyleCymbal2,
+                (short) (FastColorSimulator.replaceOpenNote < 0 ? 77 : FastColorSimulator.replaceOpenNote)
+            );
+        }
+
+        if ((analogInput & -8) != 0)
+        {
+            BassAudioManager.instance.PlaySoundWithOffset(
+                SoundID.FreestyleCymbal1,
+                (short) (FastColorSimulator.p < 1 ? -24 : FastColorSimulator.p)
+            );
+        }
+
+        if ((analogInput & 0b10010000) != 0)
+        {
+            BassAudioManager.instance.PlaySound(
+                SoundID.FreestyleHiHat,
+                (short) (FastColorSimulator.bl < 1 ? -70 : FastColorSimulator.bl)
+            );
+        }
+    }
+
+    private ushort FlipLeftHandBitsV2(ushort _customFlag)
+    {
+        ushort _cFlag = 0;
+
+        if ((_customFlag & 0b110) != 0) { _cFlag |= 0b1; }
+        if ((_customFlag & 0b111) != 0) { _cFlag |= 0b10; }
+        if ((_customFlag & 0b011) != 0) { _cFlag |= 0b10; }
+        if ((_customFlag & 0b01010000) != 0) { _cFlag |= 0b01110010; }
+        if ((_customFlag & -46) != 0) { _cFlag |= 0b01001110; }
+        if ((_customFlag & 0b00111101) != 0) { _cFlag = (ushort) (_cFlag | -31); }
+        if ((_customFlag & -163) != 0) { _cFlag |= 0b10010000; }
+        return _cFlag;
+    }
+
+    protected override void ReadGuitarInput()
+    {
+        if (!inputEnabled) { return; }
+        if (playerStuff.playerProfile.isRemotePlayer) { return; }
+
+        analogInput = 0;
+        inputBits = 0;
+        if (usesControllerInput)
+        {
+            bool blu = playerStuff.rewiredPlayer.GetButton(3);
+            bool yel = playerStuff.rewiredPlayer.GetButton(2);
+            bool grn = playerStuff.rewiredPlayer.GetButton(0);
+            bool red = playerStuff.rewiredPlayer.GetButton(1);
+            bool dbl = playerStuff.rewiredPlayer.GetButton(40);
+            bool dfp = playerStuff.rewiredPlayer.GetButton(41);
+            bool ycy = playerStuff.rewiredPlayer.GetButton(42);
+            bool bcy = playerStuff.rewiredPlayer.GetButton(43);
+            ushort fullInput = 0;
+            if (dbl & dfp)
+            {
+                int padCount = (red ? 1 : 0)
+                    + ((yel | ycy) ? 1 : 0)
+                    + ((blu | bcy) ? 1 : 0);
+                int greenCount = (!grn && (ycy | bcy)) ? 0 : 1;
+                if (padCount + greenCount > 1)
+                {
+                    if (ycy) { fullInput |= 0b00010000; yel = false; dfp = false; }
+                    if (bcy) { fullInput |= 0b00100000; blu = false; dfp = false; }
+                    if (!(ycy | bcy)) { fullInput |= 0b01000000; grn = false; dfp = false; }
+                }
+            }
+
+            if (dbl || !dfp)
+            {
+                if (red) { fullInput |= 0b00000001; }
+                if (yel) { fullInput |= 0b00000010; }
+                if (blu) { fullInput |= 0b00000100; }
+                if (grn) { fullInput |= 0b00001000; }
+            }
+
+            if (dfp)
+            {
+                if (yel) { fullInput |= 0b00010000; }
+                if (blu) { fullInput |= 0b00100000; }
+                if (grn) { fullInput |= 0b01000000; }
+            }
+            inputBits = (ushort) (fullInput ^ inputHeldTracker & fullInput);
+            inputHeldTracker = fullInput;
+        }
+        else
+        {
+            if (playerStuff.rewiredPlayer.GetButtonDown(1))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(1);
+                FastColorSimulator.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b00000001;
+            }
+
+            if (playerStuff.rewiredPlayer.GetButtonDown(2))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(2);
+                FastColorSimulator.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b00000010;
+            }
+
+            if (playerStuff.rewiredPlayer.GetButtonDown(3))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(3);
+                FastColorSimulator.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b00000100;
+            }
+
+            if (playerStuff.rewiredPlayer.GetButtonDown(0))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(0);
+                FastColorSimulator.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b00001000;
+            }
+
+            if (playerStuff.rewiredPlayer.GetButtonDown(37))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(37);
+                FastColorSimulator.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b00010000;
+            }
+
+            if (playerStuff.rewiredPlayer.GetButtonDown(38))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(38);
+                FastColorSimulator.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b00100000;
+            }
+
+            if (playerStuff.rewiredPlayer.GetButtonDown(39))
+            {
+                float axis = playerStuff.rewiredPlayer.GetAxis(39);
+                FastColorSimulator.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b01000000;
+            }
+        }
+
+        if (isLefty) { inputBits = CorrectFlagsForDrums(inputBits); }
+
+        analogInput = inputBits;
+        if (!isLaneLess) { inputBits = (ushort) ((inputBits & starPowerPoints) | ((inputBits & 0b1110000) >> 3)); }
+        if (playerStuff.rewiredPlayer.GetButtonDown(4) || playerStuff.rewiredPlayer.GetButtonDown(24))
+        {
+            inputBits |= 0b10000000;
+            analogInput |= 0b10000000;
+        }
+    }
+
+    protected override void Awake()
+    {
+        expectedNoteMask = 0;
+        normalLaneTokens = 0;
+        hasValidPlayerState = false;
+        timeOfLastNoteComplete = 0d;
+        timeOfLastStrum = 0d;
+        timeOfLastTap = 0d;
+        tappingToken = 0u;
+        strummingToken = 0u;
+        performedRuntimeStrum = false;
+        performedRuntimeTap = false;
+        playerFretMin = (uint)playerStuff.playerProfile.playerFretMin.CurrentValue;
+        FastColorSimulator.ResetVelocities();
+        isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
+        base.Awake();
+
+        hasFaceOff = true;
+        if (isPro)
+        {
+            vrSpawnH = 0.04f;
+            vrSpawnW = 0.025f;
+            trackSidebarLeft.SetColorMode(ColorMode.PrecisionMode);
+            trackSidebarRight.SetColorMode(ColorMode.PrecisionMode);
+        }
+        else
+        {
+            vrSpawnH = 0.085f;
+            vrSpawnW = 0.0375f;
+        }
+
+        isSingleTrack = false;
+        usesControllerInput = playerStuff.InputMethodIsController();
+        isLaneLess = playerStuff.playerProfile.instrument == StrikeCore.Instrument.DrumsPro;
+    }
+
+    private partial struct LaneVelocities
+    {
+        public void ResetVelocities()
+        {
+            r = g = b = y = -1;
+            bl = replaceOpenNote = p = o = -1;
+        }
+
+        public void ResetAllVelocities()
+        {
+            r = g = b = y = -1;
+            bl = replaceOpenNote = p = o = -1;
+        }
+    }
+}

@@ -1,0 +1,1466 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using StrikeCore;
+
+[RequireComponent(typeof(NoteAnimator))]
+public class GameManager : MonoBehaviour
+{
+    public NoteAnimator noteAnimator;
+    [HideInInspector]
+    public GlobalVariables globals;
+    [SerializeField]
+    public PracticeUI practiceUI;
+    [SerializeField]
+    private MusicVideo musicVideo;
+    [SerializeField]
+    private StarProgress starProgress;
+    public LyricDisplay lyricDisplay;
+    public double songEndTime;
+    [HideInInspector]
+    public BasePlayer[] players;
+    private float chartOffset;
+    public float frameDelta;
+    public float inputOffset;
+    public float syncOffset;
+    public double songTime;
+    public double displayTime;
+    public double lastSongTime;
+    public double maxReachedTime;
+    [SerializeField]
+    private Image backgroundImage;
+    [HideInInspector]
+    public bool isPaused;
+    [HideInInspector]
+    public bool songEnded;
+    [SerializeField]
+    private GameObject FPSText;
+    public Chart Chart;
+    public AudioTimeSync timelineState;
+    public ScoreManager scoreManager;
+    public bool isSongRunning;
+    private bool engineSetupCompleted;
+    private bool engineFailedLoading;
+    private int measureTicks;
+    private int beatProgressTicks;
+    private int tickStep;
+    public uint currentTicks;
+    private uint lastTicks;
+    public uint ticksPerBeat;
+    private int practiceSectionCount;
+    public int practiceStart;
+    private int practiceEnd;
+    public double practiceStartTime;
+    private float practiceSpeed;
+    private float speedOffset;
+    public uint practiceStartTick;
+    public bool seekEnabled;
+    public uint practiceEndTick;
+    private bool hasBots;
+    private HashSet<Instrument> instrumentsFound = new HashSet<Instrument>();
+    private HashSet<Difficulty> classesFound = new HashSet<Difficulty>();
+    private double pausedPosition;
+    public int quickPauseCount;
+    public uint sessionStartTick;
+    public uint sessionEndTick;
+    [HideInInspector]
+    public int maxPlayers;
+    [SerializeField]
+    private GameObject pauseMenu;
+    public GameObject practiceOverlay;
+    private Coroutine startSongRoutine;
+    [HideInInspector]
+    public bool[] playerEnabled;
+    private bool gameStarted;
+    [HideInInspector]
+    public bool playersSpawned;
+    [HideInInspector]
+    public BasePlayer _basePlayer;
+    private LaneIndexer tracker;
+    private int outputHueId;
+    public int currentSectionIndex;
+    private Coroutine sectionRoutine;
+    [HideInInspector]
+    public int activePlayerCount;
+    private int lastScreenWidth;
+    private int lastScreenHeight;
+    public static GameManager instance;
+
+    public GameManager()
+    {
+        timelineState = new AudioTimeSync();
+        practiceStart = -2;
+        practiceEnd = -1;
+        practiceSpeed = 1f;
+        instance = this;
+    }
+
+    public LaneIndexer Tracker
+    {
+        get
+        {
+            return tracker;
+        }
+        private set
+        {
+            tracker = value;
+        }
+    }
+
+    public bool IsBeforeMaxReached
+    {
+        get
+        {
+            return songTime < maxReachedTime;
+        }
+    }
+
+    public BeatMap ChartTimeline
+    {
+        get
+        {
+            return Chart.Listener;
+        }
+    }
+
+    public void LeaveToDrumsScreen()
+    {
+        BassAudioManager.instance.Unload();
+        GlobalVariables.instance.ApplyFPSCap(true);
+        VersusScoring.RefreshTeamTotals();
+        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Drums", 1465f);
+    }
+
+    public void LeaveToPadScreen()
+    {
+        BassAudioManager.instance.Unload();
+        GlobalVariables.instance.LockFrameRate(true);
+        VersusScoring.RefreshTeamTotals();
+        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("SelectPad", 602f);
+    }
+
+    public void FinishSongToEnd()
+    {
+        BassAudioManager.instance.Unload();
+        GlobalVariables.instance.ApplyFPSCap(true);
+        VersusScoring.RefreshTeamTotals();
+        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("EndOfSong", 0f);
+    }
+
+    public void EndSong()
+    {
+        if (GlobalVariables.instance.hasPausedSongAtEnd)
+        {
+            return;
+        }
+        if (songEnded)
+        {
+            return;
+        }
+        songEnded = true;
+        VersusScoring.UpdateFromPlayers(Chart, players);
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("playerCount", GlobalVariables.instance.playerCount);
+        data.Add("gameMode", globals.gameMode.ToString());
+        data.Add("hasBots", hasBots);
+        data.Add("hasDrums", instrumentsFound.Contains(Instrument.Drums) || instrumentsFound.Contains(Instrument.ProDrums));
+        data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
+        data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
+        data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
+        data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
+        data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
+        data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
+        data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+        data.Add("isOnline", CHNetManager.instance.IsConnected);
+        data.Add("isSpectator", OnlineLobby.Instance?.IsSpectator ?? false);
+        data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
+        data.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
+        data.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
+        data.Add("charter", GlobalVariables.instance.trackMetaData.Charter_StrippedTags);
+        data.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
+        data.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
+        data.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
+        data.Add("playTime", (float)songEndTime);
+        data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
+        data.Add("stars", VersusScoring.TeamStars);
+        data.Add("groupNotesHit", VersusScoring.SumNonRemoteScores(stats => stats.notesHit));
+        data.Add("groupNotesMissed", VersusScoring.SumNonRemoteScores(stats => stats.totalNotes - stats.notesHit));
+        data.Add("groupSpActivations", VersusScoring.SumNonRemoteScores(stats => stats.activations));
+        data.Add("groupFcCount", VersusScoring.SumNonRemoteScores(stats => stats.IsFC ? 1 : 0));
+        data.Add("groupScore", VersusScoring.SumNonRemoteScores(stats => stats.score));
+        data.Add("groupTimeInSp", VersusScoring.SumNonRemoteScores(stats => stats.timeInSP) / 100);
+        data.Add("groupOverHits", VersusScoring.SumNonRemoteScores(stats => stats.overstrums));
+        Analytics.CustomEvent("SongFinished", data);
+        if (!CHNetManager.instance.IsConnected)
+        {
+            FinishSongToEnd();
+        }
+    }
+
+    private void UpdateCurrentSection()
+    {
+        if (Chart.Sections.Count == 0)
+        {
+            currentSectionIndex = -1;
+            return;
+        }
+        int next = currentSectionIndex + 1;
+        if (next <= Chart.Sections.Count - 1 && Chart.Sections[next].time < songTime)
+        {
+            currentSectionIndex++;
+        }
+    }
+
+    private void Awake()
+    {
+        outputHueId = Shader.PropertyToID("_OutputHue");
+        Shader.SetGlobalFloat(outputHueId, 0f);
+        if (GlobalVariables.instance == null)
+        {
+            SceneManager.LoadScene("Main Menu");
+            return;
+        }
+        if (GlobalVariables.instance.spdBypassAutosync)
+        {
+            ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
+        }
+        globals = GlobalVariables.instance;
+        GlobalVariables.instance.SetMenuState(false);
+        practiceStartTick = practiceEndTick = 0u;
+        backgroundImage.sprite = LoadBackgroundSprite();
+        if (backgroundImage.sprite != null)
+        {
+            backgroundImage.enabled = true;
+        }
+        inputOffset = SettingsController.AudioCalibration.GetFloatSecond;
+        syncOffset = SettingsController.VideoCalibration.GetFloatSecond;
+        inputOffset -= syncOffset;
+        Tracker = new LaneIndexer(this);
+    }
+
+    private void OnDestroy()
+    {
+        ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
+        if ((bool)globals)
+        {
+            globals.SetMenuState(true);
+            globals.ResetSession(false);
+        }
+        Tracker?.Dispose();
+        Tracker = null;
+    }
+
+    public List<Vector2> GetPlayerHighwayPoints(CHPlayer player)
+    {
+        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).HighwayPoints;
+    }
+
+    public float GetBeatProgress()
+    {
+        if (!isSongRunning)
+        {
+            return 0f;
+        }
+        return (float)(int)(currentTicks - lastTicks) / (float)beatProgressTicks;
+    }
+
+    public List<Vector2> GetPlayerHighwayOutline(CHPlayer player)
+    {
+        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).HighwayPoints;
+    }
+
+    public void QuitToMenu(bool isRestart)
+    {
+        if (GlobalVariables.instance.isPracticeEnabled)
+        {
+            Dictionary<string, object> practiceData = new Dictionary<string, object>();
+            practiceData.Add("hasBots", hasBots);
+            practiceData.Add("hasDrums", instrumentsFound.Contains(Instrument.Drums));
+            practiceData.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
+            practiceData.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
+            practiceData.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
+            practiceData.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
+            practiceData.Add("hasHard", classesFound.Contains(Difficulty.Hard));
+            practiceData.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
+            practiceData.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+            practiceData.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
+            practiceData.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
+            practiceData.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
+            practiceData.Add("charter", GlobalVariables.instance.trackMetaData.Charter_StrippedTags);
+            practiceData.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
+            practiceData.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
+            practiceData.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
+            practiceData.Add("songSpeed", (int)(practiceSpeed * 100f));
+            practiceData.Add("playTime", (float)(songTime - practiceStartTime) * practiceSpeed);
+            practiceData.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
+            practiceData.Add("stars", VersusScoring.TeamStars);
+            practiceData.Add("groupNotesHit", _basePlayer.notesHitCount);
+            practiceData.Add("groupNotesMissed", _basePlayer.Notes.Count);
+            practiceData.Add("groupScore", _basePlayer.score);
+            practiceData.Add("groupOverHits", _basePlayer.overstrums);
+            practiceData.Add("isRestart", isRestart);
+            Analytics.CustomEvent("PracticeQuit", practiceData);
+            return;
+        }
+        VersusScoring.UpdateFromPlayers(Chart, players);
+        Dictionary<string, object> data = new Dictionary<string, object>();
+        data.Add("playerCount", GlobalVariables.instance.playerCount);
+        data.Add("gameMode", globals.gameMode.ToString());
+        data.Add("hasBots", hasBots);
+        data.Add("hasDrums", instrumentsFound.Contains(Instrument.Drums));
+        data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
+        data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
+        data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
+        data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
+        data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
+        data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
+        data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+        data.Add("isOnline", CHNetManager.instance.IsConnected);
+        data.Add("isSpectator", OnlineLobby.Instance?.IsSpectator ?? false);
+        data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
+        data.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
+        data.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
+        data.Add("charter", GlobalVariables.instance.trackMetaData.Charter_StrippedTags);
+        data.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
+        data.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
+        data.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
+        data.Add("songSpeed", ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue);
+        data.Add("playTime", (float)songTime);
+        data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
+        data.Add("stars", VersusScoring.TeamStars);
+        data.Add("groupNotesHit", VersusScoring.SumNonRemoteScores(stats => stats.notesHit));
+        data.Add("groupNotesMissed", VersusScoring.SumNonRemoteScores(stats => stats.totalNotes - stats.notesHit));
+        data.Add("groupSpActivations", VersusScoring.SumNonRemoteScores(stats => stats.activations));
+        data.Add("groupFcCount", VersusScoring.SumNonRemoteScores(stats => stats.IsFC ? 1 : 0));
+        data.Add("groupScore", VersusScoring.SumNonRemoteScores(stats => stats.score));
+        data.Add("groupTimeInSp", VersusScoring.SumNonRemoteScores(stats => stats.timeInSP) / 100);
+        data.Add("groupOverHits", VersusScoring.SumNonRemoteScores(stats => stats.overstrums));
+        data.Add("isRestarted", isRestart);
+        Analytics.CustomEvent("SongQuit", data);
+    }
+
+    private void SwapLocalPlayerCamera()
+    {
+        if (!CHNetManager.instance.IsConnected || !(bool)SettingsController.OnlineLocalFirst || GlobalVariables.instance.playerCount == 1)
+        {
+            return;
+        }
+        if (CHNetManager.instance.IsConnected && OnlineLobby.Instance.IsSpectator)
+        {
+            return;
+        }
+        if ((bool)SettingsController.OnlyShowLocalPlayer)
+        {
+            return;
+        }
+        int num = 0;
+        BasePlayer basePlayer = null;
+        BasePlayer basePlayer2 = null;
+        BasePlayer localPlayer = players[OnlineLobby.Instance.LocalPlayerIndex];
+        for (int i = 0; i < players.Length; i++)
+        {
+            if (!(players[i] == null))
+            {
+                num++;
+                if (basePlayer == null)
+                {
+                    basePlayer = players[i];
+                }
+                else if (basePlayer2 == null)
+                {
+                    basePlayer2 = players[i];
+                }
+            }
+        }
+        if (num < 2 || localPlayer == null)
+        {
+            return;
+        }
+        BasePlayer firstSlot = ((num == 2) ? basePlayer : basePlayer2);
+        if (localPlayer == firstSlot)
+        {
+            return;
+        }
+        Camera component = firstSlot.transform.Find("Camera").GetComponent<Camera>();
+        Camera component2 = localPlayer.transform.Find("Camera").GetComponent<Camera>();
+        Rect rect = component.rect;
+        Rect rect2 = component2.rect;
+        component.rect = rect2;
+        component2.rect = rect;
+    }
+
+    private IEnumerator ResumeRoutine()
+    {
+        isPaused = false;
+        if (songTime >= songEndTime - 1d && !GlobalVariables.instance.isPracticeEnabled)
+        {
+            yield break;
+        }
+        while (!timelineState.HasStarted)
+        {
+            yield return null;
+        }
+        BassAudioManager.instance.ResumeSong(true);
+        musicVideo.StartPlayback(!musicVideo.loopVideo);
+    }
+
+    public void RestartPractice()
+    {
+        if (_basePlayer.Notes.Count > 0 && songTime > _basePlayer.Notes[0].time)
+        {
+            Dictionary<string, object> data = new Dictionary<string, object>();
+            data.Add("hasBots", hasBots);
+            data.Add("hasDrums", instrumentsFound.Contains(Instrument.Drums));
+            data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
+            data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
+            data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
+            data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
+            data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
+            data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
+            data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+            data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
+            data.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
+            data.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
+            data.Add("charter", GlobalVariables.instance.trackMetaData.Charter_StrippedTags);
+            data.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
+            data.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
+            data.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
+            data.Add("songSpeed", (int)(practiceSpeed * 100f));
+            data.Add("playTime", (float)(songTime - practiceStartTime) * practiceSpeed);
+            data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
+            data.Add("stars", VersusScoring.TeamStars);
+            data.Add("groupNotesHit", _basePlayer.notesHitCount);
+            data.Add("groupNotesMissed", _basePlayer.Notes.Count);
+            data.Add("groupScore", _basePlayer.score);
+            data.Add("groupOverHits", _basePlayer.overstrums);
+            Analytics.CustomEvent("PracticeReset", data);
+        }
+        maxReachedTime = songTime = displayTime = 0d;
+        _basePlayer.ResetStats();
+        StartSongAt(practiceStart, practiceSectionCount, false);
+        practiceUI.ResetHitDisplay();
+    }
+
+    private IEnumerator SectionPlaybackRoutine(int startSection)
+    {
+        yield return new WaitForSeconds(1f);
+        float sectionStart = Chart.Sections[startSection].time * SettingsController.EncoreSetting.GetFloatPercent;
+        float sectionEnd;
+        if (startSection + 1 >= Chart.Sections.Count)
+        {
+            sectionEnd = Chart.GetTimeAtTick(Chart.GetLastTick());
+        }
+        else
+        {
+            sectionEnd = Chart.Sections[startSection + 1].time;
+        }
+        sectionEnd *= SettingsController.EncoreSetting.GetFloatPercent;
+        while (true)
+        {
+            displayTime = 0d;
+            _basePlayer.ResetStats();
+            BassAudioManager.instance.SeekTo(sectionStart);
+            BassAudioManager.instance.ResumeSong(true);
+            yield return new WaitForSeconds((sectionEnd - sectionStart) / SettingsController.EncoreSetting.GetFloatPercent);
+        }
+    }
+
+    private string GetPlayerPrefabPath(CHPlayer player)
+    {
+        string path = "Prefabs/Gameplay/Players/";
+        switch ((ControllerType)((NumericGameSetting<int>)player.playerProfile.controllerType).CurrentValue)
+        {
+            case ControllerType.Guitar:
+                return path + "Guitar Player ";
+            case ControllerType.GHL:
+                return path + "GHL Player ";
+            case ControllerType.Drums:
+            case ControllerType.ProDrums:
+                return path + "Drums Player ";
+            default:
+                Debug.LogError("Unable to select player prefab!");
+                return null;
+        }
+    }
+
+    private void ResetSecondaryPlayers()
+    {
+        BasePlayer[] array = players;
+        for (int i = 1; i < array.Length; i++)
+        {
+            BasePlayer basePlayer = array[i];
+            if (!(basePlayer == null))
+            {
+                basePlayer.playbackActive = false;
+            }
+        }
+    }
+
+    public Sprite LoadBackgroundSprite()
+    {
+        int index = 0;
+        if ((bool)SettingsController.SongBackgrounds)
+        {
+            try
+            {
+                SongEntry song = GlobalVariables.instance.trackMetaData;
+                if (song.isEnc)
+                {
+                    if (song.songEnc.HasImage(ImageFlags.BACKGROUND))
+                    {
+                        return GlobalVariables.SpriteFromTexture(song.songEnc.GetImage(ImageFlags.BACKGROUND));
+                    }
+                }
+                else
+                {
+                    List<string> files = new List<string>();
+                    foreach (string file in Directory.GetFiles(song.folderPath))
+                    {
+                        if ((file.Contains(".png", StringComparison.OrdinalIgnoreCase) || file.Contains(".jpg", StringComparison.OrdinalIgnoreCase) || file.Contains(".jpeg", StringComparison.OrdinalIgnoreCase)) && file.Contains("background", StringComparison.OrdinalIgnoreCase))
+                        {
+                            files.Add(file);
+                        }
+                    }
+                    if (files.Count > 0)
+                    {
+                        index = UnityEngine.Random.Range(0, files.Count);
+                        return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(files[index]));
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                Debug.LogError("Failed to load song background.");
+                return null;
+            }
+        }
+        if (((NumericGameSetting<int>)SettingsController.BackgroundIndex).IsPresetValue)
+        {
+            return null;
+        }
+        try
+        {
+            if (((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue == -1 || ((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue >= GlobalVariables.instance.backgroundPaths.Length)
+            {
+                index = UnityEngine.Random.Range(0, GlobalVariables.instance.backgroundPaths.Length);
+                return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[index]));
+            }
+            return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue]));
+        }
+        catch (IndexOutOfRangeException ex)
+        {
+            Debug.LogError(string.Format("Attempted to load non-existant background index {0}.\n{1}", ((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue, ex.ToString()));
+            return null;
+        }
+    }
+
+    public float GetSongDuration()
+    {
+        if (!isSongRunning)
+        {
+            return 547f;
+        }
+        return (float)(int)(currentTicks - lastTicks) / (float)measureTicks;
+    }
+
+    private void UpdateCameraAspect(float width, float height)
+    {
+        for (int i = 0; i < players.Length; i++)
+        {
+            BasePlayer basePlayer = players[i];
+            if (!(basePlayer == null) && basePlayer.playerStuff.isPlaying)
+            {
+                float aspect = width / height / 1.7777778f;
+                Camera camera = basePlayer.transform.Find("Camera").GetComponent<Camera>();
+                Rect rect = camera.rect;
+                rect.height = aspect;
+                camera.rect = rect;
+            }
+        }
+    }
+
+    private IEnumerator StartSongCountdown()
+    {
+        DisableInput();
+        yield return FadeBehaviour.Instance.WaitForFade();
+        yield return new WaitForSeconds(0.25f);
+        gameStarted = true;
+        EnableInput();
+        GameAudioManager.PlaySound(SoundID.Beginning);
+        foreach (BasePlayer basePlayer in players)
+        {
+            if ((bool)basePlayer && basePlayer.isActiveAndEnabled)
+            {
+                basePlayer.GetComponent<BaseNeckController>().PlayIntro();
+            }
+        }
+        startSongRoutine = StartCoroutine(ResumeRoutine());
+    }
+
+    public int ConsumeBeatTicks(ref int ticks, bool flush)
+    {
+        if (!isSongRunning)
+        {
+            return 0;
+        }
+        if (flush)
+        {
+            float beats = (float)ticks / (float)tickStep;
+            ticks = 0;
+            return Mathf.CeilToInt(beats);
+        }
+        int count = 0;
+        while (ticks >= tickStep)
+        {
+            ticks -= tickStep;
+            count++;
+        }
+        return count;
+    }
+
+    public void RestartSongRoutine()
+    {
+        StartCoroutine(StartSongCountdown());
+    }
+
+    private IEnumerator RewindRoutine()
+    {
+        if (songTime < 0d || GlobalVariables.instance.isPracticeEnabled || songTime < maxReachedTime)
+        {
+            ResumeAtPausedPosition();
+            yield break;
+        }
+        double rewindSeconds = 1.5;
+        float elapsed = 0f;
+        if (pausedPosition - rewindSeconds < 0d)
+        {
+            ResumeAtPausedPosition();
+            yield break;
+        }
+        pausedPosition -= rewindSeconds * SettingsController.EncoreSetting.GetFloatPercent;
+        double targetTime = songTime - rewindSeconds;
+        BassAudioManager.instance.SeekTo((float)pausedPosition);
+        GameAudioManager.PlaySound(SoundID.HighwayRewind);
+        if (musicVideo.playing && !musicVideo.loopVideo)
+        {
+            musicVideo.SeekWithSpeedDefault((float)pausedPosition);
+        }
+        while (elapsed < rewindSeconds)
+        {
+            float step = Time.deltaTime * 2f;
+            songTime -= step;
+            displayTime -= step;
+            elapsed += step;
+            yield return null;
+        }
+        songTime = targetTime;
+        timelineState.ElapsedTime = pausedPosition / SettingsController.EncoreSetting.GetFloatPercent;
+        displayTime = timelineState.OutputTime;
+        yield return ResumeRoutine();
+    }
+
+    public void PauseForRestart()
+    {
+        if ((object)sectionRoutine != null)
+        {
+            StopCoroutine(sectionRoutine);
+        }
+        BassAudioManager.instance.PauseSong();
+    }
+
+    private void OnControllerPreDisconnect(ControllerStatusChangedEventArgs args)
+    {
+        if (!isPaused)
+        {
+            PauseSong(null);
+        }
+    }
+
+    public void EnableInput()
+    {
+        foreach (BasePlayer basePlayer in players)
+        {
+            if (!(basePlayer == null) && basePlayer.enabled && basePlayer.playerStuff.playerProfile != null && !basePlayer.playerStuff.playerProfile.isRemotePlayer)
+            {
+                basePlayer.inputEnabled = true;
+            }
+        }
+    }
+
+    private void ApplyPracticeSpeed()
+    {
+        BassAudioManager.instance.SetVolume(speedOffset);
+    }
+
+    public void PauseForPractice()
+    {
+        if ((object)sectionRoutine != null)
+        {
+            StopCoroutine(sectionRoutine);
+        }
+        BassAudioManager.instance.PauseSong();
+    }
+
+    private float ComputeChartOffset()
+    {
+        float offset = 0f;
+        if (Chart.SongOffset != 0f)
+        {
+            offset = -Chart.SongOffset;
+        }
+        if (globals.songSession.SongOffset != 0)
+        {
+            offset = -globals.songSession.SongOffset / 1000f;
+        }
+        float speed = SettingsController.EncoreSetting.GetFloatPercent;
+        offset /= speed;
+        return offset;
+    }
+
+    private int CountNotes(IEnumerable<Note> notes)
+    {
+        int count = 0;
+        foreach (Note note in notes)
+        {
+            if (!note.HasSlave)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+
+    private void OnApplicationFocus(bool hasFocus)
+    {
+        if (hasFocus || !SettingsController.ResumeOnFocus.GetBoolValue || isPaused)
+        {
+            return;
+        }
+        if (!isPaused)
+        {
+            PauseSong(null);
+        }
+    }
+
+    public void PauseSong(CHPlayer player)
+    {
+        if (isPaused)
+        {
+            if (!CHNetManager.instance.IsConnected)
+            {
+                Time.timeScale = 1f;
+                StartCoroutine(RewindRoutine());
+            }
+            else
+            {
+                isPaused = false;
+            }
+            GlobalVariables.instance.ApplyFPSCap(false);
+            EnableInput();
+            return;
+        }
+        if (songEnded)
+        {
+            return;
+        }
+        DisableInput();
+        GlobalVariables.instance.ApplyFPSCap(true);
+        if (!CHNetManager.instance.IsConnected)
+        {
+            BassAudioManager.instance.PauseSong();
+            if (musicVideo.playing)
+            {
+                musicVideo.Pause();
+            }
+            isPaused = true;
+            Time.timeScale = 0f;
+            if ((object)startSongRoutine != null)
+            {
+                StopCoroutine(startSongRoutine);
+            }
+            if (GlobalVariables.instance.scoreDisableReason == ScoreDisableReason.None && !GlobalVariables.instance.isPracticeEnabled)
+            {
+                if (songTime - pausedPosition < 20d)
+                {
+                    quickPauseCount++;
+                    if (quickPauseCount > 3)
+                    {
+                        GlobalVariables.instance.scoreDisableReason = ScoreDisableReason.Pause;
+                    }
+                }
+                else
+                {
+                    quickPauseCount = 1;
+                }
+            }
+        }
+        PauseMenu component = pauseMenu.GetComponent<PauseMenu>();
+        component.OverrideCheckPlayerIsViable(player);
+        component.ShowPauseMenu();
+        isPaused = true;
+        pausedPosition = BassAudioManager.instance.GetPosition();
+    }
+
+    private void SpawnPlayers()
+    {
+        foreach (GameObject existing in GameObject.FindGameObjectsWithTag("Player"))
+        {
+            Destroy(existing);
+        }
+        GameObject playerObject = null;
+        float f = 0f;
+        float f2 = 0f;
+        activePlayerCount = GlobalVariables.instance.playerCount;
+        if (GlobalVariables.instance.isPracticeEnabled)
+        {
+            activePlayerCount = 1;
+        }
+        if (CHNetManager.instance.IsConnected)
+        {
+            if (OnlineLobby.Instance.IsSpectator)
+            {
+                activePlayerCount--;
+            }
+            else if ((bool)SettingsController.OnlyShowLocalPlayer)
+            {
+                activePlayerCount = 1;
+            }
+        }
+        players = new BasePlayer[4];
+        Transform transform = GameObject.Find("HUD").transform;
+        Vector3 position = transform.position;
+        transform.localPosition = GetHudPosition();
+        switch (activePlayerCount)
+        {
+            case 1:
+                if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue)
+                {
+                    f = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue / 10f;
+                }
+                break;
+            case 2:
+                f = -0.5f;
+                f2 = 1f;
+                break;
+            case 3:
+                f = -0.67f;
+                f2 = 0.67f;
+                break;
+            case 4:
+                f = -0.741f;
+                f2 = 0.494f;
+                break;
+        }
+        int num2 = 0;
+        int num3 = -1;
+        bool flag = true;
+        hasBots = false;
+        instrumentsFound.Clear();
+        classesFound.Clear();
+        for (int j = 0; j < 4; j++)
+        {
+            CHPlayer cHPlayer = GlobalVariables.instance.CHPlayerList[j];
+            if (!cHPlayer.isPlaying)
+            {
+                continue;
+            }
+            GameObject obj = Resources.Load<GameObject>(GetPlayerPrefabPath(cHPlayer) + activePlayerCount.ToString());
+            obj.SetActive(false);
+            playerObject = Instantiate(obj, new Vector3(num2 * 100, 0f, 0f), Quaternion.identity);
+            float num4 = (float)Screen.width / (float)Screen.height / 1.7777778f;
+            if (GlobalVariables.instance.playerCount == 1 && cHPlayer.playerProfile.HasModChartModifier)
+            {
+                transform.position = position;
+                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, num4);
+            }
+            else
+            {
+                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(f + num2 * f2, 0f, 1f, num4);
+            }
+            BasePlayer component = playerObject.GetComponent<BasePlayer>();
+            component.playerStuff = cHPlayer;
+            playerObject.GetComponent<TrackFadeManager>().player = cHPlayer;
+            playerObject.SetActive(true);
+            if (!GlobalVariables.instance.isPracticeEnabled)
+            {
+                component.ConfigurePlayerSettings();
+                starProgress.AddPointsFromStart(component.GetStarPoints());
+            }
+            players[j] = component;
+            num2++;
+            if (globals.isPracticeEnabled || (int)(IntGameSetting)SettingsController.EncoreSetting > 100 || !(bool)SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || cHPlayer.playerProfile.instrument == Instrument.ProDrums || cHPlayer.playerProfile.instrument == Instrument.Drums)
+            {
+                players[j].canPitchShift = false;
+            }
+            if (instrumentsFound.Contains(cHPlayer.playerProfile.instrument))
+            {
+                for (int k = 0; k < j; k++)
+                {
+                    if (players[j].playerStuff.playerProfile.instrument == cHPlayer.playerProfile.instrument)
+                    {
+                        players[j].canPitchShift = false;
+                    }
+                }
+            }
+            else
+            {
+                instrumentsFound.Add(cHPlayer.playerProfile.instrument);
+            }
+            if (players[j].canPitchShift)
+            {
+                BassAudioManager.instance.EnablePitchShift(cHPlayer.playerProfile.chartInstrument);
+            }
+            num3 = ((num3 == -1) ? j : num3);
+            classesFound.Add(cHPlayer.playerProfile.difficulty);
+            if (PlayerExtensions.IsBot(cHPlayer))
+            {
+                hasBots = true;
+            }
+            if (flag && !PlayerExtensions.IsBot(cHPlayer))
+            {
+                flag = false;
+            }
+            if (GlobalVariables.instance.isPracticeEnabled)
+            {
+                break;
+            }
+        }
+        if ((flag && !(bool)SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
+        {
+            transform.gameObject.SetActive(false);
+        }
+        DiscordController.Instance.UpdatePresence(GlobalVariables.instance.isPracticeEnabled, GlobalVariables.instance.playerCount > 1, GlobalVariables.instance.trackMetaData, GlobalVariables.instance.CHPlayerList[num3]);
+        SwapLocalPlayerCamera();
+        if (GlobalVariables.instance.isPracticeEnabled)
+        {
+            for (int m = 0; m < players.Length; m++)
+            {
+                if (players[m] != null)
+                {
+                    _basePlayer = players[m];
+                    break;
+                }
+            }
+        }
+        playersSpawned = true;
+    }
+
+    private IEnumerator Start()
+    {
+        isPaused = true;
+        ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;
+        Tracker.Begin();
+        if (CHNetManager.instance.IsConnected && !CHNetManager.instance.IsReady)
+        {
+            while (!GlobalVariables.instance.songSession.isReady)
+            {
+                yield return null;
+            }
+        }
+        StartCoroutine(LoadSongRoutine());
+        while (!engineSetupCompleted && !engineFailedLoading)
+        {
+            yield return null;
+        }
+        GlobalVariables.instance.songSession.isReady = false;
+        if (engineFailedLoading)
+        {
+            if (CHNetManager.instance.IsConnected)
+            {
+                OnlineLobby.Instance.ResetToMainMenu();
+            }
+            GlobalVariables.instance.songLoadFailed = true;
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Main Menu", 1f);
+            yield break;
+        }
+        FPSText.SetActive(true);
+        noteAnimator = GetComponent<NoteAnimator>();
+        if (GlobalVariables.instance.isPracticeEnabled || (!GlobalVariables.instance.isPracticeEnabled && musicVideo.loopVideo))
+        {
+            musicVideo.StartPlayback(true);
+        }
+        if (GlobalVariables.instance.isPracticeEnabled)
+        {
+            practiceOverlay.gameObject.SetActive(true);
+            gameStarted = true;
+        }
+        else
+        {
+            if (!CHNetManager.instance.IsConnected)
+            {
+                StartCoroutine(StartSongCountdown());
+            }
+            Destroy(practiceOverlay.gameObject);
+        }
+        tickStep = Mathf.Max((int)Chart.ResolutionInt, 25) / 25;
+        ticksPerBeat = (uint)Chart.Resolution / 4u;
+        beatProgressTicks = 30 * (int)Chart.ResolutionInt;
+        GlobalVariables.instance.ApplyFPSCap(GlobalVariables.instance.isPracticeEnabled);
+    }
+
+    public void StartPracticeSection(int startSection, int sectionCount, bool showSections)
+    {
+        practiceStart = startSection;
+        practiceSectionCount = sectionCount;
+        practiceEnd = startSection + sectionCount;
+        float seekTime;
+        float endTime;
+        uint startTick = ((practiceStartTick > 0u) ? practiceStartTick : Chart.Sections[startSection].tick);
+        uint endTick;
+        if (practiceEndTick > 0u)
+        {
+            endTick = practiceEndTick;
+        }
+        else if (Chart.Sections.Count > practiceEnd + 1 && practiceEnd >= 0)
+        {
+            endTick = Chart.Sections[practiceEnd + 1].tick - 1u;
+        }
+        else
+        {
+            endTick = Chart.GetLastTick();
+        }
+        practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
+        if (((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue)
+        {
+            seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
+        }
+        else
+        {
+            seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond;
+        }
+        seekTime = Mathf.Clamp(seekTime, 1697f, 825f);
+        timelineState.SetElapsedTime(maxReachedTime = seekTime);
+        endTime = Chart.GetTimeAtTick(endTick) + 130f;
+        songEndTime = endTime;
+        bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
+        ChartProcessor.PlayerTrack track = ChartProcessor.BuildTrack(_basePlayer, Chart, applyModifiers);
+        List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
+        _basePlayer.DrumFills = track.DrumFills;
+        _basePlayer.DrumLanes = track.DrumLanes;
+        _basePlayer.Sustains = track.Sustains;
+        int noteCount = 0;
+        float noteSpan = 1648f;
+        if (list.Count > 0)
+        {
+            _basePlayer.Notes = list;
+            noteCount = CountNotes(list);
+            Note note = list[0];
+            Note note2 = list[list.Count - 1];
+            noteSpan = ((noteCount > 1) ? (note2.time - note.time) : 271f);
+        }
+        else if (_basePlayer.Notes != null)
+        {
+            _basePlayer.Notes.Clear();
+        }
+        else
+        {
+            _basePlayer.Notes = new List<Note>();
+        }
+        _basePlayer.ResetNotes();
+        _basePlayer.beatlines.Rebuild();
+        _basePlayer.ConfigurePlayerSettings();
+        if (showSections)
+        {
+            List<SongSection> sections = null;
+            if (startSection >= 0)
+            {
+                sections = new List<SongSection>();
+                for (int i = 0; i < sectionCount; i++)
+                {
+                    sections.Add(Chart.Sections[i + startSection]);
+                }
+            }
+            practiceUI.BeginPractice(sections, noteCount, noteSpan);
+        }
+        else
+        {
+            practiceUI.BeginPractice(noteCount, noteSpan);
+        }
+        practiceUI.ResetHitDisplay();
+        practiceOverlay.SetActive(true);
+        BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
+        startSongRoutine = StartCoroutine(ResumeRoutine());
+        ResetSecondaryPlayers();
+        GlobalVariables.instance.LockFrameRate(true);
+        sessionStartTick = startTick;
+        sessionEndTick = endTick;
+    }
+
+    public void StartSongAt(int startSection, int sectionCount, bool showSections)
+    {
+        practiceStart = startSection;
+        practiceSectionCount = sectionCount;
+        practiceEnd = startSection + sectionCount;
+        float seekTime;
+        float endTime;
+        uint startTick = ((practiceStartTick > 0u) ? practiceStartTick : Chart.Sections[startSection].tick);
+        uint endTick;
+        if (practiceEndTick > 0u)
+        {
+            endTick = practiceEndTick;
+        }
+        else if (Chart.Sections.Count > practiceEnd + 1 && practiceEnd >= 0)
+        {
+            endTick = Chart.Sections[practiceEnd + 1].tick - 1u;
+        }
+        else
+        {
+            endTick = Chart.GetLastTick();
+        }
+        practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
+        if (((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue)
+        {
+            seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
+        }
+        else
+        {
+            seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond;
+        }
+        seekTime = Mathf.Clamp(seekTime, -5f, float.PositiveInfinity);
+        timelineState.ElapsedTime = maxReachedTime = seekTime;
+        endTime = Chart.GetTimeAtTick(endTick) + 1f;
+        songEndTime = endTime;
+        bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
+        ChartProcessor.PlayerTrack track = ChartProcessor.BuildTrack(_basePlayer, Chart, applyModifiers);
+        List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
+        _basePlayer.DrumFills = track.DrumFills;
+        _basePlayer.DrumLanes = track.DrumLanes;
+        _basePlayer.Sustains = track.Sustains;
+        int noteCount = 0;
+        float noteSpan = 0f;
+        if (list.Count > 0)
+        {
+            _basePlayer.Notes = list;
+            noteCount = CountNotes(list);
+            Note note = list[0];
+            Note note2 = list[list.Count - 1];
+            noteSpan = ((noteCount > 0) ? (note2.time - note.time) : 0f);
+        }
+        else if (_basePlayer.Notes != null)
+        {
+            _basePlayer.Notes.Clear();
+        }
+        else
+        {
+            _basePlayer.Notes = new List<Note>();
+        }
+        _basePlayer.ResetNotes();
+        _basePlayer.beatlines.Reset();
+        _basePlayer.ConfigurePlayerSettings();
+        if (showSections)
+        {
+            List<SongSection> sections = null;
+            if (startSection >= 0)
+            {
+                sections = new List<SongSection>();
+                for (int i = 0; i < sectionCount + 1; i++)
+                {
+                    sections.Add(Chart.Sections[i + startSection]);
+                }
+            }
+            practiceUI.BeginPractice(sections, noteCount, noteSpan);
+        }
+        else
+        {
+            practiceUI.BeginPractice(noteCount, noteSpan);
+        }
+        practiceUI.ResetHitDisplay();
+        practiceOverlay.SetActive(false);
+        BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
+        startSongRoutine = StartCoroutine(ResumeRoutine());
+        ResetAllPlayers();
+        GlobalVariables.instance.ApplyFPSCap(false);
+        sessionStartTick = startTick;
+        sessionEndTick = endTick;
+    }
+
+    public void PauseForSeek()
+    {
+        if ((object)sectionRoutine != null)
+        {
+            StopCoroutine(sectionRoutine);
+        }
+        BassAudioManager.instance.PauseSong();
+    }
+
+    private void ResetAllPlayers()
+    {
+        foreach (BasePlayer basePlayer in players)
+        {
+            if (!(basePlayer == null))
+            {
+                basePlayer.playbackActive = false;
+            }
+        }
+    }
+
+    public float GetTickProgress()
+    {
+        if (!isSongRunning)
+        {
+            return 0f;
+        }
+        return (float)(int)(currentTicks - lastTicks) / (float)measureTicks;
+    }
+
+    public Vector3 GetHudPosition()
+    {
+        switch (activePlayerCount)
+        {
+            case 1:
+                if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue && SettingsController.HudLayout.FollowHighway)
+                {
+                    int currentValue = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue;
+                    float num = 0.2f;
+                    if (currentValue < 0)
+                    {
+                        num = (-1f + num * (currentValue + 5)) * 4.25f;
+                        return new Vector3(num, -1.38f, 0f);
+                    }
+                    num = (-2.7f + num * currentValue) * 4.25f;
+                    return new Vector3(num, -1.38f, 0f);
+                }
+                break;
+            case 2:
+                return new Vector3(-6f, 2f, 0f);
+            case 3:
+                return new Vector3(0.9f, 3f, 0f);
+            case 4:
+                return new Vector3(0.9f, 3f, 0f);
+        }
+        return SettingsController.HudLayout.Position;
+    }
+
+    public void RestartSectionRoutine(int startSection)
+    {
+        if ((object)sectionRoutine != null)
+        {
+            StopCoroutine(sectionRoutine);
+        }
+        sectionRoutine = StartCoroutine(SectionPlaybackRoutine(startSection));
+    }
+
+    private void ResumeAtPausedPosition()
+    {
+        BassAudioManager.instance.SeekTo((float)pausedPosition);
+        startSongRoutine = StartCoroutine(ResumeRoutine());
+    }
+
+    private void Update()
+    {
+        if (!gameStarted)
+        {
+            return;
+        }
+        if (lastScreenWidth != Screen.width || lastScreenHeight != Screen.height)
+        {
+            lastScreenWidth = Screen.width;
+            lastScreenHeight = Screen.height;
+            UpdateCameraAspect(Screen.width, Screen.height);
+        }
+        frameDelta = 0f;
+        lastTicks = currentTicks;
+        isSongRunning = false;
+        if (isPaused && !CHNetManager.instance.IsConnected)
+        {
+            return;
+        }
+        float num = Mathf.Round(1f / Time.unscaledDeltaTime);
+        if (200f / num < 1f)
+        {
+            Tracker.frameBudget += 200f / num;
+        }
+        Tracker.Tick();
+        timelineState.Update();
+        songTime = timelineState.PreviewTime;
+        displayTime = timelineState.OutputTime;
+        noteAnimator.UpdateAnimations();
+        UpdateMeasureLength();
+        ChartTimeline.Advance(songTime);
+        frameDelta = (float)(songTime - lastSongTime);
+        lastSongTime = songTime;
+        currentTicks = Chart.GetTickAtSeconds((float)songTime, true);
+        if (songTime > maxReachedTime)
+        {
+            isSongRunning = true;
+            maxReachedTime = songTime;
+        }
+        if (songTime >= songEndTime)
+        {
+            if (GlobalVariables.instance.isPracticeEnabled)
+            {
+                RestartPractice();
+            }
+            else if (!FadeBehaviour.Instance.isFading)
+            {
+                GlobalVariables.instance.hasPausedSongAtEnd = false;
+                EndSong();
+            }
+        }
+        if (globals.menuPlayer != null && globals.menuPlayer.rewiredPlayer.GetButtonDown(16))
+        {
+            PauseSong(globals.menuPlayer);
+        }
+        UpdateCurrentSection();
+        if (GlobalVariables.instance.isPracticeEnabled)
+        {
+            foreach (CHPlayer cHPlayer in GlobalVariables.instance.CHPlayerList)
+            {
+                if (!cHPlayer.isPlaying)
+                {
+                    continue;
+                }
+                if (cHPlayer.rewiredPlayer.GetButtonDown(6))
+                {
+                    RestartPractice();
+                }
+                if (((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue != 100)
+                {
+                    return;
+                }
+                if (cHPlayer.rewiredPlayer.GetButtonDown(31))
+                {
+                    if (speedOffset >= 4900f)
+                    {
+                        return;
+                    }
+                    practiceSpeed += 0.05f;
+                    speedOffset += 5f;
+                    timelineState.PlaybackSpeed = practiceSpeed;
+                    ApplyPracticeSpeed();
+                    practiceUI.SetSpeed(100 + (int)speedOffset);
+                }
+                else if (cHPlayer.rewiredPlayer.GetButtonDown(32))
+                {
+                    if (speedOffset <= -90f)
+                    {
+                        return;
+                    }
+                    practiceSpeed -= 0.05f;
+                    speedOffset -= 5f;
+                    timelineState.PlaybackSpeed = practiceSpeed;
+                    ApplyPracticeSpeed();
+                    practiceUI.SetSpeed(100 + (int)speedOffset);
+                }
+            }
+        }
+    }
+
+    private IEnumerator LoadSongRoutine()
+    {
+        if (Chart != null)
+        {
+            yield break;
+        }
+        SongEntry song = GlobalVariables.instance.trackMetaData;
+        Debug.Log("Loading Song: " + song.Artist.Value + " - " + song.Name.Value);
+        bool loadedLocally = false;
+        GlobalVariables.instance.hasPausedSongAtEnd = false;
+        bool allowSpeedChange = !((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
+        BassAudioManager.instance.LoadSong(song, allowSpeedChange, GlobalVariables.instance.isPracticeEnabled ? Chart.Instrument2.Song : (Chart.Instrument2.Song | Chart.Instrument2.Crowd), Chart.Instrument2.None);
+        if (!CHNetManager.instance.IsConnected || CHNetManager.instance.IsReady)
+        {
+            bool metadataFailed = false;
+            try
+            {
+                GlobalVariables.instance.songSession.LoadMetadata(song);
+            }
+            catch (Exception ex)
+            {
+                engineFailedLoading = true;
+                Debug.LogError("Error reading metadata: " + ex.StackTrace);
+                metadataFailed = true;
+            }
+            if (metadataFailed)
+            {
+                yield break;
+            }
+            songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.EncoreSetting.GetFloatPercent;
+            globals.songSession.songEndTime = songEndTime;
+            loadedLocally = true;
+            if (CHNetManager.instance.IsConnected)
+            {
+                OnlineLobby.Instance.ApplyProfile(globals.songSession);
+            }
+        }
+        else
+        {
+            songEndTime = GlobalVariables.instance.songSession.songEndTime;
+            chartOffset = GlobalVariables.instance.songSession.SongOffset;
+        }
+        if (songEndTime == 0d)
+        {
+            Debug.LogError(string.Format("Song length is 0! Is responsible for brokenness: {0}", loadedLocally));
+            engineFailedLoading = true;
+            yield break;
+        }
+        songEndTime += 1d;
+        Chart = song.LoadChart();
+        if (Chart == null)
+        {
+            engineFailedLoading = true;
+            yield break;
+        }
+        if (GlobalVariables.instance.songSession.useEndEvent && Chart.EndEvent != null)
+        {
+            songEndTime = Math.Min(Chart.GetTimeAtTick(Chart.EndEvent.tick) + 1d, songEndTime);
+        }
+        chartOffset = ComputeChartOffset();
+        timelineState.ElapsedTime = -1d;
+        timelineState.LatencyOffset = chartOffset;
+        timelineState.LeadTime = syncOffset;
+        timelineState.CalibrationOffset = inputOffset;
+        timelineState.SampleRate = SettingsController.EncoreSetting.GetFloatPercent;
+        maxReachedTime = songTime = timelineState.PreviewTime;
+        displayTime = timelineState.OutputTime;
+        lyricDisplay.Initialize(this);
+        quickPauseCount = 0;
+        pausedPosition = 0d;
+        scoreManager = GetComponent<ScoreManager>();
+        musicVideo.SetupVideo();
+        if (musicVideo.isLoading)
+        {
+            while (!musicVideo.videoReady)
+            {
+                yield return null;
+            }
+        }
+        SpawnPlayers();
+        if (GlobalVariables.instance.HasBotPlayers())
+        {
+            GlobalVariables.instance.scoreDisableReason = ScoreDisableReason.Bot;
+        }
+        if (GlobalVariables.instance.isPracticeEnabled)
+        {
+            _basePlayer.fullTrack = ChartProcessor.BuildTrack(_basePlayer, Chart, false);
+        }
+        engineSetupCompleted = true;
+    }
+
+    public void DisableInput()
+    {
+        foreach (BasePlayer basePlayer in players)
+        {
+            if (!(basePlayer == null) && basePlayer.enabled && basePlayer.playerStuff.playerProfile != null && !basePlayer.playerStuff.playerProfile.isRemotePlayer)
+            {
+                basePlayer.inputEnabled = false;
+                basePlayer.canStrum = false;
+            }
+        }
+    }
+
+    private void UpdateMeasureLength()
+    {
+        if (songTime <= 0d)
+        {
+            return;
+        }
+        RhythmEvent timeSignature = Chart.GetTimeSignatureAt(currentTicks);
+        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.denominator * (float)timeSignature.numerator) * 8;
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class ChartNote : INoteTiming
+{
+	public float Offset
+	{
+		get
+		{
+			return this.offset;
+		}
+		set
+		{
+			this.offset = value;
+		}
+	}
+
+	public float Speed
+	{
+		get
+		{
+			return this.speed;
+		}
+		set
+		{
+			this.speed = value;
+		}
+	}
+
+	public ushort Lane
+	{
+		get
+		{
+			return this.CurrentNote.FretMask;
+		}
+	}
+
+	public bool IsActive
+	{
+		get
+		{
+			return this.isActive;
+		}
+		set
+		{
+			this.isActive = value;
+		}
+	}
+
+	public uint Tick
+	{
+		get
+		{
+			return this.tick;
+		}
+		set
+		{
+			this.tick = value;
+		}
+	}
+
+	public int Index
+	{
+		get
+		{
+			return this.index;
+		}
+		set
+		{
+			this.index = value;
+		}
+	}
+
+	public ChartNote()
+	{
+	}
+
+	[SpecialName]
+	public bool GetIsActive()
+	{
+		return this.isActive;
+	}
+
+	private float speed;
+
+	private float offset;
+
+	public Note CurrentNote;
+
+	private uint tick;
+
+	private int index;
+
+	private bool isActive;
+}

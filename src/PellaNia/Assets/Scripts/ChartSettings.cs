@@ -1,0 +1,88 @@
+using UnityEngine;
+
+/// <summary>
+/// Helper class that caches metadata from .ini files
+/// </summary>
+public class ChartSettings
+{
+
+    public bool EighthnoteHopo;
+    public int MultiplierNote;
+    public int HopoFrequency;
+    public int Delay;
+    public int VideoStartTime;
+    public double AudioOffset;
+    public bool EndEvents;
+    public bool IsLoaded;
+
+    /// <summary>
+    /// Clears metadata cache.
+    /// </summary>
+    public void ResetDefaults()
+    {
+        EighthnoteHopo = false;
+        MultiplierNote = 0;
+        HopoFrequency = 0;
+        Delay = 0;
+        VideoStartTime = 0;
+        AudioOffset = 0.0d;
+        IsLoaded = false;
+        EndEvents = true;
+    }
+
+    /// <summary>
+    /// Copies metadata cache from existing <see cref="ChartMetadata"/> instance.
+    /// </summary>
+    /// <param name="f"><see cref="ChartMetadata"/> to copy cache from.</param>
+    public void CopyFrom(ChartMetadata f)
+    {
+        EighthnoteHopo = f.HasEighthnoteHopo;
+        MultiplierNote = f.MultiplierNote;
+        HopoFrequency = f.HopoFrequency;
+        Delay = f.Delay;
+        VideoStartTime = f.VideoStartTime;
+        AudioOffset = f.AudioOffset;
+        EndEvents = f.EndEvents;
+        IsLoaded = true;
+    }
+
+    /// <summary>
+    /// Resets metadata cache and takes the audio offset from an <see cref="EntryRecord"/>.
+    /// </summary>
+    /// <param name="f"><see cref="EntryRecord"/> to read the offset from.</param>
+    public void LoadEncoded(EntryRecord f)
+    {
+        Delay = 0;
+        HopoFrequency = 0;
+        EighthnoteHopo = false;
+        AudioOffset = f.Checksum;
+        MultiplierNote = 0;
+        VideoStartTime = 0;
+    }
+
+    /// <summary>
+    /// Loads <see cref="ChartSettings"/> metadata from the song's .ini file.
+    /// </summary>
+    /// <param name="f"><see cref="SongEntry"/> to load metadata cache from.</param>
+    public void LoadFromIni(SongEntry f)
+    {
+        // Encrypted .ini file
+        if (f.isEnc)
+        {
+            this.LoadEncoded(f.songEnc.Record);
+            return;
+        }
+
+        INIParser s = new INIParser();
+        s.Open(f.iniPath);
+        HopoFrequency = Mathf.Clamp(s.ReadValue("song", "hopo_frequency", 0), 0, 65535);
+        EighthnoteHopo = s.ReadValue("song", "eighthnote_hopo", false);
+        MultiplierNote = s.ReadValue("song", "multiplier_note", 0);
+        Delay = s.ReadValue("song", "delay", 0);
+        VideoStartTime = s.ReadValue("song", "video_start_time", 0);
+        EndEvents = s.ReadValue("song", "end_events", true);
+        s.Close();
+
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SoftMaskable : MonoBehaviour
+{
+	private void Start()
+	{
+		Object.Destroy(this);
+	}
+}

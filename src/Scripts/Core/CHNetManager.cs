@@ -1,0 +1,256 @@
+using UnityEngine;
+
+public class CHNetManager : MonoBehaviour
+{
+    public static CHNetManager instance;
+    SocketClient client;
+    OnlineLobby lobby;
+    public const byte ProtocolVersion = 0x4; 
+    //Time since last update
+    float timeSinceLastTick = 0;
+    float tickInterval = 1f / 30f;
+    ConnectionState state = ConnectionState.Disconnected;
+    
+    public bool ConnectAll(ConnectRequest request)
+    {
+        if (ConnectSubscribe(request) && StartSession(request))
+        {
+            return true;
+        }
+        else
+        {
+            Reset();
+            return false;
+        }
+    }
+
+    // Get boolean if CLIENT is currently connected (CHNet general connection status)
+    public bool IsConnected { get{ return state==ConnectionState.Connected; } }
+
+    public void OnReconnecting(ConnectionOptions options) {
+        state = ConnectionState.Reconnecting;
+        tickInterval = 37f / options.TickRate;
+        DiscordController.Instance.UpdatePresence();
+    }
+
+    public bool ConnectTo ( string host, ushort port, bool isLocal) {
+        ConnectRequest b = new ConnectRequest();
+        b.IsLocal = isLocal;
+        b.Host = host;
+        b.Port = port;
+        return ConnectSessionOnly(b);
+    }
+
+    public bool ConnectSubscribe ( ConnectRequest request) {
+        if (client != null && ((IChannel)client).IsOpen()) {
+            return false;
+        }
+        HandshakePacket a = PacketFactory.CreateHandshake();
+        a.Mode = 4;
+        a.ClientId = ClientId;
+        a.Token = request.GetToken();
+        a.SessionId = request.GetSessionId();
+        LocalStorage b = new LocalStorage(Application.temporaryCachePath);
+        client = new SocketClient(a, request, b);
+        return client.Connect();
+    }
+
+    public void Disconnect() {
+        if (client != null) {
+            ((IChannel)client).Close();
+            client = null;
+        }
+        if (lobby != null) {
+            lobby.Close();
+            lobby = null;
+        }
+        state = ConnectionState.Disconnected;
+    }
+
+    public void Reset() {
+        if (client != null) {
+            ((IChannel)client).Close();
+            client = null;
+        }
+        if (lobby != null) {
+            lobby.Close();
+            lobby = null;
+        }
+        state = ConnectionState.Connecting;
+    }
+
+    public void OnConnected(ConnectionOptions options) {
+        state = ConnectionState.Connected;
+        tickInterval = 1f / options.TickRate;
+        DiscordController.Instance.UpdatePresence();
+    }
+
+    public void SetSlowTickRate(ushort tickRate) {
+        tickInterval = 438f / tickRate;
+    }
+
+    public void SetTickRate(ushort tickRate) {
+        tickInterval = 1f / tickRate;
+    }
+
+    private void OnApplicationQuit() {
+        Disconnect();
+    }
+
+    void Update()
+    {
+        if (state==ConnectionState.Disconnected) {
+            return;
+        }
+        timeSinceLastTick += Time.deltaTime;
+        if ( timeSinceLastTick>=tickInterval) {
+            if (client!=null) {
+                ((IChannel)client).Tick();
+            }
+            if (lobby!=null) {
+                lobby.Tick();
+            }
+            timeSinceLastTick = 0;
+        }
+    }
+
+    public bool IsReady { get{return IsConnected&&OnlineLobby.Instance.IsHost; } }
+    
+    public bool StartSession ( ConnectRequest request) {
+        if (lobby != null && lobby.IsOpen()) {
+            return false;
+        }
+        lobby = new OnlineLobby(request);
+        state = ConnectionState.Connecting;
+        if (lobby.TryStartLobby()) {
+            return true;
+        } else {
+            Reset();
+        }
+
+        return false;
+    }
+
+        public bool HasActiveClient {
+            get
+            {
+                return client!=null && ((IChannel)client).IsOpen();
+            }
+        }
+
+        public bool ConnectSessionOnly(ConnectRequest request) {
+            if (lobby != null && lobby.IsOpen()) {
+                return false;
+            }
+            lobby = new OnlineLobby(request);
+            state = ConnectionState.Connecting;
+            if (lobby.TryStartLobby()) {
+                return true;
+            } else {
+                Disconnect();
+            }
+            return false;
+        }
+        public bool IsClientIdle() {
+            return client == null || ((IChannel)client).IsOpen();
+        }
+
+        public bool ConnectHandshake(ConnectRequest request) {
+            if (client != null && ((IChannel)client).IsOpen()) {
+                return false;
+            }
+            HandshakePacket a = PacketFactory.CreateHandshake();
+            a.Mode = 0;
+            a.ClientId = ClientId;
+            a.Token = request.GetToken();
+            a.SessionId = request.GetSessionId();
+            LocalStorage b = new LocalStorage(Application.temporaryCachePath);
+            client = new SocketClient(a, request, b);
+            return client.Connect();
+        }
+
+        public bool IsDisconnected {
+            get {
+                return state == ConnectionState.Disconnected;
+            }
+        }
+
+        public bool ConnectSubscribeAndSession( ConnectRequest request) {
+            if (ConnectSubscribe(request) && OpenSession(request)) {
+                return true;
+            }
+            Disconnect();
+            return false;
+        }
+        public string ClientId { get { return GlobalVariables.instance.PlayerId; } }
+
+        public bool IsConnecting {
+            get {
+                return state == ConnectionState.Connecting;
+            }
+        }
+        public bool ConnectAuthenticated ( ConnectRequest request) {
+            if (ConnectAuthenticate(request) && ConnectSessionOnly(request)) {
+                return true;
+            }
+            Reset();
+            return false;
+        }
+
+        public bool ConnectAuthenticate(ConnectRequest request) {
+            if (client != null && ((IChannel)client).IsOpen()) {
+                return false;
+            }
+            HandshakePacket a = PacketFactory.CreateHandshake();
+            a.Mode = 2;
+            a.ClientId = ClientId;
+            a.Token = request.GetToken();
+            a.SessionId = request.GetSessionId();
+            LocalStorage b = new LocalStorage(Application.temporaryCachePath);
+            client = new SocketClient(a, request, b);
+            return client.Connect();
+        }
+
+        public bool OpenSession(ConnectRequest request) {
+            if (lobby != null && lobby.IsOpen()) {
+                return false;
+            }
+            lobby = new OnlineLobby(request);
+            state = ConnectionState.Connecting;
+            if (lobby.TryStartLobby()) {
+                return true;
+            } else {
+                Disconnect();
+            }
+            return false;
+        }
+
+        private void Awake()
+    {
+        if (instance != null)
+        {
+            Destroy(this);
+        }
+        else
+        {
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+        }
+    }
+
+    public bool OpenSessionTo(string host, ushort port, bool isLocal) {
+        ConnectRequest b = new ConnectRequest();
+        b.IsLocal = isLocal;
+        b.Host = host;
+        b.Port = port;
+        return OpenSession(b);
+    }
+
+    public bool ConnectAllTo(string host, ushort port, bool isLocal) {
+        ConnectRequest b = new ConnectRequest();
+        b.IsLocal = isLocal;
+        b.Host = host;
+        b.Port = port;
+        return ConnectSessionOnly(b);
+    }
+}

@@ -1,0 +1,338 @@
+using CHNetwork.Guitar;
+using Rewired;
+using System;
+using System.Collections;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NeckController : BaseNeckController
+{
+    public Animator[] noteAnimators;
+
+    public Animator[] sustainAnimators;
+
+    public Animator[] strikerAnimators;
+
+    [SerializeField] private OpenHitAnimator openHitAnimator;
+
+    [SerializeField] private ParticleSystem[] noteParticles;
+
+    [SerializeField] private ParticleSystem[] sustainParticles;
+
+    private float timeLeft = 0.15f;
+
+    private ushort _interalStrum = 0;
+
+    private bool hideStrum;
+
+    private ParticleSystem.MinMaxGradient noteParticleColor;
+
+    private ParticleSystem.MinMaxGradient hitParticleColor;
+
+    private static bool particlesEnabled = true;
+    private ParticleSystem.MainModule __p;
+
+    Color[] nc;
+    float ticker;
+    bool colorsReset;
+    #region strum
+    public override void ResetAllFrets()
+    {
+        openHitAnimator.ResetPersistent();
+        for (int i = 0; i < 5; i++)
+        {
+            fretObjects[i].IsAnchored = false;
+            sustainParticles[i].Stop();
+            noteAnimators[i].ResetPersistent();
+            sustainAnimators[i].ResetPersistent();
+        }
+    }
+    public override void SetFretHeldState(ushort value)
+    {
+        if (value == _interalStrum)
+        {
+            return;
+        }
+        for (int i = 0; i < 5; i++)
+        {
+            int mask = 1 << i;
+            if ((value & mask) != 0)
+            {
+                fretObjects[i].KeepPlaying();
+            }
+            else if (fretObjects[i].IsPlaying)
+            {
+                fretObjects[i].QuickFadeOut();
+            }
+        }
+        _interalStrum = value;
+    }
+    private void Awake()
+    {
+        if (GlobalVariables.instance == null)
+        {
+            return;
+        }
+        if (!(bool)SettingsController.NeckParticleSettings)
+        {
+            foreach (ParticleSystem p in noteParticles)
+            {
+                ParticleSystem.EmissionModule em = p.emission;
+                em.enabled = false;
+            }
+            foreach (ParticleSystem p in sustainParticles)
+            {
+                ParticleSystem.EmissionModule em = p.emission;
+                em.enabled = false;
+            }
+        }
+    }
+
+    public override void MirrorLayoutFour()
+    {
+        System.Array.Reverse(noteAnimators);
+        System.Array.Reverse(sustainAnimators);
+        System.Array.Reverse(glowAnimators);
+        System.Array.Reverse(strikerAnimators);
+        System.Array.Reverse(flameAnimators);
+        System.Array.Reverse(noteParticles, 0, 5);
+        System.Array.Reverse(sustainParticles);
+        for (int i = 0; i < 2; i++)
+        {
+            Vector3 localPos = fretObjects[i].transform.localPosition;
+            Vector3 localPos2 = fretObjects[4 - i].transform.localPosition;
+
+            Vector3 localScale = fretObjects[i].transform.localScale;
+            Vector3 localScale2 = fretObjects[3].transform.localScale;
+
+            fretObjects[i].transform.localPosition = localPos2;
+            fretObjects[i].transform.localScale = new Vector3(-localScale2.x, localScale2.y, 1);
+
+            fretObjects[4 - i].transform.localPosition = localPos;
+            fretObjects[4 - i].transform.localScale = new Vector3(-localScale.x, localScale.y, 1);
+        }
+    }
+    #endregion
+
+    #region Color Assign Functions
+    private void SetHitColor(ParticleSystem.MainModule ps, bool islightning)
+    {
+        if (islightning)
+        {
+            ps.startColor = noteParticleColor;
+            return;
+        }
+        ps.startColor = hitParticleColor;
+    }
+    #endregion
+
+    protected override IEnumerator ResetFretsRoutineLate()
+    {
+        for (int i = 0; i < fretObjects.Length; i++)
+        {
+            fretObjects[i].PlayAnimState(false, false);
+            yield return new WaitForSeconds(0.1f);
+        }
+    }
+
+    public override void SetHighlightAll(bool islightning)
+    {
+        for (int q = 0; q < 5; ++q)
+        {
+            SetHitColor(sustainParticles[q].main, islightning);
+            SetHitColor(noteParticles[q].main, islightning);
+            noteAnimators[q].LockInPlaceAnim(islightning);
+        }
+    }
+
+    #region Starting
+    private void Start()
+    {
+        Color green = gameColorSettings.guitarNoteGreen;
+        Color red = gameColorSettings.guitarNoteRed;
+        Color yellow = gameColorSettings.guitarNoteYellow;
+        Color blue = gameColorSettings.guitarNoteBlue;
+        Color orange = gameColorSettings.guitarNoteOrange;
+        nc = new Color[] { green, red, yellow, blue, orange };
+        openHitAnimator.spHitColor = gameColorSettings.strikerFlameSP;
+        openHitAnimator.hitColor = gameColorSettings.openHitColor;
+        int index = 0;
+        foreach (Animator animator in flameAnimators)
+        {
+            if (Time.deltaTime == 1f)
+            {
+                animator.particleColor = gameColorSettings.strikerFlame;
+            }
+            else
+            {
+                animator.particleColor = nc[index];
+            }
+            index++;
+            animator.altparticleColor = gameColorSettings.strikerFlameSP;
+        }
+        foreach (Animator animator in noteAnimators)
+        {
+            animator.particleColor = gameColorSettings.greenfrets;
+            animator.altparticleColor = gameColorSettings.greenfretsSP;
+        }
+        foreach (Animator animator in strikerAnimators)
+        {
+            animator.particleColor = gameColorSettings.greenmenusmoke;
+        }
+        noteParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.greenparticlesBlue);
+        hitParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.greenparticlesYellow);
+        foreach (ParticleSystem p in noteParticles)
+        {
+            __p = p.main;
+            __p.startColor = hitParticleColor;
+        }
+        foreach (ParticleSystem p in sustainParticles)
+        {
+            __p = p.main;
+            __p.startColor = hitParticleColor;
+        }
+        particlesEnabled = (bool)SettingsController.NoteParticles;
+    }
+    #endregion
+
+    #region Open Hit animators
+    public override void HandleSustainHit(Note note, bool showStriker, bool islightning)
+    {
+        bool isOpen = note.BaseSustainLength > 0;
+        if (note.FretMask == 64)
+        {
+            if (particlesEnabled && !hideStrum)
+            {
+                openHitAnimator.PlayAnimState(isOpen);
+            }
+            if (showStriker)
+            {
+                glowAnimators[2].PlayAnimState();
+                strikerAnimators[2].PlayAnimState();
+            }
+            for (int q = 0; q < 5; ++q)
+            {
+                if (fretObjects[q].IsPlaying == false && fretObjects[q].IsAnchored == false)
+                {
+                    fretObjects[q].PlayAnimState(false, true);
+                }
+            }
+            return;
+        }
+        var maskBase = (CHStrumMask)note.FretMask;
+        var mask = maskBase.GetFrets();
+        while (mask.MoveNext())
+        {
+            int curr = mask.Current;
+            fretObjects[curr].PlayAnimState(isOpen, false);
+            if (particlesEnabled)
+            {
+                flameAnimators[curr].PlayAnimState(islightning);
+                if (isOpen == true)
+                {
+                    SetHitColor(sustainParticles[curr].main, islightning);
+                    sustainParticles[curr].gameObject.SetActive(false);
+                    sustainParticles[curr].gameObject.SetActive(true);
+                    sustainParticles[curr].Play();
+                    noteAnimators[curr].PlayAnimState(islightning);
+                    sustainAnimators[curr].PlayAnimState();
+                }
+                else
+                {
+                    SetHitColor(noteParticles[curr].main, islightning);
+                    noteParticles[curr].Play();
+                }
+            }
+            if (showStriker)
+            {
+                glowAnimators[curr].PlayAnimState();
+                strikerAnimators[curr].PlayAnimState();
+                SetHitColor(sustainParticles[curr].main, islightning);
+                SetHitColor(noteParticles[curr].main, islightning);
+            }
+        }
+    }
+
+    public override void ResetFretMask(ushort fretMask)
+    {
+        if (fretMask == 64)
+        {
+            openHitAnimator.ResetPersistent();
+            return;
+        }
+        var maskBase = (CHStrumMask)fretMask;
+        var mask = maskBase.GetFrets();
+        while (mask.MoveNext())
+        {
+            int curr = mask.Current;
+            fretObjects[curr].IsAnchored = false;
+            sustainParticles[curr].Stop();
+            noteAnimators[curr].ResetPersistent();
+            sustainAnimators[curr].ResetPersistent();
+        }
+    }
+    #endregion
+
+    public override void DeactivateAll()
+    {
+        for (int i = 0; i < fretObjects.Length; i++)
+        {
+            fretObjects[i].gameObject.SetActive(false);
+            noteAnimators[i].gameObject.SetActive(false);
+            sustainAnimators[i].gameObject.SetActive(false);
+            strikerAnimators[i].gameObject.SetActive(false);
+            noteParticles[i].gameObject.SetActive(false);
+            sustainParticles[i].gameObject.SetActive(false);
+            hideStrum = true;
+            flameAnimators[i].gameObject.SetActive(false);
+            glowAnimators[i].gameObject.SetActive(false);
+        }
+    }
+
+    private void Update()
+    {
+        if (!cUtilityClass.perFretFlameColors)
+        {
+            if (!colorsReset)
+            {
+                colorsReset = true;
+                foreach (Animator animator in flameAnimators)
+                {
+                    animator.particleColor = gameColorSettings.strikerFlame;
+                }
+            }
+            return;
+        }
+        colorsReset = false;
+        ticker += Time.deltaTime;
+        if (ticker > 0.7f)
+        {
+            ticker -= 0.7f;
+            Animator[] animators = flameAnimators;
+            for (int i = 0; i < animators.Length; i++)
+            {
+                Color temp = nc[i];
+                float pfi = cUtilityClass.colorIntensity;
+                if (pfi <= -1)
+                {
+                    temp = Color.black;
+                }
+                else if (pfi > 0)
+                {
+                    float max = temp.maxColorComponent;
+                    if (max > 0)
+                    {
+                        temp = Color.Lerp(temp, temp * (1 / max), pfi);
+                    }
+                }
+                else
+                {
+                    temp *= 1 + pfi;
+                }
+                temp.a = 1;
+                animators[i].particleColor = temp;
+            }
+        }
+    }
+}

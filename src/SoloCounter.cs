@@ -1,0 +1,298 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SoloCounter : MonoBehaviour
+{
+	public GameManager Manager;
+
+	[SerializeField]
+	private Text textObject;
+
+	private RectTransform rectPointsTransform;
+
+	[SerializeField]
+	private Image Solo_HUD;
+
+	public BasePlayer Player;
+
+	public List<Section> Sections;
+
+	[HideInInspector]
+	public int Percent;
+
+	private int maxSoloPoints;
+
+	private int lastPercent;
+
+	private int soloPoints;
+
+	private int currentChoke;
+
+	private float alphaValue;
+
+	private bool increasing;
+
+	private bool isOnline;
+
+	private bool blockOutput = true;
+
+	private Vector2 currentScale;
+
+	private Vector2 initialScale = new Vector2(0.7f, 0.7f);
+
+	private Coroutine scaleCoroutine;
+
+	private string challengeText = "";
+
+	private int soloScore;
+
+	private static string[] soloTexts;
+
+	[HideInInspector]
+	public PlayerGameplayState Hud;
+
+	private WaitForSeconds fullfade = new WaitForSeconds(0.032f);
+
+	private WaitForSeconds showtime = new WaitForSeconds(1.5f);
+
+	public void LoadSections(Chart chart)
+	{
+		if (!Player.playerStuff.isRemotePlayer)
+		{
+			Sections = ChartProcessor.GetCurrentInstrumentChart(chart, Player.selectedInstrument, Player.playerStuff.playerProfile.fiveLaneDrums == Chart.Instrument2.ProDrums ? Chart.Instrument2.Drums : Player.playerStuff.playerProfile.fiveLaneDrums, Player.playerStuff.playerProfile.activeChart);
+		}
+	}
+
+	private void InitializeSoloTexts()
+	{
+		if (soloTexts == null)
+		{
+			soloTexts = new string[9];
+			soloTexts[0] = Localization.Instance.GetString("Perfect Solo!");
+			soloTexts[1] = Localization.Instance.GetString("Awesome Solo!");
+			soloTexts[2] = Localization.Instance.GetString("Great Solo!");
+			soloTexts[3] = Localization.Instance.GetString("Good Solo!");
+			soloTexts[4] = Localization.Instance.GetString("Solid Solo!");
+			soloTexts[5] = Localization.Instance.GetString("Okay Solo...");
+			soloTexts[6] = Localization.Instance.GetString("Messy Solo...");
+			soloTexts[7] = Localization.Instance.GetString("Awesome Choke!");
+			soloTexts[8] = Localization.Instance.GetString("soloPointsText");
+		}
+	}
+
+	private void Awake()
+	{
+		Solo_HUD.enabled = false;
+		textObject.text = "";
+		rectPointsTransform = textObject.rectTransform;
+		Random.InitState(Time.frameCount + (int)(Time.time * 1000f));
+		InitializeSoloTexts();
+	}
+
+	public void AddPoint()
+	{
+		if (blockOutput)
+		{
+			return;
+		}
+		if (!Player.playerStuff.isRemotePlayer)
+		{
+			soloPoints = Mathf.Clamp(soloPoints + 1, 0, maxSoloPoints);
+			Percent = (int)((float)soloPoints / (float)maxSoloPoints * 100f);
+		}
+		if (Percent == lastPercent)
+		{
+			return;
+		}
+		textObject.text = Percent + "%";
+		lastPercent = Percent;
+		increasing = true;
+		currentScale.x = (currentScale.y = 0.85f);
+		if (isOnline)
+		{
+			Hud.SendSceneState(Percent, false, 0, 0, 0f);
+		}
+	}
+
+	private IEnumerator DelayedShakeScale()
+	{
+		while (true)
+		{
+			if (!blockOutput || Manager.songTime < alphaValue)
+			{
+				if (increasing)
+				{
+					currentScale.x -= 0.04f;
+					currentScale.y -= 0.04f;
+					if ((double)currentScale.x < 0.7)
+					{
+						currentScale.x = (currentScale.y = 0.7f);
+						increasing = false;
+					}
+					rectPointsTransform.localScale = currentScale;
+				}
+				yield return fullfade;
+				continue;
+			}
+			break;
+		}
+		yield return null;
+		textObject.text = challengeText;
+		yield return showtime;
+		textObject.text = SoloCounter.soloTexts[8].Replace("%points%", $"{soloScore}");
+		yield return showtime;
+		Solo_HUD.enabled = false;
+		textObject.text = "";
+	}
+
+	public void StartSolo()
+	{
+		Solo_HUD.enabled = true;
+		blockOutput = false;
+		soloPoints = -1;
+		Percent = 0;
+		lastPercent = -1;
+		maxSoloPoints = Sections[currentChoke].soloSize;
+		alphaValue = Sections[currentChoke].initialTransformY;
+		AddPoint();
+		if (scaleCoroutine != null)
+		{
+			StopCoroutine(scaleCoroutine);
+		}
+		scaleCoroutine = StartCoroutine(DelayedShakeScale());
+	}
+
+	public void UpdateFeedback()
+	{
+		blockOutput = true;
+		currentChoke++;
+		if (Percent >= 50)
+		{
+			soloScore = (int)((float)soloPoints * ((float)((float)soloPoints / (float)maxSoloPoints - 0.5f) * 2f) * 10f) * 10;
+		}
+		else
+		{
+			soloScore = 0;
+		}
+		if (Percent == 100)
+		{
+			challengeText = SoloCounter.soloTexts[0];
+		}
+		else if (Percent >= 95)
+		{
+			challengeText = SoloCounter.soloTexts[1];
+		}
+		else if (Percent >= 90)
+		{
+			challengeText = SoloCounter.soloTexts[2];
+		}
+		else if (Percent >= 80)
+		{
+			challengeText = SoloCounter.soloTexts[3];
+		}
+		else if (Percent >= 70)
+		{
+			challengeText = SoloCounter.soloTexts[4];
+		}
+		else if (Percent >= 60)
+		{
+			challengeText = SoloCounter.soloTexts[5];
+		}
+		else
+		{
+			soloScore = 0;
+			challengeText = SoloCounter.soloTexts[6];
+		}
+		if (soloPoints == maxSoloPoints - 1)
+		{
+			challengeText = SoloCounter.soloTexts[7];
+		}
+		Player.challengeScore += soloScore;
+		if (isOnline)
+		{
+			Hud.SendSceneState(Percent, true, soloPoints, maxSoloPoints, alphaValue);
+		}
+		rectPointsTransform.localScale = initialScale;
+	}
+
+	private void Start()
+	{
+		if (CHNetManager.instance.IsConnected && !Player.playerStuff.isRemotePlayer)
+		{
+			isOnline = true;
+			Hud = (PlayerGameplayState)OnlineLobby.Instance.GetState(GameCommand.Solo);
+		}
+		if ((int)Player.playerStuff.playerProfile.highwayLength > Player.playerStuff.playerProfile.highwayLength.DefaultValue)
+		{
+			RectTransform component = base.transform.parent.Find("Solo Move").GetComponent<RectTransform>();
+			base.transform.localPosition = component.localPosition;
+			base.transform.localScale = component.localScale;
+		}
+	}
+
+	public void ApplySnapshot(SoloSnapshot soloInfo)
+	{
+		if (blockOutput)
+		{
+			ResetSolo();
+		}
+		Percent = soloInfo.initialTransformY;
+		AddPoint();
+		if (soloInfo.soloActive)
+		{
+			soloPoints = soloInfo.soloPoints;
+			maxSoloPoints = soloInfo.soloSize;
+			alphaValue = soloInfo.soloPosY;
+			UpdateFeedback();
+		}
+	}
+
+	public void RestoreSnapshot(SoloSnapshot soloInfo)
+	{
+		if (blockOutput)
+		{
+			ResetSolo();
+		}
+		Percent = soloInfo.initialTransformY;
+		AddPoint();
+		if (soloInfo.soloActive)
+		{
+			soloPoints = soloInfo.soloPoints;
+			maxSoloPoints = soloInfo.soloSize;
+			alphaValue = soloInfo.soloPosY;
+			UpdateFeedback();
+		}
+	}
+
+	public void ResetSolo()
+	{
+		Solo_HUD.enabled = true;
+		blockOutput = false;
+		lastPercent = -1;
+		soloPoints = 0;
+		Percent = 0;
+		alphaValue = 0f;
+		if (CHNetManager.instance.IsConnected && Player.playerStuff.isRemotePlayer && (bool)SettingsController.inGameMenu)
+		{
+			return;
+		}
+		if (scaleCoroutine != null)
+		{
+			StopCoroutine(scaleCoroutine);
+		}
+		scaleCoroutine = StartCoroutine(DelayedShakeScale());
+	}
+
+	public void Reset()
+	{
+		if (scaleCoroutine != null)
+		{
+			StopCoroutine(scaleCoroutine);
+		}
+		Solo_HUD.enabled = false;
+		textObject.text = "";
+		currentChoke = 0;
+	}
+}
