@@ -81,7 +81,7 @@ public struct NodePath : IComparable, IEquatable<NodePath>, IComparable<NodePath
         var compareCount = Math.Min(Segments?.Count() ?? 0, other.Segments?.Count() ?? 0);
         for (var iter = 0; iter < compareCount; ++iter)
         {
-            if (Segments[iter].key != other.Segments[iter].key)
+            if (!Equals(Segments[iter].key, other.Segments[iter].key))
             {
                 return false;
             }

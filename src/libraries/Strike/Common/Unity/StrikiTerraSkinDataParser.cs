@@ -15,7 +15,7 @@ public class IniFile : IIniSource {
             // parse ini data
             var parser = new FileIniDataParser();
             var skinDat = parser.ReadData(skinSrcStream);
-            var noErrors = false;
+            var noErrors = true;
 
             var defs = new Dictionary<string, IniSection>();
             foreach (var tClass in skinDat.Sections) {
