@@ -1,0 +1,20 @@
+namespace StrikeCore
+{
+    public abstract class GameSetting : IGameSetting
+    {
+        protected readonly string id;
+
+        protected GameSetting(SectionKey section, string id)
+        {
+            this.id = id;
+            Settings.RegisterSetting(section, this);
+        }
+
+        public abstract bool IsDirty { get; }
+        public abstract bool IsDefault { get; }
+
+        public abstract void Reset();
+        public abstract void WriteIni(INIParser parser, string section);
+        public abstract bool ReadIni(INIParser parser, string section);
+    }
+}

@@ -1,0 +1,12 @@
+namespace StrikeCore
+{
+    public interface IGameSetting
+    {
+        bool IsDirty { get; }
+        bool IsDefault { get; }
+
+        void Reset();
+        void WriteIni(INIParser parser, string section);
+        bool ReadIni(INIParser parser, string section);
+    }
+}
