@@ -76,6 +76,10 @@ public class ChartNote : INoteTiming
 	{
 	}
 
+	ushort INoteTiming.FretMask => Lane;
+
+	int INoteTiming.Sequence => Index;
+
 	[SpecialName]
 	public bool GetIsActive()
 	{

@@ -396,19 +396,19 @@ public static class NoteProcessor
             {
                 if (isDrums == true || !(note.HasExtendedSustain == true) && note.FretMask != fullMask)
                 {
-                    int laneCount = BitUtil.PopCount(note.FretMask);
+                    int laneCount = NoteMath.PopCount(note.FretMask);
                     ushort lanes = 0;
                     ushort chordMask = (ushort)(note.ChordFretMask & 127);
                     if ((isDrums == true) && (earlierChord != 0) &&
                         (earlierChord == chordMask))
                     {
                         int bitIndex = 0;
-                        BitUtil.BitSetEnumerator bits = BitUtil.EnumerateBits(chordMask).GetEnumerator();
+                        NoteMath.BitSetEnumerator bits = NoteMath.EnumerateBits(chordMask).GetEnumerator();
                         while (bits.MoveNext())
                         {
                             if (bits.Current == note.FretMask)
                             {
-                                lanes = BitUtil.GetNthBit(previousLanes, bitIndex);
+                                lanes = NoteMath.GetNthBit(previousLanes, bitIndex);
                                 break;
                             }
                             bitIndex++;
@@ -614,11 +614,11 @@ public static class NoteProcessor
         for (int index = 0; index < notes.Count; index++)
         {
             Note note = notes[index];
-            note.SourceIndex = BitUtil.PopCount(note.FretMask);
+            note.SourceIndex = NoteMath.PopCount(note.FretMask);
             if (note.Tick != lastTick)
             {
                 lastTick = note.Tick;
-                int chordSize = BitUtil.PopCount(note.ChordFretMask);
+                int chordSize = NoteMath.PopCount(note.ChordFretMask);
                 if (chordSize < 3 && note.FretMask != openLane)
                 {
                     if (note.HasExtendedSustain != true)
@@ -635,16 +635,16 @@ public static class NoteProcessor
                             while (chord.MoveNext())
                             {
                                 Note chordNote = chord.CurrentNode;
-                                if (anchor.Offset > chordNote.Offset)
+                                if (anchor.Length > chordNote.Length)
                                 {
                                     anchor = chordNote;
                                 }
                             }
                         }
-                        blockedLanes |= NoteRangeExtensions.GetSustainedLanes(notes, anchor.Tick, sustainStartIndex);
+                        blockedLanes |= NoteRangeExtensions.GetHeldFrets(notes, anchor.Tick, sustainStartIndex);
                         int rangeStart = 0;
                         int back = index;
-                        while (index > 0)
+                        while (back > 0)
                         {
                             if (notes[back].Tick != anchor.Tick)
                             {
@@ -655,7 +655,7 @@ public static class NoteProcessor
                         }
                         if (anchor.Sequence > 0)
                         {
-                            foreach (Note rangeNote in NoteRangeExtensions.GetNotesInRange<Note>(notes, anchor.Tick, (uint)anchor.Sequence, rangeStart))
+                            foreach (Note rangeNote in NoteRangeExtensions.EnumerateTickRange<Note>(notes, anchor.Tick, (uint)anchor.Sequence, rangeStart))
                             {
                                 blockedLanes |= rangeNote.FretMask;
                             }
@@ -675,19 +675,19 @@ public static class NoteProcessor
                     bool movingDown;
                     if ((anchor.FretMask & highestLane) != 0)
                     {
-                        lane = BitUtil.GetNthBit(chordLanes, 0);
+                        lane = NoteMath.GetNthBit(chordLanes, 0);
                         movingDown = true;
                     }
                     else
                     {
-                        int bitCount = BitUtil.PopCount(chordLanes);
-                        lane = BitUtil.GetNthBit(chordLanes, bitCount - 1);
+                        int bitCount = NoteMath.PopCount(chordLanes);
+                        lane = NoteMath.GetNthBit(chordLanes, bitCount - 1);
                         movingDown = false;
                     }
                     if (previousChord == chordLanes && anchor.HasExtendedSustain != true)
                     {
                         anchor.FretMask |= addedLane;
-                        if (BitUtil.PopCount(earlierChord) > 1)
+                        if (NoteMath.PopCount(earlierChord) > 1)
                         {
                             anchor.flags |= Note.NoteFlags.CHORD;
                         }

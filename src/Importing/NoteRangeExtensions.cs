@@ -34,8 +34,8 @@ public static class NoteRangeExtensions {
 			}
 		}
 
-		// If nothing found, default back to 0
-		return 0;
+		// If nothing found, default back to -1
+		return -1;
 	}
 
 	public static T FindNext<T>(this IList<T> events, uint tickPosition, int startIndex = 0)

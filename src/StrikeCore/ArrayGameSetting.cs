@@ -11,7 +11,7 @@ namespace StrikeCore
         T[] value;
         string lastSaved;
 
-        public ArrayGameSetting(SectionKey section, string id, T[] defaultValue) : base(section, id)
+        public ArrayGameSetting(SectionKey? section, string id, T[] defaultValue) : base(section, id)
         {
             this.defaultValue = defaultValue;
             value = (T[])defaultValue.Clone();

@@ -6,7 +6,7 @@ namespace StrikeCore
         bool value;
         bool lastSaved;
 
-        public BoolGameSetting(SectionKey section, string id, bool defaultValue) : base(section, id)
+        public BoolGameSetting(SectionKey? section, string id, bool defaultValue) : base(section, id)
         {
             this.defaultValue = defaultValue;
             value = defaultValue;

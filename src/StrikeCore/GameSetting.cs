@@ -4,10 +4,14 @@ namespace StrikeCore
     {
         protected readonly string id;
 
-        protected GameSetting(SectionKey section, string id)
+        // With no section the setting belongs to a player profile and is not one of the game's settings.
+        protected GameSetting(SectionKey? section, string id)
         {
             this.id = id;
-            Settings.RegisterSetting(section, this);
+            if (section.HasValue)
+            {
+                Settings.RegisterSetting(section.Value, this);
+            }
         }
 
         public abstract bool IsDirty { get; }

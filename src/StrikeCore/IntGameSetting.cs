@@ -2,7 +2,7 @@ namespace StrikeCore
 {
     public class IntGameSetting : NumericGameSetting<int>
     {
-        public IntGameSetting(SectionKey section, string id, int defaultValue, int minValue, int maxValue) : base(section, id, defaultValue, minValue, maxValue)
+        public IntGameSetting(SectionKey? section, string id, int defaultValue, int minValue, int maxValue) : base(section, id, defaultValue, minValue, maxValue)
         {
         }
 
@@ -10,6 +10,8 @@ namespace StrikeCore
         {
             return setting.CurrentValue;
         }
+
+        public ControllerType GetControllerType => (ControllerType)CurrentValue;
 
         protected override int Read(INIParser parser, string section, int defaultValue)
         {

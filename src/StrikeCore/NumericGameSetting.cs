@@ -9,7 +9,7 @@ namespace StrikeCore
         T value;
         T lastSaved;
 
-        protected NumericGameSetting(SectionKey section, string id, T defaultValue, T minValue, T maxValue) : base(section, id)
+        protected NumericGameSetting(SectionKey? section, string id, T defaultValue, T minValue, T maxValue) : base(section, id)
         {
             DefaultValue = defaultValue;
             this.minValue = minValue;

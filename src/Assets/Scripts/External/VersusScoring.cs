@@ -48,7 +48,7 @@ public static class VersusScoring
                 Counter++;
             }
         }
-        return Counter == GlobalVariables.instance.PlayerCount;
+        return Counter == GlobalVariables.instance.playerCount;
     }
 
     public static byte AverageAccuracy()
@@ -133,12 +133,12 @@ public static class VersusScoring
                     PlayerStats[i].isRemotePlayer = true;
                 }
 
-                Chart.Instrument2 soloInstrument = player.playerStuff.playerProfile.Instrument;
-                if (player.playerStuff.playerProfile.Instrument == Chart.Instrument2.ProDrums)
+                Chart.Instrument2 soloInstrument = player.playerStuff.playerProfile.ChartInstrument;
+                if (player.playerStuff.playerProfile.ChartInstrument == Chart.Instrument2.ProDrums)
                 {
                     soloInstrument = Chart.Instrument2.Drums;
                 }
-                ChartParser track = chart.GetTrack(soloInstrument, player.playerStuff.playerProfile.Difficulty);
+                ChartParser track = chart.GetTrack(soloInstrument, player.playerStuff.playerProfile.ChartDifficulty);
                 PlayerStats[i].chartBaseScore = player.CalculateBaseScore();
 
                 PlayerStats[i].totalStarPowers = track.TimeSignatures.Count;

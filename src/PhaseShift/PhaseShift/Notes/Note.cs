@@ -6,6 +6,11 @@ public class Note : INoteTiming
 
 	public Note NextInChord;
 
+	// NoteProcessor's names for the chord links.
+	public Note LinkedPrevious { get => PreviousInChord; set => PreviousInChord = value; }
+
+	public Note LinkedNext { get => NextInChord; set => NextInChord = value; }
+
 	public bool IsMissing;
 
 	public bool IsPlayable;

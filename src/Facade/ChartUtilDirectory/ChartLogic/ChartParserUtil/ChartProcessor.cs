@@ -124,7 +124,7 @@ public static class ChartProcessor
 
 	private static Note GetHighestNote(Note note, bool includeOpen = false)
 	{
-		uint chordMask = note.ChordMask;
+		uint chordMask = note.ChordFretMask;
 		uint targetMask;
 		if (includeOpen && (chordMask & 384) != 0)
 		{
@@ -132,7 +132,7 @@ public static class ChartProcessor
 		}
 		else
 		{
-			targetMask = BitUtil.HighestBit(chordMask & 127);
+			targetMask = NoteMath.HighestBit(chordMask & 127);
 		}
 		Note.ChordEnumerator chord = note.Chain.GetEnumerator();
 		while (chord.MoveNext())
@@ -148,17 +148,17 @@ public static class ChartProcessor
 
 	private static Note GetLowestNote(Note note, bool includeOpen = false)
 	{
-		ushort chordMask = note.ChordMask;
+		ushort chordMask = note.ChordFretMask;
 		uint fretBits = (uint)(chordMask & 127);
 		uint openBits = (uint)(chordMask & 384);
 		uint targetMask = 0;
 		if (fretBits > 0)
 		{
-			targetMask = BitUtil.LowestBit(fretBits);
+			targetMask = NoteMath.LowestBit(fretBits);
 		}
 		else if (includeOpen && openBits != 0)
 		{
-			targetMask = BitUtil.HighestBit(openBits);
+			targetMask = NoteMath.HighestBit(openBits);
 		}
 		Note.ChordEnumerator chord = note.Chain.GetEnumerator();
 		while (chord.MoveNext())
@@ -205,7 +205,7 @@ public static class ChartProcessor
 
 	public static List<ChartNote> BuildDrumFillsFromMarkers(List<Note> notes, ChartParser parser)
 	{
-		List<float> markerTimes = parser.ParsedSong.Listener.FillMarkerTimes;
+		List<float> markerTimes = parser.ParsedSong.Listener.MeasureTimes;
 		List<ChartNote> fills = new List<ChartNote>();
 		if (notes?.Count == 0)
 		{
@@ -217,7 +217,7 @@ public static class ChartProcessor
 		{
 			float fillStart = markerTimes[i - 1] + (markerTimes[i] - markerTimes[i - 1]) / 2;
 			float fillEnd = markerTimes[i];
-			int noteIndex = NoteRangeExtensions.FindNearestIndex(notes, parser.ParsedSong.GetTickAtSeconds(fillEnd, true), searchStart);
+			int noteIndex = NoteRangeExtensions.FindClosestIndex(notes, parser.ParsedSong.GetTickAtSeconds(fillEnd, true), searchStart);
 			if (noteIndex == -1)
 			{
 				i -= 3;
@@ -264,7 +264,7 @@ public static class ChartProcessor
 				continue;
 			}
 			uint phraseEnd = fillPhrase.Tick + fillPhrase.Length;
-			Note endNote = NoteRangeExtensions.FindNearestInRange(notes, phraseEnd, fillPhrase.Tick, phraseEnd + searchTicks, 0);
+			Note endNote = NoteRangeExtensions.FindClosestInWindow(notes, phraseEnd, fillPhrase.Tick, phraseEnd + searchTicks, 0);
 			if (endNote == null)
 			{
 				continue;
@@ -421,7 +421,7 @@ public static class ChartProcessor
 					ChartNote2.NoteType noteType = parser.Notes[k].Type;
 					if (noteType == ChartNote2.NoteType.TOM_RED || noteType == ChartNote2.NoteType.TOM_YELLOW || noteType == ChartNote2.NoteType.CYM_YELLOW)
 					{
-						parser.Notes[k].flags |= ChartNote2.NoteFlags.DISCO;
+						parser.Notes[k].Flags |= ChartNote2.NoteFlags.DISCO;
 					}
 				}
 			}
@@ -439,18 +439,18 @@ public static class ChartProcessor
 		uint paddingTicks = (uint)Mathf.RoundToInt((12f * parser.ParsedSong.ResolutionInt) / ChartConstants.ResolutionDivisor);
 		foreach (PhraseMarker marker in parser.StarPowerMarkers)
 		{
-			int startIndex = NoteRangeExtensions.FindNextIndex(notes, marker.Tick - 1, laneMask, 0);
+			int startIndex = NoteRangeExtensions.FindNextIndexWithFret(notes, marker.Tick - 1, laneMask, 0);
 			Note firstNote = notes[startIndex];
 			ushort fretMask = GetChordNote(firstNote, true, false).FretMask;
 			Note secondNote = null;
 			if (marker.IsDouble)
 			{
-				int secondIndex = NoteRangeExtensions.FindNextIndex(notes, firstNote.Tick, laneMask, startIndex);
+				int secondIndex = NoteRangeExtensions.FindNextIndexWithFret(notes, firstNote.Tick, laneMask, startIndex);
 				secondNote = notes[secondIndex];
 				Note lowestNote = GetChordNote(secondNote, false, false);
 				fretMask |= lowestNote.FretMask;
 			}
-			int endIndex = NoteRangeExtensions.FindIndexAfter(notes, marker.Tick + marker.Length + 1, startIndex);
+			int endIndex = NoteRangeExtensions.FindIndexBeforeNext(notes, marker.Tick + marker.Length + 1, startIndex);
 			if (endIndex == -1)
 			{
 				endIndex = notes.Count() - 1;
@@ -680,8 +680,8 @@ public static class ChartProcessor
 				Note note = new Note(chartNote.Time, sustainTime, fretMask, chartNote.RawType, noteFlags, chartNote.Tick, (int)chartNote.SustainTicks);
 				if (note.IsDisjoint)
 				{
-					previousNote.NextDisjoint = note;
-					note.PrevDisjoint = previousNote;
+					previousNote.NextInChord = note;
+					note.PreviousInChord = previousNote;
 				}
 				notes.Add(note);
 				previousNote = note;
@@ -717,45 +717,44 @@ public static class ChartProcessor
 		}
 		if (profile.IsDrumsInstrument)
 		{
-			NoteProcessor.ConvertDrumLanes(track.Notes, instrument, GlobalVariables.instance.CurrentSong.forceFiveLane);
-			NoteProcessor.ApplyDrumFills(track.Notes, track.DrumFills);
+			NoteProcessor.RemapExtendedLanes(track.Notes, instrument, GlobalVariables.instance.CurrentSong.forceFiveLane);
 			track.DrumLanes = BuildDrumLanes(track.Notes, parser);
 			if (!profile.HasModifier(StrikeCore.Modifier.ExtendedSustains))
 			{
-				NoteProcessor.RemoveDrumSustains(track.Notes, instrument);
+				NoteProcessor.RemoveDoubleKicks(track.Notes, instrument);
 			}
 			if (controllerType == StrikeCore.ControllerType.Drums)
 			{
-				NoteProcessor.ApplyDrumKitMapping(track.Notes, instrument);
+				NoteProcessor.ClearExtraFlags(track.Notes, instrument);
 			}
 			if (instrument != StrikeCore.Instrument.ProDrums)
 			{
-				NoteProcessor.ConvertToBasicDrums(track.Notes, instrument);
-				NoteProcessor.FixDrumChords(track.Notes, instrument);
+				NoteProcessor.ShiftUpperLanesDown(track.Notes, instrument);
+				NoteProcessor.CollapseMiddleLanes(track.Notes, instrument);
 			}
 			else
 			{
-				NoteProcessor.ApplyProDrums(track.Notes);
+				NoteProcessor.ApplyDiscoFlip(track.Notes);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerChill))
 			{
-				NoteProcessor.ApplyPowerChill(track.Notes, instrument);
+				NoteProcessor.MirrorLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerMidi))
 			{
-				NoteProcessor.ApplyPowerMidi(track.Notes, instrument);
+				NoteProcessor.RandomizeLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.Shuffle))
 			{
-				NoteProcessor.ShuffleDrums(track.Notes, instrument);
+				NoteProcessor.ConvertAllToKicks(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.Randomization))
 			{
-				NoteProcessor.RandomizeDrums(track.Notes, instrument);
+				NoteProcessor.RemoveKicks(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.ExtendedSustains))
 			{
-				NoteProcessor.ExtendDrumSustains(track.Notes, instrument);
+				NoteProcessor.ConvertDoubleKicksToKicks(track.Notes, instrument);
 			}
 			if (parser.Bpms.Count == 0)
 			{
@@ -765,40 +764,41 @@ public static class ChartProcessor
 			{
 				track.DrumFills = BuildDrumFillsFromPhrases(track.Notes, chart, parser);
 			}
+			NoteProcessor.SplitFlams(track.Notes, track.DrumFills);
 		}
 		else
 		{
 			if (profile.HasModifier(StrikeCore.Modifier.PowerChill))
 			{
-				NoteProcessor.ApplyPowerChill(track.Notes, instrument);
+				NoteProcessor.MirrorLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerMidi))
 			{
-				NoteProcessor.ApplyPowerMidi(track.Notes, instrument);
+				NoteProcessor.RandomizeLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerValue))
 			{
-				NoteProcessor.ApplyPowerValue(track.Notes, controllerType);
+				NoteProcessor.AddExtraChordNotes(track.Notes, controllerType);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.AltStrum))
 			{
-				NoteProcessor.ApplyAltStrum(track.Notes, instrument);
+				NoteProcessor.ForceAllStrums(track.Notes, instrument);
 			}
 			else if (profile.HasModifier(StrikeCore.Modifier.Randomization))
 			{
-				NoteProcessor.RandomizeFrets(track.Notes, instrument);
+				NoteProcessor.ForceAllTaps(track.Notes, instrument);
 			}
 			else if (profile.HasModifier(StrikeCore.Modifier.Shuffle))
 			{
-				NoteProcessor.ShuffleFrets(track.Notes, instrument);
+				NoteProcessor.ConvertAllToOpenNotes(track.Notes, instrument);
 			}
 			else if (profile.HasModifier(StrikeCore.Modifier.ExtendedSustains))
 			{
-				NoteProcessor.ExtendSustains(track.Notes, instrument);
+				NoteProcessor.ForceAllHopos(track.Notes, instrument);
 			}
 			else if (profile.HasModifier(StrikeCore.Modifier.NoExt))
 			{
-				NoteProcessor.ApplyNoExt(track.Notes, instrument);
+				NoteProcessor.ConvertHoposToTaps(track.Notes, instrument);
 			}
 		}
 		List<ChartLane> starPowerPhrases = parser.TimeSignatures;
@@ -824,7 +824,7 @@ public static class ChartProcessor
 		{
 			Note note = notes[i];
 			Note nextNote = notes.Count > i + 1 ? notes[i + 1] : null;
-			if (note.Tick >= state.spEnd)
+			while (note.Tick >= state.spEnd && state.currentStarpowerIndex < state.spPhrases.Count)
 			{
 				state.currentStarpowerIndex++;
 				LoadStarPowerPhrase(ref state);
@@ -842,6 +842,14 @@ public static class ChartProcessor
 				}
 			}
 		}
+	}
+
+	private static readonly HashSet<int> drumMixDifficulties = new HashSet<int>();
+
+	// The difficulties (0 = Easy .. 3 = Expert) that some chart gave drum mix events.
+	public static void RegisterDrumMix(int difficultyIndex)
+	{
+		drumMixDifficulties.Add(difficultyIndex);
 	}
 
 	public struct PlayerTrack
@@ -872,7 +880,7 @@ public static class ChartProcessor
 	private static bool TryMergeIntoDisjoint(ushort fretMask, Note lastNote)
 	{
 		Note.LaneFlags lanes = ToLaneFlags(fretMask);
-		for (Note note = lastNote; note != null; note = note.PrevDisjoint)
+		for (Note note = lastNote; note != null; note = note.PreviousInChord)
 		{
 			if ((ToLaneFlags(note.FretMask) & lanes) != 0)
 			{
@@ -954,7 +962,7 @@ public static class ChartProcessor
 			int noteCount = 0;
 			bool inSolo = false;
 			Note soloStart = null;
-			foreach (var item in NoteRangeExtensions.EnumerateRange(notes, section.Tick, section.EndTick, searchStart))
+			foreach (var item in NoteRangeExtensions.EnumerateIndexedTickRange(notes, section.Tick, section.EndTick, searchStart))
 			{
 				int index = item.Item1;
 				Note note = item.Item2;
@@ -972,7 +980,7 @@ public static class ChartProcessor
 				{
 					noteCount++;
 				}
-				if (isDrums && note.ChordSize != 1 && note.NextDisjoint != null)
+				if (isDrums && note.ChordSize != 1 && note.NextInChord != null)
 				{
 					continue;
 				}

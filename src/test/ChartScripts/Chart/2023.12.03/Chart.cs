@@ -204,7 +204,7 @@ public class Chart {
 		LoadComplete();
 
 		if (!mirror) {
-			Listener.ChartConstructedEvent(this);
+			Listener.Build(this);
 		}
 	}
 
@@ -226,7 +226,7 @@ public class Chart {
 		LoadComplete();
 
 		if (!mirror) {
-			Listener.ChartConstructedEvent(this);
+			Listener.Build(this);
 		}
 	}
 
@@ -598,7 +598,7 @@ public class Chart {
 
 		if (DictionaryHelpers.TryGetValueAs<string>(props, YEAR, out string year)) {
 			var m = Regex.Match(year, @"\s*,\s*(\d+)");
-			Year = m.Success ? m.Groups[0].Value : year;
+			Year = m.Success ? m.Groups[1].Value : year;
 		}
 
 		return offset + 1;

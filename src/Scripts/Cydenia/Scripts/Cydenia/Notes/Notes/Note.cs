@@ -7,4 +7,8 @@ public class NoteData : INoteTiming {
     public uint Tick { get; set; }
 
     public int Lane { get; set; }
+
+    ushort INoteTiming.FretMask => NoteType;
+
+    int INoteTiming.Sequence => Lane;
 }

@@ -1,0 +1,6 @@
+public enum BeatKind
+{
+	BEAT_STRONG,
+	BEAT_WEAK,
+	MEASURE
+}

@@ -1,0 +1,21 @@
+// A drum roll lane over the notes of one or two pads.
+public class DrumLaneSection : INoteTiming
+{
+	public float Time;
+
+	public float Length;
+
+	public Note FirstNote;
+
+	public Note SecondNote;
+
+	public uint Tick { get; set; }
+
+	public int TickLength;
+
+	public bool IsDouble;
+
+	public ushort FretMask => (ushort)(FirstNote.FretMask | (SecondNote?.FretMask ?? 0));
+
+	public int Sequence => TickLength;
+}

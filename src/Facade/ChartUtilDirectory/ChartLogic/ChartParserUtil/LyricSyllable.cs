@@ -1,0 +1,8 @@
+public class LyricSyllable
+{
+	public string Text;
+
+	public double StartTime;
+
+	public double EndTime;
+}

@@ -1,0 +1,15 @@
+// A solo section of a track.
+public class Section
+{
+	public float Time;
+
+	public float Duration;
+
+	public uint Tick;
+
+	public int TickLength;
+
+	public uint EndTick;
+
+	public int NoteCount;
+}

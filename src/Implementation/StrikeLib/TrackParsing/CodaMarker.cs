@@ -1,0 +1,17 @@
+// A text event of a track or the song ("solo", "soloend", "coda").
+public class CodaMarker
+{
+	public Chart Song;
+
+	public ChartParser Track;
+
+	public uint Tick;
+
+	public string Text;
+
+	public CodaMarker(uint tick, string text)
+	{
+		Tick = tick;
+		Text = text;
+	}
+}

@@ -1,0 +1,18 @@
+// A drum mix event ([mix_<difficulty>_drums<n>]); a trailing 'd' turns on the disco flip.
+public class DrumEvent
+{
+	public Chart Song;
+
+	public int DifficultyIndex;
+
+	public string Text;
+
+	public uint Tick;
+
+	public DrumEvent(int difficultyIndex, string text, uint tick)
+	{
+		DifficultyIndex = difficultyIndex;
+		Text = text;
+		Tick = tick;
+	}
+}

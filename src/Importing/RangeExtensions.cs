@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+
+namespace StrikeCore.EnumerableRanges
+{
+	public static class RangeExtensions
+	{
+		public static IndexedRange<T> EnumerateRangeIndexed<T>(this IList<T> items, int start)
+		{
+			return new IndexedRange<T>(new ValueRange<T>(items, start, items.Count, false));
+		}
+
+		// From start (clamped to the last item) down to the first.
+		public static IndexedRange<T> EnumerateRangeReversedIndexed<T>(this IList<T> items, int start = int.MaxValue)
+		{
+			return new IndexedRange<T>(new ValueRange<T>(items, start, -1, true));
+		}
+
+		public static ValueRange<T> EnumerateRange<T>(this IList<T> items, int start)
+		{
+			return new ValueRange<T>(items, start, items.Count, false);
+		}
+
+		public static ValueRange<T> EnumerateRangeReversed<T>(this IList<T> items, int start = int.MaxValue)
+		{
+			return new ValueRange<T>(items, start, -1, true);
+		}
+	}
+
+	public readonly struct ValueRange<T>
+	{
+		private readonly ValueRangeEnumerator<T> enumerator;
+
+		public ValueRange(IList<T> items, int start, int end, bool reversed)
+		{
+			enumerator = new ValueRangeEnumerator<T>(items, start, end, reversed);
+		}
+
+		public ValueRangeEnumerator<T> GetEnumerator()
+		{
+			return enumerator;
+		}
+	}
+
+	public readonly struct IndexedRange<T>
+	{
+		private readonly ValueRange<T> range;
+
+		public IndexedRange(ValueRange<T> range)
+		{
+			this.range = range;
+		}
+
+		public IndexedRangeEnumerator<T> GetEnumerator()
+		{
+			return new IndexedRangeEnumerator<T>(range.GetEnumerator());
+		}
+	}
+
+	public struct ValueRangeEnumerator<T>
+	{
+		private readonly IList<T> items;
+
+		private readonly int end;
+
+		private readonly int step;
+
+		private int index;
+
+		public ValueRangeEnumerator(IList<T> items, int start, int end, bool reversed)
+		{
+			this.items = items;
+			step = reversed ? -1 : 1;
+			this.end = reversed ? end : System.Math.Min(end, items.Count);
+			index = (reversed ? System.Math.Min(start, items.Count - 1) : System.Math.Max(start, 0)) - step;
+		}
+
+		public int Index => index;
+
+		public T Current => items[index];
+
+		public bool MoveNext()
+		{
+			index += step;
+			return step > 0 ? index < end : index > end && index >= 0;
+		}
+	}
+
+	public struct IndexedRangeEnumerator<T>
+	{
+		private ValueRangeEnumerator<T> values;
+
+		public IndexedRangeEnumerator(ValueRangeEnumerator<T> values)
+		{
+			this.values = values;
+		}
+
+		public (int, T) Current => (values.Index, values.Current);
+
+		public bool MoveNext()
+		{
+			return values.MoveNext();
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace StrikeCore
+{
+    public enum ControllerType
+    {
+        Guitar = 0,
+        Drums = 1,
+        ProDrums = 2,
+        GHL = 3,
+
+        // The six-fret controller: its highest lane bit is 32.
+        FIVE = GHL
+    }
+}

@@ -1,0 +1,5 @@
+// Colours and tweaks of the HUD, as hex strings.
+public static class cUtilityClass
+{
+    public static string starProgressColor = "#FFFFFF";
+}

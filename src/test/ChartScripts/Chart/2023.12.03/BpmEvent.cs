@@ -1,0 +1,17 @@
+// A tempo change: Bpm is beats per minute times 1000.
+public class BpmEvent
+{
+	public Chart Owner;
+
+	public uint Tick;
+
+	public float Time;
+
+	public uint Bpm;
+
+	public BpmEvent(uint tick, uint bpm)
+	{
+		Tick = tick;
+		Bpm = bpm;
+	}
+}

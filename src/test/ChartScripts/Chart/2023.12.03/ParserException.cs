@@ -1,0 +1,8 @@
+using System;
+
+public class ParserException : Exception
+{
+	public ParserException(string message) : base(message)
+	{
+	}
+}

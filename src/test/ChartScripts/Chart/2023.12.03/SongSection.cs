@@ -1,0 +1,14 @@
+public class SongSection
+{
+	public Chart Owner;
+
+	public string Name;
+
+	public uint tick;
+
+	public SongSection(string name, uint tick)
+	{
+		Name = name;
+		this.tick = tick;
+	}
+}

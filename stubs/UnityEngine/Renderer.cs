@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Renderer: what the game sets on a renderer is kept; nothing is drawn.
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+    }
+}
