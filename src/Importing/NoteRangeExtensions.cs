@@ -96,7 +96,7 @@ public static class NoteRangeExtensions {
 
 	public static int FindClosestIndex<T>(this IList<T> events, uint tickPosition, int startIndex = 0) where T : class, INoteTiming {
 		int nextIndex = FindNextIndex(events, tickPosition, startIndex);
-		int searchStartIndex = nextIndex == -1 ? startIndex : nextIndex;
+		int searchStartIndex = nextIndex == -1 ? events.Count - 1 : nextIndex;
 
 		// Get last element at or before tick position
 		int previousIndex = events.FindPreviousIndex(tickPosition, searchStartIndex, true);
@@ -121,7 +121,7 @@ public static class NoteRangeExtensions {
 	public static T FindClosestInWindow<T>(this IList<T> events, uint tickPosition, uint windowStart, uint windowEnd, int startIndex = 0) where T : class, INoteTiming {
 		// Get first element after tick position
 		int nextIndex = FindNextIndex(events, tickPosition, startIndex);
-		int searchStartIndex = nextIndex == -1 ? startIndex : nextIndex;
+		int searchStartIndex = nextIndex == -1 ? events.Count - 1 : nextIndex;
 
 		// Get last element at or before tick position
 		int previousIndex = events.FindPreviousIndex(tickPosition, searchStartIndex, true);

@@ -725,12 +725,12 @@ public static class ChartProcessor
 			}
 			if (controllerType == StrikeCore.ControllerType.Drums)
 			{
-				NoteProcessor.ClearExtraFlags(track.Notes, instrument);
+				NoteProcessor.ConvertDoubleKicksToKicks(track.Notes, instrument);
 			}
 			if (instrument != StrikeCore.Instrument.ProDrums)
 			{
 				NoteProcessor.ShiftUpperLanesDown(track.Notes, instrument);
-				NoteProcessor.CollapseMiddleLanes(track.Notes, instrument);
+				NoteProcessor.ClearExtraFlags(track.Notes, instrument);
 			}
 			else
 			{
@@ -738,23 +738,23 @@ public static class ChartProcessor
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerChill))
 			{
-				NoteProcessor.MirrorLanes(track.Notes, instrument);
+				NoteProcessor.RemoveKicks(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerMidi))
 			{
-				NoteProcessor.RandomizeLanes(track.Notes, instrument);
+				NoteProcessor.MirrorLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.Shuffle))
 			{
-				NoteProcessor.ConvertAllToKicks(track.Notes, instrument);
+				NoteProcessor.CollapseMiddleLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.Randomization))
 			{
-				NoteProcessor.RemoveKicks(track.Notes, instrument);
+				NoteProcessor.RandomizeLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.ExtendedSustains))
 			{
-				NoteProcessor.ConvertDoubleKicksToKicks(track.Notes, instrument);
+				NoteProcessor.ConvertAllToKicks(track.Notes, instrument);
 			}
 			if (parser.Bpms.Count == 0)
 			{
@@ -770,11 +770,11 @@ public static class ChartProcessor
 		{
 			if (profile.HasModifier(StrikeCore.Modifier.PowerChill))
 			{
-				NoteProcessor.MirrorLanes(track.Notes, instrument);
+				NoteProcessor.RemoveKicks(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerMidi))
 			{
-				NoteProcessor.RandomizeLanes(track.Notes, instrument);
+				NoteProcessor.MirrorLanes(track.Notes, instrument);
 			}
 			if (profile.HasModifier(StrikeCore.Modifier.PowerValue))
 			{
