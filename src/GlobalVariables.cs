@@ -24,4 +24,11 @@ public class GlobalVariables : MonoBehaviour
     {
         instance = this;
     }
+
+    public static Texture2D LoadTexture(byte[] data, bool markNonReadable)
+    {
+        Texture2D texture = new Texture2D(2, 2);
+        ImageConversion.LoadImage(texture, data, markNonReadable);
+        return texture;
+    }
 }

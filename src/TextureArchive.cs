@@ -71,10 +71,6 @@ public class TextureArchive : IDisposable {
 				using (MemoryStream output = new MemoryStream()) {
 					using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Decompress, false)) {
 						deflate.CopyTo(output);
-
-						using (FileStream dump = File.Create(Path.Combine(Application.persistentDataPath, "file.bin"))) {
-							deflate.CopyTo(dump);
-						}
 					}
 					Texture2D returnTexture = GlobalVariables.LoadTexture(output.ToArray(), false);
 					return returnTexture;
@@ -86,6 +82,9 @@ public class TextureArchive : IDisposable {
 	}
 
 	public unsafe void ReadBytes(MemoryMappedViewAccessor accessor, byte[] destination, uint count, ref long position) {
+		if (count == 0) {
+			return;
+		}
 		byte* basePointer = null;
 		accessor.SafeMemoryMappedViewHandle.AcquirePointer(ref basePointer);
 		Unsafe.CopyBlockUnaligned(ref destination[0], ref Unsafe.AsRef<byte>((void*)(basePointer + position)), count);
@@ -269,4 +268,12 @@ public class TextureArchive : IDisposable {
 	public bool IsFlagSet(ImageFlags flag) {
 		return ((Flags & flag) != 0);
 	}
+
+	public EntryRecord Record => Catalog;
+
+	public ArchivePage[] streams => Pages;
+
+	public bool HasImage(ImageFlags flag) => HasFlag(flag);
+
+	public Texture2D GetImage(ImageFlags requestedType) => DecodeTexture(requestedType);
 }

@@ -105,8 +105,11 @@ public static class ByteArrayExtensions
     public static unsafe int CopyArray<T>(this byte[] buffer, int offset, T[] destination, uint count) where T : unmanaged
     {
         int num = Unsafe.SizeOf<T>() * (int)count;
-        byte* value = (byte*)Unsafe.AsPointer(ref destination[0]);
-        Unsafe.CopyBlockUnaligned(ref Unsafe.AsRef<byte>(value), ref buffer[offset], (uint)num);
+        if (num == 0)
+        {
+            return 0;
+        }
+        Unsafe.CopyBlockUnaligned(ref Unsafe.As<T, byte>(ref destination[0]), ref buffer[offset], (uint)num);
         return num;
     }
 

@@ -1,0 +1,4 @@
+public abstract class ArchivePage
+{
+    public abstract void Release();
+}
