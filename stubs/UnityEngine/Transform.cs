@@ -77,7 +77,7 @@ namespace UnityEngine
             }
         }
 
-        internal void CopyLocalTo(Transform other)
+        internal virtual void CopyLocalTo(Transform other)
         {
             other.localPosition = localPosition;
             other.localRotation = localRotation;

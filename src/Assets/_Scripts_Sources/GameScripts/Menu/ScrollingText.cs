@@ -120,7 +120,7 @@ public class ScrollingText : MonoBehaviour
         if (alignToRight)
         {
             // Sağa hizalanır
-            m_scrollLimit = m_initialPosition.x + (m_textWidth - m_rectTransform.rect.width) - m_initialPosition.x - (m_textWidth - m_rectTransform.rect.width);
+            m_scrollLimit = m_initialPosition.x;
         }
         else
         {
