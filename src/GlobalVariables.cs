@@ -13,12 +13,21 @@ public class GlobalVariables : MonoBehaviour
 
     public bool isPracticeEnabled;
 
+    public ChartSettings chartSettings = new ChartSettings();
+
     // Other names the game's files use for the current song.
     public SongEntry CurrentSong => trackMetaData;
 
     public SongEntry songSettings => trackMetaData;
 
     public SongEntry songChecksumData => trackMetaData;
+
+    // The instrument the song list's score tabs show: the first local player's.
+    public StrikeCore.Instrument ʺʻʶʲʿˀʿʳʸʳʾ()
+    {
+        CHPlayer player = CHPlayerList.Find(p => p.isPlaying && !p.IsRemote);
+        return player != null ? player.playerProfile.instrument : StrikeCore.Instrument.Guitar;
+    }
 
     private void Awake()
     {

@@ -6,4 +6,9 @@ public static class SettingsController
     public static readonly IntGameSetting EncoreSetting = new IntGameSetting(SectionKey.Game, "song_speed", 100, 5, 1000);
 
     public static readonly BoolGameSetting particles = new BoolGameSetting(SectionKey.Game, "particles", true);
+
+    public static readonly BoolGameSetting showFullPath = new BoolGameSetting(SectionKey.Game, "show_full_path", false);
+
+    // The song list's first tab (an index into SongLibrary.TabNames).
+    public static readonly IntGameSetting ʹʽʹʴʹʻʳʺʿˀʵ = new IntGameSetting(SectionKey.Game, "song_list_tab", 0, 0, 24);
 }

@@ -17,7 +17,7 @@ public class NoteBuildingTests
 
     private static ChartProcessor.PlayerTrack Build(Instrument instrument, ControllerType controller = StrikeCore.ControllerType.Guitar, Modifier modifiers = 0, string chartText = ChartTests.Song)
     {
-        TestWorld.Start(new SongEntry { checksumString = "ABCDEF" });
+        TestWorld.Start();
         return ChartProcessor.BuildPlayerTrack(Player(instrument, controller, modifiers), ChartTests.Load(chartText));
     }
 

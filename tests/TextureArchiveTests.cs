@@ -12,7 +12,7 @@ public class TextureArchiveTests
 {
     private const ulong Key = 0x0123456789ABCDEF;
 
-    private static byte[] Deflate(byte[] data, bool zlib = false)
+    internal static byte[] Deflate(byte[] data, bool zlib = false)
     {
         MemoryStream packed = new MemoryStream();
         using (Stream deflate = zlib ? new ZLibStream(packed, CompressionLevel.Optimal) : new DeflateStream(packed, CompressionLevel.Optimal))
@@ -72,7 +72,7 @@ public class TextureArchiveTests
     }
 
     // The packer: the inverse of what TextureArchive's constructor reads.
-    private static string Pack(ImageFlags flags, byte[] payload, byte[][] images, byte[][] pages, int albumArtIndex = 0, int backgroundIndex = 0)
+    internal static string Pack(ImageFlags flags, byte[] payload, byte[][] images, byte[][] pages, int albumArtIndex = 0, int backgroundIndex = 0)
     {
         byte[][] packedImages = images.Select(image => Deflate(image)).ToArray();
         MemoryStream header = new MemoryStream();

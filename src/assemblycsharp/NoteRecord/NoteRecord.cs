@@ -11,7 +11,7 @@ public struct NoteRecord {
 	public void ReadLegacy(System.IO.BinaryReader reader)
 	{
 		this.Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
-		this.Difficulty = ChartProcessor.ʿʹˀʻʺʿʲʼˁʸʴ((Chart.Difficulty2)reader.ReadByte());
+		this.Difficulty = ChartProcessor.ToCoreDifficulty((Chart.Difficulty2)reader.ReadByte());
 		this.Channel = reader.ReadByte();
 		this.IsForced = reader.ReadBoolean();
 		this.Sustain = reader.ReadInt16();

@@ -1,8 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using StrikeCore;
+
+// One song of the library: a folder with notes.chart, song.ini and audio stems, or a packed song file.
 public class SongEntry
 {
-    public string Name_StrippedTags = string.Empty;
+    private static readonly Dictionary<Instrument, string> IntensityKeys = new Dictionary<Instrument, string>
+    {
+        { Instrument.Guitar, "diff_guitar" },
+        { Instrument.Bass, "diff_bass" },
+        { Instrument.Rhythm, "diff_rhythm" },
+        { Instrument.GuitarCoop, "diff_guitar_coop" },
+        { Instrument.Keys, "diff_keys" },
+        { Instrument.Drums, "diff_drums" },
+        { Instrument.ProDrums, "diff_drums_real" },
+        { Instrument.GHLGuitar, "diff_guitarghl" },
+        { Instrument.GHLBass, "diff_bassghl" },
+        { Instrument.GHLRhythm, "diff_rhythm_ghl" },
+        { Instrument.GHLGuitarCoop, "diff_guitar_coop_ghl" }
+    };
 
-    public string checksumString = string.Empty;
+    public MetadataValue Name;
+
+    public MetadataValue Artist;
+
+    public MetadataValue Album;
+
+    public MetadataValue Genre;
+
+    public MetadataValue Year;
+
+    public MetadataValue Charter;
+
+    public MetadataValue Playlist;
+
+    public string topLevelPlaylist = string.Empty;
+
+    public string iconName = string.Empty;
+
+    public int albumTrack;
+
+    public int playlistTrack;
+
+    // In milliseconds.
+    public int songLength;
+
+    public DateTime dateAdded;
+
+    public int playCount;
+
+    public SongHash checksum;
+
+    public ChartAvailability charts;
+
+    public ChartTrack scores = new ChartTrack();
+
+    public bool lyrics;
+
+    public bool videoBackground;
+
+    public bool modchart;
+
+    public bool isAvailableOnline;
+
+    public bool filtered;
 
     public bool isMIDIChart;
 
@@ -10,4 +74,123 @@ public class SongEntry
 
     // The song's offset in milliseconds; a chart's own Offset fills it when it is 0.
     public int SongOffset;
+
+    public string folderPath;
+
+    public string iniPath;
+
+    public bool isEnc;
+
+    public TextureArchive songEnc;
+
+    private readonly Dictionary<Instrument, int> intensities = new Dictionary<Instrument, int>();
+
+    public string Name_StrippedTags => Name.Stripped;
+
+    public string checksumString => checksum.ToString();
+
+    // A song folder, or null when it holds no notes.chart.
+    public static SongEntry FromFolder(string folder)
+    {
+        string chartPath = Path.Combine(folder, "notes.chart");
+        if (!File.Exists(chartPath))
+        {
+            return null;
+        }
+        SongEntry song = new SongEntry { folderPath = folder, iniPath = Path.Combine(folder, "song.ini") };
+        byte[] chart = File.ReadAllBytes(chartPath);
+        INIParser ini = new INIParser();
+        ini.Open(song.iniPath);
+        string[] values = new string[7];
+        for (int i = 0; i < values.Length; i++)
+        {
+            values[i] = ini.ReadValue("song", ((ʵʷʷʸʴʳʳʴʿˁʼ)i).ToString().ToLowerInvariant(), string.Empty);
+        }
+        if (values[0].Length == 0)
+        {
+            values[0] = Path.GetFileName(folder);
+        }
+        if (values[5].Length == 0)
+        {
+            values[5] = ini.ReadValue("song", "frets", string.Empty);
+        }
+        song.albumTrack = ini.ReadValue("song", "album_track", ini.ReadValue("song", "track", 0));
+        song.playlistTrack = ini.ReadValue("song", "playlist_track", 0);
+        song.songLength = ini.ReadValue("song", "song_length", 0);
+        song.iconName = ini.ReadValue("song", "icon", string.Empty);
+        song.modchart = ini.ReadValue("song", "modchart", false);
+        song.forceFiveLane = ini.ReadValue("song", "five_lane_drums", false);
+        foreach (KeyValuePair<Instrument, string> key in IntensityKeys)
+        {
+            song.intensities[key.Key] = ini.ReadValue("song", key.Value, -1);
+        }
+        ini.Close();
+        song.lyrics = Encoding.UTF8.GetString(chart).Contains("\"lyric ");
+        song.videoBackground = Directory.GetFiles(folder, "video.*").Length > 0;
+        song.dateAdded = Directory.GetCreationTime(folder).Date;
+        song.Fill(values, chart);
+        return song;
+    }
+
+    // A packed song file; its metadata block holds the seven texts and the intensities in Code1 to Code11.
+    public static SongEntry FromPackedFile(string path)
+    {
+        TextureArchive archive = new TextureArchive(path);
+        EntryRecord record = archive.Catalog;
+        SongEntry song = new SongEntry { folderPath = Path.GetDirectoryName(path), isEnc = true, songEnc = archive };
+        sbyte[] codes = { record.Code1, record.Code2, record.Code3, record.Code4, record.Code5, record.Code6, record.Code7, record.Code8, record.Code9, record.Code10, record.Code11 };
+        for (int i = 0; i < codes.Length; i++)
+        {
+            song.intensities[(Instrument)i] = codes[i];
+        }
+        song.songLength = record.Count;
+        song.dateAdded = File.GetCreationTime(path).Date;
+        song.Fill(new[] { record.Title, record.Author, record.Description, record.Category, record.Label, record.Tag, record.Path }, archive.Payload);
+        return song;
+    }
+
+    private void Fill(string[] values, byte[] chart)
+    {
+        Name = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Name, values[0]);
+        Artist = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Artist, values[1]);
+        Album = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Album, values[2]);
+        Genre = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Genre, values[3]);
+        Year = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Year, values[4]);
+        Charter = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Charter, values[5]);
+        Playlist = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Playlist, values[6]);
+        topLevelPlaylist = values[6].Split('/', '\\')[0];
+        charts = new ChartAvailability(Encoding.UTF8.GetString(chart));
+        using (MD5 md5 = MD5.Create())
+        {
+            checksum.SetData(md5.ComputeHash(chart));
+        }
+        scores.Hash = checksum;
+    }
+
+    // The value of a metadata field, to sort by.
+    public MetadataValue ˀˀʳʼʼʻˀʴʼʻʿ(ʵʷʷʸʴʳʳʴʿˁʼ type)
+    {
+        return new[] { Name, Artist, Album, Genre, Year, Charter, Playlist }[(int)type];
+    }
+
+    // The intensity of the instrument's part; -1 when unknown.
+    public int ʿʵʽʲʵʾʵʸʴʿʼ(Instrument instrument)
+    {
+        return intensities.TryGetValue(instrument, out int intensity) ? intensity : -1;
+    }
+
+    // The song's chart, or null when it does not load.
+    public Chart LoadChart()
+    {
+        try
+        {
+            Chart chart = isEnc ? new Chart(songEnc.Payload) : new Chart(folderPath);
+            return chart.LoadSucceeded ? chart : null;
+        }
+        catch (Exception e)
+        {
+            UnityEngine.Debug.LogException(e);
+            return null;
+        }
+    }
 }

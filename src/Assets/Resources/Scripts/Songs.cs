@@ -459,6 +459,8 @@ public static class SongLibrary
     public static int PickRandomChartIndex(Instrument instrument, Difficulty difficulty)
     {
         int index = -1;
+        if (!AllSongs.Exists(x => instrument == Instrument.None || x.charts.ʳʲʶʺʲʼˀʺʹʾʸ(instrument, difficulty)))
+            return index;
         while (index == -1)
         {
             index = random.NextInt(0, AllSongs.Count);
@@ -703,7 +705,7 @@ public static class SongLibrary
         List<SongEntry> noPartSongs = new List<SongEntry>();
         SongFolder currGroup = null;
         int lastIntensity = int.MaxValue;
-        string intensity = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("Intensity");
+        string intensity = Localization.Instance.TranslateText("Intensity");
 
         var iter = ActiveSongs.GetEnumerator();
         while (iter.MoveNext())
@@ -736,7 +738,7 @@ public static class SongLibrary
         }
 
         if (noPartSongs.Count > 0)
-            result.Add(new SongFolder(Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("No Part")) { Songs = noPartSongs });
+            result.Add(new SongFolder(Localization.Instance.TranslateText("No Part")) { Songs = noPartSongs });
 
         groupsTypes[CurrentTab] = result;
     }
@@ -801,7 +803,7 @@ public static class SongLibrary
     {
         List<SongFolder> result = new List<SongFolder>(8);
 
-        string star = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("Stars").ToUpperInvariant();
+        string star = Localization.Instance.TranslateText("Stars").ToUpperInvariant();
         for (int i = 0; i < 8; i++)
         {
             result.Add(new SongFolder($"{i} {star}"));
@@ -813,7 +815,7 @@ public static class SongLibrary
         while (iter.MoveNext())
         {
             SongEntry song = iter.Current;
-            result[song.scores.ʼʻʹʵʵʻʸʹʹʼʼ(instrument).Velocity].Songs.Add(song);
+            result[song.scores.GetNote(instrument).Velocity].Songs.Add(song);
         }
 
         result.Reverse();
@@ -832,8 +834,8 @@ public static class SongLibrary
 
         tosort_songs.Sort((x, y) =>
         {
-            NoteRecord xScore = x.scores.ʼʻʹʵʵʻʸʹʹʼʼ(instrument);
-            NoteRecord yScore = y.scores.ʼʻʹʵʵʻʸʹʹʼʼ(instrument);
+            NoteRecord xScore = x.scores.GetNote(instrument);
+            NoteRecord yScore = y.scores.GetNote(instrument);
             int diff = yScore.IsForced.CompareTo(xScore.IsForced);
             if (diff != 0)
                 return diff;
@@ -843,13 +845,13 @@ public static class SongLibrary
             return diff;
         });
 
-        if (tosort_songs.Count > 0 && tosort_songs[0].scores.ʼʻʹʵʵʻʸʹʹʼʼ(instrument).IsForced)
+        if (tosort_songs.Count > 0 && tosort_songs[0].scores.GetNote(instrument).IsForced)
         {
             // fc group
             currGroup = new SongFolder("FULL COMBO");
             for (; i < tosort_songs.Count; i++)
             {
-                if (!tosort_songs[i].scores.ʼʻʹʵʵʻʸʹʹʼʼ(instrument).IsForced)
+                if (!tosort_songs[i].scores.GetNote(instrument).IsForced)
                     break;
                 currGroup.Songs.Add(tosort_songs[i]);
             }
@@ -861,7 +863,7 @@ public static class SongLibrary
         // percentages
         for (; i < tosort_songs.Count; i++)
         {
-            var score = tosort_songs[i].scores.ʼʻʹʵʵʻʸʹʹʼʼ(instrument);
+            var score = tosort_songs[i].scores.GetNote(instrument);
             if (lastPercent != score.Channel)
             {
                 lastPercent = score.Channel;
@@ -920,7 +922,7 @@ public static class SongLibrary
             currentGroup.Songs.Add(song);
         }
 
-        SongFolder noSourceGroup = new SongFolder(Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("No Source")) { Songs = removeNoSource };
+        SongFolder noSourceGroup = new SongFolder(Localization.Instance.TranslateText("No Source")) { Songs = removeNoSource };
         result.Add(noSourceGroup);
 
         groupsTypes[CurrentTab] = result;
@@ -978,17 +980,17 @@ public static class SongLibrary
     public static void RefreshPlaylistGroups()
     {
         int currIndex = CurrentTab;
-        CurrentTab = 8;
+        CurrentTab = 5;
 
-        if (groupsTypes[8] != null)
+        if (groupsTypes[5] != null)
         {
             SortByPlaylist();
         }
 
         CurrentTab = currIndex;
 
-        if (currIndex == 8)
-            CurrentGroups = groupsTypes[8];
+        if (currIndex == 5)
+            CurrentGroups = groupsTypes[5];
     }
 
     public static int FindNextGroupIndex(int currentIndex)

@@ -178,7 +178,19 @@ public class ChartNote2
 		}
 	}
 
-	private uint HopoThreshold => (uint)(65 * Song.ResolutionInt / 192);
+	// song.ini's hopo_frequency (in ticks) when set, else an eighth note with eighthnote_hopo, else 65/192 of a beat.
+	private uint HopoThreshold
+	{
+		get
+		{
+			ChartSettings settings = GlobalVariables.instance.chartSettings;
+			if (settings.HopoFrequency > 0)
+			{
+				return (uint)settings.HopoFrequency;
+			}
+			return (uint)((settings.EighthnoteHopo ? 96 : 65) * Song.ResolutionInt / 192);
+		}
+	}
 
 	public bool HasBasicFrets => (FretMask & 0xF) != 0;
 

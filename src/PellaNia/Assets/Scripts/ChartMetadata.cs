@@ -1,0 +1,17 @@
+// A song's per-chart settings as they travel between players.
+public class ChartMetadata
+{
+    public bool HasEighthnoteHopo;
+
+    public int MultiplierNote;
+
+    public int HopoFrequency;
+
+    public int Delay;
+
+    public int VideoStartTime;
+
+    public double AudioOffset;
+
+    public bool EndEvents;
+}
