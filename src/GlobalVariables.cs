@@ -40,4 +40,13 @@ public class GlobalVariables : MonoBehaviour
         ImageConversion.LoadImage(texture, data, markNonReadable);
         return texture;
     }
+
+    // The song.ini settings under MusicVideo's name (timeOffset is their video_start_time).
+    public ChartSettings checkpontmanager => chartSettings;
+
+    // The files a song's video may be, as FileUtility.GetFiles takes them.
+    public string videoFilePattern = "*.mp4|*.m4v|*.mov|*.webm|*.avi|*.ogv";
+
+    // The preset background videos (file paths), picked by SettingsController.videoBackgroundPreset.
+    public string[] videos = new string[0];
 }

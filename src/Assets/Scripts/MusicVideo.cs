@@ -41,6 +41,7 @@ public class MusicVideo : MonoBehaviour
         videoPlayer.url = vpath;
         videoPlayer.isLooping = loopVideo;
 
+        videoPlayer.prepareCompleted += OnPrepareCompleted;
         videoPlayer.Prepare();
 
         if (videoPlayer.length == 0)

@@ -85,4 +85,6 @@ public class ChartSettings
 
     }
 
+    // The video start time in milliseconds under MusicVideo's name (negative: the video starts later).
+    public int timeOffset => VideoStartTime;
 }
