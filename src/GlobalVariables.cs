@@ -22,6 +22,8 @@ public class GlobalVariables : MonoBehaviour
 
     public SongEntry songChecksumData => trackMetaData;
 
+    public SongEntry selectedSong => trackMetaData;
+
     // The instrument the song list's score tabs show: the first local player's.
     public StrikeCore.Instrument ʺʻʶʲʿˀʿʳʸʳʾ()
     {

@@ -255,6 +255,7 @@ public class TextureArchive : IDisposable {
 				for(int index = 0; index < pageCount; index++) {
 					ulong pageLength = PageLengths[index];
 					Pages[index] = MappedPage.Create(MappedFile, position, checked((long)pageLength), true);
+					Pages[index].StemIndex = index;
 					position = checked(position + (long)pageLength);
 				}
 			}

@@ -109,6 +109,10 @@ public static class GameAudioManager
 
 	private static Func<short, SoundEffect> CreateVariantSelector(List<SoundVariantGroup> sfxHolder)
 	{
+		if (sfxHolder.Count == 0)
+		{
+			return velocity => default;
+		}
 		int steps = 127 / sfxHolder.Count;
 		return (short velocity) => sfxHolder[((velocity / steps < sfxHolder.Count) ? (velocity / steps) : (sfxHolder.Count - 1))].ʴˁʸʸʺˁʽʷʶʹʼ();
 	}
@@ -117,14 +121,14 @@ public static class GameAudioManager
 	{
 		for (int i = 0; i < 8; i++)
 		{
-			if (__FIXME_clon_util.ʻʽʶʴʾˁʴʽʹˀʼ(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), "FreestyleDrums", drumName, $"{drumName} {i + 1} 1"), BassAudioManager.AudioExtensions, 3) != null)
+			if (PathUtility.FindAudioFile(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), "FreestyleDrums", drumName, $"{drumName} {i + 1} 1"), BassAudioManager.AudioExtensions, 3) != null)
 			{
 				sfxHolder.Add(new SoundVariantGroup());
 				for (int j = 0; j < 3; j++)
 				{
-					if (__FIXME_clon_util.ʻʽʶʴʾˁʴʽʹˀʼ(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), "FreestyleDrums", drumName, $"{drumName} {i + 1} {j + 1}"), BassAudioManager.AudioExtensions, 3) != null)
+					if (PathUtility.FindAudioFile(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), "FreestyleDrums", drumName, $"{drumName} {i + 1} {j + 1}"), BassAudioManager.AudioExtensions, 3) != null)
 					{
-						SoundEffect sfx = new SoundEffect(Path.Combine(drumName, $"{drumName} {i + 1} {j + 1}"), 1f, 64);
+						SoundEffect sfx = new SoundEffect(Path.Combine("FreestyleDrums", drumName, $"{drumName} {i + 1} {j + 1}"), 1f, 64);
 						sfxHolder[sfxHolder.Count - 1].ʼʺʾʼˁʼʹˁˁʷʻ(sfx);
 					}
 				}

@@ -30,6 +30,8 @@ namespace UnityEngine
 
         internal static event Action PhysicsStep;
 
+        internal static event Action AfterReset;
+
         // The scene the game asked for that no builder makes (the host stops there); null while there is none.
         public static string UnbuiltScene { get; private set; }
 
@@ -140,6 +142,7 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.scaledDelta = 0f;
             Time.unscaledDeltaTime = 0f;
+            AfterReset?.Invoke();
         }
 
         internal static void Register(GameObject go)

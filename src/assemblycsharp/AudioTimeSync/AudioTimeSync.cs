@@ -50,6 +50,7 @@ public class AudioTimeSync {
 	public void SetElapsedTime(double value)
 	{
 		elapsedTime = value;
+		reachedEnd = false;
 	}
 
 	public double OutputTime => CorrectedTime + calibrationOffset;
@@ -59,6 +60,7 @@ public class AudioTimeSync {
 		set
 		{
 			elapsedTime = value;
+			reachedEnd = false;
 		}
 	}
 

@@ -83,6 +83,9 @@ public class SongEntry
 
     public TextureArchive songEnc;
 
+    // Where the menu preview starts, in milliseconds; -1 when the song doesn't say.
+    public float previewStart = -1f;
+
     private readonly Dictionary<Instrument, int> intensities = new Dictionary<Instrument, int>();
 
     public string Name_StrippedTags => Name.Stripped;
@@ -118,6 +121,7 @@ public class SongEntry
         song.playlistTrack = ini.ReadValue("song", "playlist_track", 0);
         song.songLength = ini.ReadValue("song", "song_length", 0);
         song.iconName = ini.ReadValue("song", "icon", string.Empty);
+        song.previewStart = ini.ReadValue("song", "preview_start_time", -1);
         song.modchart = ini.ReadValue("song", "modchart", false);
         song.forceFiveLane = ini.ReadValue("song", "five_lane_drums", false);
         foreach (KeyValuePair<Instrument, string> key in IntensityKeys)

@@ -255,6 +255,12 @@ public class BassAudioManager : MonoBehaviour
 		StemRange result = StemRange.Empty;
 		switch (instrument)
 		{
+		case Chart.Instrument2.Guitar:
+		case Chart.Instrument2.GuitarCoop:
+		case Chart.Instrument2.GHLGuitar:
+		case Chart.Instrument2.GHLGuitarCoop:
+			result.FirstStem = (result.LastStem = 0);
+			break;
 		case Chart.Instrument2.Bass:
 		case Chart.Instrument2.GHLBass:
 			result.FirstStem = (result.LastStem = 1);
@@ -594,8 +600,8 @@ public class BassAudioManager : MonoBehaviour
 		}
 		if (GlobalVariables.instance.isPracticeEnabled && speed == 0f && isPitchSuspended)
 		{
-			EnableAllPitchShifts();
 			isPitchSuspended = false;
+			EnableAllPitchShifts();
 		}
 		int num = pitchFftSize;
 		int num2 = pitchOversampling;
@@ -636,9 +642,9 @@ public class BassAudioManager : MonoBehaviour
 		return AudioEngine.ChannelSeconds2Bytes(handle, (double)fftSize / (double)AudioEngine.ChannelGetInfo(handle).GetFrequency());
 	}
 
-	private void CreateMixer(int tempo = -1)
+	private void CreateMixer(int tempo = int.MinValue)
 	{
-		mixerHandle = ((tempo != -1) ? CreateTempoStream(BassMix.CreateMixerStream(48000, 2, SampleFlags.Decode | SampleFlags.Float), tempo) : BassMix.CreateMixerStream(48000, 2, SampleFlags.Float));
+		mixerHandle = ((tempo != int.MinValue) ? CreateTempoStream(BassMix.CreateMixerStream(48000, 2, SampleFlags.Decode | SampleFlags.Float), tempo) : BassMix.CreateMixerStream(48000, 2, SampleFlags.Float));
 		AudioEngine.ChannelSetAttribute(mixerHandle, ChannelAttribute.MixerThreads, 2f);
 	}
 
@@ -668,10 +674,6 @@ public class BassAudioManager : MonoBehaviour
 		int handle = streams[stemIndex].Handle;
 		mutedVolume = ((mutedVolume == -1f) ? SettingsController.PreviewVolumeSetting.GetFloatPercent : mutedVolume);
 		float num = SettingsController.StemVolumeSettings[stemIndex].GetFloatPercent;
-		if (num < mutedVolume)
-		{
-			num = mutedVolume;
-		}
 		if (mutedVolume > num)
 		{
 			mutedVolume = num;
@@ -692,7 +694,7 @@ public class BassAudioManager : MonoBehaviour
 	{
 		GCHandle gCHandle = GCHandle.FromIntPtr(user);
 		SyncContext syncContext = (SyncContext)gCHandle.Target;
-		AudioEngine.ChannelGetAttribute(handle, ChannelAttribute.Volume, out float volume);
+		AudioEngine.ChannelGetAttribute(channel, ChannelAttribute.Volume, out float volume);
 		if ((data & 2) == 2 && volume == 0f)
 		{
 			syncContext.manager.isStopping = false;
@@ -972,7 +974,7 @@ public class BassAudioManager : MonoBehaviour
 		useTempo = applyTempo;
 		StemRange excludedRange = GetStemRange(excludedInstrument);
 		StemRange excludedRange2 = GetStemRange(excludedInstrument2);
-		CreateMixer((!useTempo) ? (-1) : (SettingsController.EncoreSetting.CurrentValue - 100));
+		CreateMixer((!useTempo) ? int.MinValue : (SettingsController.EncoreSetting.CurrentValue - 100));
 		for (int i = 0; i < streams.Length; i++)
 		{
 			if ((i >= excludedRange.FirstStem && i <= excludedRange.LastStem) || (i >= excludedRange2.FirstStem && i <= excludedRange2.LastStem))

@@ -50,7 +50,7 @@ public static class ToneGenerator
         {
             if (frame >= fadeStart) volume -= (float)fadeStep;
             for (int channel = 0; channel < channels; channel++)
-                buffer[frame * channels + channel] += (float)System.Math.Sin(2.0 * System.Math.PI * (frame + offset) * frequency / sampleRate) * volume;
+                buffer[frame * channels + channel] += (float)System.Math.Sin(2.0 * System.Math.PI * offset * frequency / sampleRate) * volume;
             offset++;
         }
         return count;

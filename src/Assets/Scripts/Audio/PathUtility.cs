@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class PathUtility
+{
+    // The native audio plugins beside the program.
+    public static string GetPluginDirectory()
+    {
+        return Path.Combine(AppContext.BaseDirectory, "Plugins");
+    }
+
+    // The first existing file named pathWithoutExtension plus one of the first extensionCount extensions (-1: all).
+    public static string FindAudioFile(string pathWithoutExtension, string[] extensions, int extensionCount)
+    {
+        int count = extensionCount < 0 ? extensions.Length : Math.Min(extensionCount, extensions.Length);
+        for (int i = 0; i < count; i++)
+        {
+            if (File.Exists(pathWithoutExtension + extensions[i]))
+            {
+                return pathWithoutExtension + extensions[i];
+            }
+        }
+        return null;
+    }
+
+    // The player's folder of the game ("Documents/Clone Hero").
+    public static string GetDocumentsClonFolder()
+    {
+        return Application.persistentDataPath;
+    }
+
+    public static string ReplaceInvalidFileNameChars(string name)
+    {
+        return string.Join("_", name.Split(Path.GetInvalidFileNameChars()));
+    }
+}
