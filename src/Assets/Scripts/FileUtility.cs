@@ -1,11 +1,11 @@
 using System.IO;
 using System.Linq;
 
-// Directory.GetFiles with several search patterns at once, separated by '|' (e.g. "*.mp4|*.webm").
 public static class FileUtility
 {
-    public static string[] GetFiles(string path, string searchPatterns, SearchOption searchOption)
+    // Files matching any of the patterns separated by '|' (e.g. "*.mp4|*.webm").
+    public static string[] GetFiles(string path, string searchPattern, SearchOption searchOption)
     {
-        return searchPatterns.Split('|').SelectMany(pattern => Directory.GetFiles(path, pattern, searchOption)).ToArray();
+        return searchPattern.Split('|').SelectMany(pattern => Directory.GetFiles(path, pattern, searchOption)).ToArray();
     }
 }
