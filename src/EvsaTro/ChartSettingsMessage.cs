@@ -1,0 +1,36 @@
+using LiteNetLib.Utils;
+
+// The host's chart settings: ChartMetadata on the wire, so ChartSettings.CopyFrom takes it as it is.
+public class ChartSettingsMessage : ChartMetadata, INetMessage
+{
+    // OnlineLobby's name for HasEighthnoteHopo.
+    public bool EighthNoteHopo
+    {
+        get => HasEighthnoteHopo;
+        set => HasEighthnoteHopo = value;
+    }
+
+    public EventCode Code => EventCode.ChartSettings;
+
+    public void Serialize(NetDataWriter writer)
+    {
+        writer.Put((ushort)HopoFrequency);
+        writer.Put(AudioOffset);
+        writer.Put(HasEighthnoteHopo);
+        writer.Put((byte)MultiplierNote);
+        writer.Put(Delay);
+        writer.Put(VideoStartTime);
+        writer.Put(EndEvents);
+    }
+
+    public void Deserialize(NetDataReader reader)
+    {
+        HopoFrequency = reader.GetUShort();
+        AudioOffset = reader.GetDouble();
+        HasEighthnoteHopo = reader.GetBool();
+        MultiplierNote = reader.GetByte();
+        Delay = reader.GetInt();
+        VideoStartTime = reader.GetInt();
+        EndEvents = reader.GetBool();
+    }
+}

@@ -1,0 +1,27 @@
+using LiteNetLib.Utils;
+
+// The packet being handled: each Read fills a message from the start of its fields, so several handlers can read it.
+public class ClientContext
+{
+    private readonly NetDataReader reader = new NetDataReader();
+
+    private byte[] payload = new byte[0];
+
+    internal void SetPacket(byte[] data)
+    {
+        payload = data;
+    }
+
+    public T Read<T>(T message) where T : INetMessage
+    {
+        reader.SetSource(payload);
+        message.Deserialize(reader);
+        return message;
+    }
+
+    // The modules' name for Read.
+    public T ReadMessage<T>(T message) where T : INetMessage
+    {
+        return Read(message);
+    }
+}

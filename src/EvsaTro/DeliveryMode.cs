@@ -1,0 +1,9 @@
+// LiteNetLib's DeliveryMethod, value for value.
+public enum DeliveryMode : byte
+{
+    ReliableUnordered = 0,
+    Sequenced = 1,
+    ReliableOrdered = 2,
+    ReliableSequenced = 3,
+    Unreliable = 4
+}

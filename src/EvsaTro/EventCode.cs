@@ -1,0 +1,31 @@
+// The first byte of every packet: which message follows.
+public enum EventCode : byte
+{
+    JoinAccepted,
+    ClientStarted,
+    Profile,
+    SongAvailability,
+    SongList,
+    PlayerStatus,
+    PeerDisconnected,
+    GameMode,
+    Chat,
+    Scores,
+    ClientId,
+    ChartSettings,
+    HostChanged,
+    PlayerProfile,
+    SoloSnapshot,
+    RoundEnd,
+    SongAdded,
+    SetlistUpdated,
+    PlayerSelected,
+    SongStart,
+    SongChunk,
+    SongSelection,
+    Ping,
+    Ready,
+    ServerQuery,
+    ServerInfo,
+    Handshake
+}

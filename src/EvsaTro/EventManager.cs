@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+// The handlers one owner (the channel or a module) keeps per event code.
+public class EventManager
+{
+    private readonly Dictionary<EventCode, ActionCallback> handlers = new Dictionary<EventCode, ActionCallback>();
+
+    public void Register(EventCode code, ActionCallback callback)
+    {
+        handlers[code] = handlers.TryGetValue(code, out ActionCallback registered) ? registered + callback : callback;
+    }
+
+    // The modules' name for Register.
+    public void Subscribe(EventCode code, ActionCallback callback)
+    {
+        Register(code, callback);
+    }
+
+    public bool Invoke(EventCode code)
+    {
+        if (!handlers.TryGetValue(code, out ActionCallback callback))
+        {
+            return false;
+        }
+        callback();
+        return true;
+    }
+}

@@ -1,0 +1,30 @@
+using LiteNetLib;
+using LiteNetLib.Utils;
+
+// A connection request arriving at a LiteNetLib listener.
+public class PeerRequest
+{
+    private readonly ConnectionRequest request;
+
+    public PeerRequest(ConnectionRequest request)
+    {
+        this.request = request;
+    }
+
+    public NetDataReader Data => request.Data;
+
+    public NetPeer Accept()
+    {
+        return request.Accept();
+    }
+
+    public void Reject()
+    {
+        request.Reject();
+    }
+
+    public void Reject(RejectReason reason)
+    {
+        request.Reject(new byte[] { (byte)reason });
+    }
+}

@@ -1,0 +1,15 @@
+using LiteNetLib.Utils;
+
+// The host's "skip to the next song".
+public class PingMessage : INetMessage
+{
+    public EventCode Code => EventCode.Ping;
+
+    public void Serialize(NetDataWriter writer)
+    {
+    }
+
+    public void Deserialize(NetDataReader reader)
+    {
+    }
+}

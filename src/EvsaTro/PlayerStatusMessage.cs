@@ -1,0 +1,19 @@
+using LiteNetLib.Utils;
+
+// A player's "loaded" or "ready"; the server stamps the sender's index on it.
+public class PlayerStatusMessage : INetMessage
+{
+    public byte PlayerIndex;
+
+    public EventCode Code => EventCode.PlayerStatus;
+
+    public virtual void Serialize(NetDataWriter writer)
+    {
+        writer.Put(PlayerIndex);
+    }
+
+    public virtual void Deserialize(NetDataReader reader)
+    {
+        PlayerIndex = reader.GetByte();
+    }
+}

@@ -1,0 +1,15 @@
+using LiteNetLib.Utils;
+
+// The host's "end the setlist".
+public class ReadyMessage : INetMessage
+{
+    public EventCode Code => EventCode.Ready;
+
+    public void Serialize(NetDataWriter writer)
+    {
+    }
+
+    public void Deserialize(NetDataReader reader)
+    {
+    }
+}

@@ -1,0 +1,27 @@
+using LiteNetLib.Utils;
+
+// A song the server added to the setlist: who picked it, its checksum and its song speed.
+public class PlayerIndexMessage : INetMessage
+{
+    public byte PlayerIndex;
+
+    public SongHash Checksum;
+
+    public ushort EncoreSetting;
+
+    public EventCode Code => EventCode.SongAdded;
+
+    public void Serialize(NetDataWriter writer)
+    {
+        writer.Put(PlayerIndex);
+        writer.PutSongHash(Checksum);
+        writer.Put(EncoreSetting);
+    }
+
+    public void Deserialize(NetDataReader reader)
+    {
+        PlayerIndex = reader.GetByte();
+        Checksum = reader.GetSongHash();
+        EncoreSetting = reader.GetUShort();
+    }
+}

@@ -1,0 +1,24 @@
+using System.IO;
+
+// Small text values kept as files in a folder.
+public class LocalStorage
+{
+    private readonly string folder;
+
+    public LocalStorage(string path)
+    {
+        folder = path;
+    }
+
+    public string Get(string key)
+    {
+        string file = Path.Combine(folder, key);
+        return File.Exists(file) ? File.ReadAllText(file) : "";
+    }
+
+    public void Set(string key, string value)
+    {
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, key), value);
+    }
+}

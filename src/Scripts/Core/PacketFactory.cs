@@ -1,0 +1,7 @@
+public static class PacketFactory
+{
+    public static HandshakePacket CreateHandshake()
+    {
+        return new HandshakePacket();
+    }
+}

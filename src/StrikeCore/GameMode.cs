@@ -1,0 +1,11 @@
+namespace StrikeCore
+{
+    public enum GameMode : byte
+    {
+        Quickplay = 0,
+        Versus = 1,
+        DrumTrainer = 2,
+        // VersusHUD's name for Versus.
+        TEAM_VERSUS = Versus
+    }
+}

@@ -1,0 +1,85 @@
+// One online state (online menu, setlist, player selection, gameplay, results): its handlers get the packets while
+// it is the channel's current module.
+public abstract class GameplayModule
+{
+    protected EventManager EventManager { get; } = new EventManager();
+
+    protected abstract ClientContext Context { get; }
+
+    protected ClientContext GetContext()
+    {
+        return Context;
+    }
+
+    // Some modules' name for GetContext.
+    protected ClientContext GetReader()
+    {
+        return Context;
+    }
+
+    internal void Attach()
+    {
+        RegisterHandlers();
+    }
+
+    internal void Dispatch(EventCode code)
+    {
+        EventManager.Invoke(code);
+    }
+
+    protected virtual void RegisterHandlers()
+    {
+    }
+
+    public virtual void Enter()
+    {
+    }
+
+    public virtual void Load()
+    {
+    }
+
+    public virtual void Refresh()
+    {
+    }
+
+    // Each channel tick; modules without a tick of their own refresh.
+    public virtual void Tick()
+    {
+        Refresh();
+    }
+
+    public virtual void ResetState()
+    {
+    }
+
+    public virtual void OnPlayerLeft(int playerIndex)
+    {
+    }
+
+    public virtual void OnPlayerReady(PlayerStatusMessage message)
+    {
+    }
+
+    public virtual void OnSceneEventReceived(PlayerStatusMessage message)
+    {
+    }
+
+    public virtual bool HandleButton(GameCommand command)
+    {
+        return false;
+    }
+
+    public virtual bool HandleCommand(GameCommand command)
+    {
+        return false;
+    }
+
+    public virtual void HideScoreSlot(int playerIndex)
+    {
+    }
+
+    public virtual void ShowPauseMenu()
+    {
+    }
+}
