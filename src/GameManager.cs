@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using Rewired;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using StrikeCore;
@@ -91,6 +92,15 @@ public class GameManager : MonoBehaviour
     private int lastScreenHeight;
     public static GameManager instance;
 
+    // Other names the game's files use: the note views' clock, the judging clock, and the handler of note hits.
+    public double currentTime => displayTime;
+
+    public double preciseSongTime => songTime;
+
+    public NoteAnimator noteEventHandler => noteAnimator;
+
+    public NoteAnimator noteDispatcher => noteAnimator;
+
     public GameManager()
     {
         timelineState = new AudioTimeSync();
@@ -164,6 +174,7 @@ public class GameManager : MonoBehaviour
         }
         songEnded = true;
         VersusScoring.UpdateFromPlayers(Chart, players);
+        VersusScoring.RefreshTeamTotals();
         Dictionary<string, object> data = new Dictionary<string, object>();
         data.Add("playerCount", GlobalVariables.instance.playerCount);
         data.Add("gameMode", globals.gameMode.ToString());
@@ -257,7 +268,7 @@ public class GameManager : MonoBehaviour
 
     public List<Vector2> GetPlayerHighwayPoints(CHPlayer player)
     {
-        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).HighwayPoints;
+        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).Points;
     }
 
     public float GetBeatProgress()
@@ -271,7 +282,7 @@ public class GameManager : MonoBehaviour
 
     public List<Vector2> GetPlayerHighwayOutline(CHPlayer player)
     {
-        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).HighwayPoints;
+        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).Points;
     }
 
     public void QuitToMenu(bool isRestart)
@@ -308,6 +319,7 @@ public class GameManager : MonoBehaviour
             return;
         }
         VersusScoring.UpdateFromPlayers(Chart, players);
+        VersusScoring.RefreshTeamTotals();
         Dictionary<string, object> data = new Dictionary<string, object>();
         data.Add("playerCount", GlobalVariables.instance.playerCount);
         data.Add("gameMode", globals.gameMode.ToString());
@@ -411,7 +423,7 @@ public class GameManager : MonoBehaviour
 
     public void RestartPractice()
     {
-        if (_basePlayer.Notes.Count > 0 && songTime > _basePlayer.Notes[0].time)
+        if (_basePlayer.Notes.Count > 0 && songTime > _basePlayer.Notes[0].Time)
         {
             Dictionary<string, object> data = new Dictionary<string, object>();
             data.Add("hasBots", hasBots);
@@ -473,14 +485,14 @@ public class GameManager : MonoBehaviour
     private string GetPlayerPrefabPath(CHPlayer player)
     {
         string path = "Prefabs/Gameplay/Players/";
-        switch ((ControllerType)((NumericGameSetting<int>)player.playerProfile.controllerType).CurrentValue)
+        switch ((StrikeCore.ControllerType)((NumericGameSetting<int>)player.playerProfile.controllerType).CurrentValue)
         {
-            case ControllerType.Guitar:
+            case StrikeCore.ControllerType.Guitar:
                 return path + "Guitar Player ";
-            case ControllerType.GHL:
+            case StrikeCore.ControllerType.GHL:
                 return path + "GHL Player ";
-            case ControllerType.Drums:
-            case ControllerType.ProDrums:
+            case StrikeCore.ControllerType.Drums:
+            case StrikeCore.ControllerType.ProDrums:
                 return path + "Drums Player ";
             default:
                 Debug.LogError("Unable to select player prefab!");
@@ -1038,7 +1050,7 @@ public class GameManager : MonoBehaviour
         endTime = Chart.GetTimeAtTick(endTick) + 130f;
         songEndTime = endTime;
         bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
-        ChartProcessor.PlayerTrack track = ChartProcessor.BuildTrack(_basePlayer, Chart, applyModifiers);
+        ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
         List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
@@ -1051,7 +1063,7 @@ public class GameManager : MonoBehaviour
             noteCount = CountNotes(list);
             Note note = list[0];
             Note note2 = list[list.Count - 1];
-            noteSpan = ((noteCount > 1) ? (note2.time - note.time) : 271f);
+            noteSpan = ((noteCount > 1) ? (note2.Time - note.Time) : 271f);
         }
         else if (_basePlayer.Notes != null)
         {
@@ -1062,7 +1074,7 @@ public class GameManager : MonoBehaviour
             _basePlayer.Notes = new List<Note>();
         }
         _basePlayer.ResetNotes();
-        _basePlayer.beatlines.Rebuild();
+        _basePlayer.beatlines.Reset();
         _basePlayer.ConfigurePlayerSettings();
         if (showSections)
         {
@@ -1126,7 +1138,7 @@ public class GameManager : MonoBehaviour
         endTime = Chart.GetTimeAtTick(endTick) + 1f;
         songEndTime = endTime;
         bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
-        ChartProcessor.PlayerTrack track = ChartProcessor.BuildTrack(_basePlayer, Chart, applyModifiers);
+        ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
         List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
@@ -1139,7 +1151,7 @@ public class GameManager : MonoBehaviour
             noteCount = CountNotes(list);
             Note note = list[0];
             Note note2 = list[list.Count - 1];
-            noteSpan = ((noteCount > 0) ? (note2.time - note.time) : 0f);
+            noteSpan = ((noteCount > 0) ? (note2.Time - note.Time) : 0f);
         }
         else if (_basePlayer.Notes != null)
         {
@@ -1281,7 +1293,7 @@ public class GameManager : MonoBehaviour
         displayTime = timelineState.OutputTime;
         noteAnimator.UpdateAnimations();
         UpdateMeasureLength();
-        ChartTimeline.Advance(songTime);
+        ChartTimeline.AdvanceTo(songTime);
         frameDelta = (float)(songTime - lastSongTime);
         lastSongTime = songTime;
         currentTicks = Chart.GetTickAtSeconds((float)songTime, true);
@@ -1358,7 +1370,7 @@ public class GameManager : MonoBehaviour
             yield break;
         }
         SongEntry song = GlobalVariables.instance.trackMetaData;
-        Debug.Log("Loading Song: " + song.Artist.Value + " - " + song.Name.Value);
+        Debug.Log("Loading Song: " + song.Artist.Text2 + " - " + song.Name.Text2);
         bool loadedLocally = false;
         GlobalVariables.instance.hasPausedSongAtEnd = false;
         bool allowSpeedChange = !((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
@@ -1408,7 +1420,7 @@ public class GameManager : MonoBehaviour
         }
         if (GlobalVariables.instance.songSession.useEndEvent && Chart.EndEvent != null)
         {
-            songEndTime = Math.Min(Chart.GetTimeAtTick(Chart.EndEvent.tick) + 1d, songEndTime);
+            songEndTime = Math.Min(Chart.GetTimeAtTick(Chart.EndEvent.Tick) + 1d, songEndTime);
         }
         chartOffset = ComputeChartOffset();
         timelineState.ElapsedTime = -1d;
@@ -1437,7 +1449,7 @@ public class GameManager : MonoBehaviour
         }
         if (GlobalVariables.instance.isPracticeEnabled)
         {
-            _basePlayer.fullTrack = ChartProcessor.BuildTrack(_basePlayer, Chart, false);
+            _basePlayer.fullTrack = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, false);
         }
         engineSetupCompleted = true;
     }
@@ -1461,6 +1473,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         RhythmEvent timeSignature = Chart.GetTimeSignatureAt(currentTicks);
-        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.denominator * (float)timeSignature.numerator) * 8;
+        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.Denominator * (float)timeSignature.Numerator) * 8;
     }
 }

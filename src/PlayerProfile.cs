@@ -15,6 +15,13 @@ public class PlayerProfile
 
     public IntGameSetting controllerType = new IntGameSetting(null, "controller_type", (int)ControllerType.Guitar, (int)ControllerType.Guitar, (int)ControllerType.GHL);
 
+    public StringGameSetting playerName = new StringGameSetting(null, "name", "Player");
+
+    // Scroll speed and highway length, in percent.
+    public IntGameSetting noteSpeed = new IntGameSetting(null, "note_speed", 100, 10, 1000);
+
+    public IntGameSetting highwayLength = new IntGameSetting(null, "highway_length", 100, 50, 300);
+
     public IntGameSetting midiDevice = new IntGameSetting(null, "midi_device", -1, -1, int.MaxValue);
 
     // CHPlayer.HasFullKeyMapping's name for midiDevice (-1: no MIDI device).
@@ -24,7 +31,29 @@ public class PlayerProfile
 
     public Chart.Difficulty2 ChartDifficulty => ChartProcessor.ToChartDifficulty(difficulty);
 
+    // GameManager's names.
+    public Chart.Instrument2 chartInstrument => ChartInstrument;
+
+    public Chart.Difficulty2 chartDifficulty => ChartDifficulty;
+
+    // The song's mod chart is played (the highway takes the whole screen).
+    public bool HasModChartModifier => GlobalVariables.instance.trackMetaData.modchart && !HasModifier(Modifier.NoModCharts);
+
+    public bool IsAnyDrumsController => controllerType.GetControllerType == ControllerType.Drums || controllerType.GetControllerType == ControllerType.ProDrums;
+
     public bool IsDrumsInstrument => instrument == Instrument.Drums || instrument == Instrument.ProDrums;
+
+    // A copy for a remote player: its settings, and (with keepName) its name.
+    public PlayerProfile Clone(bool keepName, bool remote)
+    {
+        PlayerProfile copy = (PlayerProfile)MemberwiseClone();
+        copy.isRemotePlayer = remote;
+        if (!keepName)
+        {
+            copy.playerName = new StringGameSetting(null, "name", "Player");
+        }
+        return copy;
+    }
 
     public bool HasModifier(Modifier modifier)
     {

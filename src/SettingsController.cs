@@ -53,4 +53,35 @@ public static class SettingsController
     public static readonly IntGameSetting AudioCalibration = new IntGameSetting(SectionKey.Game, "audio_calibration", 0, -1000, 1000);
 
     public static readonly IntGameSetting VideoCalibration = new IntGameSetting(SectionKey.Game, "video_calibration", 0, -1000, 1000);
+
+    // Practice: the time played before a section, in milliseconds, and whether the profile's modifiers apply.
+    public static readonly IntGameSetting PracticeLeadIn = new IntGameSetting(SectionKey.Game, "practice_lead_in", 2000, 0, 10000);
+
+    public static readonly BoolGameSetting ApplyPracticeModifiers = new BoolGameSetting(SectionKey.Game, "practice_modifiers", false);
+
+    // The highway's place with one player: -5 (left) to 5 (right), 0 the middle.
+    public static readonly IntGameSetting HighwayPosition = new IntGameSetting(SectionKey.Game, "highway_position", 0, -5, 5);
+
+    public static readonly HudLayoutSetting HudLayout = new HudLayoutSetting();
+
+    public static readonly BoolGameSetting SongBackgrounds = new BoolGameSetting(SectionKey.Game, "song_backgrounds", true);
+
+    // -2 none, -1 random, else an index into GlobalVariables.backgroundPaths.
+    public static readonly IntGameSetting BackgroundIndex = new IntGameSetting(SectionKey.Game, "background_index", -2, -2, 99);
+
+    public static readonly BoolGameSetting WhammyPitchShift = new BoolGameSetting(SectionKey.Game, "whammy_pitch_shift", true);
+
+    public static readonly BoolGameSetting ShowHudForBots = new BoolGameSetting(SectionKey.Game, "show_hud_for_bots", true);
+
+    public static readonly BoolGameSetting OnlyShowLocalPlayer = new BoolGameSetting(SectionKey.Game, "only_show_local_player", false);
+
+    public static readonly BoolGameSetting OnlineLocalFirst = new BoolGameSetting(SectionKey.Game, "online_local_first", true);
+
+    public static readonly BoolGameSetting allowRemoteProfiles = new BoolGameSetting(SectionKey.Game, "allow_remote_profiles", true);
+
+    // The in-game menu is shown (remote players' solo displays are then left alone).
+    public static readonly BoolGameSetting inGameMenu = new BoolGameSetting(SectionKey.Game, "in_game_menu", false);
+
+    // The break countdown counts measures, not seconds.
+    public static readonly BoolGameSetting ʶˀʼʾʲʶʸʹʲʹʲ = new BoolGameSetting(SectionKey.Game, "countdown_measures", false);
 }

@@ -61,7 +61,7 @@ public class SoloCounter : MonoBehaviour
 	{
 		if (!Player.playerStuff.isRemotePlayer)
 		{
-			Sections = ChartProcessor.GetCurrentInstrumentChart(chart, Player.selectedInstrument, Player.playerStuff.playerProfile.fiveLaneDrums == Chart.Instrument2.ProDrums ? Chart.Instrument2.Drums : Player.playerStuff.playerProfile.fiveLaneDrums, Player.playerStuff.playerProfile.activeChart);
+			Sections = ChartProcessor.GetSoloSections(chart, Player.notes, Player.playerStuff.playerProfile.ChartInstrument == Chart.Instrument2.ProDrums ? Chart.Instrument2.Drums : Player.playerStuff.playerProfile.ChartInstrument, Player.playerStuff.playerProfile.ChartDifficulty);
 		}
 	}
 

@@ -2,4 +2,6 @@
 public static class cUtilityClass
 {
     public static string starProgressColor = "#FFFFFF";
+
+    public static string songProgressColor = "#FFFFFF";
 }

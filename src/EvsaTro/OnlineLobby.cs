@@ -1,4 +1,6 @@
 using System.Net;
+using LiteNetLib;
+using LiteNetLib.Utils;
 using StrikeCore;
 using TMPro;
 using UnityEngine;
@@ -150,7 +152,7 @@ public class OnlineLobby : IChannel
         GlobalVariables.instance.ApplyFPSCap(true);
         CHNetChatBox.AddMessage("netwelcome", "8EDC4F", true);
         SongLibrary.ClearAllFilters();
-        FadeBehaviour.Instance.FadeToScene("Main Menu", 1f);
+        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Main Menu", 1f);
     }
 
     private void OnPeerDisconnected()

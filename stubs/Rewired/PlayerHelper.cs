@@ -16,5 +16,10 @@ namespace Rewired
             }
             return player;
         }
+
+        internal IEnumerable<Player> All
+        {
+            get { return players.Values; }
+        }
     }
 }

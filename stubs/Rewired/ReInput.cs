@@ -1,8 +1,30 @@
-// Stand-in for Rewired.ReInput (the Rewired input library's entry point): players and controllers.
+// Stand-in for Rewired.ReInput (the Rewired input library's entry point): players and controllers; each frame, before
+// Update, the players' button states are read.
+using System;
+using UnityEngine;
+
 namespace Rewired
 {
     public static class ReInput
     {
+        static ReInput()
+        {
+            Engine.BeforeUpdate += () =>
+            {
+                foreach (Player player in players.All)
+                {
+                    player.UpdateInput();
+                }
+            };
+            Engine.AfterReset += () =>
+            {
+                foreach (Player player in players.All)
+                {
+                    player.ClearInput();
+                }
+            };
+        }
+
         // The stand-in's input system is set up from the start.
         public static bool isReady
         {
@@ -12,5 +34,12 @@ namespace Rewired
         public static ControllerHelper controllers { get; } = new ControllerHelper();
 
         public static PlayerHelper players { get; } = new PlayerHelper();
+
+        // Raised before a controller is unplugged; no device is ever unplugged here.
+        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
+    }
+
+    public sealed class ControllerStatusChangedEventArgs : EventArgs
+    {
     }
 }

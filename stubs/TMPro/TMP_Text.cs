@@ -10,6 +10,12 @@ namespace TMPro
 
         public string text = "";
 
+        public float alpha
+        {
+            get { return color.a; }
+            set { color = new Color(color.r, color.g, color.b, value); }
+        }
+
         // The size is measured from the string whenever it is read, so there is no mesh to rebuild.
         public void ForceMeshUpdate(bool ignoreActiveState = false)
         {

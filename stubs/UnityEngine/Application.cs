@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the data folder is named by the PROGRAM_DATA environment variable (default ./data).
+// Stand-in for UnityEngine.Application: the data folder is named by the PROGRAM_DATA environment variable (default ./data), with a cache folder in it.
 using System;
 using System.IO;
 
@@ -11,6 +11,17 @@ namespace UnityEngine
             get
             {
                 string path = Path.GetFullPath(Environment.GetEnvironmentVariable("PROGRAM_DATA") ?? "data");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        // A "cache" folder in the data folder.
+        public static string temporaryCachePath
+        {
+            get
+            {
+                string path = Path.Combine(persistentDataPath, "cache");
                 Directory.CreateDirectory(path);
                 return path;
             }

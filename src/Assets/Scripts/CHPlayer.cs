@@ -24,6 +24,9 @@ public class CHPlayer
         }
     }
 
+    // SoloCounter's name for IsRemote.
+    public bool isRemotePlayer => IsRemote;
+
     public StrikeCore.PlayerStats Stats
     {
         get

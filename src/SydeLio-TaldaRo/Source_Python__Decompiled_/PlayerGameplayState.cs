@@ -56,7 +56,7 @@ public class PlayerGameplayState : GameplayStateBase
         {
             if (!this.songStarted)
             {
-                this.gameManager.StartSong();
+                this.gameManager.RestartSongRoutine();
                 this.songStarted = true;
                 this.updatesPaused = false;
             }

@@ -43,6 +43,11 @@ public class SongSyncSender
         this.SendNextSongChunk();
     }
 
+    // The server's song list request starts the sync; Refresh sends the start info again.
+    public void Load() => BeginSync();
+
+    public void Refresh() => SendSongStart();
+
     public void BeginSync()
     {
         this.isSyncing = true;

@@ -93,7 +93,7 @@ public class PauseMenu : BaseMenu
     private void RestartSection()
     {
         Game.EnableInput();
-        Game.ʾʽʽʹʽʿʳʾʽʻʼ();
+        Game.RestartPractice();
         HidePauseMenu();
         Time.timeScale = 1f;
         positionsChanged = false;
@@ -176,10 +176,10 @@ public class PauseMenu : BaseMenu
             persistantElementsFader.ʻʼʺʼʼʼʴˀʻʸʺ();
         }
 
-        Game._basePlayer.ʸʿˀʾʲʺˀʵʾʷʽ();
-        if (Game._basePlayer.ˀʶʵʾʻʹʲʿˀʻˀ.Count != Game._basePlayer.ʻʵˁʼˁʺʻʽʻʽʲ.ˀʶʵʾʻʹʲʿˀʻˀ.Count)
+        Game._basePlayer.ResetNotes();
+        if (Game._basePlayer.notes.Count != Game._basePlayer.fullTrack.Notes.Count)
         {
-            Game._basePlayer.ˀʶʵʾʻʹʲʿˀʻˀ = new List<Note>(Game._basePlayer.ʻʵˁʼˁʺʻʽʻʽʲ.ˀʶʵʾʻʹʲʿˀʻˀ);
+            Game._basePlayer.notes = new List<Note>(Game._basePlayer.fullTrack.Notes);
         }
 
         Game.displayTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(tick);
@@ -378,7 +378,7 @@ public class PauseMenu : BaseMenu
 
         if (Game.currentSectionIndex != lastSectionIndex)
         {
-            currentSectionName.text = Game.Chart.ʲʵʹʼʲʾʿʼʵʽˁ[Game.currentSectionIndex].ʴʷʼʳʶˁʴʺʻʴʹ;
+            currentSectionName.text = Game.Chart.Sections[Game.currentSectionIndex].Name;
             lastSectionIndex = Game.currentSectionIndex;
         }
     }
@@ -484,7 +484,7 @@ public class PauseMenu : BaseMenu
         else
         {
             HidePauseMenu();
-            Game.PauseSong();
+            Game.PauseSong(null);
         }
     }
 

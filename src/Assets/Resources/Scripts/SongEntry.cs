@@ -90,6 +90,14 @@ public class SongEntry
 
     public string Name_StrippedTags => Name.Stripped;
 
+    public string Artist_StrippedTags => Artist.Stripped;
+
+    public string Genre_StrippedTags => Genre.Stripped;
+
+    public string Charter_StrippedTags => Charter.Stripped;
+
+    public string Year_Stripped => Year.Stripped;
+
     public string checksumString => checksum.ToString();
 
     // A song folder, or null when it holds no notes.chart.

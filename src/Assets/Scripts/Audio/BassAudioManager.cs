@@ -963,6 +963,10 @@ public class BassAudioManager : MonoBehaviour
 	public void LoadSong(SongEntry songEntry, bool applyTempo, Chart.Instrument2 excludedInstrument = Chart.Instrument2.None, Chart.Instrument2 excludedInstrument2 = Chart.Instrument2.None)
 	{
 		UnloadSong();
+		if ((excludedInstrument & Chart.Instrument2.Song) != 0)
+		{
+			excludedInstrument = (excludedInstrument & Chart.Instrument2.Crowd) != 0 ? Chart.Instrument2.None : Chart.Instrument2.Crowd;
+		}
 		isEncrypted = songEntry.isEnc;
 		if (!isEncrypted && !Directory.Exists(songEntry.folderPath))
 		{

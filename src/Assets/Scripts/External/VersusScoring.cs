@@ -172,6 +172,7 @@ public static class VersusScoring
 
     public static void RefreshTeamTotals()
     {
+        EnsurePlayerStats();
         int tempBaseScore = 0;
         int tempSoloBonus = 0;
 

@@ -49,7 +49,7 @@ public class PracticeUI : MonoBehaviour
         obj.GetComponentsInChildren<Image>()[0].enabled = firstDisplayRowSpawned;
         firstDisplayRowSpawned = !firstDisplayRowSpawned;
         TextMeshProUGUI[] componentsInChildren = obj.GetComponentsInChildren<TextMeshProUGUI>();
-        componentsInChildren[0].text = Localization.Instance.STR(displayText);
+        componentsInChildren[0].text = Localization.Instance.TranslateText(displayText);
         return componentsInChildren[1];
     }
 

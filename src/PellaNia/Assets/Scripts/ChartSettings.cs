@@ -85,6 +85,23 @@ public class ChartSettings
 
     }
 
+    // The song's end in seconds (GameManager works it out; online clients get it from the host).
+    public double songEndTime;
+
+    // GameManager's names: settings that arrived and may be used, the song.ini load, its delay in milliseconds and
+    // whether the chart's end event ends the song.
+    public bool isReady
+    {
+        get { return IsLoaded; }
+        set { IsLoaded = value; }
+    }
+
+    public void LoadMetadata(SongEntry song) => LoadFromIni(song);
+
+    public int SongOffset => Delay;
+
+    public bool useEndEvent => EndEvents;
+
     // The video start time in milliseconds under MusicVideo's name (negative: the video starts later).
     public int timeOffset => VideoStartTime;
 }

@@ -221,6 +221,9 @@ public class Note : INoteTiming
 		}
 	}
 
+	// The players' name for ChordFretMask: the frets of a chord whose notes are linked (different sustains).
+	public ushort DisjointMask => ChordFretMask;
+
 	public int ChordSize
 	{
 		get

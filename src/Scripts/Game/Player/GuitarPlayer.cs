@@ -276,7 +276,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override void OnNoteStrummed(Note note)
 	{
-		base.OnNoteMissed(note);
+		base.OnNoteStrummed(note);
 		base._GameManager.noteEventHandler.ReportNoteHit(this, note, note.FretMask);
 	}
 

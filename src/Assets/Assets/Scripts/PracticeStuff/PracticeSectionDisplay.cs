@@ -36,7 +36,7 @@ public class PracticeSectionDisplay : MonoBehaviour
             }
         }
 
-        sectionDisplay.text = Sections[currentSection].ʴʷʼʳʶˁʴʺʻʴʹ;
+        sectionDisplay.text = Sections[currentSection].Name;
         sectionDisplay.alpha = 1.0f;
         fadeFinished = true;
         textShown = true;
@@ -47,7 +47,7 @@ public class PracticeSectionDisplay : MonoBehaviour
         if (sectionStartTimes == null)
         {
             sectionStartTimes =
-                new float[gameManager.Chart.ʲʵʹʼʲʾʿʼʵʽˁ.Count];
+                new float[gameManager.Chart.Sections.Count];
         }
         enabled = false;
 
@@ -57,7 +57,7 @@ public class PracticeSectionDisplay : MonoBehaviour
                 ; i += 1)
         {
             sectionStartTimes[i] =
-                Sections[i].ʲʸʺʺʼʷʵʵʶʵˁ;
+                Sections[i].time;
         }
     }
 
@@ -66,7 +66,7 @@ public class PracticeSectionDisplay : MonoBehaviour
         if (sectionStartTimes == null)
         {
             sectionStartTimes =
-                new float[gameManager.Chart.ʲʵʹʼʲʾʿʼʵʽˁ.Count];
+                new float[gameManager.Chart.Sections.Count];
         }
         enabled = true;
 
@@ -76,7 +76,7 @@ public class PracticeSectionDisplay : MonoBehaviour
                 ; i += 1)
         {
             sectionStartTimes[i] =
-                Sections[i].ʲʸʺʺʼʷʵʵʶʵˁ;
+                Sections[i].time;
         }
     }
 
@@ -108,7 +108,7 @@ public class PracticeSectionDisplay : MonoBehaviour
             return;
         }
 
-        float elapsed = gameManager.songTime - sectionStartTimes[currentSection];
+        float elapsed = (float)gameManager.songTime - sectionStartTimes[currentSection];
 
         if (elapsed < fadeCycleLength || !textShown)
         {
@@ -120,7 +120,7 @@ public class PracticeSectionDisplay : MonoBehaviour
 
             if (!textShown)
             {
-                sectionDisplay.text = Sections[currentSection].ʴʷʼʳʶˁʴʺʻʴʹ;
+                sectionDisplay.text = Sections[currentSection].Name;
                 textShown = true;
             }
             sectionDisplay.alpha = (elapsed - fadeDuration) / fadeDuration;

@@ -25,11 +25,11 @@ public class Countdown : MonoBehaviour
             if (note != lastNote)
             {
                 lastNote = note;
-                if (note.ʲʸʺʺʼʷʵʵʶʵˁ >= gameManager.songTime + CountdownThreshold)
+                if (note.Time >= gameManager.songTime + CountdownThreshold)
                 {
-                    int targetMeasure = beatMap.ʽʽʼʴʵˀˀʺʷʴʸ(player.ʹʿʴˁˀʷʶʹʼʽʳ);
+                    int targetMeasure = beatMap.GetMeasureIndex(player.ʹʿʴˁˀʷʶʹʼʽʳ);
                     double gapStart = player.ʳʼʸʹʾʼʼʸʽˁʽ.EndTime;
-                    double gapEnd = note.ʲʸʺʺʼʷʵʵʶʵˁ;
+                    double gapEnd = note.Time;
                     double gapLength = gapEnd - gapStart;
                     isCounting = true;
                     fill.enabled = true;

@@ -6,6 +6,19 @@ public class Localization : MonoBehaviour
 {
     public static Localization Instance;
 
+    // Other names the game's files use for Instance and TranslateText.
+    public static Localization instance => Instance;
+
+    public static Localization Current => Instance;
+
+    public static Localization ˁʹʷʺʻˁʹʸʻʸʶ => Instance;
+
+    public string GetString(string key) => TranslateText(key);
+
+    public string GetText(string key) => TranslateText(key);
+
+    public string ʳʵʻʾˁʷʲˀˀʻʶ(string key) => TranslateText(key);
+
     public bool isInitialized;
 
     private readonly Dictionary<string, string> table = new Dictionary<string, string>();

@@ -12,4 +12,9 @@ public class Section
 	public uint EndTick;
 
 	public int NoteCount;
+
+	// SoloCounter's names: the solo's notes, and the time it ends.
+	public int soloSize => NoteCount;
+
+	public float initialTransformY => Time + Duration;
 }

@@ -121,13 +121,13 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 	private void UpdateLastBeatIndex()
 	{
 		this.player = base.GetComponent<BasePlayer>();
-		if (this.player.ˀʶʵʾʻʹʲʿˀʻˀ == null || this.player.ˀʶʵʾʻʹʲʿˀʻˀ.Count == 0)
+		if (this.player.notes == null || this.player.notes.Count == 0)
 		{
 			this.lastBeatIndex = -1;
 			return;
 		}
 		float num = 0f;
-		using (List<Note>.Enumerator enumerator = this.player.ˀʶʵʾʻʹʲʿˀʻˀ.GetEnumerator())
+		using (List<Note>.Enumerator enumerator = this.player.notes.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{

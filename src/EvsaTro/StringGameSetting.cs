@@ -1,0 +1,49 @@
+using System.Text.RegularExpressions;
+using StrikeCore;
+
+// A text setting, such as a player's name (which may carry rich-text tags).
+public class StringGameSetting : GameSetting
+{
+    private static readonly Regex Tags = new Regex("<[^>]*>");
+
+    private readonly string defaultValue;
+
+    private string lastSaved;
+
+    public StringGameSetting(SectionKey? section, string id, string defaultValue) : base(section, id)
+    {
+        this.defaultValue = CurrentValue = lastSaved = defaultValue;
+    }
+
+    public string CurrentValue { get; set; }
+
+    public string CurrentValueNoTags => Tags.Replace(CurrentValue, "");
+
+    public string CurrentValueDisplay => CurrentValueNoTags;
+
+    public static explicit operator string(StringGameSetting setting)
+    {
+        return setting.CurrentValue;
+    }
+
+    public override bool IsDirty => CurrentValue != lastSaved;
+
+    public override bool IsDefault => CurrentValue == defaultValue;
+
+    public override void Reset()
+    {
+        CurrentValue = defaultValue;
+    }
+
+    public override void WriteIni(INIParser parser, string section)
+    {
+        parser.WriteValue(section, id, CurrentValue);
+        lastSaved = CurrentValue;
+    }
+
+    public override bool ReadIni(INIParser parser, string section)
+    {
+        CurrentValue = lastSaved = parser.ReadValue(section, id, defaultValue);
+        return true;
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Steps the frame that every note sprite's animation shows, and keeps the notes just played or missed for the note
+// views' hit and miss effects (the players report them).
+public class NoteAnimator : MonoBehaviour
+{
+    public const int FrameCount = 16;
+
+    public const float FrameRate = 30f;
+
+    // How long a hit or miss effect lasts, in seconds.
+    public const float EffectLength = 0.25f;
+
+    // The animation frame the note views show.
+    public static int ʵʸˁʿˁʺʷʴʹʷʺ;
+
+    public readonly List<NoteEffect> effects = new List<NoteEffect>();
+
+    private float elapsed;
+
+    public struct NoteEffect
+    {
+        public BasePlayer player;
+
+        public Note note;
+
+        public ushort frets;
+
+        public bool hit;
+
+        public float startTime;
+    }
+
+    public void UpdateAnimations()
+    {
+        elapsed += Time.deltaTime;
+        ʵʸˁʿˁʺʷʴʹʷʺ = (int)(elapsed * FrameRate) % FrameCount;
+        effects.RemoveAll(e => Time.time - e.startTime > EffectLength);
+    }
+
+    public void ReportNoteHit(BasePlayer player, Note note, ushort frets)
+    {
+        effects.Add(new NoteEffect { player = player, note = note, frets = frets, hit = true, startTime = Time.time });
+    }
+
+    public void ReportNoteMiss(BasePlayer player, Note note, ushort frets)
+    {
+        effects.Add(new NoteEffect { player = player, note = note, frets = frets, hit = false, startTime = Time.time });
+    }
+}

@@ -1,0 +1,8 @@
+// Why the song's score is not saved.
+public enum ScoreDisableReason
+{
+    None,
+    Pause,
+    Bot,
+    Modifier
+}

@@ -1,0 +1,217 @@
+using UnityEngine;
+
+// A fretted player: strums, hammer-ons and pull-offs (HOPOs), taps, chords, open notes and sustains, judged in the
+// hit window; which frets play a note is the instrument's IsHitValid. A bot plays every note as it reaches the
+// strikeline.
+public abstract class BaseGuitarPlayer : BasePlayer
+{
+    // The strum bar (either way) and the star power button.
+    public const int StrumAction = 8;
+
+    public const int StarPowerAction = 7;
+
+    // The frets held (1 green ... 16 orange), and HoldFlag for an open strum.
+    public ushort inputBits;
+
+    private ushort lastInputBits;
+
+    private bool strummed;
+
+    // Frames since the last open strum.
+    public int openStrumCounter;
+
+    // Lower frets may be held with the fret of a single note.
+    public bool anchoringEnabled = true;
+
+    private Note sustainNote;
+
+    private float sustainScored;
+
+    // A strum this soon after a hammer-on or a tap is the player strumming the same note: forgiven.
+    private double strumForgivenUntil;
+
+    public virtual ushort HoldFlag => 64;
+
+    protected virtual void PollFretInput()
+    {
+        openStrumCounter++;
+        strummed = playerStuff.rewiredPlayer.GetButtonDown(StrumAction) && canStrum;
+        canStrum |= !playerStuff.rewiredPlayer.GetButton(StrumAction);
+        if (playerStuff.rewiredPlayer.GetButtonDown(StarPowerAction))
+        {
+            ActivateStarPower();
+        }
+    }
+
+    protected abstract bool IsHitValid(Note note, ushort pressed);
+
+    protected virtual bool IsHoldValid(Note note, ushort pressed) => false;
+
+    protected virtual bool IsReleaseValid(Note note, ushort pressed) => false;
+
+    protected virtual bool IsStrumValid(Note note, ushort pressed) => false;
+
+    protected virtual bool IsSustainValid(Note note, ushort pressed) => false;
+
+    protected virtual bool IsFlickValid(Note note, ushort pressed) => false;
+
+    protected virtual bool IsTapValid(Note note, ushort pressed) => false;
+
+    // A note played: strummed, hammered on, pulled off or tapped.
+    protected virtual void OnNoteStrummed(Note note)
+    {
+        HitNote(note);
+    }
+
+    // A sustain let go before its end.
+    protected virtual void OnNoteReleased(Note note)
+    {
+        OnNoteMissed(note);
+    }
+
+    protected override void OnNoteMissed(Note note)
+    {
+        if (note == sustainNote)
+        {
+            sustainNote = null;
+            playbackActive = false;
+            return;
+        }
+        base.OnNoteMissed(note);
+    }
+
+    public override void ResetNotes()
+    {
+        base.ResetNotes();
+        sustainNote = null;
+        strumForgivenUntil = 0d;
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (IsRemote || !_GameManager.playersSpawned)
+        {
+            return;
+        }
+        double time = SongTime;
+        lastInputBits = inputBits;
+        strummed = false;
+        if (IsBot)
+        {
+            PlayAsBot(time);
+            return;
+        }
+        if (inputEnabled)
+        {
+            PollFretInput();
+        }
+        Judge(time);
+    }
+
+    private void PlayAsBot(double time)
+    {
+        Note note;
+        while ((note = NextNote) != null && note.Time <= time)
+        {
+            inputBits = NoteMask(note);
+            strummed = true;
+            Judge(time);
+            lastInputBits = inputBits;
+        }
+        inputBits = sustainNote != null ? NoteMask(sustainNote) : (ushort)0;
+        if (starPower >= 0.5f)
+        {
+            ActivateStarPower();
+        }
+        UpdateSustain(time);
+    }
+
+    private void Judge(double time)
+    {
+        Note target = NextNote;
+        bool inWindow = target != null && target.Time - HitWindow <= time;
+        bool fretPressed = (inputBits & ~lastInputBits & ~HoldFlag) != 0;
+        if (strummed)
+        {
+            if (inWindow && IsHitValid(target, inputBits))
+            {
+                PlayNote(target);
+            }
+            else if (time > strumForgivenUntil)
+            {
+                RegisterOverstrum();
+                sustainNote = null;
+                playbackActive = false;
+            }
+            strumForgivenUntil = 0d;
+        }
+        else if (inputBits != lastInputBits && inWindow && target.IsTapOrHopo && (target.IsTap || combo > 0))
+        {
+            if (IsHitValid(target, inputBits))
+            {
+                PlayNote(target);
+                strumForgivenUntil = time + HitWindow;
+            }
+            else if (fretPressed)
+            {
+                ghostCounter++;
+            }
+        }
+        UpdateSustain(time);
+    }
+
+    private void PlayNote(Note note)
+    {
+        OnNoteStrummed(note);
+        if (note.Length > 0f)
+        {
+            sustainNote = note;
+            sustainScored = 0f;
+            playbackActive = true;
+        }
+        else
+        {
+            sustainNote = null;
+            playbackActive = false;
+        }
+    }
+
+    // 25 points a beat of sustain held, times the multiplier.
+    private void UpdateSustain(double time)
+    {
+        if (sustainNote == null)
+        {
+            return;
+        }
+        Note note = sustainNote;
+        float held = Mathf.Clamp01((float)(time - note.Time) / note.Length);
+        float points = 25f * note.Sequence / _GameManager.Chart.ResolutionInt * held;
+        score += ((int)points - (int)sustainScored) * Multiplier;
+        sustainScored = points;
+        if (held >= 1f)
+        {
+            sustainNote = null;
+            playbackActive = false;
+        }
+        else if (!IsBot && !IsSustainHeld(note))
+        {
+            OnNoteReleased(note);
+        }
+    }
+
+    private bool IsSustainHeld(Note note)
+    {
+        ushort mask = NoteMask(note);
+        if (mask == HoldFlag)
+        {
+            return (inputBits & ~HoldFlag) == 0;
+        }
+        return (inputBits & mask) == mask;
+    }
+
+    private static ushort NoteMask(Note note)
+    {
+        return note.IsDisjoint ? note.DisjointMask : note.FretMask;
+    }
+}

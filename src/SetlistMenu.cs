@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The online setlist: the songs added (with their speed and who added them), editable by the host.
+public class SetlistMenu : MonoBehaviour
+{
+    public readonly List<SongEntry> songs = new List<SongEntry>();
+
+    public readonly List<string> labels = new List<string>();
+
+    public bool editable = true;
+
+    private bool editableBefore = true;
+
+    public void AddSong(SongEntry song, int speed, string addedBy)
+    {
+        songs.Add(song);
+        labels.Add(song.Name_StrippedTags + (speed != 100 ? " (" + speed + "%)" : "") + " - " + addedBy);
+    }
+
+    public void SetEditable(bool value)
+    {
+        editableBefore = editable;
+        editable = value;
+    }
+
+    public void RestoreEditing()
+    {
+        editable = editableBefore;
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Camera: keeps its viewport rect; nothing is drawn.
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public Rect rect = new Rect(0f, 0f, 1f, 1f);
+    }
+}
