@@ -82,6 +82,10 @@ namespace UnityEngine
                     Stop();
                     return;
                 }
+                if (done)
+                {
+                    return;
+                }
                 if (!moved)
                 {
                     stack.Pop();

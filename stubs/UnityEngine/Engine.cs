@@ -1,5 +1,5 @@
 // The stand-in engine's own driver (not a Unity type): the frame loop that the host and the tests run, the object
-// registry, message dispatch, deferred destroys, scene builders and prefabs.
+// registry, message dispatch, deferred destroys, scene builders, prefabs and registered resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +38,12 @@ namespace UnityEngine
         public static void RegisterScene(string sceneName, Action build)
         {
             sceneBuilders[sceneName] = build;
+        }
+
+        // An asset that Resources.Load gives for the path.
+        public static void RegisterResource(string path, Object asset)
+        {
+            Resources.registered[path] = asset;
         }
 
         // An asset object: never in the scene and never sent messages; Instantiate makes live copies of it.
@@ -85,6 +91,17 @@ namespace UnityEngine
             ResumeCoroutines(false);
             Broadcast("LateUpdate");
             ResumeCoroutines(true);
+            DestroyPending();
+            if (pendingScene != null)
+            {
+                LoadPendingScene();
+                DestroyPending();
+            }
+        }
+
+        // Destroys that are due, also those asked for while a scene loads (before its first frame, as in Unity).
+        private static void DestroyPending()
+        {
             foreach (KeyValuePair<Object, float> pending in pendingDestroys.ToList())
             {
                 if (pending.Value <= Time.time)
@@ -92,10 +109,6 @@ namespace UnityEngine
                     pendingDestroys.Remove(pending);
                     DestroyNow(pending.Key);
                 }
-            }
-            if (pendingScene != null)
-            {
-                LoadPendingScene();
             }
         }
 
@@ -133,6 +146,7 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroys.Clear();
             sceneBuilders.Clear();
+            Resources.registered.Clear();
             pendingScene = null;
             UnbuiltScene = null;
             fixedAccumulator = 0f;

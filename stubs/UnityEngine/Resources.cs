@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.Resources: text assets from the Resources folder shipped beside the binaries (src/Resources/).
+// Stand-in for UnityEngine.Resources: the assets the host registered by path (Engine.RegisterResource), and text assets
+// from the Resources folder shipped beside the binaries (src/Resources/).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -7,6 +9,8 @@ namespace UnityEngine
 {
     public static class Resources
     {
+        internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
+
         public static T Load<T>(string path) where T : Object
         {
             return Load(path) as T;
@@ -14,6 +18,10 @@ namespace UnityEngine
 
         public static Object Load(string path)
         {
+            if (registered.TryGetValue(path, out Object asset))
+            {
+                return asset;
+            }
             string folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
             string file = Directory.Exists(folder)
                 ? Directory.GetFiles(folder).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path))
@@ -22,9 +30,9 @@ namespace UnityEngine
             {
                 return null;
             }
-            TextAsset asset = new TextAsset(File.ReadAllText(file));
-            asset.name = Path.GetFileName(path);
-            return asset;
+            TextAsset text = new TextAsset(File.ReadAllText(file));
+            text.name = Path.GetFileName(path);
+            return text;
         }
     }
 }

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using Rewired;
+using StrikeCore;
+using UnityEngine;
+
+// What the game's first scene leaves for every other one: the global objects (kept across scene loads) and the four
+// player slots, the first `profiles.Length` of them playing.
+public static class Boot
+{
+    public static GlobalVariables Start(SongEntry song, params PlayerProfile[] profiles)
+    {
+        Engine.Reset();
+        GlobalVariables globals = Kept<GlobalVariables>("Global Variables");
+        Kept<BassAudioManager>("Audio");
+        Kept<CHNetManager>("Network");
+        Kept<Localization>("Localization");
+        Kept<FadeBehaviour>("Fade");
+        Kept<DiscordController>("Discord");
+        globals.trackMetaData = song;
+        globals.CHPlayerList = new List<CHPlayer>();
+        for (int i = 0; i < 4; i++)
+        {
+            bool playing = i < profiles.Length;
+            globals.CHPlayerList.Add(new CHPlayer
+            {
+                playerIndex = i,
+                playerProfile = playing ? profiles[i] : null,
+                rewiredPlayer = playing ? ReInput.players.GetPlayer(i) : null
+            });
+        }
+        globals.playerCount = profiles.Length;
+        globals.menuPlayer = globals.CHPlayerList[0];
+        GameplayScene.Register();
+        return globals;
+    }
+
+    public static PlayerProfile Profile(Instrument instrument, Difficulty difficulty, bool bot)
+    {
+        return new PlayerProfile { instrument = instrument, difficulty = difficulty, isBot = new BoolGameSetting(null, "bot", bot) };
+    }
+
+    private static T Kept<T>(string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        Object.DontDestroyOnLoad(go);
+        return go.AddComponent<T>();
+    }
+}

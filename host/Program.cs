@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using StrikeCore;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The start: does the engine's part for a command, then runs frames until the game asks for a scene this host does
+// not build, whose name it prints.
+public static class Program
+{
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]";
+
+    public static int Main(string[] args)
+    {
+        if (args.Length < 2 || args[0] != "play" || !Directory.Exists(args[1]))
+        {
+            Console.Error.WriteLine(Usage);
+            return 2;
+        }
+        Environment.SetEnvironmentVariable("PROGRAM_DATA", Environment.GetEnvironmentVariable("PROGRAM_DATA") ?? Path.GetFullPath("data"));
+        Settings.Load();
+        SongScanner.Scan(args[1]);
+        int song = int.Parse(Option(args, "--song", "0"));
+        if (song < 0 || song >= SongLibrary.AllSongs.Count)
+        {
+            Console.Error.WriteLine("No song " + song + " in " + args[1] + " (" + SongLibrary.AllSongs.Count + " found).");
+            return 1;
+        }
+        Instrument instrument = Enum.Parse<Instrument>(Option(args, "--instrument", "guitar"), true);
+        Difficulty difficulty = Enum.Parse<Difficulty>(Option(args, "--difficulty", "expert"), true);
+        int players = Math.Clamp(int.Parse(Option(args, "--players", "1")), 1, 4);
+        Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, players).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());
+        SceneManager.LoadScene("Gameplay");
+        string scene = Run(60 * 60 * 30);
+        Console.WriteLine(scene ?? "No scene change after 30 minutes.");
+        return scene != null ? 0 : 1;
+    }
+
+    // Frames at 60 a second until the game asks for a scene that is not built here (at most `frames` of them).
+    public static string Run(int frames)
+    {
+        for (int i = 0; i < frames && Engine.UnbuiltScene == null; i++)
+        {
+            Engine.Frame(1f / 60f);
+        }
+        return Engine.UnbuiltScene;
+    }
+
+    private static string Option(string[] args, string name, string fallback)
+    {
+        int index = Array.IndexOf(args, name);
+        return index >= 0 && index + 1 < args.Length ? args[index + 1] : fallback;
+    }
+}
