@@ -31,7 +31,9 @@ public static class GameplayScene
         SongProgress progress = hud.GetComponent<SongProgress>();
         progress.fillTransform = Child(hud, "Progress Fill", typeof(SpriteRenderer)).transform;
         progress.knobTransform = Child(hud, "Progress Knob").transform;
-        Child<VersusHUD>(hud, "Versus").needleImage = Child<Image>(hud, "Needle");
+        VersusHUD versus = Child<VersusHUD>(hud, "Versus");
+        versus.needleImage = Child<Image>(hud, "Needle");
+        versus.tiltScale = 30f;
         Set(root.GetComponent<ScoreManager>(), "starProgress", stars);
         Set(game, "starProgress", stars);
         Set(game, "backgroundImage", Child<Image>(scene, "Background"));
