@@ -219,4 +219,117 @@ public class GameplayTests : IDisposable
         Assert.InRange(GlobalVariables.progress, 35, 40);
         Assert.NotEqual(0f, GameObject.Find("Needle").transform.rotation.z);
     }
+
+    // Strums (or, without strum, just frets) the frets at the song time.
+    private static void At(GameManager game, double time, int frets, bool strum = true)
+    {
+        RunTo(game, time);
+        Play(0, frets, false);
+        if (strum)
+        {
+            Play(0, frets, true);
+        }
+    }
+
+    [Fact]
+    public void ANoteCountsOnlyInsideItsHitWindow()
+    {
+        GameManager game = Load(Song("  768 = N 0 0\n  1152 = N 1 0\n"), Human);
+        At(game, 1.88, 1);
+        At(game, 1.93, 1);
+        At(game, 3.1, 2);
+        BasePlayer player = game.players[0];
+
+        Assert.Equal(1, player.notesHitCount);
+        Assert.Equal(2, player.overstrums);
+        Assert.True(game.Chart != null && player.notes[1].IsMissing);
+    }
+
+    [Fact]
+    public void AHopoIsPlayedWithoutAStrumOnlyAfterAHitAndATapAlways()
+    {
+        GameManager game = Load(Song("  768 = N 1 0\n  768 = N 5 0\n  1152 = N 2 0\n  1152 = N 6 0\n  1344 = N 3 0\n  1344 = N 5 0\n"), Human);
+        At(game, 1.97, 2, false);
+        At(game, 2.97, 4, false);
+        At(game, 3.47, 8, false);
+        BasePlayer player = game.players[0];
+
+        Assert.True(player.notes[0].IsMissing);
+        Assert.Equal(2, player.notesHitCount);
+        Assert.Equal(0, player.overstrums);
+    }
+
+    [Fact]
+    public void AStrummedChordNeedsExactlyItsFretsAndASingleNoteMayHaveLowerFretsHeld()
+    {
+        GameManager game = Load(Song("  768 = N 0 0\n  768 = N 1 0\n  1152 = N 0 0\n  1152 = N 1 0\n  1536 = N 2 0\n"), Human);
+        At(game, 1.97, 1 | 2 | 4);
+        At(game, 2.97, 1 | 2);
+        At(game, 3.97, 1 | 4);
+        BasePlayer player = game.players[0];
+
+        Assert.Equal(1, player.overstrums);
+        Assert.Equal(2, player.notesHitCount);
+    }
+
+    [Fact]
+    public void AnOpenNoteIsStrummedWithNoFretHeld()
+    {
+        GameManager game = Load(Song("  768 = N 7 0\n  1152 = N 7 0\n"), Human);
+        At(game, 1.97, 1);
+        At(game, 2.97, 0);
+        BasePlayer player = game.players[0];
+
+        Assert.True(player.notes[0].IsMissing);
+        Assert.Equal(1, player.notesHitCount);
+    }
+
+    [Fact]
+    public void LettingASustainGoEarlyEndsItsPointsButNotTheCombo()
+    {
+        GameManager game = Load(Song("  768 = N 3 384\n"), Human);
+        At(game, 1.97, 8);
+        RunTo(game, 2.5);
+        Play(0, 0, false);
+        BasePlayer player = game.players[0];
+        int score = player.score;
+        RunTo(game, 3.5);
+
+        Assert.False(player.playbackActive);
+        Assert.InRange(score, 50 + 24, 50 + 26);
+        Assert.Equal(score, player.score);
+        Assert.Equal(1, player.combo);
+    }
+
+    [Fact]
+    public void TheMultiplierRisesEveryTenNotesAndStarPowerNeedsHalfABar()
+    {
+        string notes = "  768 = S 2 96\n" + string.Concat(Enumerable.Range(0, 11).Select(i => "  " + (768 + 96 * i) + " = N 0 0\n"));
+        GameManager game = Load(Song(notes), Human);
+        for (int i = 0; i < 11; i++)
+        {
+            At(game, 1.97 + 0.25 * i, 1);
+        }
+        BasePlayer player = game.players[0];
+        ReInput.players.GetPlayer(0).SetButton(BaseGuitarPlayer.StarPowerAction, true);
+        Engine.Frame(1f / 60f);
+
+        Assert.Equal(11, player.combo);
+        Assert.Equal(2, player.Multiplier);
+        Assert.Equal(9 * 50 + 2 * 2 * 50, player.score);
+        Assert.Equal(0.25f, player.starPower);
+        Assert.False(player.isStarPowerActive);
+    }
+
+    [Fact]
+    public void TeamTotalsCanBeRefreshedBeforeAnyPlayerIsScored()
+    {
+        Boot.Start(Song(FiveNotes), Bot);
+        typeof(VersusScoring).GetProperty("PlayerStats").SetValue(null, null);
+
+        VersusScoring.RefreshTeamTotals();
+
+        Assert.Equal(0, VersusScoring.TeamScore);
+        Assert.Equal(4, VersusScoring.PlayerStats.Length);
+    }
 }
