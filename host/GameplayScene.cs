@@ -113,9 +113,11 @@ public static class GameplayScene
         GameObject prefab = Engine.Prefab(name);
         prefab.tag = "Player";
         GuitarPlayer player = prefab.AddComponent<GuitarPlayer>();
-        prefab.AddComponent<TrackFadeManager>();
-        prefab.AddComponent<BaseNeckController>();
         prefab.AddComponent<BeatRenderer>();
+        TrackFadeManager fade = prefab.AddComponent<TrackFadeManager>();
+        fade.near = -1f;
+        fade.far = 10f;
+        prefab.AddComponent<BaseNeckController>();
         Child<Camera>(prefab, "Camera");
         SoloCounter solo = Child<SoloCounter>(prefab, "Solo Counter");
         solo.Player = player;

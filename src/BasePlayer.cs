@@ -151,7 +151,7 @@ public class BasePlayer : MonoBehaviour
     // Settings of the profile that take effect at the start of a run.
     public virtual void ConfigurePlayerSettings()
     {
-        inputEnabled = !IsRemote && !IsBot && !_GameManager.isPaused;
+        inputEnabled = !IsRemote;
         if (remoteDisplay != null)
         {
             remoteDisplay.LoadSections(_GameManager.Chart);

@@ -17,9 +17,10 @@ public class PlayerProfile
 
     public StringGameSetting playerName = new StringGameSetting(null, "name", "Player");
 
-    // Scroll speed and highway length, in percent.
-    public IntGameSetting noteSpeed = new IntGameSetting(null, "note_speed", 100, 10, 1000);
+    // How fast the highway scrolls, in units a second.
+    public IntGameSetting noteSpeed = new IntGameSetting(null, "note_speed", 7, 1, 40);
 
+    // In percent.
     public IntGameSetting highwayLength = new IntGameSetting(null, "highway_length", 100, 50, 300);
 
     public IntGameSetting midiDevice = new IntGameSetting(null, "midi_device", -1, -1, int.MaxValue);
