@@ -122,9 +122,15 @@ public class BasePlayer : MonoBehaviour
 
     protected double SongTime => _GameManager.songTime;
 
+    // Outside a song (no "Game Manager") the player keeps the notes it is given.
     protected virtual void Awake()
     {
-        _GameManager = GameObject.Find("Game Manager").GetComponent<GameManager>();
+        GameObject manager = GameObject.Find("Game Manager");
+        if (manager == null)
+        {
+            return;
+        }
+        _GameManager = manager.GetComponent<GameManager>();
         beatlines = GetComponent<BeatRenderer>();
         remoteDisplay = GetComponentInChildren<SoloCounter>(true);
         if (remoteDisplay != null)
@@ -190,6 +196,10 @@ public class BasePlayer : MonoBehaviour
 
     protected virtual void Update()
     {
+        if (_GameManager == null)
+        {
+            return;
+        }
         double time = SongTime;
         uint ticks = _GameManager.currentTicks;
         if (isStarPowerActive && time > lastTime)

@@ -21,6 +21,7 @@ public class GameplayTests : IDisposable
     {
         Environment.SetEnvironmentVariable("PROGRAM_DATA", null);
         Time.timeScale = 1f;
+        typeof(VersusScoring).GetProperty("PlayerStats").SetValue(null, null);
         Directory.Delete(data, true);
     }
 

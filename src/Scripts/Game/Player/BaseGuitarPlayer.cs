@@ -90,7 +90,7 @@ public abstract class BaseGuitarPlayer : BasePlayer
     protected override void Update()
     {
         base.Update();
-        if (IsRemote || !_GameManager.playersSpawned)
+        if (_GameManager == null || IsRemote || !_GameManager.playersSpawned)
         {
             return;
         }
