@@ -51,4 +51,7 @@ public class GlobalVariables : MonoBehaviour
 
     // The preset background videos (file paths), picked by SettingsController.videoBackgroundPreset.
     public string[] videos = new string[0];
+
+    // The skin's custom note sprites by name; null while none are loaded.
+    public Dictionary<string, Sprite> notesSprite;
 }

@@ -65,7 +65,7 @@ public class CheatManager : MonoBehaviour
 
         foreach (var coroutine in cheats[index].Coroutines)
             if (coroutine != null) { StopCoroutine(coroutine); }
-        cheats.RemoveAt(index);
+        cheats[index] = null;
     }
     public int RegisterCheatSlot(string name, int[] keys, CheatActivatedHandler onActivated, CHPlayer player = null, bool isEnabled = true)
     {
@@ -127,7 +127,7 @@ public class CheatManager : MonoBehaviour
 
         foreach (var coroutine in cheats[index].Coroutines)
             if (coroutine != null) { StopCoroutine(coroutine); }
-        cheats.RemoveAt(index);
+        cheats[index] = null;
     }
     public int AddCheatEntry(string name, int[] keys, CheatActivatedHandler onActivated, CHPlayer player = null, bool isEnabled = true)
     {
@@ -158,7 +158,7 @@ public class CheatManager : MonoBehaviour
 
         public void ClearCoroutine(int index)
         {
-            Coroutines[index] = null;
+            if (index < Coroutines.Count) Coroutines[index] = null;
             IsRunning = false;
         }
     }

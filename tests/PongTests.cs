@@ -1,0 +1,85 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class PongTests
+{
+    private static Ball[] Balls()
+    {
+        return Object.FindObjectsOfType<Ball>();
+    }
+
+    // Runs frames until the condition holds, at most the given number.
+    private static void RunUntil(System.Func<bool> done, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            Engine.Frame(1f / 60f);
+        }
+        Assert.True(done());
+    }
+
+    // Sends a ball into a goal from just in front of it.
+    private static void Shoot(Ball ball, float side)
+    {
+        ball.transform.localPosition = new Vector3(side * 9f, 0f, 0f);
+        ball.GetComponent<Rigidbody2D>().velocity = new Vector2(side * 10f, 0f);
+    }
+
+    [Fact]
+    public void AGameRunsToAWinnerAndReturnsToTheMainMenu()
+    {
+        GlobalVariables globals = TestWorld.Start();
+        for (int i = 0; i < 4; i++)
+        {
+            globals.CHPlayerList.Add(new CHPlayer { playerIndex = i });
+        }
+        PongersGame game = PongScene.Build();
+        TextMeshProUGUI score1 = game.Player1ScoreText, score2 = game.Player2ScoreText;
+        Transform paddle1 = GameObject.Find("Paddle 1").transform, paddle2 = GameObject.Find("Paddle 2").transform;
+
+        // No controller: the first paddle follows the keyboard arrows.
+        Input.SetKey(KeyCode.UpArrow, true);
+        Engine.Frames(60 * 4, 1f / 60f);
+        Input.SetKey(KeyCode.UpArrow, false);
+        Assert.Equal(3.75f, paddle1.localPosition.y);
+        Assert.Empty(Balls());
+        Assert.True(game.ServeMarker.activeSelf);
+        RunUntil(() => Balls().Length == 1, 90);
+        Assert.False(game.ServeMarker.activeSelf);
+
+        // A goal on the left counts for player two, on the right for player one; each adds a ball up to three.
+        Engine.Frame(1f / 60f);
+        Shoot(Balls()[0], -1f);
+        RunUntil(() => score2.text == "1", 10);
+        Assert.Equal("0", score1.text);
+        Assert.Equal(2, Balls().Length);
+        Engine.Frame(1f / 60f);
+        Shoot(Balls()[1], 1f);
+        RunUntil(() => score1.text == "1", 10);
+        Assert.Equal("1", score2.text);
+        Assert.Equal(3, Balls().Length);
+        Engine.Frame(1f / 60f);
+        Shoot(Balls()[2], -1f);
+        RunUntil(() => score2.text == "2", 10);
+        Assert.Equal(3, Balls().Length);
+
+        // The rest plays itself out against the computer's paddle.
+        bool cpuMoved = false;
+        for (int i = 0; i < 60 * 300 && !game.EndScreen.activeSelf; i++)
+        {
+            Engine.Frame(1f / 60f);
+            cpuMoved |= paddle2.localPosition.y != 0f;
+        }
+        Assert.True(game.EndScreen.activeSelf);
+        Assert.True(cpuMoved);
+        int p1 = int.Parse(score1.text), p2 = int.Parse(score2.text);
+        Assert.Equal(5, System.Math.Max(p1, p2));
+        Assert.True(p1 < 5 || p2 < 5);
+        Assert.Equal(p1 == 5 ? "You're\nWinner !" : "You're\nLoser !", game.ResultText.text);
+        Engine.Frames(60 * 2, 1f / 60f);
+        Assert.Null(Engine.UnbuiltScene);
+        Assert.Empty(Balls());
+        RunUntil(() => Engine.UnbuiltScene == "Main Menu", 65);
+    }
+}
