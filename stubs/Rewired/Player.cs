@@ -45,6 +45,11 @@ namespace Rewired
             return pressedThisFrame.Contains(actionId);
         }
 
+        public bool GetAnyButtonDown()
+        {
+            return pressedThisFrame.Count > 0;
+        }
+
         // Called once a frame before Update: which buttons turned on since the last frame.
         internal void UpdateInput()
         {
