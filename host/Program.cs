@@ -9,10 +9,16 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
-    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]";
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]\n       pong";
 
     public static int Main(string[] args)
     {
+        if (args.Length == 1 && args[0] == "pong")
+        {
+            Boot.Start(null);
+            PongScene.Build();
+            return Finish(Run(60 * 60 * 30));
+        }
         if (args.Length < 2 || args[0] != "play" || !Directory.Exists(args[1]))
         {
             Console.Error.WriteLine(Usage);
@@ -32,7 +38,11 @@ public static class Program
         int players = Math.Clamp(int.Parse(Option(args, "--players", "1")), 1, 4);
         Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, players).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());
         SceneManager.LoadScene("Gameplay");
-        string scene = Run(60 * 60 * 30);
+        return Finish(Run(60 * 60 * 30));
+    }
+
+    private static int Finish(string scene)
+    {
         Console.WriteLine(scene ?? "No scene change after 30 minutes.");
         return scene != null ? 0 : 1;
     }
