@@ -56,7 +56,8 @@ public class GlobalVariables : MonoBehaviour
 
     public string PlayerId = "";
 
-    public string serverListAddress = "";
+    // The server list asks this server (at ServerBrowser.DefaultPort when no port is given).
+    public string serverListAddress = "127.0.0.1";
 
     public bool isOnline;
 

@@ -79,6 +79,9 @@ public static class SettingsController
 
     public static readonly BoolGameSetting allowRemoteProfiles = new BoolGameSetting(SectionKey.Game, "allow_remote_profiles", true);
 
+    // Servers the server list asks besides GlobalVariables.serverListAddress, each "address[:port]".
+    public static readonly ArrayGameSetting<string> customServerAddresses = new ArrayGameSetting<string>(SectionKey.Game, "custom_server_addresses", new string[0]);
+
     // The in-game menu is shown (remote players' solo displays are then left alone).
     public static readonly BoolGameSetting inGameMenu = new BoolGameSetting(SectionKey.Game, "in_game_menu", false);
 

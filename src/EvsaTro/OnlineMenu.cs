@@ -21,6 +21,12 @@ public class OnlineMenu : MonoBehaviour
         RefreshGameMode();
     }
 
+    // Joins the server the request names: a relay code "address:port" from the server list, or Host and Port.
+    public void Connect(ConnectRequest request)
+    {
+        CHNetManager.instance.ConnectSessionOnly(request);
+    }
+
     public void Quit()
     {
         isOpen = false;

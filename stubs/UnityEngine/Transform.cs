@@ -163,6 +163,11 @@ namespace UnityEngine
             localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         }
 
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+        {
+            localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+        }
+
         private Vector3 TransformPoint(Vector3 point)
         {
             Vector3 scaled = new Vector3(point.x * localScale.x, point.y * localScale.y, point.z * localScale.z);

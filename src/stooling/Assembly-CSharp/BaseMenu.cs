@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // A list menu driven by the menu player (or the player who opened it): strum up and down (actions 5 and 14) move the choice, green (0) takes it,
-// red (1) backs out, and left and right (31, 32) seek. The menus built on it act on the choice.
+// red (1) backs out, and left and right (31, 32) seek. The menus built on it act on the choice. A menu without menuStrings lists items of its own
+// instead: visibleItems rows at a time, scrolled by up to maxScroll items.
 public class BaseMenu : MonoBehaviour
 {
     public const int UpAction = 5;
@@ -23,6 +24,18 @@ public class BaseMenu : MonoBehaviour
     public Image[] backgroundObjects = new Image[0];
 
     public int selectedIndex;
+
+    // The item list: the rows shown, how far it scrolls, the row chosen among those shown and the first item shown.
+    protected int visibleItems;
+
+    protected int maxScroll;
+
+    protected int currentSelection;
+
+    protected int scrollOffset;
+
+    // Input is taken from OnEnable to OnDisable.
+    protected bool isInMenu;
 
     // The player driving the menu; the menu player when none is set.
     private CHPlayer controllingPlayer;
@@ -75,17 +88,32 @@ public class BaseMenu : MonoBehaviour
 
     protected virtual void OnEnable()
     {
+        isInMenu = true;
         ʺʽʳʼʸʻʸʺʵˀˀ();
+    }
+
+    protected virtual void OnDisable()
+    {
+        isInMenu = false;
+    }
+
+    protected virtual void Start()
+    {
+        UpdateItemLayout();
     }
 
     protected virtual void Update()
     {
         Rewired.Player input = (controllingPlayer ?? GlobalVariables.instance.menuPlayer)?.rewiredPlayer;
-        if (input == null || menuStrings.Length == 0)
+        if (input == null || !isInMenu)
         {
             return;
         }
-        if (input.GetButtonDown(UpAction) || input.GetButtonDown(DownAction))
+        if (menuStrings.Length == 0)
+        {
+            UpdateItemList(input);
+        }
+        else if (input.GetButtonDown(UpAction) || input.GetButtonDown(DownAction))
         {
             int step = input.GetButtonDown(UpAction) ? -1 : 1;
             ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + step + menuStrings.Length) % menuStrings.Length, true);
@@ -106,6 +134,55 @@ public class BaseMenu : MonoBehaviour
         {
             SeekForward();
         }
+    }
+
+    // Up and down move the choice within the rows shown, and scroll the list past them.
+    private void UpdateItemList(Rewired.Player input)
+    {
+        if (input.GetButtonDown(UpAction) || input.GetButtonDown(DownAction))
+        {
+            int row = currentSelection + (input.GetButtonDown(UpAction) ? -1 : 1);
+            if (row >= 0 && row < visibleItems)
+            {
+                currentSelection = row;
+            }
+            else
+            {
+                scrollOffset = Mathf.Clamp(scrollOffset + row - currentSelection, 0, maxScroll);
+            }
+            UpdateItemLayout();
+        }
+        else if (input.GetButtonDown(SubmitAction))
+        {
+            OnSubmitSelection();
+        }
+        else if (input.GetButtonDown(CancelAction))
+        {
+            OnCancelPressed();
+        }
+    }
+
+    // Redraws the rows.
+    protected virtual void UpdateItemLayout()
+    {
+        ApplyBackgroundState();
+    }
+
+    // The item chosen becomes selectedIndex.
+    public virtual void OnSubmitSelection()
+    {
+        selectedIndex = scrollOffset + currentSelection;
+    }
+
+    public virtual void OnCancelPressed()
+    {
+        CancelPressed();
+    }
+
+    // Backing out: the choice goes back to the first item.
+    protected void CancelPressed()
+    {
+        selectedIndex = currentSelection = scrollOffset = 0;
     }
 
     protected virtual void UpdateAfterTwoFrames()
@@ -150,6 +227,71 @@ public class BaseMenu : MonoBehaviour
     }
 
     public virtual void OnResumeSelected()
+    {
+    }
+
+    // Hooks for the screens a menu sits in and its other buttons; a menu overrides those it needs.
+    public virtual void OnMenuOpened()
+    {
+    }
+
+    public virtual void OnScreenEntered()
+    {
+    }
+
+    public virtual void OnScreenFocused()
+    {
+    }
+
+    public virtual void OnScreenHidden()
+    {
+    }
+
+    public virtual void OnScreenReturn()
+    {
+    }
+
+    public virtual void OnSortRefresh()
+    {
+    }
+
+    public virtual void OnFocusRefresh()
+    {
+    }
+
+    public virtual void OnSortReapply()
+    {
+    }
+
+    public virtual void OnShowMenu()
+    {
+    }
+
+    public virtual void OnJoinSelected()
+    {
+    }
+
+    public virtual void OnConfirmShow()
+    {
+    }
+
+    public virtual void OnBackHide()
+    {
+    }
+
+    public virtual void OnQuickJoin()
+    {
+    }
+
+    public virtual void OnDirectJoin()
+    {
+    }
+
+    protected virtual void OnLateUpdate()
+    {
+    }
+
+    protected virtual void LoadModeLabels()
     {
     }
 }

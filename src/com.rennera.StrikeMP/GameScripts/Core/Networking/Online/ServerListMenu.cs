@@ -424,9 +424,9 @@ internal class ServerListMenu : BaseMenu
 
     protected override void LoadModeLabels()
     {
-        versus = Localization.GetDefault().GetEntry("AutoSave Results Screenshot");
-        quickPlayString = Localization.GetBackup().FindEntry("Keys");
-        base.Start();
+        versus = Localization.instance.GetText("Versus");
+        quickPlayString = Localization.instance.GetText("Quickplay");
+        base.LoadModeLabels();
     }
 
     [SortButton]
