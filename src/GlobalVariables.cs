@@ -46,6 +46,9 @@ public class GlobalVariables : MonoBehaviour
 
     public bool fpsCapped = true;
 
+    // SpriteFont shows random digits.
+    public bool randomize;
+
     // The song list's background images (file paths), picked by SettingsController.BackgroundIndex.
     public string[] backgroundPaths = new string[0];
 
@@ -195,6 +198,11 @@ public class GlobalVariables : MonoBehaviour
 
     // The preset background videos (file paths), picked by SettingsController.videoBackgroundPreset.
     public string[] videos = new string[0];
+
+    // TexturePreview's names for the two background lists: the pictures and the videos.
+    public string[] ʹʻʲʸʳʷʳʲʽʹʿ => backgroundPaths;
+
+    public string[] ʷʹʽʼʷʶʲʲʼʻʻ => videos;
 
     // The skin's custom note sprites by name; null while none are loaded.
     public Dictionary<string, Sprite> notesSprite;

@@ -8,6 +8,9 @@ public static class SettingsController
 
     public static readonly BoolGameSetting particles = new BoolGameSetting(SectionKey.Game, "particles", true);
 
+    // The camera shakes (CameraShake).
+    public static readonly BoolGameSetting ʿʿʻʿʲʾʵʽˀʴʹ = new BoolGameSetting(SectionKey.Game, "camera_shake", true);
+
     public static readonly BoolGameSetting showFullPath = new BoolGameSetting(SectionKey.Game, "show_full_path", false);
 
     // The song list's first tab (an index into SongLibrary.TabNames).
@@ -68,6 +71,9 @@ public static class SettingsController
 
     // -2 none, -1 random, else an index into GlobalVariables.backgroundPaths.
     public static readonly IntGameSetting BackgroundIndex = new IntGameSetting(SectionKey.Game, "background_index", -2, -2, 99);
+
+    // The menus' background (BlackMenu): 0 to 13 its pictures, 14 plain black.
+    public static readonly IntGameSetting MenuBackground = new IntGameSetting(SectionKey.Game, "menu_background", 0, 0, 14);
 
     public static readonly BoolGameSetting WhammyPitchShift = new BoolGameSetting(SectionKey.Game, "whammy_pitch_shift", true);
 

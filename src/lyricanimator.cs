@@ -38,7 +38,7 @@ public class LyricAnimator : MonoBehaviour {
     void UpdateScale() {
         if (currentTime / duration > scaleMidpoint) {
             float orgvalue = duration * scaleMidpoint;
-            float newvalue = (currentTime - orgvalue) / orgvalue;
+            float newvalue = (currentTime - orgvalue) / (duration - orgvalue);
 
             float scale = targetScale - startScale;
             float finalscale = startScale + (scale * newvalue);

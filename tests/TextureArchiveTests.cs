@@ -45,7 +45,7 @@ public class TextureArchiveTests
     }
 
     // An RGBA PNG; pixels are 0xRRGGBBAA, rows top-down.
-    private static byte[] Png(int width, params uint[] pixels)
+    internal static byte[] Png(int width, params uint[] pixels)
     {
         MemoryStream rows = new MemoryStream();
         for (int i = 0; i < pixels.Length; i++)

@@ -237,7 +237,7 @@ public class ScrollBar : MonoBehaviour
 			return;
 		}
 		Vector3 anchoredPosition = rectTransform.anchoredPosition;
-		anchoredPosition.y = topPosition - (handleOffset - stepSize * (float)index);
+		anchoredPosition.y = topPosition - handleOffset - stepSize * (float)index;
 		rectTransform.anchoredPosition = anchoredPosition;
 	}
 

@@ -62,7 +62,7 @@ public class TexturePreview : MonoBehaviour
 		{
 			list.Add(ThumbnailCache.ʹˁʼʴʳˁʷʿʸʼʼ(fileName));
 		}
-		int num2 = ((index >= -1) ? index : (-1));
+		int num2 = ((index >= -1 && index < num) ? index : (-1));
 		if (num2 - 1 >= 0)
 		{
 			LoadTextureEnabled(PreviousImage, list[num2 - 1]);

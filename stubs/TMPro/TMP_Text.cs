@@ -25,5 +25,11 @@ namespace TMPro
         {
             return new Vector2((text ?? "").Length * FontSize * 0.5f, FontSize);
         }
+
+        // The size the whole text asks for.
+        public Vector2 GetPreferredValues()
+        {
+            return GetRenderedValues(false);
+        }
     }
 }

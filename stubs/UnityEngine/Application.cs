@@ -6,6 +6,12 @@ namespace UnityEngine
 {
     public static class Application
     {
+        // The game never runs inside the Unity editor here.
+        public static bool isEditor
+        {
+            get { return false; }
+        }
+
         public static string persistentDataPath
         {
             get

@@ -13,10 +13,19 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        // The rect around a centred pivot.
+        public Vector3 anchoredPosition3D
+        {
+            get { return localPosition; }
+            set { localPosition = value; }
+        }
+
+        // The point the rect is placed and scaled around, as a fraction of its size.
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+
+        // The rect around the pivot.
         public Rect rect
         {
-            get { return new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y); }
+            get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
         }
 
         internal override void CopyLocalTo(Transform other)
@@ -25,6 +34,7 @@ namespace UnityEngine
             if (other is RectTransform rectTransform)
             {
                 rectTransform.sizeDelta = sizeDelta;
+                rectTransform.pivot = pivot;
             }
         }
     }

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.Texture2D: an image's size and pixels (rows bottom-up, as Unity keeps them); nothing is drawn.
+using UnityEngine.Experimental.Rendering;
+
 namespace UnityEngine
 {
-    public class Texture2D : Object
+    public class Texture2D : Texture
     {
         internal Color32[] pixels;
 
@@ -12,9 +14,14 @@ namespace UnityEngine
             pixels = new Color32[width * height];
         }
 
-        public int width { get; internal set; }
+        public Texture2D(int width, int height, GraphicsFormat format, TextureCreationFlags flags) : this(width, height)
+        {
+        }
 
-        public int height { get; internal set; }
+        // Sends the pixels to the graphics card; there is none.
+        public void Apply()
+        {
+        }
 
         public Color32[] GetPixels32()
         {

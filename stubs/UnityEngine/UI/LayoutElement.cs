@@ -5,5 +5,7 @@ namespace UnityEngine.UI
     public class LayoutElement : MonoBehaviour
     {
         public float minHeight = -1f;
+
+        public float preferredWidth = -1f;
     }
 }

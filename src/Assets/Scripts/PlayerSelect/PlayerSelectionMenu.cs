@@ -1,3 +1,4 @@
+using StrikeCore;
 using UnityEngine;
 
 // One player's panel on the online player selection screen: the choice it shows and whether the player is ready.
@@ -17,5 +18,25 @@ public class PlayerSelectionMenu : MonoBehaviour
     public void SetReady()
     {
         isReady = true;
+    }
+
+    // A modifier's name, the text Localization translates. Several modifiers change a drums chart in another way
+    // than a guitar chart (ChartProcessor), so their names follow the instrument.
+    public static string GetModifierNameStringFormat(Modifier modifier, Instrument instrument)
+    {
+        bool drums = instrument == Instrument.Drums || instrument == Instrument.ProDrums;
+        switch (modifier)
+        {
+            case Modifier.ExtendedSustains: return drums ? "All Kicks" : "All HOPOs";
+            case Modifier.PowerChill: return "No Kicks";
+            case Modifier.PowerMidi: return "Mirror Mode";
+            case Modifier.Shuffle: return drums ? "Collapse Lanes" : "All Opens";
+            case Modifier.Randomization: return drums ? "Shuffle" : "All Taps";
+            case Modifier.PowerValue: return "Double Notes";
+            case Modifier.AltStrum: return "All Strums";
+            case Modifier.NoExt: return "HOPOs to Taps";
+            case Modifier.NoModCharts: return "No Mod Charts";
+            default: return modifier.ToString();
+        }
     }
 }

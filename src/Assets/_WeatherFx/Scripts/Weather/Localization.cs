@@ -13,11 +13,15 @@ public class Localization : MonoBehaviour
 
     public static Localization ˁʹʷʺʻˁʹʸʻʸʶ => Instance;
 
+    public static Localization training => Instance;
+
     public string GetString(string key) => TranslateText(key);
 
     public string GetText(string key) => TranslateText(key);
 
     public string ʳʵʻʾˁʷʲˀˀʻʶ(string key) => TranslateText(key);
+
+    public string ConfigLang(string key) => TranslateText(key);
 
     public bool isInitialized;
 

@@ -37,7 +37,7 @@ public class TipLanguage : MonoBehaviour
     IEnumerator WaitForLocalization()
     {
         Localization instance = Localization.Instance;
-        yield return new WaitUntil(() => instance.isInitialized);
+        yield return new WaitUntil(() => Localization.Instance != null && Localization.Instance.isInitialized);
         if (cachedText == null)
         {
             cachedText = GetComponent<Text>();

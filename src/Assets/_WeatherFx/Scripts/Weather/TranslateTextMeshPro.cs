@@ -8,7 +8,7 @@ public class TranslateTextMeshPro : MonoBehaviour
     [Multiline(2)]public string SourceText;
     private TMP_Text cachedText;
     VerticalLayoutGroup daAreaLine;
-    static readonly WaitUntil waitForLocalization = new WaitUntil(() => Localization.Instance.isInitialized);
+    static readonly WaitUntil waitForLocalization = new WaitUntil(() => Localization.Instance != null && Localization.Instance.isInitialized);
     private void Awake()
     {
         cachedText = GetComponent<TMP_Text>();
