@@ -40,6 +40,8 @@ public static class GameplayScene
         Set(game, "musicVideo", Child(scene, "Music Video", typeof(Image), typeof(VideoPlayer), typeof(MusicVideo)).GetComponent<MusicVideo>());
         Set(game, "FPSText", Child(scene, "FPS Text"));
         game.practiceOverlay = Child(scene, "Practice Overlay");
+        game.practiceOverlay.SetActive(false);
+        game.practiceOverlay.AddComponent<PracticeSectionMenu>().Game = game;
         game.lyricDisplay = Child<LyricDisplay>(scene, "Lyrics");
         Set(game.lyricDisplay, "lyricText", Child<TextMeshProUGUI>(game.lyricDisplay.gameObject, "Text"));
         PracticeUI practice = Practice(scene, game);
@@ -87,6 +89,10 @@ public static class GameplayScene
         menu.SetActive(false);
         PauseMenu pause = menu.AddComponent<PauseMenu>();
         pause.Game = game;
+        pause.InGameSettings = Child<InGameSettingsMenu>(scene, "Options");
+        pause.SongSettings = Child<SongSettingsMenu>(scene, "Song Settings");
+        pause.InGameSettings.gameObject.SetActive(false);
+        pause.SongSettings.gameObject.SetActive(false);
         pause.menuStrings = new[] { "Resume", "Restart", "Practice", "New Song", "Song Settings", "Options", "Quit" };
         Set(pause, "practiceMenuStrings", new[] { "Resume", "Restart Section", "New Section", "Set A Position", "Set B Position", "Clear A/B", "Quickplay", "Song Settings", "Options", "Quit" });
         Set(pause, "setlistStrings", new[] { "Resume", "Restart", "Skip Song", "End Setlist", "Options", "Quit" });

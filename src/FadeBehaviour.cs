@@ -2,8 +2,8 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// Scene changes behind a fade to black: the screen fades out, the scene loads, and the new one fades in. The object
-// outlives the scenes it changes.
+// Scene changes behind a fade to black: the screen fades out, the scene loads (at normal speed, also when a paused
+// song is left), and the new one fades in. The object outlives the scenes it changes.
 public class FadeBehaviour : MonoBehaviour
 {
     public const float DefaultDuration = 0.5f;
@@ -57,6 +57,7 @@ public class FadeBehaviour : MonoBehaviour
             yield return null;
         }
         alpha = 1f;
+        Time.timeScale = 1f;
         SceneManager.LoadScene(sceneName);
         yield return null;
         for (float t = 0f; t < duration; t += Time.unscaledDeltaTime)

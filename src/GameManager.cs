@@ -220,6 +220,10 @@ public class GameManager : MonoBehaviour
             currentSectionIndex = -1;
             return;
         }
+        while (currentSectionIndex > 0 && Chart.Sections[currentSectionIndex].time > songTime)
+        {
+            currentSectionIndex--;
+        }
         int next = currentSectionIndex + 1;
         if (next <= Chart.Sections.Count - 1 && Chart.Sections[next].time < songTime)
         {

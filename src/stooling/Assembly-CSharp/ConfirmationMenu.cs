@@ -2,7 +2,9 @@ using System;
 using TMPro;
 using UnityEngine;
 
-// A yes/no question over a menu; the answer runs the action given for it.
+// A yes/no question over a menu; the answer runs the action given for it. The menu player answers yes with green and
+// no with red, after the frame the question was asked in (answered late in the frame, so the menu below does not take
+// the same press).
 public class ConfirmationMenu : MonoBehaviour
 {
     [SerializeField]
@@ -16,6 +18,8 @@ public class ConfirmationMenu : MonoBehaviour
 
     private Action onNo;
 
+    private int askedFrame;
+
     // Whether a question is showing.
     public bool ʿˁʲˁʴʸʿˁˁʹʸ;
 
@@ -28,6 +32,16 @@ public class ConfirmationMenu : MonoBehaviour
         onYes = yesAction;
         onNo = noAction;
         ʿˁʲˁʴʸʿˁˁʹʸ = true;
+        askedFrame = Time.frameCount;
+    }
+
+    private void LateUpdate()
+    {
+        Rewired.Player input = GlobalVariables.instance.menuPlayer?.rewiredPlayer;
+        if (ʿˁʲˁʴʸʿˁˁʹʸ && Time.frameCount != askedFrame && input != null && (input.GetButtonDown(BaseMenu.SubmitAction) || input.GetButtonDown(BaseMenu.CancelAction)))
+        {
+            Answer(input.GetButtonDown(BaseMenu.SubmitAction));
+        }
     }
 
     public void Answer(bool yes)
