@@ -87,13 +87,6 @@ public class BasePlayer : MonoBehaviour
         set { notes = value; }
     }
 
-    // PracticeUI's name for notesHitCount: the notes hit since the practice run began.
-    public int currentMultiplier
-    {
-        get { return notesHitCount; }
-        set { notesHitCount = value; }
-    }
-
     // Countdown's names: the last note passed and the next note to play.
     public Note ʳʼʸʹʾʼʼʸʽˁʽ => lastNote;
 

@@ -70,9 +70,9 @@ public class PracticeUI : MonoBehaviour
                 deferredDisplaySpawnFlag = true;
                 InitializeGUIContent();
             }
-            if (hitNotes < gameManager._basePlayer.currentMultiplier)
+            if (hitNotes < gameManager._basePlayer.notesHitCount)
             {
-                hitNotes = gameManager._basePlayer.currentMultiplier;
+                hitNotes = gameManager._basePlayer.notesHitCount;
                 hitPercentage = (int)((float)hitNotes / (float)totalNotes * 100f);
                 HitPercentageDisplay.text = $"<b>{hitPercentage}</b>%";
                 hitNotesDisplay.text = $"<b>{hitNotes}</b>/<b>{totalNotes}</b>";
@@ -114,7 +114,7 @@ public class PracticeUI : MonoBehaviour
             dynamicsDisplay.text = $"<b>0</b>/<b>{gameManager._basePlayer.multiplierModulo}</b>";
         }
         hitNotesDisplay.text = $"<b>0</b>/<b>{totalNotes}</b>";
-        gameManager._basePlayer.currentMultiplier = 0;
+        gameManager._basePlayer.notesHitCount = 0;
         hitNotes = 0;
         UpdateNotesPerSecond();
     }

@@ -68,9 +68,11 @@ public class PracticeSectionDisplay : MonoBehaviour
             sectionStartTimes =
                 new float[gameManager.Chart.Sections.Count];
         }
-        enabled = true;
+        enabled = sections != null;
+        currentSection = 0;
+        textShown = fadeFinished = false;
 
-        Sections = sections;
+        Sections = sections ?? new List<SongSection>();
         for (int i = 0
                 ; i < Sections.Count
                 ; i += 1)
