@@ -95,7 +95,7 @@ public static class GameplayScene
         pause.SongSettings.gameObject.SetActive(false);
         pause.menuStrings = new[] { "Resume", "Restart", "Practice", "New Song", "Song Settings", "Options", "Quit" };
         Set(pause, "practiceMenuStrings", new[] { "Resume", "Restart Section", "New Section", "Set A Position", "Set B Position", "Clear A/B", "Quickplay", "Song Settings", "Options", "Quit" });
-        Set(pause, "setlistStrings", new[] { "Resume", "Restart", "Skip Song", "End Setlist", "Options", "Quit" });
+        Set(pause, "setlistStrings", new[] { "Resume", "Restart", "Skip Song", "Options", "Quit" });
         Set(pause, "quickplayMultiplayer", new[] { "Resume", "Restart", "New Song", "Options", "Quit" });
         Set(pause, "hostStrings", new[] { "Resume", "Restart", "Skip Song", "End Setlist", "Options", "Quit" });
         Set(pause, "clientStrings", new[] { "Resume", "Options", "Quit" });

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
-    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]\n       pong";
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N] [--practice [--section N]]\n       pong";
 
     public static int Main(string[] args)
     {
@@ -36,9 +36,46 @@ public static class Program
         Instrument instrument = Enum.Parse<Instrument>(Option(args, "--instrument", "guitar"), true);
         Difficulty difficulty = Enum.Parse<Difficulty>(Option(args, "--difficulty", "expert"), true);
         int players = Math.Clamp(int.Parse(Option(args, "--players", "1")), 1, 4);
-        Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, players).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());
+        GlobalVariables globals = Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, players).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());
+        globals.isPracticeEnabled = args.Contains("--practice");
         SceneManager.LoadScene("Gameplay");
-        return Finish(Run(60 * 60 * 30));
+        return Finish(globals.isPracticeEnabled ? Practice(int.Parse(Option(args, "--section", "0"))) : Run(60 * 60 * 30));
+    }
+
+    // A practice run: the menu player chooses one section on the practice overlay, the bot plays it until its range has
+    // looped three times, and the menu player quits from the pause menu.
+    private static string Practice(int section)
+    {
+        Run(30);
+        for (int i = 0; i < section; i++)
+        {
+            Press(BaseMenu.DownAction);
+        }
+        Press(BaseMenu.SubmitAction);
+        Press(BaseMenu.SubmitAction);
+        GameManager game = GameManager.instance;
+        for (int loops = 0, frames = 0; loops < 3 && frames < 60 * 60 * 30; frames++)
+        {
+            double last = game.songTime;
+            Engine.Frame(1f / 60f);
+            loops += game.songTime < last ? 1 : 0;
+        }
+        Press(16);
+        Run(3);
+        Press(BaseMenu.UpAction);
+        Press(BaseMenu.SubmitAction);
+        Press(BaseMenu.SubmitAction);
+        return Run(60);
+    }
+
+    // A press of the menu player's button, held for a frame.
+    private static void Press(int action)
+    {
+        Rewired.Player input = GlobalVariables.instance.menuPlayer.rewiredPlayer;
+        input.SetButton(action, true);
+        Engine.Frame(1f / 60f);
+        input.SetButton(action, false);
+        Engine.Frame(1f / 60f);
     }
 
     private static int Finish(string scene)

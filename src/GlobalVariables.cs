@@ -147,7 +147,8 @@ public class GlobalVariables : MonoBehaviour
 
     public void LockFrameRate(bool capped) => ApplyFPSCap(capped);
 
-    public void ʽʵʴʲʺʵʽʿʾʼʻ(bool keepPlayers) => ResetSession(keepPlayers);
+    // PauseMenu's name for SetMenuState (on quitting to the main menu, before the quit is reported).
+    public void ʽʵʴʲʺʵʽʿʾʼʻ(bool inMenu) => SetMenuState(inMenu);
 
     // Other names the game's files use for the current song.
     public SongEntry CurrentSong => trackMetaData;

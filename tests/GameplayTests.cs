@@ -69,7 +69,7 @@ public class GameplayTests : IDisposable
         input.SetButton(BaseGuitarPlayer.StrumAction, false);
     }
 
-    private static string Capture(Action run)
+    internal static string Capture(Action run)
     {
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
@@ -85,7 +85,7 @@ public class GameplayTests : IDisposable
         return output.ToString();
     }
 
-    private const string FiveNotes = "  768 = N 0 0\n  960 = N 1 0\n  1152 = N 2 0\n  1152 = N 3 0\n  1344 = N 7 0\n  1536 = N 4 192\n";
+    internal const string FiveNotes = "  768 = N 0 0\n  960 = N 1 0\n  1152 = N 2 0\n  1152 = N 3 0\n  1344 = N 7 0\n  1536 = N 4 192\n";
 
     [Fact]
     public void ABotPlaysTheSongToItsEndAndTheResultsCarryEveryNote()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Rewired;
 using TMPro;
@@ -15,8 +16,6 @@ public class PauseMenuTests : IDisposable
     {
         songs.Dispose();
     }
-
-    internal const string FiveNotes = "  768 = N 0 0\n  960 = N 1 0\n  1152 = N 2 0\n  1152 = N 3 0\n  1344 = N 7 0\n  1536 = N 4 192\n";
 
     // A press of the menu player's button, and a frame after it is let go.
     internal static void Press(int action)
@@ -53,7 +52,7 @@ public class PauseMenuTests : IDisposable
     [Fact]
     public void ResumeRewindsRestartPlaysTheSongAgainAndQuitGoesToTheMainMenu()
     {
-        GameManager game = GameplayTests.Load(songs.Song(FiveNotes), GameplayTests.Human);
+        GameManager game = GameplayTests.Load(songs.Song(GameplayTests.FiveNotes), GameplayTests.Human);
         GameplayTests.RunTo(game, 3);
         PauseMenu menu = Pause();
         double pausedAt = game.songTime;
@@ -89,14 +88,14 @@ public class PauseMenuTests : IDisposable
     {
         foreach (string item in new[] { "Options", "Song Settings" })
         {
-            GameplayTests.Load(songs.Song(FiveNotes), GameplayTests.Human);
+            GameplayTests.Load(songs.Song(GameplayTests.FiveNotes), GameplayTests.Human);
             Engine.Frames(60, 1f / 60f);
             PauseMenu menu = Pause();
             Choose(menu, item);
             Assert.False(menu.gameObject.activeSelf);
             Assert.True(GameObject.Find(item).activeSelf);
         }
-        GameManager game = GameplayTests.Load(songs.Song(FiveNotes), GameplayTests.Human);
+        GameManager game = GameplayTests.Load(songs.Song(GameplayTests.FiveNotes), GameplayTests.Human);
         GameplayTests.RunTo(game, 1);
         Choose(Pause(), "New Song");
         Press(BaseMenu.SubmitAction);
@@ -107,9 +106,9 @@ public class PauseMenuTests : IDisposable
     }
 
     [Fact]
-    public void TheThirdQuickPauseWarnsAndTheFourthDisablesTheScore()
+    public void TheThirdQuickPauseWarnsAndTheFourthDisablesTheScoreAsTheQuitReports()
     {
-        GameManager game = GameplayTests.Load(songs.Song(FiveNotes), GameplayTests.Human);
+        GameManager game = GameplayTests.Load(songs.Song(GameplayTests.FiveNotes), GameplayTests.Human);
         GameplayTests.RunTo(game, 2);
         string[] warnings = new string[4];
         for (int i = 0; i < warnings.Length; i++)
@@ -122,12 +121,15 @@ public class PauseMenuTests : IDisposable
 
         Assert.Equal(new[] { "", "", Localization.Instance.TranslateText("ScorePauseWarning"), Localization.Instance.TranslateText("ScoreDisabledPause") }, warnings);
         Assert.Equal(ScoreDisableReason.Pause, GlobalVariables.instance.scoreDisableReason);
+        Choose(Pause(), "Quit");
+        string output = GameplayTests.Capture(() => Press(BaseMenu.SubmitAction));
+        Assert.Contains("scoreDisabled=True", output.Split('\n').Single(line => line.StartsWith("SongQuit ")));
     }
 
     [Fact]
     public void TheMenuShowsTheCurrentSectionAlsoAfterTheRewindWentBackOverItsStart()
     {
-        GameManager game = GameplayTests.Load(songs.Song(FiveNotes, "  1536 = E \"section Verse\"\n"), GameplayTests.Human);
+        GameManager game = GameplayTests.Load(songs.Song(GameplayTests.FiveNotes, "  1536 = E \"section Verse\"\n"), GameplayTests.Human);
         GameplayTests.RunTo(game, 4.5);
         PauseMenu menu = Pause();
         Assert.Equal("Verse", Text(menu, "currentSectionName"));
@@ -137,5 +139,35 @@ public class PauseMenuTests : IDisposable
         menu = Pause();
         Assert.InRange(game.songTime, 3, 4);
         Assert.Equal("Intro", Text(menu, "currentSectionName"));
+    }
+
+    [Fact]
+    public void SkipSongPlaysTheSetlistsNextSongAndAfterTheLastGoesBackToTheSongList()
+    {
+        List<SongEntry> buffer = SongLibrary.SongBuffer;
+        SongLibrary.SongBuffer = new List<SongEntry> { songs.Song(GameplayTests.FiveNotes), songs.Song(GameplayTests.FiveNotes) };
+        try
+        {
+            Boot.Start(SongLibrary.SongBuffer[0], GameplayTests.Human).ʼʶʺʿʲˁʳʵʲʵʶ = true;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Gameplay");
+            Engine.Frame(1f / 60f);
+            GameplayTests.RunTo(GameObject.Find("Game Manager").GetComponent<GameManager>(), 1);
+            Choose(Pause(), "Skip Song");
+            Press(BaseMenu.SubmitAction);
+            Engine.Frames(40, 1f / 60f);
+            GameManager next = GameObject.Find("Game Manager").GetComponent<GameManager>();
+            Assert.Same(SongLibrary.SongBuffer[1], GlobalVariables.instance.trackMetaData);
+            GameplayTests.RunTo(next, 1);
+
+            Choose(Pause(), "Skip Song");
+            Press(BaseMenu.SubmitAction);
+            Program.Run(60);
+            Assert.Equal("Main Menu", Engine.UnbuiltScene);
+            Assert.True(GlobalVariables.instance.isReturningToMenu);
+        }
+        finally
+        {
+            SongLibrary.SongBuffer = buffer;
+        }
     }
 }

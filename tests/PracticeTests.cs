@@ -1,6 +1,6 @@
 using System;
+using System.IO;
 using System.Linq;
-using StrikeCore;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,11 +19,15 @@ public class PracticeTests : IDisposable
     }
 
     // A green note every second from 2 s to 17 s; sections Intro (0 s), Verse (4 s), Chorus (8 s) and Outro (12 s).
-    private GameManager Practice(PlayerProfile profile)
+    private SongEntry Song()
     {
         string notes = string.Concat(Enumerable.Range(0, 16).Select(i => "  " + (768 + 384 * i) + " = N 0 0\n"));
-        string events = "  1536 = E \"section Verse\"\n  3072 = E \"section Chorus\"\n  4608 = E \"section Outro\"\n";
-        Boot.Start(songs.Song(notes, events, 20), profile).isPracticeEnabled = true;
+        return songs.Song(notes, "  1536 = E \"section Verse\"\n  3072 = E \"section Chorus\"\n  4608 = E \"section Outro\"\n", 20);
+    }
+
+    private GameManager Practice(PlayerProfile profile)
+    {
+        Boot.Start(Song(), profile).isPracticeEnabled = true;
         SceneManager.LoadScene("Gameplay");
         Engine.Frames(10, 1f / 60f);
         return GameObject.Find("Game Manager").GetComponent<GameManager>();
@@ -169,5 +173,17 @@ public class PracticeTests : IDisposable
         Assert.False(game.practiceUI.GetComponentInChildren<PracticeSectionDisplay>().enabled);
         Assert.InRange(game.songTime, 1.9, 2.1);
         Assert.Equal(new[] { 3f, 4f, 5f, 6f }, game._basePlayer.Notes.Select(note => (float)Math.Round(note.Time, 2)));
+    }
+
+    [Fact]
+    public void TheHostsPracticeRunLoopsItsSectionThreeTimesAndQuits()
+    {
+        string folder = Path.GetDirectoryName(Song().folderPath);
+        int code = 0;
+        string output = GameplayTests.Capture(() => code = Program.Main(new[] { "play", folder, "--practice", "--section", "1" }));
+
+        Assert.Equal(0, code);
+        Assert.Equal(3, output.Split('\n').Count(line => line.StartsWith("PracticeReset ") && line.Contains("groupNotesHit=4 ")));
+        Assert.EndsWith("Main Menu\n", output);
     }
 }
