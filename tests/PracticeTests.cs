@@ -87,7 +87,9 @@ public class PracticeTests : IDisposable
         GameplayTests.RunTo(game, 4.5);
         PauseMenu menu = Pause();
         Choose(menu, "Set A Position");
+        Press(BaseMenu.LeftAction);
         Assert.Equal("A: 00:00:04", Text(menu, "APosText"));
+        Assert.InRange(game.Chart.GetTimeAtTick(game.practiceStartTick), 4.25f, 4.35f);
         Choose(menu, "Resume");
         GameplayTests.RunTo(game, 6.5);
         menu = Pause();
@@ -99,7 +101,7 @@ public class PracticeTests : IDisposable
 
         (double low, double high, int loops) = Watch(game, 60 * 12);
         Assert.Equal(2, loops);
-        Assert.InRange(low, 2.4, 2.6);
+        Assert.InRange(low, 2.25, 2.4);
         Assert.InRange(high, 7.7, 7.8);
         Assert.Equal(new[] { 5f, 6f }, game._basePlayer.Notes.Select(note => (float)Math.Round(note.Time, 2)));
         Assert.Equal(game.songTime < 4 ? "Intro" : "Verse", game.Chart.Sections[game.currentSectionIndex].Name);
@@ -109,7 +111,14 @@ public class PracticeTests : IDisposable
         Choose(menu, "Restart Section");
         Engine.Frames(5, 1f / 60f);
         Assert.False(menu.gameObject.activeSelf);
-        Assert.InRange(game.songTime, 2.5, 2.7);
+        Assert.InRange(game.songTime, 2.25, 2.5);
+
+        GameplayTests.RunTo(game, 5.5);
+        Choose(Pause(), "Clear A/B");
+        Engine.Frames(5, 1f / 60f);
+        Assert.Equal(new[] { 0u, 0u }, new[] { game.practiceStartTick, game.practiceEndTick });
+        Assert.InRange(game.songTime, -2, -1.8);
+        Assert.Equal(16, game._basePlayer.Notes.Count);
 
         GameplayTests.RunTo(game, 4);
         menu = Pause();
@@ -185,5 +194,28 @@ public class PracticeTests : IDisposable
         Assert.Equal(0, code);
         Assert.Equal(3, output.Split('\n').Count(line => line.StartsWith("PracticeReset ") && line.Contains("groupNotesHit=4 ")));
         Assert.EndsWith("Main Menu\n", output);
+    }
+
+    [Fact]
+    public void PracticeAndQuickplayFromThePauseMenuPlayTheSongAgainInTheOtherMode()
+    {
+        GameManager game = GameplayTests.Load(Song(), GameplayTests.Human);
+        GameplayTests.RunTo(game, 1);
+        Choose(Pause(), "Practice");
+        Press(BaseMenu.SubmitAction);
+        Engine.Frames(40, 1f / 60f);
+        game = GameObject.Find("Game Manager").GetComponent<GameManager>();
+        Assert.True(GlobalVariables.instance.isPracticeEnabled);
+        ChooseSections(game, 3, 3);
+        GameplayTests.RunTo(game, 13);
+
+        Choose(Pause(), "Quickplay");
+        Press(BaseMenu.SubmitAction);
+        Engine.Frames(40, 1f / 60f);
+        game = GameObject.Find("Game Manager").GetComponent<GameManager>();
+        Assert.False(GlobalVariables.instance.isPracticeEnabled);
+        Assert.True(game.practiceOverlay == null);
+        GameplayTests.RunTo(game, 1);
+        Assert.Equal(16, game.players[0].notes.Count);
     }
 }
