@@ -58,7 +58,7 @@ public static class Program
         {
             double last = game.songTime;
             Engine.Frame(1f / 60f);
-            loops += game.songTime < last ? 1 : 0;
+            loops += last > 0 && game.songTime < last - 1 ? 1 : 0;
         }
         Press(16);
         Run(3);
