@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Rewired;
 using StrikeCore;
 using UnityEngine;
+using ControllerType = StrikeCore.ControllerType;
 
 // What the game's first scene leaves for every other one: the global objects (kept across scene loads) and the four
 // player slots, the first `profiles.Length` of them playing.
@@ -36,7 +37,10 @@ public static class Boot
 
     public static PlayerProfile Profile(Instrument instrument, Difficulty difficulty, bool bot)
     {
-        return new PlayerProfile { instrument = instrument, difficulty = difficulty, isBot = new BoolGameSetting(null, "bot", bot) };
+        PlayerProfile profile = new PlayerProfile { instrument = instrument, difficulty = difficulty, isBot = new BoolGameSetting(null, "bot", bot) };
+        profile.controllerType.CurrentValue = (int)(instrument >= Instrument.GHLGuitar ? ControllerType.GHL
+            : instrument == Instrument.Drums ? ControllerType.Drums : instrument == Instrument.ProDrums ? ControllerType.ProDrums : ControllerType.Guitar);
+        return profile;
     }
 
     private static T Kept<T>(string name) where T : Component

@@ -16,7 +16,9 @@ public static class GameplayScene
         Engine.RegisterResource("Prefabs/Gameplay/Notes/Beatline", beatline);
         for (int count = 1; count <= 4; count++)
         {
-            Engine.RegisterResource("Prefabs/Gameplay/Players/Guitar Player " + count, GuitarPlayerPrefab("Guitar Player " + count));
+            Engine.RegisterResource("Prefabs/Gameplay/Players/Guitar Player " + count, PlayerPrefab<GuitarPlayer>("Guitar Player " + count));
+            Engine.RegisterResource("Prefabs/Gameplay/Players/GHL Player " + count, PlayerPrefab<GHLPlayer>("GHL Player " + count));
+            Engine.RegisterResource("Prefabs/Gameplay/Players/Drums Player " + count, PlayerPrefab<DrumsPlayer>("Drums Player " + count));
         }
     }
 
@@ -108,17 +110,21 @@ public static class GameplayScene
         return menu;
     }
 
-    private static GameObject GuitarPlayerPrefab(string name)
+    private static GameObject PlayerPrefab<T>(string name) where T : BasePlayer
     {
         GameObject prefab = Engine.Prefab(name);
         prefab.tag = "Player";
-        GuitarPlayer player = prefab.AddComponent<GuitarPlayer>();
+        BasePlayer player = prefab.AddComponent<T>();
         prefab.AddComponent<BeatRenderer>();
         TrackFadeManager fade = prefab.AddComponent<TrackFadeManager>();
         fade.near = -1f;
         fade.far = 10f;
         prefab.AddComponent<BaseNeckController>();
-        Child<Camera>(prefab, "Camera");
+        Camera camera = Child<Camera>(prefab, "Camera");
+        if (player is DrumsPlayer)
+        {
+            Set(player, "trackShaker", camera.gameObject.AddComponent<CameraShake>());
+        }
         SoloCounter solo = Child<SoloCounter>(prefab, "Solo Counter");
         solo.Player = player;
         Set(solo, "textObject", Child<Text>(solo.gameObject, "Text"));

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
-    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]\n       pong";
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys|ghl|ghlbass|drums|prodrums] [--difficulty expert|hard|medium|easy] [--players N]\n       pong";
 
     public static int Main(string[] args)
     {
@@ -33,7 +33,8 @@ public static class Program
             Console.Error.WriteLine("No song " + song + " in " + args[1] + " (" + SongLibrary.AllSongs.Count + " found).");
             return 1;
         }
-        Instrument instrument = Enum.Parse<Instrument>(Option(args, "--instrument", "guitar"), true);
+        string name = Option(args, "--instrument", "guitar");
+        Instrument instrument = Enum.Parse<Instrument>(name == "ghl" ? "GHLGuitar" : name, true);
         Difficulty difficulty = Enum.Parse<Difficulty>(Option(args, "--difficulty", "expert"), true);
         int players = Math.Clamp(int.Parse(Option(args, "--players", "1")), 1, 4);
         Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, players).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());

@@ -17,6 +17,11 @@ public class BaseNeckController : MonoBehaviour
         StartCoroutine(IntroRoutine(neck != null ? neck : transform));
     }
 
+    // A note hit, with star power or not; flame: in the note's colour (else the accent colour). The instrument necks show it.
+    public virtual void PlayHitEffect(Note note, bool starPower, bool flame)
+    {
+    }
+
     private IEnumerator IntroRoutine(Transform target)
     {
         Vector3 end = target.localPosition;

@@ -26,10 +26,15 @@ public class BasePlayer : MonoBehaviour
 
     public BeatRenderer beatlines;
 
+    public BaseNeckController neckController;
+
     // The player's solo counter; a remote player's is driven by the snapshots it sends.
     public SoloCounter remoteDisplay;
 
     public bool inputEnabled;
+
+    // The frets or pads pressed (a bit each, as in Note.FretMask).
+    public ushort inputBits;
 
     // False until the strum bar is let go after input was turned off.
     public bool canStrum = true;
@@ -132,6 +137,7 @@ public class BasePlayer : MonoBehaviour
         }
         _GameManager = manager.GetComponent<GameManager>();
         beatlines = GetComponent<BeatRenderer>();
+        neckController = GetComponent<BaseNeckController>();
         remoteDisplay = GetComponentInChildren<SoloCounter>(true);
         if (remoteDisplay != null)
         {
@@ -170,7 +176,13 @@ public class BasePlayer : MonoBehaviour
         return CalculateBaseScore();
     }
 
-    public virtual void ResetStats()
+    // GameManager's name for ResetCounters.
+    public void ResetStats()
+    {
+        ResetCounters();
+    }
+
+    public virtual void ResetCounters()
     {
         score = combo = highestCombo = notesHitCount = overstrums = ghostCounter = challengeScore = starPowerActivations = 0;
         timeInStarPower = starPower = 0f;
@@ -214,13 +226,32 @@ public class BasePlayer : MonoBehaviour
         }
         lastTime = time;
         lastTicks = ticks;
-        if (!IsRemote)
+        if (IsRemote)
         {
-            MissPassedNotes(time);
+            return;
+        }
+        MissPassedNotes(time);
+        if (IsBot)
+        {
+            UpdateInputState();
+        }
+        else if (inputEnabled)
+        {
+            ReadGuitarInput();
         }
     }
 
-    protected void MissPassedNotes(double time)
+    // The controller read into inputBits, once a frame before judging (the fretted players poll in BaseGuitarPlayer).
+    protected virtual void ReadGuitarInput()
+    {
+    }
+
+    // A bot's inputBits: the frets of the notes due.
+    protected virtual void UpdateInputState()
+    {
+    }
+
+    protected virtual void MissPassedNotes(double time)
     {
         Note note;
         while ((note = NextNote) != null && note.Time + HitWindow < time)
@@ -240,24 +271,89 @@ public class BasePlayer : MonoBehaviour
 
     protected void AddScore(Note note, int pointsPerGem = 50)
     {
-        score += pointsPerGem * Mathf.Max(1, NoteMath.PopCount(note.IsDisjoint ? note.DisjointMask : note.FretMask)) * Multiplier;
+        score += pointsPerGem * Mathf.Max(1, NoteMath.PopCount(note.FretMask)) * Multiplier;
+    }
+
+    // The points of one note played.
+    protected virtual void ApplyScoreMultipliers(Note note, int pointsPerGem = 50)
+    {
+        AddScore(note, pointsPerGem);
+    }
+
+    protected void IncrementMultiplier()
+    {
+        combo++;
+        highestCombo = Mathf.Max(highestCombo, combo);
     }
 
     // A played note (a chord counts once, with its linked notes).
     protected virtual void HitNote(Note note)
     {
-        combo++;
-        highestCombo = Mathf.Max(highestCombo, combo);
-        AddScore(note);
+        IncrementMultiplier();
         Note.ChordEnumerator chord = note.Chain.GetEnumerator();
         while (chord.MoveNext())
         {
             chord.CurrentNode.IsPlayable = false;
             notesHitCount++;
+            ApplyScoreMultipliers(chord.CurrentNode);
         }
         SetStemAudible(true);
         Judged(note, true);
     }
+
+    // One note played on its own, its points and combo counted by the caller (drums judge each note of a chord alone).
+    protected virtual void PlayAndScoreNote(Note note)
+    {
+        note.IsPlayable = false;
+        notesHitCount++;
+        Judged(note, true);
+    }
+
+    // One note passed unplayed (drums judge each note of a chord alone).
+    public virtual void HandleDoubleLaneHit(Note note)
+    {
+        combo = 0;
+        note.IsPlayable = false;
+        note.IsMissing = true;
+        Judged(note, false);
+    }
+
+    protected virtual bool IsInputMatched(Note note, ushort pressed)
+    {
+        return (pressed & note.FretMask) == note.FretMask;
+    }
+
+    protected virtual bool IsNoteHeld(Note note)
+    {
+        return IsInputMatched(note, inputBits);
+    }
+
+    // Star power gained (DrumsPlayer first hides the fills that would come too soon).
+    protected virtual void AdvanceTime(float starPowerGained, bool fillsHidden)
+    {
+        starPower = Mathf.Min(1f, starPower + starPowerGained);
+    }
+
+    // A time on the highway as a distance from the strikeline.
+    protected virtual float ConvertMsToPosition(float seconds)
+    {
+        return seconds * playerStuff.playerProfile.noteSpeed.CurrentValue;
+    }
+
+    // DrumsPlayer's near-copies of the methods above, under other names.
+    protected virtual bool IsNoteFlagged(Note note, ushort pressed) => IsInputMatched(note, pressed);
+
+    protected virtual bool IsGuitarInputMatched(Note note, ushort pressed) => IsInputMatched(note, pressed);
+
+    protected virtual bool IsNoteInputActive(Note note) => IsNoteHeld(note);
+
+    protected virtual void InitializeDrums() => Awake();
+
+    protected virtual void UpdateGuitarTrack() => Update();
+
+    public virtual void HandleNoteHit(Note note) => HandleDoubleLaneHit(note);
+
+    protected virtual void ReadDrumInput() => ReadGuitarInput();
 
     protected virtual void OnNoteMissed(Note note)
     {
@@ -276,8 +372,16 @@ public class BasePlayer : MonoBehaviour
     protected void RegisterOverstrum()
     {
         overstrums++;
+        RegisterOverhit(true);
+    }
+
+    protected void RegisterOverhit(bool muteStem)
+    {
         combo = 0;
-        SetStemAudible(false);
+        if (muteStem)
+        {
+            SetStemAudible(false);
+        }
     }
 
     private void Judged(Note note, bool hit)
@@ -294,7 +398,7 @@ public class BasePlayer : MonoBehaviour
             {
                 if (!phraseFailed)
                 {
-                    starPower = Mathf.Min(1f, starPower + 0.25f);
+                    AdvanceTime(0.25f, false);
                 }
                 phraseFailed = false;
             }

@@ -17,9 +17,9 @@ public sealed class GHLPlayer
 
 	public const ushort Fret64Mask = 64;
 
-	protected override void PollFrets()
+	protected override void PollFretInput()
 	{
-		if (!isInputActive)
+		if (!inputEnabled)
 		{
 			return;
 		}
@@ -54,10 +54,10 @@ public sealed class GHLPlayer
 		}
 		if (inputBits == 0 && playerStuff.rewiredPlayer.GetButton(8))
 		{
-			openInputSource = 0;
+			openStrumCounter = 0;
 			inputBits |= 64;
 		}
-		base.PollFrets();
+		base.PollFretInput();
 	}
 
 	public override void RefreshLeftyFlipMode()
@@ -65,7 +65,7 @@ public sealed class GHLPlayer
 		base.RefreshLeftyFlipMode();
 		if ((bool)playerStuff.playerProfile.leftyFlip && playerStuff.playerProfile.IsGHLController)
 		{
-			NoteProcessor.ApplyLeftyFlip(laneLayout);
+			NoteProcessor.SwapLaneRows(notes);
 		}
 	}
 
@@ -74,12 +74,12 @@ public sealed class GHLPlayer
 		base.Start();
 	}
 
-	protected override bool IsHitRejected(Note note, ushort pressedBits)
+	protected override bool IsHitValid(Note note, ushort pressedBits)
 	{
 		ushort noteMask = ((!note.IsDisjoint) ? note.FretMask : note.DisjointMask);
 		if (strictFretting && pressedBits != noteMask && (pressedBits & noteMask) == noteMask)
 		{
-			return true;
+			return false;
 		}
 		if (!note.IsChord && pressedBits > noteMask)
 		{
@@ -126,8 +126,8 @@ public sealed class GHLPlayer
 		byte b = (byte)(note.FretMask >> 3);
 		byte b2 = (byte)(note.FretMask & 7);
 		byte b3 = (byte)(b | b2);
-		_GameManager.noteDispatcher.Dispatch(this, note, b3);
+		_GameManager.noteDispatcher.ReportNoteHit(this, note, b3);
 	}
 
-	public override ushort TapMask => 64;
+	public override ushort HoldFlag => 64;
 }

@@ -25,6 +25,14 @@ public class PlayerProfile
 
     public IntGameSetting midiDevice = new IntGameSetting(null, "midi_device", -1, -1, int.MaxValue);
 
+    public BoolGameSetting leftyFlip = new BoolGameSetting(null, "lefty_flip", false);
+
+    // Drums: the velocity (1-127) below which a hit is a ghost, at or above which an accent.
+    public IntGameSetting playerFretMin = new IntGameSetting(null, "dynamics_threshold", 64, 1, 127);
+
+    // Drums: -1 ignores the pads' velocities.
+    public IntGameSetting velocitySensitivity = new IntGameSetting(null, "velocity_sensitivity", 0, -1, 100);
+
     // CHPlayer.HasFullKeyMapping's name for midiDevice (-1: no MIDI device).
     public IntGameSetting ʺˀʼʻʷʳʸʺʲʹʺ => midiDevice;
 
@@ -39,6 +47,8 @@ public class PlayerProfile
 
     // The song's mod chart is played (the highway takes the whole screen).
     public bool HasModChartModifier => GlobalVariables.instance.trackMetaData.modchart && !HasModifier(Modifier.NoModCharts);
+
+    public bool IsGHLController => controllerType.GetControllerType == ControllerType.GHL;
 
     public bool IsAnyDrumsController => controllerType.GetControllerType == ControllerType.Drums || controllerType.GetControllerType == ControllerType.ProDrums;
 

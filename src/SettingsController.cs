@@ -8,6 +8,9 @@ public static class SettingsController
 
     public static readonly BoolGameSetting particles = new BoolGameSetting(SectionKey.Game, "particles", true);
 
+    // The camera shakes (CameraShake).
+    public static readonly BoolGameSetting ʿʿʻʿʲʾʵʽˀʴʹ = new BoolGameSetting(SectionKey.Game, "camera_shake", true);
+
     public static readonly BoolGameSetting showFullPath = new BoolGameSetting(SectionKey.Game, "show_full_path", false);
 
     // The song list's first tab (an index into SongLibrary.TabNames).

@@ -92,7 +92,7 @@ public class AudioTests : IDisposable
         return volume;
     }
 
-    private static float StemVolume(BassAudioManager audio, int stem)
+    internal static float StemVolume(BassAudioManager audio, int stem)
     {
         return Volume(Private<ArchivePage[]>(audio, "streams")[stem].Handle);
     }

@@ -1,4 +1,4 @@
-// Stand-in for Rewired.Player: one input player with its controller maps and the button state the host or a test sets.
+// Stand-in for Rewired.Player: one input player with its controller maps and the button and axis state the host or a test sets.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,6 +15,8 @@ namespace Rewired
         private readonly HashSet<int> heldLastFrame = new HashSet<int>();
 
         private readonly HashSet<int> pressedThisFrame = new HashSet<int>();
+
+        private readonly Dictionary<int, float> axes = new Dictionary<int, float>();
 
         public Player(int id)
         {
@@ -45,6 +47,17 @@ namespace Rewired
             return pressedThisFrame.Contains(actionId);
         }
 
+        // Set by the host or a test: an action's axis value.
+        public void SetAxis(int actionId, float value)
+        {
+            axes[actionId] = value;
+        }
+
+        public float GetAxis(int actionId)
+        {
+            return axes.TryGetValue(actionId, out float value) ? value : 0f;
+        }
+
         public bool GetAnyButtonDown()
         {
             return pressedThisFrame.Count > 0;
@@ -64,6 +77,7 @@ namespace Rewired
             held.Clear();
             heldLastFrame.Clear();
             pressedThisFrame.Clear();
+            axes.Clear();
         }
 
         public PlayerControllers controllers { get; } = new PlayerControllers();

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Transform: the hierarchy (parent, children, Find) and local/world position, rotation and scale.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -166,6 +167,20 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+        }
+
+        // Turns the forward axis toward the point, with the world's up above it (no roll).
+        public void LookAt(Vector3 worldPosition)
+        {
+            Vector3 d = worldPosition - position;
+            double length = Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+            if (length < 1e-5)
+            {
+                return;
+            }
+            double pitch = -Math.Asin(d.y / length) * 180.0 / Math.PI;
+            double yaw = Math.Atan2(d.x, d.z) * 180.0 / Math.PI;
+            rotation = Quaternion.Euler((float)pitch, (float)yaw, 0f);
         }
 
         private Vector3 TransformPoint(Vector3 point)

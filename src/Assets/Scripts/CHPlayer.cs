@@ -35,6 +35,9 @@ public class CHPlayer
         }
     }
 
+    // A remote player's star power comes with its status, not from its fills.
+    public bool isVerifiedContext => IsRemote;
+
     public StrikeCore.ControllerType ControllerKind
     {
         get
@@ -44,6 +47,12 @@ public class CHPlayer
     }
 
     public CHPlayer() {
+    }
+
+    // The player's drums are read from its controller's buttons; with a MIDI device, from velocity axes.
+    public bool InputMethodIsController()
+    {
+        return this.playerProfile.midiDevice.CurrentValue == -1;
     }
 
     public void ReleasePlayer()

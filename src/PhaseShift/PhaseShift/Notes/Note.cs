@@ -84,7 +84,7 @@ public class Note : INoteTiming
 
 	public bool HasDrumsAccent => (flags & NoteFlags.DRUMS_ACCENT) != 0;
 
-	public bool IsNotPlayable => IsMissing || IsPlayable;
+	public bool IsNotPlayable => IsMissing || !IsPlayable;
 
 	public bool HasSoloBegin => (flags & NoteFlags.SOLO_BEGIN) != 0;
 

@@ -10,9 +10,6 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     public const int StarPowerAction = 7;
 
-    // The frets held (1 green ... 16 orange), and HoldFlag for an open strum.
-    public ushort inputBits;
-
     private ushort lastInputBits;
 
     private bool strummed;
@@ -22,6 +19,9 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     // Lower frets may be held with the fret of a single note.
     public bool anchoringEnabled = true;
+
+    // No other fret may be held with a note's frets (GHL).
+    public bool strictFretting;
 
     private Note sustainNote;
 
@@ -61,6 +61,23 @@ public abstract class BaseGuitarPlayer : BasePlayer
     protected virtual void OnNoteStrummed(Note note)
     {
         HitNote(note);
+        DispatchMidBitsNote(note);
+    }
+
+    // The note effects are told of a note played, in the instrument's lanes (GHL folds its two rows into three).
+    protected virtual void DispatchMidBitsNote(Note note)
+    {
+    }
+
+    public override void ConfigurePlayerSettings()
+    {
+        base.ConfigurePlayerSettings();
+        RefreshLeftyFlipMode();
+    }
+
+    // The notes as a left-handed player plays them; a five-fret highway is only drawn mirrored.
+    public virtual void RefreshLeftyFlipMode()
+    {
     }
 
     // A sustain let go before its end.

@@ -49,8 +49,8 @@ public partial class DrumsPlayer : BasePlayer
         {
             vrSpawnH = 391f;
             vrSpawnW = 735f;
-            trackSidebarLeft.SetPreviewCoords(ColorMode.PrecisionMode);
-            trackSidebarRight.SetPreviewOffset(ColorMode.PrecisionMode);
+            trackSidebarLeft.SetColorMode(ColorMode.PrecisionMode);
+            trackSidebarRight.SetColorMode(ColorMode.PrecisionMode);
         }
         else
         {
@@ -100,12 +100,12 @@ public partial class DrumsPlayer : BasePlayer
 
         if (noteCount > 0)
         {
-            foreach (Note note in EnumerableRanges.EnumerateRange<Note>(notes, 0, noteCount - 1))
+            foreach (Note note in EnumerableRanges.EnumerateRange<Note>(notes, 0, noteCount))
             {
                 if (note == null)
                     continue;
 
-                double rL = note.hitPosition - _GameManager.preciseSongTime;
+                double rL = note.Time - _GameManager.preciseSongTime;
                 Note.ChordEnumerator _edge = note.Chain.GetEnumerator();
                 while (_edge.MoveNext())
                 {
@@ -192,7 +192,7 @@ public partial class DrumsPlayer : BasePlayer
                     FastColorSimulator.y = _colour;
                     break;
                 }
-                case 384:
+                case 128:
                 {
                     FastColorSimulator.bl = _colour;
                     break;
@@ -240,7 +240,7 @@ public partial class DrumsPlayer : BasePlayer
 
     public void HideExpiredTimelineMarkers(double _audioHitOffset)
     {
-        foreach (ChartNote sStuff in sustains)
+        foreach (ChartNote sStuff in DrumFills)
         {
             if (sStuff.Speed > _audioHitOffset + markerLookahead)
             {
@@ -317,7 +317,7 @@ public partial class DrumsPlayer : BasePlayer
     protected override void Update()
     {
         base.Update();
-        if (hasDifferentIdleAnimations && pauseMenu.isPaused && !inputSuspended)
+        if (hasDifferentIdleAnimations && _GameManager.isPaused && !inputSuspended)
         {
             inputSuspended = true;
         }
@@ -335,7 +335,7 @@ public partial class DrumsPlayer : BasePlayer
             BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.Drums, true, -1f);
         }
 
-        if (pauseMenu.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
+        if (_GameManager.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
         {
             PlayFreestyleSounds();
             return;
@@ -364,7 +364,7 @@ public partial class DrumsPlayer : BasePlayer
 
         if (note.FretMask == 128)
         {
-            trackShaker.Shake(new Vector3(0f, 0.0225f, 0f), 0.25f);
+            trackShaker.ShakeAt(new Vector3(0f, 0.0225f, 0f), 0.25f);
         }
     }
 
@@ -522,7 +522,7 @@ public partial class DrumsPlayer : BasePlayer
         }
 
         base.HandleDoubleLaneHit(_nReference);
-        int fxId = BassAudioManager.GetFxIdForDifficulty(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 157, _nReference.HasDrumsSnare);
+        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 157, _nReference.HasDrumsSnare);
         if (!freestyleActive)
         {
             BassAudioManager.instance.SetStreamVolume(fxId, true, 127f);
@@ -532,7 +532,7 @@ public partial class DrumsPlayer : BasePlayer
     protected override void UpdateGuitarTrack()
     {
         base.Update();
-        if (hasDifferentIdleAnimations && pauseMenu.isPaused && !inputSuspended)
+        if (hasDifferentIdleAnimations && _GameManager.isPaused && !inputSuspended)
         {
             inputSuspended = true;
         }
@@ -543,14 +543,14 @@ public partial class DrumsPlayer : BasePlayer
 
         if (freestyleActive)
         {
-            BassAudioManager.instance.SetInstrumentMute(Chart.Instrument2.GHLGuitar, false, 191f);
+            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.GHLGuitar, false, 191f);
         }
         else if (restoreStemVolume)
         {
-            BassAudioManager.instance.SetInstrumentMute(Chart.Instrument2.GHLGuitar, false, 1705f);
+            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.GHLGuitar, false, 1705f);
         }
 
-        if (pauseMenu.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
+        if (_GameManager.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
         {
             PlayLegacyFreestyleSounds();
             return;
@@ -584,7 +584,7 @@ public partial class DrumsPlayer : BasePlayer
 
         if (note.FretMask == 8)
         {
-            trackShaker.Punch(new Vector3(67f, 161f, 1084f), 415f);
+            trackShaker.ShakeRelative(new Vector3(67f, 161f, 1084f), 415f);
         }
     }
 
@@ -958,7 +958,7 @@ public partial class DrumsPlayer : BasePlayer
         if (isLefty) { inputBits = CorrectFlagsForDrums(inputBits); }
 
         analogInput = inputBits;
-        if (!isLaneLess) { inputBits = (ushort) ((inputBits & starPowerPoints) | ((inputBits & 0b1110000) >> 3)); }
+        if (!isLaneLess) { inputBits = (ushort) ((inputBits & 0b1111) | ((inputBits & 0b1110000) >> 3)); }
         if (playerStuff.rewiredPlayer.GetButtonDown(4) || playerStuff.rewiredPlayer.GetButtonDown(24))
         {
             inputBits |= 0b10000000;
