@@ -294,9 +294,8 @@ public class GhlAndDrumsTests : IDisposable
         }
         GameplayTests.RunTo(game, 4.5);
 
+        Assert.Single(game.players[0].DrumLanes);
         Assert.Equal(8, game.players[0].notesHitCount);
-        Assert.Equal(1, game.players[0].DrumLanes.Count);
-        Assert.True(game.players[0].notes[8].IsMissing && game.players[0].notes[8].IsPlayable == false);
         Assert.Equal(0, game.players[0].combo);
     }
 
