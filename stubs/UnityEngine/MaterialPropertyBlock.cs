@@ -7,6 +7,8 @@ namespace UnityEngine
     {
         internal readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 
+        internal readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
+
         public void SetFloat(int nameID, float value)
         {
             floats[nameID] = value;
@@ -15,6 +17,25 @@ namespace UnityEngine
         public float GetFloat(int nameID)
         {
             return floats.TryGetValue(nameID, out float value) ? value : 0f;
+        }
+
+        public void SetColor(int nameID, Color value)
+        {
+            colors[nameID] = value;
+        }
+
+        internal void CopyTo(MaterialPropertyBlock other)
+        {
+            other.floats.Clear();
+            other.colors.Clear();
+            foreach (KeyValuePair<int, float> value in floats)
+            {
+                other.floats[value.Key] = value.Value;
+            }
+            foreach (KeyValuePair<int, Color> value in colors)
+            {
+                other.colors[value.Key] = value.Value;
+            }
         }
     }
 }
