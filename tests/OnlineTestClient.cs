@@ -16,6 +16,8 @@ public class OnlineTestClient : IChannel
 
     public readonly List<ProfileMessage> profiles = new List<ProfileMessage>();
 
+    public readonly List<ChatMessage> chats = new List<ChatMessage>();
+
     public SongHash[] songs = new SongHash[0];
 
     public int clientId;
@@ -102,6 +104,7 @@ public class OnlineTestClient : IChannel
         EventManager.Register(EventCode.Profile, OnProfile);
         EventManager.Register(EventCode.SongList, SendSongChunks);
         EventManager.Register(EventCode.SongAvailability, OnAvailability);
+        EventManager.Register(EventCode.Chat, () => chats.Add(GetConnection().Read(new ChatMessage())));
     }
 
     protected override void RegisterModules()

@@ -2,7 +2,7 @@ using LiteNetLib.Utils;
 using StrikeCore;
 
 // A player's profile as bytes: the chart choices (instrument, difficulty, modifiers), then in a full profile (not an
-// update) the player's own settings (controller type). The server stamps the sender's index on it.
+// update) the player's name and own settings (controller type). The server stamps the sender's index on it.
 public class ProfileMessage : INetMessage
 {
     public int playerIndex;
@@ -20,6 +20,7 @@ public class ProfileMessage : INetMessage
     public void SetProfile(PlayerProfile profile)
     {
         WriteChoices(profile);
+        profileWriter.Put(profile.playerName.CurrentValue);
         profileWriter.Put(profile.controllerType.CurrentValue);
         profileData = profileWriter.CopyData();
         isUpdate = false;
@@ -37,11 +38,15 @@ public class ProfileMessage : INetMessage
         ReadChoices(profile);
     }
 
-    // Without allowRemote only the chart choices are taken, not the remote player's own settings.
+    // Without allowRemote only the chart choices and the name are taken, not the remote player's own settings.
     public void ReadProfile(PlayerProfile profile, bool allowRemote)
     {
         ReadChoices(profile);
         profile.isRemotePlayer = true;
+        if (profileReader.AvailableBytes > 0)
+        {
+            profile.playerName.CurrentValue = profileReader.GetString();
+        }
         if (allowRemote && profileReader.AvailableBytes > 0)
         {
             profile.controllerType.CurrentValue = profileReader.GetInt();

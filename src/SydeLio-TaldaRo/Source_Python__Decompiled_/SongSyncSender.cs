@@ -43,10 +43,14 @@ public class SongSyncSender
         this.SendNextSongChunk();
     }
 
-    // The server's song list request starts the sync; Refresh sends the start info again.
-    public void Load() => BeginSync();
+    // The server's song list request starts the sync from the first song; the menus' refresh sends the next chunk.
+    public void Load()
+    {
+        this.sentCount = 0;
+        this.BeginSync();
+    }
 
-    public void Refresh() => SendSongStart();
+    public void Refresh() => Tick();
 
     public void BeginSync()
     {
