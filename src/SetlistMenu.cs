@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The online setlist: the songs added (with their speed and who added them), editable by the host.
+// The online setlist: the songs added (with their speed and who added them) are the songs played, editable by the host.
 public class SetlistMenu : MonoBehaviour
 {
     public readonly List<SongEntry> songs = new List<SongEntry>();
@@ -15,6 +15,7 @@ public class SetlistMenu : MonoBehaviour
     public void AddSong(SongEntry song, int speed, string addedBy)
     {
         songs.Add(song);
+        SongLibrary.SongBuffer.Add(song);
         labels.Add(song.Name_StrippedTags + (speed != 100 ? " (" + speed + "%)" : "") + " - " + addedBy);
     }
 

@@ -46,13 +46,12 @@ public class SongSelect : MonoBehaviour
         titleTexts = titles;
     }
 
-    // The online setlist starts with its first song, or is given up.
+    // The online setlist starts with its first song (the player selection comes next), or is given up.
     public void StartSetlist()
     {
         GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = true;
         GlobalVariables.instance.setlistIndex = 0;
         GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[0];
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Gameplay");
     }
 
     public void CancelSetlist()

@@ -16,7 +16,8 @@ public class OnlineTestClient : IChannel
 
     public readonly List<ProfileMessage> profiles = new List<ProfileMessage>();
 
-    public readonly List<ChatMessage> chats = new List<ChatMessage>();
+    // Every state and command the server sent.
+    public readonly List<GameCommand> commands = new List<GameCommand>();
 
     public SongHash[] songs = new SongHash[0];
 
@@ -66,6 +67,14 @@ public class OnlineTestClient : IChannel
         Connect(port, NetClient.ProtocolVersion);
     }
 
+    // Each message of this type that comes from now on.
+    public List<T> Keep<T>() where T : INetMessage, new()
+    {
+        List<T> kept = new List<T>();
+        EventManager.Register(new T().Code, () => kept.Add(GetConnection().Read(new T())));
+        return kept;
+    }
+
     public void SendState(GameCommand command)
     {
         stateMessage.state = command;
@@ -104,7 +113,6 @@ public class OnlineTestClient : IChannel
         EventManager.Register(EventCode.Profile, OnProfile);
         EventManager.Register(EventCode.SongList, SendSongChunks);
         EventManager.Register(EventCode.SongAvailability, OnAvailability);
-        EventManager.Register(EventCode.Chat, () => chats.Add(GetConnection().Read(new ChatMessage())));
     }
 
     protected override void RegisterModules()
@@ -119,6 +127,7 @@ public class OnlineTestClient : IChannel
     {
         base.OnClientStarted();
         received.Add(EventCode.ClientStarted);
+        commands.Add(stateMessage.state);
         TryEnterState(stateMessage.state);
     }
 

@@ -110,6 +110,7 @@ public class OnlineTests : IDisposable
         UnityEngine.Object.FindObjectOfType<OnlineMenu>().Connect(new ConnectRequest { RelayCode = "127.0.0.1:" + server.Port, Password = "secret" });
         Assert.True(RunUntil(() => CHNetManager.instance.IsConnected));
         OnlineTestClient bob = Player("Bob", "secret");
+        List<ChatMessage> chats = bob.Keep<ChatMessage>();
         Assert.True(RunUntil(() => Name(1) == "Bob" && bob.profiles.Count == 1));
         Assert.Equal(new[] { 0, 1 }, new[] { OnlineLobby.Instance.LocalPlayerIndex, bob.options.playerIndex });
         Assert.True(OnlineLobby.Instance.IsHost);
@@ -122,8 +123,116 @@ public class OnlineTests : IDisposable
 
         OnlineLobby.Instance.SendChatMessage("hello");
         bob.Send(new ChatMessage { text = "hi Ann" }, DeliveryMode.ReliableOrdered, 0);
-        Assert.True(RunUntil(() => bob.chats.Count == 2 && CHNetChatBox.lines.Any(line => line.Contains("hi Ann"))));
-        Assert.Equal(new[] { "0: hello", "1: hi Ann" }, bob.chats.Select(chat => chat.playerIndex + ": " + chat.text).OrderBy(line => line));
+        Assert.True(RunUntil(() => chats.Count == 2 && CHNetChatBox.lines.Any(line => line.Contains("hi Ann"))));
+        Assert.Equal(new[] { "0: hello", "1: hi Ann" }, chats.Select(chat => chat.playerIndex + ": " + chat.text).OrderBy(line => line));
         Assert.Contains("Bob: hi Ann", CHNetChatBox.lines.Select(Plain));
     }
+
+    [Fact]
+    public void SongSyncMarksTheSongsBothPlayersHave()
+    {
+        Song("Alpha");
+        Song("Beta");
+        Song("Gamma");
+        Game("Ann");
+        Assert.True(RunUntil(() => SongSyncSender.SongListProgress == 3));
+        Assert.Equal(3, SongSyncSender.OnlineSongCount);
+        Assert.Contains("Syncing the song list.", CHNetChatBox.lines.Select(Plain));
+
+        SongEntry[] library = SongLibrary.SongsByChecksum.ToArray();
+        SongHash other = new SongHash();
+        other.SetData(Enumerable.Repeat((byte)7, 16).ToArray());
+        OnlineTestClient bob = new OnlineTestClient { songs = new[] { other, library[2].checksum, library[0].checksum } };
+        clients.Add(bob);
+        bob.Join(server.Port);
+        Assert.True(RunUntil(() => bob.availability.Count == 3 && SongSyncSender.SongListProgress == 3 && SongSyncSender.OnlineSongCount == 2));
+        Assert.Equal(new[] { true, false, true }, library.Select(song => song.isAvailableOnline));
+        Assert.Equal(new[] { false, true, true }, bob.availability);
+    }
+
+    // Bob, a second player with the game's first song, once the song sync is done on both sides.
+    private OnlineTestClient SyncedPlayer()
+    {
+        OnlineTestClient bob = new OnlineTestClient { songs = new[] { SongLibrary.AllSongs[0].checksum } };
+        clients.Add(bob);
+        PlayerProfile profile = new PlayerProfile();
+        profile.playerName.CurrentValue = "Bob";
+        bob.Join(server.Port, profile: profile);
+        Assert.True(RunUntil(() => SongLibrary.AllSongs[0].isAvailableOnline && bob.availability.SequenceEqual(new[] { true })));
+        return bob;
+    }
+
+    private static T Module<T>() where T : GameplayModule
+    {
+        return (T)OnlineLobby.Instance.GetCurrentModule();
+    }
+
+    [Fact]
+    public void TheHostPicksASongAndBothPlayItFromTheSetlistThroughPlayerSelectionToTheResults()
+    {
+        Song("Alpha", FiveNotes);
+        GlobalVariables globals = Game("Ann");
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected));
+        OnlineTestClient bob = SyncedPlayer();
+        List<PlayerIndexMessage> added = bob.Keep<PlayerIndexMessage>();
+        List<SetlistMessage> locks = bob.Keep<SetlistMessage>();
+        List<PlayerSelectedMessage> selections = bob.Keep<PlayerSelectedMessage>();
+        List<PlayerStatusMessage> statuses = bob.Keep<PlayerStatusMessage>();
+        List<ChartSettingsMessage> settings = bob.Keep<ChartSettingsMessage>();
+        List<PlayerProfile2> stats = bob.Keep<PlayerProfile2>();
+        OnlineLobby lobby = OnlineLobby.Instance;
+        SongEntry alpha = SongLibrary.AllSongs[0];
+
+        lobby.SetReadyState(GameCommand.Setlist);
+        Assert.True(RunUntil(() => lobby.GetCurrentModule() is SetlistState && bob.CurrentState == GameCommand.Setlist));
+        Module<SetlistState>().SelectSong(alpha);
+        SetlistMenu setlist = UnityEngine.Object.FindObjectOfType<SetlistMenu>();
+        Assert.True(RunUntil(() => added.Count == 1 && setlist.songs.Count == 1));
+        Assert.Equal("Alpha - Ann", setlist.labels[0]);
+        Module<SetlistState>().SetSongLocked(true);
+        Assert.True(RunUntil(() => locks.Count == 1));
+        Assert.True(locks[0].IsLocked);
+        lobby.SetReadyState(GameCommand.Start);
+        Assert.True(RunUntil(() => lobby.GetCurrentModule() is PlayerSelectionScreen && bob.CurrentState == GameCommand.PlayerSelection));
+        Assert.Same(alpha, globals.trackMetaData);
+
+        bob.Send(new PlayerSelectedMessage { status = 3 }, DeliveryMode.ReliableOrdered, 0);
+        bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
+        lobby.SetPlayerStatus(2);
+        lobby.SendStart();
+        PlayerSelectionMenu bobsPanel = UnityEngine.Object.FindObjectsOfType<PlayerSelectionMenu>().Single(menu => menu.PlayerIndex == 1);
+        Assert.True(RunUntil(() => bobsPanel.isReady && selections.Count == 1 && statuses.Count == 1));
+        Assert.Equal(3, bobsPanel.selection);
+        Assert.Equal(new[] { 0, 2 }, new int[] { selections[0].PlayerSlot, selections[0].status });
+        Assert.Equal(0, statuses[0].PlayerIndex);
+
+        List<PlayerStatus> plays = bob.Keep<PlayerStatus>();
+        lobby.SetReadyState(GameCommand.Continue);
+        Assert.True(RunUntil(() => GameObject.Find("Game Manager") != null && bob.CurrentState == GameCommand.Gameplay && settings.Count == 1));
+        GameManager game = GameObject.Find("Game Manager").GetComponent<GameManager>();
+        bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => statuses.Any(status => status.PlayerIndex == GameServer.SongStartIndex) && game.songTime > 0));
+        Assert.Equal(game.songEndTime - 1d, settings[0].AudioOffset, 3);
+
+        bob.Send(new PlayerStatus { score = 100, combo = 2, notesHit = 2 }, DeliveryMode.ReliableOrdered, 0);
+        bob.Send(new SoloSnapshot { State = 40 }, DeliveryMode.ReliableOrdered, 0);
+        UnityEngine.UI.Text solo = game.players[1].remoteDisplay.GetComponentInChildren<UnityEngine.UI.Text>();
+        Assert.True(RunUntil(() => game.players[1].score == 100 && solo.text == "40%"));
+        Assert.Equal(new[] { 2, 2 }, new[] { game.players[1].combo, game.players[1].notesHitCount });
+        bob.Send(new RoundEndPacket(), DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => solo.text == ""));
+        bob.Send(new PlayerProfile2 { PlayerStats = new PlayerStats { score = 100, notesHit = 2, totalNotes = 5 } }, DeliveryMode.ReliableOrdered, 0);
+
+        Assert.True(RunUntil(() => lobby.GetCurrentModule() is ResultsState && GameObject.Find("Results") != null && bob.CurrentState == GameCommand.Results));
+        Assert.Equal(new[] { 325, 100 }, VersusScoring.PlayerStats.Take(2).Select(stat => stat.score));
+        Assert.Equal(325, stats.Single().PlayerStats.score);
+        Assert.Contains(plays, status => status.PlayerIndex == 0 && status.score == 325);
+        Assert.Equal(0, stats.Single().PlayerSlot);
+        Assert.Contains(GameCommand.EndSong, bob.commands);
+        bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
+        PlayerStatsBox bobsBox = UnityEngine.Object.FindObjectsOfType<PlayerStatsBox>().Single(box => box.PlayerIndex == 1);
+        Assert.True(RunUntil(() => bobsBox.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "Ready"));
+    }
+
+    private const string FiveNotes = "  768 = N 0 0\n  960 = N 1 0\n  1152 = N 2 0\n  1152 = N 3 0\n  1344 = N 7 0\n  1536 = N 4 192\n";
 }

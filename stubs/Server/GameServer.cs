@@ -48,6 +48,9 @@ public class GameServer : INetEventListener
 
     private bool songStarted;
 
+    // The setlist's song being played.
+    private int playing;
+
     public GameServer()
     {
         manager = new NetManager(this)
@@ -211,6 +214,7 @@ public class GameServer : INetEventListener
         }
         SendAvailability(null);
         TryStartSong();
+        TryEndSong();
     }
 
     void INetEventListener.OnNetworkReceive(NetPeer netPeer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)
@@ -332,6 +336,8 @@ public class GameServer : INetEventListener
                 PlayerProfile2 stats = Read(reader, new PlayerProfile2());
                 stats.PlayerSlot = (byte)peer.playerIndex;
                 SendToOthers(stats, peer, channel, method);
+                peer.finished = state == GameCommand.Gameplay && songStarted;
+                TryEndSong();
                 break;
             case EventCode.SongStart:
                 OnSongStart(peer, Read(reader, new SongStartInfo()));
@@ -382,10 +388,44 @@ public class GameServer : INetEventListener
         SendToAll(new PlayerStatus { PlayerIndex = SongStartIndex });
     }
 
+    // Once every player's final stats are in, the song ends for everyone and the results follow.
+    private void TryEndSong()
+    {
+        if (state != GameCommand.Gameplay || !songStarted || Array.Exists(players, player => player != null && !player.finished))
+        {
+            return;
+        }
+        Console.WriteLine("Song ended");
+        SendToAll(new StateMessage { state = GameCommand.EndSong });
+        MoveTo(GameCommand.Results);
+    }
+
+    // The host's commands: states to enter, and the buttons of the current state, which everyone presses with it.
     private void Command(GameCommand command)
     {
         switch (command)
         {
+            case GameCommand.Start when state == GameCommand.Setlist:
+                if (setlist.Count > 0)
+                {
+                    playing = 0;
+                    SendToAll(new StateMessage { state = command });
+                    MoveTo(GameCommand.PlayerSelection);
+                }
+                break;
+            case GameCommand.Continue when state == GameCommand.PlayerSelection:
+            case GameCommand.Start when state == GameCommand.Results:
+                SendToAll(new StateMessage { state = command });
+                MoveTo(GameCommand.Gameplay);
+                break;
+            case GameCommand.Continue when state == GameCommand.Results:
+                SendToAll(new StateMessage { state = command });
+                MoveTo(++playing < setlist.Count ? GameCommand.Gameplay : GameCommand.OnlineMenu);
+                break;
+            case GameCommand.Quit when state == GameCommand.PlayerSelection || state == GameCommand.Results:
+                SendToAll(new StateMessage { state = command });
+                MoveTo(GameCommand.OnlineMenu);
+                break;
             case GameCommand.OnlineMenu:
             case GameCommand.Setlist:
             case GameCommand.PlayerSelection:
@@ -399,6 +439,7 @@ public class GameServer : INetEventListener
                 MoveTo(GameCommand.Gameplay);
                 break;
             case GameCommand.NextSong:
+                playing++;
                 SendToAll(new StateMessage { state = command });
                 MoveTo(GameCommand.Gameplay);
                 break;
@@ -423,7 +464,7 @@ public class GameServer : INetEventListener
         if (next == GameCommand.Gameplay)
         {
             songStarted = false;
-            peers.ForEach(peer => peer.loaded = false);
+            peers.ForEach(peer => peer.loaded = peer.finished = false);
         }
         state = next;
         Console.WriteLine("State " + next);

@@ -1,4 +1,4 @@
-// Stand-in for the game server's record of one connected client: its slot, profile, load state and song list.
+// Stand-in for the game server's record of one connected client: its slot, profile, load and end state and song list.
 using System.Collections.Generic;
 using LiteNetLib;
 
@@ -16,6 +16,9 @@ public class ServerPeer
     public PlayerProfile profile;
 
     public bool loaded;
+
+    // Its final stats of the song came.
+    public bool finished;
 
     // The song count its SongStartInfo announced; -1 before one came.
     public int songCount = -1;

@@ -85,8 +85,13 @@ public class ChartSettings
 
     }
 
-    // The song's end in seconds (GameManager works it out; online clients get it from the host).
-    public double songEndTime;
+    // The song's end in seconds: GameManager works it out, and the host sends it to the other online clients as the
+    // chart settings' audio offset (which nothing else reads).
+    public double songEndTime
+    {
+        get { return AudioOffset; }
+        set { AudioOffset = value; }
+    }
 
     // GameManager's names: settings that arrived and may be used, the song.ini load, its delay in milliseconds and
     // whether the chart's end event ends the song.
