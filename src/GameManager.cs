@@ -640,6 +640,18 @@ public class GameManager : MonoBehaviour
         StartCoroutine(StartSongCountdown());
     }
 
+    // The server's song start: the countdown begins once the song is set up (a spectator may still be loading).
+    public void StartSong()
+    {
+        StartCoroutine(WhenSetUp(StartSongCountdown()));
+    }
+
+    private IEnumerator WhenSetUp(IEnumerator routine)
+    {
+        yield return new WaitUntil(() => engineSetupCompleted);
+        yield return routine;
+    }
+
     private IEnumerator RewindRoutine()
     {
         if (songTime < 0d || GlobalVariables.instance.isPracticeEnabled || songTime < maxReachedTime)

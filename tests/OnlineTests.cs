@@ -103,7 +103,8 @@ public class OnlineTests : IDisposable
     {
         server.password = "secret";
         GlobalVariables globals = Game("Ann", "guess");
-        RunUntil(() => CHNetChatBox.lines.Count == 3);
+        OnlineMenu menu = UnityEngine.Object.FindObjectOfType<OnlineMenu>();
+        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && UnityEngine.Object.FindObjectOfType<OnlineMenu>() != menu));
         Assert.Equal(new[] { "Joining as a player.", "Wrong password.", "Welcome to online play." }, CHNetChatBox.lines.Select(Plain));
         Assert.True(CHNetManager.instance.IsDisconnected);
 
@@ -148,6 +149,18 @@ public class OnlineTests : IDisposable
         Assert.True(RunUntil(() => bob.availability.Count == 3 && SongSyncSender.SongListProgress == 3 && SongSyncSender.OnlineSongCount == 2));
         Assert.Equal(new[] { true, false, true }, library.Select(song => song.isAvailableOnline));
         Assert.Equal(new[] { false, true, true }, bob.availability);
+    }
+
+    // Bob, the first player, with the library's first song.
+    private OnlineTestClient SyncedPlayerAlone()
+    {
+        OnlineTestClient bob = new OnlineTestClient { songs = new[] { SongLibrary.AllSongs[0].checksum } };
+        clients.Add(bob);
+        PlayerProfile profile = new PlayerProfile();
+        profile.playerName.CurrentValue = "Bob";
+        bob.Join(server.Port, profile: profile);
+        Assert.True(RunUntil(() => bob.availability.SequenceEqual(new[] { true })));
+        return bob;
     }
 
     // Bob, a second player with the game's first song, once the song sync is done on both sides.
@@ -235,4 +248,50 @@ public class OnlineTests : IDisposable
     }
 
     private const string FiveNotes = "  768 = N 0 0\n  960 = N 1 0\n  1152 = N 2 0\n  1152 = N 3 0\n  1344 = N 7 0\n  1536 = N 4 192\n";
+
+    [Fact]
+    public void ASpectatorJoinsAndFollowsTheSongThePlayerHostsToTheResults()
+    {
+        Song("Alpha", FiveNotes);
+        SongScanner.Scan(songs);
+        OnlineTestClient bob = SyncedPlayerAlone();
+        GlobalVariables globals = Game("Ann", spectator: true);
+        CHPlayer ann = globals.savedLocalPlayer;
+        Assert.Equal("Ann", ann.playerProfile.playerName.CurrentValue);
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected && Name(0) == "Bob"));
+        Assert.True(OnlineLobby.Instance.IsSpectator);
+        Assert.Equal("Bob", globals.CHPlayerList[0].playerProfile.playerName.CurrentValue);
+
+        bob.SendState(GameCommand.Setlist);
+        Assert.True(RunUntil(() => bob.CurrentState == GameCommand.Setlist && OnlineLobby.Instance.GetCurrentModule() is SetlistState));
+        bob.Send(new SongSelectionData { SongIndex = 0, EncoreSetting = 100 }, DeliveryMode.ReliableOrdered, 0);
+        SetlistMenu setlist = UnityEngine.Object.FindObjectOfType<SetlistMenu>();
+        Assert.True(RunUntil(() => setlist.songs.Count == 1));
+        Assert.Equal("Alpha - Bob", setlist.labels[0]);
+        bob.SendState(GameCommand.Start);
+        Assert.True(RunUntil(() => OnlineLobby.Instance.GetCurrentModule() is PlayerSelectionScreen));
+        bob.SendState(GameCommand.Continue);
+        Assert.True(RunUntil(() => GameObject.Find("Game Manager") != null && OnlineLobby.Instance.GetCurrentModule() is PlayerGameplayState));
+        GameManager game = GameObject.Find("Game Manager").GetComponent<GameManager>();
+        Engine.Frames(30, 1f / 60f);
+        Assert.False(game.playersSpawned);
+
+        bob.Send(new ChartSettingsMessage { AudioOffset = 5d }, DeliveryMode.ReliableOrdered, 0);
+        bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => game.playersSpawned && game.songTime > 0));
+        Assert.Equal(6d, game.songEndTime);
+        Assert.Equal(new[] { true, false }, game.players.Take(2).Select(player => player != null));
+        bob.Send(new PlayerStatus { score = 150, combo = 3, notesHit = 3 }, DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => game.players[0].score == 150));
+
+        bob.Send(new PlayerProfile2 { PlayerStats = new PlayerStats { score = 150, notesHit = 3, totalNotes = 5 } }, DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => OnlineLobby.Instance.GetCurrentModule() is ResultsState && GameObject.Find("Results") != null));
+        Assert.Equal(150, VersusScoring.PlayerStats[0].score);
+
+        server.Stop();
+        Assert.True(RunUntil(() => CHNetManager.instance.IsDisconnected && GameObject.Find("Main Canvas") != null));
+        Assert.Same(ann, globals.CHPlayerList[0]);
+        Assert.Null(globals.savedLocalPlayer);
+        Assert.Contains("The server closed the connection.", CHNetChatBox.lines.Select(Plain));
+    }
 }

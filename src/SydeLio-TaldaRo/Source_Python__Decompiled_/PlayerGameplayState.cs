@@ -56,7 +56,7 @@ public class PlayerGameplayState : GameplayStateBase
         {
             if (!this.songStarted)
             {
-                this.gameManager.RestartSongRoutine();
+                this.gameManager.StartSong();
                 this.songStarted = true;
                 this.updatesPaused = false;
             }

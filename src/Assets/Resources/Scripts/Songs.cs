@@ -1053,6 +1053,6 @@ public static class SongLibrary
     {
         isFiltered = true;
 
-        SelectTab(TabNames[CurrentTab]);
+        SelectTab(CurrentTab < 0 ? null : TabNames[CurrentTab]);
     }
 }
