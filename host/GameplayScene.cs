@@ -31,6 +31,7 @@ public static class GameplayScene
         SongProgress progress = hud.GetComponent<SongProgress>();
         progress.fillTransform = Child(hud, "Progress Fill", typeof(SpriteRenderer)).transform;
         progress.knobTransform = Child(hud, "Progress Knob").transform;
+        Child(hud, "Spectator Count", typeof(TextMeshProUGUI), typeof(SpectatorCount));
         VersusHUD versus = Child<VersusHUD>(hud, "Versus");
         versus.needleImage = Child<Image>(hud, "Needle");
         versus.tiltScale = 30f;

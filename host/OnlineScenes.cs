@@ -1,9 +1,11 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using static Parts;
 
-// The online screens: the "Main Menu" scene holds the lobby (the online menu, a slot per player, the setlist, the song
-// select and the player selection), the "EndOfSong" scene the results (EndOfSong and a box per player).
+// The online screens: the "Main Menu" scene holds the server list and the lobby (the online menu, a slot per player, the
+// setlist, the song select and the player selection), the "EndOfSong" scene the results (EndOfSong and a box per player).
 public static class OnlineScenes
 {
     public static void Register()
@@ -17,6 +19,7 @@ public static class OnlineScenes
         GameObject canvas = new GameObject("Main Canvas");
         OnlineMenu online = Child<OnlineMenu>(canvas, "OnlineMenu");
         online.latencyText = Child<TextMeshProUGUI>(online.gameObject, "Latency");
+        ServerList(canvas, online);
         Child<SetlistMenu>(canvas, "Setlist");
         Child<SongSelect>(canvas, "Song Select");
         GameObject selection = Child(canvas, "Player Selection", typeof(PlayerSelectionCanvas));
@@ -28,6 +31,35 @@ public static class OnlineScenes
             slot.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -50f * i);
             Child<PlayerSelectionMenu>(selection, "Player " + i).PlayerIndex = i;
         }
+    }
+
+    // Closed until shown: a row per server with its six columns (name, joinable and password icons, players, spectators,
+    // mode), the selection, the loading icon, a sort icon per column and the join panel.
+    private static void ServerList(GameObject canvas, OnlineMenu online)
+    {
+        GameObject list = Child(canvas, "Server List");
+        list.SetActive(false);
+        ServerListMenu menu = list.AddComponent<ServerListMenu>();
+        GameObject[] rows = new GameObject[8];
+        for (int i = 0; i < rows.Length; i++)
+        {
+            rows[i] = Child(list, "Row " + i);
+            Child(rows[i], "Name", typeof(ScrollingText));
+            Child<Image>(rows[i], "Joinable");
+            Child<Image>(rows[i], "Password");
+            Child<TextMeshProUGUI>(rows[i], "Players");
+            Child<TextMeshProUGUI>(rows[i], "Spectators");
+            Child<TextMeshProUGUI>(rows[i], "Mode");
+        }
+        Set(menu, "itemObjects", rows);
+        Set(menu, "thisSelection", Child(list, "Selection").transform);
+        Set(menu, "loadIcon", Child(list, "Loading"));
+        Set(menu, "sortOrderIcons", new[] { "Name", "Joinable", "Password", "Players", "Spectators", "Mode" }.Select(column => Child(list, "Sort " + column)).ToArray());
+        Set(menu, "onlineMenu", online);
+        GameObject details = Child(canvas, "Server Details", typeof(ServerDetails));
+        details.SetActive(false);
+        Set(menu, "serverDetails", details.GetComponent<ServerDetails>());
+        menu.statusText = Child<TextMeshProUGUI>(list, "Status");
     }
 
     public static void BuildResults()

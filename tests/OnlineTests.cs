@@ -17,6 +17,8 @@ public class OnlineTests : IDisposable
 
     private readonly List<OnlineTestClient> clients = new List<OnlineTestClient>();
 
+    private readonly List<GameServer> others = new List<GameServer>();
+
     private readonly string data = Directory.CreateTempSubdirectory().FullName;
 
     private readonly string songs;
@@ -33,6 +35,8 @@ public class OnlineTests : IDisposable
         CHNetManager.instance?.Disconnect();
         clients.ForEach(client => client.Close());
         server.Stop();
+        others.ForEach(other => other.Stop());
+        SettingsController.customServerAddresses.Reset();
         Engine.Reset();
         CHNetChatBox.Clear();
         typeof(VersusScoring).GetProperty("PlayerStats").SetValue(null, null);
@@ -49,8 +53,8 @@ public class OnlineTests : IDisposable
         File.WriteAllBytes(Path.Combine(folder, "guitar.wav"), AudioTests.Wav(seconds));
     }
 
-    // The game with its library and one local bot player on the online screens, joining the server through the online menu.
-    private GlobalVariables Game(string name, string password = "", bool spectator = false)
+    // The game with its library and one local bot player on the online screens.
+    private GlobalVariables Menu(string name)
     {
         SongScanner.Scan(songs);
         PlayerProfile profile = GameplayTests.Bot;
@@ -59,6 +63,13 @@ public class OnlineTests : IDisposable
         OnlineScenes.Register();
         SceneManager.LoadScene("Main Menu");
         Engine.Frame(1f / 60f);
+        return globals;
+    }
+
+    // The game joining the server through the online menu.
+    private GlobalVariables Game(string name, string password = "", bool spectator = false)
+    {
+        GlobalVariables globals = Menu(name);
         UnityEngine.Object.FindObjectOfType<OnlineMenu>().Connect(new ConnectRequest { RelayCode = "127.0.0.1:" + server.Port, Password = password, Spectator = spectator });
         return globals;
     }
@@ -80,6 +91,7 @@ public class OnlineTests : IDisposable
         while (!done() && watch.ElapsedMilliseconds < 10000)
         {
             server.Poll();
+            others.ForEach(other => other.Poll());
             clients.ForEach(client => client.Tick());
             Engine.Frame(1f / 60f);
             Thread.Sleep(1);
@@ -293,5 +305,59 @@ public class OnlineTests : IDisposable
         Assert.Same(ann, globals.CHPlayerList[0]);
         Assert.Null(globals.savedLocalPlayer);
         Assert.Contains("The server closed the connection.", CHNetChatBox.lines.Select(Plain));
+    }
+
+    [Fact]
+    public void TheServerListFindsTheServersOnLoopbackSortsThemAndJoinsOneWithItsPassword()
+    {
+        server.name = "Bravo";
+        server.password = "secret";
+        GameServer alpha = new GameServer { name = "Alpha", gameMode = GameMode.Versus };
+        others.Add(alpha);
+        Assert.True(alpha.Start(0));
+        Player("Bob", "secret");
+        File.WriteAllText(Path.Combine(data, "settings.ini"), "[game]\ncustom_server_addresses = 127.0.0.1:" + alpha.Port + "\n");
+        Settings.Load();
+        GlobalVariables globals = Menu("Ann");
+        CHPlayer ann = globals.CHPlayerList[0];
+        globals.serverListAddress = "127.0.0.1:" + server.Port;
+        Transform list = GameObject.Find("Main Canvas").transform.Find("Server List");
+        ServerListMenu menu = list.GetComponent<ServerListMenu>();
+        menu.Show();
+        Assert.True(RunUntil(() => !list.Find("Loading").gameObject.activeSelf && Time.time > 1f));
+        Assert.Equal("", menu.statusText.text);
+
+        menu.SortName();
+        Assert.Equal(new[] { "Alpha", "Bravo" }, Enumerable.Range(0, 2).Select(i => Column(list, i, 0)));
+        Assert.Equal(new[] { "0/4", "0/4", "Versus" }, new[] { Column(list, 0, 3), Column(list, 0, 4), Column(list, 0, 5) });
+        Assert.Equal(new[] { "1/4", "0/4", "Quickplay" }, new[] { Column(list, 1, 3), Column(list, 1, 4), Column(list, 1, 5) });
+        Assert.Equal(new[] { true, false, true, true }, new[] { Icon(list, 0, 1), Icon(list, 0, 2), Icon(list, 1, 1), Icon(list, 1, 2) });
+        Assert.False(list.Find("Row 2").gameObject.activeSelf);
+        menu.SortPlayers();
+        menu.SortPlayers();
+        Assert.Equal(new[] { "Bravo", "Alpha" }, Enumerable.Range(0, 2).Select(i => Column(list, i, 0)));
+        Assert.Equal(new[] { false, true }, new[] { list.Find("Sort Name").gameObject.activeSelf, list.Find("Sort Players").gameObject.activeSelf });
+
+        menu.OnSubmitSelection();
+        ServerDetails details = UnityEngine.Object.FindObjectOfType<ServerDetails>();
+        Assert.False(list.gameObject.activeSelf);
+        Assert.Equal("Bravo", details.server.serverDisplayName);
+        details.password = "secret";
+        details.Join();
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected && Name(0) == "Bob"));
+        Assert.Equal(1, OnlineLobby.Instance.LocalPlayerIndex);
+        Assert.Same(ann, globals.CHPlayerList[1]);
+        Assert.Equal(1, ann.playerIndex);
+        Assert.Equal(2, server.PlayerCount);
+    }
+
+    private static string Column(Transform list, int row, int column)
+    {
+        return list.Find("Row " + row).GetChild(column).GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+
+    private static bool Icon(Transform list, int row, int column)
+    {
+        return list.Find("Row " + row).GetChild(column).gameObject.activeSelf;
     }
 }

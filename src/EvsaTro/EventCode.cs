@@ -27,5 +27,6 @@ public enum EventCode : byte
     Ready,
     ServerQuery,
     ServerInfo,
-    Handshake
+    Handshake,
+    SpectatorCount
 }

@@ -22,6 +22,10 @@ public class OnlineLobby : IChannel
 
     private PlayerSelectedMessage playerSelectedMessage = new PlayerSelectedMessage();
 
+    private SpectatorCountMessage spectatorCountMessage = new SpectatorCountMessage();
+
+    public int SpectatorCount => spectatorCountMessage.count;
+
     public override void HandleConnectionRequest(PeerRequest request)
     {
         request.Accept();
@@ -564,6 +568,7 @@ public class OnlineLobby : IChannel
         EventManager.Register(EventCode.ClientId, new ActionCallback(OnClientIdReceived));
         EventManager.Register(EventCode.ChartSettings, new ActionCallback(OnChartSettingsReceived));
         EventManager.Register(EventCode.HostChanged, new ActionCallback(OnHostChanged));
+        EventManager.Register(EventCode.SpectatorCount, () => base.GetConnection().Read(spectatorCountMessage));
     }
 
     public override void OnConnectSuccess(NetPeer peer)

@@ -19,9 +19,9 @@ public class SpectatorCount : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (OnlineLobby.Instance.ClientId != lastCount)
+        if (OnlineLobby.Instance.SpectatorCount != lastCount)
         {
-            lastCount = OnlineLobby.Instance.ClientId;
+            lastCount = OnlineLobby.Instance.SpectatorCount;
             textMesh.text = lastCount.ToString();
         }
     }

@@ -185,6 +185,7 @@ public class GameServer : INetEventListener
         {
             SendToOthers(ProfileOf(peer), peer);
         }
+        SendToAll(new SpectatorCountMessage { count = SpectatorCount });
     }
 
     void INetEventListener.OnPeerDisconnected(NetPeer netPeer, DisconnectInfo disconnectInfo)
@@ -196,6 +197,7 @@ public class GameServer : INetEventListener
         Console.WriteLine("Client " + peer.clientId + " left: " + disconnectInfo.Reason);
         if (peer.IsSpectator)
         {
+            SendToAll(new SpectatorCountMessage { count = SpectatorCount });
             return;
         }
         players[peer.playerIndex] = null;

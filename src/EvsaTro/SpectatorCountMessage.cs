@@ -1,0 +1,19 @@
+using LiteNetLib.Utils;
+
+// How many spectators watch: the server sends it to everyone when one joins or leaves.
+public class SpectatorCountMessage : INetMessage
+{
+    public int count;
+
+    public EventCode Code => EventCode.SpectatorCount;
+
+    public void Serialize(NetDataWriter writer)
+    {
+        writer.Put(count);
+    }
+
+    public void Deserialize(NetDataReader reader)
+    {
+        count = reader.GetInt();
+    }
+}
