@@ -70,8 +70,13 @@ public class OnlineTests : IDisposable
     private GlobalVariables Game(string name, string password = "", bool spectator = false)
     {
         GlobalVariables globals = Menu(name);
-        UnityEngine.Object.FindObjectOfType<OnlineMenu>().Connect(new ConnectRequest { RelayCode = "127.0.0.1:" + server.Port, Password = password, Spectator = spectator });
+        Connect(password, spectator);
         return globals;
+    }
+
+    private void Connect(string password = "", bool spectator = false)
+    {
+        UnityEngine.Object.FindObjectOfType<OnlineMenu>().Connect(new ConnectRequest { RelayCode = "127.0.0.1:" + server.Port, Password = password, Spectator = spectator });
     }
 
     private OnlineTestClient Player(string name, string password = "")
@@ -359,5 +364,56 @@ public class OnlineTests : IDisposable
     private static bool Icon(Transform list, int row, int column)
     {
         return list.Find("Row " + row).GetChild(column).gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void EachRejectionIsShownAndTheGameIsBackOnTheMenu()
+    {
+        GlobalVariables globals = Game("Ann", spectator: true);
+        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && GameObject.Find("Main Canvas") != null));
+        Assert.Equal("There are no players to watch.", Plain(CHNetChatBox.lines[1]));
+        Assert.Equal("Ann", globals.CHPlayerList[0].playerProfile.playerName.CurrentValue);
+
+        OnlineTestClient[] players = Enumerable.Range(0, GameServer.MaxPlayers).Select(i => Player("Player " + i)).ToArray();
+        Assert.True(RunUntil(() => server.PlayerCount == GameServer.MaxPlayers));
+        Connect();
+        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && CHNetManager.instance.IsDisconnected));
+        Assert.Equal("The server is full.", Plain(CHNetChatBox.lines[1]));
+
+        players[0].SendState(GameCommand.Setlist);
+        players[1].Close();
+        Assert.True(RunUntil(() => server.State == GameCommand.Setlist && server.PlayerCount == 3));
+        Engine.Frames(60, 1f / 60f);
+        Connect();
+        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && CHNetManager.instance.IsDisconnected));
+        Assert.Equal("The server cannot be joined now.", Plain(CHNetChatBox.lines[1]));
+        Assert.Equal(1, globals.playerCount);
+    }
+
+    [Fact]
+    public void TheGameModeComesFromTheHostAndWhenTheHostLeavesTheGameBecomesHost()
+    {
+        OnlineTestClient bob = Player("Bob");
+        Assert.True(RunUntil(() => server.PlayerCount == 1));
+        GlobalVariables globals = Game("Ann");
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected && Name(0) == "Bob"));
+        Assert.False(OnlineLobby.Instance.IsHost);
+        OnlineMenu menu = UnityEngine.Object.FindObjectOfType<OnlineMenu>();
+        Assert.True(menu.isOpen);
+
+        bob.Send(new GameModeMessage { gameMode = GameMode.Versus }, DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => menu.shownGameMode == GameMode.Versus));
+        Assert.Equal(GameMode.Versus, globals.gameMode);
+        OnlineLobby.Instance.SetGameMode(GameMode.Quickplay);
+        Engine.Frames(30, 1f / 60f);
+        Assert.Equal(GameMode.Versus, globals.gameMode);
+
+        bob.Close();
+        Assert.True(RunUntil(() => OnlineLobby.Instance.IsHost && Name(0) == ""));
+        Assert.Equal(new[] { "Left the lobby: Bob", "You are now the host." }, CHNetChatBox.lines.Skip(CHNetChatBox.lines.Count - 2).Select(Plain));
+        Assert.Equal(1, globals.playerCount);
+        Assert.Null(globals.CHPlayerList[0].playerProfile);
+        OnlineLobby.Instance.SetGameMode(GameMode.Quickplay);
+        Assert.True(RunUntil(() => menu.shownGameMode == GameMode.Quickplay));
     }
 }
