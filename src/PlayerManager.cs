@@ -14,7 +14,7 @@ internal class ResultsState : GameplayStateBase
 
 	public override void OnPlayerReady(PlayerStatusMessage message)
 	{
-		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes)
+		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes ?? new PlayerStatsBox[0])
 		{
 			if (playerStatsBox.PlayerIndex == message.PlayerIndex)
 			{
@@ -48,7 +48,7 @@ internal class ResultsState : GameplayStateBase
 
 	public override void OnPlayerLeft(int playerIndex)
 	{
-		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes)
+		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes ?? new PlayerStatsBox[0])
 		{
 			if (playerStatsBox.PlayerIndex == playerIndex)
 			{
@@ -60,7 +60,7 @@ internal class ResultsState : GameplayStateBase
 	private void OnPlayerSelected()
 	{
 		GetReader().ReadMessage<PlayerSelectedMessage>(this.selectedMessage);
-		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes)
+		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes ?? new PlayerStatsBox[0])
 		{
 			if (playerStatsBox.PlayerIndex == this.selectedMessage.PlayerSlot)
 			{

@@ -43,7 +43,7 @@ public class SetlistState : GameplayStateBase
 
 	public void SetSongReady(bool value)
 	{
-		this.setlistMessage.IsLocked = value;
+		this.setlistMessage.IsReady = value;
 		OnlineLobby.Instance.Send(this.setlistMessage, DeliveryMode.Unreliable, 1);
 	}
 

@@ -416,4 +416,137 @@ public class OnlineTests : IDisposable
         OnlineLobby.Instance.SetGameMode(GameMode.Quickplay);
         Assert.True(RunUntil(() => menu.shownGameMode == GameMode.Quickplay));
     }
+
+    // The server list with two servers found: Bravo here, Alpha on a second server.
+    private ServerListMenu ServerList()
+    {
+        server.name = "Bravo";
+        GameServer alpha = new GameServer { name = "Alpha" };
+        others.Add(alpha);
+        Assert.True(alpha.Start(0));
+        File.WriteAllText(Path.Combine(data, "settings.ini"), "[game]\ncustom_server_addresses = 127.0.0.1:" + alpha.Port + "\n");
+        Settings.Load();
+        Menu("Ann").serverListAddress = "127.0.0.1:" + server.Port;
+        ServerListMenu menu = GameObject.Find("Main Canvas").transform.Find("Server List").GetComponent<ServerListMenu>();
+        menu.Show();
+        Assert.True(RunUntil(() => !menu.transform.Find("Loading").gameObject.activeSelf && Time.time > 1f));
+        return menu;
+    }
+
+    [Fact]
+    public void TheServerListScrollsWithinItsServersWhileItsSelectionIsHidden()
+    {
+        ServerListMenu menu = ServerList();
+        typeof(ServerListMenu).GetMethod("RefreshServerCountHidden", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, null);
+        for (int i = 0; i < 2; i++)
+        {
+            Rewired.ReInput.players.GetPlayer(0).SetButton(BaseMenu.DownAction, true);
+            Engine.Frame(1f / 60f);
+            Rewired.ReInput.players.GetPlayer(0).SetButton(BaseMenu.DownAction, false);
+            Engine.Frame(1f / 60f);
+        }
+        menu.OnSubmitSelection();
+        Assert.Equal(1, menu.selectedIndex);
+    }
+
+    [Fact]
+    public void TheServerListSortsAgainOnTheSecondReturnAfterOpening()
+    {
+        ServerListMenu menu = ServerList();
+        menu.SortName();
+        menu.OnMenuOpened();
+        menu.OnScreenReturn();
+        Assert.True(menu.transform.Find("Sort Name").gameObject.activeSelf);
+        menu.OnScreenReturn();
+        Assert.False(menu.transform.Find("Sort Name").gameObject.activeSelf);
+        Assert.True(menu.transform.Find("Sort Joinable").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ConnectAllToSubscribesBeforeTheSessionAndAFailedConnectLeavesTheManagerDisconnected()
+    {
+        Menu("Ann");
+        CHNetManager manager = CHNetManager.instance;
+        Assert.True(manager.IsClientIdle());
+        Assert.True(manager.ConnectAllTo("127.0.0.1", (ushort)server.Port, true));
+        Assert.True(manager.HasActiveClient);
+        Assert.False(manager.IsClientIdle());
+        Assert.True(RunUntil(() => manager.IsConnected));
+
+        Assert.False(manager.ConnectAllTo("127.0.0.1", (ushort)server.Port, true));
+        Assert.True(manager.IsDisconnected);
+        Assert.False(manager.IsConnecting);
+        Assert.True(manager.IsClientIdle());
+    }
+
+    [Fact]
+    public void ARefusedSpectatorGetsItsPlayerBackInItsOwnSlot()
+    {
+        GlobalVariables globals = Menu("Ann");
+        CHPlayer ann = globals.CHPlayerList[0];
+        CHPlayer empty = globals.CHPlayerList[1];
+        globals.CHPlayerList[0] = empty;
+        globals.CHPlayerList[1] = ann;
+        empty.playerIndex = 0;
+        ann.playerIndex = 1;
+        Connect(spectator: true);
+        Assert.True(RunUntil(() => CHNetManager.instance.IsDisconnected && GameObject.Find("Main Canvas") != null && globals.savedLocalPlayer == null));
+        Assert.Same(empty, globals.CHPlayerList[0]);
+        Assert.Same(ann, globals.CHPlayerList[1]);
+    }
+
+    [Fact]
+    public void TheSpectatorCountLabelShowsTheSpectatorsNotTheClientId()
+    {
+        Player("Bob");
+        Assert.True(RunUntil(() => server.PlayerCount == 1));
+        Game("Ann");
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected));
+        GameObject label = new GameObject("Spectators");
+        TMPro.TextMeshProUGUI text = label.AddComponent<TMPro.TextMeshProUGUI>();
+        label.AddComponent<SpectatorCount>();
+        OnlineTestClient carl = new OnlineTestClient();
+        clients.Add(carl);
+        carl.JoinAsSpectator(server.Port, "Carl");
+        Assert.True(RunUntil(() => OnlineLobby.Instance.SpectatorCount == 1));
+        Engine.Frames(5, 1f / 60f);
+        Assert.Equal(2, OnlineLobby.Instance.ClientId);
+        Assert.Equal("1", text.text);
+    }
+
+    [Fact]
+    public void TheGameplayModuleWaitsForTheNextGameManagerAfterACommand()
+    {
+        Menu("Ann");
+        PlayerGameplayState state = new PlayerGameplayState();
+        Parts.Set(state, "songStarted", true);
+        Assert.True(state.HandleCommand(GameCommand.Restart));
+        state.Tick();
+        Assert.True(FadeBehaviour.Instance.isFading);
+    }
+
+    [Fact]
+    public void TheResultsModuleTakesPlayerEventsBeforeItsBoxesAreFound()
+    {
+        ResultsState results = new ResultsState();
+        results.OnPlayerLeft(1);
+        results.OnPlayerReady(new PlayerStatusMessage { PlayerIndex = 1 });
+    }
+
+    [Fact]
+    public void TheHostsSetlistReadyLeavesTheSetlistOpen()
+    {
+        Song("Alpha");
+        Game("Ann");
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected));
+        OnlineTestClient bob = SyncedPlayer();
+        List<SetlistMessage> updates = bob.Keep<SetlistMessage>();
+        OnlineLobby.Instance.SetReadyState(GameCommand.Setlist);
+        Assert.True(RunUntil(() => OnlineLobby.Instance.GetCurrentModule() is SetlistState && bob.CurrentState == GameCommand.Setlist));
+        Module<SetlistState>().SetSongReady(true);
+        Assert.True(RunUntil(() => updates.Count == 1));
+        Assert.Equal(new[] { true, false }, new[] { updates[0].IsReady, updates[0].IsLocked });
+        Module<SetlistState>().SelectSong(SongLibrary.AllSongs[0]);
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SetlistMenu>().songs.Count == 1));
+    }
 }

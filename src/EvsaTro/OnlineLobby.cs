@@ -142,7 +142,7 @@ public class OnlineLobby : IChannel
         }
         if (IsSpectator)
         {
-            GlobalVariables.instance.CHPlayerList[0] = GlobalVariables.instance.savedLocalPlayer;
+            GlobalVariables.instance.CHPlayerList[GlobalVariables.instance.savedLocalPlayer.playerIndex] = GlobalVariables.instance.savedLocalPlayer;
             GlobalVariables.instance.savedLocalPlayer = null;
         }
 

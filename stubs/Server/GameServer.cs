@@ -351,8 +351,9 @@ public class GameServer : INetEventListener
                 OnSongSelected(peer, Read(reader, new SongSelectionData()));
                 break;
             case EventCode.SetlistUpdated when isHost:
-                setlistLock.IsLocked = Read(reader, new SetlistMessage()).IsLocked;
-                SendToOthers(setlistLock, peer, channel, method);
+                SetlistMessage update = Read(reader, new SetlistMessage());
+                setlistLock.IsLocked = update.IsLocked;
+                SendToOthers(update, peer, channel, method);
                 break;
         }
     }

@@ -76,7 +76,7 @@ public class CHNetManager : MonoBehaviour
             lobby.Close();
             lobby = null;
         }
-        state = ConnectionState.Connecting;
+        state = ConnectionState.Disconnected;
     }
 
     public void OnConnected(ConnectionOptions options) {
@@ -152,7 +152,7 @@ public class CHNetManager : MonoBehaviour
             return false;
         }
         public bool IsClientIdle() {
-            return client == null || ((IChannel)client).IsOpen();
+            return client == null || !((IChannel)client).IsOpen();
         }
 
         public bool ConnectHandshake(ConnectRequest request) {
@@ -251,6 +251,6 @@ public class CHNetManager : MonoBehaviour
         b.IsLocal = isLocal;
         b.Host = host;
         b.Port = port;
-        return ConnectSessionOnly(b);
+        return ConnectAll(b);
     }
 }

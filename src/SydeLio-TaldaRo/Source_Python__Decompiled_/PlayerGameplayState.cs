@@ -113,7 +113,7 @@ public class PlayerGameplayState : GameplayStateBase
 
     public override void Tick()
     {
-        if (!this.songStarted)
+        if (!this.songStarted || !this.gameManager)
         {
             if (FadeBehaviour.Instance.isFading)
             {

@@ -329,7 +329,7 @@ internal class ServerListMenu : BaseMenu
     {
         presetServers = serverBrowser.GetServers().Count;
         visibleItems = Mathf.Clamp(presetServers, 1, itemObjects.Length);
-        maxScroll = Mathf.Clamp(presetServers - visibleItems, 0, -175);
+        maxScroll = Mathf.Clamp(presetServers - visibleItems, 0, int.MaxValue);
         thisSelection.gameObject.SetActive(false);
         UpdateItemLayout();
     }
@@ -338,7 +338,7 @@ internal class ServerListMenu : BaseMenu
     {
         if(ignoreNextSort)
         {
-            ignoreNextSort = true;
+            ignoreNextSort = false;
             return;
         }
         ApplySort(NextSort(currentSort));
