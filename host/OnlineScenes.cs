@@ -4,31 +4,37 @@ using UnityEngine;
 using UnityEngine.UI;
 using static Parts;
 
-// The online screens: the "Main Menu" scene holds the server list and the lobby (the online menu, a slot per player, the
-// setlist, the song select and the player selection), the "EndOfSong" scene the results (EndOfSong and a box per player).
+// The online screens. The lobby outlives the scenes (online states change before their scene loads): the kept "Main
+// Canvas" holds the online menu and a slot per player. The "Main Menu" scene holds the server list, the setlist, the
+// song select and the player selection; the "EndOfSong" scene the results (EndOfSong and a box per player).
 public static class OnlineScenes
 {
     public static void Register()
     {
-        Engine.RegisterScene("Main Menu", BuildMenu);
-        Engine.RegisterScene("EndOfSong", BuildResults);
-    }
-
-    public static void BuildMenu()
-    {
         GameObject canvas = new GameObject("Main Canvas");
+        Object.DontDestroyOnLoad(canvas);
         OnlineMenu online = Child<OnlineMenu>(canvas, "OnlineMenu");
         online.latencyText = Child<TextMeshProUGUI>(online.gameObject, "Latency");
-        ServerList(canvas, online);
-        Child<SetlistMenu>(canvas, "Setlist");
-        Child<SongSelect>(canvas, "Song Select");
-        GameObject selection = Child(canvas, "Player Selection", typeof(PlayerSelectionCanvas));
         for (int i = 0; i < 4; i++)
         {
             PlayerProfileMenu slot = Child(canvas, "Player " + i, typeof(RectTransform), typeof(PlayerProfileMenu)).GetComponent<PlayerProfileMenu>();
             slot.playerIndex = i;
             slot.nameText = Child<TextMeshProUGUI>(slot.gameObject, "Name");
             slot.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -50f * i);
+        }
+        Engine.RegisterScene("Main Menu", BuildMenu);
+        Engine.RegisterScene("EndOfSong", BuildResults);
+    }
+
+    public static void BuildMenu()
+    {
+        GameObject menu = new GameObject("Menu");
+        ServerList(menu, Object.FindObjectOfType<OnlineMenu>());
+        Child<SetlistMenu>(menu, "Setlist");
+        Child<SongSelect>(menu, "Song Select");
+        GameObject selection = Child(menu, "Player Selection", typeof(PlayerSelectionCanvas));
+        for (int i = 0; i < 4; i++)
+        {
             Child<PlayerSelectionMenu>(selection, "Player " + i).PlayerIndex = i;
         }
     }

@@ -9,10 +9,14 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
-    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]\n       pong";
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys] [--difficulty expert|hard|medium|easy] [--players N]\n       online <address:port> [--host] [--name N] [--songs <folder>]\n       pong";
 
     public static int Main(string[] args)
     {
+        if (args.Length >= 2 && args[0] == "online")
+        {
+            return OnlineCommand.Run(args);
+        }
         if (args.Length == 1 && args[0] == "pong")
         {
             Boot.Start(null);
@@ -57,7 +61,7 @@ public static class Program
         return Engine.UnbuiltScene;
     }
 
-    private static string Option(string[] args, string name, string fallback)
+    internal static string Option(string[] args, string name, string fallback)
     {
         int index = Array.IndexOf(args, name);
         return index >= 0 && index + 1 < args.Length ? args[index + 1] : fallback;

@@ -12,6 +12,12 @@ public class SetlistMenu : MonoBehaviour
 
     private bool editableBefore = true;
 
+    // A new setlist starts empty.
+    private void Awake()
+    {
+        SongLibrary.SongBuffer.Clear();
+    }
+
     public void AddSong(SongEntry song, int speed, string addedBy)
     {
         songs.Add(song);

@@ -120,8 +120,8 @@ public class OnlineTests : IDisposable
     {
         server.password = "secret";
         GlobalVariables globals = Game("Ann", "guess");
-        OnlineMenu menu = UnityEngine.Object.FindObjectOfType<OnlineMenu>();
-        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && UnityEngine.Object.FindObjectOfType<OnlineMenu>() != menu));
+        GameObject menu = GameObject.Find("Menu");
+        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && GameObject.Find("Menu") != menu));
         Assert.Equal(new[] { "Joining as a player.", "Wrong password.", "Welcome to online play." }, CHNetChatBox.lines.Select(Plain));
         Assert.True(CHNetManager.instance.IsDisconnected);
 
@@ -306,7 +306,7 @@ public class OnlineTests : IDisposable
         Assert.Equal(150, VersusScoring.PlayerStats[0].score);
 
         server.Stop();
-        Assert.True(RunUntil(() => CHNetManager.instance.IsDisconnected && GameObject.Find("Main Canvas") != null));
+        Assert.True(RunUntil(() => CHNetManager.instance.IsDisconnected && GameObject.Find("Menu") != null));
         Assert.Same(ann, globals.CHPlayerList[0]);
         Assert.Null(globals.savedLocalPlayer);
         Assert.Contains("The server closed the connection.", CHNetChatBox.lines.Select(Plain));
@@ -326,7 +326,7 @@ public class OnlineTests : IDisposable
         GlobalVariables globals = Menu("Ann");
         CHPlayer ann = globals.CHPlayerList[0];
         globals.serverListAddress = "127.0.0.1:" + server.Port;
-        Transform list = GameObject.Find("Main Canvas").transform.Find("Server List");
+        Transform list = GameObject.Find("Menu").transform.Find("Server List");
         ServerListMenu menu = list.GetComponent<ServerListMenu>();
         menu.Show();
         Assert.True(RunUntil(() => !list.Find("Loading").gameObject.activeSelf && Time.time > 1f));
@@ -370,7 +370,7 @@ public class OnlineTests : IDisposable
     public void EachRejectionIsShownAndTheGameIsBackOnTheMenu()
     {
         GlobalVariables globals = Game("Ann", spectator: true);
-        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && GameObject.Find("Main Canvas") != null));
+        Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && GameObject.Find("Menu") != null));
         Assert.Equal("There are no players to watch.", Plain(CHNetChatBox.lines[1]));
         Assert.Equal("Ann", globals.CHPlayerList[0].playerProfile.playerName.CurrentValue);
 
@@ -427,7 +427,7 @@ public class OnlineTests : IDisposable
         File.WriteAllText(Path.Combine(data, "settings.ini"), "[game]\ncustom_server_addresses = 127.0.0.1:" + alpha.Port + "\n");
         Settings.Load();
         Menu("Ann").serverListAddress = "127.0.0.1:" + server.Port;
-        ServerListMenu menu = GameObject.Find("Main Canvas").transform.Find("Server List").GetComponent<ServerListMenu>();
+        ServerListMenu menu = GameObject.Find("Menu").transform.Find("Server List").GetComponent<ServerListMenu>();
         menu.Show();
         Assert.True(RunUntil(() => !menu.transform.Find("Loading").gameObject.activeSelf && Time.time > 1f));
         return menu;
@@ -490,7 +490,7 @@ public class OnlineTests : IDisposable
         empty.playerIndex = 0;
         ann.playerIndex = 1;
         Connect(spectator: true);
-        Assert.True(RunUntil(() => CHNetManager.instance.IsDisconnected && GameObject.Find("Main Canvas") != null && globals.savedLocalPlayer == null));
+        Assert.True(RunUntil(() => CHNetManager.instance.IsDisconnected && GameObject.Find("Menu") != null && globals.savedLocalPlayer == null));
         Assert.Same(empty, globals.CHPlayerList[0]);
         Assert.Same(ann, globals.CHPlayerList[1]);
     }
