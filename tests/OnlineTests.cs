@@ -180,15 +180,15 @@ public class OnlineTests : IDisposable
         return bob;
     }
 
-    // Bob, a second player with the game's first song, once the song sync is done on both sides.
+    // Bob, a second player with the game's songs, once the song sync is done on both sides.
     private OnlineTestClient SyncedPlayer()
     {
-        OnlineTestClient bob = new OnlineTestClient { songs = new[] { SongLibrary.AllSongs[0].checksum } };
+        OnlineTestClient bob = new OnlineTestClient { songs = SongLibrary.SongsByChecksum.Select(song => song.checksum).ToArray() };
         clients.Add(bob);
         PlayerProfile profile = new PlayerProfile();
         profile.playerName.CurrentValue = "Bob";
         bob.Join(server.Port, profile: profile);
-        Assert.True(RunUntil(() => SongLibrary.AllSongs[0].isAvailableOnline && bob.availability.SequenceEqual(new[] { true })));
+        Assert.True(RunUntil(() => SongLibrary.AllSongs.All(song => song.isAvailableOnline) && bob.availability.Count == bob.songs.Length && bob.availability.All(flag => flag)));
         return bob;
     }
 
@@ -548,5 +548,55 @@ public class OnlineTests : IDisposable
         Assert.Equal(new[] { true, false }, new[] { updates[0].IsReady, updates[0].IsLocked });
         Module<SetlistState>().SelectSong(SongLibrary.AllSongs[0]);
         Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SetlistMenu>().songs.Count == 1));
+    }
+
+    // From the state the host just asked for to the results: Bob loads, the song starts, Bob sends his final stats.
+    private void PlayToResults(OnlineTestClient bob)
+    {
+        Assert.True(RunUntil(() => GameObject.Find("Game Manager") != null && OnlineLobby.Instance.GetCurrentModule() is PlayerGameplayState && bob.CurrentState == GameCommand.Gameplay));
+        GameManager game = GameObject.Find("Game Manager").GetComponent<GameManager>();
+        bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => game.songTime > 0));
+        bob.Send(new PlayerProfile2 { PlayerStats = new PlayerStats { score = 10 } }, DeliveryMode.ReliableOrdered, 0);
+        Assert.True(RunUntil(() => OnlineLobby.Instance.GetCurrentModule() is ResultsState && GameObject.Find("Results") != null && bob.CurrentState == GameCommand.Results));
+    }
+
+    [Fact]
+    public void OnTheResultsTheHostRestartsTheSongContinuesToTheNextAndQuitsToTheLobby()
+    {
+        Song("Alpha", FiveNotes);
+        Song("Beta", FiveNotes + "  1728 = N 0 0\n");
+        GlobalVariables globals = Game("Ann");
+        Assert.True(RunUntil(() => CHNetManager.instance.IsConnected));
+        OnlineTestClient bob = SyncedPlayer();
+        OnlineLobby lobby = OnlineLobby.Instance;
+        lobby.SetReadyState(GameCommand.Setlist);
+        Assert.True(RunUntil(() => lobby.GetCurrentModule() is SetlistState));
+        SongEntry alpha = SongLibrary.AllSongs.Single(song => song.Name_StrippedTags == "Alpha");
+        SongEntry beta = SongLibrary.AllSongs.Single(song => song.Name_StrippedTags == "Beta");
+        Module<SetlistState>().SelectSong(alpha);
+        Module<SetlistState>().SelectSong(beta);
+        Assert.True(RunUntil(() => SongLibrary.SongBuffer.Count == 2));
+        lobby.SetReadyState(GameCommand.Start);
+        Assert.True(RunUntil(() => lobby.GetCurrentModule() is PlayerSelectionScreen));
+        lobby.SetReadyState(GameCommand.Continue);
+        PlayToResults(bob);
+        Assert.Same(alpha, globals.trackMetaData);
+
+        lobby.SetReadyState(GameCommand.Start);
+        PlayToResults(bob);
+        Assert.Same(alpha, globals.trackMetaData);
+        Assert.Equal(5, VersusScoring.PlayerStats[0].notesHit);
+        Assert.Contains(GameCommand.Start, bob.commands);
+
+        lobby.SetReadyState(GameCommand.Continue);
+        PlayToResults(bob);
+        Assert.Same(beta, globals.trackMetaData);
+        Assert.Equal(6, VersusScoring.PlayerStats[0].notesHit);
+
+        lobby.SetReadyState(GameCommand.Quit);
+        Assert.True(RunUntil(() => lobby.GetCurrentModule() is OnlineMenuState && GameObject.Find("Menu") != null && bob.CurrentState == GameCommand.OnlineMenu));
+        Assert.Empty(SongLibrary.SongBuffer);
+        Assert.True(CHNetManager.instance.IsConnected);
     }
 }
