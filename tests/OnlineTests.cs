@@ -89,11 +89,11 @@ public class OnlineTests : IDisposable
         return client;
     }
 
-    // Frames of the game, the server and the test clients until done (at most 10 s of real time).
-    private bool RunUntil(Func<bool> done)
+    // Frames of the game, the servers and the test clients until done (at most 10 s of real time, or the given time).
+    private bool RunUntil(Func<bool> done, int milliseconds = 10000)
     {
         Stopwatch watch = Stopwatch.StartNew();
-        while (!done() && watch.ElapsedMilliseconds < 10000)
+        while (!done() && watch.ElapsedMilliseconds < milliseconds)
         {
             server.Poll();
             others.ForEach(other => other.Poll());
@@ -290,7 +290,7 @@ public class OnlineTests : IDisposable
         bob.SendState(GameCommand.Continue);
         Assert.True(RunUntil(() => GameObject.Find("Game Manager") != null && OnlineLobby.Instance.GetCurrentModule() is PlayerGameplayState));
         GameManager game = GameObject.Find("Game Manager").GetComponent<GameManager>();
-        Engine.Frames(30, 1f / 60f);
+        RunUntil(() => false, 300);
         Assert.False(game.playersSpawned);
 
         bob.Send(new ChartSettingsMessage { AudioOffset = 5d }, DeliveryMode.ReliableOrdered, 0);
@@ -383,7 +383,7 @@ public class OnlineTests : IDisposable
         players[0].SendState(GameCommand.Setlist);
         players[1].Close();
         Assert.True(RunUntil(() => server.State == GameCommand.Setlist && server.PlayerCount == 3));
-        Engine.Frames(60, 1f / 60f);
+        Assert.True(RunUntil(() => !FadeBehaviour.Instance.isFading));
         Connect();
         Assert.True(RunUntil(() => CHNetChatBox.lines.Count == 3 && CHNetManager.instance.IsDisconnected));
         Assert.Equal("The server cannot be joined now.", Plain(CHNetChatBox.lines[1]));
@@ -405,7 +405,7 @@ public class OnlineTests : IDisposable
         Assert.True(RunUntil(() => menu.shownGameMode == GameMode.Versus));
         Assert.Equal(GameMode.Versus, globals.gameMode);
         OnlineLobby.Instance.SetGameMode(GameMode.Quickplay);
-        Engine.Frames(30, 1f / 60f);
+        RunUntil(() => false, 300);
         Assert.Equal(GameMode.Versus, globals.gameMode);
 
         bob.Close();
