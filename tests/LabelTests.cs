@@ -21,7 +21,7 @@ public class LabelTests
 
         new GameObject("Localization").AddComponent<Localization>();
         Engine.Frame(Step);
-        Assert.Equal("joined the lobby.", tip.GetComponent<Text>().text);
+        Assert.Equal("Joined the lobby:", tip.GetComponent<Text>().text);
     }
 
     [Fact]

@@ -16,6 +16,9 @@ public class OnlineTestClient : IChannel
 
     public readonly List<ProfileMessage> profiles = new List<ProfileMessage>();
 
+    // Every state and command the server sent.
+    public readonly List<GameCommand> commands = new List<GameCommand>();
+
     public SongHash[] songs = new SongHash[0];
 
     public int clientId;
@@ -62,6 +65,14 @@ public class OnlineTestClient : IChannel
         WritePayload(password, true);
         GetConnectData().Put(name);
         Connect(port, NetClient.ProtocolVersion);
+    }
+
+    // Each message of this type that comes from now on.
+    public List<T> Keep<T>() where T : INetMessage, new()
+    {
+        List<T> kept = new List<T>();
+        EventManager.Register(new T().Code, () => kept.Add(GetConnection().Read(new T())));
+        return kept;
     }
 
     public void SendState(GameCommand command)
@@ -116,6 +127,7 @@ public class OnlineTestClient : IChannel
     {
         base.OnClientStarted();
         received.Add(EventCode.ClientStarted);
+        commands.Add(stateMessage.state);
         TryEnterState(stateMessage.state);
     }
 

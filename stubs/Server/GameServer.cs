@@ -48,6 +48,9 @@ public class GameServer : INetEventListener
 
     private bool songStarted;
 
+    // The setlist's song being played.
+    private int playing;
+
     public GameServer()
     {
         manager = new NetManager(this)
@@ -182,6 +185,7 @@ public class GameServer : INetEventListener
         {
             SendToOthers(ProfileOf(peer), peer);
         }
+        SendToAll(new SpectatorCountMessage { count = SpectatorCount });
     }
 
     void INetEventListener.OnPeerDisconnected(NetPeer netPeer, DisconnectInfo disconnectInfo)
@@ -193,6 +197,7 @@ public class GameServer : INetEventListener
         Console.WriteLine("Client " + peer.clientId + " left: " + disconnectInfo.Reason);
         if (peer.IsSpectator)
         {
+            SendToAll(new SpectatorCountMessage { count = SpectatorCount });
             return;
         }
         players[peer.playerIndex] = null;
@@ -211,6 +216,7 @@ public class GameServer : INetEventListener
         }
         SendAvailability(null);
         TryStartSong();
+        TryEndSong();
     }
 
     void INetEventListener.OnNetworkReceive(NetPeer netPeer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)
@@ -332,6 +338,8 @@ public class GameServer : INetEventListener
                 PlayerProfile2 stats = Read(reader, new PlayerProfile2());
                 stats.PlayerSlot = (byte)peer.playerIndex;
                 SendToOthers(stats, peer, channel, method);
+                peer.finished = state == GameCommand.Gameplay && songStarted;
+                TryEndSong();
                 break;
             case EventCode.SongStart:
                 OnSongStart(peer, Read(reader, new SongStartInfo()));
@@ -343,8 +351,9 @@ public class GameServer : INetEventListener
                 OnSongSelected(peer, Read(reader, new SongSelectionData()));
                 break;
             case EventCode.SetlistUpdated when isHost:
-                setlistLock.IsLocked = Read(reader, new SetlistMessage()).IsLocked;
-                SendToOthers(setlistLock, peer, channel, method);
+                SetlistMessage update = Read(reader, new SetlistMessage());
+                setlistLock.IsLocked = update.IsLocked;
+                SendToOthers(update, peer, channel, method);
                 break;
         }
     }
@@ -382,10 +391,44 @@ public class GameServer : INetEventListener
         SendToAll(new PlayerStatus { PlayerIndex = SongStartIndex });
     }
 
+    // Once every player's final stats are in, the song ends for everyone and the results follow.
+    private void TryEndSong()
+    {
+        if (state != GameCommand.Gameplay || !songStarted || Array.Exists(players, player => player != null && !player.finished))
+        {
+            return;
+        }
+        Console.WriteLine("Song ended");
+        SendToAll(new StateMessage { state = GameCommand.EndSong });
+        MoveTo(GameCommand.Results);
+    }
+
+    // The host's commands: states to enter, and the buttons of the current state, which everyone presses with it.
     private void Command(GameCommand command)
     {
         switch (command)
         {
+            case GameCommand.Start when state == GameCommand.Setlist:
+                if (setlist.Count > 0)
+                {
+                    playing = 0;
+                    SendToAll(new StateMessage { state = command });
+                    MoveTo(GameCommand.PlayerSelection);
+                }
+                break;
+            case GameCommand.Continue when state == GameCommand.PlayerSelection:
+            case GameCommand.Start when state == GameCommand.Results:
+                SendToAll(new StateMessage { state = command });
+                MoveTo(GameCommand.Gameplay);
+                break;
+            case GameCommand.Continue when state == GameCommand.Results:
+                SendToAll(new StateMessage { state = command });
+                MoveTo(++playing < setlist.Count ? GameCommand.Gameplay : GameCommand.OnlineMenu);
+                break;
+            case GameCommand.Quit when state == GameCommand.PlayerSelection || state == GameCommand.Results:
+                SendToAll(new StateMessage { state = command });
+                MoveTo(GameCommand.OnlineMenu);
+                break;
             case GameCommand.OnlineMenu:
             case GameCommand.Setlist:
             case GameCommand.PlayerSelection:
@@ -399,6 +442,7 @@ public class GameServer : INetEventListener
                 MoveTo(GameCommand.Gameplay);
                 break;
             case GameCommand.NextSong:
+                playing++;
                 SendToAll(new StateMessage { state = command });
                 MoveTo(GameCommand.Gameplay);
                 break;
@@ -423,7 +467,7 @@ public class GameServer : INetEventListener
         if (next == GameCommand.Gameplay)
         {
             songStarted = false;
-            peers.ForEach(peer => peer.loaded = false);
+            peers.ForEach(peer => peer.loaded = peer.finished = false);
         }
         state = next;
         Console.WriteLine("State " + next);
