@@ -9,8 +9,7 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
-    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys|ghl|ghlbass|drums|prodrums] [--difficulty expert|hard|medium|easy] [--players N] [--practice [--section N]]
-       pong";
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys|ghl|ghlbass|drums|prodrums] [--difficulty expert|hard|medium|easy] [--players N] [--practice [--section N]]\n       pong\n       calibrate [--offset MS]";
 
     public static int Main(string[] args)
     {
@@ -19,6 +18,10 @@ public static class Program
             Boot.Start(null);
             PongScene.Build();
             return Finish(Run(60 * 60 * 30));
+        }
+        if (args.Length >= 1 && args[0] == "calibrate")
+        {
+            return Finish(Calibrate(double.Parse(Option(args, "--offset", "40.5"), System.Globalization.CultureInfo.InvariantCulture) / 1000d));
         }
         if (args.Length < 2 || args[0] != "play" || !Directory.Exists(args[1]))
         {
@@ -68,6 +71,45 @@ public static class Program
         Press(BaseMenu.SubmitAction);
         Press(BaseMenu.SubmitAction);
         return Run(60);
+    }
+
+    // A calibration run: the menu player starts it, taps each click the offset late, goes on to the video step with
+    // green, taps each beat mark the offset late there too, then returns to the main menu with green.
+    private static string Calibrate(double offset)
+    {
+        Boot.Start(null, Boot.Profile(Instrument.Guitar, Difficulty.Expert, false));
+        CalibrationScene.Register();
+        SceneManager.LoadScene("Calibration");
+        Run(30);
+        Press(BaseMenu.SubmitAction);
+        Calibrator calibrator = UnityEngine.Object.FindObjectOfType<Calibrator>();
+        TapBeats(calibrator, offset);
+        Console.WriteLine("Audio calibration: " + SettingsController.AudioCalibration.CurrentValue + " ms");
+        Press(BaseMenu.SubmitAction);
+        TapBeats(calibrator, offset);
+        Console.WriteLine("Video calibration: " + SettingsController.VideoCalibration.CurrentValue + " ms");
+        Press(BaseMenu.SubmitAction);
+        return Run(60);
+    }
+
+    // Taps (a button held for one frame) each beat of the calibrator this many seconds after it, then runs frames until
+    // the calibrator's step is over.
+    public static void TapBeats(Calibrator calibrator, double offset)
+    {
+        Rewired.Player input = GlobalVariables.instance.menuPlayer.rewiredPlayer;
+        Engine.Frame(1f / 60f);
+        foreach (BeatMark beat in calibrator.Beats.ToList())
+        {
+            while (calibrator.SongPosition + 1f / 60f < beat.BeatTime + offset)
+            {
+                Engine.Frame(1f / 60f);
+            }
+            input.SetButton(BaseMenu.SubmitAction, true);
+            Engine.Frame((float)(beat.BeatTime + offset - calibrator.SongPosition));
+            input.SetButton(BaseMenu.SubmitAction, false);
+            Engine.Frame(1f / 60f);
+        }
+        Run(60 * 2);
     }
 
     // A press of the menu player's button, held for a frame.

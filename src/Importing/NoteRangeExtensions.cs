@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using StrikeCore.EnumerableRanges;
+using static EnumerableRanges;
 
 public static class NoteRangeExtensions {
 	public static int FindNoteIndex<T>(this IList<T> events, Note note, int startIndex = 0)

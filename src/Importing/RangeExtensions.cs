@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using static EnumerableRanges;
 
 namespace StrikeCore.EnumerableRanges
 {
@@ -53,35 +54,6 @@ namespace StrikeCore.EnumerableRanges
 		public IndexedRangeEnumerator<T> GetEnumerator()
 		{
 			return new IndexedRangeEnumerator<T>(range.GetEnumerator());
-		}
-	}
-
-	public struct ValueRangeEnumerator<T>
-	{
-		private readonly IList<T> items;
-
-		private readonly int end;
-
-		private readonly int step;
-
-		private int index;
-
-		public ValueRangeEnumerator(IList<T> items, int start, int end, bool reversed)
-		{
-			this.items = items;
-			step = reversed ? -1 : 1;
-			this.end = reversed ? end : System.Math.Min(end, items.Count);
-			index = (reversed ? System.Math.Min(start, items.Count - 1) : System.Math.Max(start, 0)) - step;
-		}
-
-		public int Index => index;
-
-		public T Current => items[index];
-
-		public bool MoveNext()
-		{
-			index += step;
-			return step > 0 ? index < end : index > end && index >= 0;
 		}
 	}
 

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+public static class BeatTiming
+{
+    // The mean of HitTime - BeatTime over the beats that were hit, in seconds; 0 with none hit.
+    public static double AverageOffset(List<BeatMark> beats)
+    {
+        double sum = 0d;
+        int count = 0;
+        foreach (BeatMark beat in beats)
+        {
+            if (beat.Hit)
+            {
+                sum += beat.HitTime - beat.BeatTime;
+                count++;
+            }
+        }
+        return count > 0 ? sum / count : 0d;
+    }
+}
