@@ -8,6 +8,15 @@ using ControllerType = StrikeCore.ControllerType;
 // player slots, the first `profiles.Length` of them playing.
 public static class Boot
 {
+    // The MIDI drum kit's custom controller (the Rewired Input Manager's data): the drum action each axis feeds, as
+    // DrumsPlayer reads a velocity device (red 1, yellow 2, blue 3, green 0, cymbals 37 to 39, kick 4), start pauses (16)
+    // and select is star power (7).
+    private static readonly Dictionary<string, int> DrumKit = new Dictionary<string, int>
+    {
+        { "Snare", 1 }, { "Tom1", 2 }, { "Tom2", 3 }, { "Tom3", 0 }, { "Cymbal1", 37 }, { "Cymbal2", 38 }, { "Cymbal3", 39 },
+        { "Kick", 4 }, { "StartPad", 16 }, { "SelectPad", 7 }
+    };
+
     public static GlobalVariables Start(SongEntry song, params PlayerProfile[] profiles)
     {
         Engine.Reset();
@@ -17,6 +26,8 @@ public static class Boot
         Kept<Localization>("Localization");
         Kept<FadeBehaviour>("Fade");
         Kept<DiscordController>("Discord");
+        Kept<MIDIInputManager>("MIDI");
+        ReInput.controllers.customControllerMaps[1] = DrumKit;
         globals.trackMetaData = song;
         globals.CHPlayerList = new List<CHPlayer>();
         for (int i = 0; i < 4; i++)

@@ -36,6 +36,11 @@ public class PlayerProfile
     // CHPlayer.HasFullKeyMapping's name for midiDevice (-1: no MIDI device).
     public IntGameSetting ʺˀʼʻʷʳʸʺʲʹʺ => midiDevice;
 
+    // MIDIInputManager's name for midiDevice, and MIDISetupMenu's for playerFretMin.
+    public IntGameSetting MidiDevice => midiDevice;
+
+    public IntGameSetting highlightDynamics => playerFretMin;
+
     public Chart.Instrument2 ChartInstrument => ChartProcessor.ToChartInstrument(instrument);
 
     public Chart.Difficulty2 ChartDifficulty => ChartProcessor.ToChartDifficulty(difficulty);

@@ -26,7 +26,7 @@ public class GhlAndDrumsTests : IDisposable
     }
 
     // A song folder with one chart section (e.g. "ExpertDrums") and silent stems.
-    private SongEntry Song(string track, string notes, params string[] stems)
+    internal SongEntry Song(string track, string notes, params string[] stems)
     {
         string folder = Directory.CreateDirectory(Path.Combine(data, "songs", Path.GetRandomFileName())).FullName;
         File.WriteAllText(Path.Combine(folder, "notes.chart"), "[Song]\n{\n  Resolution = 192\n}\n[SyncTrack]\n{\n  0 = TS 4\n  0 = B 120000\n}\n"
@@ -39,7 +39,7 @@ public class GhlAndDrumsTests : IDisposable
     }
 
     // Chart events, each "tick event" (a tick is 1/384 s, tick 768 is at 2 s), or "tick note" for "tick = N note 0".
-    private static string Chart(params string[] events)
+    internal static string Chart(params string[] events)
     {
         return string.Concat(events.Select(e => "  " + e.Split(' ')[0] + " = " + (e.Count(c => c == ' ') == 1 ? "N " + e.Split(' ')[1] + " 0" : e.Substring(e.IndexOf(' ') + 1)) + "\n"));
     }

@@ -58,6 +58,8 @@ public class MIDIInputManager : MonoBehaviour
 
 	public void RecordHit(string serialNo, double timestampInMicrosecond, byte status, byte data1, byte data2)
 	{
+		if ((status & 0xF0) != 0x90 || data2 == 0)
+			return;
 		for (int i = 0; i < _loadedPlayersMIDI.Count; i++)
 		{
 			MidiPlayerSlot playerMIDIPair = _loadedPlayersMIDI[i];
@@ -461,7 +463,7 @@ public class MIDIInputManager : MonoBehaviour
 		{
 			new NoteMapping
 			{
-				NoteNumber = 48,
+				NoteNumber = 36,
 				Velocity = 10,
 			}
 		});
@@ -516,7 +518,7 @@ public class MIDIInputManager : MonoBehaviour
 			}
 
 			List<CHPlayer> disconnectedPlayers = new List<CHPlayer>();
-			for (int i = 0; i < _loadedPlayersMIDI.Count; i++)
+			for (int i = _loadedPlayersMIDI.Count - 1; i >= 0; i--)
 			{
 				bool found = false;
 				for (int j = 0; j < deviceNames.Count; j++)
@@ -711,7 +713,7 @@ public class MIDIInputManager : MonoBehaviour
 			return _noteNumber;
 		}
 
-		internal double ExpiryTime => HitTime + OverHitThreshold;
+		internal double ExpiryTime => HitTime + OverHitThreshold * 1000000d;
 	}
 
 	public struct NoteHit

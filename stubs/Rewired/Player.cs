@@ -1,4 +1,5 @@
-// Stand-in for Rewired.Player: one input player with its controller maps and the button and axis state the host or a test sets.
+// Stand-in for Rewired.Player: one input player with its controller maps and the button and axis state the host or a test
+// sets; its custom controllers' axes hold their actions' buttons down while not 0.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,6 +18,8 @@ namespace Rewired
         private readonly HashSet<int> pressedThisFrame = new HashSet<int>();
 
         private readonly Dictionary<int, float> axes = new Dictionary<int, float>();
+
+        private readonly Dictionary<int, float> controllerAxes = new Dictionary<int, float>();
 
         public Player(int id)
         {
@@ -38,7 +41,7 @@ namespace Rewired
 
         public bool GetButton(int actionId)
         {
-            return held.Contains(actionId);
+            return held.Contains(actionId) || controllerAxes.ContainsKey(actionId);
         }
 
         // True on the frame the button turns on.
@@ -55,7 +58,7 @@ namespace Rewired
 
         public float GetAxis(int actionId)
         {
-            return axes.TryGetValue(actionId, out float value) ? value : 0f;
+            return controllerAxes.TryGetValue(actionId, out float value) || axes.TryGetValue(actionId, out value) ? value : 0f;
         }
 
         public bool GetAnyButtonDown()
@@ -66,10 +69,15 @@ namespace Rewired
         // Called once a frame before Update: which buttons turned on since the last frame.
         internal void UpdateInput()
         {
+            controllerAxes.Clear();
+            foreach (KeyValuePair<int, float> axis in controllers.custom.SelectMany(c => c.ActionValues()).Where(a => a.Value != 0f))
+            {
+                controllerAxes[axis.Key] = axis.Value;
+            }
             pressedThisFrame.Clear();
-            pressedThisFrame.UnionWith(held.Where(a => !heldLastFrame.Contains(a)));
+            pressedThisFrame.UnionWith(held.Concat(controllerAxes.Keys).Where(a => !heldLastFrame.Contains(a)));
             heldLastFrame.Clear();
-            heldLastFrame.UnionWith(held);
+            heldLastFrame.UnionWith(held.Concat(controllerAxes.Keys));
         }
 
         internal void ClearInput()
@@ -78,6 +86,8 @@ namespace Rewired
             heldLastFrame.Clear();
             pressedThisFrame.Clear();
             axes.Clear();
+            controllerAxes.Clear();
+            controllers.custom.Clear();
         }
 
         public PlayerControllers controllers { get; } = new PlayerControllers();
@@ -85,6 +95,25 @@ namespace Rewired
         public sealed class PlayerControllers
         {
             public MapHelper maps { get; } = new MapHelper();
+
+            internal readonly List<CustomController> custom = new List<CustomController>();
+
+            public void AddController(CustomController controller, bool removeFromOtherPlayers)
+            {
+                if (removeFromOtherPlayers)
+                {
+                    foreach (Player other in ReInput.players.All)
+                    {
+                        other.controllers.custom.Remove(controller);
+                    }
+                }
+                custom.Add(controller);
+            }
+
+            public bool RemoveController(CustomController controller)
+            {
+                return custom.Remove(controller);
+            }
         }
 
         public sealed class MapHelper

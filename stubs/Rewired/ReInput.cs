@@ -1,5 +1,5 @@
 // Stand-in for Rewired.ReInput (the Rewired input library's entry point): players and controllers; each frame, before
-// Update, the players' button states are read.
+// Update, the input sources update (InputSourceUpdateEvent) and the players' button states are read.
 using System;
 using UnityEngine;
 
@@ -11,6 +11,7 @@ namespace Rewired
         {
             Engine.BeforeUpdate += () =>
             {
+                InputSourceUpdateEvent?.Invoke();
                 foreach (Player player in players.All)
                 {
                     player.UpdateInput();
@@ -18,6 +19,7 @@ namespace Rewired
             };
             Engine.AfterReset += () =>
             {
+                InputSourceUpdateEvent = null;
                 foreach (Player player in players.All)
                 {
                     player.ClearInput();
@@ -34,6 +36,9 @@ namespace Rewired
         public static ControllerHelper controllers { get; } = new ControllerHelper();
 
         public static PlayerHelper players { get; } = new PlayerHelper();
+
+        // Raised each frame before the players read their controllers; custom controllers are fed here.
+        public static event Action InputSourceUpdateEvent;
 
         // Raised before a controller is unplugged; no device is ever unplugged here.
         public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;

@@ -12,6 +12,12 @@ namespace UnityEngine
             get { return false; }
         }
 
+        // The stand-in runs as a desktop player.
+        public static RuntimePlatform platform
+        {
+            get { return RuntimePlatform.LinuxPlayer; }
+        }
+
         public static string persistentDataPath
         {
             get

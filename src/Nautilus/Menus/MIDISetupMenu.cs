@@ -73,7 +73,7 @@ public class MIDISetupMenu : BaseMenu
         }
     }
 
-    public override void HandleSecondaryAction()
+    public override void OnResumeSelected()
     {
         if (editingOption != null)
         {
@@ -143,7 +143,7 @@ public class MIDISetupMenu : BaseMenu
 
     public void ShowMainMenuForPlayer(CHPlayer newPlayer)
     {
-        SetPlayer(newPlayer);
+        OverrideCheckPlayerIsViable(newPlayer);
         ShowMainMenu();
         base.OnEnable();
     }
@@ -647,7 +647,7 @@ public class MIDISetupMenu : BaseMenu
         }
     }
 
-    public override void OnConfirmItem()
+    public override void HandleMenuSelection()
     {
         if (isMainMenu)
         {

@@ -1,9 +1,10 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 // A list menu driven by the menu player (or the player who opened it): strum up and down (actions 5 and 14) move the choice, green (0) takes it,
-// red (1) backs out, and left and right (31, 32) seek. The menus built on it act on the choice. A menu without menuStrings lists items of its own
-// instead: visibleItems rows at a time, scrolled by up to maxScroll items.
+// red (1) backs out, and left and right (31, 32) seek. The menus built on it act on the choice; one editing a value changes it with up and down
+// instead. A menu without menuStrings lists items of its own instead: visibleItems rows at a time, scrolled by up to maxScroll items.
 public class BaseMenu : MonoBehaviour
 {
     public const int UpAction = 5;
@@ -20,8 +21,13 @@ public class BaseMenu : MonoBehaviour
 
     public string[] menuStrings = new string[0];
 
-    // The rows' backgrounds.
+    // The rows' backgrounds, and their labels (row i shows menuStrings[i]).
     public Image[] backgroundObjects = new Image[0];
+
+    public TextMeshProUGUI[] textObjects = new TextMeshProUGUI[0];
+
+    // The option whose value up and down change; null while none is.
+    protected string editingOption;
 
     public int selectedIndex;
 
@@ -56,7 +62,29 @@ public class BaseMenu : MonoBehaviour
     {
         selectedIndex = Mathf.Clamp(selectedIndex, 0, Mathf.Max(0, menuStrings.Length - 1));
         ApplyBackgroundState();
+        RefreshText();
     }
+
+    // The labels show menuStrings again.
+    public void RefreshText()
+    {
+        for (int i = 0; i < textObjects.Length; i++)
+        {
+            textObjects[i].text = i < menuStrings.Length ? menuStrings[i] : "";
+        }
+    }
+
+    // MIDISetupMenu's names: the player driving the menu, the label of the row chosen and its text row, the rows changed,
+    // choosing a row.
+    protected CHPlayer player => controllingPlayer;
+
+    public string lastSelectedText => ʲʿʿʾʽʸʾˀʳʳˀ;
+
+    protected int selectedTextIndex => selectedIndex;
+
+    public void UpdateTextComponents() => ʺʽʳʼʸʻʸʺʵˀˀ();
+
+    public void SetSelection(int index, bool refresh) => ʵʶʸʼʿʿʼʵˀʻˀ(index, refresh);
 
     // Chooses a row by its index, or by its label.
     public void ʵʶʸʼʿʿʼʵˀʻˀ(int index, bool refresh)
@@ -113,10 +141,13 @@ public class BaseMenu : MonoBehaviour
         {
             UpdateItemList(input);
         }
-        else if (input.GetButtonDown(UpAction) || input.GetButtonDown(DownAction))
+        else if (input.GetButtonDown(UpAction))
         {
-            int step = input.GetButtonDown(UpAction) ? -1 : 1;
-            ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + step + menuStrings.Length) % menuStrings.Length, true);
+            OnIncrementPressed();
+        }
+        else if (input.GetButtonDown(DownAction))
+        {
+            OnDecrementValue();
         }
         else if (input.GetButtonDown(SubmitAction))
         {
@@ -179,10 +210,22 @@ public class BaseMenu : MonoBehaviour
         CancelPressed();
     }
 
-    // Backing out: the choice goes back to the first item.
+    // Backing out: the choice goes back to the first item and the menu takes red's action.
     protected void CancelPressed()
     {
         selectedIndex = currentSelection = scrollOffset = 0;
+        OnResumeSelected();
+    }
+
+    // Up and down: the choice moves up or down the rows, wrapping around.
+    public virtual void OnIncrementPressed()
+    {
+        ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + menuStrings.Length - 1) % menuStrings.Length, true);
+    }
+
+    public virtual void OnDecrementValue()
+    {
+        ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + 1) % menuStrings.Length, true);
     }
 
     protected virtual void UpdateAfterTwoFrames()
@@ -227,6 +270,11 @@ public class BaseMenu : MonoBehaviour
     }
 
     public virtual void OnResumeSelected()
+    {
+    }
+
+    // A row taken another way than with green (a pointer); nothing here has one.
+    public virtual void ActivateSelectedItem()
     {
     }
 

@@ -23,6 +23,8 @@ public class Localization : MonoBehaviour
 
     public string ConfigLang(string key) => TranslateText(key);
 
+    public string GetLocalizedString(string key) => TranslateText(key);
+
     public bool isInitialized;
 
     private readonly Dictionary<string, string> table = new Dictionary<string, string>();
