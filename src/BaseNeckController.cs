@@ -1,7 +1,8 @@
 using System.Collections;
 using UnityEngine;
 
-// The neck (highway) of a player; the instrument necks derive from it. The intro slides it up into place.
+// The neck (highway) of a player and its strikeline; the instrument necks derive from it and answer the calls of their
+// instrument (the rest keep these empty bodies). The intro slides it up into place.
 public class BaseNeckController : MonoBehaviour
 {
     public const float IntroLength = 0.5f;
@@ -12,15 +13,126 @@ public class BaseNeckController : MonoBehaviour
     // How far below its place the neck starts.
     public float introDrop = 5f;
 
+    public ColorPalette gameColorSettings;
+
+    // The strikers, one a fret or pad (the five-fret neck calls them fretObjects).
+    public BaseFretAnimator[] fretAnimators;
+
+    public Animator[] flameAnimators;
+
+    public Animator[] glowAnimators;
+
+    public Animator[] sustainFlameAnimators;
+
+    // The six-fret neck's lane effects.
+    public Animator[] ʶˀˁʺʴʷʷˁʾʳʼ;
+
+    // The fret mask the six-fret strikers show.
+    protected ushort ʷˀʻʿʹˀʽʺʷʸʻ;
+
+    public BaseFretAnimator[] fretObjects => fretAnimators;
+
+    // The six-fret neck's name for fretAnimators.
+    protected BaseFretAnimator[] ʽʳʲʼʲʼʶʴʶʺʹ => fretAnimators;
+
     public virtual void PlayIntro()
     {
         StartCoroutine(IntroRoutine(neck != null ? neck : transform));
     }
 
-    // A note hit, with star power or not; flame: in the note's colour (else the accent colour). The instrument necks show it.
+    // A drum hit, with star power or not; flame: in the note's colour (else the accent colour).
     public virtual void PlayHitEffect(Note note, bool starPower, bool flame)
     {
+        OnNoteHit(note, starPower, flame);
     }
+
+    // The pads a fret code lights: its own, on a neck without a remap.
+    protected ushort TranslateFretCode(ushort fretCode)
+    {
+        return fretCode;
+    }
+
+    public virtual void ResetAllFrets() { }
+
+    public virtual void SetFretHeldState(ushort frets) { }
+
+    public virtual void ResetFretMask(ushort frets) { }
+
+    public virtual void HandleSustainHit(Note note, bool showStriker, bool starPower) { }
+
+    public virtual void SetHighlightAll(bool starPower) { }
+
+    public virtual void DeactivateAll() { }
+
+    public virtual void MirrorLayoutOne() { }
+
+    public virtual void MirrorLayoutTwo() { }
+
+    public virtual void MirrorLayoutThree() { }
+
+    public virtual void MirrorLayoutFour() { }
+
+    public virtual void ShowFlames() { }
+
+    public virtual void HideAllFlames() { }
+
+    public virtual void ClearNoteFlames() { }
+
+    public virtual void PlayHitFlames(Note note, bool playLaneEffect, bool isSustain) { }
+
+    public virtual void PlayNoteFlames(Note note, bool playLaneEffect, bool isSustain) { }
+
+    public virtual void PlayReleaseFlames(Note note, bool playLaneEffect, bool isSustain) { }
+
+    public virtual void PlayStrumFlames(Note note, bool playLaneEffect, bool isSustain) { }
+
+    public virtual void ApplyFretColors(ushort frets) { }
+
+    public virtual void ApplyChordMask(ushort chordMask) { }
+
+    public virtual void SetTapEnabled(bool tapEnabled) { }
+
+    public virtual void OnNoteHit(Note note, bool strumming, bool flame) { }
+
+    public virtual void SetFretsModern(ushort pads) { }
+
+    public virtual void SetFretsLegacy(ushort pads) { }
+
+    public virtual void OnFretChanged(ushort fret) { }
+
+    public virtual void OnOpenStateChanged(bool open) { }
+
+    public virtual void OnStrumEnded() { }
+
+    public virtual void EnableFretRemap() { }
+
+    public virtual void SetRemapOn() { }
+
+    public virtual void SetRemapOff() { }
+
+    public virtual void ApplyAltLayout() { }
+
+    public virtual void ApplyMutedLayout() { }
+
+    public virtual void ResetVisuals() { }
+
+    protected virtual IEnumerator ResetFretsRoutineLate() { yield break; }
+
+    protected virtual IEnumerator RunPulseSequence() { yield break; }
+
+    protected virtual IEnumerator RunPulseSequenceCopy() { yield break; }
+
+    protected virtual IEnumerator RunDecayRoutine() { yield break; }
+
+    protected virtual IEnumerator RunShortRoutine() { yield break; }
+
+    protected virtual IEnumerator OpenStrumRoutine() { yield break; }
+
+    protected virtual IEnumerator CloseStrumRoutine() { yield break; }
+
+    protected virtual IEnumerator StrumRoutine() { yield break; }
+
+    protected virtual IEnumerator IdleRoutine() { yield break; }
 
     private IEnumerator IntroRoutine(Transform target)
     {

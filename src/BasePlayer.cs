@@ -31,6 +31,10 @@ public class BasePlayer : MonoBehaviour
     // The player's solo counter; a remote player's is driven by the snapshots it sends.
     public SoloCounter remoteDisplay;
 
+    public ComboColor comboMeter;
+
+    public HealthContainer rockMeter;
+
     public bool inputEnabled;
 
     // The frets or pads pressed (a bit each, as in Note.FretMask).
@@ -68,6 +72,11 @@ public class BasePlayer : MonoBehaviour
 
     public bool isStarPowerActive;
 
+    // The rock meter, 0 to 1 (below 0: failed): played notes raise it, missed notes and overstrums lower it.
+    public float health = StartHealth;
+
+    public const float StartHealth = 0.5f, HealthGain = 0.02f, HealthLoss = 0.05f;
+
     // Drum dynamics played and charted (DrumsPlayer).
     public int multiplierAccumulator;
 
@@ -84,6 +93,10 @@ public class BasePlayer : MonoBehaviour
     private double lastTime;
 
     private uint lastTicks;
+
+    private int shownCombo = -1;
+
+    private bool shownStarPower;
 
     // GameManager's name for notes.
     public List<Note> Notes
@@ -112,6 +125,9 @@ public class BasePlayer : MonoBehaviour
         }
     }
 
+    // Star power is ready: the drum fills (activation lanes) show.
+    public bool activationLanesEnabled => starPower >= 0.5f && !isStarPowerActive;
+
     public int Multiplier => System.Math.Min(combo / 10 + 1, 4) * (isStarPowerActive ? 2 : 1);
 
     protected bool IsBot => playerStuff.IsBot();
@@ -131,6 +147,9 @@ public class BasePlayer : MonoBehaviour
         _GameManager = manager.GetComponent<GameManager>();
         beatlines = GetComponent<BeatRenderer>();
         neckController = GetComponent<BaseNeckController>();
+        comboMeter = GetComponentInChildren<ComboColor>(true);
+        rockMeter = GetComponentInChildren<HealthContainer>(true);
+        ShowColors(ColorPalette.FromProfile(SettingsController.colorProfile.CurrentValue));
         remoteDisplay = GetComponentInChildren<SoloCounter>(true);
         if (remoteDisplay != null)
         {
@@ -180,6 +199,7 @@ public class BasePlayer : MonoBehaviour
         score = combo = highestCombo = notesHitCount = overstrums = ghostCounter = challengeScore = starPowerActivations = 0;
         timeInStarPower = starPower = 0f;
         isStarPowerActive = false;
+        health = StartHealth;
     }
 
     // Every note is to be played again, from the song clock on.
@@ -371,6 +391,7 @@ public class BasePlayer : MonoBehaviour
     protected void RegisterOverhit(bool muteStem)
     {
         combo = 0;
+        health -= HealthLoss;
         if (muteStem)
         {
             SetStemAudible(false);
@@ -380,6 +401,7 @@ public class BasePlayer : MonoBehaviour
     private void Judged(Note note, bool hit)
     {
         lastNote = note;
+        health = hit ? Mathf.Min(1f, health + HealthGain) : health - HealthLoss;
         while (noteIndex < notes.Count && !notes[noteIndex].IsPlayable)
         {
             noteIndex++;
@@ -413,6 +435,50 @@ public class BasePlayer : MonoBehaviour
         {
             inSolo = false;
             remoteDisplay.UpdateFeedback();
+        }
+    }
+
+    // The colour profile goes to the highway's parts: the note renderer (and through it its notes), the meters, the neck
+    // and its strikers.
+    private void ShowColors(ColorPalette palette)
+    {
+        foreach (IColorDisplay display in GetComponentsInChildren<IColorDisplay>(true))
+        {
+            display.ColorSource = palette;
+        }
+        foreach (BaseFretAnimator fret in GetComponentsInChildren<BaseFretAnimator>(true))
+        {
+            fret.colorInfo = palette;
+        }
+        if (neckController != null)
+        {
+            neckController.gameColorSettings = palette;
+        }
+    }
+
+    // The combo meter shows the combo and star power, the rock meter the health (after the frame's judging).
+    private void LateUpdate()
+    {
+        if (comboMeter != null && (combo != shownCombo || isStarPowerActive != shownStarPower))
+        {
+            if (isStarPowerActive != shownStarPower)
+            {
+                if (isStarPowerActive)
+                {
+                    comboMeter.ActivateSp();
+                }
+                else
+                {
+                    comboMeter.DeactivateSp();
+                }
+            }
+            comboMeter.SetCombo(combo);
+            shownCombo = combo;
+            shownStarPower = isStarPowerActive;
+        }
+        if (rockMeter != null)
+        {
+            rockMeter.ApplyHealthWithFailState(health);
         }
     }
 

@@ -44,6 +44,9 @@ public class ComboColor : MonoBehaviour, IColorDisplay
         }
     }
 
+    // IColorDisplay's name for Scheme.
+    public ColorPalette ColorSource { get => Scheme; set => Scheme = value; }
+
     public void ActivateSp()
     {
         spActive = true;
@@ -98,7 +101,7 @@ public class ComboColor : MonoBehaviour, IColorDisplay
             LeftRenderer.sprite = null;
             RightRenderer.sprite = null;
         }
-        TensRenderer.color = (LeftRenderer.color = (TensRenderer.color = currentColor));
+        TensRenderer.color = (LeftRenderer.color = (BackgroundRenderer.color = currentColor));
         RightRenderer.color = currentGlowColor;
     }
 
@@ -110,8 +113,8 @@ public class ComboColor : MonoBehaviour, IColorDisplay
 
     private void Start()
     {
-        SetCombo(0);
         ApplyScheme(Scheme);
+        SetCombo(0);
     }
 
     protected void ApplyScheme(ColorPalette palette)

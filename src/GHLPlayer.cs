@@ -72,6 +72,10 @@ public sealed class GHLPlayer
 	protected override void Start()
 	{
 		base.Start();
+		if ((bool)playerStuff.playerProfile.leftyFlip && neckController != null)
+		{
+			neckController.MirrorLayoutOne();
+		}
 	}
 
 	protected override bool IsHitValid(Note note, ushort pressedBits)

@@ -101,6 +101,9 @@ public class GameManager : MonoBehaviour
 
     public NoteAnimator noteDispatcher => noteAnimator;
 
+    // The sustain shader's whammy buffer (the guitar renderer's noteHighway).
+    public LaneIndexer whammyBuffer => Tracker;
+
     public GameManager()
     {
         timelineState = new AudioTimeSync();

@@ -80,6 +80,11 @@ public class ChartNote : INoteTiming
 
 	int INoteTiming.Sequence => Index;
 
+	// A fill: Speed is its start and Offset its length, in seconds.
+	float INoteTiming.Time => Speed;
+
+	float INoteTiming.Length => Offset;
+
 	[SpecialName]
 	public bool GetIsActive()
 	{

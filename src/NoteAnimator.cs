@@ -15,6 +15,11 @@ public class NoteAnimator : MonoBehaviour
     // The animation frame the note views show.
     public static int ʵʸˁʿˁʺʷʴʹʷʺ;
 
+    // The guitar note view's names for it.
+    public static int noteGlowBlue => ʵʸˁʿˁʺʷʴʹʷʺ;
+
+    public static int noteGlowHopoBlue => ʵʸˁʿˁʺʷʴʹʷʺ;
+
     public readonly List<NoteEffect> effects = new List<NoteEffect>();
 
     private float elapsed;

@@ -1,4 +1,4 @@
-// Bit helpers over fret and lane masks.
+// Bit helpers over fret and lane masks, and the highway's time-to-depth conversion.
 public static class NoteMath
 {
 	public static uint HighestBit(uint mask)
@@ -37,6 +37,22 @@ public static class NoteMath
 			}
 		}
 		return 0;
+	}
+
+	// The depth on the highway of a time: 0 at the strikeline offset, speed units a second ahead.
+	public static float TimeToPosition(float time, double now, float hitOffset, float speed)
+	{
+		return (float)(time - now) * speed + hitOffset;
+	}
+
+	public static float PositionToTime(float position, double now, float hitOffset, float speed)
+	{
+		return (float)(now + (position - hitOffset) / speed);
+	}
+
+	public static NoteFlagBitIterator GetSetBits(ushort mask)
+	{
+		return new NoteFlagBitIterator(mask);
 	}
 
 	public static BitSet EnumerateBits(ushort mask)

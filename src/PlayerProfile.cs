@@ -33,6 +33,17 @@ public class PlayerProfile
     // Drums: -1 ignores the pads' velocities.
     public IntGameSetting velocitySensitivity = new IntGameSetting(null, "velocity_sensitivity", 0, -1, 100);
 
+    // Drums: ghost and accent notes look like the others; toms are square.
+    public BoolGameSetting drumDynamicsHidden = new BoolGameSetting(null, "hide_drum_dynamics", false);
+
+    public BoolGameSetting squareTomNotes = new BoolGameSetting(null, "square_tom_notes", false);
+
+    // Tap notes have their own heads.
+    public BoolGameSetting altTaps = new BoolGameSetting(null, "alt_taps", false);
+
+    // A gamepad plays the guitar: its whammy axis goes both ways.
+    public BoolGameSetting gamepadMode = new BoolGameSetting(null, "gamepad_mode", false);
+
     // CHPlayer.HasFullKeyMapping's name for midiDevice (-1: no MIDI device).
     public IntGameSetting ʺˀʼʻʷʳʸʺʲʹʺ => midiDevice;
 
@@ -64,6 +75,11 @@ public class PlayerProfile
             copy.playerName = new StringGameSetting(null, "name", "Player");
         }
         return copy;
+    }
+
+    public bool IsGamepadMode()
+    {
+        return gamepadMode;
     }
 
     public bool HasModifier(Modifier modifier)

@@ -93,4 +93,30 @@ public static class SettingsController
 
     // The break countdown counts measures, not seconds.
     public static readonly BoolGameSetting ʶˀʼʾʲʶʸʹʲʹʲ = new BoolGameSetting(SectionKey.Game, "countdown_measures", false);
+
+    // The highway: note and sustain widths in percent, the hit flames, the hit window drawn and the colour profile
+    // (Colors/<name>.ini).
+    public static readonly IntGameSetting noteScale = new IntGameSetting(SectionKey.Game, "note_scale", 100, 50, 200);
+
+    public static readonly IntGameSetting sustainSettingsValue = new IntGameSetting(SectionKey.Game, "sustain_width", 100, 50, 200);
+
+    public static readonly BoolGameSetting noteFlames = new BoolGameSetting(SectionKey.Game, "note_flames", true);
+
+    public static readonly BoolGameSetting VisibleJudgementWindow = new BoolGameSetting(SectionKey.Game, "visible_hit_window", false);
+
+    public static readonly StringGameSetting colorProfile = new StringGameSetting(SectionKey.Game, "color_profile", "default");
+
+    // Star power colours the combo meter.
+    public static readonly BoolGameSetting ˁʿʼʴʾʷʽʼʵʼʷ = new BoolGameSetting(SectionKey.Game, "combo_sp_color", true);
+
+    // The necks' names: particles emit (particles), and hit flames and particles play (noteFlames).
+    public static BoolGameSetting NeckParticleSettings => particles;
+
+    public static BoolGameSetting disableNonKitty => particles;
+
+    public static BoolGameSetting NoteParticles => noteFlames;
+
+    public static BoolGameSetting disableNoteParticles => noteFlames;
+
+    public static BoolGameSetting ˀʶʼʿʿˀʿʼʴʳʼ => noteFlames;
 }

@@ -495,4 +495,57 @@ public class ColorPalette
 
         FillColorArrays();
     }
+
+    // The renderers' and necks' names for colours above.
+    public Color mainMenuDefaultColor => GuitarSustainSpActive;
+    public Color starPowerUsedColor => GuitarSustainSpPhraseActive;
+    public Color starPowerAvailable => GuitarSustainSpPhrase;
+    public Color bigSustain => GuitarSustainOpen;
+    public Color[] noteColorsByIndex => GuitarSustainColors;
+    public Color shiftChordNote => SixFretGuitarSustainSpActive;
+    public Color[] noteColors => SixFretSustainColors;
+    public Color green => SixFretGuitarNoteBlackLeft;
+    public Color red => SixFretGuitarNoteBlackMiddle;
+    public Color yellow => SixFretGuitarNoteBlackRight;
+    public Color blue => SixFretGuitarNoteWhiteLeft;
+    public Color orange => SixFretGuitarNoteWhiteMiddle;
+    public Color purple => SixFretGuitarNoteWhiteRight;
+    public Color kickColor => DrumNoteKick;
+    public Color redColor => DrumNoteTomRed;
+    public Color yellowColor => DrumNoteTomYellow;
+    public Color blueColor => DrumNoteTomBlue;
+    public Color greenColor => DrumNoteTomGreen;
+    public Color redCymbalColor => DrumNoteCymRed;
+    public Color yellowCymbalColor => DrumNoteCymYellow;
+    public Color blueCymbalColor => DrumNoteCymBlue;
+    public Color greenCymbalColor => DrumNoteCymGreen;
+    public Color greenfrets => StrikerHoldSpark;
+    public Color greenfretsSP => StrikerHoldSparkSpActive;
+    public Color greenmenusmoke => StrikerHitParticle;
+    public Color greenparticlesBlue => StrikerHitParticleSpActive;
+    public Color greenparticlesYellow => StrikerHitParticle;
+    public Color drumBase => StrikerHitFlameKick;
+    public Color sustainFlame => StrikerHoldSpark;
+    public Color drumNote => StrikerHitParticle;
+    public Color drumAccentNote => StrikerHitParticleSpActive;
+
+    // The strikers' colours: guitar bodies, head covers and head lights, and the flat colour of an open note hit;
+    // drum bodies, covers, head covers and head lights, and the flat colour of a kick.
+    public Color[] ʿʽʶʴʸʷʶʺˀʸʴ => GuitarStrikerBaseColors;
+    public Color[] ʵʻʻʲʵʲʽʻʻʾʳ => GuitarStrikerHeadCoverColors;
+    public Color[] ʺʶˁʲˁʺʴʶʼʽʾ => GuitarStrikerHeadLightColors;
+    public Color ˁʴˀʳʽʲʼʽʵʽʺ => GuitarStrikerHeadLightOpen;
+    public Color[] ʾʻˁʷʺʵʽʻʶʺʻ => DrumStrikerBaseColors;
+    public Color[] ʹʹʿʷʷʸʴʿʾʽʲ => DrumStrikerCoverColors;
+    public Color[] ʻʺʳʷʵʸʳʿˁʲʸ => DrumStrikerHeadCoverColors;
+    public Color[] ʸʷʽʾʹʸʵʷʺʾʽ => DrumStrikerHeadLightColors;
+    public Color ʾʵʷˀʽʸʾʾʻʻʽ => DrumStrikerHeadLightKick;
+
+    // The palette of a colour profile (ColorSettings.Load).
+    public static ColorPalette FromProfile(string name)
+    {
+        ColorPalette palette = new ColorPalette();
+        palette.InitializeColorSettings(ColorSettings.Load(name));
+        return palette;
+    }
 }

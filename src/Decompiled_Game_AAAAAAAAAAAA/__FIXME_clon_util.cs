@@ -8,4 +8,11 @@ public static class __FIXME_clon_util
     {
         return Path.Combine(Application.persistentDataPath, "Sounds");
     }
+
+    // A colour given as "#RRGGBB" or "RRGGBB".
+    public static Color HexColorToColor(string hex, float alpha)
+    {
+        StrikeCore.HexColor color = StrikeCore.HexColor.FromHexString(hex);
+        return new Color((float)color.Red, (float)color.Green, (float)color.Blue, alpha);
+    }
 }

@@ -168,7 +168,7 @@ public class DrumsFretAnimator : Fret_Animator
 
 	public override void SetAnimationState(bool pressed, bool hit)
 	{
-		base.SetAnimationState(ˁʸʶʶʿʿʽʿʴʶˀ, hit);
+		base.SetAnimationState(pressed, hit);
 		StartRecoil(0.015f);
 	}
 }

@@ -104,7 +104,7 @@ public class NeckController : BaseNeckController
             Vector3 localPos2 = fretObjects[4 - i].transform.localPosition;
 
             Vector3 localScale = fretObjects[i].transform.localScale;
-            Vector3 localScale2 = fretObjects[3].transform.localScale;
+            Vector3 localScale2 = fretObjects[4 - i].transform.localScale;
 
             fretObjects[i].transform.localPosition = localPos2;
             fretObjects[i].transform.localScale = new Vector3(-localScale2.x, localScale2.y, 1);
@@ -199,7 +199,7 @@ public class NeckController : BaseNeckController
     #region Open Hit animators
     public override void HandleSustainHit(Note note, bool showStriker, bool islightning)
     {
-        bool isOpen = note.BaseSustainLength > 0;
+        bool isOpen = note.Length > 0;
         if (note.FretMask == 64)
         {
             if (particlesEnabled && !hideStrum)

@@ -41,9 +41,9 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		{
 			return;
 		}
-		if (this.basePlayer.currentNoteData != null && this.extraNoteGroups.Count == 0)
+		if (this.basePlayer.Sustains != null && this.extraNoteGroups.Count == 0)
 		{
-			this.extraNoteGroups.Add(this.basePlayer.currentNoteData);
+			this.extraNoteGroups.Add(this.basePlayer.Sustains);
 		}
 		this.UpdateWindowBeats();
 		int shownNotes = 0;
@@ -56,19 +56,19 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 			{
 				break;
 			}
-			float noteZ = NotesRenderer.CalculateNoteDistance(note.Time, this.gameManager.currentTime, this.hitOffset, this.noteSpeed);
+			float noteZ = NoteMath.TimeToPosition(note.Time, this.gameManager.currentTime, this.hitOffset, this.noteSpeed);
 			if (j == this.noteIndex && note.Time < this.windowStartBeat)
 			{
 				this.noteIndex++;
 				j = this.noteIndex;
 			}
-			else if (note.IsMissing && !note.IsPlayable)
+			else if (note.IsNotPlayable)
 			{
 				j++;
 			}
 			else
 			{
-				if (!note.IsMissing && !note.IsPlayable)
+				if (note.IsValidTarget())
 				{
 					int lane = this.GetLaneIndex(note.FretMask);
 					this.noteObjects[shownNotes].SetActive(!this.hasModChart);
@@ -83,7 +83,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 						position.x = this.firstNoteXPos + this.noteSpacing * (float)lane;
 					}
 					position.z = noteZ;
-					drumsNoteContainer.ShowPongNote(position, lane, note, this.basePlayer.pongMode, false);
+					drumsNoteContainer.ShowPongNote(position, lane, note, this.basePlayer.isStarPowerActive, false);
 					shownNotes++;
 				}
 				j++;
@@ -91,12 +91,12 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		}
 		int shownActivations = 0;
 		int shownLanes = 0;
-		ValueTuple<int, int> laneRange = this.GetVisibleRange<DrumLaneSection>(this.basePlayer.laneSections, ref this.laneCursor);
+		ValueTuple<int, int> laneRange = this.GetVisibleRange<DrumLaneSection>(this.basePlayer.DrumLanes, ref this.laneCursor);
 		int laneStart = laneRange.Item1;
 		int laneEnd = laneRange.Item2;
 		if (laneStart != -1)
 		{
-			shownLanes = this.RenderNotes<DrumLaneSection>(this.basePlayer.laneSections, this.laneObjects, this.laneRenderers, laneStart, laneEnd, 0);
+			shownLanes = this.RenderNotes<DrumLaneSection>(this.basePlayer.DrumLanes, this.laneObjects, this.laneRenderers, laneStart, laneEnd, 0);
 		}
 		if (this.extraNoteGroups.Count > 0)
 		{
@@ -104,14 +104,14 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		}
 		if (this.basePlayer.activationLanesEnabled)
 		{
-			ValueTuple<int, int> activationRange = this.GetVisibleRange<ChartNote>(this.basePlayer.chartNotes, ref this.activationCursor);
+			ValueTuple<int, int> activationRange = this.GetVisibleRange<ChartNote>(this.basePlayer.DrumFills, ref this.activationCursor);
 			int activationStart = activationRange.Item1;
 			int activationEnd = activationRange.Item2;
 			if (activationStart != -1)
 			{
 				for (int i = activationStart; i <= activationEnd; i++)
 				{
-					if (this.basePlayer.chartNotes[i].IsActive)
+					if (this.basePlayer.DrumFills[i].IsActive)
 					{
 						break;
 					}
@@ -119,7 +119,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 				}
 				if (activationStart <= activationEnd)
 				{
-					shownActivations = this.RenderNotes<ChartNote>(this.basePlayer.chartNotes, this.activationObjects, this.activationRenderers, activationStart, activationEnd, 0);
+					shownActivations = this.RenderNotes<ChartNote>(this.basePlayer.DrumFills, this.activationObjects, this.activationRenderers, activationStart, activationEnd, 0);
 				}
 			}
 		}

@@ -22,5 +22,12 @@ namespace StrikeCore
                 Blue = (rgb & 0xFF) / 255.0
             };
         }
+
+        // The colour as "RRGGBB", after a '#' if asked.
+        public static string ToHexString(string hex, bool withHash)
+        {
+            string digits = hex.TrimStart('#').Substring(0, 6).ToUpperInvariant();
+            return withHash ? "#" + digits : digits;
+        }
     }
 }

@@ -70,6 +70,12 @@ namespace UnityEngine
             return gameObjectRef.GetComponentsInChildren<T>(includeInactive);
         }
 
+        public void GetComponentsInChildren<T>(bool includeInactive, System.Collections.Generic.List<T> results)
+        {
+            results.Clear();
+            results.AddRange(gameObjectRef.GetComponentsInChildren<T>(includeInactive));
+        }
+
         public T GetComponentInParent<T>()
         {
             return gameObjectRef.GetComponentInParent<T>();

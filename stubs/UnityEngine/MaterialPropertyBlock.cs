@@ -9,6 +9,8 @@ namespace UnityEngine
 
         internal readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
 
+        internal readonly Dictionary<int, Vector4> vectors = new Dictionary<int, Vector4>();
+
         public void SetFloat(int nameID, float value)
         {
             floats[nameID] = value;
@@ -24,10 +26,26 @@ namespace UnityEngine
             colors[nameID] = value;
         }
 
+        public Color GetColor(int nameID)
+        {
+            return colors.TryGetValue(nameID, out Color value) ? value : default;
+        }
+
+        public void SetVector(int nameID, Vector4 value)
+        {
+            vectors[nameID] = value;
+        }
+
+        public Vector4 GetVector(int nameID)
+        {
+            return vectors.TryGetValue(nameID, out Vector4 value) ? value : default;
+        }
+
         internal void CopyTo(MaterialPropertyBlock other)
         {
             other.floats.Clear();
             other.colors.Clear();
+            other.vectors.Clear();
             foreach (KeyValuePair<int, float> value in floats)
             {
                 other.floats[value.Key] = value.Value;
@@ -35,6 +53,10 @@ namespace UnityEngine
             foreach (KeyValuePair<int, Color> value in colors)
             {
                 other.colors[value.Key] = value.Value;
+            }
+            foreach (KeyValuePair<int, Vector4> value in vectors)
+            {
+                other.vectors[value.Key] = value.Value;
             }
         }
     }

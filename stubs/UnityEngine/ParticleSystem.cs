@@ -1,9 +1,11 @@
-// Stand-in for UnityEngine.ParticleSystem: keeps whether it plays and emits; nothing is drawn.
+// Stand-in for UnityEngine.ParticleSystem: keeps whether it plays and emits, and its start colour; nothing is drawn.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
         private bool emissionEnabled = true;
+
+        private MinMaxGradient startColor;
 
         public bool isPlaying { get; private set; }
 
@@ -12,9 +14,19 @@ namespace UnityEngine
             isPlaying = true;
         }
 
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
         public EmissionModule emission
         {
             get { return new EmissionModule(this); }
+        }
+
+        public MainModule main
+        {
+            get { return new MainModule(this); }
         }
 
         // Like Unity's module, a copy still drives the system it came from.
@@ -31,6 +43,32 @@ namespace UnityEngine
             {
                 get { return system.emissionEnabled; }
                 set { system.emissionEnabled = value; }
+            }
+        }
+
+        public struct MainModule
+        {
+            private readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public MinMaxGradient startColor
+            {
+                get { return system.startColor; }
+                set { system.startColor = value; }
+            }
+        }
+
+        public struct MinMaxGradient
+        {
+            public Color color;
+
+            public MinMaxGradient(Color color)
+            {
+                this.color = color;
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SpriteRenderer: keeps the sprite and colour the game sets.
+// Stand-in for UnityEngine.SpriteRenderer: keeps the sprite, colour, size and flips the game sets.
 namespace UnityEngine
 {
     public class SpriteRenderer : Renderer
@@ -6,5 +6,13 @@ namespace UnityEngine
         public Sprite sprite;
 
         public Color color = Color.white;
+
+        public Vector2 size;
+
+        public bool flipX;
+
+        public bool flipY;
+
+        public SpriteMaskInteraction maskInteraction;
     }
 }

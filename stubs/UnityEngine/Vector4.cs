@@ -15,5 +15,10 @@ namespace UnityEngine
             this.z = z;
             this.w = w;
         }
+
+        public float this[int index]
+        {
+            get { return index == 0 ? x : index == 1 ? y : index == 2 ? z : w; }
+        }
     }
 }

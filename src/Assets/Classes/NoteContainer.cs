@@ -44,6 +44,11 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Note CurrentNote;
 
+    // INoteView's names for Theme and PositionOffset.
+    public ColorPalette ColorSource { get => Theme; set => Theme = value; }
+
+    public Vector3 baseScale { set => PositionOffset = value; }
+
     public bool UseAlternateHead;
 
     public void SetActiveTheme(ColorPalette settings)

@@ -62,6 +62,7 @@ public class HealthContainer : MonoBehaviour
     {
       failed = true;
       BarRenderer.color = new Color(0.15f, 0.15f, 0.15f, 1f);
+      return;
     }
     if (health == lastHealth)
     {

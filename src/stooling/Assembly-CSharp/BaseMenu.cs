@@ -18,6 +18,13 @@ public class BaseMenu : MonoBehaviour
 
     public const int RightAction = 32;
 
+    // Cheat toggles for the highway: some notes drawn as open notes, notes flipped upside down, notes scattered.
+    public static bool unrealNotes;
+
+    public static bool isLefty;
+
+    public static bool isBenchmarkMode;
+
     public string[] menuStrings = new string[0];
 
     // The rows' backgrounds.

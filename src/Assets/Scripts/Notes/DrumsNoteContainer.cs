@@ -43,6 +43,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
     public bool IsMuted;
     public bool IsMirrored;
+
+    // INoteView's names for Palette, Scale and ShowPongNote.
+    public ColorPalette ColorSource { get => Palette; set => Palette = value; }
+
+    public Vector3 baseScale { set => Scale = value; }
+
+    public void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool flag) => ShowPongNote(position, lane, note, starPowerActive, flag);
     public Vector3 Scale
     {
         get
@@ -55,7 +62,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
         }
     }
 
-    private void Start()
+    private void Awake()
     {
         kickLayerId = SortingLayer.NameToID("Kick / Open Notes");
         notesLayerId = SortingLayer.NameToID("Notes");

@@ -63,7 +63,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		}
 		for (int i = 0; i < 6; i++)
 		{
-			gameManager.noteHighway.GhostFrets[i] = Mathf.Min(1f, Mathf.MoveTowards(gameManager.noteHighway.GhostFrets[i], 1f, Time.deltaTime * 20f));
+			gameManager.whammyBuffer.GhostFrets[i] = Mathf.Min(1f, Mathf.MoveTowards(gameManager.whammyBuffer.GhostFrets[i], 1f, Time.deltaTime * 20f));
 		}
 		visibleStartTime += Time.deltaTime * (float)((NumericGameSetting<int>)basePlayer.playerStuff.playerProfile.noteSpeed).CurrentValue * (gameManager.isPaused ? 0f : 1f);
 		UpdateWindowBeats();
@@ -75,16 +75,16 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		while (!isNoteLoopFinished())
 		{
 			Note note = basePlayer.notes[currentNote];
-			if (note.timeAcc - gameManager.currentTime >= visibleDuration)
+			if (note.Time - gameManager.currentTime >= visibleDuration)
 			{
 				break;
 			}
-			if (currentNote == noteIndex && note.timeAcc + note.length < windowStartBeat)
+			if (currentNote == noteIndex && note.Time + note.Length < windowStartBeat)
 			{
 				noteIndex++;
 				currentNote = noteIndex;
 			}
-			else if (note.IsMissing && !note.IsPlayable)
+			else if (!note.IsMissing && !note.IsPlayable)
 			{
 				currentNote++;
 			}
@@ -92,12 +92,12 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			{
 				if (!note.IsAnchored)
 				{
-					float maxLiveTime = MathUtils.getTimeDependsMilisecondsSide(note.timeAcc, gameManager.currentTime, hitOffset, noteSpeed);
+					float maxLiveTime = NoteMath.TimeToPosition(note.Time, gameManager.currentTime, hitOffset, noteSpeed);
 					if (!note.IsNotPlayable)
 					{
 						RenderNotesFlag64(note, maxLiveTime);
 					}
-					if (note.length > 0f)
+					if (note.Length > 0f)
 					{
 						RenderSustainsFlag64(note, maxLiveTime);
 					}
@@ -177,8 +177,8 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
 	protected void RenderSustainBodies(Note note, Vector3 remainingBigSustainPos)
 	{
-		float num = (gameManager.isPaused ? (note.EndTime - (float)gameManager.currentTime) : note.length) * noteSpeed;
-		NoteFlagBitIterator enumerator = MathUtils.GetSetBits(note.FretMask).GetEnumerator();
+		float num = (gameManager.isPaused ? (note.EndTime - (float)gameManager.currentTime) : note.Length) * noteSpeed;
+		NoteFlagBitIterator enumerator = NoteMath.GetSetBits(note.FretMask).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			byte current = (byte)enumerator.Current;
@@ -198,14 +198,14 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				remainingBigSustainPos.x = 0f;
 				gameObject.transform.localPosition = remainingBigSustainPos;
 				spriteRenderer3.sprite = Sustains[4];
-				if (basePlayer.isRightSidePlayer)
+				if (basePlayer.isStarPowerActive)
 				{
 					spriteRenderer2.color = ColorSource.mainMenuDefaultColor;
 					spriteRenderer3.color = ColorSource.mainMenuDefaultColor;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					color = (basePlayer.isRightSidePlayer ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
+					color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
 					spriteRenderer2.color = color;
 					spriteRenderer3.color = color;
 				}
@@ -226,13 +226,13 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				remainingBigSustainPos.x = firstNoteXPos + noteSpacing * (float)current;
 				gameObject2.transform.localPosition = remainingBigSustainPos;
 				spriteRenderer4.sprite = Sustains[3];
-				if (basePlayer.isRightSidePlayer)
+				if (basePlayer.isStarPowerActive)
 				{
 					spriteRenderer4.color = ColorSource.mainMenuDefaultColor;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					spriteRenderer4.color = (basePlayer.isRightSidePlayer ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
+					spriteRenderer4.color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
 				}
 				else
 				{
@@ -242,13 +242,13 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				sustainIndex++;
 			}
 			int cx = ((!flag2) ? current : 5);
-			int num2 = LaneIndexer.GetMappedLane(cx, basePlayer.playerStuff.keyMap);
-			float num3 = ((BaseGuitarPlayer)basePlayer).vibratoIntensity;
+			int num2 = LaneIndexer.GetSustainLane(cx, basePlayer.playerStuff.playerIndex);
+			float num3 = ((BaseGuitarPlayer)basePlayer).whammyValue;
 			if (isGamepadMode)
 			{
 				num3 = Mathf.Abs(num3);
 			}
-			gameManager.noteHighway.SetFret(num2, num3);
+			gameManager.whammyBuffer.SetValue(num2, num3);
 			SpriteRenderer spriteRenderer;
 			Vector4 vector;
 			if (flag2)
@@ -261,7 +261,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				spriteRenderer = sustainCapRenderers[sustainIndex - 1];
 				vector = SustainUvRectC;
 			}
-			Vector4 value = new Vector4(num2, num, visibleStartTime, (gameManager.noteHighway.minWidthRect + gameManager.noteHighway.rectWidthInPixels) / 1024f);
+			Vector4 value = new Vector4(num2, num, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f);
 			spriteRenderer.GetPropertyBlock(propertyBlock);
 			propertyBlock.SetVector(SustainPropertiesId, value);
 			propertyBlock.SetVector(UvPropertiesId, vector);
@@ -294,8 +294,8 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 	protected void RenderSustainsFlag64(Note note, float maxLiveTime)
 	{
 		SpriteRenderer spriteRenderer;
-		float length = note.length * noteSpeed;
-		NoteFlagBitIterator enumerator = MathUtils.GetSetBits(note.FretMask).GetEnumerator();
+		float length = note.Length * noteSpeed;
+		NoteFlagBitIterator enumerator = NoteMath.GetSetBits(note.FretMask).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			byte current = (byte)enumerator.Current;
@@ -311,11 +311,11 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				openSustainCapRenderers[openSustainIndex].enabled = false;
 				gameObject.SetActive(!hasModChart);
 				gameObject.transform.localPosition = new Vector3(0f, 0f, Mathf.Max(maxLiveTime, -0.7f));
-				if (note.IsPlayable)
+				if (note.IsMissing)
 				{
 					spriteRenderer.color = Color.gray;
 				}
-				else if (basePlayer.isRightSidePlayer)
+				else if (basePlayer.isStarPowerActive)
 				{
 					spriteRenderer.color = ColorSource.mainMenuDefaultColor;
 				}
@@ -325,7 +325,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				}
 				spriteRenderer.sprite = Sustains[4];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
-				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, num, visibleStartTime, (gameManager.noteHighway.minWidthRect + gameManager.noteHighway.rectWidthInPixels) / 1024f));
+				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, num, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
 				propertyBlock.SetVector(UvPropertiesId, openSustainBodyUv);
 				spriteRenderer.SetPropertyBlock(propertyBlock);
 				openSustainIndex++;
@@ -342,14 +342,14 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				sustainCapRenderers[sustainIndex].enabled = false;
 				gameObject2.SetActive(!hasModChart);
 				gameObject2.transform.localPosition = new Vector3(firstNoteXPos + noteSpacing * (float)current, 0f, Mathf.Max(maxLiveTime, -0.7f));
-				if (note.IsPlayable)
+				if (note.IsMissing)
 				{
 					spriteRenderer.color = Color.white;
 					spriteRenderer.sprite = Sustains[2];
 				}
 				else
 				{
-					if (basePlayer.isRightSidePlayer)
+					if (basePlayer.isStarPowerActive)
 					{
 						spriteRenderer.color = ColorSource.mainMenuDefaultColor;
 					}
@@ -437,7 +437,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 	protected void RenderNotesFlag64(Note note, float maxLiveTimeToRemove)
 	{
 		Vector3 position = default(Vector3);
-		NoteFlagBitIterator enumerator = MathUtils.GetSetBits(note.FretMask).GetEnumerator();
+		NoteFlagBitIterator enumerator = NoteMath.GetSetBits(note.FretMask).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			byte current = (byte)enumerator.Current;
@@ -459,7 +459,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				position.y = 0f;
 				position.z = maxLiveTimeToRemove;
 			}
-			noteViews[noteObjectIndex].PlaceNote(position, current, note, basePlayer.isRightSidePlayer, false);
+			noteViews[noteObjectIndex].PlaceNote(position, current, note, basePlayer.isStarPowerActive, false);
 			noteObjectIndex++;
 		}
 	}

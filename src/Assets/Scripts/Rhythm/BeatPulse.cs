@@ -26,7 +26,7 @@ public class BeatPulse : MonoBehaviour
         while (beatIndex + 1 < Timeline.BeatTimes.Count)
         {
             if (nextBeat <= gameManager.songTime) AdvanceBeat();
-            else { nextBeat = currentBeat; break; }
+            else { break; }
         }
         NormalizedBeat = (currentBeat - (float)gameManager.songTime) / beatLength;
         lastTime = (float)gameManager.songTime;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 // A fretted player: strums, hammer-ons and pull-offs (HOPOs), taps, chords, open notes and sustains, judged in the
@@ -9,6 +10,11 @@ public abstract class BaseGuitarPlayer : BasePlayer
     public const int StrumAction = 8;
 
     public const int StarPowerAction = 7;
+
+    // The whammy bar's axis: 0 at rest, 1 pushed down (a gamepad's stick goes to -1 too).
+    public const int WhammyAction = 10;
+
+    public float whammyValue;
 
     private ushort lastInputBits;
 
@@ -27,6 +33,13 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     private float sustainScored;
 
+    // The sustain the strikeline and the note renderer show held, and its notes.
+    private Note heldSustain;
+
+    private readonly List<Note> heldNotes = new List<Note>();
+
+    private BaseNoteRenderer noteRenderer;
+
     // A strum this soon after a hammer-on or a tap is the player strumming the same note: forgiven.
     private double strumForgivenUntil;
 
@@ -36,6 +49,7 @@ public abstract class BaseGuitarPlayer : BasePlayer
     {
         openStrumCounter++;
         strummed = playerStuff.rewiredPlayer.GetButtonDown(StrumAction) && canStrum;
+        whammyValue = playerStuff.rewiredPlayer.GetAxis(WhammyAction);
         canStrum |= !playerStuff.rewiredPlayer.GetButton(StrumAction);
         if (playerStuff.rewiredPlayer.GetButtonDown(StarPowerAction))
         {
@@ -104,6 +118,12 @@ public abstract class BaseGuitarPlayer : BasePlayer
         strumForgivenUntil = 0d;
     }
 
+    protected override void Start()
+    {
+        base.Start();
+        noteRenderer = GetComponent<BaseNoteRenderer>();
+    }
+
     protected override void Update()
     {
         base.Update();
@@ -117,13 +137,45 @@ public abstract class BaseGuitarPlayer : BasePlayer
         if (IsBot)
         {
             PlayAsBot(time);
-            return;
         }
-        if (inputEnabled)
+        else
         {
-            PollFretInput();
+            if (inputEnabled)
+            {
+                PollFretInput();
+            }
+            Judge(time);
         }
-        Judge(time);
+        ShowStrikeline();
+    }
+
+    // The strikeline shows the frets held (the five-fret pistons, the six-fret strikers) and lets a sustain's effects go
+    // when it ends; the note renderer draws the sustain held.
+    private void ShowStrikeline()
+    {
+        if (heldSustain != null && heldSustain != sustainNote && neckController != null)
+        {
+            neckController.ResetFretMask(NoteMask(heldSustain));
+        }
+        heldSustain = sustainNote;
+        heldNotes.Clear();
+        if (sustainNote != null)
+        {
+            Note.ChordEnumerator chord = sustainNote.Chain.GetEnumerator();
+            while (chord.MoveNext())
+            {
+                heldNotes.Add(chord.CurrentNode);
+            }
+        }
+        if (noteRenderer != null)
+        {
+            noteRenderer.notes = heldNotes;
+        }
+        if (neckController != null)
+        {
+            neckController.SetFretHeldState(inputBits);
+            neckController.ApplyFretColors(inputBits);
+        }
     }
 
     private void PlayAsBot(double time)
@@ -181,6 +233,11 @@ public abstract class BaseGuitarPlayer : BasePlayer
     private void PlayNote(Note note)
     {
         OnNoteStrummed(note);
+        if (neckController != null)
+        {
+            neckController.HandleSustainHit(note, true, isStarPowerActive);
+            neckController.PlayHitFlames(note, true, note.Length > 0f);
+        }
         if (note.Length > 0f)
         {
             sustainNote = note;

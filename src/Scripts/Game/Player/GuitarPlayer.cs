@@ -274,6 +274,16 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		return pressed == num;
 	}
 
+	// A left-handed player's strikeline is mirrored.
+	protected override void Start()
+	{
+		base.Start();
+		if ((bool)this.playerStuff.playerProfile.leftyFlip && this.neckController != null)
+		{
+			this.neckController.MirrorLayoutFour();
+		}
+	}
+
 	protected override void OnNoteStrummed(Note note)
 	{
 		base.OnNoteStrummed(note);

@@ -69,7 +69,7 @@ public partial class DrumsNeckController : BaseNeckController
         for (int i = 0; i < fretAnimators.Length; i++)
         {
             int maskToCheck = (bitmask & 0b1100110) | ((bitmask & 0b0110001) >> 1);
-            int fretBitmask = 1 << (i & 5);
+            int fretBitmask = 1 << i;
             if ((maskToCheck & fretBitmask) != 0)
             {
                 fretAnimators[i].StopAllAnimations();

@@ -1,9 +1,9 @@
 // A drum roll lane over the notes of one or two pads.
 public class DrumLaneSection : INoteTiming
 {
-	public float Time;
+	public float Time { get; set; }
 
-	public float Length;
+	public float Length { get; set; }
 
 	public Note FirstNote;
 

@@ -33,7 +33,7 @@ public abstract class BaseNoteRenderer : MonoBehaviour, IChartSectionProvider, I
 
     protected int maxNoteCount = 500;
     protected float defaultNoteWidth = 0.25f;
-    public ChartData Chart => ChartData.Notes;
+    public ChartData Section => ChartData.Notes;
     public ColorPalette ColorSource { get; set; }
 
     protected abstract int GetLaneIndex(ushort noteType);

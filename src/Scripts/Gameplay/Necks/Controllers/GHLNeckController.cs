@@ -126,8 +126,8 @@ public class GHLNeckController : BaseNeckController {
         System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
         var first = flameAnimators[1];
         var second = flameAnimators[3];
-        flameAnimators[0] = second;
-        flameAnimators[5] = first;
+        flameAnimators[1] = second;
+        flameAnimators[3] = first;
 
         forcedOn = true;
     }
@@ -217,8 +217,8 @@ public class GHLNeckController : BaseNeckController {
         System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
         var first = flameAnimators[1];
         var second = flameAnimators[6];
-        flameAnimators[0] = second;
-        flameAnimators[3] = first;
+        flameAnimators[1] = second;
+        flameAnimators[6] = first;
 
         forcedOn = true;
     }
@@ -228,8 +228,8 @@ public class GHLNeckController : BaseNeckController {
         System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
         var first = flameAnimators[0];
         var second = flameAnimators[4];
-        flameAnimators[1] = second;
-        flameAnimators[5] = first;
+        flameAnimators[0] = second;
+        flameAnimators[4] = first;
 
         forcedOn = false;
     }

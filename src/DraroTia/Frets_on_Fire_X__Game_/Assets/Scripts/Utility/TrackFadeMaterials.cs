@@ -25,6 +25,11 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
         get { return ChartData.Highway; }
     }
 
+    // The fade callback's names.
+    public ChartData Section => ChartData;
+
+    public void SetVisibleWindow(float near, float far, float fadeDistance, float closeDistance) => SetFadeDistancesAndRefresh(near, far, fadeDistance, closeDistance);
+
     protected void Awake()
     {
         fadeManager = GetComponent<TrackFadeManager>();

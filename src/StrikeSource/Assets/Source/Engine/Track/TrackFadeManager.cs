@@ -185,7 +185,7 @@ public class TrackFadeManager : MonoBehaviour
 		}
 		if (flag)
 		{
-			SetFadeDefault();
+			SetFadeDefault(fadeCloseDistance);
 		}
 	}
 

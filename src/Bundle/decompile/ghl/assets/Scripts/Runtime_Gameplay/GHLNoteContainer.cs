@@ -61,6 +61,13 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     [SerializeField]
     private SpriteRenderer Body;
 
+    // INoteView's names for ActivePalette, Offset and ArrangeNoteRed.
+    public ColorPalette ColorSource { get => ActivePalette; set => ActivePalette = value; }
+
+    public Vector3 baseScale { set => Offset = value; }
+
+    public void PlaceNote(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty) => ArrangeNoteRed(localPos, lane, noteInfo, starPowerActive, lefty);
+
     [SerializeField]
     private SpriteRenderer Body2;
 

@@ -16,7 +16,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 
 	protected override void Update()
 	{
-		if (basePlayer.noteList == null)
+		if (basePlayer.notes == null)
 		{
 			return;
 		}
@@ -25,21 +25,21 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		int indexer = 0;
 		int num = 0;
 		int num2 = 0;
-		while (num < maxNoteCount && noteIndex + indexer < basePlayer.noteList.Count)
+		while (num < maxNoteCount && noteIndex + indexer < basePlayer.notes.Count)
 		{
-			Note note = basePlayer.noteList[noteIndex + indexer];
-			if (note.StartTime - gameManager.songTime > visibleDuration)
+			Note note = basePlayer.notes[noteIndex + indexer];
+			if (note.Time - gameManager.songTime > visibleDuration)
 			{
 				break;
 			}
-			float num3 = NoteMath.GetZPosition(note.StartTime, gameManager.songTime, hitOffset, noteSpeed);
-			float num4 = note.SustainLength * noteSpeed;
-			if (indexer == 0 && note.StartTime + note.SustainLength < windowStartBeat)
+			float num3 = NoteMath.TimeToPosition(note.Time, gameManager.songTime, hitOffset, noteSpeed);
+			float num4 = note.Length * noteSpeed;
+			if (indexer == 0 && note.Time + note.Length < windowStartBeat)
 			{
 				noteIndex++;
 				continue;
 			}
-			if (note.IsMissing && !note.IsPlayable)
+			if (!note.IsMissing && !note.IsPlayable)
 			{
 				indexer++;
 				continue;
@@ -47,7 +47,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 			if (!note.IsAnchored)
 			{
 				ushort fretMask = note.FretMask;
-				ushort laneMask = (ushort)ChartProcessor.GetLaneMask(fretMask);
+				ushort laneMask = (ushort)ChartProcessor.ToLaneFlags(fretMask);
 				for (int i = 0; i < 4; i++)
 				{
 					if ((laneMask & (1 << i)) == 0)
@@ -61,10 +61,10 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						localPosition.z = num3;
 						noteObjects[num].SetActive(!hasModChart);
 						localPosition.x = ((fretMask == 64) ? 0f : (firstNoteXPos + noteSpacing * (float)i));
-						noteViews[num].Show(localPosition, i, note, basePlayer.isStarPowerActive, basePlayer.playerStuff.playerProfile.leftyFlip.GetBoolValue);
+						noteViews[num].PlaceNote(localPosition, i, note, basePlayer.isStarPowerActive, basePlayer.playerStuff.playerProfile.leftyFlip.GetBoolValue);
 						num++;
 					}
-					if (note.SustainLength > 0f)
+					if (note.Length > 0f)
 					{
 						GameObject gameObject = sustainObjects[num2];
 						değiştirdi = sustainBodyRenderers[num2];
@@ -78,7 +78,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						gameObject.transform.localPosition = new Vector3(x, 0f, num3);
 						değiştirdi.sortingOrder = -100;
 						sustainCapRenderers[num2].sortingOrder = 0;
-						if (note.IsPlayable)
+						if (note.IsMissing)
 						{
 							değiştirdi.color = Color.white;
 							değiştirdi.sprite = base.Sustains[2];
@@ -113,10 +113,10 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		}
 		if (notes != null)
 		{
-			Note[] array = notes;
+			var array = notes;
 			foreach (Note note2 in array)
 			{
-				float num6 = (gameManager.isPaused ? (note2.EndTime - (float)gameManager.songTime) : note2.SustainLength) * noteSpeed;
+				float num6 = (gameManager.isPaused ? (note2.EndTime - (float)gameManager.songTime) : note2.Length) * noteSpeed;
 				byte b = (byte)(note2.FretMask >> 3);
 				byte b2 = (byte)(note2.FretMask & 7);
 				byte b3 = (byte)(b | b2);
@@ -138,7 +138,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						x2 = 0f;
 					}
 					gameObject2.transform.localPosition = new Vector3(x2, 0f, hitOffset);
-					if (basePlayer.isStarPowerActive || (note2.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPowerTime > 0f))
+					if (basePlayer.isStarPowerActive || (note2.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f))
 					{
 						spriteRenderer.color = ColorSource.shiftChordNote;
 					}

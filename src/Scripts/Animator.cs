@@ -1,0 +1,70 @@
+using UnityEngine;
+
+// A strikeline effect (flame, glow, striker light, lane effect): a hit plays it for PlayLength seconds, or until
+// ResetPersistent when it loops (the sustain effects), in its colour or its other (star power) colour.
+public class Animator : MonoBehaviour
+{
+    public const float PlayLength = 0.25f;
+
+    public Color particleColor;
+
+    public Color altparticleColor;
+
+    public bool loop;
+
+    private float playedFor;
+
+    public bool IsPlaying { get; private set; }
+
+    public bool UsesAltColor { get; private set; }
+
+    public Color CurrentColor => UsesAltColor ? altparticleColor : particleColor;
+
+    public void PlayAnimState()
+    {
+        PlayAnimState(false);
+    }
+
+    public void PlayAnimState(bool alt)
+    {
+        IsPlaying = true;
+        UsesAltColor = alt;
+        playedFor = 0f;
+    }
+
+    // Goes on playing, in the other colour or not.
+    public void LockInPlaceAnim(bool alt)
+    {
+        UsesAltColor = alt;
+    }
+
+    public void ResetPersistent()
+    {
+        IsPlaying = false;
+    }
+
+    public void EnableFlame() => PlayAnimState(false);
+
+    public void EnableSustainFlames(bool alt) => PlayAnimState(alt);
+
+    // The six-fret neck's names for PlayAnimState (a sustain's flame in the other colour); the last three are called
+    // only by its garbled flame methods.
+    public void ʿʵˁʴʶʵʺʷˀʸʾ(bool alt) => PlayAnimState(alt);
+
+    public void ʿʵˁʴʶʵʺʷˀʸʾ() => PlayAnimState(false);
+
+    public void ʽʸʺʼʴʺˀʲʺʹʾ() => PlayAnimState(false);
+
+    public void ʷʻʼʾʷʵʲʽʴʺʽ() => PlayAnimState(false);
+
+    public void ʴʵʽʹˁʳʳʿʳʽʳ() => PlayAnimState(false);
+
+    private void Update()
+    {
+        playedFor += Time.deltaTime;
+        if (IsPlaying && !loop && playedFor >= PlayLength)
+        {
+            IsPlaying = false;
+        }
+    }
+}

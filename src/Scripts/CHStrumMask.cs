@@ -1,0 +1,23 @@
+namespace CHNetwork.Guitar
+{
+    // The five frets of a fret mask (bits 1 to 16), enumerated by index.
+    public readonly struct CHStrumMask
+    {
+        private readonly ushort mask;
+
+        private CHStrumMask(ushort mask)
+        {
+            this.mask = mask;
+        }
+
+        public static explicit operator CHStrumMask(ushort mask)
+        {
+            return new CHStrumMask(mask);
+        }
+
+        public NoteFlagBitIterator GetFrets()
+        {
+            return new NoteFlagBitIterator((ushort)(mask & 0x1F));
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+// The flame across the whole strikeline for an open note (and the kick): a hit plays it for Animator.PlayLength
+// seconds, or until ResetPersistent while its sustain is held.
+public class OpenHitAnimator : MonoBehaviour
+{
+    public Color spHitColor;
+
+    public Color hitColor;
+
+    private float playedFor;
+
+    public bool IsPlaying { get; private set; }
+
+    public bool IsHeld { get; private set; }
+
+    public void PlayAnimState(bool sustain)
+    {
+        IsPlaying = true;
+        IsHeld = sustain;
+        playedFor = 0f;
+    }
+
+    public void ResetPersistent()
+    {
+        IsPlaying = IsHeld = false;
+    }
+
+    // Plays the flame unless it is off.
+    public void DisableFlame(bool off)
+    {
+        if (off)
+        {
+            ResetPersistent();
+        }
+        else
+        {
+            PlayAnimState(false);
+        }
+    }
+
+    private void Update()
+    {
+        playedFor += Time.deltaTime;
+        if (IsPlaying && !IsHeld && playedFor >= Animator.PlayLength)
+        {
+            IsPlaying = false;
+        }
+    }
+}
