@@ -14,6 +14,7 @@ public static class GameplayScene
         GameObject beatline = Engine.Prefab("Beatline");
         beatline.AddComponent<SpriteRenderer>();
         Engine.RegisterResource("Prefabs/Gameplay/Notes/Beatline", beatline);
+        Highway.Register();
         for (int count = 1; count <= 4; count++)
         {
             Engine.RegisterResource("Prefabs/Gameplay/Players/Guitar Player " + count, PlayerPrefab<GuitarPlayer>("Guitar Player " + count));
@@ -121,11 +122,7 @@ public static class GameplayScene
         GameObject prefab = Engine.Prefab(name);
         prefab.tag = "Player";
         BasePlayer player = prefab.AddComponent<T>();
-        prefab.AddComponent<BeatRenderer>();
-        TrackFadeManager fade = prefab.AddComponent<TrackFadeManager>();
-        fade.near = -1f;
-        fade.far = 10f;
-        prefab.AddComponent<BaseNeckController>();
+        Highway.Add(prefab, player);
         Camera camera = Child<Camera>(prefab, "Camera");
         if (player is DrumsPlayer)
         {

@@ -179,12 +179,26 @@ namespace UnityEngine
             return GetComponentsInChildren<T>(false);
         }
 
+        // Like Unity, the search is from this object whether it is active or not (the game looks into objects it has
+        // just pooled and turned off); inactive objects below it are left out unless asked for.
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return transform.SelfAndDescendants()
-                .Where(t => includeInactive || t.gameObject.activeInHierarchy)
+                .Where(t => includeInactive || ActiveBelow(t))
                 .SelectMany(t => t.gameObject.GetComponents<T>())
                 .ToArray();
+        }
+
+        private bool ActiveBelow(Transform t)
+        {
+            for (; t != transform; t = t.parent)
+            {
+                if (!t.gameObject.activeSelf)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         public T GetComponentInParent<T>()
