@@ -26,6 +26,8 @@ public class BasePlayer : MonoBehaviour
 
     public BeatRenderer beatlines;
 
+    public BaseNoteRenderer noteRenderer;
+
     public BaseNeckController neckController;
 
     // The player's solo counter; a remote player's is driven by the snapshots it sends.
@@ -146,6 +148,7 @@ public class BasePlayer : MonoBehaviour
         }
         _GameManager = manager.GetComponent<GameManager>();
         beatlines = GetComponent<BeatRenderer>();
+        noteRenderer = GetComponent<BaseNoteRenderer>();
         neckController = GetComponent<BaseNeckController>();
         comboMeter = GetComponentInChildren<ComboColor>(true);
         rockMeter = GetComponentInChildren<HealthContainer>(true);
@@ -213,6 +216,10 @@ public class BasePlayer : MonoBehaviour
         noteIndex = 0;
         lastNote = new Note(0f, 0f, 0, ChartNote2.Technique.Strum, Note.NoteFlags.NONE, 0u, 0);
         phraseFailed = inSolo = playbackActive = false;
+        if (noteRenderer != null)
+        {
+            noteRenderer.Reset();
+        }
         if (remoteDisplay != null)
         {
             remoteDisplay.Reset();

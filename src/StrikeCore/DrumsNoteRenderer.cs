@@ -131,6 +131,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 	public override void Reset()
 	{
 		this.laneCursor = 0;
+		this.activationCursor = 0;
 		base.Reset();
 	}
 

@@ -38,8 +38,6 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     private readonly List<Note> heldNotes = new List<Note>();
 
-    private BaseNoteRenderer noteRenderer;
-
     // A strum this soon after a hammer-on or a tap is the player strumming the same note: forgiven.
     private double strumForgivenUntil;
 
@@ -116,12 +114,6 @@ public abstract class BaseGuitarPlayer : BasePlayer
         base.ResetNotes();
         sustainNote = null;
         strumForgivenUntil = 0d;
-    }
-
-    protected override void Start()
-    {
-        base.Start();
-        noteRenderer = GetComponent<BaseNoteRenderer>();
     }
 
     protected override void Update()

@@ -317,6 +317,10 @@ public partial class DrumsPlayer : BasePlayer
     protected override void Update()
     {
         base.Update();
+        if (neckController != null)
+        {
+            neckController.SetFretsModern(inputBits);
+        }
         if (hasDifferentIdleAnimations && _GameManager.isPaused && !inputSuspended)
         {
             inputSuspended = true;
