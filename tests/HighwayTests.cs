@@ -37,7 +37,7 @@ public class HighwayTests : IDisposable
     internal SongEntry Song(string track, string[] events, string signature = "4")
     {
         string folder = Directory.CreateDirectory(Path.Combine(data, "songs", Path.GetRandomFileName())).FullName;
-        string notes = string.Concat(events.Select(e => "  " + e.Split(' ')[0] + " = " + (e.Count(c => c == ' ') == 1 ? "N " + e.Split(' ')[1] + " 0" : e.Substring(e.IndexOf(' ') + 1)) + "\n"));
+        string notes = string.Concat(events.OrderBy(e => int.Parse(e.Split(' ')[0])).Select(e => "  " + e.Split(' ')[0] + " = " + (e.Count(c => c == ' ') == 1 ? "N " + e.Split(' ')[1] + " 0" : e.Substring(e.IndexOf(' ') + 1)) + "\n"));
         File.WriteAllText(Path.Combine(folder, "notes.chart"), "[Song]\n{\n  Resolution = 192\n}\n[SyncTrack]\n{\n  0 = TS " + signature + "\n  0 = B 120000\n}\n"
             + "[Events]\n{\n}\n[" + track + "]\n{\n" + notes + "}\n");
         File.WriteAllBytes(Path.Combine(folder, "song.wav"), AudioTests.Wav(6));
@@ -237,6 +237,114 @@ public class HighwayTests : IDisposable
         Assert.Equal(new[] { X(4, 5), X(3, 5), X(2, 5), X(1, 5), X(0, 5) }, neck.fretObjects.Select(f => f.transform.localPosition.x));
         Assert.Equal(new[] { -1.4f, -1.3f, 1.2f, -1.1f, -1f }, neck.fretObjects.Select(f => f.transform.localScale.x), new Near(1e-4f));
         Assert.Equal(X(4, 5), Shown<NoteContainer>(game.players[0]).Single().transform.localPosition.x);
+    }
+
+    [Fact]
+    public void FadeDistancesReachTheRenderersAndTheHighwayTheBrutalFaderNarrowsTheNotesAndTheHitWindowAndSidebarsShow()
+    {
+        PlayerProfile profile = Profile(Instrument.Guitar, true);
+        profile.highwayLength.CurrentValue = 50;
+        File.WriteAllText(Path.Combine(data, "settings.ini"), "[game]\nvisible_hit_window = true\n");
+        Settings.Load();
+        GameManager game = GameplayTests.Load(Song("ExpertSingle", new[] { "768 0" }), profile);
+        GameplayTests.RunTo(game, 0);
+        BasePlayer player = game.players[0];
+        SpriteRenderer highway = player.transform.Find("Highway").GetComponent<SpriteRenderer>();
+
+        Assert.Equal((-1f, 5f), (player.noteRenderer.trackStartTime, player.noteRenderer.trackEndTime));
+        Assert.Equal((-1f, 5f, 0f), (Fade(highway, "_CloseLimit"), Fade(highway, "_FarLimit"), Fade(highway, "_FadeDistanceClose")));
+        Assert.All(Shown<SpriteRenderer>(player).Where(r => r.name == "Beatline(Clone)"), line => Assert.InRange(line.transform.localPosition.z, -1f, 5f));
+        player.GetComponent<TrackFadeManager>().TrySetCloseDistanceMin(2f);
+        Engine.Frame(1f / 60f);
+        Assert.Equal(2f, Fade(highway, "_FadeDistanceClose"));
+
+        BrutalFader brutal = player.GetComponent<BrutalFader>();
+        brutal.Begin();
+        brutal.enabled = true;
+        Assert.Equal(0f, player.noteRenderer.trackStartTime);
+        for (int i = 0; i < 8; i++)
+        {
+            brutal.StepBackOne();
+        }
+        GameplayTests.RunTo(game, 1.5);
+        Assert.Equal(1f, player.noteRenderer.trackStartTime, 4);
+        Assert.Equal(-1f, Fade(highway, "_CloseLimit"));
+        Assert.Single(Shown<NoteContainer>(player));
+        GameplayTests.RunTo(game, 1.92);
+        Assert.Empty(Shown<NoteContainer>(player));
+
+        Transform window = player.transform.Find("Hit Window");
+        Assert.Equal((0.07f * 2 * Speed, Highway.HitOffset), (window.localScale.y, window.localPosition.z));
+
+        SettingsController.VisibleJudgementWindow.Reset();
+        Boot.Start(Song("ExpertDrums", new[] { "768 1" }), Profile(Instrument.ProDrums, true));
+        Resources.Load<GameObject>("Prefabs/Gameplay/Players/Drums Player 1").GetComponent<DrumsPlayer>().isPro = true;
+        SceneManager.LoadScene("Gameplay");
+        Engine.Frame(1f / 60f);
+        GameplayTests.RunTo(GameManager.instance, 0);
+        player = GameManager.instance.players[0];
+        MaterialPropertyBlock block = new MaterialPropertyBlock();
+        player.transform.Find("Sidebar Left").GetComponent<SpriteRenderer>().GetPropertyBlock(block);
+        Assert.Equal(new Color(0f, 0.5f, 1f), block.GetColor(Shader.PropertyToID("_BlendColor")));
+        Assert.True(player.transform.Find("Hit Window") == null);
+    }
+
+    private static float Fade(SpriteRenderer renderer, string property)
+    {
+        MaterialPropertyBlock block = new MaterialPropertyBlock();
+        renderer.GetPropertyBlock(block);
+        return block.GetFloat(Shader.PropertyToID(property));
+    }
+
+    // Twelve notes a quarter beat apart from 2 s, the first four in two star power phrases.
+    private SongEntry TwelveNotes()
+    {
+        return Song("ExpertSingle", Enumerable.Range(0, 12).Select(i => 768 + 96 * i + " " + i % 5).Concat(new[] { "768 S 2 100", "960 S 2 100" }).ToArray());
+    }
+
+    [Fact]
+    public void TheComboMeterAndTheRockMeterFollowThePlayer()
+    {
+        GameManager game = GameplayTests.Load(TwelveNotes(), Profile(Instrument.Guitar, true));
+        GameplayTests.RunTo(game, 2.6);
+        ComboColor combo = game.players[0].comboMeter;
+        HealthContainer rock = game.players[0].rockMeter;
+
+        Assert.Equal("TensSprites 3", combo.TensRenderer.sprite.name);
+        Assert.Null(combo.LeftRenderer.sprite);
+        Assert.Equal(new Color(Palette.ComboOne.r, Palette.ComboOne.g, Palette.ComboOne.b, 0.85f), combo.TensRenderer.color);
+        Assert.Equal(combo.TensRenderer.color, combo.BackgroundRenderer.color);
+        Assert.True(rock.FullIndicator.activeSelf);
+        Assert.Equal(rock.WarningColor, rock.BarRenderer.color);
+        Assert.Equal(0.12f, rock.FillTransform.localPosition.y, 4);
+
+        GameplayTests.RunTo(game, 4.9);
+
+        Assert.True(game.players[0].isStarPowerActive);
+        Assert.Equal(("TensSprites 2", "LeftSprites 4"), (combo.TensRenderer.sprite.name, combo.LeftRenderer.sprite.name));
+        Assert.Equal(new Color(Palette.ComboSpActive.r, Palette.ComboSpActive.g, Palette.ComboSpActive.b, 0.85f), combo.LeftRenderer.color);
+        Assert.Equal(new Color(Palette.ComboSpActiveGlow.r, Palette.ComboSpActiveGlow.g, Palette.ComboSpActiveGlow.b, 0.85f), combo.RightRenderer.color);
+        Assert.Equal((true, false), (rock.NormalStateObject.activeSelf, rock.FullIndicator.activeSelf));
+        Assert.Equal(rock.EmptyColor, rock.BarRenderer.color);
+        Assert.Equal(0.48f, rock.FillTransform.localPosition.y, 4);
+    }
+
+    [Fact]
+    public void AColourProfileReachesTheNotesAndTheStrikers()
+    {
+        Directory.CreateDirectory(Path.Combine(data, "Colors"));
+        File.WriteAllText(Path.Combine(data, "Colors", "mine.ini"), "[colors]\nguitarNoteGreen = #123456\nguitarStrikerCoverGreen = #ABCDEF\ndrumNoteCymYellow = #FF00FF\n");
+        SettingsController.colorProfile.CurrentValue = "mine";
+        GameManager game = GameplayTests.Load(Song("ExpertSingle", new[] { "768 0" }), Profile(Instrument.Guitar, true));
+        GameplayTests.RunTo(game, 1.5);
+
+        Assert.Equal(new Color(0x12 / 255f, 0x34 / 255f, 0x56 / 255f), Part(Shown<NoteContainer>(game.players[0]).Single(), "Body").color);
+        Assert.Equal(new Color(0xAB / 255f, 0xCD / 255f, 0xEF / 255f), ((Fret_Animator)game.players[0].neckController.fretAnimators[0]).fretRingTop.color);
+        Assert.Equal(Palette.guitarNoteRed, game.players[0].noteRenderer.ColorSource.guitarNoteRed);
+
+        game = GameplayTests.Load(Song("ExpertDrums", new[] { "768 2", "768 66" }), Profile(Instrument.ProDrums, true));
+        GameplayTests.RunTo(game, 1.5);
+        Assert.Equal(new Color(1f, 0f, 1f), Part(Shown<DrumsNoteContainer>(game.players[0]).Single(), "Body").color);
     }
 
     // A guitar song whose strikers are 1, 1.1 ... 1.4 wide, so that a mirror shows which scale went where.
