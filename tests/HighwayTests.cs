@@ -347,6 +347,140 @@ public class HighwayTests : IDisposable
         Assert.Equal(new Color(1f, 0f, 1f), Part(Shown<DrumsNoteContainer>(game.players[0]).Single(), "Body").color);
     }
 
+    [Fact]
+    public void GemsShowTheStarPowerColoursWhileStarPowerIsActive()
+    {
+        GameManager game = GameplayTests.Load(TwelveNotes(), Profile(Instrument.Guitar, true), Profile(Instrument.Guitar, true));
+        GameplayTests.RunTo(game, 3.3);
+
+        Assert.True(game.players[1].isStarPowerActive);
+        NoteContainer next = Shown<NoteContainer>(game.players[1]).First();
+        Assert.Equal((Palette.GuitarNoteSpActive, Palette.GuitarNoteAnimSpActive), (Part(next, "Body").color, Part(next, "Anim").color));
+    }
+
+    [Fact]
+    public void EachSixFretMirrorLayoutSwapsThePairOfFlamesItReads()
+    {
+        GameManager game = GameplayTests.Load(Song("ExpertGHLGuitar", new[] { "768 3" }), Profile(Instrument.GHLGuitar, true));
+        GameplayTests.RunTo(game, 0);
+        BaseNeckController neck = game.players[0].neckController;
+        Animator[] flames = neck.flameAnimators.ToArray();
+
+        neck.MirrorLayoutTwo();
+        Assert.Equal((flames[3], flames[1]), (neck.flameAnimators[1], neck.flameAnimators[3]));
+        neck.MirrorLayoutThree();
+        Assert.Equal((flames[3], flames[6]), (neck.flameAnimators[6], neck.flameAnimators[1]));
+        neck.MirrorLayoutFour();
+        Assert.Equal((flames[4], flames[0]), (neck.flameAnimators[0], neck.flameAnimators[4]));
+        Assert.Equal(7, neck.flameAnimators.Distinct().Count());
+    }
+
+    [Fact]
+    public void TheDrumNecksLegacyPadsBounceTheirOwnPadAndTheKickHoldsEveryPad()
+    {
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", new[] { "1536 1" }), Profile(Instrument.ProDrums, false));
+        GameplayTests.RunTo(game, 1);
+        BaseNeckController neck = game.players[0].neckController;
+
+        neck.SetFretsLegacy(4);
+        Engine.Frames(4, 1f / 60f);
+
+        Assert.Equal(new[] { false, false, true, false }, neck.fretAnimators.Select(f => ((Fret_Animator)f).FretBody.transform.localPosition.y > 0.01f));
+        neck.SetFretsLegacy((ushort)DrumAndBassFretFlags.AnySustain);
+        Assert.All(neck.fretAnimators, f => Assert.True(f.IsAnchored));
+    }
+
+    [Fact]
+    public void DrumLanesAreColouredByTheirPadAndTheNotesResetEmptiesEveryCursor()
+    {
+        string[] notes = Enumerable.Range(0, 8).Select(i => 768 + 48 * i + " 2").Append("768 S 65 336").Append("1920 1").ToArray();
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", notes), Profile(Instrument.ProDrums, true));
+        GameplayTests.RunTo(game, 1.5);
+
+        SpriteRenderer lane = Shown<SpriteRenderer>(game.players[0]).Single(r => r.transform.parent.name == "Lane(Clone)");
+        Assert.Equal(new Color(Palette.DrumNoteTomYellow.r, Palette.DrumNoteTomYellow.g, Palette.DrumNoteTomYellow.b, 0.75f), lane.color);
+        Assert.Equal(X(1, 4), lane.transform.parent.localPosition.x);
+
+        GameplayTests.RunTo(game, 3.5);
+        DrumsNoteRenderer renderer = (DrumsNoteRenderer)game.players[0].noteRenderer;
+        System.Reflection.FieldInfo[] cursors = { Cursor("laneCursor"), Cursor("activationCursor") };
+        cursors[1].SetValue(renderer, 1);
+        Assert.Equal(new object[] { 1, 1 }, cursors.Select(c => c.GetValue(renderer)));
+        game.players[0].ResetNotes();
+        Assert.Equal(new object[] { 0, 0 }, cursors.Select(c => c.GetValue(renderer)));
+    }
+
+    private static System.Reflection.FieldInfo Cursor(string name)
+    {
+        return typeof(DrumsNoteRenderer).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+    }
+
+    [Fact]
+    public void AKickIsDrawnInTheKickLayerFromItsFirstFrame()
+    {
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", new[] { "768 0" }), Profile(Instrument.Drums, true));
+        GameplayTests.RunTo(game, 0);
+        for (int i = 0; i < 3600 && Shown<DrumsNoteContainer>(game.players[0]).Length == 0; i++)
+        {
+            Engine.Frame(1f / 60f);
+        }
+
+        Assert.Equal(SortingLayer.NameToID("Kick / Open Notes"), Shown<DrumsNoteContainer>(game.players[0]).Single().NoteSortingGroup.sortingLayerID);
+    }
+
+    [Fact]
+    public void ARockMeterFailedAtOnceStaysGrey()
+    {
+        GameManager game = GameplayTests.Load(Song("ExpertSingle", Enumerable.Range(0, 11).Select(i => 768 + 12 * i + " " + i % 5).ToArray()), Profile(Instrument.Guitar, false));
+        GameplayTests.RunTo(game, 1.9);
+        Engine.Frame(0.5f);
+
+        Assert.True(game.players[0].health < 0f);
+        Assert.Equal(new Color(0.15f, 0.15f, 0.15f), game.players[0].rockMeter.BarRenderer.color);
+    }
+
+    [Fact]
+    public void AComboMeterTakesItsSchemeBeforeItShowsTheCombo()
+    {
+        TestWorld.Start();
+        GameObject meter = new GameObject("Combo Meter");
+        meter.SetActive(false);
+        ComboColor combo = meter.AddComponent<ComboColor>();
+        foreach (string part in new[] { "Background", "Tens", "Left", "Right" })
+        {
+            typeof(ComboColor).GetField(part + "Renderer").SetValue(combo, new GameObject(part).AddComponent<SpriteRenderer>());
+        }
+        combo.TensSprites = combo.LeftSprites = combo.RightSprites = new Sprite[11];
+        combo.ColorSource = Palette;
+        meter.SetActive(true);
+        Engine.Frame(1f / 60f);
+
+        Assert.Equal(new Color(Palette.ComboOne.r, Palette.ComboOne.g, Palette.ComboOne.b, 0.85f), combo.TensRenderer.color);
+    }
+
+    [Fact]
+    public void ABeatPulseStaysOnItsBeatUntilTheNextOneComes()
+    {
+        TestWorld.Start();
+        GameObject holder = new GameObject("Beat Pulse");
+        holder.SetActive(false);
+        GameManager game = holder.AddComponent<GameManager>();
+        BeatPulse pulse = holder.AddComponent<BeatPulse>();
+        pulse.Timeline = new BeatMap();
+        pulse.Timeline.BeatTimes.AddRange(new[] { 0f, 0.5f, 1f, 1.5f });
+        typeof(BeatPulse).GetField("gameManager", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(pulse, game);
+        System.Reflection.MethodInfo update = typeof(BeatPulse).GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        typeof(BeatPulse).GetMethod("AdvanceBeat", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(pulse, null);
+
+        foreach (double time in new[] { 0.1, 0.2, 0.3 })
+        {
+            game.songTime = time;
+            update.Invoke(pulse, null);
+        }
+
+        Assert.Equal(-0.6f, pulse.NormalizedBeat, 4);
+    }
+
     // A guitar song whose strikers are 1, 1.1 ... 1.4 wide, so that a mirror shows which scale went where.
     private static GameManager LoadWithFretScales(SongEntry song, PlayerProfile profile)
     {

@@ -173,28 +173,24 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 
 	protected override Color GetNoteColor(ushort fretMask)
 	{
-		if (this.isFlipped)
-		{
-			return this.GetLegacyColor(fretMask);
-		}
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.kickColor;
-		case 2:
 			return ColorSource.redColor;
-		case 4:
+		case 2:
 			return ColorSource.yellowColor;
-		case 8:
+		case 4:
 			return ColorSource.blueColor;
-		case 128:
+		case 8:
 			return ColorSource.greenColor;
+		case 128:
+			return ColorSource.kickColor;
 		case 16:
-			return ColorSource.redCymbalColor;
-		case 32:
 			return ColorSource.yellowCymbalColor;
-		case 64:
+		case 32:
 			return ColorSource.blueCymbalColor;
+		case 64:
+			return ColorSource.greenCymbalColor;
 		default:
 			return Color.white;
 		}
