@@ -356,6 +356,8 @@ public class HighwayTests : IDisposable
         Assert.True(game.players[1].isStarPowerActive);
         NoteContainer next = Shown<NoteContainer>(game.players[1]).First();
         Assert.Equal((Palette.GuitarNoteSpActive, Palette.GuitarNoteAnimSpActive), (Part(next, "Body").color, Part(next, "Anim").color));
+        Animator flame = game.players[1].neckController.flameAnimators[0];
+        Assert.Equal((true, Palette.strikerFlameSP), (flame.IsPlaying, flame.CurrentColor));
     }
 
     [Fact]

@@ -14,11 +14,11 @@ public class Animator : MonoBehaviour
 
     private float playedFor;
 
+    private bool alt;
+
     public bool IsPlaying { get; private set; }
 
-    public bool UsesAltColor { get; private set; }
-
-    public Color CurrentColor => UsesAltColor ? altparticleColor : particleColor;
+    public Color CurrentColor => alt ? altparticleColor : particleColor;
 
     public void PlayAnimState()
     {
@@ -28,14 +28,14 @@ public class Animator : MonoBehaviour
     public void PlayAnimState(bool alt)
     {
         IsPlaying = true;
-        UsesAltColor = alt;
+        this.alt = alt;
         playedFor = 0f;
     }
 
     // Goes on playing, in the other colour or not.
     public void LockInPlaceAnim(bool alt)
     {
-        UsesAltColor = alt;
+        this.alt = alt;
     }
 
     public void ResetPersistent()

@@ -10,20 +10,20 @@ public class OpenHitAnimator : MonoBehaviour
 
     private float playedFor;
 
-    public bool IsPlaying { get; private set; }
+    private bool held;
 
-    public bool IsHeld { get; private set; }
+    public bool IsPlaying { get; private set; }
 
     public void PlayAnimState(bool sustain)
     {
         IsPlaying = true;
-        IsHeld = sustain;
+        held = sustain;
         playedFor = 0f;
     }
 
     public void ResetPersistent()
     {
-        IsPlaying = IsHeld = false;
+        IsPlaying = held = false;
     }
 
     // Plays the flame unless it is off.
@@ -42,7 +42,7 @@ public class OpenHitAnimator : MonoBehaviour
     private void Update()
     {
         playedFor += Time.deltaTime;
-        if (IsPlaying && !IsHeld && playedFor >= Animator.PlayLength)
+        if (IsPlaying && !held && playedFor >= Animator.PlayLength)
         {
             IsPlaying = false;
         }

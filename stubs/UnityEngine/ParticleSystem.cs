@@ -64,7 +64,7 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public Color color;
+            private readonly Color color;
 
             public MinMaxGradient(Color color)
             {

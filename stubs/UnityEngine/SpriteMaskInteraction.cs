@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum SpriteMaskInteraction
     {
         None,
-        VisibleInsideMask,
-        VisibleOutsideMask
+        VisibleInsideMask
     }
 }
