@@ -139,9 +139,6 @@ namespace Rewired
 
     public enum ControllerType
     {
-        Keyboard,
-        Mouse,
-        Joystick,
-        Custom
+        Joystick
     }
 }

@@ -40,16 +40,6 @@ namespace UnityEngine
             return gameObjectRef.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObjectRef.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return gameObjectRef.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return gameObjectRef.GetComponentInChildren<T>(false);

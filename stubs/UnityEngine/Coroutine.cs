@@ -35,11 +35,6 @@ namespace UnityEngine
             stack.Clear();
         }
 
-        internal bool AtEndOfFrame
-        {
-            get { return waitingOn is WaitForEndOfFrame; }
-        }
-
         internal bool Ready(bool endOfFrame)
         {
             if (done)

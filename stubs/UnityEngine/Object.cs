@@ -148,11 +148,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, parent, false);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return Instantiate(original, position, rotation, null);
@@ -161,11 +156,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, parent, position, rotation);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Instantiate(original, null, false);
         }
 
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)

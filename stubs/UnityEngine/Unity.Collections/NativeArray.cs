@@ -12,8 +12,6 @@ namespace Unity.Collections
             items = new T[length];
         }
 
-        public int Length => items.Length;
-
         public T this[int index]
         {
             get { return items[index]; }
