@@ -118,8 +118,6 @@ public class GlobalVariables : MonoBehaviour
 
     public ChartSettings ʸʲʹʴʲʷʴʳʹʶʿ => chartSettings;
 
-    public int PlayerCount => playerCount;
-
     public int ʻʴʽʲʼʷˀˁʸʴʽ => playerCount;
 
     public StrikeCore.GameMode ʶʹʵʺʽʹʽʼʹʳˁ => gameMode;

@@ -28,8 +28,6 @@ public class StringGameSetting : GameSetting
 
     public override bool IsDirty => CurrentValue != lastSaved;
 
-    public override bool IsDefault => CurrentValue == defaultValue;
-
     public override void Reset()
     {
         CurrentValue = defaultValue;

@@ -21,7 +21,6 @@ namespace StrikeCore
         public T[] CurrentValue => value;
 
         public override bool IsDirty => Join(value) != lastSaved;
-        public override bool IsDefault => Join(value) == Join(defaultValue);
 
         public override void Reset()
         {

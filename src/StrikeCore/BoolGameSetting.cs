@@ -16,7 +16,6 @@ namespace StrikeCore
         public bool GetBoolValue => value;
 
         public override bool IsDirty => value != lastSaved;
-        public override bool IsDefault => value == defaultValue;
 
         public static implicit operator bool(BoolGameSetting setting)
         {

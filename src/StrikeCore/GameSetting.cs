@@ -15,7 +15,6 @@ namespace StrikeCore
         }
 
         public abstract bool IsDirty { get; }
-        public abstract bool IsDefault { get; }
 
         public abstract void Reset();
         public abstract void WriteIni(INIParser parser, string section);

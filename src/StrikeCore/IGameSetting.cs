@@ -3,7 +3,6 @@ namespace StrikeCore
     public interface IGameSetting
     {
         bool IsDirty { get; }
-        bool IsDefault { get; }
 
         void Reset();
         void WriteIni(INIParser parser, string section);

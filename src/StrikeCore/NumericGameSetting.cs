@@ -26,7 +26,6 @@ namespace StrikeCore
         public float GetFloatSecond => value.ToSingle(CultureInfo.InvariantCulture) / 1000f;
 
         public override bool IsDirty => value.CompareTo(lastSaved) != 0;
-        public override bool IsDefault => IsPresetValue;
 
         public void Increment()
         {
