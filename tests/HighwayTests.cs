@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Rewired;
 using StrikeCore;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,3 @@
-using System.Linq;
 using Rewired;
 using StrikeCore;
 using UnityEngine;

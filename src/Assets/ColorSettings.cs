@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using StrikeCore;
 using UnityEngine;
 
 // A colour profile: each colour of the notes, sustains, strikers, flames, star power and combo meter as "#RRGGBB",

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component: a part of a GameObject, forwarding lookups to it.
-using System;
 
 namespace UnityEngine
 {
