@@ -51,7 +51,7 @@ public static class Highway
             Set(renderer, "laneModel", lane);
             Set(renderer, "activationModel", lane);
         }
-        prefab.AddComponent<BeatRenderer>();
+        prefab.AddComponent<BeatRenderer>().ScrollOffset = HitOffset;
         TrackFadeManager fade = prefab.AddComponent<TrackFadeManager>();
         fade.near = -1f;
         fade.far = 10f;

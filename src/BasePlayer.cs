@@ -310,11 +310,11 @@ public class BasePlayer : MonoBehaviour
     protected virtual void HitNote(Note note)
     {
         IncrementMultiplier();
+        notesHitCount++;
         Note.ChordEnumerator chord = note.Chain.GetEnumerator();
         while (chord.MoveNext())
         {
             chord.CurrentNode.IsPlayable = false;
-            notesHitCount++;
             ApplyScoreMultipliers(chord.CurrentNode);
         }
         SetStemAudible(true);
@@ -531,7 +531,7 @@ public class BasePlayer : MonoBehaviour
             soloScore = challengeScore,
             combo = highestCombo,
             notesHit = notesHitCount,
-            totalNotes = notes.Count,
+            totalNotes = notes.FindAll(note => !note.HasSlave).Count,
             overstrums = overstrums,
             activations = starPowerActivations,
             timeInSP = (int)(timeInStarPower * 100f),

@@ -26,11 +26,11 @@ public class GameplayTests : IDisposable
     }
 
     // A song folder: the chart's [ExpertSingle] notes and [Events], with a silent guitar stem of the given length.
-    internal SongEntry Song(string notes, string events = "", double seconds = 8)
+    internal SongEntry Song(string notes, string events = "", double seconds = 8, string track = "ExpertSingle")
     {
         string folder = Directory.CreateDirectory(Path.Combine(data, "songs", Path.GetRandomFileName())).FullName;
         File.WriteAllText(Path.Combine(folder, "notes.chart"), "[Song]\n{\n  Name = \"Test\"\n  Resolution = 192\n}\n[SyncTrack]\n{\n  0 = TS 4\n  0 = B 120000\n}\n"
-            + "[Events]\n{\n  0 = E \"section Intro\"\n" + events + "}\n[ExpertSingle]\n{\n" + notes + "}\n");
+            + "[Events]\n{\n  0 = E \"section Intro\"\n" + events + "}\n[" + track + "]\n{\n" + notes + "}\n");
         File.WriteAllBytes(Path.Combine(folder, "guitar.wav"), AudioTests.Wav(seconds));
         return SongEntry.FromFolder(folder);
     }
@@ -90,22 +90,22 @@ public class GameplayTests : IDisposable
     [Fact]
     public void ABotPlaysTheSongToItsEndAndTheResultsCarryEveryNote()
     {
-        GameManager game = Load(Song(FiveNotes), Bot);
+        GameManager game = Load(Song(FiveNotes + "  1728 = N 0 192\n  1728 = N 1 0\n  1920 = N 2 0\n"), Bot);
 
         string output = Capture(() => Program.Run(60 * 30));
 
         Assert.Equal("EndOfSong", Engine.UnbuiltScene);
         Assert.True(game.songEnded);
         PlayerStats stats = VersusScoring.PlayerStats[0];
-        Assert.Equal(5, stats.notesHit);
-        Assert.Equal(5, stats.totalNotes);
-        Assert.Equal(5, stats.combo);
-        Assert.Equal(325, stats.score);
-        Assert.Equal(300, stats.chartBaseScore);
+        Assert.Equal(7, stats.notesHit);
+        Assert.Equal(7, stats.totalNotes);
+        Assert.Equal(7, stats.combo);
+        Assert.Equal(450 + 25 + 25, stats.score);
+        Assert.Equal(450, stats.chartBaseScore);
         Assert.Equal(3, stats.stars);
         string finished = output.Split('\n').Single(line => line.StartsWith("SongFinished "));
-        Assert.Contains("groupNotesHit=5 groupNotesMissed=0", finished);
-        Assert.Contains("groupScore=325", finished);
+        Assert.Contains("groupNotesHit=7 groupNotesMissed=0", finished);
+        Assert.Contains("groupFcCount=1 groupScore=500", finished);
         Assert.Contains("scoreDisabled=True stars=3", finished);
     }
 

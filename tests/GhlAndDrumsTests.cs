@@ -309,5 +309,6 @@ public class GhlAndDrumsTests : IDisposable
         Program.Run(60 * 30);
 
         Assert.Equal(1, ((DrumsPlayer)game.players[0]).strumScore);
+        Assert.Equal(50 + 100, game.players[0].score);
     }
 }

@@ -182,7 +182,7 @@ public class HighwayTests : IDisposable
         SpriteRenderer[] lines = Shown<SpriteRenderer>(game.players[0]).Where(r => r.name == "Beatline(Clone)").ToArray();
 
         float[] beats = { 0.5f, 0.75f, 1f, 1.25f, 1.5f };
-        Assert.Equal(beats.Select(t => Depth(t, game.displayTime) - Highway.HitOffset + 0.0125f), lines.Select(l => l.transform.localPosition.z), new Near(1e-3f));
+        Assert.Equal(beats.Select(t => Depth(t, game.displayTime) + 0.0125f), lines.Select(l => l.transform.localPosition.z), new Near(1e-3f));
         Assert.Equal(new[] { 1.1f, 0.55f, 1.1f, 0.55f, 2.2f }, lines.Select(l => l.transform.localScale.y), new Near(1e-4f));
         Assert.Equal(new[] { 0.7f, 0.4f, 0.7f, 0.4f, 1f }, lines.Select(l => l.color.a));
         Assert.DoesNotContain(game.players[0].GetComponentsInChildren<SpriteRenderer>(), l => l.name == "Beatline(Clone)" && l.transform.localPosition.z < -1f);
@@ -277,7 +277,6 @@ public class HighwayTests : IDisposable
 
         SettingsController.VisibleJudgementWindow.Reset();
         Boot.Start(Song("ExpertDrums", new[] { "768 1" }), Profile(Instrument.ProDrums, true));
-        Resources.Load<GameObject>("Prefabs/Gameplay/Players/Drums Player 1").GetComponent<DrumsPlayer>().isPro = true;
         SceneManager.LoadScene("Gameplay");
         Engine.Frame(1f / 60f);
         GameplayTests.RunTo(GameManager.instance, 0);

@@ -25,9 +25,9 @@ public class PracticeTests : IDisposable
         return songs.Song(notes, "  1536 = E \"section Verse\"\n  3072 = E \"section Chorus\"\n  4608 = E \"section Outro\"\n", 20);
     }
 
-    private GameManager Practice(PlayerProfile profile)
+    private GameManager Practice(PlayerProfile profile, SongEntry song = null)
     {
-        Boot.Start(Song(), profile).isPracticeEnabled = true;
+        Boot.Start(song ?? Song(), profile).isPracticeEnabled = true;
         SceneManager.LoadScene("Gameplay");
         Engine.Frames(10, 1f / 60f);
         return GameObject.Find("Game Manager").GetComponent<GameManager>();
@@ -165,6 +165,16 @@ public class PracticeTests : IDisposable
         Press(32);
         Press(32);
         Assert.Equal("<b>95</b>%", Row(game, "Speed"));
+
+        game = Practice(GameplayTests.Bot, songs.Song("  768 = N 0 192\n  768 = N 1 0\n  960 = N 2 0\n"));
+        ChooseSections(game, 0, 0);
+        GameplayTests.RunTo(game, 2.6);
+        Assert.Equal(new[] { "<b>100</b>%", "<b>2</b>/<b>2</b>" }, new[] { "Hit Percent", "Hit Notes" }.Select(label => Row(game, label)));
+        string dynamics = "  768 = N 1 0\n  768 = N 34 0\n  960 = N 2 0\n  960 = N 35 0\n  1152 = N 3 0\n  1152 = N 42 0\n";
+        game = Practice(Boot.Profile(StrikeCore.Instrument.ProDrums, StrikeCore.Difficulty.Expert, true), songs.Song(dynamics, "", 8, "ExpertDrums"));
+        ChooseSections(game, 0, 0);
+        GameplayTests.RunTo(game, 3.1);
+        Assert.Equal(new[] { "<b>3</b>/<b>3</b>", "<b>2</b>/<b>1</b>" }, new[] { "Hit Notes", "Dynamics" }.Select(label => Row(game, label)));
     }
 
     [Fact]

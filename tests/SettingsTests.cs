@@ -35,11 +35,12 @@ public class SettingsTests : IDisposable
     {
         Vector3Setting camera = new Vector3Setting(SectionKey.Game, "test_camera", new Vector3(1f, 2.5f, -0.1f));
         IntGameSetting volume = new IntGameSetting(SectionKey.Game, "test_volume", 80, 0, 100);
-        File.WriteAllText(SettingsFile, "[game]\ntest_volume = 30\n");
+        File.WriteAllText(SettingsFile, "[game]\ntest_volume = 30\nsong_speed = 0\n");
 
         Settings.Load();
 
         Assert.Equal(30, volume.CurrentValue);
+        Assert.Equal(5, (int)SettingsController.EncoreSetting);
         Assert.False(volume.IsPresetValue);
         Assert.Equal(new Vector3(1f, 2.5f, -0.1f), camera.Value);
         string text = File.ReadAllText(SettingsFile);
@@ -47,7 +48,6 @@ public class SettingsTests : IDisposable
         Assert.Contains("test_camera_x = 1", text);
         Assert.Contains("test_camera_y = 2.5", text);
         Assert.Contains("test_camera_z = -0.1", text);
-        Assert.Contains("song_speed = 100", text);
     }
 
     [Fact]

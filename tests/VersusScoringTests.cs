@@ -32,7 +32,7 @@ public class VersusScoringTests
         BasePlayer[] players = TwoPlayers(globals, chart);
         int baseScore = players[0].CalculateBaseScore();
         players[0].score = baseScore * 2;
-        players[0].notesHitCount = 14;
+        players[0].notesHitCount = 13;
         players[0].highestCombo = 14;
         players[0].challengeScore = 300;
         players[1].score = Mathf.CeilToInt(baseScore * 0.5f) - 1;
@@ -52,15 +52,18 @@ public class VersusScoringTests
         Assert.True(first.IsFC);
         Assert.False(second.IsFC);
         Assert.Equal(100, first.Accuracy);
-        Assert.Equal(50, second.Accuracy);
-        Assert.Equal(75, VersusScoring.AverageAccuracy());
+        Assert.Equal(53, second.Accuracy);
+        Assert.Equal(76, VersusScoring.AverageAccuracy());
         Assert.False(VersusScoring.AllPlayersFullCombo());
+        Assert.Equal(1, VersusScoring.SumNonRemoteScores(stats => stats.IsFC ? 1 : 0));
         Assert.Equal(first.score + second.score + 300, VersusScoring.TeamScore);
         Assert.Equal(19, VersusScoring.TeamCombo);
         Assert.Equal(VersusScoring.CalculateStars(first.score + second.score, 2 * baseScore), VersusScoring.TeamStars);
         Assert.True(first.versusWinner);
         Assert.False(second.versusWinner);
         Assert.Equal(first.TotalScore + second.TotalScore, VersusScoring.SumNonRemoteScores(stats => stats.TotalScore));
+        second.notesHit = second.totalNotes;
+        Assert.True(VersusScoring.AllPlayersFullCombo());
     }
 
     [Fact]

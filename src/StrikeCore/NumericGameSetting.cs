@@ -50,7 +50,7 @@ namespace StrikeCore
 
         public override bool ReadIni(INIParser parser, string section)
         {
-            value = Read(parser, section, DefaultValue);
+            value = Clamp(Read(parser, section, DefaultValue));
             lastSaved = value;
             if (!parser.IsKeyExists(section, id))
             {

@@ -18,11 +18,11 @@ public static class VersusScoring
     {
         int total = 0;
 
-        foreach (StrikeCore.PlayerStats stat in PlayerStats)
+        for (int i = 0; i < PlayerStats.Length; i++)
         {
-            if (stat != null && !stat.isRemotePlayer)
+            if (PlayerStats[i] != null && !PlayerStats[i].isRemotePlayer && GlobalVariables.instance.CHPlayerList[i].isPlaying)
             {
-                total += selector(stat);
+                total += selector(PlayerStats[i]);
             }
         }
         return total;
@@ -43,7 +43,7 @@ public static class VersusScoring
         int Counter = 0;
         for (int i = 0; i < PlayerStats.Length; i++)
         {
-            if (PlayerStats[i].IsFC)
+            if (GlobalVariables.instance.CHPlayerList[i].isPlaying && PlayerStats[i].IsFC)
             {
                 Counter++;
             }

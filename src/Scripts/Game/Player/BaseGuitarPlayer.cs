@@ -224,6 +224,7 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     private void PlayNote(Note note)
     {
+        UpdateSustain(SongTime);
         OnNoteStrummed(note);
         if (neckController != null)
         {

@@ -26,9 +26,9 @@ public partial class DrumsPlayer
     public bool isPro;
 
     // Accents and ghost notes played at their dynamic.
-    public int strumScore;
+    public int strumScore { get => multiplierAccumulator; set => multiplierAccumulator = value; }
 
-    public int tapScore;
+    public int tapScore { get => multiplierModulo; set => multiplierModulo = value; }
 
     [SerializeField]
     private TrackSidebarColoring trackSidebarLeft;

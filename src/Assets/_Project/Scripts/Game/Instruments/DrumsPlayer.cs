@@ -425,7 +425,7 @@ public partial class DrumsPlayer : BasePlayer
         note.IsMissing = true;
         pendingMiss = false;
         base.PlayAndScoreNote(note);
-        AddScore(note, 50);
+        ApplyScoreMultipliers(note, 50);
         ShowNeckHit(note);
         int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, note.HasDrumsTom, note.HasDrumsCymbal, note.FretMask == 128, note.HasDrumsSnare);
         if (!freestyleActive)
@@ -986,6 +986,7 @@ public partial class DrumsPlayer : BasePlayer
         FastColorSimulator.ResetVelocities();
         isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
         base.Awake();
+        isPro = playerStuff.playerProfile.instrument == StrikeCore.Instrument.ProDrums;
 
         hasFaceOff = true;
         if (isPro)
