@@ -10,19 +10,18 @@ using UnityEngine.SceneManagement;
 // The online command: one bot player on the lobby's screens joins the server at the address through the online menu,
 // and runs frames at 60 a second of real time through one song to its results (where it prints every player's final
 // stats) and back to the lobby. What the player presses comes in order, each once its screen is up: ready on the player
-// selection and on the results; with --host, once another player is in and the song sync is done, it also takes the
-// setlist, adds the first song everyone has, locks and starts it, continues when every player is ready, and leaves
-// the results after two seconds.
+// selection and on the results; as the lobby's host (the game's OnlineLobby.IsHost: the server makes the first player to
+// join it), once another player is in and the song sync is done, it also takes the setlist, adds the first song everyone
+// has, locks and starts it, continues when every player is ready, and leaves the results after two seconds.
 public static class OnlineCommand
 {
     public static int Run(string[] args)
     {
-        bool host = args.Contains("--host");
         Environment.SetEnvironmentVariable("PROGRAM_DATA", Environment.GetEnvironmentVariable("PROGRAM_DATA") ?? Path.GetFullPath("data"));
         Settings.Load();
         SongScanner.Scan(Directory.CreateDirectory(Program.Option(args, "--songs", Path.Combine(Application.persistentDataPath, "Songs"))).FullName);
         PlayerProfile profile = Boot.Profile(Instrument.Guitar, Difficulty.Expert, true);
-        profile.playerName.CurrentValue = Program.Option(args, "--name", host ? "Host" : "Guest");
+        profile.playerName.CurrentValue = Program.Option(args, "--name", "Player");
         GlobalVariables globals = Boot.Start(null, profile);
         OnlineScenes.Register();
         SceneManager.LoadScene("Main Menu");
@@ -45,12 +44,15 @@ public static class OnlineCommand
             (true, () => ++resultsFrames > 120, () => Lobby.SetReadyState(GameCommand.Quit)),
             (false, () => Screen<OnlineMenuState>() && GameObject.Find("Menu") != null, () => Console.WriteLine("Back in the lobby"))
         };
-        steps = steps.Where(press => host || !press.hostOnly).ToArray();
         Stopwatch clock = Stopwatch.StartNew();
         int step = 0;
         for (int frame = 1; frame < 60 * 60 * 30; frame++)
         {
             Engine.Frame(1f / 60f);
+            while (step < steps.Length && steps[step].hostOnly && CHNetManager.instance.IsConnected && !Lobby.IsHost)
+            {
+                step++;
+            }
             if (step < steps.Length && steps[step].ready())
             {
                 steps[step++].press();

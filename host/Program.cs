@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
-    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys|ghl|ghlbass|drums|prodrums] [--difficulty expert|hard|medium|easy] [--players N] [--practice [--section N]]\n       online <address:port> [--host] [--name N] [--songs <folder>]\n       pong\n       calibrate [--offset MS]";
+    private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys|ghl|ghlbass|drums|prodrums] [--difficulty expert|hard|medium|easy] [--players N] [--practice [--section N]]\n       online <address:port> [--name N] [--songs <folder>]\n       pong\n       calibrate [--offset MS]";
 
     public static int Main(string[] args)
     {
