@@ -528,9 +528,15 @@ public class OnlineTests : IDisposable
     [Fact]
     public void TheResultsModuleTakesPlayerEventsBeforeItsBoxesAreFound()
     {
+        Menu("Ann");
         ResultsState results = new ResultsState();
         results.OnPlayerLeft(1);
         results.OnPlayerReady(new PlayerStatusMessage { PlayerIndex = 1 });
+        OnlineScenes.BuildResults();
+        results.Refresh();
+        results.OnPlayerReady(new PlayerStatusMessage { PlayerIndex = 1 });
+        results.OnPlayerLeft(2);
+        Assert.Equal(new[] { "", "Ready", "Left", "" }, UnityEngine.Object.FindObjectsOfType<PlayerStatsBox>().OrderBy(box => box.PlayerIndex).Select(box => box.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
     }
 
     [Fact]
