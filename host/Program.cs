@@ -81,6 +81,7 @@ public static class Program
     // green, taps each beat mark the offset late there too, then returns to the main menu with green.
     private static string Calibrate(double offset)
     {
+        Settings.Load();
         Boot.Start(null, Boot.Profile(Instrument.Guitar, Difficulty.Expert, false));
         CalibrationScene.Register();
         SceneManager.LoadScene("Calibration");

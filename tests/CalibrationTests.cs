@@ -56,6 +56,11 @@ public class CalibrationTests : IDisposable
 
         Assert.Equal(46, SettingsController.AudioCalibration.CurrentValue);
         Assert.Equal("Main Menu", Engine.UnbuiltScene);
+        SettingsController.AudioCalibration.Reset();
+        SettingsController.VideoCalibration.Reset();
+        Settings.Load();
+        Assert.Equal(46, SettingsController.AudioCalibration.CurrentValue);
+        Assert.Equal(-20, SettingsController.VideoCalibration.CurrentValue);
     }
 
     [Fact]

@@ -323,6 +323,7 @@ public class Calibrator : MonoBehaviour
 				if (player != null)
 				{
 					GlobalVariables.instance.ApplyFPSCap(true);
+					Settings.Commit(false);
 					SceneManager.LoadScene("Main Menu");
 				}
 				break;
