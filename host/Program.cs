@@ -20,8 +20,10 @@ public static class Program
         if (args.Length == 1 && args[0] == "pong")
         {
             Boot.Start(null);
-            PongScene.Build();
-            return Finish(Run(60 * 60 * 30));
+            PongersGame game = PongScene.Build();
+            string scene = Run(60 * 60 * 30);
+            Console.WriteLine(game.Player1ScoreText.text + " - " + game.Player2ScoreText.text + ": " + game.ResultText.text.Replace('\n', ' '));
+            return Finish(scene);
         }
         if (args.Length >= 1 && args[0] == "calibrate")
         {

@@ -32,6 +32,7 @@ public class PongersGame : MonoBehaviour
 
     public void PlayerTwoScored(bool playerOne)
     {
+        if (player1Score >= WinScore || player2Score >= WinScore) return;
         if (playerOne)
         {
             player1Score = Mathf.Clamp(player1Score + 1, 0, WinScore);

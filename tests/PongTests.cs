@@ -26,15 +26,20 @@ public class PongTests
         ball.GetComponent<Rigidbody2D>().velocity = new Vector2(side * 10f, 0f);
     }
 
-    [Fact]
-    public void AGameRunsToAWinnerAndReturnsToTheMainMenu()
+    private static PongersGame Open()
     {
         GlobalVariables globals = TestWorld.Start();
         for (int i = 0; i < 4; i++)
         {
             globals.CHPlayerList.Add(new CHPlayer { playerIndex = i });
         }
-        PongersGame game = PongScene.Build();
+        return PongScene.Build();
+    }
+
+    [Fact]
+    public void AGameRunsToAWinnerAndReturnsToTheMainMenu()
+    {
+        PongersGame game = Open();
         TextMeshProUGUI score1 = game.Player1ScoreText, score2 = game.Player2ScoreText;
         Transform paddle1 = GameObject.Find("Paddle 1").transform, paddle2 = GameObject.Find("Paddle 2").transform;
 
@@ -81,5 +86,40 @@ public class PongTests
         Assert.Null(Engine.UnbuiltScene);
         Assert.Empty(Balls());
         RunUntil(() => Engine.UnbuiltScene == "Main Menu", 65);
+    }
+
+    // At 4-4 two balls go into the goals on the same frame: the first goal ends the game, the second no longer counts.
+    [Fact]
+    public void AGoalAfterTheWinningOneDoesNotCount()
+    {
+        PongersGame game = Open();
+        RunUntil(() => Balls().Length == 1, 60 * 6);
+        for (int goals = 1; goals <= 8; goals++)
+        {
+            Engine.Frame(1f / 60f);
+            Shoot(Balls()[0], goals % 2 == 0 ? 1f : -1f);
+            RunUntil(() => int.Parse(game.Player1ScoreText.text) + int.Parse(game.Player2ScoreText.text) == goals, 10);
+        }
+        Assert.Equal("4", game.Player1ScoreText.text);
+        Assert.Equal(3, Balls().Length);
+
+        Engine.Frame(1f / 60f);
+        Shoot(Balls()[0], -1f);
+        Shoot(Balls()[1], 1f);
+        RunUntil(() => game.EndScreen.activeSelf, 10);
+        Engine.Frames(10, 1f / 60f);
+
+        Assert.Equal(9, int.Parse(game.Player1ScoreText.text) + int.Parse(game.Player2ScoreText.text));
+        Assert.Equal(game.Player1ScoreText.text == "5" ? "You're\nWinner !" : "You're\nLoser !", game.ResultText.text);
+    }
+
+    [Fact]
+    public void TheHostsPongCommandPrintsTheScoresAndTheResult()
+    {
+        int code = 0;
+        string output = GameplayTests.Capture(() => code = Program.Main(new[] { "pong" }));
+
+        Assert.Equal(0, code);
+        Assert.Matches("\n(5 - [0-4]: You're Winner !|[0-4] - 5: You're Loser !)\nMain Menu\n$", output);
     }
 }
