@@ -12,7 +12,7 @@ public class MappedPage : ArchivePage
     public static MappedPage Create(MemoryMappedFile file, long position, long length, bool readOnly)
     {
         MappedPage page = new MappedPage();
-        page.View = file.CreateViewStream(position, length, readOnly ? MemoryMappedFileAccess.Read : MemoryMappedFileAccess.ReadWrite);
+        page.View = length > 0 ? file.CreateViewStream(position, length, readOnly ? MemoryMappedFileAccess.Read : MemoryMappedFileAccess.ReadWrite) : null;
         return page;
     }
 

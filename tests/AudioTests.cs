@@ -158,7 +158,7 @@ public class AudioTests : IDisposable
     [Fact]
     public void PackedSongStemsLoadFromTheirPagesAgainAndAgain()
     {
-        string path = TextureArchiveTests.Pack(ImageFlags.NONE, TextureArchiveTests.Deflate(Encoding.UTF8.GetBytes(ChartTests.Song)), new byte[0][], new[] { Wav(10), Wav(12) });
+        string path = TextureArchiveTests.Pack(ImageFlags.NONE, TextureArchiveTests.Deflate(Encoding.UTF8.GetBytes(ChartTests.Song)), new byte[0][], new[] { Wav(10), Wav(12) }.Concat(Enumerable.Repeat(new byte[0], 10)).Append(Wav(8)).ToArray());
         SongEntry song = SongEntry.FromPackedFile(path);
         BassAudioManager audio = StartAudio(song);
 
@@ -168,6 +168,7 @@ public class AudioTests : IDisposable
             Assert.Equal(12.0, audio.maxStreamLength);
             Assert.Equal(1, audio.CountActiveStreams(Chart.Instrument2.Guitar));
             Assert.Equal(1, audio.CountActiveStreams(Chart.Instrument2.Bass));
+            Assert.Equal(0, audio.CountActiveStreams(Chart.Instrument2.Drums) + audio.CountActiveStreams(Chart.Instrument2.Keys));
             audio.Unload();
         }
         song.songEnc.Dispose();
