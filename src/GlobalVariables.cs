@@ -170,6 +170,14 @@ public class GlobalVariables : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        backgroundPaths = DataFiles("Backgrounds", "*.png|*.jpg|*.jpeg");
+        videos = DataFiles("Videos", videoFilePattern);
+    }
+
+    private static string[] DataFiles(string folder, string pattern)
+    {
+        string path = Path.Combine(Application.persistentDataPath, folder);
+        return Directory.Exists(path) ? FileUtility.GetFiles(path, pattern, SearchOption.TopDirectoryOnly).OrderBy(file => file, System.StringComparer.Ordinal).ToArray() : new string[0];
     }
 
     public static Texture2D LoadTexture(string path)

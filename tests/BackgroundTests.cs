@@ -19,6 +19,7 @@ public class BackgroundTests : IDisposable
     public void Dispose()
     {
         SettingsController.MenuBackground.Reset();
+        SettingsController.BackgroundIndex.Reset();
         Environment.SetEnvironmentVariable("PROGRAM_DATA", null);
         Directory.Delete(folder, true);
     }
@@ -60,6 +61,26 @@ public class BackgroundTests : IDisposable
         string path = Path.Combine(folder, name);
         File.WriteAllBytes(path, TextureArchiveTests.Png(width, Enumerable.Repeat(0xFF0000FFu, width * height).ToArray()));
         return path;
+    }
+
+    // background_index picks a picture of Backgrounds/ in the data folder (by name) behind a song without its own.
+    [Fact]
+    public void TheBackgroundSettingPicksAPictureOfTheDataFolderBehindTheSong()
+    {
+        Environment.SetEnvironmentVariable("PROGRAM_DATA", folder);
+        string pictures = Directory.CreateDirectory(Path.Combine(folder, "Backgrounds")).FullName;
+        File.Move(Picture("tall.png", 2, 4), Path.Combine(pictures, "a tall.jpg"));
+        File.Move(Picture("wide.png", 4, 2), Path.Combine(pictures, "b wide.png"));
+        File.WriteAllText(Path.Combine(pictures, "a wide.txt"), "");
+        string song = Directory.CreateDirectory(Path.Combine(folder, "song")).FullName;
+        File.WriteAllText(Path.Combine(song, "notes.chart"), ChartTests.Song);
+        SettingsController.BackgroundIndex.CurrentValue = 1;
+
+        GameplayTests.Load(SongEntry.FromFolder(song), GameplayTests.Bot);
+
+        Image background = UnityEngine.Object.FindObjectsOfType<Image>().Single(image => image.name == "Background");
+        Assert.True(background.enabled);
+        Assert.Equal(4, background.sprite.texture.width);
     }
 
     private static RawImage Slot(string name)

@@ -94,17 +94,23 @@ public class MusicVideoTests
     [Fact]
     public void PresetBackgroundLoopsWhenTheSongHasNoVideo()
     {
+        string data = Directory.CreateTempSubdirectory().FullName;
+        Environment.SetEnvironmentVariable("PROGRAM_DATA", data);
+        string videos = Directory.CreateDirectory(Path.Combine(data, "Videos")).FullName;
+        WriteVideo(Path.Combine(videos, "beach.mp4"), 4000);
+        string preset = WriteVideo(Path.Combine(videos, "clouds.webm"), 2000);
+        File.WriteAllText(Path.Combine(videos, "clouds.txt"), "");
         MusicVideo video = Scene(0, false);
+        Environment.SetEnvironmentVariable("PROGRAM_DATA", null);
         VideoPlayer player = video.GetComponent<VideoPlayer>();
-        string preset = WriteVideo(Path.Combine(Directory.CreateTempSubdirectory().FullName, "clouds.mp4"), 2000);
-        GlobalVariables.instance.videos = new[] { preset };
-        SettingsController.videoBackgroundPreset.CurrentValue = -1;
+        SettingsController.videoBackgroundPreset.CurrentValue = 1;
 
         video.SetupVideo();
         Engine.Frame(Step);
         video.StartPlayback(true);
         Engine.Frames(150, Step);
         SettingsController.videoBackgroundPreset.Reset();
+        Directory.Delete(data, true);
 
         Assert.True(video.loopVideo);
         Assert.Equal(preset, player.url);
