@@ -17,6 +17,7 @@ public class DiscordController : MonoBehaviour
     {
         Instance = this;
         client = new DiscordRpcClient(ApplicationId);
+        client.Initialize();
     }
 
     public void UpdatePresence(bool practice, bool multiplayer, SongEntry song, CHPlayer player)

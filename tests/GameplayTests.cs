@@ -107,6 +107,9 @@ public class GameplayTests : IDisposable
         Assert.Contains("groupNotesHit=5 groupNotesMissed=0", finished);
         Assert.Contains("groupScore=325", finished);
         Assert.Contains("scoreDisabled=True stars=3", finished);
+        // The presence reaches the Discord client, which keeps it while no Discord runs.
+        DiscordRPC.DiscordRpcClient discord = (DiscordRPC.DiscordRpcClient)typeof(DiscordController).GetField("client", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(DiscordController.Instance);
+        Assert.Equal("Playing GUITAR Expert", discord.CurrentPresence.State);
     }
 
     [Fact]
