@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using StrikeCore;
@@ -9,6 +10,10 @@ using UnityEngine.SceneManagement;
 // not build, whose name it prints.
 public static class Program
 {
+    private static readonly string[] Instruments = { "guitar", "bass", "rhythm", "keys", "ghl", "ghlbass", "drums", "prodrums" };
+
+    private static readonly string[] Difficulties = { "expert", "hard", "medium", "easy" };
+
     private const string Usage = "usage: play <songs folder> [--song N] [--instrument guitar|bass|rhythm|keys|ghl|ghlbass|drums|prodrums] [--difficulty expert|hard|medium|easy] [--players N] [--practice [--section N]]\n       online <address:port> [--host] [--name N] [--songs <folder>]\n       pong\n       calibrate [--offset MS]";
 
     public static int Main(string[] args)
@@ -16,6 +21,15 @@ public static class Program
         if (args.Length >= 2 && args[0] == "online")
         {
             return OnlineCommand.Run(args);
+        }
+        string name = Option(args, "--instrument", "guitar").ToLowerInvariant();
+        string level = Option(args, "--difficulty", "expert").ToLowerInvariant();
+        if (!int.TryParse(Option(args, "--song", "0"), out int song) || !int.TryParse(Option(args, "--players", "1"), out int players)
+            || !int.TryParse(Option(args, "--section", "0"), out int section) || !Instruments.Contains(name) || !Difficulties.Contains(level)
+            || !double.TryParse(Option(args, "--offset", "40.5"), NumberStyles.Float, CultureInfo.InvariantCulture, out double offset))
+        {
+            Console.Error.WriteLine(Usage);
+            return 1;
         }
         if (args.Length == 1 && args[0] == "pong")
         {
@@ -27,7 +41,7 @@ public static class Program
         }
         if (args.Length >= 1 && args[0] == "calibrate")
         {
-            return Finish(Calibrate(double.Parse(Option(args, "--offset", "40.5"), System.Globalization.CultureInfo.InvariantCulture) / 1000d));
+            return Finish(Calibrate(offset / 1000d));
         }
         if (args.Length < 2 || args[0] != "play" || !Directory.Exists(args[1]))
         {
@@ -37,20 +51,17 @@ public static class Program
         Environment.SetEnvironmentVariable("PROGRAM_DATA", Environment.GetEnvironmentVariable("PROGRAM_DATA") ?? Path.GetFullPath("data"));
         Settings.Load();
         SongScanner.Scan(args[1]);
-        int song = int.Parse(Option(args, "--song", "0"));
         if (song < 0 || song >= SongLibrary.AllSongs.Count)
         {
             Console.Error.WriteLine("No song " + song + " in " + args[1] + " (" + SongLibrary.AllSongs.Count + " found).");
             return 1;
         }
-        string name = Option(args, "--instrument", "guitar");
         Instrument instrument = Enum.Parse<Instrument>(name == "ghl" ? "GHLGuitar" : name, true);
-        Difficulty difficulty = Enum.Parse<Difficulty>(Option(args, "--difficulty", "expert"), true);
-        int players = Math.Clamp(int.Parse(Option(args, "--players", "1")), 1, 4);
-        GlobalVariables globals = Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, players).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());
+        Difficulty difficulty = Enum.Parse<Difficulty>(level, true);
+        GlobalVariables globals = Boot.Start(SongLibrary.AllSongs[song], Enumerable.Range(0, Math.Clamp(players, 1, 4)).Select(i => Boot.Profile(instrument, difficulty, true)).ToArray());
         globals.isPracticeEnabled = args.Contains("--practice");
         SceneManager.LoadScene("Gameplay");
-        return Finish(globals.isPracticeEnabled ? Practice(int.Parse(Option(args, "--section", "0"))) : Run(60 * 60 * 30));
+        return Finish(globals.isPracticeEnabled ? Practice(section) : Run(60 * 60 * 30));
     }
 
     // A practice run: the menu player chooses one section on the practice overlay, the bot plays it until its range has

@@ -194,6 +194,15 @@ public class PracticeTests : IDisposable
         Assert.Equal(0, code);
         Assert.Equal(3, output.Split('\n').Count(line => line.StartsWith("PracticeReset ") && line.Contains("groupNotesHit=4 ")));
         Assert.EndsWith("Main Menu\n", output);
+
+        TextWriter console = Console.Error;
+        StringWriter usage = new StringWriter();
+        Console.SetError(usage);
+        int[] codes = new[] { new[] { "play", folder, "--practice", "--section", "x" }, new[] { "play", folder, "--instrument", "banjo" }, new[] { "calibrate", "--offset", "abc" } }
+            .Select(Program.Main).ToArray();
+        Console.SetError(console);
+        Assert.Equal(new[] { 1, 1, 1 }, codes);
+        Assert.Equal(3, usage.ToString().Split('\n').Count(line => line.StartsWith("usage: play")));
     }
 
     [Fact]
