@@ -1,21 +1,16 @@
 using System.Collections;
 using UnityEngine;
 
-// The neck (highway) of a player and its strikeline; the instrument necks derive from it and answer the calls of their
-// instrument (the rest keep these empty bodies). The intro slides it up into place.
 public class BaseNeckController : MonoBehaviour
 {
     public const float IntroLength = 0.5f;
 
-    // The part that slides; the player's own transform if none is set.
     public Transform neck;
 
-    // How far below its place the neck starts.
     public float introDrop = 5f;
 
     public ColorPalette gameColorSettings;
 
-    // The strikers, one a fret or pad (the five-fret neck calls them fretObjects).
     public BaseFretAnimator[] fretAnimators;
 
     public Animator[] flameAnimators;
@@ -24,15 +19,12 @@ public class BaseNeckController : MonoBehaviour
 
     public Animator[] sustainFlameAnimators;
 
-    // The six-fret neck's lane effects.
     public Animator[] ʶˀˁʺʴʷʷˁʾʳʼ;
 
-    // The fret mask the six-fret strikers show.
     protected ushort ʷˀʻʿʹˀʽʺʷʸʻ;
 
     public BaseFretAnimator[] fretObjects => fretAnimators;
 
-    // The six-fret neck's name for fretAnimators.
     protected BaseFretAnimator[] ʽʳʲʼʲʼʶʴʶʺʹ => fretAnimators;
 
     public virtual void PlayIntro()
@@ -40,13 +32,11 @@ public class BaseNeckController : MonoBehaviour
         StartCoroutine(IntroRoutine(neck != null ? neck : transform));
     }
 
-    // A drum hit, with star power or not; flame: in the note's colour (else the accent colour).
     public virtual void PlayHitEffect(Note note, bool starPower, bool flame)
     {
         OnNoteHit(note, starPower, flame);
     }
 
-    // The pads a fret code lights: its own, on a neck without a remap.
     protected ushort TranslateFretCode(ushort fretCode)
     {
         return fretCode;

@@ -1,25 +1,20 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The player component of one highway: its chart notes judged against the song clock, score, combo and multiplier,
-// star power, solos, the counters its results are built from, bots and remote players. Instruments derive from it.
 public class BasePlayer : MonoBehaviour
 {
-    // How early or late a note may be played, in seconds.
     public const float HitWindow = 0.07f;
 
     public CHPlayer playerStuff;
 
     public List<Note> notes = new List<Note>();
 
-    // The track as built at the start (practice plays a range of it).
     public ChartProcessor.PlayerTrack fullTrack;
 
     public List<ChartNote> DrumFills;
 
     public List<DrumLaneSection> DrumLanes;
 
-    // The coda (the big rock ending).
     public NoteData Sustains;
 
     public GameManager _GameManager;
@@ -30,7 +25,6 @@ public class BasePlayer : MonoBehaviour
 
     public BaseNeckController neckController;
 
-    // The player's solo counter; a remote player's is driven by the snapshots it sends.
     public SoloCounter remoteDisplay;
 
     public ComboColor comboMeter;
@@ -39,15 +33,12 @@ public class BasePlayer : MonoBehaviour
 
     public bool inputEnabled;
 
-    // The frets or pads pressed (a bit each, as in Note.FretMask).
     public ushort inputBits;
 
-    // False until the strum bar is let go after input was turned off.
     public bool canStrum = true;
 
     public bool canPitchShift = true;
 
-    // A sustain is being played.
     public bool playbackActive;
 
     public int score;
@@ -60,7 +51,6 @@ public class BasePlayer : MonoBehaviour
 
     public int overstrums;
 
-    // Frets pressed that played no note.
     public int ghostCounter;
 
     public int challengeScore;
@@ -69,17 +59,14 @@ public class BasePlayer : MonoBehaviour
 
     public float timeInStarPower;
 
-    // The star power bar, 0 to 1.
     public float starPower;
 
     public bool isStarPowerActive;
 
-    // The rock meter, 0 to 1 (below 0: failed): played notes raise it, missed notes and overstrums lower it.
     public float health = StartHealth;
 
     public const float StartHealth = 0.5f, HealthGain = 0.02f, HealthLoss = 0.05f;
 
-    // Drum dynamics played and charted (DrumsPlayer).
     public int multiplierAccumulator;
 
     public int multiplierModulo;
@@ -100,14 +87,12 @@ public class BasePlayer : MonoBehaviour
 
     private bool shownStarPower;
 
-    // GameManager's name for notes.
     public List<Note> Notes
     {
         get { return notes; }
         set { notes = value; }
     }
 
-    // Countdown's names: the last note passed and the next note to play.
     public Note ʳʼʸʹʾʼʼʸʽˁʽ => lastNote;
 
     public Note ʹʿʴˁˀʷʶʹʼʽʳ => NextNote;
@@ -127,7 +112,6 @@ public class BasePlayer : MonoBehaviour
         }
     }
 
-    // Star power is ready: the drum fills (activation lanes) show.
     public bool activationLanesEnabled => starPower >= 0.5f && !isStarPowerActive;
 
     public int Multiplier => System.Math.Min(combo / 10 + 1, 4) * (isStarPowerActive ? 2 : 1);
@@ -138,7 +122,6 @@ public class BasePlayer : MonoBehaviour
 
     protected double SongTime => _GameManager.songTime;
 
-    // Outside a song (no "Game Manager") the player keeps the notes it is given.
     protected virtual void Awake()
     {
         GameObject manager = GameObject.Find("Game Manager");
@@ -175,7 +158,6 @@ public class BasePlayer : MonoBehaviour
     {
     }
 
-    // Settings of the profile that take effect at the start of a run.
     public virtual void ConfigurePlayerSettings()
     {
         inputEnabled = !IsRemote;
@@ -185,13 +167,11 @@ public class BasePlayer : MonoBehaviour
         }
     }
 
-    // The points the star meter counts from: the track's base score.
     public int GetStarPoints()
     {
         return CalculateBaseScore();
     }
 
-    // GameManager's name for ResetCounters.
     public void ResetStats()
     {
         ResetCounters();
@@ -205,7 +185,6 @@ public class BasePlayer : MonoBehaviour
         health = StartHealth;
     }
 
-    // Every note is to be played again, from the song clock on.
     public virtual void ResetNotes()
     {
         foreach (Note note in notes)
@@ -261,12 +240,10 @@ public class BasePlayer : MonoBehaviour
         }
     }
 
-    // The controller read into inputBits, once a frame before judging (the fretted players poll in BaseGuitarPlayer).
     protected virtual void ReadGuitarInput()
     {
     }
 
-    // A bot's inputBits: the frets of the notes due.
     protected virtual void UpdateInputState()
     {
     }
@@ -294,7 +271,6 @@ public class BasePlayer : MonoBehaviour
         score += pointsPerGem * Mathf.Max(1, NoteMath.PopCount(note.FretMask)) * Multiplier;
     }
 
-    // The points of one note played.
     protected virtual void ApplyScoreMultipliers(Note note, int pointsPerGem = 50)
     {
         AddScore(note, pointsPerGem);
@@ -306,7 +282,6 @@ public class BasePlayer : MonoBehaviour
         highestCombo = Mathf.Max(highestCombo, combo);
     }
 
-    // A played note (a chord counts once, with its linked notes).
     protected virtual void HitNote(Note note)
     {
         IncrementMultiplier();
@@ -321,7 +296,6 @@ public class BasePlayer : MonoBehaviour
         Judged(note, true);
     }
 
-    // One note played on its own, its points and combo counted by the caller (drums judge each note of a chord alone).
     protected virtual void PlayAndScoreNote(Note note)
     {
         note.IsPlayable = false;
@@ -329,7 +303,6 @@ public class BasePlayer : MonoBehaviour
         Judged(note, true);
     }
 
-    // One note passed unplayed (drums judge each note of a chord alone).
     public virtual void HandleDoubleLaneHit(Note note)
     {
         combo = 0;
@@ -348,19 +321,16 @@ public class BasePlayer : MonoBehaviour
         return IsInputMatched(note, inputBits);
     }
 
-    // Star power gained (DrumsPlayer first hides the fills that would come too soon).
     protected virtual void AdvanceTime(float starPowerGained, bool fillsHidden)
     {
         starPower = Mathf.Min(1f, starPower + starPowerGained);
     }
 
-    // A time on the highway as a distance from the strikeline.
     protected virtual float ConvertMsToPosition(float seconds)
     {
         return seconds * playerStuff.playerProfile.noteSpeed.CurrentValue;
     }
 
-    // DrumsPlayer's near-copies of the methods above, under other names.
     protected virtual bool IsNoteFlagged(Note note, ushort pressed) => IsInputMatched(note, pressed);
 
     protected virtual bool IsGuitarInputMatched(Note note, ushort pressed) => IsInputMatched(note, pressed);
@@ -388,7 +358,6 @@ public class BasePlayer : MonoBehaviour
         Judged(note, false);
     }
 
-    // A strum or a hit that played no note.
     protected void RegisterOverstrum()
     {
         overstrums++;
@@ -445,8 +414,6 @@ public class BasePlayer : MonoBehaviour
         }
     }
 
-    // The colour profile goes to the highway's parts: the note renderer (and through it its notes), the meters, the neck
-    // and its strikers.
     private void ShowColors(ColorPalette palette)
     {
         foreach (IColorDisplay display in GetComponentsInChildren<IColorDisplay>(true))
@@ -463,7 +430,6 @@ public class BasePlayer : MonoBehaviour
         }
     }
 
-    // The combo meter shows the combo and star power, the rock meter the health (after the frame's judging).
     private void LateUpdate()
     {
         if (comboMeter != null && (combo != shownCombo || isStarPowerActive != shownStarPower))
@@ -494,7 +460,6 @@ public class BasePlayer : MonoBehaviour
         BassAudioManager.instance.SetInstrumentVolume(playerStuff.playerProfile.ChartInstrument, audible);
     }
 
-    // The state a remote player's client sends, and that this client sends for its own players.
     public void ApplyRemoteStatus(PlayerStatus status)
     {
         score = status.score;
@@ -514,7 +479,6 @@ public class BasePlayer : MonoBehaviour
         status.starPowerActive = isStarPowerActive;
     }
 
-    // A remote player has finished the song: its solo display is cleared.
     public void OnRoundEnd()
     {
         if (remoteDisplay != null)
@@ -539,7 +503,6 @@ public class BasePlayer : MonoBehaviour
         };
     }
 
-    // The score of every note hit without multipliers: 50 points a gem.
     public int CalculateBaseScore()
     {
         int baseScore = 0;

@@ -44,7 +44,6 @@ public class ComboColor : MonoBehaviour, IColorDisplay
         }
     }
 
-    // IColorDisplay's name for Scheme.
     public ColorPalette ColorSource { get => Scheme; set => Scheme = value; }
 
     public void ActivateSp()

@@ -1,8 +1,6 @@
 using DiscordRPC;
 using UnityEngine;
 
-// Shows on Discord what is being played (rich presence). The presence is sent once a Discord client is connected;
-// until then it is only kept.
 public class DiscordController : MonoBehaviour
 {
     public const string ApplicationId = "0";
@@ -27,7 +25,6 @@ public class DiscordController : MonoBehaviour
         Send();
     }
 
-    // Out of a song: in the menus, or online.
     public void UpdatePresence()
     {
         presence.Details = CHNetManager.instance.IsConnected ? "Online" : "In the menus";

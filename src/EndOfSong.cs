@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// The results screen after a song. Closing it goes back to the menu, or plays the song again when a restart was asked
-// for with it; continuing plays the setlist's next song, or goes back to the menu after the last one.
 public class EndOfSong : MonoBehaviour
 {
     private bool closing;

@@ -2,20 +2,16 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// Scene changes behind a fade to black: the screen fades out, the scene loads (at normal speed, also when a paused
-// song is left), and the new one fades in. The object outlives the scenes it changes.
 public class FadeBehaviour : MonoBehaviour
 {
     public const float DefaultDuration = 0.5f;
 
     public static FadeBehaviour Instance;
 
-    // How dark the screen is, 0 to 1.
     public float alpha;
 
     public bool isFading;
 
-    // PauseMenu's names for Instance and for a change of scene with the usual fade.
     public static FadeBehaviour ʷʲʺʷʻʳʾʶˁˀʷ => Instance;
 
     public void ʻʲʿʴʺʳˁʷʶʵʾ(string sceneName)
@@ -23,7 +19,6 @@ public class FadeBehaviour : MonoBehaviour
         FadeIntoSceneTransitionNoDestroy(sceneName, DefaultDuration);
     }
 
-    // PlayerGameplayState's name.
     public void LoadScene(string sceneName, float duration)
     {
         FadeIntoSceneTransitionNoDestroy(sceneName, duration);

@@ -92,7 +92,6 @@ public class GameManager : MonoBehaviour
     private int lastScreenHeight;
     public static GameManager instance;
 
-    // Other names the game's files use: the note views' clock, the judging clock, and the handler of note hits.
     public double currentTime => displayTime;
 
     public double preciseSongTime => songTime;
@@ -101,7 +100,6 @@ public class GameManager : MonoBehaviour
 
     public NoteAnimator noteDispatcher => noteAnimator;
 
-    // The sustain shader's whammy buffer (the guitar renderer's noteHighway).
     public LaneIndexer whammyBuffer => Tracker;
 
     public GameManager()
@@ -647,7 +645,6 @@ public class GameManager : MonoBehaviour
         StartCoroutine(StartSongCountdown());
     }
 
-    // The server's song start: the countdown begins once the song is set up (a spectator may still be loading).
     public void StartSong()
     {
         StartCoroutine(WhenSetUp(StartSongCountdown()));

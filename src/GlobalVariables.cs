@@ -17,17 +17,14 @@ public class GlobalVariables : MonoBehaviour
 
     public ChartSettings chartSettings = new ChartSettings();
 
-    // The player whose controller drives the menus (and pauses a song).
     public CHPlayer menuPlayer;
 
     public StrikeCore.GameMode gameMode;
 
-    // 2: two players face each other (the versus needle shows).
     public int playMode;
 
     public ScoreDisableReason scoreDisableReason;
 
-    // The song speed comes from songSpeed rather than the setting.
     public bool spdBypassAutosync;
 
     public int songSpeed;
@@ -46,20 +43,16 @@ public class GlobalVariables : MonoBehaviour
 
     public bool fpsCapped = true;
 
-    // SpriteFont shows random digits.
     public bool randomize;
 
-    // The song list's background images (file paths), picked by SettingsController.BackgroundIndex.
     public string[] backgroundPaths = new string[0];
 
-    // The song's progress in percent.
     public static int progress;
 
     public int setlistIndex;
 
     public string PlayerId = "";
 
-    // The server list asks this server (at ServerBrowser.DefaultPort when no port is given).
     public string serverListAddress = "127.0.0.1";
 
     public bool isOnline;
@@ -68,13 +61,10 @@ public class GlobalVariables : MonoBehaviour
 
     public bool allowLocalInput = true;
 
-    // A spectator's own player, kept while it watches.
     public CHPlayer savedLocalPlayer;
 
     public PlayerProfile profileTemplate = new PlayerProfile();
 
-    // PauseMenu's names: a setlist is played; the speed setting to restore after the song; practice was chosen from
-    // the song list; a quickplay is going on.
     public bool ʼʶʺʿʲˁʳʵʲʵʶ;
 
     public int ʹʷʾʿʴˁʼʲʼʸʴ = 100;
@@ -88,7 +78,6 @@ public class GlobalVariables : MonoBehaviour
         isMenuActive = inMenu;
     }
 
-    // Clears what one song set: why its score is off and whether it ended.
     public void ResetSession(bool keepPlayers)
     {
         scoreDisableReason = ScoreDisableReason.None;
@@ -99,7 +88,6 @@ public class GlobalVariables : MonoBehaviour
         }
     }
 
-    // The menus run at a capped frame rate, a song at the player's.
     public void ApplyFPSCap(bool capped)
     {
         fpsCapped = capped;
@@ -110,8 +98,6 @@ public class GlobalVariables : MonoBehaviour
         return CHPlayerList.Any(p => p.isPlaying && p.IsBot());
     }
 
-    // Other names the game's files use for the song's settings, the player count, the current song and a setlist's
-    // position.
     public ChartSettings songSession => chartSettings;
 
     public ChartSettings networkState => chartSettings;
@@ -148,10 +134,8 @@ public class GlobalVariables : MonoBehaviour
 
     public void LockFrameRate(bool capped) => ApplyFPSCap(capped);
 
-    // PauseMenu's name for SetMenuState (on quitting to the main menu, before the quit is reported).
     public void ʽʵʴʲʺʵʽʿʾʼʻ(bool inMenu) => SetMenuState(inMenu);
 
-    // Other names the game's files use for the current song.
     public SongEntry CurrentSong => trackMetaData;
 
     public SongEntry songSettings => trackMetaData;
@@ -160,7 +144,6 @@ public class GlobalVariables : MonoBehaviour
 
     public SongEntry selectedSong => trackMetaData;
 
-    // The instrument the song list's score tabs show: the first local player's.
     public StrikeCore.Instrument ʺʻʶʲʿˀʿʳʸʳʾ()
     {
         CHPlayer player = CHPlayerList.Find(p => p.isPlaying && !p.IsRemote);
@@ -197,20 +180,15 @@ public class GlobalVariables : MonoBehaviour
         return texture;
     }
 
-    // The song.ini settings under MusicVideo's name (timeOffset is their video_start_time).
     public ChartSettings checkpontmanager => chartSettings;
 
-    // The files a song's video may be, as FileUtility.GetFiles takes them.
     public string videoFilePattern = "*.mp4|*.m4v|*.mov|*.webm|*.avi|*.ogv";
 
-    // The preset background videos (file paths), picked by SettingsController.videoBackgroundPreset.
     public string[] videos = new string[0];
 
-    // TexturePreview's names for the two background lists: the pictures and the videos.
     public string[] ʹʻʲʸʳʷʳʲʽʹʿ => backgroundPaths;
 
     public string[] ʷʹʽʼʷʶʲʲʼʻʻ => videos;
 
-    // The skin's custom note sprites by name; null while none are loaded.
     public Dictionary<string, Sprite> notesSprite;
 }

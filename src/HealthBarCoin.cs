@@ -80,7 +80,6 @@ public class ChartNote : INoteTiming
 
 	int INoteTiming.Sequence => Index;
 
-	// A fill: Speed is its start and Offset its length, in seconds.
 	float INoteTiming.Time => Speed;
 
 	float INoteTiming.Length => Offset;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Where the HUD goes with one player: beside the highway, or at a position of its own.
 public class HudLayoutSetting
 {
     public bool FollowHighway = true;

@@ -3,7 +3,6 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 
-// Shows the lyric phrase being sung, from the chart's vocal phrases.
 public class LyricDisplay : MonoBehaviour
 {
     [SerializeField]

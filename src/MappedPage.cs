@@ -6,7 +6,6 @@ public class MappedPage : ArchivePage
 {
     public MemoryMappedViewStream View;
 
-    // Set when the page maps a whole file of its own, which Dispose then closes.
     private MemoryMappedFile ownFile;
 
     public static MappedPage Create(MemoryMappedFile file, long position, long length, bool readOnly)
@@ -16,7 +15,6 @@ public class MappedPage : ArchivePage
         return page;
     }
 
-    // Null when the file is missing or empty.
     public static MappedPage FromFile(string path)
     {
         try

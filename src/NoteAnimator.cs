@@ -1,21 +1,16 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Steps the frame that every note sprite's animation shows, and keeps the notes just played or missed for the note
-// views' hit and miss effects (the players report them).
 public class NoteAnimator : MonoBehaviour
 {
     public const int FrameCount = 16;
 
     public const float FrameRate = 30f;
 
-    // How long a hit or miss effect lasts, in seconds.
     public const float EffectLength = 0.25f;
 
-    // The animation frame the note views show.
     public static int ʵʸˁʿˁʺʷʴʹʷʺ;
 
-    // The guitar note view's names for it.
     public static int noteGlowBlue => ʵʸˁʿˁʺʷʴʹʷʺ;
 
     public static int noteGlowHopoBlue => ʵʸˁʿˁʺʷʴʹʷʺ;

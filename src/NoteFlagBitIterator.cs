@@ -1,6 +1,5 @@
 using System.Numerics;
 
-// The indices of the set bits of a mask (0 for bit 1), lowest first; NoteMath.GetSetBits and CHStrumMask give it.
 public struct NoteFlagBitIterator
 {
     private ushort remaining;

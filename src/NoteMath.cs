@@ -1,4 +1,3 @@
-// Bit helpers over fret and lane masks, and the highway's time-to-depth conversion.
 public static class NoteMath
 {
 	public static uint HighestBit(uint mask)
@@ -25,7 +24,6 @@ public static class NoteMath
 		return System.Numerics.BitOperations.PopCount(mask);
 	}
 
-	// The n-th set bit, counted from the lowest; 0 when there are fewer.
 	public static ushort GetNthBit(ushort mask, int n)
 	{
 		BitSetEnumerator bits = EnumerateBits(mask).GetEnumerator();
@@ -39,7 +37,6 @@ public static class NoteMath
 		return 0;
 	}
 
-	// The depth on the highway of a time: 0 at the strikeline offset, speed units a second ahead.
 	public static float TimeToPosition(float time, double now, float hitOffset, float speed)
 	{
 		return (float)(time - now) * speed + hitOffset;

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A song the server added to the setlist: who picked it, its checksum and its song speed.
 public class PlayerIndexMessage : INetMessage
 {
     public byte PlayerIndex;

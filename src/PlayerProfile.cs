@@ -1,6 +1,5 @@
 using StrikeCore;
 
-// A player's choices: instrument, difficulty, controller and modifiers.
 public class PlayerProfile
 {
     public Instrument instrument;
@@ -17,37 +16,28 @@ public class PlayerProfile
 
     public StringGameSetting playerName = new StringGameSetting(null, "name", "Player");
 
-    // How fast the highway scrolls, in units a second.
     public IntGameSetting noteSpeed = new IntGameSetting(null, "note_speed", 7, 1, 40);
 
-    // In percent.
     public IntGameSetting highwayLength = new IntGameSetting(null, "highway_length", 100, 50, 300);
 
     public IntGameSetting midiDevice = new IntGameSetting(null, "midi_device", -1, -1, int.MaxValue);
 
     public BoolGameSetting leftyFlip = new BoolGameSetting(null, "lefty_flip", false);
 
-    // Drums: the velocity (1-127) below which a hit is a ghost, at or above which an accent.
     public IntGameSetting playerFretMin = new IntGameSetting(null, "dynamics_threshold", 64, 1, 127);
 
-    // Drums: -1 ignores the pads' velocities.
     public IntGameSetting velocitySensitivity = new IntGameSetting(null, "velocity_sensitivity", 0, -1, 100);
 
-    // Drums: ghost and accent notes look like the others; toms are square.
     public BoolGameSetting drumDynamicsHidden = new BoolGameSetting(null, "hide_drum_dynamics", false);
 
     public BoolGameSetting squareTomNotes = new BoolGameSetting(null, "square_tom_notes", false);
 
-    // Tap notes have their own heads.
     public BoolGameSetting altTaps = new BoolGameSetting(null, "alt_taps", false);
 
-    // A gamepad plays the guitar: its whammy axis goes both ways.
     public BoolGameSetting gamepadMode = new BoolGameSetting(null, "gamepad_mode", false);
 
-    // CHPlayer.HasFullKeyMapping's name for midiDevice (-1: no MIDI device).
     public IntGameSetting ʺˀʼʻʷʳʸʺʲʹʺ => midiDevice;
 
-    // MIDIInputManager's name for midiDevice, and MIDISetupMenu's for playerFretMin.
     public IntGameSetting MidiDevice => midiDevice;
 
     public IntGameSetting highlightDynamics => playerFretMin;
@@ -56,12 +46,10 @@ public class PlayerProfile
 
     public Chart.Difficulty2 ChartDifficulty => ChartProcessor.ToChartDifficulty(difficulty);
 
-    // GameManager's names.
     public Chart.Instrument2 chartInstrument => ChartInstrument;
 
     public Chart.Difficulty2 chartDifficulty => ChartDifficulty;
 
-    // The song's mod chart is played (the highway takes the whole screen).
     public bool HasModChartModifier => GlobalVariables.instance.trackMetaData.modchart && !HasModifier(Modifier.NoModCharts);
 
     public bool IsGHLController => controllerType.GetControllerType == ControllerType.GHL;
@@ -70,7 +58,6 @@ public class PlayerProfile
 
     public bool IsDrumsInstrument => instrument == Instrument.Drums || instrument == Instrument.ProDrums;
 
-    // A copy for a remote player: its settings, and (with keepName) its name.
     public PlayerProfile Clone(bool keepName, bool remote)
     {
         PlayerProfile copy = (PlayerProfile)MemberwiseClone();

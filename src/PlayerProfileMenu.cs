@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-// A player's slot in the menus: its name, and whether it is this client's player online.
 public class PlayerProfileMenu : MonoBehaviour
 {
     public int playerIndex;

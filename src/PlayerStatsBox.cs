@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-// One player's box on the online results screen: its status ("Ready", "netQuit") and the choice it made.
 public class PlayerStatsBox : MonoBehaviour
 {
     public int PlayerIndex;

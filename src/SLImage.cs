@@ -19,7 +19,6 @@ public class SLImage : IDisposable
         height = image.Height;
     }
 
-    // -1 keeps that side's size; the rest is nearest-neighbour.
     public void Resize(int width, int height)
     {
         width = width == -1 ? this.width : width;
@@ -37,7 +36,6 @@ public class SLImage : IDisposable
         this.height = height;
     }
 
-    // Rows go bottom-up, as a Texture2D keeps them.
     public void CopyPixelsTo(NativeArray<Color32> pixels)
     {
         for (int i = 0; i < width * height; i++)

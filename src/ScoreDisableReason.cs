@@ -1,4 +1,3 @@
-// Why the song's score is not saved.
 public enum ScoreDisableReason
 {
     None,

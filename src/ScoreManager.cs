@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The score side of the HUD: the star meter follows the total score of the players shown.
 public class ScoreManager : MonoBehaviour
 {
     [SerializeField]

@@ -1,4 +1,3 @@
-// The versus HUD's scores: one slot a player.
 public class ScoreManager_Versus : ScoreManager
 {
     public void HidePlayerSlot(int playerIndex)

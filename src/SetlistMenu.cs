@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The online setlist: the songs added (with their speed and who added them) are the songs played, editable by the host.
 public class SetlistMenu : MonoBehaviour
 {
     public readonly List<SongEntry> songs = new List<SongEntry>();
@@ -12,7 +11,6 @@ public class SetlistMenu : MonoBehaviour
 
     private bool editableBefore = true;
 
-    // A new setlist starts empty.
     private void Awake()
     {
         SongLibrary.SongBuffer.Clear();

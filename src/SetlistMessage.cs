@@ -4,7 +4,6 @@ public class SetlistMessage : INetMessage
 {
     public bool IsLocked;
 
-    // The host's setlist is ready.
     public bool IsReady;
 
     public EventCode Code => EventCode.SetlistUpdated;

@@ -3,31 +3,24 @@ using StrikeCore;
 
 public static class SettingsController
 {
-    // Song speed in percent.
     public static readonly IntGameSetting EncoreSetting = new IntGameSetting(SectionKey.Game, "song_speed", 100, 5, 1000);
 
     public static readonly BoolGameSetting particles = new BoolGameSetting(SectionKey.Game, "particles", true);
 
-    // The camera shakes (CameraShake).
     public static readonly BoolGameSetting ʿʿʻʿʲʾʵʽˀʴʹ = new BoolGameSetting(SectionKey.Game, "camera_shake", true);
 
     public static readonly BoolGameSetting showFullPath = new BoolGameSetting(SectionKey.Game, "show_full_path", false);
 
-    // The song list's first tab (an index into SongLibrary.TabNames).
     public static readonly IntGameSetting ʹʽʹʴʹʻʳʺʿˀʵ = new IntGameSetting(SectionKey.Game, "song_list_tab", 0, 0, 24);
 
-    // Play a song folder's own video behind the highway.
     public static readonly BoolGameSetting musicVideoSongs = new BoolGameSetting(SectionKey.Game, "song_videos", true);
 
-    // The looping background video for a song without one: -2 none, -1 random, else an index into GlobalVariables.videos.
     public static readonly IntGameSetting videoBackgroundPreset = new IntGameSetting(SectionKey.Game, "video_background_preset", -2, -2, 99);
 
     public static readonly IntGameSetting VolumeSetting = new IntGameSetting(SectionKey.Game, "master_volume", 100, 0, 100);
 
-    // The menu preview's volume, reached by its fade-in.
     public static readonly IntGameSetting FadeInVolumeSetting = new IntGameSetting(SectionKey.Game, "preview_volume", 70, 0, 100);
 
-    // The volume a player's stem drops to on a miss.
     public static readonly IntGameSetting PreviewVolumeSetting = new IntGameSetting(SectionKey.Game, "mute_volume", 15, 0, 100);
 
     public static readonly IntGameSetting[] StemVolumeSettings = Array.ConvertAll(BassAudioManager.StemFileNames, stem => new IntGameSetting(SectionKey.Game, "vol_" + stem, 100, 0, 100));
@@ -36,43 +29,34 @@ public static class SettingsController
 
     public static readonly IntGameSetting ExternalSoundVolume = new IntGameSetting(SectionKey.Game, "external_sound_volume", 100, 0, 100);
 
-    // Stems mute on a miss.
     public static readonly BoolGameSetting IsFxEnabled = new BoolGameSetting(SectionKey.Game, "mute_on_miss", true);
 
     public static readonly BoolGameSetting PauseOnFocusLoss = new BoolGameSetting(SectionKey.Game, "pause_on_focus_loss", true);
 
     public static readonly BoolGameSetting ResumeOnFocus = new BoolGameSetting(SectionKey.Game, "resume_on_focus", true);
 
-    // A BassAudioManager.OutputDevice.
     public static readonly IntGameSetting OutputDeviceSetting = new IntGameSetting(SectionKey.Game, "output_device", -1, -1, 8);
 
-    // The output driver: 0 WASAPI, 1 DirectSound.
     public static readonly IntGameSetting LatencySetting = new IntGameSetting(SectionKey.Game, "audio_driver", 0, 0, 1);
 
-    // 0 small, 1 medium, 2 large.
     public static readonly IntGameSetting BufferSizeSetting = new IntGameSetting(SectionKey.Game, "buffer_size", 1, 0, 2);
 
-    // In milliseconds.
     public static readonly IntGameSetting AudioCalibration = new IntGameSetting(SectionKey.Game, "audio_calibration", 0, -1000, 1000);
 
     public static readonly IntGameSetting VideoCalibration = new IntGameSetting(SectionKey.Game, "video_calibration", 0, -1000, 1000);
 
-    // Practice: the time played before a section, in milliseconds, and whether the profile's modifiers apply.
     public static readonly IntGameSetting PracticeLeadIn = new IntGameSetting(SectionKey.Game, "practice_lead_in", 2000, 0, 10000);
 
     public static readonly BoolGameSetting ApplyPracticeModifiers = new BoolGameSetting(SectionKey.Game, "practice_modifiers", false);
 
-    // The highway's place with one player: -5 (left) to 5 (right), 0 the middle.
     public static readonly IntGameSetting HighwayPosition = new IntGameSetting(SectionKey.Game, "highway_position", 0, -5, 5);
 
     public static readonly HudLayoutSetting HudLayout = new HudLayoutSetting();
 
     public static readonly BoolGameSetting SongBackgrounds = new BoolGameSetting(SectionKey.Game, "song_backgrounds", true);
 
-    // -2 none, -1 random, else an index into GlobalVariables.backgroundPaths.
     public static readonly IntGameSetting BackgroundIndex = new IntGameSetting(SectionKey.Game, "background_index", -2, -2, 99);
 
-    // The menus' background (BlackMenu): 0 to 13 its pictures, 14 plain black.
     public static readonly IntGameSetting MenuBackground = new IntGameSetting(SectionKey.Game, "menu_background", 0, 0, 14);
 
     public static readonly BoolGameSetting WhammyPitchShift = new BoolGameSetting(SectionKey.Game, "whammy_pitch_shift", true);
@@ -85,17 +69,12 @@ public static class SettingsController
 
     public static readonly BoolGameSetting allowRemoteProfiles = new BoolGameSetting(SectionKey.Game, "allow_remote_profiles", true);
 
-    // Servers the server list asks besides GlobalVariables.serverListAddress, each "address[:port]".
     public static readonly ArrayGameSetting<string> customServerAddresses = new ArrayGameSetting<string>(SectionKey.Game, "custom_server_addresses", new string[0]);
 
-    // The in-game menu is shown (remote players' solo displays are then left alone).
     public static readonly BoolGameSetting inGameMenu = new BoolGameSetting(SectionKey.Game, "in_game_menu", false);
 
-    // The break countdown counts measures, not seconds.
     public static readonly BoolGameSetting ʶˀʼʾʲʶʸʹʲʹʲ = new BoolGameSetting(SectionKey.Game, "countdown_measures", false);
 
-    // The highway: note and sustain widths in percent, the hit flames, the hit window drawn and the colour profile
-    // (Colors/<name>.ini).
     public static readonly IntGameSetting noteScale = new IntGameSetting(SectionKey.Game, "note_scale", 100, 50, 200);
 
     public static readonly IntGameSetting sustainSettingsValue = new IntGameSetting(SectionKey.Game, "sustain_width", 100, 50, 200);
@@ -106,10 +85,8 @@ public static class SettingsController
 
     public static readonly StringGameSetting colorProfile = new StringGameSetting(SectionKey.Game, "color_profile", "default");
 
-    // Star power colours the combo meter.
     public static readonly BoolGameSetting ˁʿʼʴʾʷʽʼʵʼʷ = new BoolGameSetting(SectionKey.Game, "combo_sp_color", true);
 
-    // The necks' names: particles emit (particles), and hit flames and particles play (noteFlames).
     public static BoolGameSetting NeckParticleSettings => particles;
 
     public static BoolGameSetting disableNonKitty => particles;

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A player's pick for the setlist: the song's index in its checksum order, and the song speed.
 public class SongSelectionData : INetMessage
 {
     public int SongIndex;

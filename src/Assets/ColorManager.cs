@@ -496,7 +496,6 @@ public class ColorPalette
         FillColorArrays();
     }
 
-    // The renderers' and necks' names for colours above.
     public Color mainMenuDefaultColor => GuitarSustainSpActive;
     public Color starPowerUsedColor => GuitarSustainSpPhraseActive;
     public Color starPowerAvailable => GuitarSustainSpPhrase;
@@ -529,8 +528,6 @@ public class ColorPalette
     public Color drumNote => StrikerHitParticle;
     public Color drumAccentNote => StrikerHitParticleSpActive;
 
-    // The strikers' colours: guitar bodies, head covers and head lights, and the flat colour of an open note hit;
-    // drum bodies, covers, head covers and head lights, and the flat colour of a kick.
     public Color[] ʿʽʶʴʸʷʶʺˀʸʴ => GuitarStrikerBaseColors;
     public Color[] ʵʻʻʲʵʲʽʻʻʾʳ => GuitarStrikerHeadCoverColors;
     public Color[] ʺʶˁʲˁʺʴʶʼʽʾ => GuitarStrikerHeadLightColors;
@@ -541,7 +538,6 @@ public class ColorPalette
     public Color[] ʸʷʽʾʹʸʵʷʺʾʽ => DrumStrikerHeadLightColors;
     public Color ʾʵʷˀʽʸʾʾʻʻʽ => DrumStrikerHeadLightKick;
 
-    // The palette of a colour profile (ColorSettings.Load).
     public static ColorPalette FromProfile(string name)
     {
         ColorPalette palette = new ColorPalette();

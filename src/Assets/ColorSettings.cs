@@ -2,9 +2,6 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-// A colour profile: each colour of the notes, sustains, strikers, flames, star power and combo meter as "#RRGGBB",
-// read from Colors/<name>.ini in the data folder (section [colors], keys as the fields are named); a colour missing
-// there keeps its default, which comes from the colour named in the field (an SP or open colour before a fret's).
 public class ColorSettings
 {
     public StringGameSetting sixFretGuitarNoteBlackLeft, sixFretGuitarNoteBlackMiddle, sixFretGuitarNoteBlackRight,

@@ -1,6 +1,5 @@
 using System.IO;
 
-// A sound from the sound folder, loaded as a sample; without its file, sampleHandle is 0 and nothing plays.
 public struct SoundEffect
 {
     public int sampleHandle;
@@ -14,7 +13,6 @@ public struct SoundEffect
         this.volume = volume;
     }
 
-    // The sample handle.
     public int ʾʾʻʳʴʲʽʴʸʶʹ
     {
         get { return sampleHandle; }

@@ -1,4 +1,3 @@
-// The game's sound effects: 0..16 index GameAudioManager's table in its order; the freestyle drums come after.
 public enum SoundID
 {
     Beginning,
@@ -27,6 +26,5 @@ public enum SoundID
     FreestyleCymbal2,
     FreestyleCymbal3,
     None,
-    // Cymbal 1 plays the hi-hat samples.
     FreestyleHiHat = FreestyleCymbal1
 }

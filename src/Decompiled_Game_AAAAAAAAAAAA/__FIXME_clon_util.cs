@@ -3,13 +3,11 @@ using UnityEngine;
 
 public static class __FIXME_clon_util
 {
-    // The sound folder: the sound effects, and FreestyleDrums/<drum>/ with the freestyle drum samples.
     public static string ʴʶʾʵʻʺʻˀˁˁʷ()
     {
         return Path.Combine(Application.persistentDataPath, "Sounds");
     }
 
-    // A colour given as "#RRGGBB" or "RRGGBB".
     public static Color HexColorToColor(string hex, float alpha)
     {
         StrikeCore.HexColor color = StrikeCore.HexColor.FromHexString(hex);

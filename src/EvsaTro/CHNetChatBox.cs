@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The online chat: player and system lines (a localization key, or text) with their colour.
 public static class CHNetChatBox
 {
     public const int MaxLines = 50;
@@ -19,7 +18,6 @@ public static class CHNetChatBox
         Debug.Log(text);
     }
 
-    // SongSyncSender's name.
     public static void PostSystemMessage(string message, string color, bool localize)
     {
         AddMessage(message, color, localize);

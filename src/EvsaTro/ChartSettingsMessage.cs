@@ -1,9 +1,7 @@
 using LiteNetLib.Utils;
 
-// The host's chart settings: ChartMetadata on the wire, so ChartSettings.CopyFrom takes it as it is.
 public class ChartSettingsMessage : ChartMetadata, INetMessage
 {
-    // OnlineLobby's name for HasEighthnoteHopo.
     public bool EighthNoteHopo
     {
         get => HasEighthnoteHopo;

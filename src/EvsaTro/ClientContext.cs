@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The packet being handled: each Read fills a message from the start of its fields, so several handlers can read it.
 public class ClientContext
 {
     private readonly NetDataReader reader = new NetDataReader();
@@ -19,7 +18,6 @@ public class ClientContext
         return message;
     }
 
-    // The modules' name for Read.
     public T ReadMessage<T>(T message) where T : INetMessage
     {
         return Read(message);

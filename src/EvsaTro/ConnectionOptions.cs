@@ -1,7 +1,6 @@
 using LiteNetLib.Utils;
 using StrikeCore;
 
-// What the server tells a client it accepted: its player index (-1 for a spectator), the host's, the mode and tick rate.
 public class ConnectionOptions : INetMessage
 {
     public int playerIndex;
@@ -10,10 +9,8 @@ public class ConnectionOptions : INetMessage
 
     public GameMode gameMode;
 
-    // Ticks a second.
     public ushort tickRate;
 
-    // CHNetManager's name for tickRate.
     public ushort TickRate
     {
         get => tickRate;

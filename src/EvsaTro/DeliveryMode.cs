@@ -1,4 +1,3 @@
-// LiteNetLib's DeliveryMethod, value for value.
 public enum DeliveryMode : byte
 {
     ReliableUnordered = 0,

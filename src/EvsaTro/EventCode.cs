@@ -1,4 +1,3 @@
-// The first byte of every packet: which message follows.
 public enum EventCode : byte
 {
     JoinAccepted,

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-// The handlers one owner (the channel or a module) keeps per event code.
 public class EventManager
 {
     private readonly Dictionary<EventCode, ActionCallback> handlers = new Dictionary<EventCode, ActionCallback>();
@@ -10,7 +9,6 @@ public class EventManager
         handlers[code] = handlers.TryGetValue(code, out ActionCallback registered) ? registered + callback : callback;
     }
 
-    // The modules' name for Register.
     public void Subscribe(EventCode code, ActionCallback callback)
     {
         Register(code, callback);

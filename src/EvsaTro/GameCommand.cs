@@ -1,4 +1,3 @@
-// The online states (each has a module) and the commands the host sends to the current module.
 public enum GameCommand : byte
 {
     OnlineMenu,
@@ -15,6 +14,5 @@ public enum GameCommand : byte
     NextSong,
     ReturnToMenu,
     Host_Forced_Retry,
-    // SoloCounter asks for the gameplay module under this name.
     Solo = Gameplay
 }

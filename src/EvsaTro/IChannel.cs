@@ -5,9 +5,6 @@ using LiteNetLib;
 using LiteNetLib.Utils;
 using UnityEngine;
 
-// A connection to the game server over LiteNetLib: its listener callbacks are the virtual members, every packet
-// (event code, then the message's fields) goes to the handlers registered for its code, the channel's own and then the
-// current module's, and the modules are the online states the server moves the client through.
 public abstract class IChannel : INetEventListener
 {
     protected Dictionary<GameCommand, GameplayModule> modules = new Dictionary<GameCommand, GameplayModule>();
@@ -56,7 +53,6 @@ public abstract class IChannel : INetEventListener
         return context;
     }
 
-    // OnlineLobby's name for GetClientContext.
     public ClientContext GetConnection()
     {
         return context;
@@ -105,7 +101,6 @@ public abstract class IChannel : INetEventListener
         }
     }
 
-    // Called once the connection is under way: the handlers, then the modules and theirs.
     protected void Load()
     {
         RegisterHandlers();
@@ -116,7 +111,6 @@ public abstract class IChannel : INetEventListener
         }
     }
 
-    // A state the server names becomes the current module; any other command goes to the current module.
     protected bool TryEnterState(GameCommand state)
     {
         if (modules.TryGetValue(state, out GameplayModule module))
@@ -166,7 +160,6 @@ public abstract class IChannel : INetEventListener
     {
     }
 
-    // An unconnected message, e.g. a server's answer to a query.
     public virtual void OnConnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
     }

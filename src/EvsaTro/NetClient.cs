@@ -2,10 +2,8 @@ using System.Net;
 using LiteNetLib;
 using LiteNetLib.Utils;
 
-// The client's LiteNetLib NetManager, with two channels (1 carries song chunks and setlist updates).
 public class NetClient
 {
-    // CHNetManager.ProtocolVersion: the server reads it first in the connect payload.
     public const byte ProtocolVersion = 4;
 
     public byte protocolVersion = ProtocolVersion;
@@ -24,7 +22,6 @@ public class NetClient
         };
     }
 
-    // Milliseconds between LiteNetLib's updates.
     public int UpdateInterval
     {
         get => manager.UpdateTime;
@@ -64,7 +61,6 @@ public class NetClient
         return manager.SendUnconnectedMessage(writer, endPoint);
     }
 
-    // Runs the listener's callbacks for what arrived since the last call.
     public void Poll()
     {
         manager.PollEvents();

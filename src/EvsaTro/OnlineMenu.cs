@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-// The online lobby screen: the players' names and latencies, the game mode, entering and leaving, and joining a server.
 public class OnlineMenu : MonoBehaviour
 {
     public TextMeshProUGUI latencyText;
@@ -21,7 +20,6 @@ public class OnlineMenu : MonoBehaviour
         RefreshGameMode();
     }
 
-    // Joins the server the request names: a relay code "address:port" from the server list, or Host and Port.
     public void Connect(ConnectRequest request)
     {
         CHNetManager.instance.ConnectSessionOnly(request);

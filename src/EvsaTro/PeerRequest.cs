@@ -1,7 +1,6 @@
 using LiteNetLib;
 using LiteNetLib.Utils;
 
-// A connection request arriving at a LiteNetLib listener.
 public class PeerRequest
 {
     private readonly ConnectionRequest request;

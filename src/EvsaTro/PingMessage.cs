@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The host's "skip to the next song".
 public class PingMessage : INetMessage
 {
     public EventCode Code => EventCode.Ping;

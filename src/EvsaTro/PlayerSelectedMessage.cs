@@ -1,13 +1,11 @@
 using LiteNetLib.Utils;
 
-// A player's selection status; the server stamps the sender's slot on it.
 public class PlayerSelectedMessage : INetMessage
 {
     public byte PlayerSlot;
 
     public byte status;
 
-    // The receivers' name for status.
     public byte Selection
     {
         get => status;

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A player's "loaded" or "ready"; the server stamps the sender's index on it.
 public class PlayerStatusMessage : INetMessage
 {
     public byte PlayerIndex;

@@ -1,8 +1,6 @@
 using LiteNetLib.Utils;
 using StrikeCore;
 
-// A player's profile as bytes: the chart choices (instrument, difficulty, modifiers), then in a full profile (not an
-// update) the player's name and own settings (controller type). The server stamps the sender's index on it.
 public class ProfileMessage : INetMessage
 {
     public int playerIndex;
@@ -38,7 +36,6 @@ public class ProfileMessage : INetMessage
         ReadChoices(profile);
     }
 
-    // Without allowRemote only the chart choices and the name are taken, not the remote player's own settings.
     public void ReadProfile(PlayerProfile profile, bool allowRemote)
     {
         ReadChoices(profile);

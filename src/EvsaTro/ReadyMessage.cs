@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The host's "end the setlist".
 public class ReadyMessage : INetMessage
 {
     public EventCode Code => EventCode.Ready;

@@ -1,4 +1,3 @@
-// The one byte a server rejects a connection with.
 public enum RejectReason : byte
 {
     ServerFull,

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// How many spectators watch: the server sends it to everyone when one joins or leaves.
 public class SpectatorCountMessage : INetMessage
 {
     public int count;

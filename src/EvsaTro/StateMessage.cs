@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The server's "enter this state / run this command", and the host's request for one.
 public class StateMessage : INetMessage
 {
     public GameCommand state;

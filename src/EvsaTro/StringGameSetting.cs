@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using StrikeCore;
 
-// A text setting, such as a player's name (which may carry rich-text tags).
 public class StringGameSetting : GameSetting
 {
     private static readonly Regex Tags = new Regex("<[^>]*>");

@@ -1,4 +1,3 @@
-// What the note search helpers and the note renderers read of a timed chart object.
 public interface INoteTiming
 {
 	uint Tick { get; }
@@ -7,11 +6,9 @@ public interface INoteTiming
 
 	int Sequence { get; }
 
-	// In seconds.
 	float Time { get; }
 
 	float Length { get; }
 
-	// The lanes it covers (the renderers' name for FretMask).
 	ushort NoteType => FretMask;
 }

@@ -35,7 +35,7 @@ public static class NoteRangeExtensions {
 			}
 		}
 
-		// If nothing found, default back to -1
+		// If nothing found, default back to 0
 		return -1;
 	}
 

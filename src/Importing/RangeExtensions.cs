@@ -10,7 +10,6 @@ namespace StrikeCore.EnumerableRanges
 			return new IndexedRange<T>(new ValueRange<T>(items, start, items.Count, false));
 		}
 
-		// From start (clamped to the last item) down to the first.
 		public static IndexedRange<T> EnumerateRangeReversedIndexed<T>(this IList<T> items, int start = int.MaxValue)
 		{
 			return new IndexedRange<T>(new ValueRange<T>(items, start, -1, true));

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// A strikeline effect (flame, glow, striker light, lane effect): a hit plays it for PlayLength seconds, or until
-// ResetPersistent when it loops (the sustain effects), in its colour or its other (star power) colour.
 public class Animator : MonoBehaviour
 {
     public const float PlayLength = 0.25f;
@@ -32,7 +30,6 @@ public class Animator : MonoBehaviour
         playedFor = 0f;
     }
 
-    // Goes on playing, in the other colour or not.
     public void LockInPlaceAnim(bool alt)
     {
         this.alt = alt;
@@ -47,8 +44,6 @@ public class Animator : MonoBehaviour
 
     public void EnableSustainFlames(bool alt) => PlayAnimState(alt);
 
-    // The six-fret neck's names for PlayAnimState (a sustain's flame in the other colour); the last three are called
-    // only by its garbled flame methods.
     public void ʿʵˁʴʶʵʺʷˀʸʾ(bool alt) => PlayAnimState(alt);
 
     public void ʿʵˁʴʶʵʺʷˀʸʾ() => PlayAnimState(false);

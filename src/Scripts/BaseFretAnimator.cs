@@ -1,20 +1,15 @@
 using UnityEngine;
 
-// One striker of a neck's strikeline: pressed while its fret is held, raised by a hit (held up while the hit note's
-// sustain is played), coloured from the colour profile. The instrument strikers derive from it.
 public class BaseFretAnimator : MonoBehaviour
 {
     public ColorPalette colorInfo;
 
     public int fretIndex;
 
-    // Held raised: a sustain is played on this fret.
     protected bool ˁʸʶʶʿʿʽʿʴʶˀ;
 
-    // Pressed: the fret is held.
     protected bool ʶʿʲʿʹʼʽʶʵʴʾ;
 
-    // The neck's names: a sustain holds the striker up, and the fret is held.
     public bool IsAnchored
     {
         get { return ˁʸʶʶʿʿʽʿʴʶˀ; }
@@ -27,12 +22,10 @@ public class BaseFretAnimator : MonoBehaviour
 
     public void QuickFadeOut() => SetInactive();
 
-    // A hit raises the striker: held up for a sustain, in the flat (open note) colour or the fret's.
     public void PlayAnimState(bool hold, bool flat) => SetAnimationState(hold, flat);
 
     public void EnableSustainFlames(bool hold, bool flat) => SetAnimationState(hold, flat);
 
-    // The drum neck's bounce of a pad: let go, then hit.
     public void StopAllAnimations() => SetInactive();
 
     public void PlayHitAnimaton() => SetAnimationState(false, false);

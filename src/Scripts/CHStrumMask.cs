@@ -1,6 +1,5 @@
 namespace CHNetwork.Guitar
 {
-    // The five frets of a fret mask (bits 1 to 16), enumerated by index.
     public readonly struct CHStrumMask
     {
         private readonly ushort mask;

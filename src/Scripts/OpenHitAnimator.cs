@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The flame across the whole strikeline for an open note (and the kick): a hit plays it for Animator.PlayLength
-// seconds, or until ResetPersistent while its sustain is held.
 public class OpenHitAnimator : MonoBehaviour
 {
     public Color spHitColor;
@@ -26,7 +24,6 @@ public class OpenHitAnimator : MonoBehaviour
         IsPlaying = held = false;
     }
 
-    // Plays the flame unless it is off.
     public void DisableFlame(bool off)
     {
         if (off)

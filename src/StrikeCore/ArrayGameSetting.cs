@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace StrikeCore
 {
-    // Stored in the INI file as one comma-separated value.
     public class ArrayGameSetting<T> : GameSetting where T : IConvertible
     {
         readonly T[] defaultValue;

@@ -7,7 +7,6 @@ namespace StrikeCore
         ProDrums = 2,
         GHL = 3,
 
-        // The six-fret controller: its highest lane bit is 32.
         FIVE = GHL
     }
 }

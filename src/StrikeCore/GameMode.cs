@@ -5,7 +5,6 @@ namespace StrikeCore
         Quickplay = 0,
         Versus = 1,
         DrumTrainer = 2,
-        // VersusHUD's name for Versus.
         TEAM_VERSUS = Versus
     }
 }

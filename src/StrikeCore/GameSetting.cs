@@ -4,7 +4,6 @@ namespace StrikeCore
     {
         protected readonly string id;
 
-        // With no section the setting belongs to a player profile and is not one of the game's settings.
         protected GameSetting(SectionKey? section, string id)
         {
             this.id = id;

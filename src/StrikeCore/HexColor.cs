@@ -2,7 +2,6 @@ using System.Globalization;
 
 namespace StrikeCore
 {
-    // A colour given as "#RRGGBB" or "RRGGBB"; channels from 0 to 1.
     public struct HexColor
     {
         public double Red;
@@ -23,7 +22,6 @@ namespace StrikeCore
             };
         }
 
-        // The colour as "RRGGBB", after a '#' if asked.
         public static string ToHexString(string hex, bool withHash)
         {
             string digits = hex.TrimStart('#').Substring(0, 6).ToUpperInvariant();

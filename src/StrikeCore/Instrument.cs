@@ -15,7 +15,6 @@ namespace StrikeCore
         GHLRhythm = 9,
         GHLGuitarCoop = 10,
 
-        // Other spellings of the same instruments.
         GUITAR = Guitar,
         BASS = Bass,
         GUITAR_5 = Rhythm,

@@ -1,6 +1,5 @@
 namespace StrikeCore
 {
-    // One player's results for a song.
     public class PlayerStats
     {
         public int score;

@@ -16,10 +16,8 @@ namespace StrikeCore
             settings.Add(new KeyValuePair<SectionKey, IGameSetting>(section, setting));
         }
 
-        // Reads every registered setting; keys missing from the file get their defaults written back.
         public static void Load()
         {
-            // SettingsController's settings register themselves when its static fields are initialized.
             RuntimeHelpers.RunClassConstructor(typeof(SettingsController).TypeHandle);
             INIParser parser = new INIParser();
             parser.Open(FilePath);

@@ -44,7 +44,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Note CurrentNote;
 
-    // INoteView's names for Theme and PositionOffset.
     public ColorPalette ColorSource { get => Theme; set => Theme = value; }
 
     public Vector3 baseScale { set => PositionOffset = value; }

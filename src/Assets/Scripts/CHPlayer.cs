@@ -24,7 +24,6 @@ public class CHPlayer
         }
     }
 
-    // SoloCounter's name for IsRemote.
     public bool isRemotePlayer => IsRemote;
 
     public StrikeCore.PlayerStats Stats
@@ -35,7 +34,6 @@ public class CHPlayer
         }
     }
 
-    // A remote player's star power comes with its status, not from its fills.
     public bool isVerifiedContext => IsRemote;
 
     public StrikeCore.ControllerType ControllerKind
@@ -49,7 +47,6 @@ public class CHPlayer
     public CHPlayer() {
     }
 
-    // The player's drums are read from its controller's buttons; with a MIDI device, from velocity axes.
     public bool InputMethodIsController()
     {
         return this.playerProfile.midiDevice.CurrentValue == -1;

@@ -1,6 +1,5 @@
 using System.Net;
 
-// Where and how to join a server: Host and Port, or a RelayCode "address:port" from the server list.
 public class ConnectRequest
 {
     public bool IsLocal;

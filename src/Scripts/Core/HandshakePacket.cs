@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The SocketClient's exchange with a server's service. Mode: 0 handshake, 2 authenticate, 4 subscribe.
 public class HandshakePacket : INetMessage
 {
     public byte Mode;

@@ -1,6 +1,5 @@
 using System.IO;
 
-// Small text values kept as files in a folder.
 public class LocalStorage
 {
     private readonly string folder;

@@ -2,8 +2,6 @@ using System.Net;
 using LiteNetLib;
 using LiteNetLib.Utils;
 
-// Sends its HandshakePacket unconnected to the request's server; the answer's token and session are kept in the
-// LocalStorage and fill the next handshake that has none.
 public class SocketClient : IChannel
 {
     private readonly HandshakePacket handshake;

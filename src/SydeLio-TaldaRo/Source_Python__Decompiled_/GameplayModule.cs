@@ -1,5 +1,3 @@
-// One online state (online menu, setlist, player selection, gameplay, results): its handlers get the packets while
-// it is the channel's current module.
 public abstract class GameplayModule
 {
     protected EventManager EventManager { get; } = new EventManager();
@@ -11,7 +9,6 @@ public abstract class GameplayModule
         return Context;
     }
 
-    // Some modules' name for GetContext.
     protected ClientContext GetReader()
     {
         return Context;
@@ -43,7 +40,6 @@ public abstract class GameplayModule
     {
     }
 
-    // Each channel tick; modules without a tick of their own refresh.
     public virtual void Tick()
     {
         Refresh();

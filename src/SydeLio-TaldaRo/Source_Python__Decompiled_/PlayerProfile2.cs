@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A remote player's final stats, by slot; the server stamps the sender's slot on it.
 public class PlayerProfile2 : INetMessage
 {
     public byte PlayerSlot;
@@ -27,7 +26,6 @@ public class PlayerProfile2 : INetMessage
         writer.Put(PlayerStats.versusWinner);
     }
 
-    // A new PlayerStats each time: VersusScoring keeps the one it is given.
     public void Deserialize(NetDataReader reader)
     {
         PlayerSlot = reader.GetByte();

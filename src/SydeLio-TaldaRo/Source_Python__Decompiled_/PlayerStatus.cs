@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A player's state during a song, sent every 2 s or when it changes. PlayerIndex 5 from the server starts the song.
 public class PlayerStatus : PlayerStatusMessage
 {
     public int score;
@@ -15,7 +14,6 @@ public class PlayerStatus : PlayerStatusMessage
 
     private PlayerStatus sent;
 
-    // Whether the status differs from the one last written.
     public bool HasChanged()
     {
         return sent == null || score != sent.score || combo != sent.combo || notesHit != sent.notesHit

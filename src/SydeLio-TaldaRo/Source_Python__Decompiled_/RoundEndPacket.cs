@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A player's round end; the server stamps the sender's index on it.
 public class RoundEndPacket : INetMessage
 {
     public byte PlayerIndex;

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A player's solo progress; the server stamps the sender's index on it.
 public class SoloSnapshot : INetMessage
 {
     public byte PlayerIndex;
@@ -15,7 +14,6 @@ public class SoloSnapshot : INetMessage
 
     public float Time;
 
-    // SoloCounter's names for State, Flag, ValueA, ValueB and Time.
     public int initialTransformY => State;
 
     public bool soloActive => Flag;

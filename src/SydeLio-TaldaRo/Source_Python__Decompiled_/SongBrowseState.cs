@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// Song availability from the server: one flag per song, in the receiver's checksum order, packed eight to a byte.
 public class SongBrowseState : INetMessage
 {
     public int Count;

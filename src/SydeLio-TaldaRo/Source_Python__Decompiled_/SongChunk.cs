@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The next checksums of a client's songs, in its checksum order.
 public class SongChunk : INetMessage
 {
     public byte Count;

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// A SongHash on the wire: its 16 bytes.
 public static class SongHashData
 {
     public static void PutSongHash(this NetDataWriter writer, SongHash hash)

@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The start of a client's song sync: how many checksums its chunks will carry.
 public class SongStartInfo : INetMessage
 {
     public SongHash Hash;

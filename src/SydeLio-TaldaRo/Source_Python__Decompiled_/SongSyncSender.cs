@@ -43,7 +43,6 @@ public class SongSyncSender
         this.SendNextSongChunk();
     }
 
-    // The server's song list request starts the sync from the first song; the menus' refresh sends the next chunk.
     public void Load()
     {
         this.sentCount = 0;

@@ -2,9 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-// A list menu driven by the menu player (or the player who opened it): strum up and down (actions 5 and 14) move the choice, green (0) takes it,
-// red (1) backs out, and left and right (31, 32) seek. The menus built on it act on the choice; one editing a value changes it with up and down
-// instead. A menu without menuStrings lists items of its own instead: visibleItems rows at a time, scrolled by up to maxScroll items.
 public class BaseMenu : MonoBehaviour
 {
     public const int UpAction = 5;
@@ -19,7 +16,6 @@ public class BaseMenu : MonoBehaviour
 
     public const int RightAction = 32;
 
-    // Cheat toggles for the highway: some notes drawn as open notes, notes flipped upside down, notes scattered.
     public static bool unrealNotes;
 
     public static bool isLefty;
@@ -28,17 +24,14 @@ public class BaseMenu : MonoBehaviour
 
     public string[] menuStrings = new string[0];
 
-    // The rows' backgrounds, and their labels (row i shows menuStrings[i]).
     public Image[] backgroundObjects = new Image[0];
 
     public TextMeshProUGUI[] textObjects = new TextMeshProUGUI[0];
 
-    // The option whose value up and down change; null while none is.
     protected string editingOption;
 
     public int selectedIndex;
 
-    // The item list: the rows shown, how far it scrolls, the row chosen among those shown and the first item shown.
     protected int visibleItems;
 
     protected int maxScroll;
@@ -47,10 +40,8 @@ public class BaseMenu : MonoBehaviour
 
     protected int scrollOffset;
 
-    // Input is taken from OnEnable to OnDisable.
     protected bool isInMenu;
 
-    // The player driving the menu; the menu player when none is set.
     private CHPlayer controllingPlayer;
 
     public void OverrideCheckPlayerIsViable(CHPlayer player)
@@ -58,13 +49,10 @@ public class BaseMenu : MonoBehaviour
         controllingPlayer = player;
     }
 
-    // The label of the row chosen.
     public string ʲʿʿʾʽʸʾˀʳʳˀ => selectedIndex < menuStrings.Length ? menuStrings[selectedIndex] : "";
 
-    // The number of rows shown.
     public int ˀʸʳʷʳʺʻʴʴʿʵ => menuStrings.Length;
 
-    // The rows changed: the choice is kept within them and the rows redrawn.
     public void ʺʽʳʼʸʻʸʺʵˀˀ()
     {
         selectedIndex = Mathf.Clamp(selectedIndex, 0, Mathf.Max(0, menuStrings.Length - 1));
@@ -72,7 +60,6 @@ public class BaseMenu : MonoBehaviour
         RefreshText();
     }
 
-    // The labels show menuStrings again.
     public void RefreshText()
     {
         for (int i = 0; i < textObjects.Length; i++)
@@ -81,8 +68,6 @@ public class BaseMenu : MonoBehaviour
         }
     }
 
-    // MIDISetupMenu's names: the player driving the menu, the label of the row chosen and its text row, the rows changed,
-    // choosing a row.
     protected CHPlayer player => controllingPlayer;
 
     public string lastSelectedText => ʲʿʿʾʽʸʾˀʳʳˀ;
@@ -93,7 +78,6 @@ public class BaseMenu : MonoBehaviour
 
     public void SetSelection(int index, bool refresh) => ʵʶʸʼʿʿʼʵˀʻˀ(index, refresh);
 
-    // Chooses a row by its index, or by its label.
     public void ʵʶʸʼʿʿʼʵˀʻˀ(int index, bool refresh)
     {
         selectedIndex = index;
@@ -109,13 +93,11 @@ public class BaseMenu : MonoBehaviour
         }
     }
 
-    // Back to the first row.
     public void ʷʹʾʲʳˀʿʻʽʿʼ()
     {
         selectedIndex = 0;
     }
 
-    // Hides the menu, or shows it.
     public void ʴʹʾʷʾʻʿʼʳʵʸ(bool hide)
     {
         gameObject.SetActive(!hide);
@@ -174,7 +156,6 @@ public class BaseMenu : MonoBehaviour
         }
     }
 
-    // Up and down move the choice within the rows shown, and scroll the list past them.
     private void UpdateItemList(Rewired.Player input)
     {
         if (input.GetButtonDown(UpAction) || input.GetButtonDown(DownAction))
@@ -200,13 +181,11 @@ public class BaseMenu : MonoBehaviour
         }
     }
 
-    // Redraws the rows.
     protected virtual void UpdateItemLayout()
     {
         ApplyBackgroundState();
     }
 
-    // The item chosen becomes selectedIndex.
     public virtual void OnSubmitSelection()
     {
         selectedIndex = scrollOffset + currentSelection;
@@ -217,14 +196,12 @@ public class BaseMenu : MonoBehaviour
         CancelPressed();
     }
 
-    // Backing out: the choice goes back to the first item and the menu takes red's action.
     protected void CancelPressed()
     {
         selectedIndex = currentSelection = scrollOffset = 0;
         OnResumeSelected();
     }
 
-    // Up and down: the choice moves up or down the rows, wrapping around.
     public virtual void OnIncrementPressed()
     {
         ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + menuStrings.Length - 1) % menuStrings.Length, true);
@@ -280,12 +257,10 @@ public class BaseMenu : MonoBehaviour
     {
     }
 
-    // A row taken another way than with green (a pointer); nothing here has one.
     public virtual void ActivateSelectedItem()
     {
     }
 
-    // Hooks for the screens a menu sits in and its other buttons; a menu overrides those it needs.
     public virtual void OnMenuOpened()
     {
     }

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-// Fades a group of UI elements in and out (unscaled time, so it works while the game is paused).
 public class CanvasFader : MonoBehaviour
 {
     public const float FadeLength = 0.2f;
@@ -10,10 +9,8 @@ public class CanvasFader : MonoBehaviour
 
     private Coroutine fade;
 
-    // Whether the elements are shown.
     public bool ʳʶʷʲʼʾʶʻʻʿʶ => alpha > 0f;
 
-    // Fades in now, or after a delay.
     public void ʾʿʳʽʸʽʼˁʳʴʲ()
     {
         ˀʵʶʿʵʿʸʾʹʺʿ(0f);
@@ -24,7 +21,6 @@ public class CanvasFader : MonoBehaviour
         Fade(1f, delay);
     }
 
-    // Fades out now, or after a delay.
     public void ʻʼʺʼʼʼʴˀʻʸʺ()
     {
         ʸʾʸʻˁʿʿʴʼʺʼ(0f);
@@ -35,7 +31,6 @@ public class CanvasFader : MonoBehaviour
         Fade(0f, delay);
     }
 
-    // Shows or hides at once.
     public void ʼʷʳʷʲʻʲʹˀʾʷ(bool visible)
     {
         StopFade();

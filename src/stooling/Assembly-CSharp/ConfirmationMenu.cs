@@ -2,9 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 
-// A yes/no question over a menu; the answer runs the action given for it. The menu player answers yes with green and
-// no with red, after the frame the question was asked in (answered late in the frame, so the menu below does not take
-// the same press).
 public class ConfirmationMenu : MonoBehaviour
 {
     [SerializeField]
@@ -20,10 +17,8 @@ public class ConfirmationMenu : MonoBehaviour
 
     private int askedFrame;
 
-    // Whether a question is showing.
     public bool ʿˁʲˁʴʸʿˁˁʹʸ;
 
-    // Asks a question.
     public void ˀʷʳʸʲʹʲʼʾʸʽ(string message, string yes, string no, Action yesAction, Action noAction = null)
     {
         messageText.text = message;

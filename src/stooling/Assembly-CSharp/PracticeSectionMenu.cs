@@ -1,15 +1,11 @@
 using UnityEngine;
 
-// The practice overlay: the chart's sections as a list. Green chooses the first section to practice, then the last, and the
-// run starts over that range (any A/B points are dropped); red goes back to choosing the first.
 public class PracticeSectionMenu : BaseMenu
 {
     public GameManager Game;
 
-    // The first section chosen, or -1 while it is being chosen.
     private int startSection = -1;
 
-    // The press that opened the menu is not taken as a choice.
     private int openedFrame;
 
     protected override void OnEnable()

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using StrikeCore;
 
-// Which instrument and difficulty tracks of a song's chart hold notes.
 public class ChartAvailability
 {
     private static readonly Regex Track = new Regex(@"\[(Easy|Medium|Hard|Expert)(Single|DoubleGuitar|DoubleBass|DoubleRhythm|Drums|Keyboard|GHLGuitar|GHLBass|GHLRhythm|GHLCoop)\]\s*\{([^}]*)\}");
@@ -40,13 +39,11 @@ public class ChartAvailability
         }
     }
 
-    // Has a chart for the instrument at the difficulty.
     public bool ʳʲʶʺʲʼˀʺʹʾʸ(Instrument instrument, Difficulty difficulty)
     {
         return tracks.Contains((instrument, difficulty));
     }
 
-    // Has a chart for the instrument at any difficulty.
     public bool ʿʻˀʻʲʶʵʸʸʲʻ(Instrument instrument)
     {
         foreach ((Instrument, Difficulty) track in tracks)

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using StrikeCore;
 
-// One song of the library: a folder with notes.chart, song.ini and audio stems, or a packed song file.
 public class SongEntry
 {
     private static readonly Dictionary<Instrument, string> IntensityKeys = new Dictionary<Instrument, string>
@@ -45,7 +44,6 @@ public class SongEntry
 
     public int playlistTrack;
 
-    // In milliseconds.
     public int songLength;
 
     public DateTime dateAdded;
@@ -72,7 +70,6 @@ public class SongEntry
 
     public bool forceFiveLane;
 
-    // The song's offset in milliseconds; a chart's own Offset fills it when it is 0.
     public int SongOffset;
 
     public string folderPath;
@@ -83,7 +80,6 @@ public class SongEntry
 
     public TextureArchive songEnc;
 
-    // Where the menu preview starts, in milliseconds; -1 when the song doesn't say.
     public float previewStart = -1f;
 
     private readonly Dictionary<Instrument, int> intensities = new Dictionary<Instrument, int>();
@@ -100,7 +96,6 @@ public class SongEntry
 
     public string checksumString => checksum.ToString();
 
-    // A song folder, or null when it holds no notes.chart.
     public static SongEntry FromFolder(string folder)
     {
         string chartPath = Path.Combine(folder, "notes.chart");
@@ -144,7 +139,6 @@ public class SongEntry
         return song;
     }
 
-    // A packed song file; its metadata block holds the seven texts and the intensities in Code1 to Code11.
     public static SongEntry FromPackedFile(string path)
     {
         TextureArchive archive = new TextureArchive(path);
@@ -179,19 +173,16 @@ public class SongEntry
         scores.Hash = checksum;
     }
 
-    // The value of a metadata field, to sort by.
     public MetadataValue ˀˀʳʼʼʻˀʴʼʻʿ(ʵʷʷʸʴʳʳʴʿˁʼ type)
     {
         return new[] { Name, Artist, Album, Genre, Year, Charter, Playlist }[(int)type];
     }
 
-    // The intensity of the instrument's part; -1 when unknown.
     public int ʿʵʽʲʵʾʵʸʴʿʼ(Instrument instrument)
     {
         return intensities.TryGetValue(instrument, out int intensity) ? intensity : -1;
     }
 
-    // The song's chart, or null when it does not load.
     public Chart LoadChart()
     {
         try

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 
-// A song's 16-byte checksum.
 public struct SongHash : IComparable<SongHash>, IEquatable<SongHash>
 {
     private ulong high;
@@ -30,7 +29,6 @@ public struct SongHash : IComparable<SongHash>, IEquatable<SongHash>
         }
     }
 
-    // The legacy score format kept the hash as a hex string.
     public void SetData(string hex)
     {
         byte[] data = new byte[16];

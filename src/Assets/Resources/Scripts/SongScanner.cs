@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-// Fills SongLibrary from a songs folder: every folder with a notes.chart and every packed song file below it.
 public static class SongScanner
 {
     public const string PackedSongExtension = ".pack";

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-// The song source list (icon name = display name, one a line), shared with SourceCatalog.
 public static class StringHelpers
 {
     internal static readonly Dictionary<string, string> Sources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-    // Loads the source list.
     public static void ʶˁʵʵʷʻʷˀˁʵʹ(string text)
     {
         Sources.Clear();
@@ -20,13 +18,11 @@ public static class StringHelpers
         }
     }
 
-    // Whether the icon names a known source; reading through SongLibrary.Sources loads the list first.
     public static bool ʹʽʺʼʹʷʳʳʶʼˀ(string icon)
     {
         return SongLibrary.Sources.ʹʽʺʼʹʷʳʳʶʼˀ(icon);
     }
 
-    // The display name of an icon's source.
     public static string ʳˁʾʼʼʷʸʳʲˀʻ(string icon)
     {
         return ʹʽʺʼʹʷʳʳʶʼˀ(icon) ? Sources[icon] : icon;

@@ -4,13 +4,11 @@ using UnityEngine;
 
 public static class PathUtility
 {
-    // The native audio plugins beside the program.
     public static string GetPluginDirectory()
     {
         return Path.Combine(AppContext.BaseDirectory, "Plugins");
     }
 
-    // The first existing file named pathWithoutExtension plus one of the first extensionCount extensions (-1: all).
     public static string FindAudioFile(string pathWithoutExtension, string[] extensions, int extensionCount)
     {
         int count = extensionCount < 0 ? extensions.Length : Math.Min(extensionCount, extensions.Length);
@@ -24,7 +22,6 @@ public static class PathUtility
         return null;
     }
 
-    // The player's folder of the game ("Documents/Clone Hero").
     public static string GetDocumentsClonFolder()
     {
         return Application.persistentDataPath;

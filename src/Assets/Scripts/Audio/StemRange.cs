@@ -1,4 +1,3 @@
-// Stem slots of BassAudioManager.StemFileNames, both ends included.
 public struct StemRange
 {
     public int FirstStem;

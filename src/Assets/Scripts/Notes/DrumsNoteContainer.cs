@@ -44,7 +44,6 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
     public bool IsMuted;
     public bool IsMirrored;
 
-    // INoteView's names for Palette, Scale and ShowPongNote.
     public ColorPalette ColorSource { get => Palette; set => Palette = value; }
 
     public Vector3 baseScale { set => Scale = value; }

@@ -1,7 +1,6 @@
 using StrikeCore;
 using UnityEngine;
 
-// One player's panel on the online player selection screen: the choice it shows and whether the player is ready.
 public class PlayerSelectionMenu : MonoBehaviour
 {
     public int PlayerIndex;
@@ -20,8 +19,6 @@ public class PlayerSelectionMenu : MonoBehaviour
         isReady = true;
     }
 
-    // A modifier's name, the text Localization translates. Several modifiers change a drums chart in another way
-    // than a guitar chart (ChartProcessor), so their names follow the instrument.
     public static string GetModifierNameStringFormat(Modifier modifier, Instrument instrument)
     {
         bool drums = instrument == Instrument.Drums || instrument == Instrument.ProDrums;

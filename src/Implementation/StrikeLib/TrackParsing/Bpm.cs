@@ -1,4 +1,3 @@
-// A drum fill phrase (S 64), not a tempo.
 public class Bpm
 {
 	public Chart Song;

@@ -1,4 +1,3 @@
-// A star power phrase (S 2).
 public class ChartLane
 {
 	public Chart Song;

@@ -33,7 +33,6 @@ public class ChartNote2
 
 	private bool IsDrums => Track.instrument2 == Chart.Instrument2.Drums || Track.instrument2 == Chart.Instrument2.ProDrums;
 
-	// Notes on one tick form one chord; a note held for another length, and every drum pad, stands apart (disjoint).
 	private bool SharesChordWith(ChartNote2 other)
 	{
 		return other != null && other.Tick == Tick && other.Length == Length && !IsDrums;
@@ -142,7 +141,6 @@ public class ChartNote2
 		}
 	}
 
-	// A single note close enough after a different one is a natural HOPO; FORCED flips it, TAP makes a tap.
 	public Technique RawType
 	{
 		get
@@ -178,7 +176,6 @@ public class ChartNote2
 		}
 	}
 
-	// song.ini's hopo_frequency (in ticks) when set, else an eighth note with eighthnote_hopo, else 65/192 of a beat.
 	private uint HopoThreshold
 	{
 		get

@@ -1,4 +1,3 @@
-// A text event of a track or the song ("solo", "soloend", "coda").
 public class CodaMarker
 {
 	public Chart Song;

@@ -1,4 +1,3 @@
-// A drum mix event ([mix_<difficulty>_drums<n>]); a trailing 'd' turns on the disco flip.
 public class DrumEvent
 {
 	public Chart Song;

@@ -1,4 +1,3 @@
-// A drum roll lane (S 65), or a double one (S 66).
 public class PhraseMarker
 {
 	public Chart Song;

@@ -1,4 +1,3 @@
-// A song's per-chart settings as they travel between players.
 public class ChartMetadata
 {
     public bool HasEighthnoteHopo;

@@ -85,16 +85,12 @@ public class ChartSettings
 
     }
 
-    // The song's end in seconds: GameManager works it out, and the host sends it to the other online clients as the
-    // chart settings' audio offset (which nothing else reads).
     public double songEndTime
     {
         get { return AudioOffset; }
         set { AudioOffset = value; }
     }
 
-    // GameManager's names: settings that arrived and may be used, the song.ini load, its delay in milliseconds and
-    // whether the chart's end event ends the song.
     public bool isReady
     {
         get { return IsLoaded; }
@@ -107,6 +103,5 @@ public class ChartSettings
 
     public bool useEndEvent => EndEvents;
 
-    // The video start time in milliseconds under MusicVideo's name (negative: the video starts later).
     public int timeOffset => VideoStartTime;
 }

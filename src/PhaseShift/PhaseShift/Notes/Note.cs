@@ -6,7 +6,6 @@ public class Note : INoteTiming
 
 	public Note NextInChord;
 
-	// NoteProcessor's names for the chord links.
 	public Note LinkedPrevious { get => PreviousInChord; set => PreviousInChord = value; }
 
 	public Note LinkedNext { get => NextInChord; set => NextInChord = value; }
@@ -221,7 +220,6 @@ public class Note : INoteTiming
 		}
 	}
 
-	// The players' name for ChordFretMask: the frets of a chord whose notes are linked (different sustains).
 	public ushort DisjointMask => ChordFretMask;
 
 	public int ChordSize

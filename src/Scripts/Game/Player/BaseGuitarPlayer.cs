@@ -1,17 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A fretted player: strums, hammer-ons and pull-offs (HOPOs), taps, chords, open notes and sustains, judged in the
-// hit window; which frets play a note is the instrument's IsHitValid. A bot plays every note as it reaches the
-// strikeline.
 public abstract class BaseGuitarPlayer : BasePlayer
 {
-    // The strum bar (either way) and the star power button.
     public const int StrumAction = 8;
 
     public const int StarPowerAction = 7;
 
-    // The whammy bar's axis: 0 at rest, 1 pushed down (a gamepad's stick goes to -1 too).
     public const int WhammyAction = 10;
 
     public float whammyValue;
@@ -20,25 +15,20 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     private bool strummed;
 
-    // Frames since the last open strum.
     public int openStrumCounter;
 
-    // Lower frets may be held with the fret of a single note.
     public bool anchoringEnabled = true;
 
-    // No other fret may be held with a note's frets (GHL).
     public bool strictFretting;
 
     private Note sustainNote;
 
     private float sustainScored;
 
-    // The sustain the strikeline and the note renderer show held, and its notes.
     private Note heldSustain;
 
     private readonly List<Note> heldNotes = new List<Note>();
 
-    // A strum this soon after a hammer-on or a tap is the player strumming the same note: forgiven.
     private double strumForgivenUntil;
 
     public virtual ushort HoldFlag => 64;
@@ -69,14 +59,12 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     protected virtual bool IsTapValid(Note note, ushort pressed) => false;
 
-    // A note played: strummed, hammered on, pulled off or tapped.
     protected virtual void OnNoteStrummed(Note note)
     {
         HitNote(note);
         DispatchMidBitsNote(note);
     }
 
-    // The note effects are told of a note played, in the instrument's lanes (GHL folds its two rows into three).
     protected virtual void DispatchMidBitsNote(Note note)
     {
     }
@@ -87,12 +75,10 @@ public abstract class BaseGuitarPlayer : BasePlayer
         RefreshLeftyFlipMode();
     }
 
-    // The notes as a left-handed player plays them; a five-fret highway is only drawn mirrored.
     public virtual void RefreshLeftyFlipMode()
     {
     }
 
-    // A sustain let go before its end.
     protected virtual void OnNoteReleased(Note note)
     {
         OnNoteMissed(note);
@@ -141,8 +127,6 @@ public abstract class BaseGuitarPlayer : BasePlayer
         ShowStrikeline();
     }
 
-    // The strikeline shows the frets held (the five-fret pistons, the six-fret strikers) and lets a sustain's effects go
-    // when it ends; the note renderer draws the sustain held.
     private void ShowStrikeline()
     {
         if (heldSustain != null && heldSustain != sustainNote && neckController != null)
@@ -244,7 +228,6 @@ public abstract class BaseGuitarPlayer : BasePlayer
         }
     }
 
-    // 25 points a beat of sustain held, times the multiplier.
     private void UpdateSustain(double time)
     {
         if (sustainNote == null)

@@ -274,7 +274,6 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		return pressed == num;
 	}
 
-	// A left-handed player's strikeline is mirrored.
 	protected override void Start()
 	{
 		base.Start();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 public static class BeatTiming
 {
-    // The mean of HitTime - BeatTime over the beats that were hit, in seconds; 0 with none hit.
     public static double AverageOffset(List<BeatMark> beats)
     {
         double sum = 0d;

@@ -1,18 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The video step of the calibration: a mark for each coming beat scrolls down to the strike line (y = 0) and the
-// player taps as it crosses.
 public class CalVideoRenderer : MonoBehaviour
 {
     [SerializeField]
     private GameObject beatPrefab;
 
-    // Highway units a second.
     [SerializeField]
     private float scrollSpeed = 4f;
 
-    // Seconds of beats shown ahead of the strike line.
     [SerializeField]
     private float lookAhead = 2f;
 
@@ -20,7 +16,6 @@ public class CalVideoRenderer : MonoBehaviour
 
     private readonly List<GameObject> marks = new List<GameObject>();
 
-    // The first beat less than half a beat (0.25 s at 120 BPM) past the strike line, or the last; earlier ones are gone.
     public int CurrentBeatIndex { get; private set; }
 
     private void Awake()

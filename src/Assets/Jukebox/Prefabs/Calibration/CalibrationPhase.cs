@@ -1,4 +1,3 @@
-// The steps of the calibration screen: the intro, the audio taps and their result, the video taps and their result.
 public enum CalibrationPhase
 {
     Intro,

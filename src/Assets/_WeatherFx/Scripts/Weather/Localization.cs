@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Turns a text key into the player's language; the English table is Resources/Localization/english.
 public class Localization : MonoBehaviour
 {
     public static Localization Instance;
 
-    // Other names the game's files use for Instance and TranslateText.
     public static Localization instance => Instance;
 
     public static Localization Current => Instance;
@@ -43,7 +41,6 @@ public class Localization : MonoBehaviour
         isInitialized = true;
     }
 
-    // A key that is already English text gives itself.
     public string TranslateText(string key)
     {
         return table.TryGetValue(key, out string text) ? text : key;

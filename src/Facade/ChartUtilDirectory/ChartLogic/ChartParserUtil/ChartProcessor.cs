@@ -846,7 +846,6 @@ public static class ChartProcessor
 
 	private static readonly HashSet<int> drumMixDifficulties = new HashSet<int>();
 
-	// The difficulties (0 = Easy .. 3 = Expert) that some chart gave drum mix events.
 	public static void RegisterDrumMix(int difficultyIndex)
 	{
 		drumMixDifficulties.Add(difficultyIndex);

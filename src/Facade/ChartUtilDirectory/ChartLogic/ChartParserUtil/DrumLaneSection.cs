@@ -1,4 +1,3 @@
-// A drum roll lane over the notes of one or two pads.
 public class DrumLaneSection : INoteTiming
 {
 	public float Time { get; set; }

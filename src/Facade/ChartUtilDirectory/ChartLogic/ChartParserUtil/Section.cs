@@ -1,4 +1,3 @@
-// A solo section of a track.
 public class Section
 {
 	public float Time;
@@ -13,7 +12,6 @@ public class Section
 
 	public int NoteCount;
 
-	// SoloCounter's names: the solo's notes, and the time it ends.
 	public int soloSize => NoteCount;
 
 	public float initialTransformY => Time + Duration;

@@ -24,7 +24,6 @@ public struct PathSegment : IEquatable<PathSegment>
         return key?.GetHashCode() ?? 0;
     }
 
-    // A name segment prints as itself; any other key (an index) prints in brackets after its parent.
     public override string ToString()
     {
         return key is string name ? name : "[" + key + "]";

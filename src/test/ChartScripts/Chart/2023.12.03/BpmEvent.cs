@@ -1,4 +1,3 @@
-// A tempo change: Bpm is beats per minute times 1000.
 public class BpmEvent
 {
 	public Chart Owner;

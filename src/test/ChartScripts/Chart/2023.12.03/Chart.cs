@@ -727,7 +727,6 @@ public class Chart {
 		return max + (uint)Resolution;
 	}
 
-	// PauseMenu's names for GetTimeAtTick and GetTickAtSeconds.
 	public float ʹʴʶʸʾʲʶˀʼʺʷ(uint tick) => GetTimeAtTick(tick);
 
 	public uint ʵʲˁˀʲʳʼʶʾˀʺ(float time, bool hitWindow) => GetTickAtSeconds(time, hitWindow);
@@ -859,7 +858,6 @@ public class Chart {
 		ProDrums = 11,
 		GHLRhythm = 12,
 		GHLGuitarCoop = 13,
-		// GameManager's stems to play: the song's own (every stem but the crowd), with Crowd or without.
 		Song = 16,
 	}
 }

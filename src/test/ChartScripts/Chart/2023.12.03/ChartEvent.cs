@@ -1,4 +1,3 @@
-// A global lyric or vocal phrase event.
 public class ChartEvent
 {
 	public EventType Type;

@@ -4,7 +4,6 @@ using System.Globalization;
 
 public static class DictionaryHelpers
 {
-	// Converts between the lexed kinds, so "Offset = 0" (an int) reads as a float.
 	public static bool TryGetValueAs<T>(Dictionary<string, object> values, string key, out T value)
 	{
 		value = default(T);

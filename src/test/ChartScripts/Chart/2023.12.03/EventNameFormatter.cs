@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 
 public static class EventNameFormatter
 {
-	// A regex fragment that matches the event prefix and captures it in the named group.
 	public static string FormatEventName(string prefix, string groupName)
 	{
 		return "(?<" + groupName + ">" + Regex.Escape(prefix) + ")";

@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 
-// Index ranges over lists of chart objects sorted by their Tick.
 public static class IndexRangeFinder
 {
-	// The items on that tick, as [start, end).
 	public static (int, int) FindRange<T>(uint tick, List<T> items)
 	{
 		return FindRange(items, tick, tick);
 	}
 
-	// The items from startTick to endTick inclusive, as [start, end).
 	public static (int, int) FindRange<T>(List<T> items, uint startTick, uint endTick)
 	{
 		int start = FindFirstIndexAfter(items, startTick, false);

@@ -1,4 +1,3 @@
-// A lexing error is a kind of parse error: Chart skips an unknown track by catching ParserException.
 public class LexerException : ParserException
 {
 	public LexerException() : base("Unexpected chart data.")

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 public static class ListSearch
 {
-	// Binary search of a list sorted by key: the last item whose key is at or before the given one.
 	public static TItem FindLastAtOrBefore<TItem, TList>(TList list, uint key, Func<TItem, uint> keyOf) where TList : IList<TItem>
 	{
 		int low = 0;

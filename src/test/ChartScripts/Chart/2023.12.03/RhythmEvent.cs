@@ -1,4 +1,3 @@
-// A time signature change.
 public class RhythmEvent
 {
 	public Chart Owner;

@@ -6,7 +6,6 @@ public class SongSection
 
 	public uint tick;
 
-	// In seconds.
 	public float time => Owner.GetTimeAtTick(tick);
 
 	public SongSection(string name, uint tick)

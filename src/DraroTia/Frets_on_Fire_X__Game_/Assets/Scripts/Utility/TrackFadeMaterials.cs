@@ -25,7 +25,6 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
         get { return ChartData.Highway; }
     }
 
-    // The fade callback's names.
     public ChartData Section => ChartData;
 
     public void SetVisibleWindow(float near, float far, float fadeDistance, float closeDistance) => SetFadeDistancesAndRefresh(near, far, fadeDistance, closeDistance);

@@ -1,4 +1,3 @@
-// The group of highway parts that a track fade goes to.
 public enum ChartData
 {
 	All,

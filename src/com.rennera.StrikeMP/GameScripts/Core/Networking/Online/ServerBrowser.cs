@@ -3,11 +3,8 @@ using System.Net;
 using LiteNetLib;
 using LiteNetLib.Utils;
 
-// Finds servers for the server list. SendBroadcast sends a ServerQuery, unconnected, to each address it was given (not a
-// network broadcast); each server answers with its ServerEntry, kept once per server however often it answers.
 public class ServerBrowser
 {
-    // The server stand-in's port, for an address given without one.
     public const int DefaultPort = 9050;
 
     private readonly List<IPEndPoint> addresses = new List<IPEndPoint>();
@@ -28,7 +25,6 @@ public class ServerBrowser
         client = new NetClient(listener);
     }
 
-    // Each "address[:port]"; what is not an IP address is left out.
     public void AddAddresses(params string[] list)
     {
         foreach (string address in list)

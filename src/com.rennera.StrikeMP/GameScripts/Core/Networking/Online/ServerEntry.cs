@@ -1,7 +1,6 @@
 using LiteNetLib.Utils;
 using StrikeCore;
 
-// A server's answer to a ServerQuery: one row of the server list. relayKey is the "address:port" to connect to.
 public class ServerEntry : INetMessage
 {
     public string serverDisplayName = "";

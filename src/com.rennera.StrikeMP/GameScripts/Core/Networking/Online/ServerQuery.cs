@@ -1,6 +1,5 @@
 using LiteNetLib.Utils;
 
-// The server-list query a client sends, unconnected, to each address it knows.
 public class ServerQuery : INetMessage
 {
     public string clientId = "";

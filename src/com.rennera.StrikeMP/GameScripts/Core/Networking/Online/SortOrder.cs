@@ -1,4 +1,3 @@
-// The server list's columns in order; ServerListMenu indexes its sort icons by them.
 public enum SortOrder
 {
     None = -1,

@@ -61,7 +61,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     [SerializeField]
     private SpriteRenderer Body;
 
-    // INoteView's names for ActivePalette, Offset and ArrangeNoteRed.
     public ColorPalette ColorSource { get => ActivePalette; set => ActivePalette = value; }
 
     public Vector3 baseScale { set => Offset = value; }
