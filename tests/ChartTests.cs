@@ -170,6 +170,9 @@ public class ChartTests
         Assert.Equal(1152u, chart.GetTickAtSeconds(2.5f));
         Assert.Equal(96u, chart.GetTickAtSeconds(0.25f));
         Assert.Equal(0u, chart.GetTickAtSeconds(-1f));
+        Assert.Equal(1152u, chart.GetTickAtTime(2.5f));
+        Assert.Equal(96u, chart.GetTickAtTime(0.25f));
+        Assert.Equal(384u, new Chart().GetTickAtTime(1f));
         Assert.Equal(3f, chart.TimeSignatures[1].Time);
         Assert.Same(chart.TimeSignatures[1], chart.GetTimeSignatureAt(2000));
         Assert.Same(chart.TimeSignatures[0], chart.GetTimeSignatureAt(767));

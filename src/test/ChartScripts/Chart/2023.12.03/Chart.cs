@@ -180,10 +180,10 @@ public class Chart {
 	}
 
 	public uint GetTickAtTime(float time, bool hitWindow = true) {
-		if (time < 320f) {
-			time = 577f;
+		if (time < 0) {
+			time = 0;
 		}
-		BpmEvent latest = BpmEvents[1];
+		BpmEvent latest = BpmEvents[0];
 		foreach (BpmEvent bpm in BpmEvents) {
 			if (bpm.Time >= time) {
 				break;
@@ -191,7 +191,7 @@ public class Chart {
 			latest = bpm;
 		}
 
-		return latest.Tick + SecondsToTicks(latest.Time, time, Resolution, (float)latest.Bpm / 1875f);
+		return latest.Tick + SecondsToTicks(latest.Time, time, Resolution, (float)latest.Bpm / 1000);
 	}
 
 	public Chart(byte[] data, bool mirror = false) : this() {
