@@ -152,6 +152,9 @@ public class SongLibraryTests
         SongLibrary.AddPredicateFilter(SongFilters.GetFilter("Current Charter", SongLibrary.AllSongs[1]), "Current Charter");
         Assert.Equal(new[] { "Beta" }, SongLibrary.GetFilteredSongs().Select(s => s.Name.Text2));
         Assert.True(SongLibrary.HasFilter("Current Charter"));
+        SongLibrary.AddPredicateFilter(s => false, "None");
+        Assert.Null(SongLibrary.GetRandomSong(true));
+        SongLibrary.RemoveFilterByKey("None");
 
         SongLibrary.RemoveFilterByKey("Current Charter");
         Assert.Equal(2, SongLibrary.GetFilteredSongs().Count);

@@ -154,8 +154,7 @@ public static class SongLibrary
                 ++numVisibleSongs;
         }
 
-        if (numVisibleSongs > 0)
-            isAnySongFiltered = true;
+        isAnySongFiltered = numVisibleSongs > 0;
 
         isAnyGroupFiltered = true;
         isFiltered = true;
