@@ -112,6 +112,10 @@ public class PackedDataTests
         Assert.Equal(256, record.Height);
         Assert.Equal(-150, record.Checksum);
         Assert.Equal(key, record.Key);
+        ChartSettings settings = new ChartSettings { EndEvents = false };
+        settings.LoadEncoded(record);
+        Assert.Equal(0d, settings.AudioOffset);
+        Assert.True(settings.EndEvents);
     }
 
     [Fact]

@@ -47,17 +47,18 @@ public class ChartSettings
     }
 
     /// <summary>
-    /// Resets metadata cache and takes the audio offset from an <see cref="EntryRecord"/>.
+    /// Resets metadata cache for an encrypted song's <see cref="EntryRecord"/>.
     /// </summary>
-    /// <param name="f"><see cref="EntryRecord"/> to read the offset from.</param>
+    /// <param name="f"><see cref="EntryRecord"/> of the encrypted song.</param>
     public void LoadEncoded(EntryRecord f)
     {
         Delay = 0;
         HopoFrequency = 0;
         EighthnoteHopo = false;
-        AudioOffset = f.Checksum;
+        AudioOffset = 0.0d;
         MultiplierNote = 0;
         VideoStartTime = 0;
+        EndEvents = true;
     }
 
     /// <summary>
