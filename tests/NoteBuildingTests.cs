@@ -157,6 +157,7 @@ public class NoteBuildingTests
         Assert.Equal(new uint[] { 960, 960 }, range.Select(n => n.Tick));
         Assert.True(range[0].HasSoloBegin && range[1].HasSoloBegin);
         Assert.True(range[0].HasSoloEnd && range[1].HasSoloEnd);
+        Assert.DoesNotContain(ChartProcessor.GetNotesInRange(notes, 672, 767), n => n.HasSoloEnd);
     }
 
     [Fact]
@@ -170,6 +171,8 @@ public class NoteBuildingTests
         Assert.Equal(768u, solo.Tick);
         Assert.Equal(3, solo.NoteCount);
         Assert.Equal(2f, solo.Time);
+        notes.RemoveAll(n => n.Tick == 960);
+        Assert.Equal(0.5f, Assert.Single(ChartProcessor.GetSoloSections(chart, notes, Chart.Instrument2.Guitar, Chart.Difficulty2.Expert)).Duration);
 
         VocalPhrase phrase = Assert.Single(ChartProcessor.BuildVocalPhrases(chart));
         Assert.Equal(192u, phrase.StartTick);

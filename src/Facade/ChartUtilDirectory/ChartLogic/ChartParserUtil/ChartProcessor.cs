@@ -992,7 +992,7 @@ public static class ChartProcessor
 					Section trimmed = new Section
 					{
 						Time = soloStart.Time,
-						Duration = (int)((note.Time + note.Length) - soloStart.Time),
+						Duration = (note.Time + note.Length) - soloStart.Time,
 						NoteCount = noteCount,
 						Tick = soloStart.Tick,
 						TickLength = (int)((long)note.Tick + note.Sequence - (long)soloStart.Tick)
@@ -1017,14 +1017,14 @@ public static class ChartProcessor
 		bool soloMarked = false;
 		foreach (Note note in notes)
 		{
+			if (note.Tick > endTick)
+			{
+				break;
+			}
 			if (!solo && note.HasSoloBegin)
 			{
 				solo = true;
 				soloMarked = false;
-			}
-			if (note.Tick > endTick)
-			{
-				break;
 			}
 			if (solo && note.HasSoloEnd)
 			{
