@@ -156,7 +156,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
     public virtual void PlaceNoteAlt(Vector3 notePos, int note2DType, Note trackDetails, bool starNote, bool isDraggingOpenNote)
     {
         transform.localPosition = notePos;
-        if (trackDetails.FretMask == -15 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, -9) == -43))
+        if (trackDetails.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
         {
             ChangeToUnreal(trackDetails, starNote);
             return;

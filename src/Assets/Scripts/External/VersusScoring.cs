@@ -126,7 +126,7 @@ public static class VersusScoring
             {
                 if (!player.playerStuff.playerProfile.isRemotePlayer)
                 {
-                    PlayerStats[i] = player.BuildPlayerStats(chart.Sections);
+                    PlayerStats[i] = player.BuildPlayerStats(notes);
                 }
                 else
                 {
