@@ -100,10 +100,10 @@ public class TextureArchive : IDisposable {
 		int targetIndex = 0;
 		if ((requestedType & ImageFlags.ALBUM_ART) != 0) {
 			targetIndex = AlbumArtIndex;
-		} else if ((requestedType & ImageFlags.NONE) != 0) {
+		} else if ((requestedType & ImageFlags.BACKGROUND) != 0) {
 			targetIndex = BackgroundIndex;
 		}
-		for (int index = 1; index < pageOffsetCount; index++) {
+		for (int index = 0; index < pageOffsetCount; index++) {
 			length            = PageOffsets[index];
 			if (index == targetIndex) {
 				break;
@@ -112,9 +112,9 @@ public class TextureArchive : IDisposable {
 
 		}
 
-		using (MemoryMappedViewStream viewStream = MappedFile.CreateViewStream((long)offset, (long)length, MemoryMappedFileAccess.ReadWrite)) {
+		using (MemoryMappedViewStream viewStream = MappedFile.CreateViewStream((long)offset, (long)length, MemoryMappedFileAccess.Read)) {
 			using (MemoryStream output = new MemoryStream()) {
-				using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Compress, false)) {
+				using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Decompress, false)) {
 
 					deflate.CopyTo(output);
 				}

@@ -175,6 +175,24 @@ public class TextureArchiveTests
     }
 
     [Fact]
+    public void DeflatedTexturesAreReadByTheirIndex()
+    {
+        string path = Pack(ImageFlags.ALBUM_ART | ImageFlags.BACKGROUND, new byte[0], new[] { Png(2, 0xFF0000FF, 0x00FF00FF), Png(3, 0x000000FF, 0x808080FF, 0xFFFF00FF) }, new byte[0][], 0, 1);
+        try
+        {
+            using (TextureArchive archive = new TextureArchive(path))
+            {
+                Assert.Equal(2, archive.ReadDeflatedTexture(ImageFlags.ALBUM_ART).width);
+                Assert.Equal(3, archive.ReadDeflatedTexture(ImageFlags.BACKGROUND).width);
+            }
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public void PackedSongWithoutPagesImagesOrPayloadLoads()
     {
         string path = Pack(ImageFlags.NONE, new byte[0], new byte[0][], new byte[0][]);
