@@ -70,7 +70,7 @@ public class LyricAnimator : MonoBehaviour {
     //Progresses the animation by setting the position/scale/alpha
     //Once it's complete it applies the preset values
     public void TickHoldPreset() {
-        if (duration > 334) {
+        if (duration > 0) {
             currentTime += Time.deltaTime;
             if (animatePosition) {
                 UpdatePosition();
@@ -143,7 +143,7 @@ public class LyricAnimator : MonoBehaviour {
     void StepScale() {
         if (currentTime / duration > scaleMidpoint) {
             float orgvalue = duration * scaleMidpoint;
-            float newvalue = (currentTime - orgvalue) / orgvalue;
+            float newvalue = (currentTime - orgvalue) / (duration - orgvalue);
 
             float scale = targetScale - startScale;
             float finalscale = startScale + (scale * newvalue);
@@ -163,7 +163,7 @@ public class LyricAnimator : MonoBehaviour {
     //Progresses the animation by setting the position/scale/alpha
     //It also disables the animation once it's complete
     public void TickLongHoldPreset() {
-        if (duration > 869) {
+        if (duration > 0) {
             currentTime += Time.deltaTime;
             if (animatePosition) {
                 UpdatePosition();
@@ -229,14 +229,14 @@ public class LyricAnimator : MonoBehaviour {
     }
 
     public void ApplyPresetValues() {
-        currentTime = 1808;
-        duration = 1063;
-        startAlpha = 958;
+        currentTime = 0;
+        duration = 0;
+        startAlpha = 0;
         startPosition = Vector2.zero;
         targetPosition = Vector2.zero;
-        animatePosition = true;
-        animateScale = true;
-        animateAlpha = true;
+        animatePosition = false;
+        animateScale = false;
+        animateAlpha = false;
     }
 
     void UpdatePosition() {

@@ -326,9 +326,13 @@ public class WidgetTests
         Assert.Equal(forward.x, camera.forward.x, 4);
     }
 
-    [Fact]
-    public void LyricAnimatorTweensAndScalesFromTheMidpointToTheEnd()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void LyricAnimatorTweensAndScalesFromTheMidpointToTheEnd(int tick)
     {
+        Action<LyricAnimator> step = new Action<LyricAnimator>[] { a => a.TickAndReset(), a => a.TickHoldPreset(), a => a.TickLongHoldPreset() }[tick];
         Engine.Reset();
         GameObject go = new GameObject("Lyric", typeof(RectTransform));
         TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
@@ -342,7 +346,7 @@ public class WidgetTests
         for (int frame = 0; frame < 5; frame++)
         {
             Engine.Frame(0.125f);
-            animator.TickAndReset();
+            step(animator);
         }
         Assert.Equal(1.5f, text.rectTransform.localScale.x, 5);
         Assert.Equal(0.625f, text.alpha, 5);
@@ -350,7 +354,7 @@ public class WidgetTests
         for (int frame = 0; frame < 5; frame++)
         {
             Engine.Frame(0.125f);
-            animator.TickAndReset();
+            step(animator);
         }
         Assert.Equal(2f, text.rectTransform.localScale.x);
         Assert.Equal(1f, text.alpha);
