@@ -42,6 +42,8 @@ public class PackedDataTests
         data.CopyArrayAdvance(ref offset, shorts, 2);
         Assert.Equal(new short[] { 0x10, 0x20 }, shorts);
         Assert.Equal(data.Length, offset);
+        data.CopyBlockAdvance(ref offset, new byte[0], 0);
+        Assert.Equal(data.Length, offset);
     }
 
     [Fact]

@@ -98,6 +98,10 @@ public static class ByteArrayExtensions
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static int CopyBlock(this byte[] buffer, int offset, byte[] destination, uint count)
     {
+        if (count == 0)
+        {
+            return 0;
+        }
         Unsafe.CopyBlockUnaligned(ref destination[0], ref buffer[offset], count);
         return (int)count;
     }
