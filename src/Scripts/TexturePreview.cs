@@ -38,11 +38,16 @@ public class TexturePreview : MonoBehaviour
 			float num = (float)((Texture)val).width / (float)((Texture)val).height;
 			float num2 = ((num > 1f) ? 1f : num);
 			float num3 = ((num > 1f) ? (1f / num) : 1f);
+			if (image.texture != null)
+			{
+				Destroy(image.texture);
+			}
 			image.texture = val;
 			((Component)image).transform.localScale = new Vector3(num2, num3, 1f);
 		}
 		else
 		{
+			Destroy(val);
 			HideImage(image);
 		}
 	}
