@@ -205,9 +205,10 @@ public class MidiTests : IDisposable
     }
 
     [Fact]
-    public void TheDefaultKickIsNotTheYellowTomsNote()
+    public void AProfileWithoutMappingsGetsTheDefaultsWhoseKickIsNotTheYellowTomsNote()
     {
         Kits("Kit");
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "MIDI Profiles")).FullName, "Kit.yaml"), "DeviceName: Kit\n");
         Assign(Player(0), 0);
 
         Hit("Kit", 48);

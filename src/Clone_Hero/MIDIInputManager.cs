@@ -193,9 +193,9 @@ public class MIDIInputManager : MonoBehaviour
 
 			if (mapping.ExpiryTime < signal.Time)
 			{
-				mapping.HitTime = signal.Time;
 				if (signal.Velocity >= mapping.Velocity)
 				{
+					mapping.HitTime = signal.Time;
 					return true;
 				}
 			}
@@ -351,10 +351,15 @@ public class MIDIInputManager : MonoBehaviour
 			{
 				loadedProfile = deserializer.Deserialize<MidiProfile>(File.ReadAllText(filePath));
 				loadedProfile.DeviceName = serialNumber;
+				if (loadedProfile.Mappings == null)
+				{
+					loadedProfile.Mappings = CreateDefaultMidiMappings();
+					SaveMIDIProfile(loadedProfile, serialNumber);
+				}
 			}
 			catch (Exception e)
 			{
-				Debug.LogError("Error while reading MIDI Profile for " + loadedProfile.DeviceName + ": " + e.Message);
+				Debug.LogError("Error while reading MIDI Profile for " + serialNumber + ": " + e.Message);
 				loadedProfile.DeviceName = serialNumber;
 				loadedProfile.Mappings = CreateDefaultMidiMappings();
 				SaveMIDIProfile(loadedProfile, serialNumber);

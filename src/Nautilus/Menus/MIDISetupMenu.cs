@@ -416,6 +416,7 @@ public class MIDISetupMenu : BaseMenu
         RefreshText();
         showingTestVelocity = true;
         note_wait_timer = 10f;
+        lastTestVelocity = 0;
 
         testCountdown = 10;
         MIDIInputManager.Instance.SetPlayerActive(player, false);
