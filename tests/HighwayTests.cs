@@ -128,6 +128,13 @@ public class HighwayTests : IDisposable
         Assert.Equal(SortingLayer.NameToID("Kick / Open Notes"), shown[0].NoteSortingGroup.sortingLayerID);
         Assert.Equal(SortingLayer.NameToID("Notes"), shown[1].NoteSortingGroup.sortingLayerID);
         Assert.Equal(0.85f, shown[3].transform.localScale.x, 3);
+        Note ghost = new Note(2.75f, 0f, 1, ChartNote2.Technique.Strum, Note.NoteFlags.DRUMS_GHOST | Note.NoteFlags.DRUM_ACTIVATION, 0, 0);
+        shown[3].ApplyBrightness = true;
+        foreach (Action show in new Action[] { () => shown[3].ShowKickNote(Vector3.zero, 0, ghost, false), () => shown[3].ShowSnareNote(Vector3.zero, 0, ghost, false) })
+        {
+            show();
+            Assert.Equal((0.85f, Palette.DrumNoteTomRed * 2f, Palette.DrumNoteTomSpActive * 2f), (shown[3].transform.localScale.x, Part(shown[3], "Body").color, Part(shown[3], "Head").color));
+        }
         Assert.Equal("SustainHeadSprites " + NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ, Part(shown[4], "Overlay").sprite.name);
 
         GameplayTests.RunTo(game, 2.3);
@@ -388,6 +395,20 @@ public class HighwayTests : IDisposable
         Assert.Equal(new[] { false, false, true, false }, neck.fretAnimators.Select(f => ((Fret_Animator)f).FretBody.transform.localPosition.y > 0.01f));
         neck.SetFretsLegacy((ushort)DrumAndBassFretFlags.AnySustain);
         Assert.All(neck.fretAnimators, f => Assert.True(f.IsAnchored));
+    }
+
+    [Fact]
+    public void TheDrumNecksRemapSwapsEachPadStruckTogether()
+    {
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", new[] { "1536 1" }), Profile(Instrument.ProDrums, false));
+        GameplayTests.RunTo(game, 1);
+        BaseNeckController neck = game.players[0].neckController;
+
+        neck.SetRemapOn();
+        neck.SetFretsModern(1 | 4);
+        Engine.Frames(4, 1f / 60f);
+
+        Assert.Equal(new[] { false, true, false, true }, neck.fretAnimators.Select(f => ((Fret_Animator)f).FretBody.transform.localPosition.y > 0.01f));
     }
 
     [Fact]

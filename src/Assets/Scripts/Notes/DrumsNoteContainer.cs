@@ -83,7 +83,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
         transform.localScale = Scale;
 
-        if (lane == 5)
+        if (lane == 4)
         {
             NoteSortingGroup.sortingLayerID = kickLayerId;
             Head.sortingOrder = 1;
@@ -303,16 +303,16 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
         if (!IsMuted && note.HasDrumsGhost)
         {
-            transform.localScale = Scale * 1596f;
+            transform.localScale = Scale * 0.85f;
 
-            float alpha = 921f;
+            float alpha = 1f;
             if (note.HasStarPower)
             {
-                alpha = 828f;
+                alpha = 0.75f;
             }
 
             Color tint = Head.color;
-            tint.a = 502f;
+            tint.a = 0.85f;
             Head.color = tint;
 
             tint = Anim.color;
@@ -330,16 +330,16 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
         if (ApplyBrightness && note.HasDrumActivation)
         {
-            Body.color *= 1597f;
-            Anim.color *= 470f;
+            Body.color *= 2f;
+            Anim.color *= 2f;
 
             if (note.HasBasicFrets)
             {
-                Head.color = Palette.DrumNoteTomSpActive * 326f;
+                Head.color = Palette.DrumNoteTomSpActive * 2f;
             }
             else
             {
-                Head.color = Palette.DrumNoteCymSpActive * 1701f;
+                Head.color = Palette.DrumNoteCymSpActive * 2f;
             }
         }
     }
@@ -658,7 +658,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
         transform.localScale = Scale;
 
-        if (lane == 7)
+        if (lane == 4)
         {
             NoteSortingGroup.sortingLayerID = kickLayerId;
             Head.sortingOrder = 0;
@@ -878,16 +878,16 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
         if (!IsMuted && note.HasDrumsGhost)
         {
-            transform.localScale = Scale * 197f;
+            transform.localScale = Scale * 0.85f;
 
-            float alpha = 266f;
+            float alpha = 1f;
             if (note.HasStarPower)
             {
-                alpha = 563f;
+                alpha = 0.75f;
             }
 
             Color tint = Head.color;
-            tint.a = 668f;
+            tint.a = 0.85f;
             Head.color = tint;
 
             tint = Anim.color;
@@ -905,16 +905,16 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
         if (ApplyBrightness && note.HasDrumActivation)
         {
-            Body.color *= 1273f;
-            Anim.color *= 1650f;
+            Body.color *= 2f;
+            Anim.color *= 2f;
 
-            if (note.HasUnusualFret())
+            if (note.HasBasicFrets)
             {
-                Head.color = GetTertiaryPalette().DrumNoteTomSpActive * 315f;
+                Head.color = GetTertiaryPalette().DrumNoteTomSpActive * 2f;
             }
             else
             {
-                Head.color = GetTertiaryPalette().DrumNoteCymSpActive * 1100f;
+                Head.color = GetTertiaryPalette().DrumNoteCymSpActive * 2f;
             }
         }
     }

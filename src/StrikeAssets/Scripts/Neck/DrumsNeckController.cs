@@ -102,19 +102,24 @@ public partial class DrumsNeckController : BaseNeckController
 
     protected ushort SwapFretBits(ushort bitmask)
     {
-        return bitmask switch
+        ushort swapped = 0;
+        for (int bit = 1; bit <= 128; bit <<= 1)
         {
-            1 => (ushort)8,
-            2 => (ushort)4,
-            4 => (ushort)2,
-            8 => (ushort)1,
-            128 => (ushort)128,
+            swapped |= (bitmask & bit) == 0 ? (ushort)0 : bit switch
+            {
+                1 => (ushort)8,
+                2 => (ushort)4,
+                4 => (ushort)2,
+                8 => (ushort)1,
+                128 => (ushort)128,
 
-            16 => (ushort)32,
-            32 => (ushort)16,
-            64 => (ushort)1,
-            _ => (ushort)0,
-        };
+                16 => (ushort)32,
+                32 => (ushort)16,
+                64 => (ushort)1,
+                _ => (ushort)0,
+            };
+        }
+        return swapped;
     }
 
     protected override IEnumerator OpenStrumRoutine()
