@@ -88,6 +88,33 @@ public class PongTests
         RunUntil(() => Engine.UnbuiltScene == "Main Menu", 65);
     }
 
+    // With the audio started (isInitFailed false), a goal plays the fail sound of the data folder.
+    [Fact]
+    public void AGoalPlaysTheFailSoundWhenTheAudioWorks()
+    {
+        string data = System.IO.Directory.CreateTempSubdirectory().FullName;
+        System.Environment.SetEnvironmentVariable("PROGRAM_DATA", data);
+        try
+        {
+            System.IO.File.WriteAllBytes(System.IO.Directory.CreateDirectory(data + "/Sounds").FullName + "/gh3_sudden_death.wav", AudioTests.Wav(0.5));
+            PongersGame game = Open();
+            BassAudioManager audio = new GameObject("Audio").AddComponent<BassAudioManager>();
+            audio.ReloadBass();
+            audio.isInitFailed = false;
+            RunUntil(() => Balls().Length == 1, 60 * 6);
+            Engine.Frame(1f / 60f);
+            Shoot(Balls()[0], -1f);
+            RunUntil(() => game.Player2ScoreText.text == "1", 10);
+            int channel = Assert.Single(AudioEngine.SampleGetChannels(GameAudioManager.GetSoundEffect(SoundID.SongFail).sampleHandle));
+            Assert.Equal(PlaybackState.Playing, AudioEngine.IsActive(channel));
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("PROGRAM_DATA", null);
+            System.IO.Directory.Delete(data, true);
+        }
+    }
+
     // At 4-4 two balls go into the goals on the same frame: the first goal ends the game, the second no longer counts.
     [Fact]
     public void AGoalAfterTheWinningOneDoesNotCount()

@@ -90,7 +90,7 @@ public class Ball : MonoBehaviour
 
 	void Start()
 	{
-		soundsEnabled = BassAudioManager.instance != null && BassAudioManager.instance.isInitFailed;
+		soundsEnabled = BassAudioManager.instance != null && !BassAudioManager.instance.isInitFailed;
 		ball_Rigidbody = GetComponent<Rigidbody2D>();
 		spriteRenderer = GetComponent<SpriteRenderer>();
 		ball_Collider = GetComponent<CircleCollider2D>();
@@ -106,7 +106,7 @@ public class Ball : MonoBehaviour
 			var yDiff = ball_Transform.localPosition.y - collision.collider.transform.localPosition.y;
 			float num = yDiff / 4;
 			m_ballDirection.x *= -1.3f;
-			if (num < 0.01f)
+			if (Mathf.Abs(num) < 0.01f)
 			{
 				num += UnityEngine.Random.Range(-0.2f, 0.2f);
 			}
