@@ -62,6 +62,25 @@ public class OnlineProtocolTests
     }
 
     [Fact]
+    public void AStatusKeepsOnlyItsLastSentCopyAndAFlagCountPastThePacketIsRefused()
+    {
+        PlayerStatus status = new PlayerStatus { score = 1 };
+        Write(status);
+        status.score = 2;
+        Write(status);
+        FieldInfo sent = typeof(PlayerStatus).GetField("sent", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Equal(2, ((PlayerStatus)sent.GetValue(status)).score);
+        Assert.Null(sent.GetValue(sent.GetValue(status)));
+
+        foreach (int count in new[] { -9, int.MaxValue })
+        {
+            NetDataWriter writer = new NetDataWriter();
+            writer.Put(count);
+            Assert.Throws<InvalidOperationException>(() => new SongBrowseState().Deserialize(new NetDataReader(writer.CopyData())));
+        }
+    }
+
+    [Fact]
     public void AProfileCarriesTheChartChoicesAndTheOwnSettingsOnlyWhereAllowed()
     {
         PlayerProfile sender = new PlayerProfile { instrument = Instrument.Drums, difficulty = Difficulty.Easy, modifiers = Modifier.Shuffle };

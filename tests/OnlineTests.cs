@@ -453,8 +453,12 @@ public class OnlineTests : IDisposable
     public void TheServerListSortsAgainOnTheSecondReturnAfterOpening()
     {
         ServerListMenu menu = ServerList();
+        Transform first = menu.transform.Find("Row 0/Name");
         menu.SortName();
+        menu.OnSortReapply();
+        Assert.Equal("Alpha", first.GetComponent<TMPro.TextMeshProUGUI>().text);
         menu.OnMenuOpened();
+        Assert.Equal("Alpha", first.GetComponent<TMPro.TextMeshProUGUI>().text);
         menu.OnScreenReturn();
         Assert.True(menu.transform.Find("Sort Name").gameObject.activeSelf);
         menu.OnScreenReturn();
@@ -523,6 +527,17 @@ public class OnlineTests : IDisposable
         Assert.True(state.HandleCommand(GameCommand.Restart));
         state.Tick();
         Assert.True(FadeBehaviour.Instance.isFading);
+
+        // Other players' packets that arrive with no game manager are dropped.
+        new OnlineLobby(new ConnectRequest());
+        state.Attach();
+        foreach (INetMessage message in new INetMessage[] { new SoloSnapshot { PlayerIndex = 1 }, new RoundEndPacket { PlayerIndex = 1 }, new PlayerStatus { PlayerIndex = 1 } })
+        {
+            LiteNetLib.Utils.NetDataWriter writer = new LiteNetLib.Utils.NetDataWriter();
+            message.Serialize(writer);
+            OnlineLobby.Instance.GetClientContext().SetPacket(writer.CopyData());
+            state.Dispatch(message.Code);
+        }
     }
 
     [Fact]

@@ -98,6 +98,7 @@ public class OnlineLobby : IChannel
             GlobalVariables.instance.CHPlayerList[LocalPlayerIndex] = GlobalVariables.instance.CHPlayerList[oldIndex];
             GlobalVariables.instance.CHPlayerList[oldIndex] = swappedPlayer;
             GlobalVariables.instance.CHPlayerList[LocalPlayerIndex].playerIndex = LocalPlayerIndex;
+            GlobalVariables.instance.CHPlayerList[oldIndex].playerIndex = oldIndex;
             PlayerProfileMenu oldMenu = null;
             PlayerProfileMenu newMenu = null;
             PlayerProfileMenu[] menus = UnityEngine.Object.FindObjectsOfType<PlayerProfileMenu>();

@@ -15,7 +15,7 @@ public class PlayerGameplayState : GameplayStateBase
 
     private bool IsPlayerIndexInRange(int index)
     {
-        return index >= 0 && index < this.gameManager.players.Length;
+        return this.gameManager && this.gameManager.players != null && index >= 0 && index < this.gameManager.players.Length;
     }
 
     public override void HideScoreSlot(int playerIndex)

@@ -29,6 +29,7 @@ public class PlayerStatus : PlayerStatusMessage
         writer.Put(starPower);
         writer.Put(starPowerActive);
         sent = (PlayerStatus)MemberwiseClone();
+        sent.sent = null;
     }
 
     public override void Deserialize(NetDataReader reader)

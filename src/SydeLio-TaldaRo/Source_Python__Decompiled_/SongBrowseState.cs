@@ -48,6 +48,10 @@ public class SongBrowseState : INetMessage
     public void Deserialize(NetDataReader reader)
     {
         Count = reader.GetInt();
+        if (Count < 0 || Count > reader.AvailableBytes * 8)
+        {
+            throw new System.InvalidOperationException("Flag count out of range.");
+        }
         flags = new byte[(Count + 7) / 8];
         reader.GetBytes(flags, flags.Length);
         readIndex = 0;

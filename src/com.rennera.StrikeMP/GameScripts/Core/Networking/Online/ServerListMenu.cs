@@ -48,8 +48,10 @@ internal class ServerListMenu : BaseMenu
     {
         if(currentSort != SortOrder.None)
         {
+            SortOrder sort = currentSort;
+            currentSort = SortOrder.None;
             ascending = true;
-            ApplySort(currentSort);
+            ApplySort(sort);
             ignoreNextSort = true;
         }
     }
@@ -192,8 +194,10 @@ internal class ServerListMenu : BaseMenu
     {
         if(currentSort != SortOrder.None)
         {
+            SortOrder sort = currentSort;
+            currentSort = SortOrder.None;
             ascending = true;
-            ApplySort(currentSort);
+            ApplySort(sort);
             ignoreNextSort = false;
         }
     }
