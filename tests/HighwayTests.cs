@@ -175,6 +175,15 @@ public class HighwayTests : IDisposable
     }
 
     [Fact]
+    public void AHeldOpenSustainWithTheOpenSustainPoolFullLeavesNoHitNoteShown()
+    {
+        string[] notes = Enumerable.Range(0, 50).Select(i => 848 + 7 * i + " N 7 4").Append("768 N 7 768").ToArray();
+        GameManager game = GameplayTests.Load(Song("ExpertSingle", notes), Profile(Instrument.Guitar, true));
+        GameplayTests.RunTo(game, 2.1);
+        Assert.Equal(50, Shown<NoteContainer>(game.players[0]).Length);
+    }
+
+    [Fact]
     public void BeatAndMeasureLinesScrollToTheBeatAfterTheLastNote()
     {
         GameManager game = GameplayTests.Load(Song("ExpertSingle", new[] { "576 0" }, "6 3"), Profile(Instrument.Guitar, true));
@@ -258,8 +267,7 @@ public class HighwayTests : IDisposable
         Assert.Equal(2f, Fade(highway, "_FadeDistanceClose"));
 
         BrutalFader brutal = player.GetComponent<BrutalFader>();
-        brutal.Begin();
-        brutal.enabled = true;
+        brutal.Activate();
         Assert.Equal(0f, player.noteRenderer.trackStartTime);
         for (int i = 0; i < 8; i++)
         {
@@ -413,6 +421,22 @@ public class HighwayTests : IDisposable
     private static System.Reflection.FieldInfo Cursor(string name)
     {
         return typeof(DrumsNoteRenderer).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+    }
+
+    [Fact]
+    public void ALongDrumLaneStaysWhileAShorterOnePassesAndAFullLanePoolLeavesNoHitNoteShown()
+    {
+        string[] notes = Enumerable.Range(0, 9).Select(i => 768 + 96 * i + " 1").Concat(new[] { "768 S 65 768", "800 S 65 48", "800 2", "848 2" }).ToArray();
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", notes), Profile(Instrument.ProDrums, true));
+        GameplayTests.RunTo(game, 3);
+        Assert.Equal(X(0, 4), Shown<SpriteRenderer>(game.players[0]).Single(r => r.transform.parent.name == "Lane(Clone)").transform.parent.localPosition.x);
+
+        notes = Enumerable.Range(0, 17).SelectMany(i => new[] { 816 + 24 * i + " S " + (i == 0 ? 65 : 66) + " 12", 816 + 24 * i + " 1", 816 + 24 * i + " 2", 828 + 24 * i + " 1" }).Where(e => e != "816 2").Append("768 1").ToArray();
+        game = GameplayTests.Load(Song("ExpertDrums", notes), Profile(Instrument.ProDrums, true));
+        GameplayTests.RunTo(game, 1.9);
+        int shown = Shown<DrumsNoteContainer>(game.players[0]).Length;
+        GameplayTests.RunTo(game, 2.1);
+        Assert.Equal(shown - 1, Shown<DrumsNoteContainer>(game.players[0]).Length);
     }
 
     [Fact]

@@ -190,6 +190,10 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			SpriteRenderer spriteRenderer4;
 			if (flag2)
 			{
+				if (openSustainIndex >= MaxOpenSustains)
+				{
+					break;
+				}
 				GameObject gameObject = openSustainObjects[openSustainIndex];
 				gameObject.SetActive(!hasModChart);
 				spriteRenderer3 = openSustainBodyRenderers[openSustainIndex];
@@ -218,6 +222,10 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			}
 			else
 			{
+				if (sustainIndex >= MaxSustains)
+				{
+					break;
+				}
 				GameObject gameObject2 = sustainObjects[sustainIndex];
 				gameObject2.SetActive(!hasModChart);
 				spriteRenderer4 = sustainBodyRenderers[sustainIndex];

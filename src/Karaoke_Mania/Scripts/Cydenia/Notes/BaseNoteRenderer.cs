@@ -104,9 +104,9 @@ public abstract class BaseNoteRenderer : MonoBehaviour, IChartSectionProvider, I
 
             // Checks if we have any notes, if they are distant too far in the future, and breaks if so (for efficiency)
             if (note.Time > windowEndBeat) break;
-            // Checks if the note has already passed the miss bar and increases first index if so (for efficiency)
+            // Checks if the note has already passed the miss bar and increases first index if it is the first (for efficiency)
             if (note.Time + note.Length < windowStartBeat) {
-                startIndex++;
+                if (i == startIndex) startIndex++;
                 continue;
             }
 
@@ -128,6 +128,7 @@ public abstract class BaseNoteRenderer : MonoBehaviour, IChartSectionProvider, I
             T note = noteList[i];
             NoteMath.BitSetEnumerator bits = NoteMath.EnumerateBits(note.NoteType).GetEnumerator();
             while (bits.MoveNext()) {
+                if (objectIndex >= total) break;
                 ushort noteBit = (ushort)bits.Current;
                 int noteLane = GetLaneIndex(noteBit);
                 objects[objectIndex].SetActive(true);
