@@ -57,7 +57,9 @@ public static class Highway
         fade.far = 10f;
         Material highway = new Material();
         Set(prefab.AddComponent<TrackFadeMaterials>(), "supportedMaterials", new[] { highway });
-        Child<SpriteRenderer>(prefab, "Highway").sharedMaterial = highway;
+        SpriteRenderer track = Child<SpriteRenderer>(prefab, "Highway");
+        track.sharedMaterial = highway;
+        track.tag = "NoteLayerFadeable";
         BrutalFader fader = prefab.AddComponent<BrutalFader>();
         fader.trackFader = fade;
         fader.basePlayer = player;

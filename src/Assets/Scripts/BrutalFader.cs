@@ -21,6 +21,8 @@ public class BrutalFader : MonoBehaviour
     public void Activate()
     {
         this.isArmed = true;
+        base.enabled = true;
+        this.Begin();
     }
 
     public void Begin()

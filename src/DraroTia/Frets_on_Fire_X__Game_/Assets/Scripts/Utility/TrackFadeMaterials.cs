@@ -55,7 +55,7 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
             Material srmat = sr.sharedMaterial;
             bool AcceptSprite = false;
 
-            if (!sr.CompareTag("NoteLayerFadeable"))
+            if (sr.CompareTag("NoteLayerFadeable"))
             {
                 foreach (var mat in supportedMaterials)
                 {
