@@ -106,15 +106,16 @@ public class SongListTests
     public void LongTitlesScrollWithinTheirLimitsAndShortOnesStay()
     {
         SongSelect screen = BuildList().SongSelectScreen;
-        ScrollingText[] scrollers = { screen.titleScrollers[0], screen.titleScrollers[1], screen.artistScrollers[0] };
+        ScrollingText[] scrollers = { screen.titleScrollers[0], screen.titleScrollers[1], screen.artistScrollers[0], screen.artistScrollers[1] };
         scrollers[0].SetTextAndRestart(LongText);
         scrollers[1].SetTextAndRestart("Short");
         scrollers[2].SetTextAndRestart(LongText);
-        List<float>[] xs = { new List<float>(), new List<float>(), new List<float>() };
+        scrollers[3].SetTextWide(new string('a', 70));
+        List<float>[] xs = { new List<float>(), new List<float>(), new List<float>(), new List<float>() };
         for (int frame = 0; frame < 390; frame++)
         {
             Engine.Frame(1f / 60f);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 4; i++)
             {
                 xs[i].Add(((RectTransform)scrollers[i].transform).anchoredPosition.x);
             }
@@ -129,5 +130,6 @@ public class SongListTests
         Assert.Equal(100f + overflow, xs[2].Max(), 3);
         Assert.Equal(100f, xs[2].Min(), 3);
         Assert.Equal(100f + overflow, xs[2].Last(), 3);
+        Assert.Equal(100f, xs[3].Min(), 3);
     }
 }

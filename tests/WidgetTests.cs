@@ -149,6 +149,8 @@ public class WidgetTests
         Assert.Equal(new Vector2(-300f, -50f), targets[1].anchoredPosition);
         Assert.All(renderers, r => Assert.Equal(0f, r.GetAlpha()));
 
+        transition.gameObject.SetActive(false);
+        transition.gameObject.SetActive(true);
         transition.ToggleStaggered(true);
         Engine.Frames(15, Step);
         Assert.True(renderers[0].GetAlpha() > renderers[1].GetAlpha());

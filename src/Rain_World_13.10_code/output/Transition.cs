@@ -113,6 +113,10 @@ public class Transition : MonoBehaviour
 
 	private void OnEnable()
 	{
+		if (originalPositions != null)
+		{
+			return;
+		}
 		originalPositions = new List<Vector3>();
 		foreach (Transform item in Targets)
 		{

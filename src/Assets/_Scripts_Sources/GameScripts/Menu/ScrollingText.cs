@@ -99,11 +99,11 @@ public class ScrollingText : MonoBehaviour
 
     private void OnEnable()
     {
-        Reset();
         if (autoScroll)
         {
             StartScrollCalc();
         }
+        Reset();
     }
 
     private bool _isScrolling;
@@ -139,7 +139,7 @@ public class ScrollingText : MonoBehaviour
         if (alignToRight)
         {
             // Sağa hizalanır
-            m_scrollLimit = m_initialPosition.x + (m_textWidth - m_rectTransform.rect.width) - m_initialPosition.x - (m_textWidth - m_rectTransform.rect.width);
+            m_scrollLimit = m_initialPosition.x;
         }
         else
         {
