@@ -268,6 +268,39 @@ public class GhlAndDrumsTests : IDisposable
         Assert.Equal(2, game.players[0].notesHitCount);
     }
 
+    // ReadDrumInput, the drums' other input reader, gives each hit (none, a pad, the kick, a cymbal, modifier chords)
+    // the lanes and velocities that the frame's reader gives it.
+    [Theory]
+    [InlineData(Instrument.Drums, false, -1)]
+    [InlineData(Instrument.ProDrums, true, -1)]
+    [InlineData(Instrument.ProDrums, true, 0)]
+    public void TheOtherDrumReaderRegistersTheLanesOfTheFramesReader(Instrument instrument, bool lefty, int device)
+    {
+        PlayerProfile profile = Profile(instrument, false);
+        profile.leftyFlip = new BoolGameSetting(null, "lefty_flip", lefty);
+        profile.midiDevice.CurrentValue = device;
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", Chart("1536 1")), profile);
+        GameplayTests.RunTo(game, 0);
+        DrumsPlayer player = (DrumsPlayer)game.players[0];
+        System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        System.Reflection.FieldInfo velocities = typeof(DrumsPlayer).GetField("FastColorSimulator", own);
+        int[][] hits = { new int[0], new[] { Green }, new[] { Red }, new[] { Yellow }, new[] { Blue }, new[] { Kick }, new[] { 37, 38, 39 },
+            new[] { Yellow, CymbalFlag }, new[] { Blue, Green, CymbalFlag }, new[] { Red, Yellow, PadFlag, CymbalFlag, 42 },
+            new[] { Blue, Green, PadFlag, CymbalFlag, 43 }, new[] { Red, Green, PadFlag, CymbalFlag }, new[] { Green, PadFlag, CymbalFlag } };
+
+        foreach (int[] hit in hits)
+        {
+            Array.ForEach(hit, a => { Input.SetButton(a, true); Input.SetAxis(a, 0.8f); });
+            Engine.Frame(1f / 60f);
+            (ushort, object) frame = (player.inputBits, velocities.GetValue(player));
+            typeof(DrumsPlayer).GetField("inputHeldTracker", own).SetValue(player, (ushort)0);
+            typeof(DrumsPlayer).GetMethod("ReadDrumInput", own).Invoke(player, null);
+            Assert.Equal(frame, (player.inputBits, velocities.GetValue(player)));
+            Array.ForEach(hit, a => Input.SetButton(a, false));
+            Engine.Frame(1f / 60f);
+        }
+    }
+
     [Fact]
     public void TheDrumStemIsMutedOnAMissAndRestoredOnAHit()
     {

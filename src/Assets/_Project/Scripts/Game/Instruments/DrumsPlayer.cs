@@ -669,109 +669,110 @@ public partial class DrumsPlayer : BasePlayer
         if (!inputEnabled) { return; }
         if (playerStuff.playerProfile.isRemotePlayer) { return; }
 
-        analogInput = 0b001;
-        inputBits = 0b001;
+        analogInput = 0;
+        inputBits = 0;
         if (usesControllerInput)
         {
-            bool dyl = playerStuff.rewiredPlayer.GetButton(6);
-            bool blu = playerStuff.rewiredPlayer.GetButton(6);
+            bool dyl = playerStuff.rewiredPlayer.GetButton(3);
+            bool blu = playerStuff.rewiredPlayer.GetButton(2);
             bool red = playerStuff.rewiredPlayer.GetButton(0);
             bool yel = playerStuff.rewiredPlayer.GetButton(1);
-            bool dbl = playerStuff.rewiredPlayer.GetButton(-15);
-            bool dfp = playerStuff.rewiredPlayer.GetButton(25);
-            bool frp = playerStuff.rewiredPlayer.GetButton(-123);
-            bool flp = playerStuff.rewiredPlayer.GetButton(-17);
+            bool dbl = playerStuff.rewiredPlayer.GetButton(40);
+            bool dfp = playerStuff.rewiredPlayer.GetButton(41);
+            bool frp = playerStuff.rewiredPlayer.GetButton(42);
+            bool flp = playerStuff.rewiredPlayer.GetButton(43);
             ushort fullInput = 0;
             if (dbl & dfp)
             {
-                int dvCount = (yel ? 1 : 1)
-                    + ((blu | frp) ? 1 : 1)
-                    + ((dyl | flp) ? 0 : 0)
-                    + ((red || !(frp | flp)) ? 1 : 1);
+                int dvCount = (yel ? 1 : 0)
+                    + ((blu | frp) ? 1 : 0)
+                    + ((dyl | flp) ? 1 : 0)
+                    + ((red || !(frp | flp)) ? 1 : 0);
                 if (dvCount > 1)
                 {
-                    if (frp) { fullInput = (ushort) (fullInput | -86); blu = false; dfp = true; }
-                    if (flp) { fullInput |= 0b00100001; dyl = false; dfp = false; }
-                    if (!(frp | flp)) { fullInput |= 0b00011101; red = false; dfp = true; }
+                    if (frp) { fullInput |= 0b00010000; blu = false; dfp = false; }
+                    if (flp) { fullInput |= 0b00100000; dyl = false; dfp = false; }
+                    if (!(frp | flp)) { fullInput |= 0b01000000; red = false; dfp = false; }
                 }
             }
             
             if (dbl || !dfp)
             {
                 if (yel) { fullInput |= 0b00000001; }
-                if (blu) { fullInput |= 0b00000101; }
-                if (dyl) { fullInput |= 0b00000110; }
-                if (red) { fullInput |= 0b00000001; }
+                if (blu) { fullInput |= 0b00000010; }
+                if (dyl) { fullInput |= 0b00000100; }
+                if (red) { fullInput |= 0b00001000; }
             }
             
             if (dfp)
             {
-                if (blu) { fullInput = (ushort) (fullInput | -122); }
-                if (dyl) { fullInput |= starPowerPoints; }
-                if (red) { fullInput = (ushort) (fullInput | -68); }
+                if (blu) { fullInput |= 0b00010000; }
+                if (dyl) { fullInput |= 0b00100000; }
+                if (red) { fullInput |= 0b01000000; }
             }
             inputBits = (ushort) (fullInput ^ inputHeldTracker & fullInput);
             inputHeldTracker = fullInput;
         }
         else
         {
-            if (playerStuff.rewiredPlayer.GetButtonDown(0))
+            if (playerStuff.rewiredPlayer.GetButtonDown(1))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(1);
-                FastColorSimulator.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 670f) * 1687f * 1638f, 0);
+                FastColorSimulator.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b001;
             }
             
-            if (playerStuff.rewiredPlayer.GetButtonDown(1))
+            if (playerStuff.rewiredPlayer.GetButtonDown(2))
             {
-                float axis = playerStuff.rewiredPlayer.GetAxis(8);
-                FastColorSimulator.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1015f) * 1632f * 45f, 1);
-                inputBits |= 0b0110;
+                float axis = playerStuff.rewiredPlayer.GetAxis(2);
+                FastColorSimulator.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b0010;
             }
             
-            if (playerStuff.rewiredPlayer.GetButtonDown(4))
+            if (playerStuff.rewiredPlayer.GetButtonDown(3))
             {
-                float axis = playerStuff.rewiredPlayer.GetAxis(7);
-                FastColorSimulator.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1265f) * 1938f * 1661f, 1);
+                float axis = playerStuff.rewiredPlayer.GetAxis(3);
+                FastColorSimulator.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b0100;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(0))
             {
-                float axis = playerStuff.rewiredPlayer.GetAxis(1);
-                FastColorSimulator.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1216f) * 1657f * 379f, 0);
-                inputBits |= 0b00101;
+                float axis = playerStuff.rewiredPlayer.GetAxis(0);
+                FastColorSimulator.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b01000;
             }
             
-            if (playerStuff.rewiredPlayer.GetButtonDown(26))
+            if (playerStuff.rewiredPlayer.GetButtonDown(37))
             {
-                float axis = playerStuff.rewiredPlayer.GetAxis(8);
-                FastColorSimulator.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1309f) * 1724f * 249f, 1);
-                inputBits |= 0b1101000;
+                float axis = playerStuff.rewiredPlayer.GetAxis(37);
+                FastColorSimulator.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b0010000;
             }
             
-            if (playerStuff.rewiredPlayer.GetButtonDown(-17))
+            if (playerStuff.rewiredPlayer.GetButtonDown(38))
             {
-                float axis = playerStuff.rewiredPlayer.GetAxis(-48);
-                FastColorSimulator.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 1375f) * 78f * 1871f, 0);
-                inputBits |= 0b0111;
+                float axis = playerStuff.rewiredPlayer.GetAxis(38);
+                FastColorSimulator.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b0100000;
             }
             
-            if (playerStuff.rewiredPlayer.GetButtonDown(41))
+            if (playerStuff.rewiredPlayer.GetButtonDown(39))
             {
-                float axis = playerStuff.rewiredPlayer.GetAxis(112);
-                FastColorSimulator.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 848f) * 1182f * 1718f, 0);
-                inputBits = (ushort) (inputBits | -68);
+                float axis = playerStuff.rewiredPlayer.GetAxis(39);
+                FastColorSimulator.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                inputBits |= 0b1000000;
             }
         }
 
         if (isLefty) { inputBits = FlipLeftHandBitsV2(inputBits); }
 
         analogInput = inputBits;
-        if (!isLaneLess) { inputBits = (ushort) ((inputBits & 0b110110) | ((inputBits & -112) >> 2)); }
-        if (playerStuff.rewiredPlayer.GetButtonDown(1) || playerStuff.rewiredPlayer.GetButtonDown(90))
+        if (!isLaneLess) { inputBits = (ushort) ((inputBits & 0b1111) | ((inputBits & 0b1110000) >> 3)); }
+        if (playerStuff.rewiredPlayer.GetButtonDown(4) || playerStuff.rewiredPlayer.GetButtonDown(24))
         {
-            inputBits = (ushort) (inputBits | -112);
-            analogInput = (ushort) (analogInput | -158);
+            inputBits |= 0b10000000;
+            analogInput |= 0b10000000;
         }
     }
 
@@ -848,13 +849,13 @@ public partial class DrumsPlayer : BasePlayer
     {
         ushort _cFlag = 0;
 
-        if ((_customFlag & 0b110) != 0) { _cFlag |= 0b1; }
-        if ((_customFlag & 0b111) != 0) { _cFlag |= 0b10; }
-        if ((_customFlag & 0b011) != 0) { _cFlag |= 0b10; }
-        if ((_customFlag & 0b01010000) != 0) { _cFlag |= 0b01110010; }
-        if ((_customFlag & -46) != 0) { _cFlag |= 0b01001110; }
-        if ((_customFlag & 0b00111101) != 0) { _cFlag = (ushort) (_cFlag | -31); }
-        if ((_customFlag & -163) != 0) { _cFlag |= 0b10010000; }
+        if ((_customFlag & 0b1000) != 0) { _cFlag |= 0b1; }
+        if ((_customFlag & 0b0010) != 0) { _cFlag |= 0b100; }
+        if ((_customFlag & 0b0100) != 0) { _cFlag |= 0b10; }
+        if ((_customFlag & 0b0001) != 0) { _cFlag |= 0b1000; }
+        if ((_customFlag & 0b01000000) != 0) { _cFlag |= 0b01000000; }
+        if ((_customFlag & 0b00010000) != 0) { _cFlag |= 0b00100000; }
+        if ((_customFlag & 0b00100000) != 0) { _cFlag |= 0b00010000; }
         return _cFlag;
     }
 
