@@ -315,6 +315,25 @@ public class GhlAndDrumsTests : IDisposable
         Assert.Equal(1f, restored);
     }
 
+    // HandleNoteHit, the drums' other note handler: a lane note a second after the lane's last hit and a kick are missed,
+    // each muting its own drum stem (the kick drums_1, the pads drums_2).
+    [Fact]
+    public void TheOtherNoteHandlerMissesALaneNoteOutsideTheLaneWindowAndMutesAMissedKicksStem()
+    {
+        GameManager game = GameplayTests.Load(Song("ExpertDrums", Chart("768 1", "1152 0"), "drums_1", "drums_2", "song"), Profile(Instrument.Drums, false));
+        GameplayTests.RunTo(game, 1);
+        DrumsPlayer player = (DrumsPlayer)game.players[0];
+        System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        typeof(DrumsPlayer).GetField("expectedNoteMask", own).SetValue(player, (ushort)1);
+        typeof(DrumsPlayer).GetField("tappingToken", own).SetValue(player, 7u);
+
+        player.HandleNoteHit(game.players[0].notes[0]);
+        player.HandleNoteHit(game.players[0].notes[1]);
+
+        Assert.Equal(0, player.notesHitCount);
+        Assert.Equal(new[] { 0.15f, 0.15f }, new[] { 7, 8 }.Select(stem => AudioTests.StemVolume(BassAudioManager.instance, stem)));
+    }
+
     [Fact]
     public void ARollLaneCountsTheNotesPassedWhileItsPadIsPlayed()
     {

@@ -514,22 +514,22 @@ public partial class DrumsPlayer : BasePlayer
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < 548d)
+        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
         {
             PlayAndScoreNote(_nReference);
             return;
         }
 
-        if ((_nReference.FretMask & -165) == 0)
+        if ((_nReference.FretMask & 0b110000000) == 0)
         {
             ResetLaneStatePartial();
         }
 
         base.HandleDoubleLaneHit(_nReference);
-        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 157, _nReference.HasDrumsSnare);
+        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 128, _nReference.HasDrumsSnare);
         if (!freestyleActive)
         {
-            BassAudioManager.instance.SetStreamVolume(fxId, true, 127f);
+            BassAudioManager.instance.SetStreamVolume(fxId, false, -1f);
         }
     }
 
