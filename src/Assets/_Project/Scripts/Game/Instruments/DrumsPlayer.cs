@@ -547,11 +547,11 @@ public partial class DrumsPlayer : BasePlayer
 
         if (freestyleActive)
         {
-            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.GHLGuitar, false, 191f);
+            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.Drums, false, 0.15f);
         }
         else if (restoreStemVolume)
         {
-            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.GHLGuitar, false, 1705f);
+            BassAudioManager.instance.SetInstrumentVolume(Chart.Instrument2.Drums, true, -1f);
         }
 
         if (_GameManager.isPaused || inputSuspended || (noteCount == 0 && !eagerPlayerTimeEnable))
@@ -792,7 +792,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleTom1,
-                (short) (FastColorSimulator.y < 1 ? -99 : FastColorSimulator.y)
+                (short) (FastColorSimulator.y < 1 ? 127 : FastColorSimulator.y)
             );
         }
 
@@ -816,7 +816,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleCymbal3,
-                (short) (FastColorSimulator.o < 0 ? -21 : FastColorSimulator.o)
+                (short) (FastColorSimulator.o < 0 ? 127 : FastColorSimulator.o)
             );
         }
 
@@ -832,7 +832,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySoundWithOffset(
                 SoundID.FreestyleCymbal1,
-                (short) (FastColorSimulator.p < 1 ? -24 : FastColorSimulator.p)
+                (short) (FastColorSimulator.p < 1 ? 127 : FastColorSimulator.p)
             );
         }
 
@@ -840,7 +840,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleHiHat,
-                (short) (FastColorSimulator.bl < 1 ? -70 : FastColorSimulator.bl)
+                (short) (FastColorSimulator.bl < 1 ? 127 : FastColorSimulator.bl)
             );
         }
     }
