@@ -183,7 +183,7 @@ public class AudioTests : IDisposable
         audio.LoadSong(song, false);
         int stem = Private<ArchivePage[]>(audio, "streams")[12].Handle;
 
-        audio.ResumeSong();
+        audio.PlaySong();
         Play(60);
         Assert.True(audio.isPlaying);
         Assert.Equal(1.0, audio.GetPosition(), 6);
@@ -208,6 +208,7 @@ public class AudioTests : IDisposable
         Assert.False(audio.isSongLoaded);
         Assert.Equal(0.0, audio.GetPosition());
         Assert.Equal(-1, AudioEngine.ChannelGetLength(stem, PositionMode.Bytes));
+        Assert.Equal(-1, AudioEngine.ChannelGetPosition(Private<int>(audio, "mixerHandle"), PositionMode.Bytes));
     }
 
     [Fact]
@@ -382,9 +383,12 @@ public class AudioTests : IDisposable
         GlobalVariables.instance.isPracticeEnabled = true;
         audio.LoadSong(song, true);
         audio.ResumeSong();
+        Play(60);
         audio.EnablePitchShift(Chart.Instrument2.Bass);
         int[] effects = Private<int[]>(audio, "pitchFxHandles");
         Assert.NotEqual(0, effects[1]);
+        int bass = Private<ArchivePage[]>(audio, "streams")[1].Handle;
+        Assert.Equal(1 + 2048 / 8000.0, AudioEngine.ChannelBytes2Seconds(bass, AudioEngine.ChannelGetPosition(bass, PositionMode.Bytes)), 3);
 
         audio.SetVolume(20f);
         Assert.Equal(0, effects[1]);

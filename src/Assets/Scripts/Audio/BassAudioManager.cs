@@ -501,9 +501,9 @@ public class BassAudioManager : MonoBehaviour
 			SetAllVolumes();
 		}
 		AudioEngine.ChannelPlay(mixerHandle, true);
-		isPlaying = false;
-		isStopping = true;
-		isPaused = true;
+		isPlaying = true;
+		isStopping = false;
+		isPaused = false;
 	}
 
 	public void ApplyLatencySettings()
@@ -530,6 +530,8 @@ public class BassAudioManager : MonoBehaviour
 	private int pitchOversampling = 32;
 
 	private Dictionary<int, IntPtr> syncHandles = new Dictionary<int, IntPtr>();
+
+	private static StreamWriteCallback syncCallback = new StreamWriteCallback(OnSync);
 
 	private List<int> pluginHandles = new List<int>();
 
@@ -753,6 +755,12 @@ public class BassAudioManager : MonoBehaviour
 		positionOffset = 0.0;
 		songLength = (maxStreamLength = (longestStreamHandle = 0));
 		StopChannel(mixerHandle);
+		AudioEngine.StreamFree(mixerHandle);
+		if (syncHandles.TryGetValue(mixerHandle, out var syncHandle))
+		{
+			GCHandle.FromIntPtr(syncHandle).Free();
+			syncHandles.Remove(mixerHandle);
+		}
 		RemovePitchShifts(resetInstruments: true);
 		for (int i = 0; i < streams.Length; i++)
 		{
@@ -837,7 +845,7 @@ public class BassAudioManager : MonoBehaviour
 					Debug.Log((object)$"Bass FxSetParameters pitchshift error: {AudioEngine.LastError()}");
 				}
 				pitchShiftInstruments[range.FirstStem] = (int)instrument;
-				BassMix.SetPosition(handle, GetLeadInBytes(handle), PositionMode.Bytes);
+				BassMix.SetPosition(handle, AudioEngine.ChannelSeconds2Bytes(handle, GetPosition()) + GetLeadInBytes(handle), PositionMode.Bytes);
 			}
 		}
 	}
@@ -862,7 +870,7 @@ public class BassAudioManager : MonoBehaviour
 				manager = this,
 				onEnd = onEnd
 			});
-			if (AudioEngine.ChannelSetSync(mixerHandle, SyncFlags.Slided, 0L, new StreamWriteCallback(OnSync), GCHandle.ToIntPtr(gCHandle)) != 0)
+			if (AudioEngine.ChannelSetSync(mixerHandle, SyncFlags.Slided, 0L, syncCallback, GCHandle.ToIntPtr(gCHandle)) != 0)
 			{
 				syncHandles.Add(mixerHandle, GCHandle.ToIntPtr(gCHandle));
 				hasEndSync = true;

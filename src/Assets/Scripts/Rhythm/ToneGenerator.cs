@@ -12,7 +12,7 @@ public static class ToneGenerator
     {
         if (stream != 0) Stop();
         position = 0;
-        stream = AudioEngine.StreamCreate(sampleRate, channels, SampleFlags.Float, new StreamProc(StreamCallback), (nint)0);
+        stream = AudioEngine.StreamCreate(sampleRate, channels, SampleFlags.Float, streamProc, (nint)0);
         AudioEngine.ChannelSetAttribute(stream, ChannelAttribute.Volume, 1f);
         AudioEngine.ChannelPlay(stream, false);
         BassAudioManager.instance.SetMainVolume(-1);
@@ -98,4 +98,5 @@ public static class ToneGenerator
     private static int channels = 2;
     private static int stream = 0;
     private static int position = 0;
+    private static StreamProc streamProc = new StreamProc(StreamCallback);
 }
