@@ -461,24 +461,19 @@ public class HighwayTests : IDisposable
     [Fact]
     public void ABeatPulseStaysOnItsBeatUntilTheNextOneComes()
     {
-        TestWorld.Start();
-        GameObject holder = new GameObject("Beat Pulse");
-        holder.SetActive(false);
-        GameManager game = holder.AddComponent<GameManager>();
-        BeatPulse pulse = holder.AddComponent<BeatPulse>();
-        pulse.Timeline = new BeatMap();
-        pulse.Timeline.BeatTimes.AddRange(new[] { 0f, 0.5f, 1f, 1.5f });
-        typeof(BeatPulse).GetField("gameManager", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(pulse, game);
-        System.Reflection.MethodInfo update = typeof(BeatPulse).GetMethod("Update", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        typeof(BeatPulse).GetMethod("AdvanceBeat", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(pulse, null);
+        GameManager game = GameplayTests.Load(Song("ExpertSingle", new[] { "768 0", "1152 1" }), Profile(Instrument.Guitar, true));
+        BeatPulse pulse = game.gameObject.AddComponent<BeatPulse>();
+        TextWriter console = Console.Error;
+        StringWriter errors = new StringWriter();
+        Console.SetError(errors);
 
-        foreach (double time in new[] { 0.1, 0.2, 0.3 })
-        {
-            game.songTime = time;
-            update.Invoke(pulse, null);
-        }
+        GameplayTests.RunTo(game, 1.1);
+        float expected = (1f - (float)game.songTime) / 0.5f, early = pulse.NormalizedBeat;
+        GameplayTests.RunTo(game, 4);
+        Console.SetError(console);
 
-        Assert.Equal(-0.6f, pulse.NormalizedBeat, 4);
+        Assert.Equal(expected, early, 2);
+        Assert.Equal("", errors.ToString());
     }
 
     // A guitar song whose strikers are 1, 1.1 ... 1.4 wide, so that a mirror shows which scale went where.

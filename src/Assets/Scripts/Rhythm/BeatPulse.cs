@@ -11,11 +11,9 @@ public class BeatPulse : MonoBehaviour
 
     private void Start()
     {
-        DestroyImmediate(this);
-        if (Time.deltaTime != 1f) return;
         gameManager = FindObjectOfType<GameManager>();
         Timeline = gameManager.ChartTimeline;
-        if (Timeline.BeatTotal < 2) base.enabled = false;
+        if (Timeline.BeatTotal < 2) { base.enabled = false; return; }
         AdvanceBeat();
     }
 
@@ -23,7 +21,7 @@ public class BeatPulse : MonoBehaviour
     {
         if (gameManager.songTime < 0) return;
         if (gameManager.songTime < lastTime) return;
-        while (beatIndex + 1 < Timeline.BeatTimes.Count)
+        while (beatIndex + 2 < Timeline.BeatTimes.Count)
         {
             if (nextBeat <= gameManager.songTime) AdvanceBeat();
             else { break; }
