@@ -144,7 +144,7 @@ public class GameManager : MonoBehaviour
         BassAudioManager.instance.Unload();
         GlobalVariables.instance.ApplyFPSCap(true);
         VersusScoring.RefreshTeamTotals();
-        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Drums", 1465f);
+        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Drums", 0f);
     }
 
     public void LeaveToPadScreen()
@@ -152,7 +152,7 @@ public class GameManager : MonoBehaviour
         BassAudioManager.instance.Unload();
         GlobalVariables.instance.LockFrameRate(true);
         VersusScoring.RefreshTeamTotals();
-        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("SelectPad", 602f);
+        FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("SelectPad", 0f);
     }
 
     public void FinishSongToEnd()
@@ -1061,9 +1061,9 @@ public class GameManager : MonoBehaviour
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond;
         }
-        seekTime = Mathf.Clamp(seekTime, 1697f, 825f);
+        seekTime = Mathf.Clamp(seekTime, -5f, float.PositiveInfinity);
         timelineState.SetElapsedTime(maxReachedTime = seekTime);
-        endTime = Chart.GetTimeAtTick(endTick) + 130f;
+        endTime = Chart.GetTimeAtTick(endTick) + 1f;
         songEndTime = endTime;
         bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
@@ -1489,6 +1489,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         RhythmEvent timeSignature = Chart.GetTimeSignatureAt(currentTicks);
-        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.Denominator * (float)timeSignature.Numerator) * 8;
+        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.Denominator * (float)timeSignature.Numerator);
     }
 }

@@ -170,6 +170,28 @@ public class GameplayTests : IDisposable
         Assert.Equal(650, VersusScoring.TeamScore);
     }
 
+    // A frame at 120 BPM moves 6.4 ticks of a 768-tick measure; the drums and pad screens come without a fade.
+    [Fact]
+    public void TheTickProgressIsAShareOfAMeasureAndTheDrumsAndPadScreensComeAtOnce()
+    {
+        foreach (string scene in new[] { "Drums", "SelectPad" })
+        {
+            GameManager game = Load(Song(FiveNotes), Bot);
+            RunTo(game, 1);
+            Assert.InRange(game.GetTickProgress(), 6f / 768, 7f / 768);
+            if (scene == "Drums")
+            {
+                game.LeaveToDrumsScreen();
+            }
+            else
+            {
+                game.LeaveToPadScreen();
+            }
+            Engine.Frames(2, 1f / 60f);
+            Assert.Equal(scene, Engine.UnbuiltScene);
+        }
+    }
+
     [Fact]
     public void PausingStopsTheSongAndResumingRewindsItOneAndAHalfSeconds()
     {

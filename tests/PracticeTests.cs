@@ -195,6 +195,18 @@ public class PracticeTests : IDisposable
     }
 
     [Fact]
+    public void StartingAPracticeSectionSeeksToItsLeadInAndEndsASecondAfterIt()
+    {
+        GameManager game = Practice(GameplayTests.Bot);
+        ChooseSections(game, 1, 1);
+
+        game.StartPracticeSection(2, 0, false);
+
+        Assert.Equal(6, BassAudioManager.instance.GetPosition(), 1);
+        Assert.Equal(13, game.songEndTime, 1);
+    }
+
+    [Fact]
     public void TheHostsPracticeRunLoopsItsSectionThreeTimesAndQuits()
     {
         string folder = Path.GetDirectoryName(Song().folderPath);
