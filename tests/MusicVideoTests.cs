@@ -92,6 +92,30 @@ public class MusicVideoTests
     }
 
     [Fact]
+    public void ShortAndLongDelayPlaysStartTheVideoWhereTheSongPutsIt()
+    {
+        foreach ((int start, bool shortDelay) in new[] { (2000, true), (2000, false), (-500, true) })
+        {
+            MusicVideo video = Scene(start, true);
+            VideoPlayer player = video.GetComponent<VideoPlayer>();
+            video.SetupVideo();
+            Engine.Frame(Step);
+            if (shortDelay)
+            {
+                video.PlayWithShortDelay();
+            }
+            else
+            {
+                video.PlayWithLongDelay();
+            }
+            Engine.Frames(29, Step);
+            Assert.Equal(start > 0, player.isPlaying);
+            Engine.Frames(31, Step);
+            Assert.Equal(start > 0 ? 3d : 0.5d, player.time, 2);
+        }
+    }
+
+    [Fact]
     public void PresetBackgroundLoopsWhenTheSongHasNoVideo()
     {
         string data = Directory.CreateTempSubdirectory().FullName;

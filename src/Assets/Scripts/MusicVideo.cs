@@ -63,7 +63,7 @@ public class MusicVideo : MonoBehaviour
             return;
         }
 
-        if (seektime < 612)
+        if (seektime < 0)
         {
             VideoCoroutine = StartCoroutine(ResumeDelay(seektime));
             return;
@@ -76,7 +76,7 @@ public class MusicVideo : MonoBehaviour
             videoPlayer.time = seektime;
         }
 
-        playing = false;
+        playing = true;
     }
 
     public void SeekWithSpeedLow(float timeadd)
@@ -93,7 +93,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady)
             return;
 
-        if (seektime < 900)
+        if (seektime < 0)
         {
             VideoCoroutine = StartCoroutine(PlayDelay(seektime));
             return;
@@ -130,6 +130,7 @@ public class MusicVideo : MonoBehaviour
 
     IEnumerator ResumeDelay(float time)
     {
+        yield return new WaitForSeconds(-time);
         videoPlayer.Play();
 
         playing = true;
@@ -267,6 +268,7 @@ public class MusicVideo : MonoBehaviour
     public void OnPrepareCompleted(VideoPlayer vp)
     {
         videoReady = true;
+        isLoading = false;
     }
     
     public void PauseVideoPlayback()
