@@ -318,6 +318,7 @@ public class Calibrator : MonoBehaviour
 				{
 					this.ResetVideoCalibration(player);
 					this.startText.gameObject.SetActive(false);
+					return;
 				}
 				player = this.GetPlayerPressingGreen();
 				if (player != null)
