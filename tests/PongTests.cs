@@ -88,7 +88,7 @@ public class PongTests
         RunUntil(() => Engine.UnbuiltScene == "Main Menu", 65);
     }
 
-    // With the audio started (isInitFailed false), a goal plays the fail sound of the data folder.
+    // With the audio started, a goal plays the fail sound of the data folder.
     [Fact]
     public void AGoalPlaysTheFailSoundWhenTheAudioWorks()
     {
@@ -100,7 +100,6 @@ public class PongTests
             PongersGame game = Open();
             BassAudioManager audio = new GameObject("Audio").AddComponent<BassAudioManager>();
             audio.ReloadBass();
-            audio.isInitFailed = false;
             RunUntil(() => Balls().Length == 1, 60 * 6);
             Engine.Frame(1f / 60f);
             Shoot(Balls()[0], -1f);
