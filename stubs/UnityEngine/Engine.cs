@@ -309,9 +309,9 @@ namespace UnityEngine
                 behaviours.RemoveAll(b => b.destroyed);
                 return;
             }
-            if (obj is Component component2)
+            if (obj is Component comp)
             {
-                if (component2 is Behaviour behaviour)
+                if (comp is Behaviour behaviour)
                 {
                     if (behaviour.awoken && IsRunning(behaviour))
                     {
@@ -323,12 +323,12 @@ namespace UnityEngine
                     }
                     behaviours.Remove(behaviour);
                 }
-                foreach (Coroutine coroutine in coroutines.Where(c => ReferenceEquals(c.owner, component2)))
+                foreach (Coroutine coroutine in coroutines.Where(c => ReferenceEquals(c.owner, comp)))
                 {
                     coroutine.Stop();
                 }
-                component2.destroyed = true;
-                component2.gameObject.components.Remove(component2);
+                comp.destroyed = true;
+                comp.gameObject.components.Remove(comp);
                 return;
             }
             obj.destroyed = true;
