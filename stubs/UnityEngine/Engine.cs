@@ -296,7 +296,7 @@ namespace UnityEngine
                     }
                     StopCoroutinesOf(g);
                 }
-                go.transform.AttachCopy(null);
+                go.transform.LinkToParent(null);
                 foreach (GameObject g in subtree)
                 {
                     g.destroyed = true;

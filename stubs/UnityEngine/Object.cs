@@ -213,7 +213,7 @@ namespace UnityEngine
             foreach (Transform child in source.transform.Children().ToList())
             {
                 GameObject childCopy = CopyHierarchy(child.gameObject, map);
-                childCopy.transform.AttachCopy(copy.transform);
+                childCopy.transform.LinkToParent(copy.transform);
             }
             return copy;
         }

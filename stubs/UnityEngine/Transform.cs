@@ -50,7 +50,7 @@ namespace UnityEngine
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;
             List<GameObject> wasActive = SelfAndDescendants().Select(t => t.gameObject).Where(g => g.activeInHierarchy).ToList();
-            AttachCopy(parent);
+            LinkToParent(parent);
             if (worldPositionStays)
             {
                 position = worldPosition;
@@ -65,7 +65,7 @@ namespace UnityEngine
             }
         }
 
-        internal void AttachCopy(Transform parent)
+        internal void LinkToParent(Transform parent)
         {
             if (parentTransform != null)
             {
@@ -88,11 +88,11 @@ namespace UnityEngine
         internal void ReplaceWith(Transform replacement)
         {
             CopyLocalTo(replacement);
-            replacement.AttachCopy(parentTransform);
-            AttachCopy(null);
+            replacement.LinkToParent(parentTransform);
+            LinkToParent(null);
             foreach (Transform child in children.ToList())
             {
-                child.AttachCopy(replacement);
+                child.LinkToParent(replacement);
             }
             destroyed = true;
         }
