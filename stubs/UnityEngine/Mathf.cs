@@ -117,8 +117,8 @@ namespace UnityEngine
 
         public static float PingPong(float t, float length)
         {
-            float length2 = length * 2f;
-            t = Clamp(t - (float)Math.Floor(t / length2) * length2, 0f, length2);
+            float period = length * 2f;
+            t = Clamp(t - (float)Math.Floor(t / period) * period, 0f, period);
             return length - Math.Abs(t - length);
         }
     }
