@@ -140,12 +140,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Instantiate((Object)original, null, false);
+            return (T)Instantiate(original, null, false);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Instantiate((Object)original, parent, false);
+            return (T)Instantiate(original, parent, false);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -155,7 +155,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            return (T)Instantiate((Object)original, parent, position, rotation);
+            return (T)Instantiate(original, parent, position, rotation);
         }
 
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
