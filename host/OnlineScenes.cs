@@ -41,9 +41,9 @@ public static class OnlineScenes
 
     // Closed until shown: a row per server with its six columns (name, joinable and password icons, players, spectators,
     // mode), the selection, the loading icon, a sort icon per column and the join panel.
-    private static void ServerList(GameObject canvas, OnlineMenu online)
+    private static void ServerList(GameObject parent, OnlineMenu online)
     {
-        GameObject list = Child(canvas, "Server List");
+        GameObject list = Child(parent, "Server List");
         list.SetActive(false);
         ServerListMenu menu = list.AddComponent<ServerListMenu>();
         GameObject[] rows = new GameObject[8];
@@ -62,7 +62,7 @@ public static class OnlineScenes
         Set(menu, "loadIcon", Child(list, "Loading"));
         Set(menu, "sortOrderIcons", new[] { "Name", "Joinable", "Password", "Players", "Spectators", "Mode" }.Select(column => Child(list, "Sort " + column)).ToArray());
         Set(menu, "onlineMenu", online);
-        GameObject details = Child(canvas, "Server Details", typeof(ServerDetails));
+        GameObject details = Child(parent, "Server Details", typeof(ServerDetails));
         details.SetActive(false);
         Set(menu, "serverDetails", details.GetComponent<ServerDetails>());
         menu.statusText = Child<TextMeshProUGUI>(list, "Status");
