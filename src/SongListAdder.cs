@@ -91,11 +91,11 @@ public class SongListAdder : MonoBehaviour
             }
         }
 
-        SongSelectScreen.ˀʷʺʿʻʶʶʴʶʽʶ = panels.ToArray();
-        SongSelectScreen.ʵʶʿˁʵʽʻʶˁʷˁ(secondTexts.ToArray(), fourthTexts.ToArray(), firstScrollers.ToArray(), secondScrollers.ToArray(),
+        SongSelectScreen.songPanels = panels.ToArray();
+        SongSelectScreen.SetPanelWidgets(secondTexts.ToArray(), fourthTexts.ToArray(), firstScrollers.ToArray(), secondScrollers.ToArray(),
             secondImages.ToArray(), thirdTexts.ToArray(), thirdImages.ToArray());
-        SongSelectScreen.ˁʻʸʹˁʽʿʻʴʿʽ(firstTexts.ToArray());
-        SongSelectScreen.ʷʺʳʲʷʸʻʺʾˀʲ = firstImages.ToArray();
+        SongSelectScreen.SetTitleTexts(firstTexts.ToArray());
+        SongSelectScreen.panelImages = firstImages.ToArray();
         ContentRect.sizeDelta =
             new Vector2(ContentRect.sizeDelta.x, Mathf.Abs(lowestY) + 11f);
     }

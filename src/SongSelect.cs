@@ -4,9 +4,9 @@ using UnityEngine.UI;
 
 public class SongSelect : MonoBehaviour
 {
-    public SongSelectPanel[] ˀʷʺʿʻʶʶʴʶʽʶ;
+    public SongSelectPanel[] songPanels;
 
-    public Image[] ʷʺʳʲʷʸʻʺʾˀʲ;
+    public Image[] panelImages;
 
     public TextMeshProUGUI[] titleTexts;
 
@@ -24,7 +24,7 @@ public class SongSelect : MonoBehaviour
 
     public Image[] thirdImages;
 
-    public void ʵʶʿˁʵʽʻʶˁʷˁ(TextMeshProUGUI[] artists, TextMeshProUGUI[] fourths, ScrollingText[] titleScrolls,
+    public void SetPanelWidgets(TextMeshProUGUI[] artists, TextMeshProUGUI[] fourths, ScrollingText[] titleScrolls,
         ScrollingText[] artistScrolls, Image[] seconds, TextMeshProUGUI[] thirds, Image[] thirdsImages)
     {
         artistTexts = artists;
@@ -36,7 +36,7 @@ public class SongSelect : MonoBehaviour
         thirdImages = thirdsImages;
     }
 
-    public void ˁʻʸʹˁʽʿʻʴʿʽ(TextMeshProUGUI[] titles)
+    public void SetTitleTexts(TextMeshProUGUI[] titles)
     {
         titleTexts = titles;
     }

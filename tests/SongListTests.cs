@@ -84,12 +84,12 @@ public class SongListTests
         SongSelect screen = adder.SongSelectScreen;
 
         Assert.Equal(15, adder.ListContainer.transform.childCount);
-        Assert.Equal(12, screen.ˀʷʺʿʻʶʶʴʶʽʶ.Length);
+        Assert.Equal(12, screen.songPanels.Length);
         for (int i = 0; i < 12; i++)
         {
             Transform row = adder.ListContainer.transform.GetChild(i);
-            Assert.Same(row.GetComponent<SongSelectPanel>(), screen.ˀʷʺʿʻʶʶʴʶʽʶ[i]);
-            Assert.Same(row.GetComponent<Image>(), screen.ʷʺʳʲʷʸʻʺʾˀʲ[i]);
+            Assert.Same(row.GetComponent<SongSelectPanel>(), screen.songPanels[i]);
+            Assert.Same(row.GetComponent<Image>(), screen.panelImages[i]);
             Assert.Same(row.Find("Title").GetComponent<TextMeshProUGUI>(), screen.titleTexts[i]);
             Assert.Same(row.Find("Title").GetComponent<ScrollingText>(), screen.titleScrollers[i]);
             Assert.Same(row.Find("Artist").GetComponent<TextMeshProUGUI>(), screen.artistTexts[i]);
