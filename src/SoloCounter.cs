@@ -70,15 +70,15 @@ public class SoloCounter : MonoBehaviour
 		if (soloTexts == null)
 		{
 			soloTexts = new string[9];
-			soloTexts[0] = Localization.Instance.GetString("Perfect Solo!");
-			soloTexts[1] = Localization.Instance.GetString("Awesome Solo!");
-			soloTexts[2] = Localization.Instance.GetString("Great Solo!");
-			soloTexts[3] = Localization.Instance.GetString("Good Solo!");
-			soloTexts[4] = Localization.Instance.GetString("Solid Solo!");
-			soloTexts[5] = Localization.Instance.GetString("Okay Solo...");
-			soloTexts[6] = Localization.Instance.GetString("Messy Solo...");
-			soloTexts[7] = Localization.Instance.GetString("Awesome Choke!");
-			soloTexts[8] = Localization.Instance.GetString("soloPointsText");
+			soloTexts[0] = Localization.Instance.TranslateText("Perfect Solo!");
+			soloTexts[1] = Localization.Instance.TranslateText("Awesome Solo!");
+			soloTexts[2] = Localization.Instance.TranslateText("Great Solo!");
+			soloTexts[3] = Localization.Instance.TranslateText("Good Solo!");
+			soloTexts[4] = Localization.Instance.TranslateText("Solid Solo!");
+			soloTexts[5] = Localization.Instance.TranslateText("Okay Solo...");
+			soloTexts[6] = Localization.Instance.TranslateText("Messy Solo...");
+			soloTexts[7] = Localization.Instance.TranslateText("Awesome Choke!");
+			soloTexts[8] = Localization.Instance.TranslateText("soloPointsText");
 		}
 	}
 

@@ -81,12 +81,12 @@ public class MIDIInputManager : MonoBehaviour
 
 	public string GetDeviceInUseMessage()
 	{
-		return Localization.Instance.GetString("Device in use by ");
+		return Localization.Instance.TranslateText("Device in use by ");
 	}
 
 	public string GetDeviceStatus(CHPlayer player, int selection)
 	{
-		string notAvailable = Localization.Instance.GetString("Device not available.");
+		string notAvailable = Localization.Instance.TranslateText("Device not available.");
 		string devName = _classicInputHandler.GetMIDIDeviceNameAt(selection);
 		if (devName != "")
 		{

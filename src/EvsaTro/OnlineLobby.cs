@@ -170,7 +170,7 @@ public class OnlineLobby : IChannel
         }
         string playerName = GlobalVariables.instance.CHPlayerList[peerDisconnectedMessage.playerIndex].playerProfile.playerName.CurrentValueNoTags;
 
-        CHNetChatBox.AddMessage(Localization.Current.GetString("peerdisconnect") + " " + playerName, "8EDC4F", false);
+        CHNetChatBox.AddMessage(Localization.Instance.TranslateText("peerdisconnect") + " " + playerName, "8EDC4F", false);
         GlobalVariables.instance.playerCount--;
         GlobalVariables.instance.CHPlayerList[peerDisconnectedMessage.playerIndex].playerProfile = null;
 
@@ -218,7 +218,7 @@ public class OnlineLobby : IChannel
             {
                 profileMenu.nameText.text = player.playerProfile.playerName.CurrentValueNoTags;
                 ((Graphic)profileMenu.nameText).color = Color.green;
-                CHNetChatBox.AddMessage(Localization.Current.GetString("peerjoined") + " " + profileMenu.nameText.text, "8EDC4F", false);
+                CHNetChatBox.AddMessage(Localization.Instance.TranslateText("peerjoined") + " " + profileMenu.nameText.text, "8EDC4F", false);
                 break;
             }
         }

@@ -159,7 +159,7 @@ public class MIDISetupMenu : BaseMenu
             string[] mappings = new string[ConnectedMappings.Count + 1];
             for (int i = 0; i < ConnectedMappings.Count; i++)
             {
-                mappings[i] = $"{Localization.Instance.GetLocalizedString("Pad")} {ConnectedMappings[i].NoteNumber.ToString()}";
+                mappings[i] = $"{Localization.Instance.TranslateText("Pad")} {ConnectedMappings[i].NoteNumber.ToString()}";
             }
             mappings[mappings.Length - 1] = "Add New Mapping";
             menuStrings = mappings;
@@ -185,7 +185,7 @@ public class MIDISetupMenu : BaseMenu
 
     void ShowDetectedNote(byte noteNumber)
     {
-        DetectedNoteDisplay.text = Localization.Instance.GetLocalizedString("Detected MIDI Note") + ": " + noteNumber.ToString();
+        DetectedNoteDisplay.text = Localization.Instance.TranslateText("Detected MIDI Note") + ": " + noteNumber.ToString();
     }
 
     void CommitOverHitThreshold()
@@ -210,8 +210,8 @@ public class MIDISetupMenu : BaseMenu
                 {
                     QuickSetupWarning = true;
                     NoteDetectionPanel.gameObject.SetActive(true);
-                    NoteDetectionInstructions.text = Localization.Instance.GetLocalizedString("This will reset your MIDI mappings.");
-                    DetectedNoteDisplay.text = Localization.Instance.GetLocalizedString("Press <color=\"green\">Green</color> to continue.") + " " + Localization.Instance.GetLocalizedString("Press <color=\"red\">Red</color> to go back.");
+                    NoteDetectionInstructions.text = Localization.Instance.TranslateText("This will reset your MIDI mappings.");
+                    DetectedNoteDisplay.text = Localization.Instance.TranslateText("Press <color=\"green\">Green</color> to continue.") + " " + Localization.Instance.TranslateText("Press <color=\"red\">Red</color> to go back.");
                     return;
                 }
                 currentSectionIndex = 0;
@@ -282,7 +282,7 @@ public class MIDISetupMenu : BaseMenu
     {
         if (ConnectedMappings != null)
         {
-            menuStrings = new string[]{$"{Localization.Instance.GetLocalizedString("Note Number: ")}{ConnectedMappings[ConnectedMenuSelect].NoteNumber.ToString()}", $"{Localization.Instance.GetLocalizedString("Velocity Threshold")}: {ConnectedMappings[ConnectedMenuSelect].Velocity.ToString()}", $"{Localization.Instance.GetLocalizedString("OverHit Threshold")}: {(ConnectedMappings[ConnectedMenuSelect].OverHitThreshold * 1000).ToString()} ms","Remove Mapping"};
+            menuStrings = new string[]{$"{Localization.Instance.TranslateText("Note Number: ")}{ConnectedMappings[ConnectedMenuSelect].NoteNumber.ToString()}", $"{Localization.Instance.TranslateText("Velocity Threshold")}: {ConnectedMappings[ConnectedMenuSelect].Velocity.ToString()}", $"{Localization.Instance.TranslateText("OverHit Threshold")}: {(ConnectedMappings[ConnectedMenuSelect].OverHitThreshold * 1000).ToString()} ms","Remove Mapping"};
         }
         UpdateTextComponents();
         if (rebindingSection)
@@ -306,7 +306,7 @@ public class MIDISetupMenu : BaseMenu
         MIDIInputManager.Instance.SetPlayerActive(player, !rebindingSection);
         if (rebindingSection)
         {
-            InstructionsString = $"{Localization.Instance.GetLocalizedString("Hit the pad you want to assign to {} twice.")}";
+            InstructionsString = $"{Localization.Instance.TranslateText("Hit the pad you want to assign to {} twice.")}";
             InstructionsString = InstructionsString.Replace("{}", Section);
             NoteDetectionInstructions.text = InstructionsString;
             DetectedNoteDisplay.text = "";
@@ -411,7 +411,7 @@ public class MIDISetupMenu : BaseMenu
 
     void ShowTestVelocity()
     {
-        menuStrings = new string[]{Localization.Instance.GetLocalizedString("Hit any pad"),  Localization.Instance.GetLocalizedString("Velocity") + ": ", "(10)"};
+        menuStrings = new string[]{Localization.Instance.TranslateText("Hit any pad"),  Localization.Instance.TranslateText("Velocity") + ": ", "(10)"};
         UpdateTextComponents();
         RefreshText();
         showingTestVelocity = true;
@@ -495,7 +495,7 @@ public class MIDISetupMenu : BaseMenu
                     byte velocity = hit.Velocity;
                     if (velocity != lastTestVelocity)
                     {
-                        menuStrings[1] = Localization.Instance.GetLocalizedString("Velocity") + ": " + velocity.ToString();
+                        menuStrings[1] = Localization.Instance.TranslateText("Velocity") + ": " + velocity.ToString();
                         lastTestVelocity = velocity;
                         RefreshText();
                     }
@@ -568,7 +568,7 @@ public class MIDISetupMenu : BaseMenu
         {
             if (((StrikeCore.NumericGameSetting<int>)ConnectedSetting).CurrentValue == -1)
             {
-                updatedText += Localization.Instance.GetLocalizedString("None");
+                updatedText += Localization.Instance.TranslateText("None");
                 ShowMainMenu();
             }
             else

@@ -113,7 +113,7 @@ public class PauseMenu : BaseMenu
     protected override void OnEnable()
     {
         base.OnEnable();
-        pausedText.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("PAUSED");
+        pausedText.text = Localization.Instance.TranslateText("PAUSED");
         frameCount = 0;
         if (CHNetManager.instance.IsConnected)
         {
@@ -138,18 +138,18 @@ public class PauseMenu : BaseMenu
             switch (GlobalVariables.instance.scoreDisableReason)
             {
                 case ScoreDisableReason.Modifier:
-                    scoreWarning.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("ScoreDisabledModifier");
+                    scoreWarning.text = Localization.Instance.TranslateText("ScoreDisabledModifier");
                     break;
                 case ScoreDisableReason.Pause:
-                    scoreWarning.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("ScoreDisabledPause");
+                    scoreWarning.text = Localization.Instance.TranslateText("ScoreDisabledPause");
                     break;
                 case ScoreDisableReason.Bot:
-                    scoreWarning.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("botnosave");
+                    scoreWarning.text = Localization.Instance.TranslateText("botnosave");
                     break;
                 case ScoreDisableReason.None:
                     if (Game.quickPauseCount == 3)
                     {
-                        scoreWarning.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("ScorePauseWarning");
+                        scoreWarning.text = Localization.Instance.TranslateText("ScorePauseWarning");
                     }
                     else
                     {
@@ -312,7 +312,7 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            currentSectionTitle.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("Current Section:");
+            currentSectionTitle.text = Localization.Instance.TranslateText("Current Section:");
             if (GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ)
             {
                 base.menuStrings = setlistStrings;

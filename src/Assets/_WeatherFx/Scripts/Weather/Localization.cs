@@ -5,24 +5,6 @@ public class Localization : MonoBehaviour
 {
     public static Localization Instance;
 
-    public static Localization instance => Instance;
-
-    public static Localization Current => Instance;
-
-    public static Localization ˁʹʷʺʻˁʹʸʻʸʶ => Instance;
-
-    public static Localization training => Instance;
-
-    public string GetString(string key) => TranslateText(key);
-
-    public string GetText(string key) => TranslateText(key);
-
-    public string ʳʵʻʾˁʷʲˀˀʻʶ(string key) => TranslateText(key);
-
-    public string ConfigLang(string key) => TranslateText(key);
-
-    public string GetLocalizedString(string key) => TranslateText(key);
-
     public bool isInitialized;
 
     private readonly Dictionary<string, string> table = new Dictionary<string, string>();

@@ -22,7 +22,7 @@ public class ModifierFlowElement : MonoBehaviour
         CurrentModifier = (Modifier)p_modifierInt;
         gameObject.SetActive(true);
         
-        textbox.text = Localization.training.ConfigLang(PlayerSelectionMenu.GetModifierNameStringFormat(CurrentModifier, p_instrument));
+        textbox.text = Localization.Instance.TranslateText(PlayerSelectionMenu.GetModifierNameStringFormat(CurrentModifier, p_instrument));
         layoutElement.preferredWidth = textbox.GetPreferredValues().x + 10;
         
         if ((p_modifierInt & HighlightedModifierMask) > 0)

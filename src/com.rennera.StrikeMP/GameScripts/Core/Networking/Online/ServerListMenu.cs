@@ -316,7 +316,7 @@ internal class ServerListMenu : BaseMenu
         isBroadcasting = false;
         if(serverBrowser.GetServers().Count == 0)
         {
-            statusText.text = Localization.instance.GetText("noserversfound");
+            statusText.text = Localization.Instance.TranslateText("noserversfound");
         }
     }
 
@@ -350,8 +350,8 @@ internal class ServerListMenu : BaseMenu
 
     protected override void Start()
     {
-        versus = Localization.instance.GetText("Versus");
-        quickPlayString = Localization.instance.GetText("Quickplay");
+        versus = Localization.Instance.TranslateText("Versus");
+        quickPlayString = Localization.Instance.TranslateText("Quickplay");
         base.Start();
     }
 
@@ -428,8 +428,8 @@ internal class ServerListMenu : BaseMenu
 
     protected override void LoadModeLabels()
     {
-        versus = Localization.instance.GetText("Versus");
-        quickPlayString = Localization.instance.GetText("Quickplay");
+        versus = Localization.Instance.TranslateText("Versus");
+        quickPlayString = Localization.Instance.TranslateText("Quickplay");
         base.LoadModeLabels();
     }
 
