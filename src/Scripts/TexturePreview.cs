@@ -16,38 +16,38 @@ public class TexturePreview : MonoBehaviour
     public void SetImagesVisible(bool visible)
 	{
 		imagesVisible = visible;
-		((Component)((Component)PreviousImage).transform.parent).gameObject.SetActive(visible);
-		((Component)((Component)CurrentImage).transform.parent).gameObject.SetActive(visible);
-		((Component)((Component)NextImage).transform.parent).gameObject.SetActive(visible);
+		PreviousImage.transform.parent.gameObject.SetActive(visible);
+		CurrentImage.transform.parent.gameObject.SetActive(visible);
+		NextImage.transform.parent.gameObject.SetActive(visible);
 	}
 
 	public void HideImage(RawImage image)
 	{
-		((Component)((Component)image).transform.parent).gameObject.SetActive(imagesVisible);
-		((Behaviour)image).enabled = false;
+		image.transform.parent.gameObject.SetActive(imagesVisible);
+		image.enabled = false;
 	}
 
 	public void LoadTextureEnabled(RawImage image, string path)
 	{
-		Texture2D val = new Texture2D(1, 1, GraphicsFormat.R8G8B8A8_SRGB, TextureCreationFlags.None);
-		if (File.Exists(path) && ImageConversion.LoadImage(val, File.ReadAllBytes(path)))
+		Texture2D texture = new Texture2D(1, 1, GraphicsFormat.R8G8B8A8_SRGB, TextureCreationFlags.None);
+		if (File.Exists(path) && ImageConversion.LoadImage(texture, File.ReadAllBytes(path)))
 		{
-			val.Apply();
-			((Behaviour)image).enabled = true;
-			((Component)((Component)image).transform.parent).gameObject.SetActive(imagesVisible);
-			float num = (float)((Texture)val).width / (float)((Texture)val).height;
-			float num2 = ((num > 1f) ? 1f : num);
-			float num3 = ((num > 1f) ? (1f / num) : 1f);
+			texture.Apply();
+			image.enabled = true;
+			image.transform.parent.gameObject.SetActive(imagesVisible);
+			float aspect = (float)texture.width / (float)texture.height;
+			float scaleX = ((aspect > 1f) ? 1f : aspect);
+			float scaleY = ((aspect > 1f) ? (1f / aspect) : 1f);
 			if (image.texture != null)
 			{
 				Destroy(image.texture);
 			}
-			image.texture = val;
-			((Component)image).transform.localScale = new Vector3(num2, num3, 1f);
+			image.texture = texture;
+			image.transform.localScale = new Vector3(scaleX, scaleY, 1f);
 		}
 		else
 		{
-			Destroy(val);
+			Destroy(texture);
 			HideImage(image);
 		}
 	}
@@ -59,50 +59,49 @@ public class TexturePreview : MonoBehaviour
 			SetImagesVisibleFifth(visible: false);
 			return;
 		}
-		string[] array = (useAlternate ? GlobalVariables.instance.ʷʹʽʼʷʶʲʲʼʻʻ : GlobalVariables.instance.ʹʻʲʸʳʷʳʲʽʹʿ);
-		int num = array.Length;
-		List<string> list = new List<string>();
-		string[] array2 = array;
-		foreach (string fileName in array2)
+		string[] fileNames = (useAlternate ? GlobalVariables.instance.ʷʹʽʼʷʶʲʲʼʻʻ : GlobalVariables.instance.ʹʻʲʸʳʷʳʲʽʹʿ);
+		int count = fileNames.Length;
+		List<string> thumbnailPaths = new List<string>();
+		foreach (string fileName in fileNames)
 		{
-			list.Add(ThumbnailCache.ʹˁʼʴʳˁʷʿʸʼʼ(fileName));
+			thumbnailPaths.Add(ThumbnailCache.ʹˁʼʴʳˁʷʿʸʼʼ(fileName));
 		}
-		int num2 = ((index >= -1 && index < num) ? index : (-1));
-		if (num2 - 1 >= 0)
+		int current = ((index >= -1 && index < count) ? index : (-1));
+		if (current - 1 >= 0)
 		{
-			LoadTextureEnabled(PreviousImage, list[num2 - 1]);
+			LoadTextureEnabled(PreviousImage, thumbnailPaths[current - 1]);
 		}
-		else if (num2 - 1 == -1)
+		else if (current - 1 == -1)
 		{
 			HideImage(PreviousImage);
 		}
 		else
 		{
-			((Component)((Component)PreviousImage).transform.parent).gameObject.SetActive(false);
+			PreviousImage.transform.parent.gameObject.SetActive(false);
 		}
-		if (num2 == -1)
+		if (current == -1)
 		{
 			HideImage(CurrentImage);
 		}
 		else
 		{
-			LoadTextureEnabled(CurrentImage, list[num2]);
+			LoadTextureEnabled(CurrentImage, thumbnailPaths[current]);
 		}
-		if (num2 + 1 <= num - 1)
+		if (current + 1 <= count - 1)
 		{
-			LoadTextureEnabled(NextImage, list[num2 + 1]);
+			LoadTextureEnabled(NextImage, thumbnailPaths[current + 1]);
 		}
 		else
 		{
-			((Component)((Component)NextImage).transform.parent).gameObject.SetActive(false);
+			NextImage.transform.parent.gameObject.SetActive(false);
 		}
 	}
 
 	public void SetImagesVisibleFifth(bool visible)
 	{
 		imagesVisible = visible;
-		((Component)((Component)PreviousImage).transform.parent).gameObject.SetActive(visible);
-		((Component)((Component)CurrentImage).transform.parent).gameObject.SetActive(visible);
-		((Component)((Component)NextImage).transform.parent).gameObject.SetActive(visible);
+		PreviousImage.transform.parent.gameObject.SetActive(visible);
+		CurrentImage.transform.parent.gameObject.SetActive(visible);
+		NextImage.transform.parent.gameObject.SetActive(visible);
 	}
 }
