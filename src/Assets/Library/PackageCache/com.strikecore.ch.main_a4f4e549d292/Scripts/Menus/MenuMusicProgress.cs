@@ -10,9 +10,9 @@ public class MenuMusicProgress : MonoBehaviour
     {
 		if (BassAudioManager.instance.isPlaying)
 		{
-			double num = BassAudioManager.instance.GetPosition();
-			double num2 = BassAudioManager.instance.maxStreamLength;
-			progressSlider.value = (float)(num / num2);
+			double position = BassAudioManager.instance.GetPosition();
+			double length = BassAudioManager.instance.maxStreamLength;
+			progressSlider.value = (float)(position / length);
 		}
 	}
 }
