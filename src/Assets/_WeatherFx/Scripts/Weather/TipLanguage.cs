@@ -36,7 +36,6 @@ public class TipLanguage : MonoBehaviour
     }
     IEnumerator WaitForLocalization()
     {
-        Localization instance = Localization.Instance;
         yield return new WaitUntil(() => Localization.Instance != null && Localization.Instance.isInitialized);
         if (cachedText == null)
         {

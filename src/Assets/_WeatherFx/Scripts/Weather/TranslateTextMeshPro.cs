@@ -7,12 +7,12 @@ public class TranslateTextMeshPro : MonoBehaviour
 {
     [Multiline(2)]public string SourceText;
     private TMP_Text cachedText;
-    VerticalLayoutGroup daAreaLine;
+    VerticalLayoutGroup parentLayoutGroup;
     static readonly WaitUntil waitForLocalization = new WaitUntil(() => Localization.Instance != null && Localization.Instance.isInitialized);
     private void Awake()
     {
         cachedText = GetComponent<TMP_Text>();
-        daAreaLine = GetComponentInParent<VerticalLayoutGroup>();
+        parentLayoutGroup = GetComponentInParent<VerticalLayoutGroup>();
     }
     private void OnEnable()
     {
