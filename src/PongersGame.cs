@@ -30,7 +30,7 @@ public class PongersGame : MonoBehaviour
     int player1Score;
     int player2Score;
 
-    public void PlayerTwoScored(bool playerOne)
+    public void PlayerScored(bool playerOne)
     {
         if (player1Score >= WinScore || player2Score >= WinScore) return;
         if (playerOne)

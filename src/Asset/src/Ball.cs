@@ -66,7 +66,7 @@ public class Ball : MonoBehaviour
 		if(randomIndex == -1)
 		{
 			// star
-			EnableSpriteRed();
+			ShowStar();
 			return;
 		}
 		spriteRenderer.enabled = true;
@@ -104,13 +104,13 @@ public class Ball : MonoBehaviour
 		if (collision.collider.CompareTag("Player"))
 		{
 			var yDiff = ball_Transform.localPosition.y - collision.collider.transform.localPosition.y;
-			float num = yDiff / 4;
+			float verticalFactor = yDiff / 4;
 			m_ballDirection.x *= -1.3f;
-			if (Mathf.Abs(num) < 0.01f)
+			if (Mathf.Abs(verticalFactor) < 0.01f)
 			{
-				num += UnityEngine.Random.Range(-0.2f, 0.2f);
+				verticalFactor += UnityEngine.Random.Range(-0.2f, 0.2f);
 			}
-			m_ballDirection.y = VerticalMultiplier * num;
+			m_ballDirection.y = VerticalMultiplier * verticalFactor;
 
 			if (soundsEnabled)
 			{
@@ -130,7 +130,7 @@ public class Ball : MonoBehaviour
 		/// Goals Triggers
 		if (collision.collider.CompareTag("Respawn"))
 		{
-			Game.PlayerTwoScored(ball_Transform.localPosition.x > 0f);
+			Game.PlayerScored(ball_Transform.localPosition.x > 0f);
 
 			CenterBall();
 
@@ -190,7 +190,7 @@ public class Ball : MonoBehaviour
 		}
 	}
 
-	void EnableSpriteRed()
+	void ShowStar()
 	{
 		spriteRenderer.enabled = false;
 		placeholder.SetActive(true);
