@@ -39,21 +39,21 @@ public class CheatManager : MonoBehaviour
 
     private void Update()
     {
-        foreach (CHPlayer CHPlayer in GlobalVariables.instance.CHPlayerList)
+        foreach (CHPlayer player in GlobalVariables.instance.CHPlayerList)
         {
-            if (CHPlayer.isPlaying && (CHPlayer.playerProfile == null || !CHPlayer.playerProfile.isRemotePlayer))
+            if (player.isPlaying && (player.playerProfile == null || !player.playerProfile.isRemotePlayer))
             {
                 foreach (CheatEntry cheat in cheats)
                 {
                     if (cheat == null) { continue; }
-                    if (cheat.Player != null && CHPlayer.playerIndex != cheat.Player.playerIndex) { continue; }
+                    if (cheat.Player != null && player.playerIndex != cheat.Player.playerIndex) { continue; }
                     if (!cheat.IsEnabled) { continue; }
                     if (cheat.IsRunning) { continue; }
 
-                    if (CHPlayer.rewiredPlayer.GetButtonDown(cheat.Keys[0]))
+                    if (player.rewiredPlayer.GetButtonDown(cheat.Keys[0]))
                     {
                         cheat.IsRunning = true;
-                        cheat.Coroutines.Add(StartCoroutine(WatchCheatInput(CHPlayer, cheat, cheat.Coroutines.Count)));
+                        cheat.Coroutines.Add(StartCoroutine(WatchCheatInput(player, cheat, cheat.Coroutines.Count)));
                     }
                 }
             }
