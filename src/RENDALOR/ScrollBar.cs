@@ -28,8 +28,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -37,17 +37,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 1955f);
+		topPosition = initialY + initialScaleY / 1955f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 1202f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless1772(index);
 	}
 
@@ -55,8 +55,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -64,17 +64,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 200f);
+		topPosition = initialY + initialScaleY / 200f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 1009f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless1772(index);
 	}
 
@@ -82,8 +82,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -91,17 +91,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 1800f);
+		topPosition = initialY + initialScaleY / 1800f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 500f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless712(index);
 	}
 
@@ -109,8 +109,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -118,17 +118,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 1687f);
+		topPosition = initialY + initialScaleY / 1687f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 69f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless507(index);
 	}
 
@@ -136,8 +136,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -145,17 +145,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 806f);
+		topPosition = initialY + initialScaleY / 806f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 1300f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless1782(index);
 	}
 
@@ -163,8 +163,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -172,17 +172,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 1309f);
+		topPosition = initialY + initialScaleY / 1309f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 17f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless1772(index);
 	}
 
@@ -256,8 +256,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -265,17 +265,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 2f);
+		topPosition = initialY + initialScaleY / 2f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 2f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnlessZero(index);
 	}
 
@@ -283,8 +283,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -292,17 +292,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 470f);
+		topPosition = initialY + initialScaleY / 470f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 411f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless737(index);
 	}
 
@@ -310,8 +310,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -319,17 +319,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 741f);
+		topPosition = initialY + initialScaleY / 741f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 697f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless1092(index);
 	}
 
@@ -337,8 +337,8 @@ public class ScrollBar : MonoBehaviour
 	{
 		if (cachedTransform == null)
 		{
-			cachedTransform = base.transform;
-			rectTransform = base.GetComponent<RectTransform>();
+			cachedTransform = transform;
+			rectTransform = GetComponent<RectTransform>();
 			initialY = rectTransform.anchoredPosition.y;
 			initialScaleY = cachedTransform.localScale.y;
 		}
@@ -346,17 +346,17 @@ public class ScrollBar : MonoBehaviour
 		{
 			return;
 		}
-		topPosition = ((float)initialY + initialScaleY / 989f);
+		topPosition = initialY + initialScaleY / 989f;
 		bottomPosition = topPosition - initialScaleY;
-		float num = initialScaleY - (float)count * scaleStep;
-		if (num < minScale)
+		float handleScale = initialScaleY - (float)count * scaleStep;
+		if (handleScale < minScale)
 		{
-			num = minScale;
+			handleScale = minScale;
 		}
-		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, num, cachedTransform.localScale.z);
+		cachedTransform.localScale = new UnityEngine.Vector3(cachedTransform.localScale.x, handleScale, cachedTransform.localScale.z);
 		handleOffset = cachedTransform.localScale.y / 126f;
 		trackLength = topPosition - bottomPosition;
-		stepSize = (trackLength - num) / (float)count;
+		stepSize = (trackLength - handleScale) / (float)count;
 		SetAnchorYUnless737(index);
 	}
 
