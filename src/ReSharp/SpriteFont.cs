@@ -25,25 +25,25 @@ public class SpriteFont : MonoBehaviour
         randomize = GlobalVariables.instance.randomize;
     }
 
-    public void SetValueMod10(int num)
+    public void SetValueMod10(int value)
     {
         if (!isActiveAndEnabled)
         {
             return;
         }
 
-        if (num > maxValue)
+        if (value > maxValue)
         {
-            num = maxValue;
+            value = maxValue;
         }
 
-        if (num == lastNum)
+        if (value == lastNum)
         {
             return;
         }
-        lastNum = num;
+        lastNum = value;
 
-        int last = num;
+        int last = value;
 
         for (int i = 0; i < characters.Length; i++)
         {
@@ -67,12 +67,12 @@ public class SpriteFont : MonoBehaviour
                 continue;
             }
 
-            int num2 = randomize ? UnityEngine.Random.Range(0, 10) : last % 10;
+            int digit = randomize ? UnityEngine.Random.Range(0, 10) : last % 10;
             last /= 10;
-            if (lastChars[i] != num2)
+            if (lastChars[i] != digit)
             {
-                characters[i].sprite = sprites[num2];
-                lastChars[i] = num2;
+                characters[i].sprite = sprites[digit];
+                lastChars[i] = digit;
             }
         }
     }

@@ -94,19 +94,19 @@ public class Transition : MonoBehaviour
 		}
 		for (int j = 0; j < Targets.Count; j++)
 		{
-			Transform transform = Targets[j];
-			Vector3 vector = originalPositions[j];
+			Transform target = Targets[j];
+			Vector3 originalPosition = originalPositions[j];
 			if (runningRoutines[j] != null)
 			{
 				StopCoroutine(runningRoutines[j]);
 			}
 			if (show)
 			{
-				runningRoutines[j] = StartCoroutine(ShowRoutine(StaggerDelay * (float)j + delay, transform, vector, Speed));
+				runningRoutines[j] = StartCoroutine(ShowRoutine(StaggerDelay * (float)j + delay, target, originalPosition, Speed));
 			}
 			else
 			{
-				runningRoutines[j] = StartCoroutine(HideRoutine(StaggerDelay * (float)(Targets.Count - 1 - j) + delay, transform, vector, Speed));
+				runningRoutines[j] = StartCoroutine(HideRoutine(StaggerDelay * (float)(Targets.Count - 1 - j) + delay, target, originalPosition, Speed));
 			}
 		}
 	}
