@@ -73,28 +73,28 @@ public class ScaleWorldSpaceCanvas : UIBehaviour{
 
     protected virtual void ApplyCenteredScale()
     {
-        Vector2 vector = new Vector2(Screen.width, Screen.height);
+        Vector2 screenSize = new Vector2(Screen.width, Screen.height);
         if (Camera.main.targetTexture != null)
         {
-            vector = new Vector2(Camera.main.targetTexture.width, Camera.main.targetTexture.height);
+            screenSize = new Vector2(Camera.main.targetTexture.width, Camera.main.targetTexture.height);
         }
-        SetScaleFactor(Mathf.Min(vector.x / referenceResolution.x, vector.y / referenceResolution.y));
+        SetScaleFactor(Mathf.Min(screenSize.x / referenceResolution.x, screenSize.y / referenceResolution.y));
 
         SetReferencePixelsFromScale(pixelsPerUnit);
-        float num = vector.x / vector.y;
-        float num2 = referenceResolution.x / referenceResolution.y;
-        if (num > num2)
+        float screenAspect = screenSize.x / screenSize.y;
+        float referenceAspect = referenceResolution.x / referenceResolution.y;
+        if (screenAspect > referenceAspect)
         {
-            cachedRectTransform.sizeDelta = new Vector2(referenceResolution.y * num, referenceResolution.y);
+            cachedRectTransform.sizeDelta = new Vector2(referenceResolution.y * screenAspect, referenceResolution.y);
         }
         else
         {
-            cachedRectTransform.sizeDelta = new Vector2(referenceResolution.x, referenceResolution.x * (1f / num));
+            cachedRectTransform.sizeDelta = new Vector2(referenceResolution.x, referenceResolution.x * (1f / screenAspect));
         }
-        float num3 = 2f * referenceDistance * Mathf.Tan(worldCamera.fieldOfView * 0.5f * ((float)Math.PI / 180f));
-        ((Transform)cachedRectTransform).localScale = Vector3.one * (num3 / (float)cachedRectTransform.sizeDelta.y);
+        float worldHeight = 2f * referenceDistance * Mathf.Tan(worldCamera.fieldOfView * 0.5f * ((float)Math.PI / 180f));
+        cachedRectTransform.localScale = Vector3.one * (worldHeight / cachedRectTransform.sizeDelta.y);
         cachedRectTransform.pivot = new Vector2(0.5f, 0.5f);
-        ((Transform)cachedRectTransform).localPosition = Vector3.forward * referenceDistance;
+        cachedRectTransform.localPosition = Vector3.forward * referenceDistance;
     }
 
     protected void SetScaleFactor(float scaleFactor)
