@@ -1,76 +1,39 @@
-using System;
+using StrikeCore;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
 
-internal class PlayerSelectionScreen : GameplayStateBase
+public class PlayerSelectionMenu : MonoBehaviour
 {
-	private PlayerSelectionMenu[] selectionMenus;
+    public int PlayerIndex;
 
-	public override void Enter()
-	{
-	}
+    public byte selection;
 
-	public override bool HandleButton(GameCommand command)
-	{
-		switch (command)
-		{
-			case GameCommand.Continue:
-				UnityEngine.Object.FindObjectOfType<PlayerSelectionCanvas>().ContinueSelection();
-				return true;
-			case GameCommand.Quit:
-				UnityEngine.Object.FindObjectOfType<PlayerSelectionCanvas>().QuitSelection();
-				return true;
-			default:
-				return false;
-		}
-	}
+    public bool isReady;
 
-	private PlayerSelectedMessage selectedMessage = new PlayerSelectedMessage();
+    public void ApplySelection(byte choice)
+    {
+        selection = choice;
+    }
 
-	public PlayerSelectionScreen()
-	{
-	}
+    public void SetReady()
+    {
+        isReady = true;
+    }
 
-	public override void Refresh()
-	{
-	}
-
-	private void OnPlayerSelected()
-	{
-		GetReader().ReadMessage<PlayerSelectedMessage>(selectedMessage);
-		foreach (PlayerSelectionMenu playerSelectionMenu in this.selectionMenus)
-		{
-			if (playerSelectionMenu.PlayerIndex == selectedMessage.PlayerSlot)
-			{
-				playerSelectionMenu.ApplySelection(selectedMessage.Selection);
-			}
-		}
-	}
-
-	public override void Load()
-	{
-		this.selectionMenus = UnityEngine.Object.FindObjectsOfType<PlayerSelectionMenu>();
-	}
-
-	protected override void RegisterHandlers()
-	{
-		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(this.OnPlayerSelected));
-	}
-
-	public override void OnPlayerReady(PlayerStatusMessage message)
-	{
-		foreach (PlayerSelectionMenu playerSelectionMenu in this.selectionMenus)
-		{
-			if (playerSelectionMenu.PlayerIndex == message.PlayerIndex)
-			{
-				playerSelectionMenu.SetReady();
-			}
-		}
-	}
-
-	public override void OnPlayerLeft(int playerIndex)
-	{
-		PlayerProfileMenu.SetPlayerName(playerIndex, string.Empty);
-	}
+    public static string GetModifierNameStringFormat(Modifier modifier, Instrument instrument)
+    {
+        bool drums = instrument == Instrument.Drums || instrument == Instrument.ProDrums;
+        switch (modifier)
+        {
+            case Modifier.ExtendedSustains: return drums ? "All Kicks" : "All HOPOs";
+            case Modifier.PowerChill: return "No Kicks";
+            case Modifier.PowerMidi: return "Mirror Mode";
+            case Modifier.Shuffle: return drums ? "Collapse Lanes" : "All Opens";
+            case Modifier.Randomization: return drums ? "Shuffle" : "All Taps";
+            case Modifier.PowerValue: return "Double Notes";
+            case Modifier.AltStrum: return "All Strums";
+            case Modifier.NoExt: return "HOPOs to Taps";
+            case Modifier.NoModCharts: return "No Mod Charts";
+            default: return modifier.ToString();
+        }
+    }
 }
