@@ -39,7 +39,7 @@ internal class PlayerSelectionScreen : GameplayStateBase
 	private void OnPlayerSelected()
 	{
 		GetReader().ReadMessage<PlayerSelectedMessage>(selectedMessage);
-		foreach (PlayerSelectionMenu playerSelectionMenu in this.selectionMenus)
+		foreach (PlayerSelectionMenu playerSelectionMenu in selectionMenus)
 		{
 			if (playerSelectionMenu.PlayerIndex == selectedMessage.PlayerSlot)
 			{
@@ -50,17 +50,17 @@ internal class PlayerSelectionScreen : GameplayStateBase
 
 	public override void Load()
 	{
-		this.selectionMenus = UnityEngine.Object.FindObjectsOfType<PlayerSelectionMenu>();
+		selectionMenus = UnityEngine.Object.FindObjectsOfType<PlayerSelectionMenu>();
 	}
 
 	protected override void RegisterHandlers()
 	{
-		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(this.OnPlayerSelected));
+		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(OnPlayerSelected));
 	}
 
 	public override void OnPlayerReady(PlayerStatusMessage message)
 	{
-		foreach (PlayerSelectionMenu playerSelectionMenu in this.selectionMenus)
+		foreach (PlayerSelectionMenu playerSelectionMenu in selectionMenus)
 		{
 			if (playerSelectionMenu.PlayerIndex == message.PlayerIndex)
 			{
