@@ -45,12 +45,12 @@ public class BlackMenu : MonoBehaviour {
 	{
 		if (force || lastBackground != SettingsController.MenuBackground.CurrentValue)
 		{
-			(rawImage).material = defaultMaterial;
-			(rawImage).color = Color.white;
+			rawImage.material = defaultMaterial;
+			rawImage.color = Color.white;
 			switch (SettingsController.MenuBackground.CurrentValue)
 			{
 			case 0:
-				(rawImage).material = alternateMaterial;
+				rawImage.material = alternateMaterial;
 				rawImage.texture = background0;
 				break;
 			case 1:
@@ -94,7 +94,7 @@ public class BlackMenu : MonoBehaviour {
 				break;
 			case 14:
 				rawImage.texture = null;
-				(rawImage).color = Color.black;
+				rawImage.color = Color.black;
 				break;
 			}
 			rawImage.GraphicUpdateComplete();
@@ -111,12 +111,12 @@ public class BlackMenu : MonoBehaviour {
 	{
 		if (force || lastBackground != SettingsController.MenuBackground.CurrentValue)
 		{
-			(rawImage).material = defaultMaterial;
-			(rawImage).color = Color.white;
+			rawImage.material = defaultMaterial;
+			rawImage.color = Color.white;
 			switch (SettingsController.MenuBackground.CurrentValue)
 			{
 			case 0:
-				(rawImage).material = alternateMaterial;
+				rawImage.material = alternateMaterial;
 				rawImage.texture = background0;
 				break;
 			case 1:
@@ -160,7 +160,7 @@ public class BlackMenu : MonoBehaviour {
 				break;
 			case 14:
 				rawImage.texture = null;
-				(rawImage).color = Color.black;
+				rawImage.color = Color.black;
 				break;
 			}
 			rawImage.GraphicUpdateComplete();
@@ -170,19 +170,19 @@ public class BlackMenu : MonoBehaviour {
 
 	private void Start()
 	{
-		rawImage = (GetComponent<RawImage>());
+		rawImage = GetComponent<RawImage>();
 		UpdateBackground(true);
 	}
 	public void SetBackground(bool force)
 	{
 		if (force || lastBackground != SettingsController.MenuBackground.CurrentValue)
 		{
-			(rawImage).material = defaultMaterial;
-			(rawImage).color = Color.white;
+			rawImage.material = defaultMaterial;
+			rawImage.color = Color.white;
 			switch (SettingsController.MenuBackground.CurrentValue)
 			{
 			case 0:
-				(rawImage).material = alternateMaterial;
+				rawImage.material = alternateMaterial;
 				rawImage.texture = background0;
 				break;
 			case 1:
@@ -226,7 +226,7 @@ public class BlackMenu : MonoBehaviour {
 				break;
 			case 14:
 				rawImage.texture = null;
-				(rawImage).color = Color.black;
+				rawImage.color = Color.black;
 				break;
 			}
 			rawImage.GraphicUpdateComplete();
@@ -242,12 +242,12 @@ public class BlackMenu : MonoBehaviour {
 	{
 		if (force || lastBackground != SettingsController.MenuBackground.CurrentValue)
 		{
-			(rawImage).material = defaultMaterial;
-			(rawImage).color = Color.white;
+			rawImage.material = defaultMaterial;
+			rawImage.color = Color.white;
 			switch (SettingsController.MenuBackground.CurrentValue)
 			{
 			case 0:
-				(rawImage).material = alternateMaterial;
+				rawImage.material = alternateMaterial;
 				rawImage.texture = background0;
 				break;
 			case 1:
@@ -291,7 +291,7 @@ public class BlackMenu : MonoBehaviour {
 				break;
 			case 14:
 				rawImage.texture = null;
-				(rawImage).color = Color.black;
+				rawImage.color = Color.black;
 				break;
 			}
 			rawImage.GraphicUpdateComplete();
@@ -302,12 +302,12 @@ public class BlackMenu : MonoBehaviour {
 	{
 		if (force || lastBackground != SettingsController.MenuBackground.CurrentValue)
 		{
-			(rawImage).material = defaultMaterial;
-			(rawImage).color = Color.white;
+			rawImage.material = defaultMaterial;
+			rawImage.color = Color.white;
 			switch (SettingsController.MenuBackground.CurrentValue)
 			{
 			case 0:
-				(rawImage).material = alternateMaterial;
+				rawImage.material = alternateMaterial;
 				rawImage.texture = background0;
 				break;
 			case 1:
@@ -351,7 +351,7 @@ public class BlackMenu : MonoBehaviour {
 				break;
 			case 14:
 				rawImage.texture = null;
-				(rawImage).color = Color.black;
+				rawImage.color = Color.black;
 				break;
 			}
 			rawImage.GraphicUpdateComplete();
