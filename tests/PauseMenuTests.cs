@@ -36,11 +36,11 @@ public class PauseMenuTests : IDisposable
     // Moves the choice down to the item and takes it.
     internal static void Choose(BaseMenu menu, string label)
     {
-        for (int i = 0; i < menu.menuStrings.Length && menu.ʲʿʿʾʽʸʾˀʳʳˀ != label; i++)
+        for (int i = 0; i < menu.menuStrings.Length && menu.lastSelectedText != label; i++)
         {
             Press(BaseMenu.DownAction);
         }
-        Assert.Equal(label, menu.ʲʿʿʾʽʸʾˀʳʳˀ);
+        Assert.Equal(label, menu.lastSelectedText);
         Press(BaseMenu.SubmitAction);
     }
 

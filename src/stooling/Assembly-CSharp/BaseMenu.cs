@@ -49,11 +49,11 @@ public class BaseMenu : MonoBehaviour
         controllingPlayer = player;
     }
 
-    public string ʲʿʿʾʽʸʾˀʳʳˀ => selectedIndex < menuStrings.Length ? menuStrings[selectedIndex] : "";
+    public string lastSelectedText => selectedIndex < menuStrings.Length ? menuStrings[selectedIndex] : "";
 
-    public int ˀʸʳʷʳʺʻʴʴʿʵ => menuStrings.Length;
+    public int menuItemCount => menuStrings.Length;
 
-    public void ʺʽʳʼʸʻʸʺʵˀˀ()
+    public void UpdateTextComponents()
     {
         selectedIndex = Mathf.Clamp(selectedIndex, 0, Mathf.Max(0, menuStrings.Length - 1));
         ApplyBackgroundState();
@@ -70,35 +70,29 @@ public class BaseMenu : MonoBehaviour
 
     protected CHPlayer player => controllingPlayer;
 
-    public string lastSelectedText => ʲʿʿʾʽʸʾˀʳʳˀ;
-
     protected int selectedTextIndex => selectedIndex;
 
-    public void UpdateTextComponents() => ʺʽʳʼʸʻʸʺʵˀˀ();
-
-    public void SetSelection(int index, bool refresh) => ʵʶʸʼʿʿʼʵˀʻˀ(index, refresh);
-
-    public void ʵʶʸʼʿʿʼʵˀʻˀ(int index, bool refresh)
+    public void SetSelection(int index, bool refresh)
     {
         selectedIndex = index;
         ApplySeekNavigation(refresh);
     }
 
-    public void ʵʶʸʼʿʿʼʵˀʻˀ(string label)
+    public void SetSelection(string label)
     {
         int index = System.Array.IndexOf(menuStrings, label);
         if (index >= 0)
         {
-            ʵʶʸʼʿʿʼʵˀʻˀ(index, true);
+            SetSelection(index, true);
         }
     }
 
-    public void ʷʹʾʲʳˀʿʻʽʿʼ()
+    public void ResetSelection()
     {
         selectedIndex = 0;
     }
 
-    public void ʴʹʾʷʾʻʿʼʳʵʸ(bool hide)
+    public void SetHidden(bool hide)
     {
         gameObject.SetActive(!hide);
     }
@@ -106,7 +100,7 @@ public class BaseMenu : MonoBehaviour
     protected virtual void OnEnable()
     {
         isInMenu = true;
-        ʺʽʳʼʸʻʸʺʵˀˀ();
+        UpdateTextComponents();
     }
 
     protected virtual void OnDisable()
@@ -204,12 +198,12 @@ public class BaseMenu : MonoBehaviour
 
     public virtual void OnIncrementPressed()
     {
-        ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + menuStrings.Length - 1) % menuStrings.Length, true);
+        SetSelection((selectedIndex + menuStrings.Length - 1) % menuStrings.Length, true);
     }
 
     public virtual void OnDecrementValue()
     {
-        ʵʶʸʼʿʿʼʵˀʻˀ((selectedIndex + 1) % menuStrings.Length, true);
+        SetSelection((selectedIndex + 1) % menuStrings.Length, true);
     }
 
     protected virtual void UpdateAfterTwoFrames()

@@ -9,29 +9,29 @@ public class CanvasFader : MonoBehaviour
 
     private Coroutine fade;
 
-    public bool ʳʶʷʲʼʾʶʻʻʿʶ => alpha > 0f;
+    public bool isVisible => alpha > 0f;
 
-    public void ʾʿʳʽʸʽʼˁʳʴʲ()
+    public void FadeIn()
     {
-        ˀʵʶʿʵʿʸʾʹʺʿ(0f);
+        FadeIn(0f);
     }
 
-    public void ˀʵʶʿʵʿʸʾʹʺʿ(float delay)
+    public void FadeIn(float delay)
     {
         Fade(1f, delay);
     }
 
-    public void ʻʼʺʼʼʼʴˀʻʸʺ()
+    public void FadeOut()
     {
-        ʸʾʸʻˁʿʿʴʼʺʼ(0f);
+        FadeOut(0f);
     }
 
-    public void ʸʾʸʻˁʿʿʴʼʺʼ(float delay)
+    public void FadeOut(float delay)
     {
         Fade(0f, delay);
     }
 
-    public void ʼʷʳʷʲʻʲʹˀʾʷ(bool visible)
+    public void SetVisible(bool visible)
     {
         StopFade();
         alpha = visible ? 1f : 0f;

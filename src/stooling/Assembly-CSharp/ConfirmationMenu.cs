@@ -17,23 +17,23 @@ public class ConfirmationMenu : MonoBehaviour
 
     private int askedFrame;
 
-    public bool ʿˁʲˁʴʸʿˁˁʹʸ;
+    public bool isOpen;
 
-    public void ˀʷʳʸʲʹʲʼʾʸʽ(string message, string yes, string no, Action yesAction, Action noAction = null)
+    public void Show(string message, string yes, string no, Action yesAction, Action noAction = null)
     {
         messageText.text = message;
         yesLabel = yes;
         noLabel = no;
         onYes = yesAction;
         onNo = noAction;
-        ʿˁʲˁʴʸʿˁˁʹʸ = true;
+        isOpen = true;
         askedFrame = Time.frameCount;
     }
 
     private void LateUpdate()
     {
         Rewired.Player input = GlobalVariables.instance.menuPlayer?.rewiredPlayer;
-        if (ʿˁʲˁʴʸʿˁˁʹʸ && Time.frameCount != askedFrame && input != null && (input.GetButtonDown(BaseMenu.SubmitAction) || input.GetButtonDown(BaseMenu.CancelAction)))
+        if (isOpen && Time.frameCount != askedFrame && input != null && (input.GetButtonDown(BaseMenu.SubmitAction) || input.GetButtonDown(BaseMenu.CancelAction)))
         {
             Answer(input.GetButtonDown(BaseMenu.SubmitAction));
         }
@@ -41,7 +41,7 @@ public class ConfirmationMenu : MonoBehaviour
 
     public void Answer(bool yes)
     {
-        ʿˁʲˁʴʸʿˁˁʹʸ = false;
+        isOpen = false;
         (yes ? onYes : onNo)?.Invoke();
     }
 }

@@ -82,7 +82,7 @@ public class PauseMenu : BaseMenu
     protected override void Update()
     {
         UpdateSectionName();
-        if (confirmMenu.ʿˁʲˁʴʸʿˁˁʹʸ || frameCount++ < 2)
+        if (confirmMenu.isOpen || frameCount++ < 2)
         {
             return;
         }
@@ -126,7 +126,7 @@ public class PauseMenu : BaseMenu
                 base.menuStrings = clientStrings;
             }
 
-            ʺʽʳʼʸʻʸʺʵˀˀ();
+            UpdateTextComponents();
         }
 
         if (GlobalVariables.instance.isPracticeEnabled)
@@ -165,15 +165,15 @@ public class PauseMenu : BaseMenu
 
     private void SeekToTick(uint tick)
     {
-        songDetails.ʴʴʻʲʸʹˁˁʻʺʷ();
-        if (!persistantElementsFader.ʳʶʷʲʼʾʶʻʻʿʶ)
+        songDetails.Show();
+        if (!persistantElementsFader.isVisible)
         {
             Time.timeScale = 1f;
-            persistantElementsFader.ʾʿʳʽʸʽʼˁʳʴʲ();
+            persistantElementsFader.FadeIn();
         }
         else
         {
-            persistantElementsFader.ʻʼʺʼʼʼʴˀʻʸʺ();
+            persistantElementsFader.FadeOut();
         }
 
         Game._basePlayer.ResetNotes();
@@ -188,7 +188,7 @@ public class PauseMenu : BaseMenu
     protected override void UpdateAfterTwoFrames()
     {
         UpdateSectionName();
-        if (confirmMenu.ʿˁʲˁʴʸʿˁˁʹʸ || frameCount++ < 2)
+        if (confirmMenu.isOpen || frameCount++ < 2)
         {
             return;
         }
@@ -199,15 +199,15 @@ public class PauseMenu : BaseMenu
     public override void SetHostMenu()
     {
         base.menuStrings = hostStrings;
-        ʺʽʳʼʸʻʸʺʵˀˀ();
-        ʵʶʸʼʿʿʼʵˀʻˀ(0, true);
+        UpdateTextComponents();
+        SetSelection(0, true);
     }
 
     public void HidePauseMenu()
     {
-        songDetails.ʶʸʻˀʹʳʹʾˀʽʾ();
-        fader.ʸʾʸʻˁʿʿʴʼʺʼ(0f);
-        ʴʹʾʷʾʻʿʼʳʵʸ(true);
+        songDetails.Hide();
+        fader.FadeOut(0f);
+        SetHidden(true);
     }
 
     private float SeekStep => 0.25f / SettingsController.EncoreSetting.GetFloatPercent;
@@ -221,7 +221,7 @@ public class PauseMenu : BaseMenu
     protected override void ApplySeekNavigation(bool refresh = true)
     {
         base.ApplySeekNavigation(refresh);
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
+        string text = lastSelectedText;
         if (text == "Set A Position" || text == "Set B Position")
         {
             SetSeekNavIconsActive(true);
@@ -239,7 +239,7 @@ public class PauseMenu : BaseMenu
 
     public override void SeekBackward()
     {
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
+        string text = lastSelectedText;
         if (!(text == "Set A Position"))
         {
             if (!(text == "Set B Position"))
@@ -362,10 +362,10 @@ public class PauseMenu : BaseMenu
 
     public void ShowPauseMenu()
     {
-        songDetails.ʻʵʷʶʻʿʲʲˀʴˀ();
-        persistantElementsFader.ʼʷʳʷʲʻʲʹˀʾʷ(true);
-        fader.ˀʵʶʿʵʿʸʾʹʺʿ(0f);
-        ʴʹʾʷʾʻʿʼʳʵʸ(false);
+        songDetails.Show();
+        persistantElementsFader.SetVisible(true);
+        fader.FadeIn(0f);
+        SetHidden(false);
         SetSeekNavIconsActive(false);
     }
 
@@ -385,7 +385,7 @@ public class PauseMenu : BaseMenu
 
     public override void SeekForward()
     {
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
+        string text = lastSelectedText;
         if (!(text == "Set A Position"))
         {
             if (!(text == "Set B Position"))
@@ -441,7 +441,7 @@ public class PauseMenu : BaseMenu
         base.ApplyBackgroundState();
         for (int i = 0; i < backgroundObjects.Length; i++)
         {
-            backgroundObjects[i].enabled = i < ˀʸʳʷʳʺʻʴʴʿʵ;
+            backgroundObjects[i].enabled = i < menuItemCount;
         }
     }
 
@@ -462,16 +462,16 @@ public class PauseMenu : BaseMenu
     {
         if (SettingsChanged && !CHNetManager.instance.IsConnected)
         {
-            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("You must restart, settings were changed", "Restart", "Quit", RestartSong, ReturnToSongSelect);
+            confirmMenu.Show("You must restart, settings were changed", "Restart", "Quit", RestartSong, ReturnToSongSelect);
             return;
         }
 
         bPositionAdjusted = false;
         aPositionAdjusted = false;
         Time.timeScale = 1f;
-        persistantElementsFader.ʼʷʳʷʲʻʲʹˀʾʷ(true);
-        ʷʹʾʲʳˀʿʻʽʿʼ();
-        ʵʶʸʼʿʿʼʵˀʻˀ("Resume");
+        persistantElementsFader.SetVisible(true);
+        ResetSelection();
+        SetSelection("Resume");
         if (Game.seekEnabled)
         {
             RestartSection();
@@ -491,7 +491,7 @@ public class PauseMenu : BaseMenu
     protected override void ApplySeekNavigationAlt(bool refresh = true)
     {
         base.ApplySeekNavigationAlt(refresh);
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
+        string text = lastSelectedText;
         if (text == "Set A Position" || text == "Set B Position")
         {
             SetSeekNavIconsActive(true);
@@ -513,7 +513,7 @@ public class PauseMenu : BaseMenu
 
     public override void HandleMenuSelection()
     {
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
+        string text = lastSelectedText;
         if (!(text == "New Song"))
         {
             if (!(text == "Quit"))
@@ -547,16 +547,16 @@ public class PauseMenu : BaseMenu
                                                                     return;
                                                                 }
 
-                                                                confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to end the current setlist?", "Yes", "No", OnlineLobby.Instance.SendReady, null);
+                                                                confirmMenu.Show("Are you sure you want to end the current setlist?", "Yes", "No", OnlineLobby.Instance.SendReady, null);
                                                             }
                                                             else
                                                             {
-                                                                confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to skip this song?", "Yes", "No", SkipSong, null);
+                                                                confirmMenu.Show("Are you sure you want to skip this song?", "Yes", "No", SkipSong, null);
                                                             }
                                                         }
                                                         else if (SettingsChanged)
                                                         {
-                                                            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
+                                                            confirmMenu.Show("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
                                                         }
                                                         else
                                                         {
@@ -565,7 +565,7 @@ public class PauseMenu : BaseMenu
                                                     }
                                                     else if (SettingsChanged)
                                                     {
-                                                        confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
+                                                        confirmMenu.Show("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
                                                     }
                                                     else
                                                     {
@@ -633,27 +633,27 @@ public class PauseMenu : BaseMenu
                         }
                         else
                         {
-                            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to stop practicing?", "Yes", "No", StopPractice);
+                            confirmMenu.Show("Are you sure you want to stop practicing?", "Yes", "No", StopPractice);
                         }
                     }
                     else
                     {
-                        confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to practice?", "Yes", "No", StartPractice);
+                        confirmMenu.Show("Are you sure you want to practice?", "Yes", "No", StartPractice);
                     }
                 }
                 else
                 {
-                    confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to restart?", "Yes", "No", RestartSong);
+                    confirmMenu.Show("Are you sure you want to restart?", "Yes", "No", RestartSong);
                 }
             }
             else
             {
-                confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to quit?", "Yes", "No", QuitToMainMenu);
+                confirmMenu.Show("Are you sure you want to quit?", "Yes", "No", QuitToMainMenu);
             }
         }
         else
         {
-            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to quit?", "Yes", "No", ReturnToSongSelect);
+            confirmMenu.Show("Are you sure you want to quit?", "Yes", "No", ReturnToSongSelect);
         }
     }
 

@@ -2,18 +2,13 @@ using UnityEngine;
 
 public class SongDetails : MonoBehaviour
 {
-    public void ʻʵʷʶʻʿʲʲˀʴˀ()
+    public void Show()
     {
         gameObject.SetActive(true);
     }
 
-    public void ʶʸʻˀʹʳʹʾˀʽʾ()
+    public void Hide()
     {
         gameObject.SetActive(false);
-    }
-
-    public void ʴʴʻʲʸʹˁˁʻʺʷ()
-    {
-        ʻʵʷʶʻʿʲʲˀʴˀ();
     }
 }
