@@ -7,7 +7,7 @@ public static class GameAudioManager
 {
 	private static SoundEffect[] soundEffects;
 
-	private static System.Collections.Generic.Dictionary<SoundID, System.Func<short, SoundEffect>> freestyleSelectors;
+	private static Dictionary<SoundID, Func<short, SoundEffect>> freestyleSelectors;
 
 	private static bool initialized;
 
@@ -29,7 +29,7 @@ public static class GameAudioManager
 
 	public static SoundEffect GetSoundEffect(SoundID soundId, short velocity = 0)
 	{
-		if ((int)soundId < 17)
+		if (soundId < SoundID.FreestyleSnare)
 		{
 			return soundEffects[(int)soundId];
 		}
@@ -114,22 +114,22 @@ public static class GameAudioManager
 			return velocity => default;
 		}
 		int steps = 127 / sfxHolder.Count;
-		return (short velocity) => sfxHolder[((velocity / steps < sfxHolder.Count) ? (velocity / steps) : (sfxHolder.Count - 1))].ʴˁʸʸʺˁʽʷʶʹʼ();
+		return (short velocity) => sfxHolder[((velocity / steps < sfxHolder.Count) ? (velocity / steps) : (sfxHolder.Count - 1))].GetRandomVariant();
 	}
 
 	private static void LoadFreestyleGroup(string drumName, List<SoundVariantGroup> sfxHolder)
 	{
 		for (int i = 0; i < 8; i++)
 		{
-			if (PathUtility.FindAudioFile(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), "FreestyleDrums", drumName, $"{drumName} {i + 1} 1"), BassAudioManager.AudioExtensions, 3) != null)
+			if (PathUtility.FindAudioFile(Path.Combine(CHUtility.GetSoundsFolder(), "FreestyleDrums", drumName, $"{drumName} {i + 1} 1"), BassAudioManager.AudioExtensions, 3) != null)
 			{
 				sfxHolder.Add(new SoundVariantGroup());
 				for (int j = 0; j < 3; j++)
 				{
-					if (PathUtility.FindAudioFile(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), "FreestyleDrums", drumName, $"{drumName} {i + 1} {j + 1}"), BassAudioManager.AudioExtensions, 3) != null)
+					if (PathUtility.FindAudioFile(Path.Combine(CHUtility.GetSoundsFolder(), "FreestyleDrums", drumName, $"{drumName} {i + 1} {j + 1}"), BassAudioManager.AudioExtensions, 3) != null)
 					{
 						SoundEffect sfx = new SoundEffect(Path.Combine("FreestyleDrums", drumName, $"{drumName} {i + 1} {j + 1}"), 1f, 64);
-						sfxHolder[sfxHolder.Count - 1].ʼʺʾʼˁʼʹˁˁʷʻ(sfx);
+						sfxHolder[sfxHolder.Count - 1].AddVariant(sfx);
 					}
 				}
 			}
@@ -141,20 +141,20 @@ public static class GameAudioManager
 		initialized = false;
 		for (int i = 0; i < soundEffects.Length; i++)
 		{
-			if (soundEffects[i].ʾʾʻʳʴʲʽʴʸʶʹ != 0)
+			if (soundEffects[i].sampleHandle != 0)
 			{
-				AudioEngine.ʷʿʿʷʼʼʴʷʸʸʷ(soundEffects[i].ʾʾʻʳʴʲʽʴʸʶʹ);
+				AudioEngine.SampleFree(soundEffects[i].sampleHandle);
 			}
 		}
 		List<SoundVariantGroup>[] groupLists = new List<SoundVariantGroup>[8] { snareGroups, kickGroups, tom1Groups, tom2Groups, tom3Groups, hihatGroups, rideGroups, crashGroups };
-		foreach (List<SoundVariantGroup> list in groupLists)
+		foreach (List<SoundVariantGroup> groups in groupLists)
 		{
-			foreach (SoundVariantGroup item in list)
+			foreach (SoundVariantGroup group in groups)
 			{
-				SoundEffect[] effects = item.ʼˀʲʵʾʷˁʴʷʽˀ;
+				SoundEffect[] effects = group.Variants;
 				foreach (SoundEffect effect in effects)
 				{
-					AudioEngine.ʷʿʿʷʼʼʴʷʸʸʷ(effect.ʾʾʻʳʴʲʽʴʸʶʹ);
+					AudioEngine.SampleFree(effect.sampleHandle);
 				}
 			}
 		}

@@ -8,13 +8,8 @@ public struct SoundEffect
 
     public SoundEffect(string name, float volume, int maxPlaybacks)
     {
-        string path = PathUtility.FindAudioFile(Path.Combine(__FIXME_clon_util.ʴʶʾʵʻʺʻˀˁˁʷ(), name), BassAudioManager.AudioExtensions, 3);
+        string path = PathUtility.FindAudioFile(Path.Combine(CHUtility.GetSoundsFolder(), name), BassAudioManager.AudioExtensions, 3);
         sampleHandle = path != null ? AudioEngine.SampleLoad(path, maxPlaybacks, SampleFlags.OverrideLongestPlaying) : 0;
         this.volume = volume;
-    }
-
-    public int ʾʾʻʳʴʲʽʴʸʶʹ
-    {
-        get { return sampleHandle; }
     }
 }

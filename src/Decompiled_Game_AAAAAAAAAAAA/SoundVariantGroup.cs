@@ -4,17 +4,17 @@ public class SoundVariantGroup
 {
     private readonly List<SoundEffect> variants = new List<SoundEffect>();
 
-    public SoundEffect[] ʼˀʲʵʾʷˁʴʷʽˀ
+    public SoundEffect[] Variants
     {
         get { return variants.ToArray(); }
     }
 
-    public void ʼʺʾʼˁʼʹˁˁʷʻ(SoundEffect effect)
+    public void AddVariant(SoundEffect effect)
     {
         variants.Add(effect);
     }
 
-    public SoundEffect ʴˁʸʸʺˁʽʷʶʹʼ()
+    public SoundEffect GetRandomVariant()
     {
         return variants[UnityEngine.Random.Range(0, variants.Count)];
     }

@@ -532,7 +532,7 @@ public static class AudioEngine
     }
 
     // BASS_SampleFree: frees the sample and its playback channels.
-    public static bool ʷʿʿʷʼʼʴʷʸʸʷ(int sample)
+    public static bool SampleFree(int sample)
     {
         if (!sampleTable.Remove(sample, out AudioSample owner))
         {

@@ -1,9 +1,9 @@
 using System.IO;
 using UnityEngine;
 
-public static class __FIXME_clon_util
+public static class CHUtility
 {
-    public static string ʴʶʾʵʻʺʻˀˁˁʷ()
+    public static string GetSoundsFolder()
     {
         return Path.Combine(Application.persistentDataPath, "Sounds");
     }
