@@ -47,7 +47,7 @@ public class BassAudioManager : MonoBehaviour
 
 	private bool isPastEnd;
 
-	public bool isInitFailed;
+	public bool isInitialized;
 
 	[HideInInspector]
 	public SongEntry currentSong;
@@ -168,7 +168,7 @@ public class BassAudioManager : MonoBehaviour
 				pitchParams.fPitchShift = semitones;
 				if (!AudioEngine.FXSetParameters(fxHandle, pitchParams))
 				{
-					Debug.Log((object)$"Bass FxSetParameters pitchshift error: {AudioEngine.LastError()}");
+					Debug.Log($"Bass FxSetParameters pitchshift error: {AudioEngine.LastError()}");
 				}
 			}
 		}
@@ -177,11 +177,10 @@ public class BassAudioManager : MonoBehaviour
 	public void LoadPlugins()
 	{
 		string directoryName = PathUtility.GetPluginDirectory();
-		string[] array = PluginNames;
-		foreach (string path in array)
+		foreach (string pluginName in PluginNames)
 		{
-			int item = AudioEngine.PluginLoad(Path.Combine(directoryName, path));
-			pluginHandles.Add(item);
+			int pluginHandle = AudioEngine.PluginLoad(Path.Combine(directoryName, pluginName));
+			pluginHandles.Add(pluginHandle);
 		}
 		InitAudio((OutputDevice)SettingsController.OutputDeviceSetting.CurrentValue);
 	}
@@ -211,11 +210,11 @@ public class BassAudioManager : MonoBehaviour
 		}
 	}
 
-	public void RestartPlayback()
+	public void FadeOutSong()
 	{
 		if (isPlaying)
 		{
-			PlayWithEndCallback(OnFadeOutEnd);
+			FadeOut(OnFadeOutEnd);
 		}
 	}
 
@@ -225,7 +224,7 @@ public class BassAudioManager : MonoBehaviour
 		LoadPlugins();
 	}
 
-	public void SetVolume(float speed)
+	public void SetTempo(float speed)
 	{
 		AudioEngine.ChannelSetAttribute(mixerHandle, ChannelAttribute.Tempo, speed);
 		UpdatePitchSettings(speed);
@@ -238,7 +237,7 @@ public class BassAudioManager : MonoBehaviour
 
 	public long GetLeadInBytes(int handle)
 	{
-		return AudioEngine.ChannelSeconds2Bytes(handle, (double)fftSize / (double)AudioEngine.ChannelGetInfo(handle).GetFrequency());
+		return AudioEngine.ChannelSeconds2Bytes(handle, (double)fftSize / AudioEngine.ChannelGetInfo(handle).GetFrequency());
 	}
 
 	private int GetMixerHandle()
@@ -323,7 +322,7 @@ public class BassAudioManager : MonoBehaviour
 				continue;
 			}
 			long length = AudioEngine.ChannelGetLength(streams[i].Handle, PositionMode.Bytes);
-			long position = AudioEngine.ChannelSeconds2Bytes(streams[i].Handle, (double)time);
+			long position = AudioEngine.ChannelSeconds2Bytes(streams[i].Handle, time);
 			if (position < length)
 			{
 				if (pitchShiftInstruments[i] != -1 && !isPitchSuspended)
@@ -356,42 +355,42 @@ public class BassAudioManager : MonoBehaviour
 		}
 	}
 
-	public static int GetFxIdForPart(int part, bool flagA, bool flagB, bool flagC, bool flagD)
+	public static int GetFxIdForPart(int part, bool isTom, bool isCymbal, bool isKick, bool isSnare)
 	{
 		switch (part)
 		{
 		case 1:
 			return 6;
 		case 2:
-			if (flagC)
+			if (isKick)
 			{
 				return 7;
 			}
 			return 8;
 		case 3:
-			if (flagC)
+			if (isKick)
 			{
 				return 7;
 			}
-			if (flagD)
+			if (isSnare)
 			{
 				return 8;
 			}
 			return 9;
 		case 4:
-			if (flagC)
+			if (isKick)
 			{
 				return 7;
 			}
-			if (flagD)
+			if (isSnare)
 			{
 				return 8;
 			}
-			if (flagA)
+			if (isTom)
 			{
 				return 9;
 			}
-			if (flagB)
+			if (isCymbal)
 			{
 				return 10;
 			}
@@ -408,27 +407,27 @@ public class BassAudioManager : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = 0;
+		int count = 0;
 		for (int i = range.FirstStem; i <= range.LastStem; i++)
 		{
 			if (streams[i] != null && streams[i].Handle != 0)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public void StopAll()
 	{
 		GameAudioManager.Unload();
 		UnloadSong();
-		foreach (int item in pluginHandles)
+		foreach (int pluginHandle in pluginHandles)
 		{
-			AudioEngine.PluginFree(item);
+			AudioEngine.PluginFree(pluginHandle);
 		}
 		AudioEngine.Free();
-		isInitFailed = false;
+		isInitialized = false;
 	}
 
 	public void StartPreview()
@@ -469,10 +468,10 @@ public class BassAudioManager : MonoBehaviour
 
 	private int CreateTempoStream(int sourceHandle, float tempo)
 	{
-		int num = BassFx.TempoCreate(sourceHandle, SampleFlags.FxFreeSource);
-		AudioEngine.ChannelSetAttribute(num, ChannelAttribute.Tempo, tempo);
-		AudioEngine.ChannelSetAttribute(num, ChannelAttribute.TempoPreventClick, 1f);
-		return num;
+		int tempoHandle = BassFx.TempoCreate(sourceHandle, SampleFlags.FxFreeSource);
+		AudioEngine.ChannelSetAttribute(tempoHandle, ChannelAttribute.Tempo, tempo);
+		AudioEngine.ChannelSetAttribute(tempoHandle, ChannelAttribute.TempoPreventClick, 1f);
+		return tempoHandle;
 	}
 
 	private void OnApplicationQuit()
@@ -480,10 +479,10 @@ public class BassAudioManager : MonoBehaviour
 		StopAll();
 		if (SongLibrary.AllSongs != null)
 		{
-			foreach (SongEntry item in SongLibrary.AllSongs)
+			foreach (SongEntry song in SongLibrary.AllSongs)
 			{
-				item.songEnc?.Dispose();
-				item.songEnc = null;
+				song.songEnc?.Dispose();
+				song.songEnc = null;
 			}
 		}
 		GC.Collect();
@@ -531,7 +530,7 @@ public class BassAudioManager : MonoBehaviour
 
 	private Dictionary<int, IntPtr> syncHandles = new Dictionary<int, IntPtr>();
 
-	private static StreamWriteCallback syncCallback = new StreamWriteCallback(OnSync);
+	private static SyncProc syncCallback = new SyncProc(OnSync);
 
 	private List<int> pluginHandles = new List<int>();
 
@@ -539,20 +538,20 @@ public class BassAudioManager : MonoBehaviour
 
 	public void InitAudio(OutputDevice device = OutputDevice.Default)
 	{
-		Debug.Log((object)$"Bass: {AudioEngine.GetVersion()} BassFx: {BassFx.GetVersion()} BassMix: {BassMix.GetVersion()}");
+		Debug.Log($"Bass: {AudioEngine.GetVersion()} BassFx: {BassFx.GetVersion()} BassMix: {BassMix.GetVersion()}");
 		AudioEngine.Configure(Configuration.IncludeDefaultDevice, true);
 		AudioEngine.Configure(Configuration.FloatDSP, true);
 		AudioEngine.Configure(Configuration.AsyncFileBufferLength, 10000000);
 		AudioEngine.Configure(Configuration.TruePlayPosition, 2);
 		ApplyLatencySettings();
-		Debug.Log((object)GetOutputDriver(SettingsController.LatencySetting.CurrentValue));
+		Debug.Log(GetOutputDriver(SettingsController.LatencySetting.CurrentValue));
 		if (!AudioEngine.Init((int)device, 48000, DeviceInitFlags.Latency | (DeviceInitFlags)GetOutputDriver(SettingsController.LatencySetting.CurrentValue), IntPtr.Zero, IntPtr.Zero))
 		{
-			Debug.Log((object)AudioEngine.LastError());
+			Debug.Log(AudioEngine.LastError());
 		}
 		else
 		{
-			isInitFailed = true;
+			isInitialized = true;
 		}
 		ApplyBufferSettings();
 		pitchFxHandles = new int[StemFileNames.Length];
@@ -577,12 +576,12 @@ public class BassAudioManager : MonoBehaviour
 		{
 			if (streams[i] != null)
 			{
-				float num = ((volumePercent == -1) ? SettingsController.StemVolumeSettings[i].GetFloatPercent : ((float)volumePercent / 100f));
-				if (GlobalVariables.instance.selectedSong.isEnc && num < 0.325f)
+				float volume = ((volumePercent == -1) ? SettingsController.StemVolumeSettings[i].GetFloatPercent : (volumePercent / 100f));
+				if (GlobalVariables.instance.selectedSong.isEnc && volume < 0.325f)
 				{
-					num = 0.325f;
+					volume = 0.325f;
 				}
-				AudioEngine.ChannelSetAttribute(streams[i].Handle, ChannelAttribute.Volume, num);
+				AudioEngine.ChannelSetAttribute(streams[i].Handle, ChannelAttribute.Volume, volume);
 			}
 		}
 	}
@@ -605,12 +604,10 @@ public class BassAudioManager : MonoBehaviour
 			isPitchSuspended = false;
 			EnableAllPitchShifts();
 		}
-		int num = pitchFftSize;
-		int num2 = pitchOversampling;
-		if (fftSize != num)
+		if (fftSize != pitchFftSize)
 		{
-			fftSize = num;
-			oversampling = num2;
+			fftSize = pitchFftSize;
+			oversampling = pitchOversampling;
 			pitchParams.lFFTsize = fftSize;
 			pitchParams.lOsamp = oversampling;
 			pitchParams.lChannel = FXChannelFlags.All;
@@ -641,7 +638,7 @@ public class BassAudioManager : MonoBehaviour
 
 	public long GetStreamOffsetBytes(int handle)
 	{
-		return AudioEngine.ChannelSeconds2Bytes(handle, (double)fftSize / (double)AudioEngine.ChannelGetInfo(handle).GetFrequency());
+		return AudioEngine.ChannelSeconds2Bytes(handle, (double)fftSize / AudioEngine.ChannelGetInfo(handle).GetFrequency());
 	}
 
 	private void CreateMixer(int tempo = int.MinValue)
@@ -675,27 +672,27 @@ public class BassAudioManager : MonoBehaviour
 		}
 		int handle = streams[stemIndex].Handle;
 		mutedVolume = ((mutedVolume == -1f) ? SettingsController.PreviewVolumeSetting.GetFloatPercent : mutedVolume);
-		float num = SettingsController.StemVolumeSettings[stemIndex].GetFloatPercent;
-		if (mutedVolume > num)
+		float stemVolume = SettingsController.StemVolumeSettings[stemIndex].GetFloatPercent;
+		if (mutedVolume > stemVolume)
 		{
-			mutedVolume = num;
+			mutedVolume = stemVolume;
 		}
-		float num2 = (unmuted ? num : mutedVolume);
-		if (GlobalVariables.instance.selectedSong.isEnc && num2 < 0.325f)
+		float volume = (unmuted ? stemVolume : mutedVolume);
+		if (GlobalVariables.instance.selectedSong.isEnc && volume < 0.325f)
 		{
-			num2 = 0.325f;
+			volume = 0.325f;
 		}
 		if (handle != 0)
 		{
-			AudioEngine.ChannelSetAttribute(handle, ChannelAttribute.Volume, num2);
+			AudioEngine.ChannelSetAttribute(handle, ChannelAttribute.Volume, volume);
 		}
 	}
 
-	[MonoPInvokeCallback(typeof(StreamWriteCallback))]
+	[MonoPInvokeCallback(typeof(SyncProc))]
 	private static void OnSync(int handle, int channel, int data, IntPtr user)
 	{
-		GCHandle gCHandle = GCHandle.FromIntPtr(user);
-		SyncContext syncContext = (SyncContext)gCHandle.Target;
+		GCHandle contextHandle = GCHandle.FromIntPtr(user);
+		SyncContext syncContext = (SyncContext)contextHandle.Target;
 		AudioEngine.ChannelGetAttribute(channel, ChannelAttribute.Volume, out float volume);
 		if ((data & 2) == 2 && volume == 0f)
 		{
@@ -704,7 +701,7 @@ public class BassAudioManager : MonoBehaviour
 			syncContext.onEnd?.Invoke(handle, channel);
 			AudioEngine.ChannelRemoveSync(channel, handle);
 			syncContext.manager.syncHandles.Remove(channel);
-			gCHandle.Free();
+			contextHandle.Free();
 			syncContext.manager.hasEndSync = false;
 		}
 	}
@@ -714,11 +711,11 @@ public class BassAudioManager : MonoBehaviour
 		AudioEngine.ChannelStop(handle);
 	}
 
-	public void RestartSong()
+	public void FadeOutPlayback()
 	{
 		if (isPlaying)
 		{
-			PlayWithEndCallback(OnFadeOutEnd);
+			FadeOut(OnFadeOutEnd);
 		}
 	}
 
@@ -729,8 +726,8 @@ public class BassAudioManager : MonoBehaviour
 
 	private static double GetStreamLength(int sourceHandle)
 	{
-		long num = AudioEngine.ChannelGetLength(sourceHandle, PositionMode.Bytes);
-		return AudioEngine.ChannelBytes2Seconds(sourceHandle, num);
+		long length = AudioEngine.ChannelGetLength(sourceHandle, PositionMode.Bytes);
+		return AudioEngine.ChannelBytes2Seconds(sourceHandle, length);
 	}
 
 	public void PlaySoundExternal(SoundID soundId)
@@ -767,9 +764,9 @@ public class BassAudioManager : MonoBehaviour
 			if (streams[i] != null)
 			{
 				AudioEngine.StreamFree(streams[i].Handle);
-				if (syncHandles.TryGetValue(streams[i].Handle, out var value))
+				if (syncHandles.TryGetValue(streams[i].Handle, out var streamSyncHandle))
 				{
-					GCHandle.FromIntPtr(value).Free();
+					GCHandle.FromIntPtr(streamSyncHandle).Free();
 					syncHandles.Remove(streams[i].Handle);
 				}
 				streams[i].Dispose();
@@ -784,9 +781,9 @@ public class BassAudioManager : MonoBehaviour
 		int sampleHandle = soundEffect.sampleHandle;
 		if (sampleHandle != 0)
 		{
-			int num = AudioEngine.SampleGetChannel(sampleHandle, false);
-			AudioEngine.ChannelSetAttribute(num, ChannelAttribute.Volume, ScaleVolume(soundEffect.volume * volume));
-			AudioEngine.ChannelPlay(num, false);
+			int channel = AudioEngine.SampleGetChannel(sampleHandle, false);
+			AudioEngine.ChannelSetAttribute(channel, ChannelAttribute.Volume, ScaleVolume(soundEffect.volume * volume));
+			AudioEngine.ChannelPlay(channel, false);
 		}
 	}
 
@@ -834,15 +831,15 @@ public class BassAudioManager : MonoBehaviour
 			if (handle != 0)
 			{
 				pitchFxHandles[range.FirstStem] = AudioEngine.ChannelSetFX(handle, EffectType.PitchShift, 1);
-				int num = pitchFxHandles[range.FirstStem];
-				if (num == 0)
+				int fxHandle = pitchFxHandles[range.FirstStem];
+				if (fxHandle == 0)
 				{
-					Debug.Log((object)$"Bass SetFx pitchshift error: {AudioEngine.LastError()}");
+					Debug.Log($"Bass SetFx pitchshift error: {AudioEngine.LastError()}");
 				}
 				pitchParams.fPitchShift = 1f;
-				if (!AudioEngine.FXSetParameters(num, pitchParams))
+				if (!AudioEngine.FXSetParameters(fxHandle, pitchParams))
 				{
-					Debug.Log((object)$"Bass FxSetParameters pitchshift error: {AudioEngine.LastError()}");
+					Debug.Log($"Bass FxSetParameters pitchshift error: {AudioEngine.LastError()}");
 				}
 				pitchShiftInstruments[range.FirstStem] = (int)instrument;
 				BassMix.SetPosition(handle, AudioEngine.ChannelSeconds2Bytes(handle, GetPosition()) + GetLeadInBytes(handle), PositionMode.Bytes);
@@ -857,7 +854,7 @@ public class BassAudioManager : MonoBehaviour
 		return info.GetLatency();
 	}
 
-	public void PlayWithEndCallback(StreamEndCallback onEnd = null)
+	public void FadeOut(StreamEndCallback onEnd = null)
 	{
 		if (!isSongLoaded || !isPlaying || isStopping)
 		{
@@ -865,19 +862,19 @@ public class BassAudioManager : MonoBehaviour
 		}
 		if (!hasEndSync)
 		{
-			GCHandle gCHandle = GCHandle.Alloc(new SyncContext
+			GCHandle contextHandle = GCHandle.Alloc(new SyncContext
 			{
 				manager = this,
 				onEnd = onEnd
 			});
-			if (AudioEngine.ChannelSetSync(mixerHandle, SyncFlags.Slided, 0L, syncCallback, GCHandle.ToIntPtr(gCHandle)) != 0)
+			if (AudioEngine.ChannelSetSync(mixerHandle, SyncFlags.Slided, 0L, syncCallback, GCHandle.ToIntPtr(contextHandle)) != 0)
 			{
-				syncHandles.Add(mixerHandle, GCHandle.ToIntPtr(gCHandle));
+				syncHandles.Add(mixerHandle, GCHandle.ToIntPtr(contextHandle));
 				hasEndSync = true;
 			}
 			else
 			{
-				gCHandle.Free();
+				contextHandle.Free();
 			}
 		}
 		AudioEngine.ChannelSlideAttribute(mixerHandle, ChannelAttribute.Volume, 0f, 1000, false);
@@ -892,24 +889,24 @@ public class BassAudioManager : MonoBehaviour
 	public void PlayPreview(SongEntry songEntry)
 	{
 		UnloadSong();
-		string text = PathUtility.FindAudioFile(Path.Combine(songEntry.folderPath, "preview"), AudioExtensions, -1);
+		string previewPath = PathUtility.FindAudioFile(Path.Combine(songEntry.folderPath, "preview"), AudioExtensions, -1);
 		hasEndSync = false;
-		float num;
-		if (text == null)
+		float startTime;
+		if (previewPath == null)
 		{
 			LoadSong(songEntry, !SettingsController.EncoreSetting.IsPresetValue, Chart.Instrument2.Crowd, Chart.Instrument2.None);
-			num = songEntry.previewStart;
-			num = ((num == -1f) ? 20f : (num / 1000f));
+			startTime = songEntry.previewStart;
+			startTime = ((startTime == -1f) ? 20f : (startTime / 1000f));
 			if (maxStreamLength < 20.0)
 			{
-				num = 0f;
+				startTime = 0f;
 			}
 		}
 		else
 		{
 			CreateMixer(SettingsController.EncoreSetting.CurrentValue - 100);
 			useTempo = true;
-			streams[0] = MappedPage.FromFile(text);
+			streams[0] = MappedPage.FromFile(previewPath);
 			streams[0].CreateStream();
 			if (streams[0].Handle == 0)
 			{
@@ -918,12 +915,12 @@ public class BassAudioManager : MonoBehaviour
 			}
 			BassMix.MixerAddChannel(GetMixerHandle(), streams[0].Handle, SampleFlags.Default);
 			longestStreamHandle = streams[0].Handle;
-			num = 0f;
+			startTime = 0f;
 			maxStreamLength = GetStreamLength(streams[0].Handle);
 		}
 		isSongLoaded = true;
 		isPastEnd = false;
-		SeekTo(num);
+		SeekTo(startTime);
 		StartPreview();
 	}
 
@@ -980,7 +977,7 @@ public class BassAudioManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int streamCount = 0;
 		HasMultipleStreams = false;
 		isPastEnd = false;
 		useTempo = applyTempo;
@@ -1033,13 +1030,13 @@ public class BassAudioManager : MonoBehaviour
 			}
 			if (i < StemFileNames.Length - 1)
 			{
-				num++;
+				streamCount++;
 			}
-			double num3 = GetStreamLength(streams[i].Handle);
-			if (num3 > maxStreamLength)
+			double streamLength = GetStreamLength(streams[i].Handle);
+			if (streamLength > maxStreamLength)
 			{
 				longestStreamHandle = streams[i].Handle;
-				maxStreamLength = num3;
+				maxStreamLength = streamLength;
 			}
 			BassMix.MixerAddChannel(GetMixerHandle(), streams[i].Handle, SampleFlags.Default);
 		}
@@ -1048,7 +1045,7 @@ public class BassAudioManager : MonoBehaviour
 			streams[1] = streams[2];
 			streams[2] = null;
 		}
-		if (num > 1)
+		if (streamCount > 1)
 		{
 			HasMultipleStreams = true;
 		}

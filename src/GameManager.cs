@@ -722,7 +722,7 @@ public class GameManager : MonoBehaviour
 
     private void ApplyPracticeSpeed()
     {
-        BassAudioManager.instance.SetVolume(speedOffset);
+        BassAudioManager.instance.SetTempo(speedOffset);
     }
 
     public void PauseForPractice()

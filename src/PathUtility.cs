@@ -22,7 +22,7 @@ public static class PathUtility
         return null;
     }
 
-    public static string GetDocumentsClonFolder()
+    public static string GetDataFolder()
     {
         return Application.persistentDataPath;
     }

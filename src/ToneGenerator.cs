@@ -74,7 +74,7 @@ public static class ToneGenerator
         return buffer;
     }
 
-    [AOT.MonoPInvokeCallback(typeof(StreamWriteCallback))]
+    [AOT.MonoPInvokeCallback(typeof(StreamProc))]
     private static int StreamCallback(int handle, nint buffer, int length, nint user)
     {
         int count = length / 4;

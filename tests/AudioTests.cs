@@ -109,7 +109,7 @@ public class AudioTests : IDisposable
 
         Assert.Same(audio, BassAudioManager.instance);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<BassAudioManager>());
-        Assert.True(audio.isInitFailed);
+        Assert.True(audio.isInitialized);
         Assert.Equal(250, AudioEngine.GetConfig(Configuration.PlaybackBufferLength));
         Assert.Equal(25, AudioEngine.GetConfig(Configuration.UpdatePeriod));
         Assert.Equal(50, AudioEngine.GetConfig(Configuration.DeviceBufferLength));
@@ -121,7 +121,7 @@ public class AudioTests : IDisposable
 
         SettingsController.OutputDeviceSetting.CurrentValue = (int)BassAudioManager.OutputDevice.Device3;
         audio.ReloadBass();
-        Assert.False(audio.isInitFailed);
+        Assert.False(audio.isInitialized);
     }
 
     [Fact]
@@ -256,7 +256,7 @@ public class AudioTests : IDisposable
         Play(60);
         Assert.Equal(0.7f, Volume(mixer));
 
-        audio.RestartPlayback();
+        audio.FadeOutSong();
         Play(30);
         Assert.Equal(0.35f, Volume(mixer), 3);
         Assert.True(audio.isPlaying);
@@ -366,7 +366,7 @@ public class AudioTests : IDisposable
         audio.PlayPreview(song);
         Play(120);
 
-        audio.RestartPlayback();
+        audio.FadeOutSong();
         Play(30);
         audio.StartPreview();
         Play(150);
@@ -390,9 +390,9 @@ public class AudioTests : IDisposable
         int bass = Private<ArchivePage[]>(audio, "streams")[1].Handle;
         Assert.Equal(1 + 2048 / 8000.0, AudioEngine.ChannelBytes2Seconds(bass, AudioEngine.ChannelGetPosition(bass, PositionMode.Bytes)), 3);
 
-        audio.SetVolume(20f);
+        audio.SetTempo(20f);
         Assert.Equal(0, effects[1]);
-        audio.SetVolume(0f);
+        audio.SetTempo(0f);
 
         Assert.NotEqual(0, effects[1]);
     }

@@ -42,7 +42,7 @@ public class MIDIInputManager : MonoBehaviour
 	private void Start()
 	{
 		_classicInputHandler = new MidiDeviceList(MidiDeviceList.MidiDeviceMode.Default);
-		MIDIProfileFolder = Path.Combine(PathUtility.GetDocumentsClonFolder(), "MIDI Profiles");
+		MIDIProfileFolder = Path.Combine(PathUtility.GetDataFolder(), "MIDI Profiles");
 	}
 
 	public void OnApplicationQuit()
@@ -222,7 +222,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	private void SaveMIDIProfile(MidiProfile profile, string deviceName)
 	{
-		string filePath = Path.Combine(PathUtility.GetDocumentsClonFolder(), "MIDI Profiles", PathUtility.ReplaceInvalidFileNameChars(deviceName) + ".yaml");
+		string filePath = Path.Combine(PathUtility.GetDataFolder(), "MIDI Profiles", PathUtility.ReplaceInvalidFileNameChars(deviceName) + ".yaml");
 
 		if (!Directory.Exists(MIDIProfileFolder))
 		{
@@ -341,7 +341,7 @@ public class MIDIInputManager : MonoBehaviour
 	private MidiProfile GetMIDIProfile(string serialNumber)
 	{
 		MidiProfile loadedProfile = new MidiProfile();
-		string filePath = Path.Combine(PathUtility.GetDocumentsClonFolder(), "MIDI Profiles", PathUtility.ReplaceInvalidFileNameChars(serialNumber) + ".yaml");
+		string filePath = Path.Combine(PathUtility.GetDataFolder(), "MIDI Profiles", PathUtility.ReplaceInvalidFileNameChars(serialNumber) + ".yaml");
 
 		if (File.Exists(filePath))
 		{

@@ -366,7 +366,7 @@ public static class AudioEngine
         return new ChannelInfo { frequency = channel == null ? 0 : channel.frequency };
     }
 
-    public static int ChannelSetSync(int handle, SyncFlags type, long parameter, StreamWriteCallback proc, IntPtr user)
+    public static int ChannelSetSync(int handle, SyncFlags type, long parameter, SyncProc proc, IntPtr user)
     {
         AudioChannel channel = Find(handle);
         if (channel == null)

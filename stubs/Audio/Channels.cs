@@ -245,7 +245,7 @@ internal class Sync
 {
     public SyncFlags type;
 
-    public StreamWriteCallback proc;
+    public SyncProc proc;
 
     public IntPtr user;
 }

@@ -90,7 +90,7 @@ public class Ball : MonoBehaviour
 
 	void Start()
 	{
-		soundsEnabled = BassAudioManager.instance != null && BassAudioManager.instance.isInitFailed;
+		soundsEnabled = BassAudioManager.instance != null && BassAudioManager.instance.isInitialized;
 		ball_Rigidbody = GetComponent<Rigidbody2D>();
 		spriteRenderer = GetComponent<SpriteRenderer>();
 		ball_Collider = GetComponent<CircleCollider2D>();
