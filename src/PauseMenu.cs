@@ -221,8 +221,8 @@ public class PauseMenu : BaseMenu
     protected override void ApplySeekNavigation(bool refresh = true)
     {
         base.ApplySeekNavigation(refresh);
-        string text = lastSelectedText;
-        if (text == "Set A Position" || text == "Set B Position")
+        string selectedText = lastSelectedText;
+        if (selectedText == "Set A Position" || selectedText == "Set B Position")
         {
             SetSeekNavIconsActive(true);
         }
@@ -239,34 +239,34 @@ public class PauseMenu : BaseMenu
 
     public override void SeekBackward()
     {
-        string text = lastSelectedText;
-        if (!(text == "Set A Position"))
+        string selectedText = lastSelectedText;
+        if (!(selectedText == "Set A Position"))
         {
-            if (!(text == "Set B Position"))
+            if (!(selectedText == "Set B Position"))
             {
                 return;
             }
 
-            float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
-            float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
-            if (num3 > num4)
+            float endTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
+            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            if (endTime > songEndTime)
             {
-                num3 = num4;
+                endTime = songEndTime;
             }
 
-            uint num5 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num3, true);
-            if (num5 <= Game.sessionStartTick)
+            uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(endTime, true);
+            if (endTick <= Game.sessionStartTick)
             {
-                num5 = Game.sessionEndTick;
+                endTick = Game.sessionEndTick;
             }
 
-            if (num5 < Game.sessionStartTick)
+            if (endTick < Game.sessionStartTick)
             {
-                num5 = Game.sessionStartTick;
+                endTick = Game.sessionStartTick;
             }
 
-            Game.sessionEndTick = Game.practiceEndTick = num5;
-            SeekToTick(num5);
+            Game.sessionEndTick = Game.practiceEndTick = endTick;
+            SeekToTick(endTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -274,20 +274,20 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float num = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) - SeekStep;
-            if (num < 0f)
+            float startTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) - SeekStep;
+            if (startTime < 0f)
             {
-                num = 0f;
+                startTime = 0f;
             }
 
-            uint num2 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num, true);
-            if (num2 >= Game.sessionEndTick)
+            uint startTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(startTime, true);
+            if (startTick >= Game.sessionEndTick)
             {
-                num2 = Game.sessionStartTick;
+                startTick = Game.sessionStartTick;
             }
 
-            Game.sessionStartTick = Game.practiceStartTick = num2;
-            SeekToTick(num2);
+            Game.sessionStartTick = Game.practiceStartTick = startTick;
+            SeekToTick(startTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -334,10 +334,9 @@ public class PauseMenu : BaseMenu
 
     private void SetSeekNavIconsActive(bool active)
     {
-        GameObject[] array = seekNavIconObjs;
-        foreach (GameObject val in array)
+        foreach (GameObject icon in seekNavIconObjs)
         {
-            val.SetActive(active);
+            icon.SetActive(active);
         }
     }
 
@@ -385,34 +384,34 @@ public class PauseMenu : BaseMenu
 
     public override void SeekForward()
     {
-        string text = lastSelectedText;
-        if (!(text == "Set A Position"))
+        string selectedText = lastSelectedText;
+        if (!(selectedText == "Set A Position"))
         {
-            if (!(text == "Set B Position"))
+            if (!(selectedText == "Set B Position"))
             {
                 return;
             }
 
-            float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
-            float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
-            if (num3 > num4)
+            float endTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
+            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            if (endTime > songEndTime)
             {
-                num3 = num4;
+                endTime = songEndTime;
             }
 
-            uint num5 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num3, true);
-            if (num5 <= Game.sessionStartTick)
+            uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(endTime, true);
+            if (endTick <= Game.sessionStartTick)
             {
-                num5 = Game.sessionEndTick;
+                endTick = Game.sessionEndTick;
             }
 
-            if (num5 < Game.sessionStartTick)
+            if (endTick < Game.sessionStartTick)
             {
-                num5 = Game.sessionStartTick;
+                endTick = Game.sessionStartTick;
             }
 
-            Game.sessionEndTick = Game.practiceEndTick = num5;
-            SeekToTick(num5);
+            Game.sessionEndTick = Game.practiceEndTick = endTick;
+            SeekToTick(endTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -420,15 +419,15 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float num = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) + SeekStep;
-            uint num2 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num, true);
-            if (num2 >= Game.sessionEndTick)
+            float startTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) + SeekStep;
+            uint startTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(startTime, true);
+            if (startTick >= Game.sessionEndTick)
             {
-                num2 = Game.sessionStartTick;
+                startTick = Game.sessionStartTick;
             }
 
-            Game.sessionStartTick = Game.practiceStartTick = num2;
-            SeekToTick(num2);
+            Game.sessionStartTick = Game.practiceStartTick = startTick;
+            SeekToTick(startTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -491,8 +490,8 @@ public class PauseMenu : BaseMenu
     protected override void ApplySeekNavigationAlt(bool refresh = true)
     {
         base.ApplySeekNavigationAlt(refresh);
-        string text = lastSelectedText;
-        if (text == "Set A Position" || text == "Set B Position")
+        string selectedText = lastSelectedText;
+        if (selectedText == "Set A Position" || selectedText == "Set B Position")
         {
             SetSeekNavIconsActive(true);
             return;
@@ -513,36 +512,36 @@ public class PauseMenu : BaseMenu
 
     public override void HandleMenuSelection()
     {
-        string text = lastSelectedText;
-        if (!(text == "New Song"))
+        string selectedText = lastSelectedText;
+        if (!(selectedText == "New Song"))
         {
-            if (!(text == "Quit"))
+            if (!(selectedText == "Quit"))
             {
-                if (!(text == "Restart"))
+                if (!(selectedText == "Restart"))
                 {
-                    if (!(text == "Practice"))
+                    if (!(selectedText == "Practice"))
                     {
-                        if (!(text == "Quickplay") && !(text == "Versus"))
+                        if (!(selectedText == "Quickplay") && !(selectedText == "Versus"))
                         {
-                            if (!(text == "Resume"))
+                            if (!(selectedText == "Resume"))
                             {
-                                if (!(text == "Options"))
+                                if (!(selectedText == "Options"))
                                 {
-                                    if (!(text == "Song Settings"))
+                                    if (!(selectedText == "Song Settings"))
                                     {
-                                        if (!(text == "Set A Position"))
+                                        if (!(selectedText == "Set A Position"))
                                         {
-                                            if (!(text == "Set B Position"))
+                                            if (!(selectedText == "Set B Position"))
                                             {
-                                                if (!(text == "Clear A/B"))
+                                                if (!(selectedText == "Clear A/B"))
                                                 {
-                                                    if (!(text == "New Section"))
+                                                    if (!(selectedText == "New Section"))
                                                     {
-                                                        if (!(text == "Restart Section"))
+                                                        if (!(selectedText == "Restart Section"))
                                                         {
-                                                            if (!(text == "Skip Song"))
+                                                            if (!(selectedText == "Skip Song"))
                                                             {
-                                                                if (!(text == "End Setlist"))
+                                                                if (!(selectedText == "End Setlist"))
                                                                 {
                                                                     return;
                                                                 }
@@ -588,13 +587,13 @@ public class PauseMenu : BaseMenu
                                             }
                                             else
                                             {
-                                                uint num = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true);
-                                                if (num <= Game.sessionStartTick || bPositionAdjusted)
+                                                uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true);
+                                                if (endTick <= Game.sessionStartTick || bPositionAdjusted)
                                                 {
                                                     return;
                                                 }
 
-                                                Game.practiceEndTick = (Game.sessionEndTick = num);
+                                                Game.practiceEndTick = (Game.sessionEndTick = endTick);
                                                 UpdatePositionText();
                                                 practiceUI.ResetBestHit();
                                                 positionsChanged = true;
