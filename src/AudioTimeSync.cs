@@ -7,10 +7,10 @@ public class AudioTimeSync {
 
 	public void Update()
 	{
-		audioTime = BassAudioManager.instance.GetPosition() / (double)sampleRate;
+		audioTime = BassAudioManager.instance.GetPosition() / sampleRate;
 		elapsedTime += UnityEngine.Time.deltaTime * playbackSpeed;
-		float num = (float)(audioTime - elapsedTime);
-		if (!reachedEnd && elapsedTime > BassAudioManager.instance.maxStreamLength / (double)sampleRate - 1.0)
+		float drift = (float)(audioTime - elapsedTime);
+		if (!reachedEnd && elapsedTime > BassAudioManager.instance.maxStreamLength / sampleRate - 1.0)
 		{
 			reachedEnd = true;
 		}
@@ -24,16 +24,16 @@ public class AudioTimeSync {
 			appliedCorrection = 0f;
 			correctionDone = true;
 		}
-		if (audioTime > 0.0 && correctionDone && (double)System.Math.Abs(num) > (double)this.correctionThreshold && BassAudioManager.instance.isPlaying && audioTime < BassAudioManager.instance.maxStreamLength / (double)sampleRate - 1.0)
+		if (audioTime > 0.0 && correctionDone && System.Math.Abs(drift) > correctionThreshold && BassAudioManager.instance.isPlaying && audioTime < BassAudioManager.instance.maxStreamLength / sampleRate - 1.0)
 		{
-			pendingCorrection = num;
+			pendingCorrection = drift;
 			correctionDone = false;
 		}
-		if ((double)System.Math.Abs(pendingCorrection) > (double)this.correctionThreshold)
+		if (System.Math.Abs(pendingCorrection) > correctionThreshold)
 		{
-			float num2 = pendingCorrection * UnityEngine.Time.deltaTime;
-			appliedCorrection += num2;
-			elapsedTime += num2;
+			float correctionStep = pendingCorrection * UnityEngine.Time.deltaTime;
+			appliedCorrection += correctionStep;
+			elapsedTime += correctionStep;
 		}
 		else
 		{

@@ -45,12 +45,12 @@ public class PracticeUI : MonoBehaviour
 
     private TextMeshProUGUI SpawnDisplayRow(string displayText)
     {
-        GameObject obj = Object.Instantiate(elementRowPrefab, Vector3.zero, Quaternion.identity, base.gameObject.transform);
-        obj.GetComponentsInChildren<Image>()[0].enabled = firstDisplayRowSpawned;
+        GameObject row = Object.Instantiate(elementRowPrefab, Vector3.zero, Quaternion.identity, base.gameObject.transform);
+        row.GetComponentsInChildren<Image>()[0].enabled = firstDisplayRowSpawned;
         firstDisplayRowSpawned = !firstDisplayRowSpawned;
-        TextMeshProUGUI[] componentsInChildren = obj.GetComponentsInChildren<TextMeshProUGUI>();
-        componentsInChildren[0].text = Localization.Instance.TranslateText(displayText);
-        return componentsInChildren[1];
+        TextMeshProUGUI[] texts = row.GetComponentsInChildren<TextMeshProUGUI>();
+        texts[0].text = Localization.Instance.TranslateText(displayText);
+        return texts[1];
     }
 
     private void Start()
@@ -73,7 +73,7 @@ public class PracticeUI : MonoBehaviour
             if (hitNotes < gameManager._basePlayer.notesHitCount)
             {
                 hitNotes = gameManager._basePlayer.notesHitCount;
-                hitPercentage = (int)((float)hitNotes / (float)totalNotes * 100f);
+                hitPercentage = (int)((float)hitNotes / totalNotes * 100f);
                 HitPercentageDisplay.text = $"<b>{hitPercentage}</b>%";
                 hitNotesDisplay.text = $"<b>{hitNotes}</b>/<b>{totalNotes}</b>";
                 if (fretGhostsDisplay != null)
@@ -121,14 +121,14 @@ public class PracticeUI : MonoBehaviour
 
     private void UpdateNotesPerSecond()
     {
-        int num = totalNotes - 1;
-        if (num <= 0 || timeForOneHundredPercentSpeed <= 0f)
+        int noteGaps = totalNotes - 1;
+        if (noteGaps <= 0 || timeForOneHundredPercentSpeed <= 0f)
         {
             NPSDisplay.text = "<b>0</b> nps";
             return;
         }
-        int num2 = (int)((float)num / (timeForOneHundredPercentSpeed / ((float)playbackSpeed / 100f)) * 100f);
-        NPSDisplay.text = $"<b>{(float)num2 / 100f}</b> nps";
+        int notesPerSecondTimes100 = (int)(noteGaps / (timeForOneHundredPercentSpeed / (playbackSpeed / 100f)) * 100f);
+        NPSDisplay.text = $"<b>{notesPerSecondTimes100 / 100f}</b> nps";
     }
 
     public void ResetBestHit()
@@ -137,18 +137,18 @@ public class PracticeUI : MonoBehaviour
         ResetHitDisplay();
     }
 
-    public void BeginPractice(System.Collections.Generic.List<SongSection> sections, int totalPracticeNotes, float timeForOnePercent)
+    public void BeginPractice(System.Collections.Generic.List<SongSection> sections, int totalPracticeNotes, float timeForFullSpeed)
     {
         hitNotes = 0;
         totalNotes = totalPracticeNotes;
         ResetBestHit();
         hitNotesDisplay.text = $"<b>0</b>/<b>{totalPracticeNotes}</b>";
-        timeForOneHundredPercentSpeed = timeForOnePercent;
+        timeForOneHundredPercentSpeed = timeForFullSpeed;
         UpdateNotesPerSecond();
         sectionDisplay.LoadSectionsPlaying(sections);
     }
 
-    public void BeginPractice(int totalPracticeNotes, float timeForOnePercent)
+    public void BeginPractice(int totalPracticeNotes, float timeForFullSpeed)
     {
         hitNotes = 0;
         totalNotes = totalPracticeNotes;
@@ -156,7 +156,7 @@ public class PracticeUI : MonoBehaviour
         {
             bestHitCount = hitPercentage;
         }
-        timeForOneHundredPercentSpeed = timeForOnePercent;
+        timeForOneHundredPercentSpeed = timeForFullSpeed;
         UpdateNotesPerSecond();
         sectionDisplay.ShowSectionAtTime();
     }

@@ -6,13 +6,13 @@ public class XorShiftRandom
 
 	public double NextDouble()
 	{
-		ulong num = state1;
+		ulong oldState1 = state1;
 		state0 ^= state0 << 23;
-		ulong num2 = state0 ^ state1 ^ (state0 >> 17) ^ (state1 >> 26);
-		ulong sum = num2 + state1;
-		double result = 4.656612873077393E-10 * (double)(0x7FFFFFFF & sum);
-		state0 = num;
-		state1 = num2;
+		ulong newState1 = state0 ^ state1 ^ (state0 >> 17) ^ (state1 >> 26);
+		ulong sum = newState1 + state1;
+		double result = 4.656612873077393E-10 * (0x7FFFFFFF & sum);
+		state0 = oldState1;
+		state1 = newState1;
 		return result;
 	}
 
@@ -24,18 +24,18 @@ public class XorShiftRandom
 
 	public int NextInt(int min, int max)
 	{
-		int num = max - min;
-		return min + (int)(NextDouble() * (double)num);
+		int range = max - min;
+		return min + (int)(NextDouble() * range);
 	}
 
 	public ulong NextULong()
 	{
-		ulong num = state1;
+		ulong oldState1 = state1;
 		state0 ^= state0 << 23;
-		ulong num2 = state0 ^ state1 ^ (state0 >> 17) ^ (state1 >> 26);
-		ulong sum = num2 + state1;
-		state0 = num;
-		state1 = num2;
+		ulong newState1 = state0 ^ state1 ^ (state0 >> 17) ^ (state1 >> 26);
+		ulong sum = newState1 + state1;
+		state0 = oldState1;
+		state1 = newState1;
 		return sum;
 	}
 }
