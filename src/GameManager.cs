@@ -423,7 +423,7 @@ public class GameManager : MonoBehaviour
             yield return null;
         }
         BassAudioManager.instance.ResumeSong(true);
-        musicVideo.StartPlayback(!musicVideo.loopVideo);
+        musicVideo.PlayAtCurrentTime(!musicVideo.loopVideo);
     }
 
     public void RestartPractice()
@@ -1010,7 +1010,7 @@ public class GameManager : MonoBehaviour
         noteAnimator = GetComponent<NoteAnimator>();
         if (GlobalVariables.instance.isPracticeEnabled || (!GlobalVariables.instance.isPracticeEnabled && musicVideo.loopVideo))
         {
-            musicVideo.StartPlayback(true);
+            musicVideo.PlayAtCurrentTime(true);
         }
         if (GlobalVariables.instance.isPracticeEnabled)
         {

@@ -118,16 +118,6 @@ public class MusicVideo : MonoBehaviour
         videoPlayer.time = seektime;
     }
     
-    public void StartPlayback(bool setTime = true)
-    {
-        PlayAtCurrentTime(setTime);
-    }
-
-    public void PausePlayback()
-    {
-        Pause();
-    }
-
     IEnumerator ResumeDelay(float time)
     {
         yield return new WaitForSeconds(-time);
@@ -180,14 +170,9 @@ public class MusicVideo : MonoBehaviour
         playing = true;
     }
     
-    public void ResumePlayback(bool setTime = true)
-    {
-        PlayAtCurrentTime(setTime);
-    }
-
     private void CheckOver(VideoPlayer vp)
     {
-        this.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 
     public void Pause()
@@ -203,16 +188,6 @@ public class MusicVideo : MonoBehaviour
         }
     }
 
-    public void HaltPlayback()
-    {
-        Pause();
-    }
-
-    public void FreezePlayback()
-    {
-        Pause();
-    }
-
     private string FetchBgVideo()
     {
         string vpath = null;
@@ -224,16 +199,16 @@ public class MusicVideo : MonoBehaviour
         {
             try
             {
-                string[] vpath2 = FileUtility.GetFiles(GlobalVariables.instance.songSettings.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
-                if (vpath2 != null && vpath2.Length != 0 && SettingsController.EncoreSetting.IsPresetValue)
+                string[] videoFiles = FileUtility.GetFiles(GlobalVariables.instance.songSettings.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
+                if (videoFiles != null && videoFiles.Length != 0 && SettingsController.EncoreSetting.IsPresetValue)
                 {
-                    for (int i = 0; i < vpath2.Length; i++)
+                    for (int i = 0; i < videoFiles.Length; i++)
                     {
-                        var mvtrigger = vpath2[i];
-                        if (Path.GetFileNameWithoutExtension(mvtrigger).ToLowerInvariant() == "video")
+                        var videoFile = videoFiles[i];
+                        if (Path.GetFileNameWithoutExtension(videoFile).ToLowerInvariant() == "video")
                         {
                             seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f;
-                            vpath = mvtrigger;
+                            vpath = videoFile;
                             break;
                         }
                     }

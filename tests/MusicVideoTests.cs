@@ -57,7 +57,7 @@ public class MusicVideoTests
         Assert.False(video.GetComponent<Image>().enabled);
         Assert.False(video.loopVideo);
         Assert.Equal(30d, player.length);
-        video.StartPlayback(true);
+        video.PlayAtCurrentTime(true);
         Assert.Equal(2d, player.time);
         Engine.Frames(60, Step);
         Assert.Equal(3d, player.time, 3);
@@ -66,7 +66,7 @@ public class MusicVideoTests
         Assert.Equal(3d, player.time, 3);
         video.SeekWithSpeedDefault(10f);
         Assert.Equal(12d, player.time, 3);
-        video.StartPlayback(true);
+        video.PlayAtCurrentTime(true);
         Engine.Frames(60, Step);
         Assert.True(player.isPlaying);
         Assert.Equal(13d, player.time, 3);
@@ -83,7 +83,7 @@ public class MusicVideoTests
         video.SetupVideo();
         Engine.Frame(Step);
 
-        video.StartPlayback(true);
+        video.PlayAtCurrentTime(true);
         Engine.Frames(29, Step);
         Assert.False(player.isPlaying);
         Engine.Frames(31, Step);
@@ -131,7 +131,7 @@ public class MusicVideoTests
 
         video.SetupVideo();
         Engine.Frame(Step);
-        video.StartPlayback(true);
+        video.PlayAtCurrentTime(true);
         Engine.Frames(150, Step);
         SettingsController.videoBackgroundPreset.Reset();
         Directory.Delete(data, true);
