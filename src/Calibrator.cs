@@ -50,11 +50,11 @@ public class Calibrator : MonoBehaviour
 	{
 		get
 		{
-			return this.beats;
+			return beats;
 		}
 		private set
 		{
-			this.beats = value;
+			beats = value;
 		}
 	}
 
@@ -62,39 +62,39 @@ public class Calibrator : MonoBehaviour
 	{
 		get
 		{
-			return this.songPosition;
+			return songPosition;
 		}
 		private set
 		{
-			this.songPosition = value;
+			songPosition = value;
 		}
 	}
 
 	private void Start()
 	{
 		GlobalVariables.instance.ApplyFPSCap(false);
-		this.videoRenderer = base.GetComponent<CalVideoRenderer>();
-		this.Beats = Calibrator.BuildBeats();
-		ToneGenerator.SetNotes(this.Beats);
-		this.phase = CalibrationPhase.Intro;
-		this.endTime = this.Beats[this.Beats.Count - 1].BeatTime + 1d;
+		videoRenderer = GetComponent<CalVideoRenderer>();
+		Beats = BuildBeats();
+		ToneGenerator.SetNotes(Beats);
+		phase = CalibrationPhase.Intro;
+		endTime = Beats[Beats.Count - 1].BeatTime + 1d;
 	}
 
 	private static List<BeatMark> BuildBeats()
 	{
-		List<BeatMark> list = new List<BeatMark>();
-		double measureLength = 1d / (Calibrator.bpm / 60d) * 4d;
+		List<BeatMark> beatMarks = new List<BeatMark>();
+		double measureLength = 1d / (bpm / 60d) * 4d;
 		int subdivisionIndex = 0;
 		double measureStart = measureLength;
 		for (int i = 0; i < 12; i++)
 		{
-			int notesInMeasure = Calibrator.subdivisions[subdivisionIndex];
-			double noteSpacing = measureLength / (double)notesInMeasure;
+			int notesInMeasure = subdivisions[subdivisionIndex];
+			double noteSpacing = measureLength / notesInMeasure;
 			for (int j = 0; j < notesInMeasure; j++)
 			{
 				BeatMark beat = new BeatMark();
-				beat.BeatTime = measureStart + (double)j * noteSpacing;
-				list.Add(beat);
+				beat.BeatTime = measureStart + j * noteSpacing;
+				beatMarks.Add(beat);
 			}
 			measureStart += measureLength;
 			if (i > 0 && i % 2 == 0)
@@ -102,28 +102,28 @@ public class Calibrator : MonoBehaviour
 				subdivisionIndex++;
 			}
 		}
-		return list;
+		return beatMarks;
 	}
 
 	private void UpdateCountdown()
 	{
 		double tonePosition = ToneGenerator.GetPosition();
-		double beatLength = 1d / (Calibrator.bpm / 60d);
+		double beatLength = 1d / (bpm / 60d);
 		if (tonePosition > 0d)
 		{
-			this.startText.gameObject.SetActive(true);
-			this.startText.text = string.Format("<size=75>{0}</size>", (int)(tonePosition / beatLength));
+			startText.gameObject.SetActive(true);
+			startText.text = string.Format("<size=75>{0}</size>", (int)(tonePosition / beatLength));
 		}
 		if (tonePosition > beatLength * 4d)
 		{
-			this.startText.gameObject.SetActive(false);
+			startText.gameObject.SetActive(false);
 		}
 	}
 
 	private void UpdateSongPosition()
 	{
-		this.currentTime = Time.realtimeSinceStartup;
-		this.SongPosition = this.currentTime - this.startTime;
+		currentTime = Time.realtimeSinceStartup;
+		SongPosition = currentTime - startTime;
 	}
 
 	public void ResetAudioTimerAwaitSync()
@@ -133,53 +133,53 @@ public class Calibrator : MonoBehaviour
 
 	public void RegisterBeatTap()
 	{
-		if (this.SongPosition < this.Beats[0].BeatTime - 0.5 || this.SongPosition > this.Beats[this.Beats.Count - 1].BeatTime + 0.5)
+		if (SongPosition < Beats[0].BeatTime - 0.5 || SongPosition > Beats[Beats.Count - 1].BeatTime + 0.5)
 		{
 			return;
 		}
-		BeatMark beat = this.FindNearestBeat();
-		float distance = Math.Abs(this.SongPosition - (float)beat.BeatTime);
-		if (!beat.Hit && distance < 1f && this.activePlayer.rewiredPlayer.GetAnyButtonDown())
+		BeatMark beat = FindNearestBeat();
+		float distance = Math.Abs(SongPosition - (float)beat.BeatTime);
+		if (!beat.Hit && distance < 1f && activePlayer.rewiredPlayer.GetAnyButtonDown())
 		{
-			beat.HitTime = this.SongPosition;
+			beat.HitTime = SongPosition;
 			beat.Hit = true;
-			this.latencyGraph.SpawnSampleAt0((float)(this.SongPosition - beat.BeatTime));
+			latencyGraph.SpawnSampleAt0((float)(SongPosition - beat.BeatTime));
 		}
 	}
 
 	public void ResetVideoCalibration(CHPlayer player)
 	{
-		this.Beats = Calibrator.BuildBeats();
-		this.startTime = Time.realtimeSinceStartup;
-		this.currentTime = Time.realtimeSinceStartup;
-		this.phase = CalibrationPhase.Video;
-		this.activePlayer = player;
-		this.videoRenderer.Reset();
-		this.latencyGraph.ClearAllSamples();
+		Beats = BuildBeats();
+		startTime = Time.realtimeSinceStartup;
+		currentTime = Time.realtimeSinceStartup;
+		phase = CalibrationPhase.Video;
+		activePlayer = player;
+		videoRenderer.Reset();
+		latencyGraph.ClearAllSamples();
 	}
 
 	public void BeginAudioCalibrationReset(CHPlayer player)
 	{
-		this.Beats = Calibrator.BuildBeats();
-		this.startTime = Time.realtimeSinceStartup;
-		this.currentTime = Time.realtimeSinceStartup;
-		this.phase = CalibrationPhase.Audio;
-		this.activePlayer = player;
-		this.videoRenderer.Reset();
-		this.awaitingAudioSync = true;
-		this.latencyGraph.ClearAllSamples();
-		this.ResetAudioTimerAwaitSync();
+		Beats = BuildBeats();
+		startTime = Time.realtimeSinceStartup;
+		currentTime = Time.realtimeSinceStartup;
+		phase = CalibrationPhase.Audio;
+		activePlayer = player;
+		videoRenderer.Reset();
+		awaitingAudioSync = true;
+		latencyGraph.ClearAllSamples();
+		ResetAudioTimerAwaitSync();
 	}
 
 	public BeatMark FindNearestBeat()
 	{
 		BeatMark result = null;
 		float nearestDistance = 100f;
-		EnumerableRanges.ValueRangeEnumerator<BeatMark> enumerator = EnumerableRanges.EnumerateRange<BeatMark>(this.Beats, this.videoRenderer.CurrentBeatIndex, int.MaxValue).GetEnumerator();
+		EnumerableRanges.ValueRangeEnumerator<BeatMark> enumerator = EnumerableRanges.EnumerateRange<BeatMark>(Beats, videoRenderer.CurrentBeatIndex, int.MaxValue).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			BeatMark beat = enumerator.Current;
-			float distance = Math.Abs((float)beat.BeatTime - this.SongPosition);
+			float distance = Math.Abs((float)beat.BeatTime - SongPosition);
 			if (distance < nearestDistance)
 			{
 				nearestDistance = distance;
@@ -231,96 +231,96 @@ public class Calibrator : MonoBehaviour
 
 	private void FinishVideoCalibration()
 	{
-		this.startText.gameObject.SetActive(true);
-		int offsetMs = Mathf.CeilToInt((float)BeatTiming.AverageOffset(this.Beats) * 1000f);
+		startText.gameObject.SetActive(true);
+		int offsetMs = Mathf.CeilToInt((float)BeatTiming.AverageOffset(Beats) * 1000f);
 		SettingsController.VideoCalibration.CurrentValue = offsetMs;
-		this.startText.text = string.Format("Video Cal: {0} ms\npress green to return to the main menu, or red to try again!", offsetMs);
-		this.phase = CalibrationPhase.VideoFinished;
+		startText.text = string.Format("Video Cal: {0} ms\npress green to return to the main menu, or red to try again!", offsetMs);
+		phase = CalibrationPhase.VideoFinished;
 	}
 
 	private void FinishAudioCalibration()
 	{
-		this.startText.gameObject.SetActive(true);
-		int offsetMs = Mathf.CeilToInt((float)BeatTiming.AverageOffset(this.Beats) * 1000f);
-		this.startText.text = string.Format("Audio Cal: {0} ms\npress green to calibrate video, or red to try again!", offsetMs);
-		SettingsController.AudioCalibration.CurrentValue = Mathf.CeilToInt((float)BeatTiming.AverageOffset(this.Beats) * 1000f);
+		startText.gameObject.SetActive(true);
+		int offsetMs = Mathf.CeilToInt((float)BeatTiming.AverageOffset(Beats) * 1000f);
+		startText.text = string.Format("Audio Cal: {0} ms\npress green to calibrate video, or red to try again!", offsetMs);
+		SettingsController.AudioCalibration.CurrentValue = Mathf.CeilToInt((float)BeatTiming.AverageOffset(Beats) * 1000f);
 		ToneGenerator.Stop();
-		this.phase = CalibrationPhase.AudioFinished;
+		phase = CalibrationPhase.AudioFinished;
 	}
 
 	private void Update()
 	{
-		switch (this.phase)
+		switch (phase)
 		{
 		case CalibrationPhase.Intro:
 		{
-			CHPlayer player = this.GetPlayerPressingAny();
+			CHPlayer player = GetPlayerPressingAny();
 			if (player != null)
 			{
-				this.BeginAudioCalibrationReset(player);
-				this.startText.gameObject.SetActive(false);
+				BeginAudioCalibrationReset(player);
+				startText.gameObject.SetActive(false);
 				return;
 			}
 			break;
 		}
 		case CalibrationPhase.Audio:
-			if (this.awaitingAudioSync)
+			if (awaitingAudioSync)
 			{
 				double tonePosition = ToneGenerator.GetPosition();
 				if (tonePosition == 0.0)
 				{
 					return;
 				}
-				double drift = (double)(Time.realtimeSinceStartup - this.startTime) - tonePosition;
-				this.startTime += (float)drift;
-				this.awaitingAudioSync = false;
+				double drift = Time.realtimeSinceStartup - startTime - tonePosition;
+				startTime += (float)drift;
+				awaitingAudioSync = false;
 			}
-			this.UpdateCountdown();
-			this.UpdateSongPosition();
-			this.RegisterBeatTap();
-			if (this.SongPosition > this.endTime)
+			UpdateCountdown();
+			UpdateSongPosition();
+			RegisterBeatTap();
+			if (SongPosition > endTime)
 			{
-				this.FinishAudioCalibration();
+				FinishAudioCalibration();
 				return;
 			}
 			break;
 		case CalibrationPhase.AudioFinished:
 			{
-				CHPlayer player = this.GetPlayerPressingRed();
+				CHPlayer player = GetPlayerPressingRed();
 				if (player != null)
 				{
-					this.BeginAudioCalibrationReset(player);
-					this.startText.gameObject.SetActive(false);
+					BeginAudioCalibrationReset(player);
+					startText.gameObject.SetActive(false);
 					return;
 				}
-				player = this.GetPlayerPressingGreen();
+				player = GetPlayerPressingGreen();
 				if (player != null)
 				{
-					this.ResetVideoCalibration(player);
-					this.startText.gameObject.SetActive(false);
+					ResetVideoCalibration(player);
+					startText.gameObject.SetActive(false);
 					return;
 				}
 				break;
 			}
 		case CalibrationPhase.Video:
-			this.UpdateSongPosition();
-			this.RegisterBeatTap();
-			if (this.SongPosition > this.endTime)
+			UpdateSongPosition();
+			RegisterBeatTap();
+			if (SongPosition > endTime)
 			{
-				this.FinishVideoCalibration();
+				FinishVideoCalibration();
 			}
-			this.videoRenderer.Render();
+			videoRenderer.Render();
 			return;
 		case CalibrationPhase.VideoFinished:
 			{
-				CHPlayer player = this.GetPlayerPressingRed();
+				CHPlayer player = GetPlayerPressingRed();
 				if (player != null)
 				{
-					this.ResetVideoCalibration(player);
-					this.startText.gameObject.SetActive(false);
+					ResetVideoCalibration(player);
+					startText.gameObject.SetActive(false);
 					return;
 				}
-				player = this.GetPlayerPressingGreen();
+				player = GetPlayerPressingGreen();
 				if (player != null)
 				{
 					GlobalVariables.instance.ApplyFPSCap(true);
