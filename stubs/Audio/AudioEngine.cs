@@ -366,7 +366,7 @@ public static class AudioEngine
         return new ChannelInfo { frequency = channel == null ? 0 : channel.frequency };
     }
 
-    public static int ChannelSetSync(int handle, SyncFlags type, long parameter, StreamWriteCallback proc, IntPtr user)
+    public static int ChannelSetSync(int handle, SyncFlags type, long parameter, SyncProc proc, IntPtr user)
     {
         AudioChannel channel = Find(handle);
         if (channel == null)
@@ -532,7 +532,7 @@ public static class AudioEngine
     }
 
     // BASS_SampleFree: frees the sample and its playback channels.
-    public static bool ʷʿʿʷʼʼʴʷʸʸʷ(int sample)
+    public static bool SampleFree(int sample)
     {
         if (!sampleTable.Remove(sample, out AudioSample owner))
         {

@@ -82,7 +82,7 @@ public class PauseMenu : BaseMenu
     protected override void Update()
     {
         UpdateSectionName();
-        if (confirmMenu.ʿˁʲˁʴʸʿˁˁʹʸ || frameCount++ < 2)
+        if (confirmMenu.isOpen || frameCount++ < 2)
         {
             return;
         }
@@ -126,7 +126,7 @@ public class PauseMenu : BaseMenu
                 base.menuStrings = clientStrings;
             }
 
-            ʺʽʳʼʸʻʸʺʵˀˀ();
+            UpdateTextComponents();
         }
 
         if (GlobalVariables.instance.isPracticeEnabled)
@@ -165,15 +165,15 @@ public class PauseMenu : BaseMenu
 
     private void SeekToTick(uint tick)
     {
-        songDetails.ʴʴʻʲʸʹˁˁʻʺʷ();
-        if (!persistantElementsFader.ʳʶʷʲʼʾʶʻʻʿʶ)
+        songDetails.Show();
+        if (!persistantElementsFader.isVisible)
         {
             Time.timeScale = 1f;
-            persistantElementsFader.ʾʿʳʽʸʽʼˁʳʴʲ();
+            persistantElementsFader.FadeIn();
         }
         else
         {
-            persistantElementsFader.ʻʼʺʼʼʼʴˀʻʸʺ();
+            persistantElementsFader.FadeOut();
         }
 
         Game._basePlayer.ResetNotes();
@@ -188,7 +188,7 @@ public class PauseMenu : BaseMenu
     protected override void UpdateAfterTwoFrames()
     {
         UpdateSectionName();
-        if (confirmMenu.ʿˁʲˁʴʸʿˁˁʹʸ || frameCount++ < 2)
+        if (confirmMenu.isOpen || frameCount++ < 2)
         {
             return;
         }
@@ -199,15 +199,15 @@ public class PauseMenu : BaseMenu
     public override void SetHostMenu()
     {
         base.menuStrings = hostStrings;
-        ʺʽʳʼʸʻʸʺʵˀˀ();
-        ʵʶʸʼʿʿʼʵˀʻˀ(0, true);
+        UpdateTextComponents();
+        SetSelection(0, true);
     }
 
     public void HidePauseMenu()
     {
-        songDetails.ʶʸʻˀʹʳʹʾˀʽʾ();
-        fader.ʸʾʸʻˁʿʿʴʼʺʼ(0f);
-        ʴʹʾʷʾʻʿʼʳʵʸ(true);
+        songDetails.Hide();
+        fader.FadeOut(0f);
+        SetHidden(true);
     }
 
     private float SeekStep => 0.25f / SettingsController.EncoreSetting.GetFloatPercent;
@@ -221,8 +221,8 @@ public class PauseMenu : BaseMenu
     protected override void ApplySeekNavigation(bool refresh = true)
     {
         base.ApplySeekNavigation(refresh);
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
-        if (text == "Set A Position" || text == "Set B Position")
+        string selectedText = lastSelectedText;
+        if (selectedText == "Set A Position" || selectedText == "Set B Position")
         {
             SetSeekNavIconsActive(true);
         }
@@ -239,34 +239,34 @@ public class PauseMenu : BaseMenu
 
     public override void SeekBackward()
     {
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
-        if (!(text == "Set A Position"))
+        string selectedText = lastSelectedText;
+        if (!(selectedText == "Set A Position"))
         {
-            if (!(text == "Set B Position"))
+            if (!(selectedText == "Set B Position"))
             {
                 return;
             }
 
-            float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
-            float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
-            if (num3 > num4)
+            float endTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
+            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            if (endTime > songEndTime)
             {
-                num3 = num4;
+                endTime = songEndTime;
             }
 
-            uint num5 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num3, true);
-            if (num5 <= Game.sessionStartTick)
+            uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(endTime, true);
+            if (endTick <= Game.sessionStartTick)
             {
-                num5 = Game.sessionEndTick;
+                endTick = Game.sessionEndTick;
             }
 
-            if (num5 < Game.sessionStartTick)
+            if (endTick < Game.sessionStartTick)
             {
-                num5 = Game.sessionStartTick;
+                endTick = Game.sessionStartTick;
             }
 
-            Game.sessionEndTick = Game.practiceEndTick = num5;
-            SeekToTick(num5);
+            Game.sessionEndTick = Game.practiceEndTick = endTick;
+            SeekToTick(endTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -274,20 +274,20 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float num = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) - SeekStep;
-            if (num < 0f)
+            float startTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) - SeekStep;
+            if (startTime < 0f)
             {
-                num = 0f;
+                startTime = 0f;
             }
 
-            uint num2 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num, true);
-            if (num2 >= Game.sessionEndTick)
+            uint startTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(startTime, true);
+            if (startTick >= Game.sessionEndTick)
             {
-                num2 = Game.sessionStartTick;
+                startTick = Game.sessionStartTick;
             }
 
-            Game.sessionStartTick = Game.practiceStartTick = num2;
-            SeekToTick(num2);
+            Game.sessionStartTick = Game.practiceStartTick = startTick;
+            SeekToTick(startTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -334,10 +334,9 @@ public class PauseMenu : BaseMenu
 
     private void SetSeekNavIconsActive(bool active)
     {
-        GameObject[] array = seekNavIconObjs;
-        foreach (GameObject val in array)
+        foreach (GameObject icon in seekNavIconObjs)
         {
-            val.SetActive(active);
+            icon.SetActive(active);
         }
     }
 
@@ -362,10 +361,10 @@ public class PauseMenu : BaseMenu
 
     public void ShowPauseMenu()
     {
-        songDetails.ʻʵʷʶʻʿʲʲˀʴˀ();
-        persistantElementsFader.ʼʷʳʷʲʻʲʹˀʾʷ(true);
-        fader.ˀʵʶʿʵʿʸʾʹʺʿ(0f);
-        ʴʹʾʷʾʻʿʼʳʵʸ(false);
+        songDetails.Show();
+        persistantElementsFader.SetVisible(true);
+        fader.FadeIn(0f);
+        SetHidden(false);
         SetSeekNavIconsActive(false);
     }
 
@@ -385,34 +384,34 @@ public class PauseMenu : BaseMenu
 
     public override void SeekForward()
     {
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
-        if (!(text == "Set A Position"))
+        string selectedText = lastSelectedText;
+        if (!(selectedText == "Set A Position"))
         {
-            if (!(text == "Set B Position"))
+            if (!(selectedText == "Set B Position"))
             {
                 return;
             }
 
-            float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
-            float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
-            if (num3 > num4)
+            float endTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
+            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            if (endTime > songEndTime)
             {
-                num3 = num4;
+                endTime = songEndTime;
             }
 
-            uint num5 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num3, true);
-            if (num5 <= Game.sessionStartTick)
+            uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(endTime, true);
+            if (endTick <= Game.sessionStartTick)
             {
-                num5 = Game.sessionEndTick;
+                endTick = Game.sessionEndTick;
             }
 
-            if (num5 < Game.sessionStartTick)
+            if (endTick < Game.sessionStartTick)
             {
-                num5 = Game.sessionStartTick;
+                endTick = Game.sessionStartTick;
             }
 
-            Game.sessionEndTick = Game.practiceEndTick = num5;
-            SeekToTick(num5);
+            Game.sessionEndTick = Game.practiceEndTick = endTick;
+            SeekToTick(endTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -420,15 +419,15 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float num = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) + SeekStep;
-            uint num2 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num, true);
-            if (num2 >= Game.sessionEndTick)
+            float startTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) + SeekStep;
+            uint startTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(startTime, true);
+            if (startTick >= Game.sessionEndTick)
             {
-                num2 = Game.sessionStartTick;
+                startTick = Game.sessionStartTick;
             }
 
-            Game.sessionStartTick = Game.practiceStartTick = num2;
-            SeekToTick(num2);
+            Game.sessionStartTick = Game.practiceStartTick = startTick;
+            SeekToTick(startTick);
             UpdatePositionText();
             practiceUI.ResetBestHit();
             positionsChanged = true;
@@ -441,7 +440,7 @@ public class PauseMenu : BaseMenu
         base.ApplyBackgroundState();
         for (int i = 0; i < backgroundObjects.Length; i++)
         {
-            backgroundObjects[i].enabled = i < ˀʸʳʷʳʺʻʴʴʿʵ;
+            backgroundObjects[i].enabled = i < menuItemCount;
         }
     }
 
@@ -462,16 +461,16 @@ public class PauseMenu : BaseMenu
     {
         if (SettingsChanged && !CHNetManager.instance.IsConnected)
         {
-            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("You must restart, settings were changed", "Restart", "Quit", RestartSong, ReturnToSongSelect);
+            confirmMenu.Show("You must restart, settings were changed", "Restart", "Quit", RestartSong, ReturnToSongSelect);
             return;
         }
 
         bPositionAdjusted = false;
         aPositionAdjusted = false;
         Time.timeScale = 1f;
-        persistantElementsFader.ʼʷʳʷʲʻʲʹˀʾʷ(true);
-        ʷʹʾʲʳˀʿʻʽʿʼ();
-        ʵʶʸʼʿʿʼʵˀʻˀ("Resume");
+        persistantElementsFader.SetVisible(true);
+        ResetSelection();
+        SetSelection("Resume");
         if (Game.seekEnabled)
         {
             RestartSection();
@@ -491,8 +490,8 @@ public class PauseMenu : BaseMenu
     protected override void ApplySeekNavigationAlt(bool refresh = true)
     {
         base.ApplySeekNavigationAlt(refresh);
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
-        if (text == "Set A Position" || text == "Set B Position")
+        string selectedText = lastSelectedText;
+        if (selectedText == "Set A Position" || selectedText == "Set B Position")
         {
             SetSeekNavIconsActive(true);
             return;
@@ -513,50 +512,50 @@ public class PauseMenu : BaseMenu
 
     public override void HandleMenuSelection()
     {
-        string text = ʲʿʿʾʽʸʾˀʳʳˀ;
-        if (!(text == "New Song"))
+        string selectedText = lastSelectedText;
+        if (!(selectedText == "New Song"))
         {
-            if (!(text == "Quit"))
+            if (!(selectedText == "Quit"))
             {
-                if (!(text == "Restart"))
+                if (!(selectedText == "Restart"))
                 {
-                    if (!(text == "Practice"))
+                    if (!(selectedText == "Practice"))
                     {
-                        if (!(text == "Quickplay") && !(text == "Versus"))
+                        if (!(selectedText == "Quickplay") && !(selectedText == "Versus"))
                         {
-                            if (!(text == "Resume"))
+                            if (!(selectedText == "Resume"))
                             {
-                                if (!(text == "Options"))
+                                if (!(selectedText == "Options"))
                                 {
-                                    if (!(text == "Song Settings"))
+                                    if (!(selectedText == "Song Settings"))
                                     {
-                                        if (!(text == "Set A Position"))
+                                        if (!(selectedText == "Set A Position"))
                                         {
-                                            if (!(text == "Set B Position"))
+                                            if (!(selectedText == "Set B Position"))
                                             {
-                                                if (!(text == "Clear A/B"))
+                                                if (!(selectedText == "Clear A/B"))
                                                 {
-                                                    if (!(text == "New Section"))
+                                                    if (!(selectedText == "New Section"))
                                                     {
-                                                        if (!(text == "Restart Section"))
+                                                        if (!(selectedText == "Restart Section"))
                                                         {
-                                                            if (!(text == "Skip Song"))
+                                                            if (!(selectedText == "Skip Song"))
                                                             {
-                                                                if (!(text == "End Setlist"))
+                                                                if (!(selectedText == "End Setlist"))
                                                                 {
                                                                     return;
                                                                 }
 
-                                                                confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to end the current setlist?", "Yes", "No", OnlineLobby.Instance.SendReady, null);
+                                                                confirmMenu.Show("Are you sure you want to end the current setlist?", "Yes", "No", OnlineLobby.Instance.SendReady, null);
                                                             }
                                                             else
                                                             {
-                                                                confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to skip this song?", "Yes", "No", SkipSong, null);
+                                                                confirmMenu.Show("Are you sure you want to skip this song?", "Yes", "No", SkipSong, null);
                                                             }
                                                         }
                                                         else if (SettingsChanged)
                                                         {
-                                                            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
+                                                            confirmMenu.Show("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
                                                         }
                                                         else
                                                         {
@@ -565,7 +564,7 @@ public class PauseMenu : BaseMenu
                                                     }
                                                     else if (SettingsChanged)
                                                     {
-                                                        confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
+                                                        confirmMenu.Show("You must restart, settings were changed", "Restart", "Quit", RestartSong, null);
                                                     }
                                                     else
                                                     {
@@ -588,13 +587,13 @@ public class PauseMenu : BaseMenu
                                             }
                                             else
                                             {
-                                                uint num = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true);
-                                                if (num <= Game.sessionStartTick || bPositionAdjusted)
+                                                uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true);
+                                                if (endTick <= Game.sessionStartTick || bPositionAdjusted)
                                                 {
                                                     return;
                                                 }
 
-                                                Game.practiceEndTick = (Game.sessionEndTick = num);
+                                                Game.practiceEndTick = (Game.sessionEndTick = endTick);
                                                 UpdatePositionText();
                                                 practiceUI.ResetBestHit();
                                                 positionsChanged = true;
@@ -633,27 +632,27 @@ public class PauseMenu : BaseMenu
                         }
                         else
                         {
-                            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to stop practicing?", "Yes", "No", StopPractice);
+                            confirmMenu.Show("Are you sure you want to stop practicing?", "Yes", "No", StopPractice);
                         }
                     }
                     else
                     {
-                        confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to practice?", "Yes", "No", StartPractice);
+                        confirmMenu.Show("Are you sure you want to practice?", "Yes", "No", StartPractice);
                     }
                 }
                 else
                 {
-                    confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to restart?", "Yes", "No", RestartSong);
+                    confirmMenu.Show("Are you sure you want to restart?", "Yes", "No", RestartSong);
                 }
             }
             else
             {
-                confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to quit?", "Yes", "No", QuitToMainMenu);
+                confirmMenu.Show("Are you sure you want to quit?", "Yes", "No", QuitToMainMenu);
             }
         }
         else
         {
-            confirmMenu.ˀʷʳʸʲʹʲʼʾʸʽ("Are you sure you want to quit?", "Yes", "No", ReturnToSongSelect);
+            confirmMenu.Show("Are you sure you want to quit?", "Yes", "No", ReturnToSongSelect);
         }
     }
 
