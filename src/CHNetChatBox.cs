@@ -18,11 +18,6 @@ public static class CHNetChatBox
         Debug.Log(text);
     }
 
-    public static void PostSystemMessage(string message, string color, bool localize)
-    {
-        AddMessage(message, color, localize);
-    }
-
     public static void AddPlayerMessage(int playerIndex, string text)
     {
         CHPlayer player = GlobalVariables.instance.CHPlayerList[playerIndex];

@@ -29,7 +29,7 @@ public class CHNetManager : MonoBehaviour
 
     public void OnReconnecting(ConnectionOptions options) {
         state = ConnectionState.Reconnecting;
-        tickInterval = 37f / options.TickRate;
+        tickInterval = 37f / options.tickRate;
         DiscordController.Instance.UpdatePresence();
     }
 
@@ -81,7 +81,7 @@ public class CHNetManager : MonoBehaviour
 
     public void OnConnected(ConnectionOptions options) {
         state = ConnectionState.Connected;
-        tickInterval = 1f / options.TickRate;
+        tickInterval = 1f / options.tickRate;
         DiscordController.Instance.UpdatePresence();
     }
 

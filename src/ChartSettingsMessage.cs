@@ -2,12 +2,6 @@ using LiteNetLib.Utils;
 
 public class ChartSettingsMessage : ChartMetadata, INetMessage
 {
-    public bool EighthNoteHopo
-    {
-        get => HasEighthnoteHopo;
-        set => HasEighthnoteHopo = value;
-    }
-
     public EventCode Code => EventCode.ChartSettings;
 
     public void Serialize(NetDataWriter writer)

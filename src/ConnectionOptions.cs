@@ -11,12 +11,6 @@ public class ConnectionOptions : INetMessage
 
     public ushort tickRate;
 
-    public ushort TickRate
-    {
-        get => tickRate;
-        set => tickRate = value;
-    }
-
     public EventCode Code => EventCode.JoinAccepted;
 
     public void Serialize(NetDataWriter writer)

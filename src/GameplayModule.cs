@@ -4,11 +4,6 @@ public abstract class GameplayModule
 
     protected abstract ClientContext Context { get; }
 
-    protected ClientContext GetContext()
-    {
-        return Context;
-    }
-
     protected ClientContext GetReader()
     {
         return Context;

@@ -53,11 +53,6 @@ public abstract class IChannel : INetEventListener
         return context;
     }
 
-    public ClientContext GetConnection()
-    {
-        return context;
-    }
-
     public GameplayModule GetCurrentModule()
     {
         return currentModule;
@@ -126,7 +121,7 @@ public abstract class IChannel : INetEventListener
 
     protected virtual void OnClientStarted()
     {
-        GetConnection().Read(stateMessage);
+        GetClientContext().Read(stateMessage);
     }
 
     protected virtual void RegisterHandlers()

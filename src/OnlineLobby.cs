@@ -47,7 +47,7 @@ public class OnlineLobby : IChannel
 
     private void OnGameModeReceived()
     {
-        base.GetConnection().Read<GameModeMessage>(gameModeMessage);
+        base.GetClientContext().Read<GameModeMessage>(gameModeMessage);
         GlobalVariables.instance.gameMode = gameModeMessage.gameMode;
         GameObject.Find("OnlineMenu").GetComponent<OnlineMenu>().RefreshGameMode();
     }
@@ -76,7 +76,7 @@ public class OnlineLobby : IChannel
 
     private void OnJoinAccepted()
     {
-        base.GetConnection().Read<ConnectionOptions>(connectionOptions);
+        base.GetClientContext().Read<ConnectionOptions>(connectionOptions);
         if (!IsSpectator && !IsValidPlayerIndex(connectionOptions.playerIndex))
         {
             Debug.LogError((object)("Join accepted with invalid player index " + connectionOptions.playerIndex));
@@ -162,7 +162,7 @@ public class OnlineLobby : IChannel
 
     private void OnPeerDisconnected()
     {
-        base.GetConnection().Read<PeerDisconnectedMessage>(peerDisconnectedMessage);
+        base.GetClientContext().Read<PeerDisconnectedMessage>(peerDisconnectedMessage);
         if (!IsValidPlayerIndex(peerDisconnectedMessage.playerIndex))
         {
             Debug.LogError((object)("Peer disconnect with invalid player index " + peerDisconnectedMessage.playerIndex));
@@ -180,7 +180,7 @@ public class OnlineLobby : IChannel
 
     private void OnClientIdReceived()
     {
-        base.GetConnection().Read<ClientIdMessage>(clientIdMessage);
+        base.GetClientContext().Read<ClientIdMessage>(clientIdMessage);
         ClientId = clientIdMessage.ClientId;
     }
 
@@ -204,7 +204,7 @@ public class OnlineLobby : IChannel
 
     private void OnChatReceived()
     {
-        base.GetConnection().Read<ChatMessage>(chatMessage);
+        base.GetClientContext().Read<ChatMessage>(chatMessage);
         CHNetChatBox.AddPlayerMessage(chatMessage.playerIndex, chatMessage.text);
     }
 
@@ -226,7 +226,7 @@ public class OnlineLobby : IChannel
 
     private void OnChartSettingsReceived()
     {
-        base.GetConnection().Read<ChartSettingsMessage>(chartSettingsMessage);
+        base.GetClientContext().Read<ChartSettingsMessage>(chartSettingsMessage);
         GlobalVariables.instance.chartSettings.CopyFrom(chartSettingsMessage);
     }
 
@@ -248,7 +248,7 @@ public class OnlineLobby : IChannel
     private void OnScoresReceived()
     {
         GameObject canvas = GameObject.Find("Main Canvas");
-        base.GetConnection().Read<ScoresMessage>(scoresMessage);
+        base.GetClientContext().Read<ScoresMessage>(scoresMessage);
         if (canvas)
         {
             Transform onlineMenu = canvas.transform.Find("OnlineMenu");
@@ -272,7 +272,7 @@ public class OnlineLobby : IChannel
     {
         chartSettingsMessage.HopoFrequency = (ushort)settings.HopoFrequency;
         chartSettingsMessage.AudioOffset = settings.AudioOffset;
-        chartSettingsMessage.EighthNoteHopo = settings.EighthnoteHopo;
+        chartSettingsMessage.HasEighthnoteHopo = settings.EighthnoteHopo;
         chartSettingsMessage.MultiplierNote = (byte)settings.MultiplierNote;
         chartSettingsMessage.Delay = settings.Delay;
         chartSettingsMessage.VideoStartTime = settings.VideoStartTime;
@@ -336,7 +336,7 @@ public class OnlineLobby : IChannel
 
     private void OnPlayerStatusReceived()
     {
-        base.GetConnection().Read<PlayerStatusMessage>(playerStatusMessage);
+        base.GetClientContext().Read<PlayerStatusMessage>(playerStatusMessage);
         base.GetCurrentModule().OnPlayerReady(playerStatusMessage);
     }
 
@@ -419,7 +419,7 @@ public class OnlineLobby : IChannel
             return false;
         }
         ClientId = 0;
-        Session = new SongSyncSender(base.GetConnection());
+        Session = new SongSyncSender(base.GetClientContext());
         SongLibrary.SetAllAvailableOnline(false);
         StartClient();
         base.Load();
@@ -434,7 +434,7 @@ public class OnlineLobby : IChannel
 
     private void OnHostChanged()
     {
-        base.GetConnection().Read<HostChangedMessage>(hostChangedMessage);
+        base.GetClientContext().Read<HostChangedMessage>(hostChangedMessage);
         HostIndex = hostChangedMessage.hostIndex;
         if (IsHost)
         {
@@ -445,7 +445,7 @@ public class OnlineLobby : IChannel
 
     public void HandleProfileReceived()
     {
-        base.GetConnection().Read<ProfileMessage>(profileMessage);
+        base.GetClientContext().Read<ProfileMessage>(profileMessage);
         int playerIndex = profileMessage.playerIndex;
         if (!IsValidPlayerIndex(playerIndex))
         {
@@ -569,7 +569,7 @@ public class OnlineLobby : IChannel
         EventManager.Register(EventCode.ClientId, new ActionCallback(OnClientIdReceived));
         EventManager.Register(EventCode.ChartSettings, new ActionCallback(OnChartSettingsReceived));
         EventManager.Register(EventCode.HostChanged, new ActionCallback(OnHostChanged));
-        EventManager.Register(EventCode.SpectatorCount, () => base.GetConnection().Read(spectatorCountMessage));
+        EventManager.Register(EventCode.SpectatorCount, () => base.GetClientContext().Read(spectatorCountMessage));
     }
 
     public override void OnConnectSuccess(NetPeer peer)

@@ -19,7 +19,7 @@ public class OnlineMenuState : GameplayStateBase
 
 	public override void Refresh()
 	{
-		OnlineLobby.Instance.Session.Refresh();
+		OnlineLobby.Instance.Session.Tick();
 	}
 
 	public override bool HandleButton(GameCommand command)

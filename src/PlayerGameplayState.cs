@@ -5,7 +5,7 @@ public class PlayerGameplayState : GameplayStateBase
 {
     private void OnSnapshotReceived()
     {
-        this.GetContext().Read<SoloSnapshot>(this.snapshot);
+        this.Context.Read<SoloSnapshot>(this.snapshot);
         if (!this.IsPlayerIndexInRange((int)this.snapshot.PlayerIndex))
         {
             return;
@@ -51,7 +51,7 @@ public class PlayerGameplayState : GameplayStateBase
 
     private void OnPlayerStatusReceived()
     {
-        this.GetContext().Read<PlayerStatus>(this.playerStatus);
+        this.Context.Read<PlayerStatus>(this.playerStatus);
         if (this.playerStatus.PlayerIndex == 5)
         {
             if (!this.songStarted)
@@ -107,7 +107,7 @@ public class PlayerGameplayState : GameplayStateBase
 
     private void OnProfileReceived()
     {
-        this.GetContext().Read<PlayerProfile2>(this.profile);
+        this.Context.Read<PlayerProfile2>(this.profile);
         VersusScoring.ReplaceWithRemotePlayer(this.profile);
     }
 
@@ -166,7 +166,7 @@ public class PlayerGameplayState : GameplayStateBase
 
     private void OnRoundEndReceived()
     {
-        this.GetContext().Read<RoundEndPacket>(this.roundEnd);
+        this.Context.Read<RoundEndPacket>(this.roundEnd);
         if (!this.IsPlayerIndexInRange((int)this.roundEnd.PlayerIndex))
         {
             return;

@@ -76,7 +76,7 @@ public class SetlistState : GameplayStateBase
 		string text = "";
 		if (this.songAddedMessage.PlayerIndex < GlobalVariables.instance.CHPlayerList.Count)
 		{
-			text = GlobalVariables.instance.CHPlayerList[(int)this.songAddedMessage.PlayerIndex].playerProfile.playerName.CurrentValueDisplay;
+			text = GlobalVariables.instance.CHPlayerList[(int)this.songAddedMessage.PlayerIndex].playerProfile.playerName.CurrentValueNoTags;
 		}
 		else
 		{
@@ -106,7 +106,7 @@ public class SetlistState : GameplayStateBase
 
 	public override void Refresh()
 	{
-		OnlineLobby.Instance.Session.Refresh();
+		OnlineLobby.Instance.Session.Tick();
 	}
 
 	protected override void RegisterHandlers()

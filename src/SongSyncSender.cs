@@ -49,12 +49,10 @@ public class SongSyncSender
         this.BeginSync();
     }
 
-    public void Refresh() => Tick();
-
     public void BeginSync()
     {
         this.isSyncing = true;
-        CHNetChatBox.PostSystemMessage("beginsongsync", "8EDC4F", true);
+        CHNetChatBox.AddMessage("beginsongsync", "8EDC4F", true);
     }
 
     public void RefreshOnlineAvailability()

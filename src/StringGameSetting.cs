@@ -18,8 +18,6 @@ public class StringGameSetting : GameSetting
 
     public string CurrentValueNoTags => Tags.Replace(CurrentValue, "");
 
-    public string CurrentValueDisplay => CurrentValueNoTags;
-
     public static explicit operator string(StringGameSetting setting)
     {
         return setting.CurrentValue;

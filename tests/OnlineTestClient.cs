@@ -71,7 +71,7 @@ public class OnlineTestClient : IChannel
     public List<T> Keep<T>() where T : INetMessage, new()
     {
         List<T> kept = new List<T>();
-        EventManager.Register(new T().Code, () => kept.Add(GetConnection().Read(new T())));
+        EventManager.Register(new T().Code, () => kept.Add(GetClientContext().Read(new T())));
         return kept;
     }
 
@@ -165,20 +165,20 @@ public class OnlineTestClient : IChannel
     private void OnClientId()
     {
         received.Add(EventCode.ClientId);
-        clientId = GetConnection().Read(clientIdMessage).ClientId;
+        clientId = GetClientContext().Read(clientIdMessage).ClientId;
     }
 
     private void OnJoinAccepted()
     {
         received.Add(EventCode.JoinAccepted);
-        options = GetConnection().Read(new ConnectionOptions());
+        options = GetClientContext().Read(new ConnectionOptions());
         Send(new SongStartInfo { SongCount = songs.Length }, DeliveryMode.ReliableOrdered, 0);
     }
 
     // A new player's profile makes the availability start over, as SongSyncSender.ResetSongList does.
     private void OnProfile()
     {
-        profiles.Add(GetConnection().Read(new ProfileMessage()));
+        profiles.Add(GetClientContext().Read(new ProfileMessage()));
         availability.Clear();
     }
 
@@ -194,7 +194,7 @@ public class OnlineTestClient : IChannel
 
     private void OnAvailability()
     {
-        GetConnection().Read(browseState);
+        GetClientContext().Read(browseState);
         browseState.ResetReader();
         for (int i = 0; i < browseState.Count; i++)
         {
