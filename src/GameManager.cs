@@ -1413,7 +1413,7 @@ public class GameManager : MonoBehaviour
             loadedLocally = true;
             if (CHNetManager.instance.IsConnected)
             {
-                OnlineLobby.Instance.ApplyProfile(globals.songSession);
+                OnlineLobby.Instance.SendChartSettings(globals.songSession);
             }
         }
         else

@@ -151,11 +151,11 @@ public abstract class IChannel : INetEventListener
     {
     }
 
-    public virtual void OnConnectionFailed(NetPeer peer, DisconnectInfo disconnectInfo)
+    public virtual void OnDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
     {
     }
 
-    public virtual void OnConnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
+    public virtual void OnUnconnectedMessage(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
     }
 
@@ -171,12 +171,12 @@ public abstract class IChannel : INetEventListener
 
     void INetEventListener.OnPeerDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
     {
-        OnConnectionFailed(peer, disconnectInfo);
+        OnDisconnected(peer, disconnectInfo);
     }
 
     void INetEventListener.OnNetworkReceiveUnconnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
-        OnConnected(endPoint, reader, messageType);
+        OnUnconnectedMessage(endPoint, reader, messageType);
     }
 
     void INetEventListener.OnNetworkReceive(NetPeer peer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)

@@ -52,7 +52,7 @@ public class OnlineLobby : IChannel
         GameObject.Find("OnlineMenu").GetComponent<OnlineMenu>().RefreshGameMode();
     }
 
-    public override void OnConnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
+    public override void OnUnconnectedMessage(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
     }
 
@@ -268,7 +268,7 @@ public class OnlineLobby : IChannel
         }
     }
 
-    public void ApplyProfile(ChartSettings settings)
+    public void SendChartSettings(ChartSettings settings)
     {
         chartSettingsMessage.HopoFrequency = (ushort)settings.HopoFrequency;
         chartSettingsMessage.AudioOffset = settings.AudioOffset;
@@ -496,7 +496,7 @@ public class OnlineLobby : IChannel
         }
     }
 
-    public override void OnConnectionFailed(NetPeer peer, DisconnectInfo disconnectInfo)
+    public override void OnDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
     {
         string text = string.Empty;
         switch (disconnectInfo.Reason)

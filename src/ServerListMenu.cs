@@ -14,7 +14,7 @@ internal class ServerListMenu : BaseMenu
     private GameObject[] itemObjects;
     private string versus;
     private string quickPlayString;
-    private int presetServers;
+    private int serverCount;
     [SerializeField]
     private Transform thisSelection;
     [SerializeField]
@@ -173,9 +173,9 @@ internal class ServerListMenu : BaseMenu
 
     private void RefreshServerCount()
     {
-        presetServers = serverBrowser.GetServers().Count;
-        visibleItems = Mathf.Clamp(presetServers, 0, itemObjects.Length);
-        maxScroll = Mathf.Clamp(presetServers - visibleItems, 0, int.MaxValue);
+        serverCount = serverBrowser.GetServers().Count;
+        visibleItems = Mathf.Clamp(serverCount, 0, itemObjects.Length);
+        maxScroll = Mathf.Clamp(serverCount - visibleItems, 0, int.MaxValue);
         thisSelection.gameObject.SetActive(true);
         UpdateItemLayout();
     }
@@ -204,7 +204,7 @@ internal class ServerListMenu : BaseMenu
 
     private void Reset()
     {
-        presetServers = 0;
+        serverCount = 0;
         currentSelection = 0;
         visibleItems = 0;
         maxScroll = 0;
@@ -272,7 +272,7 @@ internal class ServerListMenu : BaseMenu
 
     public override void OnJoinSelected()
     {
-        if(presetServers == 0)return;
+        if(serverCount == 0)return;
         base.OnSubmitSelection();
         ServerEntry thisServer = serverBrowser.GetServers()[selectedIndex];
         gameObject.SetActive(true);
@@ -331,9 +331,9 @@ internal class ServerListMenu : BaseMenu
 
     private void RefreshServerCountHidden()
     {
-        presetServers = serverBrowser.GetServers().Count;
-        visibleItems = Mathf.Clamp(presetServers, 1, itemObjects.Length);
-        maxScroll = Mathf.Clamp(presetServers - visibleItems, 0, int.MaxValue);
+        serverCount = serverBrowser.GetServers().Count;
+        visibleItems = Mathf.Clamp(serverCount, 1, itemObjects.Length);
+        maxScroll = Mathf.Clamp(serverCount - visibleItems, 0, int.MaxValue);
         thisSelection.gameObject.SetActive(false);
         UpdateItemLayout();
     }
@@ -358,7 +358,7 @@ internal class ServerListMenu : BaseMenu
     protected override void OnLateUpdate()
     {
         serverBrowser.ReceiveResponses();
-        if(presetServers != serverBrowser.GetServers().Count)
+        if(serverCount != serverBrowser.GetServers().Count)
         {
             RefreshServerCountHidden();
         }
@@ -368,7 +368,7 @@ internal class ServerListMenu : BaseMenu
     protected override void Update()
     {
         serverBrowser.ReceiveResponses();
-        if(presetServers != serverBrowser.GetServers().Count)
+        if(serverCount != serverBrowser.GetServers().Count)
         {
             RefreshServerCount();
         }
@@ -383,7 +383,7 @@ internal class ServerListMenu : BaseMenu
 
     public override void OnSubmitSelection()
     {
-        if(presetServers == 0)return;
+        if(serverCount == 0)return;
         base.OnSubmitSelection();
         ServerEntry thisServer = serverBrowser.GetServers()[selectedIndex];
         gameObject.SetActive(false);
@@ -405,7 +405,7 @@ internal class ServerListMenu : BaseMenu
 
     public override void OnConfirmShow()
     {
-        if(presetServers == 0)return;
+        if(serverCount == 0)return;
         base.OnSubmitSelection();
         ServerEntry thisServer = serverBrowser.GetServers()[selectedIndex];
         gameObject.SetActive(true);
@@ -451,7 +451,7 @@ internal class ServerListMenu : BaseMenu
 
     protected override void UpdateItemLayout()
     {
-        if(presetServers == 0)
+        if(serverCount == 0)
         {
             scrollOffset = currentSelection = 0;
         }
@@ -459,7 +459,7 @@ internal class ServerListMenu : BaseMenu
         for(int i = 0; i < itemObjects.Length; i++)
         {
             int serverIndex = scrollOffset + i;
-            if(serverIndex >= presetServers)
+            if(serverIndex >= serverCount)
             {
                 itemObjects[i].SetActive(false);
             }

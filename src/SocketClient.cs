@@ -39,7 +39,7 @@ public class SocketClient : IChannel
         return NetClient.SendUnconnected(writer, request.EndPoint ?? NetUtils.MakeEndPoint(request.GetAddress(), request.GetPort()));
     }
 
-    public override void OnConnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
+    public override void OnUnconnectedMessage(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
         if (reader.AvailableBytes == 0 || reader.GetByte() != (byte)EventCode.Handshake)
         {

@@ -131,7 +131,7 @@ public class OnlineTestClient : IChannel
         TryEnterState(stateMessage.state);
     }
 
-    public override void OnConnectionFailed(NetPeer peer, DisconnectInfo disconnectInfo)
+    public override void OnDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
     {
         if (disconnectInfo.Reason == DisconnectReason.ConnectionRejected)
         {
@@ -139,7 +139,7 @@ public class OnlineTestClient : IChannel
         }
     }
 
-    public override void OnConnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
+    public override void OnUnconnectedMessage(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
         if (reader.GetByte() == (byte)EventCode.ServerInfo)
         {
