@@ -34,24 +34,24 @@ public class CHNetManager : MonoBehaviour
     }
 
     public bool ConnectTo ( string host, ushort port, bool isLocal) {
-        ConnectRequest b = new ConnectRequest();
-        b.IsLocal = isLocal;
-        b.Host = host;
-        b.Port = port;
-        return ConnectSessionOnly(b);
+        ConnectRequest request = new ConnectRequest();
+        request.IsLocal = isLocal;
+        request.Host = host;
+        request.Port = port;
+        return ConnectSessionOnly(request);
     }
 
     public bool ConnectSubscribe ( ConnectRequest request) {
         if (client != null && ((IChannel)client).IsOpen()) {
             return false;
         }
-        HandshakePacket a = PacketFactory.CreateHandshake();
-        a.Mode = 4;
-        a.ClientId = ClientId;
-        a.Token = request.GetToken();
-        a.SessionId = request.GetSessionId();
-        LocalStorage b = new LocalStorage(Application.temporaryCachePath);
-        client = new SocketClient(a, request, b);
+        HandshakePacket handshake = PacketFactory.CreateHandshake();
+        handshake.Mode = 4;
+        handshake.ClientId = ClientId;
+        handshake.Token = request.GetToken();
+        handshake.SessionId = request.GetSessionId();
+        LocalStorage storage = new LocalStorage(Application.temporaryCachePath);
+        client = new SocketClient(handshake, request, storage);
         return client.Connect();
     }
 
@@ -159,13 +159,13 @@ public class CHNetManager : MonoBehaviour
             if (client != null && ((IChannel)client).IsOpen()) {
                 return false;
             }
-            HandshakePacket a = PacketFactory.CreateHandshake();
-            a.Mode = 0;
-            a.ClientId = ClientId;
-            a.Token = request.GetToken();
-            a.SessionId = request.GetSessionId();
-            LocalStorage b = new LocalStorage(Application.temporaryCachePath);
-            client = new SocketClient(a, request, b);
+            HandshakePacket handshake = PacketFactory.CreateHandshake();
+            handshake.Mode = 0;
+            handshake.ClientId = ClientId;
+            handshake.Token = request.GetToken();
+            handshake.SessionId = request.GetSessionId();
+            LocalStorage storage = new LocalStorage(Application.temporaryCachePath);
+            client = new SocketClient(handshake, request, storage);
             return client.Connect();
         }
 
@@ -201,13 +201,13 @@ public class CHNetManager : MonoBehaviour
             if (client != null && ((IChannel)client).IsOpen()) {
                 return false;
             }
-            HandshakePacket a = PacketFactory.CreateHandshake();
-            a.Mode = 2;
-            a.ClientId = ClientId;
-            a.Token = request.GetToken();
-            a.SessionId = request.GetSessionId();
-            LocalStorage b = new LocalStorage(Application.temporaryCachePath);
-            client = new SocketClient(a, request, b);
+            HandshakePacket handshake = PacketFactory.CreateHandshake();
+            handshake.Mode = 2;
+            handshake.ClientId = ClientId;
+            handshake.Token = request.GetToken();
+            handshake.SessionId = request.GetSessionId();
+            LocalStorage storage = new LocalStorage(Application.temporaryCachePath);
+            client = new SocketClient(handshake, request, storage);
             return client.Connect();
         }
 
@@ -239,18 +239,18 @@ public class CHNetManager : MonoBehaviour
     }
 
     public bool OpenSessionTo(string host, ushort port, bool isLocal) {
-        ConnectRequest b = new ConnectRequest();
-        b.IsLocal = isLocal;
-        b.Host = host;
-        b.Port = port;
-        return OpenSession(b);
+        ConnectRequest request = new ConnectRequest();
+        request.IsLocal = isLocal;
+        request.Host = host;
+        request.Port = port;
+        return OpenSession(request);
     }
 
     public bool ConnectAllTo(string host, ushort port, bool isLocal) {
-        ConnectRequest b = new ConnectRequest();
-        b.IsLocal = isLocal;
-        b.Host = host;
-        b.Port = port;
-        return ConnectAll(b);
+        ConnectRequest request = new ConnectRequest();
+        request.IsLocal = isLocal;
+        request.Host = host;
+        request.Port = port;
+        return ConnectAll(request);
     }
 }

@@ -256,15 +256,15 @@ public class OnlineLobby : IChannel
             {
                 return;
             }
-            string text = "";
+            string playerNames = "";
             for (int i = 0; i < 4; i++)
             {
                 if (GlobalVariables.instance.CHPlayerList[i].isPlaying)
                 {
-                    text = text + GlobalVariables.instance.CHPlayerList[i].playerProfile.playerName.CurrentValueNoTags + "\n";
+                    playerNames = playerNames + GlobalVariables.instance.CHPlayerList[i].playerProfile.playerName.CurrentValueNoTags + "\n";
                 }
             }
-            ((TMP_Text)((Component)onlineMenu).GetComponent<OnlineMenu>().latencyText).text = text;
+            ((TMP_Text)((Component)onlineMenu).GetComponent<OnlineMenu>().latencyText).text = playerNames;
         }
     }
 
@@ -498,47 +498,47 @@ public class OnlineLobby : IChannel
 
     public override void OnDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
     {
-        string text = string.Empty;
+        string messageKey = string.Empty;
         switch (disconnectInfo.Reason)
         {
             case DisconnectReason.ConnectionFailed:
-                text = "connectionfailed";
+                messageKey = "connectionfailed";
                 break;
             case DisconnectReason.ConnectionRejected:
                 switch ((RejectReason)((NetDataReader)disconnectInfo.AdditionalData).GetByte())
                 {
                     case RejectReason.ServerFull:
                     case RejectReason.LobbyFull:
-                        text = "fullserver";
+                        messageKey = "fullserver";
                         break;
                     case RejectReason.NoPlayersToSpectate:
-                        text = "noplayerstospectate";
+                        messageKey = "noplayerstospectate";
                         break;
                     case RejectReason.WrongVersion:
-                        text = "wrongserverversion";
+                        messageKey = "wrongserverversion";
                         break;
                     case RejectReason.NotJoinable:
-                        text = "serverunjoinable";
+                        messageKey = "serverunjoinable";
                         break;
                     case RejectReason.WrongPassword:
-                        text = "wrongserverpassword";
+                        messageKey = "wrongserverpassword";
                         break;
                     default:
-                        text = "connectionfailed";
+                        messageKey = "connectionfailed";
                         break;
                 }
                 break;
             case DisconnectReason.HostUnreachable:
-                text = "serverunreachable";
+                messageKey = "serverunreachable";
                 break;
             case DisconnectReason.RemoteConnectionClose:
-                text = "connectionclosed";
+                messageKey = "connectionclosed";
                 break;
             case DisconnectReason.Timeout:
-                text = "connectiontimeout";
+                messageKey = "connectiontimeout";
                 break;
         }
-        CHNetChatBox.AddMessage(text, "FF0000", true);
+        CHNetChatBox.AddMessage(messageKey, "FF0000", true);
         ResetToMainMenu();
     }
 

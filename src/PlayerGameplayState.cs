@@ -94,10 +94,10 @@ public class PlayerGameplayState : GameplayStateBase
 
     public override void ShowPauseMenu()
     {
-        PauseMenu x = UnityEngine.Object.FindObjectOfType<PauseMenu>();
-        if (x)
+        PauseMenu pauseMenu = UnityEngine.Object.FindObjectOfType<PauseMenu>();
+        if (pauseMenu)
         {
-            x.SetHostMenu();
+            pauseMenu.SetHostMenu();
         }
     }
 

@@ -73,21 +73,21 @@ public class SetlistState : GameplayStateBase
 	{
 		GetReader().ReadMessage<PlayerIndexMessage>(this.songAddedMessage);
 		SongEntry songEntry = SongLibrary.SongsByChecksum.Find(new Predicate<SongEntry>(this.MatchesAddedSong));
-		string text = "";
+		string addedBy = "";
 		if (this.songAddedMessage.PlayerIndex < GlobalVariables.instance.CHPlayerList.Count)
 		{
-			text = GlobalVariables.instance.CHPlayerList[(int)this.songAddedMessage.PlayerIndex].playerProfile.playerName.CurrentValueNoTags;
+			addedBy = GlobalVariables.instance.CHPlayerList[(int)this.songAddedMessage.PlayerIndex].playerProfile.playerName.CurrentValueNoTags;
 		}
 		else
 		{
-			text = "Host";
+			addedBy = "Host";
 		}
 		if (songEntry == null)
 		{
 			Debug.LogError("Server tried adding a song that doesn't exist!");
 			return;
 		}
-		UnityEngine.Object.FindObjectOfType<SetlistMenu>().AddSong(songEntry, this.songAddedMessage.EncoreSetting, text);
+		UnityEngine.Object.FindObjectOfType<SetlistMenu>().AddSong(songEntry, this.songAddedMessage.EncoreSetting, addedBy);
 	}
 
 	public override void Load()

@@ -21,10 +21,10 @@ public class SongSyncSender
     {
         if (this.sentCount < SongLibrary.SongCount)
         {
-            int num = (SongLibrary.SongCount - this.sentCount > 50) ? 50 : (SongLibrary.SongCount - this.sentCount);
-            this.songChunk.Count = (byte)num;
-            this.songChunk.Checksums = SongLibrary.GetChecksums(this.sentCount, num);
-            this.sentCount += num;
+            int count = (SongLibrary.SongCount - this.sentCount > 50) ? 50 : (SongLibrary.SongCount - this.sentCount);
+            this.songChunk.Count = (byte)count;
+            this.songChunk.Checksums = SongLibrary.GetChecksums(this.sentCount, count);
+            this.sentCount += count;
             SongChunk value = this.songChunk;
             OnlineLobby.Instance.Send(value, DeliveryMode.ReliableOrdered, 1);
         }
@@ -58,18 +58,18 @@ public class SongSyncSender
     public void RefreshOnlineAvailability()
     {
         this.context.Read<SongBrowseState>(this.browseState);
-        int num = 0;
+        int read = 0;
         this.browseState.ResetReader();
         for (int i = this.availabilityIndex; i < SongLibrary.SongCount; i++)
         {
             SongLibrary.SongsByChecksum[i].isAvailableOnline = this.browseState.ReadNextFlag();
-            num++;
-            if (num == this.browseState.Count)
+            read++;
+            if (read == this.browseState.Count)
             {
                 break;
             }
         }
-        this.availabilityIndex += num;
+        this.availabilityIndex += read;
         SongListProgress = this.availabilityIndex;
         OnlineSongCount = 0;
         foreach (SongEntry songEntry in SongLibrary.SongsByChecksum)
