@@ -42,7 +42,7 @@ public class CHNetManager : MonoBehaviour
     }
 
     public bool ConnectSubscribe ( ConnectRequest request) {
-        if (client != null && ((IChannel)client).IsOpen()) {
+        if (client != null && client.IsOpen()) {
             return false;
         }
         HandshakePacket handshake = PacketFactory.CreateHandshake();
@@ -57,7 +57,7 @@ public class CHNetManager : MonoBehaviour
 
     public void Disconnect() {
         if (client != null) {
-            ((IChannel)client).Close();
+            client.Close();
             client = null;
         }
         if (lobby != null) {
@@ -69,7 +69,7 @@ public class CHNetManager : MonoBehaviour
 
     public void Reset() {
         if (client != null) {
-            ((IChannel)client).Close();
+            client.Close();
             client = null;
         }
         if (lobby != null) {
@@ -105,7 +105,7 @@ public class CHNetManager : MonoBehaviour
         timeSinceLastTick += Time.deltaTime;
         if ( timeSinceLastTick>=tickInterval) {
             if (client!=null) {
-                ((IChannel)client).Tick();
+                client.Tick();
             }
             if (lobby!=null) {
                 lobby.Tick();
@@ -134,7 +134,7 @@ public class CHNetManager : MonoBehaviour
         public bool HasActiveClient {
             get
             {
-                return client!=null && ((IChannel)client).IsOpen();
+                return client!=null && client.IsOpen();
             }
         }
 
@@ -152,11 +152,11 @@ public class CHNetManager : MonoBehaviour
             return false;
         }
         public bool IsClientIdle() {
-            return client == null || !((IChannel)client).IsOpen();
+            return client == null || !client.IsOpen();
         }
 
         public bool ConnectHandshake(ConnectRequest request) {
-            if (client != null && ((IChannel)client).IsOpen()) {
+            if (client != null && client.IsOpen()) {
                 return false;
             }
             HandshakePacket handshake = PacketFactory.CreateHandshake();
@@ -198,7 +198,7 @@ public class CHNetManager : MonoBehaviour
         }
 
         public bool ConnectAuthenticate(ConnectRequest request) {
-            if (client != null && ((IChannel)client).IsOpen()) {
+            if (client != null && client.IsOpen()) {
                 return false;
             }
             HandshakePacket handshake = PacketFactory.CreateHandshake();

@@ -47,7 +47,7 @@ public class OnlineLobby : IChannel
 
     private void OnGameModeReceived()
     {
-        base.GetClientContext().Read<GameModeMessage>(gameModeMessage);
+        GetClientContext().Read(gameModeMessage);
         GlobalVariables.instance.gameMode = gameModeMessage.gameMode;
         GameObject.Find("OnlineMenu").GetComponent<OnlineMenu>().RefreshGameMode();
     }
@@ -71,15 +71,15 @@ public class OnlineLobby : IChannel
     public void SendProfile(PlayerProfile profile)
     {
         profileMessage.SetProfile(profile);
-        base.Send(profileMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(profileMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     private void OnJoinAccepted()
     {
-        base.GetClientContext().Read<ConnectionOptions>(connectionOptions);
+        GetClientContext().Read(connectionOptions);
         if (!IsSpectator && !IsValidPlayerIndex(connectionOptions.playerIndex))
         {
-            Debug.LogError((object)("Join accepted with invalid player index " + connectionOptions.playerIndex));
+            Debug.LogError("Join accepted with invalid player index " + connectionOptions.playerIndex);
             CHNetChatBox.AddMessage("connectionfailed", "FF0000", true);
             ResetToMainMenu();
             return;
@@ -116,12 +116,12 @@ public class OnlineLobby : IChannel
                         newMenu = menu;
                     }
                     menu.nameText.text = "";
-                    ((Graphic)menu.nameText).color = Color.white;
+                    menu.nameText.color = Color.white;
                 }
             }
-            Vector2 position = ((Component)oldMenu).GetComponent<RectTransform>().anchoredPosition;
-            ((Component)oldMenu).GetComponent<RectTransform>().anchoredPosition = ((Component)newMenu).GetComponent<RectTransform>().anchoredPosition;
-            ((Component)newMenu).GetComponent<RectTransform>().anchoredPosition = position;
+            Vector2 position = oldMenu.GetComponent<RectTransform>().anchoredPosition;
+            oldMenu.GetComponent<RectTransform>().anchoredPosition = newMenu.GetComponent<RectTransform>().anchoredPosition;
+            newMenu.GetComponent<RectTransform>().anchoredPosition = position;
             oldMenu.playerIndex = LocalPlayerIndex;
             newMenu.playerIndex = oldIndex;
         }
@@ -162,10 +162,10 @@ public class OnlineLobby : IChannel
 
     private void OnPeerDisconnected()
     {
-        base.GetClientContext().Read<PeerDisconnectedMessage>(peerDisconnectedMessage);
+        GetClientContext().Read(peerDisconnectedMessage);
         if (!IsValidPlayerIndex(peerDisconnectedMessage.playerIndex))
         {
-            Debug.LogError((object)("Peer disconnect with invalid player index " + peerDisconnectedMessage.playerIndex));
+            Debug.LogError("Peer disconnect with invalid player index " + peerDisconnectedMessage.playerIndex);
             return;
         }
         string playerName = GlobalVariables.instance.CHPlayerList[peerDisconnectedMessage.playerIndex].playerProfile.playerName.CurrentValueNoTags;
@@ -174,20 +174,20 @@ public class OnlineLobby : IChannel
         GlobalVariables.instance.playerCount--;
         GlobalVariables.instance.CHPlayerList[peerDisconnectedMessage.playerIndex].playerProfile = null;
 
-        base.GetCurrentModule().OnPlayerLeft(peerDisconnectedMessage.playerIndex);
+        GetCurrentModule().OnPlayerLeft(peerDisconnectedMessage.playerIndex);
         Session.ResetSongList();
     }
 
     private void OnClientIdReceived()
     {
-        base.GetClientContext().Read<ClientIdMessage>(clientIdMessage);
+        GetClientContext().Read(clientIdMessage);
         ClientId = clientIdMessage.ClientId;
     }
 
     public void SendProfileUpdate(PlayerProfile profile)
     {
         profileMessage.SetProfileUpdate(profile);
-        base.Send(profileMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(profileMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     public int LocalPlayerIndex
@@ -204,7 +204,7 @@ public class OnlineLobby : IChannel
 
     private void OnChatReceived()
     {
-        base.GetClientContext().Read<ChatMessage>(chatMessage);
+        GetClientContext().Read(chatMessage);
         CHNetChatBox.AddPlayerMessage(chatMessage.playerIndex, chatMessage.text);
     }
 
@@ -217,7 +217,7 @@ public class OnlineLobby : IChannel
             if (profileMenu.playerIndex == player.playerIndex)
             {
                 profileMenu.nameText.text = player.playerProfile.playerName.CurrentValueNoTags;
-                ((Graphic)profileMenu.nameText).color = Color.green;
+                profileMenu.nameText.color = Color.green;
                 CHNetChatBox.AddMessage(Localization.Current.GetString("peerjoined") + " " + profileMenu.nameText.text, "8EDC4F", false);
                 break;
             }
@@ -226,14 +226,14 @@ public class OnlineLobby : IChannel
 
     private void OnChartSettingsReceived()
     {
-        base.GetClientContext().Read<ChartSettingsMessage>(chartSettingsMessage);
+        GetClientContext().Read(chartSettingsMessage);
         GlobalVariables.instance.chartSettings.CopyFrom(chartSettingsMessage);
     }
 
     public void SetPlayerStatus(byte status)
     {
         playerSelectedMessage.status = status;
-        base.Send(playerSelectedMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(playerSelectedMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     protected override void RegisterModules()
@@ -248,7 +248,7 @@ public class OnlineLobby : IChannel
     private void OnScoresReceived()
     {
         GameObject canvas = GameObject.Find("Main Canvas");
-        base.GetClientContext().Read<ScoresMessage>(scoresMessage);
+        GetClientContext().Read(scoresMessage);
         if (canvas)
         {
             Transform onlineMenu = canvas.transform.Find("OnlineMenu");
@@ -264,7 +264,7 @@ public class OnlineLobby : IChannel
                     playerNames = playerNames + GlobalVariables.instance.CHPlayerList[i].playerProfile.playerName.CurrentValueNoTags + "\n";
                 }
             }
-            ((TMP_Text)((Component)onlineMenu).GetComponent<OnlineMenu>().latencyText).text = playerNames;
+            onlineMenu.GetComponent<OnlineMenu>().latencyText.text = playerNames;
         }
     }
 
@@ -277,7 +277,7 @@ public class OnlineLobby : IChannel
         chartSettingsMessage.Delay = settings.Delay;
         chartSettingsMessage.VideoStartTime = settings.VideoStartTime;
         chartSettingsMessage.EndEvents = settings.EndEvents;
-        base.Send(chartSettingsMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(chartSettingsMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     public short[] Scores
@@ -290,12 +290,12 @@ public class OnlineLobby : IChannel
 
     public void SendPing()
     {
-        base.Send(new PingMessage(), DeliveryMode.ReliableOrdered, 0);
+        Send(new PingMessage(), DeliveryMode.ReliableOrdered, 0);
     }
 
     public void SendReady()
     {
-        base.Send(new ReadyMessage(), DeliveryMode.ReliableOrdered, 0);
+        Send(new ReadyMessage(), DeliveryMode.ReliableOrdered, 0);
     }
 
     public OnlineLobby(ConnectRequest request)
@@ -319,7 +319,7 @@ public class OnlineLobby : IChannel
     public void SetPlayerName(string name)
     {
         chatMessage.text = name;
-        base.Send(chatMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(chatMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     public SongSyncSender Session
@@ -336,8 +336,8 @@ public class OnlineLobby : IChannel
 
     private void OnPlayerStatusReceived()
     {
-        base.GetClientContext().Read<PlayerStatusMessage>(playerStatusMessage);
-        base.GetCurrentModule().OnPlayerReady(playerStatusMessage);
+        GetClientContext().Read(playerStatusMessage);
+        GetCurrentModule().OnPlayerReady(playerStatusMessage);
     }
 
     private void StartClient()
@@ -351,23 +351,23 @@ public class OnlineLobby : IChannel
             }
         }
 
-        base.GetConnectData().Reset();
-        base.GetConnectData().Put(CHNetManager.instance.ClientId);
-        base.GetConnectData().Put(connectRequest.GetPassword());
+        GetConnectData().Reset();
+        GetConnectData().Put(CHNetManager.instance.ClientId);
+        GetConnectData().Put(connectRequest.GetPassword());
         CHNetChatBox.Clear();
         if (IsSpectator)
         {
             GlobalVariables.instance.savedLocalPlayer = GlobalVariables.instance.CHPlayerList[LocalPlayerIndex];
             GlobalVariables.instance.CHPlayerList[LocalPlayerIndex] = new CHPlayer();
             CHNetChatBox.AddMessage("joinasspectator", "8EDC4F", true);
-            base.GetConnectData().Put(true);
-            base.GetConnectData().Put(GlobalVariables.instance.savedLocalPlayer.playerProfile.playerName.CurrentValueNoTags);
+            GetConnectData().Put(true);
+            GetConnectData().Put(GlobalVariables.instance.savedLocalPlayer.playerProfile.playerName.CurrentValueNoTags);
         }
         else
         {
-            base.GetConnectData().Put(false);
+            GetConnectData().Put(false);
             profileMessage.SetProfile(GlobalVariables.instance.CHPlayerList[LocalPlayerIndex].playerProfile);
-            base.GetConnectData().PutBytesWithLength(profileMessage.profileData);
+            GetConnectData().PutBytesWithLength(profileMessage.profileData);
             CHNetChatBox.AddMessage("joinasplayer", "8EDC4F", true);
         }
 
@@ -378,11 +378,11 @@ public class OnlineLobby : IChannel
 
         if (connectRequest.EndPoint != null)
         {
-            NetClient.Connect(connectRequest.EndPoint, base.GetConnectData());
+            NetClient.Connect(connectRequest.EndPoint, GetConnectData());
         }
         else
         {
-            NetClient.Connect(connectRequest.GetAddress(), connectRequest.GetPort(), base.GetConnectData());
+            NetClient.Connect(connectRequest.GetAddress(), connectRequest.GetPort(), GetConnectData());
         }
 
         GlobalVariables.instance.chartSettings.IsLoaded = false;
@@ -391,18 +391,18 @@ public class OnlineLobby : IChannel
     public void SetGameMode(GameMode gameMode)
     {
         gameModeMessage.gameMode = gameMode;
-        base.Send(gameModeMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(gameModeMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     public void SendStart()
     {
-        base.Send(playerStatusMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(playerStatusMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     public void SendChatMessage(string message)
     {
         chatMessage.text = message;
-        base.Send(chatMessage, DeliveryMode.ReliableUnordered, 0);
+        Send(chatMessage, DeliveryMode.ReliableUnordered, 0);
     }
 
     public override void ShowSystemMessage(string message)
@@ -419,42 +419,42 @@ public class OnlineLobby : IChannel
             return false;
         }
         ClientId = 0;
-        Session = new SongSyncSender(base.GetClientContext());
+        Session = new SongSyncSender(GetClientContext());
         SongLibrary.SetAllAvailableOnline(false);
         StartClient();
-        base.Load();
+        Load();
         return true;
     }
 
     public void SetReadyState(GameCommand command)
     {
         stateMessage.state = command;
-        base.Send(stateMessage, DeliveryMode.ReliableOrdered, 0);
+        Send(stateMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
     private void OnHostChanged()
     {
-        base.GetClientContext().Read<HostChangedMessage>(hostChangedMessage);
+        GetClientContext().Read(hostChangedMessage);
         HostIndex = hostChangedMessage.hostIndex;
         if (IsHost)
         {
-            base.GetCurrentModule().Enter();
+            GetCurrentModule().Enter();
             CHNetChatBox.AddMessage("onbecomehost", "8EDC4F", true);
         }
     }
 
     public void HandleProfileReceived()
     {
-        base.GetClientContext().Read<ProfileMessage>(profileMessage);
+        GetClientContext().Read(profileMessage);
         int playerIndex = profileMessage.playerIndex;
         if (!IsValidPlayerIndex(playerIndex))
         {
-            Debug.LogError((object)("Profile received with invalid player index " + playerIndex));
+            Debug.LogError("Profile received with invalid player index " + playerIndex);
             return;
         }
         if (playerIndex == LocalPlayerIndex)
         {
-            Debug.Log((object)"Received profile update for own peer");
+            Debug.Log("Received profile update for own peer");
             return;
         }
         CHPlayer player = GlobalVariables.instance.CHPlayerList[playerIndex];
@@ -469,9 +469,9 @@ public class OnlineLobby : IChannel
         player.playerIndex = profileMessage.playerIndex;
         if (player.playerProfile == null)
         {
-            Debug.LogError((object)"Profile update contains no profile!");
+            Debug.LogError("Profile update contains no profile!");
             int profileSize = profileMessage.profileData.Length;
-            Debug.LogError((object)(profileSize.ToString() + " profile size"));
+            Debug.LogError(profileSize.ToString() + " profile size");
         }
         if (isNewPlayer)
         {
@@ -505,7 +505,7 @@ public class OnlineLobby : IChannel
                 messageKey = "connectionfailed";
                 break;
             case DisconnectReason.ConnectionRejected:
-                switch ((RejectReason)((NetDataReader)disconnectInfo.AdditionalData).GetByte())
+                switch ((RejectReason)disconnectInfo.AdditionalData.GetByte())
                 {
                     case RejectReason.ServerFull:
                     case RejectReason.LobbyFull:
@@ -556,20 +556,20 @@ public class OnlineLobby : IChannel
 
     protected override void RegisterHandlers()
     {
-        EventManager.Register(EventCode.JoinAccepted, new ActionCallback(OnJoinAccepted));
-        EventManager.Register(EventCode.ClientStarted, new ActionCallback(this.OnClientStarted));
-        EventManager.Register(EventCode.Profile, new ActionCallback(HandleProfileReceived));
-        EventManager.Register(EventCode.SongAvailability, new ActionCallback(Session.RefreshOnlineAvailability));
-        EventManager.Register(EventCode.SongList, new ActionCallback(Session.Load));
-        EventManager.Register(EventCode.PlayerStatus, new ActionCallback(OnPlayerStatusReceived));
-        EventManager.Register(EventCode.PeerDisconnected, new ActionCallback(OnPeerDisconnected));
-        EventManager.Register(EventCode.GameMode, new ActionCallback(OnGameModeReceived));
-        EventManager.Register(EventCode.Chat, new ActionCallback(OnChatReceived));
-        EventManager.Register(EventCode.Scores, new ActionCallback(OnScoresReceived));
-        EventManager.Register(EventCode.ClientId, new ActionCallback(OnClientIdReceived));
-        EventManager.Register(EventCode.ChartSettings, new ActionCallback(OnChartSettingsReceived));
-        EventManager.Register(EventCode.HostChanged, new ActionCallback(OnHostChanged));
-        EventManager.Register(EventCode.SpectatorCount, () => base.GetClientContext().Read(spectatorCountMessage));
+        EventManager.Register(EventCode.JoinAccepted, OnJoinAccepted);
+        EventManager.Register(EventCode.ClientStarted, OnClientStarted);
+        EventManager.Register(EventCode.Profile, HandleProfileReceived);
+        EventManager.Register(EventCode.SongAvailability, Session.RefreshOnlineAvailability);
+        EventManager.Register(EventCode.SongList, Session.Load);
+        EventManager.Register(EventCode.PlayerStatus, OnPlayerStatusReceived);
+        EventManager.Register(EventCode.PeerDisconnected, OnPeerDisconnected);
+        EventManager.Register(EventCode.GameMode, OnGameModeReceived);
+        EventManager.Register(EventCode.Chat, OnChatReceived);
+        EventManager.Register(EventCode.Scores, OnScoresReceived);
+        EventManager.Register(EventCode.ClientId, OnClientIdReceived);
+        EventManager.Register(EventCode.ChartSettings, OnChartSettingsReceived);
+        EventManager.Register(EventCode.HostChanged, OnHostChanged);
+        EventManager.Register(EventCode.SpectatorCount, () => GetClientContext().Read(spectatorCountMessage));
     }
 
     public override void OnConnectSuccess(NetPeer peer)

@@ -5,60 +5,60 @@ public class PlayerGameplayState : GameplayStateBase
 {
     private void OnSnapshotReceived()
     {
-        this.Context.Read<SoloSnapshot>(this.snapshot);
-        if (!this.IsPlayerIndexInRange((int)this.snapshot.PlayerIndex))
+        Context.Read(snapshot);
+        if (!IsPlayerIndexInRange(snapshot.PlayerIndex))
         {
             return;
         }
-        this.gameManager.players[(int)this.snapshot.PlayerIndex].remoteDisplay.ApplySnapshot(this.snapshot);
+        gameManager.players[snapshot.PlayerIndex].remoteDisplay.ApplySnapshot(snapshot);
     }
 
     private bool IsPlayerIndexInRange(int index)
     {
-        return this.gameManager && this.gameManager.players != null && index >= 0 && index < this.gameManager.players.Length;
+        return gameManager && gameManager.players != null && index >= 0 && index < gameManager.players.Length;
     }
 
     public override void HideScoreSlot(int playerIndex)
     {
-        if (!this.gameManager)
+        if (!gameManager)
         {
             return;
         }
-        if (this.gameManager.players != null && playerIndex < this.gameManager.players.Length)
+        if (gameManager.players != null && playerIndex < gameManager.players.Length)
         {
-            this.gameManager.players[playerIndex].gameObject.SetActive(false);
-            if (GlobalVariables.instance.gameMode == default(StrikeCore.GameMode))
+            gameManager.players[playerIndex].gameObject.SetActive(false);
+            if (GlobalVariables.instance.gameMode == StrikeCore.GameMode.Quickplay)
             {
-                this.gameManager.GetComponent<ScoreManager>().HideScoreSlot(playerIndex);
+                gameManager.GetComponent<ScoreManager>().HideScoreSlot(playerIndex);
                 return;
             }
-            this.gameManager.GetComponent<ScoreManager_Versus>().HidePlayerSlot(playerIndex);
+            gameManager.GetComponent<ScoreManager_Versus>().HidePlayerSlot(playerIndex);
         }
     }
 
     public void SendRoundEnd()
     {
-        OnlineLobby.Instance.Send(this.roundEnd, DeliveryMode.ReliableOrdered, 0);
+        OnlineLobby.Instance.Send(roundEnd, DeliveryMode.ReliableOrdered, 0);
     }
 
     protected override void RegisterHandlers()
     {
-        EventManager.Register(EventCode.PlayerStatus, new ActionCallback(this.OnPlayerStatusReceived));
-        EventManager.Register(EventCode.PlayerProfile, new ActionCallback(this.OnProfileReceived));
-        EventManager.Register(EventCode.SoloSnapshot, new ActionCallback(this.OnSnapshotReceived));
-        EventManager.Register(EventCode.RoundEnd, new ActionCallback(this.OnRoundEndReceived));
+        EventManager.Register(EventCode.PlayerStatus, OnPlayerStatusReceived);
+        EventManager.Register(EventCode.PlayerProfile, OnProfileReceived);
+        EventManager.Register(EventCode.SoloSnapshot, OnSnapshotReceived);
+        EventManager.Register(EventCode.RoundEnd, OnRoundEndReceived);
     }
 
     private void OnPlayerStatusReceived()
     {
-        this.Context.Read<PlayerStatus>(this.playerStatus);
-        if (this.playerStatus.PlayerIndex == 5)
+        Context.Read(playerStatus);
+        if (playerStatus.PlayerIndex == 5)
         {
-            if (!this.songStarted)
+            if (!songStarted)
             {
-                this.gameManager.StartSong();
-                this.songStarted = true;
-                this.updatesPaused = false;
+                gameManager.StartSong();
+                songStarted = true;
+                updatesPaused = false;
             }
             else
             {
@@ -67,29 +67,29 @@ public class PlayerGameplayState : GameplayStateBase
         }
         else
         {
-            if (!this.songStarted)
+            if (!songStarted)
             {
                 return;
             }
-            if (this.playerStatus.PlayerIndex == OnlineLobby.Instance.LocalPlayerIndex)
+            if (playerStatus.PlayerIndex == OnlineLobby.Instance.LocalPlayerIndex)
             {
                 UnityEngine.Debug.Log("Received gameplay update for local player!");
             }
-            else if (this.IsPlayerIndexInRange((int)this.playerStatus.PlayerIndex))
+            else if (IsPlayerIndexInRange(playerStatus.PlayerIndex))
             {
-                this.gameManager.players[(int)this.playerStatus.PlayerIndex].ApplyRemoteStatus(this.playerStatus);
+                gameManager.players[playerStatus.PlayerIndex].ApplyRemoteStatus(playerStatus);
             }
         }
     }
 
     public void SendGameplayUpdate(int state, bool flag = false, int valueA = 0, int valueB = 0, float time = 0f)
     {
-        this.snapshot.State = (byte)state;
-        this.snapshot.Flag = flag;
-        this.snapshot.ValueA = valueA;
-        this.snapshot.ValueB = valueB;
-        this.snapshot.Time = time;
-        OnlineLobby.Instance.Send(this.snapshot, DeliveryMode.ReliableSequenced, 0);
+        snapshot.State = (byte)state;
+        snapshot.Flag = flag;
+        snapshot.ValueA = valueA;
+        snapshot.ValueB = valueB;
+        snapshot.Time = time;
+        OnlineLobby.Instance.Send(snapshot, DeliveryMode.ReliableSequenced, 0);
     }
 
     public override void ShowPauseMenu()
@@ -107,117 +107,117 @@ public class PlayerGameplayState : GameplayStateBase
 
     private void OnProfileReceived()
     {
-        this.Context.Read<PlayerProfile2>(this.profile);
-        VersusScoring.ReplaceWithRemotePlayer(this.profile);
+        Context.Read(profile);
+        VersusScoring.ReplaceWithRemotePlayer(profile);
     }
 
     public override void Tick()
     {
-        if (!this.songStarted || !this.gameManager)
+        if (!songStarted || !gameManager)
         {
             if (FadeBehaviour.Instance.isFading)
             {
                 return;
             }
-            if (!this.gameManager)
+            if (!gameManager)
             {
                 GameObject gameObject = GameObject.Find("Game Manager");
                 if (gameObject)
                 {
-                    this.gameManager = gameObject.GetComponent<GameManager>();
+                    gameManager = gameObject.GetComponent<GameManager>();
                 }
             }
-            if (this.localPlayer == null && !OnlineLobby.Instance.IsSpectator && this.gameManager != null && this.gameManager.players != null && this.gameManager.players.Length != 0)
+            if (localPlayer == null && !OnlineLobby.Instance.IsSpectator && gameManager != null && gameManager.players != null && gameManager.players.Length != 0)
             {
-                this.localPlayer = this.gameManager.players[OnlineLobby.Instance.LocalPlayerIndex];
+                localPlayer = gameManager.players[OnlineLobby.Instance.LocalPlayerIndex];
             }
-            if (this.gameManager != null && (this.localPlayer != null || OnlineLobby.Instance.IsSpectator) && !startSent)
+            if (gameManager != null && (localPlayer != null || OnlineLobby.Instance.IsSpectator) && !startSent)
             {
-                this.startSent = true;
+                startSent = true;
                 OnlineLobby.Instance.SendStart();
                 return;
             }
         }
-        else if (this.gameManager.songEnded)
+        else if (gameManager.songEnded)
         {
-            if (!this.endHandled)
+            if (!endHandled)
             {
-                this.endHandled = true;
-                this.updatesPaused = true;
+                endHandled = true;
+                updatesPaused = true;
                 if (OnlineLobby.Instance.IsSpectator)
                 {
                     OnlineLobby.Instance.SendStart();
                     return;
                 }
-                this.profile.PlayerStats = VersusScoring.PlayerStats[OnlineLobby.Instance.LocalPlayerIndex];
-                OnlineLobby.Instance.Send(this.profile, DeliveryMode.ReliableOrdered, 0);
+                profile.PlayerStats = VersusScoring.PlayerStats[OnlineLobby.Instance.LocalPlayerIndex];
+                OnlineLobby.Instance.Send(profile, DeliveryMode.ReliableOrdered, 0);
             }
         }
-        else if (!this.updatesPaused && !OnlineLobby.Instance.IsSpectator)
+        else if (!updatesPaused && !OnlineLobby.Instance.IsSpectator)
         {
-            this.localPlayer.WriteStatus(this.playerStatus);
-            if (this.gameManager.songTime >= this.nextStatusTime || this.playerStatus.HasChanged())
+            localPlayer.WriteStatus(playerStatus);
+            if (gameManager.songTime >= nextStatusTime || playerStatus.HasChanged())
             {
-                this.nextStatusTime = this.gameManager.songTime + 2.0;
-                OnlineLobby.Instance.Send(this.playerStatus, DeliveryMode.Sequenced, 0);
+                nextStatusTime = gameManager.songTime + StatusInterval;
+                OnlineLobby.Instance.Send(playerStatus, DeliveryMode.Sequenced, 0);
             }
         }
     }
 
     private void OnRoundEndReceived()
     {
-        this.Context.Read<RoundEndPacket>(this.roundEnd);
-        if (!this.IsPlayerIndexInRange((int)this.roundEnd.PlayerIndex))
+        Context.Read(roundEnd);
+        if (!IsPlayerIndexInRange(roundEnd.PlayerIndex))
         {
             return;
         }
-        this.gameManager.players[(int)this.roundEnd.PlayerIndex].OnRoundEnd();
+        gameManager.players[roundEnd.PlayerIndex].OnRoundEnd();
     }
 
     public override void ResetState()
     {
-        this.songStarted = false;
-        this.startSent = false;
-        this.gameManager = null;
-        this.localPlayer = null;
-        this.endHandled = false;
-        this.nextStatusTime = 2.0;
+        songStarted = false;
+        startSent = false;
+        gameManager = null;
+        localPlayer = null;
+        endHandled = false;
+        nextStatusTime = StatusInterval;
         GlobalVariables.instance.networkState.isReady = false;
     }
 
     public override bool HandleCommand(GameCommand command)
     {
-        this.updatesPaused = true;
+        updatesPaused = true;
         if (command == GameCommand.EndSong)
         {
-            this.gameManager = null;
-            this.localPlayer = null;
+            gameManager = null;
+            localPlayer = null;
             UnityEngine.Object.FindObjectOfType<GameManager>().FinishSongToEnd();
             return true;
         }
         if (command == GameCommand.Restart)
         {
-            this.gameManager = null;
-            this.localPlayer = null;
+            gameManager = null;
+            localPlayer = null;
             FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
             return true;
         }
         if (command == GameCommand.NextSong)
         {
-            this.gameManager = null;
-            this.localPlayer = null;
+            gameManager = null;
+            localPlayer = null;
             GlobalVariables.instance.currentSong = SongLibrary.SongBuffer[++GlobalVariables.instance.setlistIndex];
             FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
             return true;
         }
         if (command != GameCommand.ReturnToMenu)
         {
-            this.updatesPaused = false;
+            updatesPaused = false;
         }
         else
         {
-            this.gameManager = null;
-            this.localPlayer = null;
+            gameManager = null;
+            localPlayer = null;
             GlobalVariables.instance.isReturningToMenu = true;
             GlobalVariables.instance.ApplyFPSCap(true);
             GlobalVariables.instance.isPracticeEnabled = false;
@@ -234,12 +234,12 @@ public class PlayerGameplayState : GameplayStateBase
 
     public void SendSceneState(int state, bool flag = false, int valueA = 0, int valueB = 0, float time = 0f)
     {
-        this.snapshot.State = (byte)state;
-        this.snapshot.Flag = flag;
-        this.snapshot.ValueA = valueA;
-        this.snapshot.ValueB = valueB;
-        this.snapshot.Time = time;
-        OnlineLobby.Instance.Send(this.snapshot, DeliveryMode.ReliableOrdered, 0);
+        snapshot.State = (byte)state;
+        snapshot.Flag = flag;
+        snapshot.ValueA = valueA;
+        snapshot.ValueB = valueB;
+        snapshot.Time = time;
+        OnlineLobby.Instance.Send(snapshot, DeliveryMode.ReliableOrdered, 0);
     }
 
     private PlayerStatus playerStatus = new PlayerStatus();

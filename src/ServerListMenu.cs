@@ -164,7 +164,7 @@ internal class ServerListMenu : BaseMenu
     {
         serverBrowser = new ServerBrowser();
         serverBrowser.AddAddresses(GlobalVariables.instance.serverListAddress);
-        serverBrowser.AddAddresses(((ArrayGameSetting<string>)SettingsController.customServerAddresses).CurrentValue);
+        serverBrowser.AddAddresses(SettingsController.customServerAddresses.CurrentValue);
         serverBrowser.SetClientId(CHNetManager.instance.ClientId);
         thisSelection.gameObject.SetActive(false);
         isInMenu = true;
@@ -476,7 +476,7 @@ internal class ServerListMenu : BaseMenu
                 Transform spectatorsField = item.GetChild(4);
                 Transform modeField = item.GetChild(5);
                 nameField.GetComponent<ScrollingText>().SetColoredTextAndRestart(server.serverDisplayName, color, i == currentSelection);
-                modeField.GetComponent<TextMeshProUGUI>().text = server.gameMode == default(GameMode) ? quickPlayString : versus;
+                modeField.GetComponent<TextMeshProUGUI>().text = server.gameMode == GameMode.Quickplay ? quickPlayString : versus;
                 playersField.GetComponent<TextMeshProUGUI>().text = string.Format("{0}/{1}", server.playerCount, server.maxPlayers);
                 spectatorsField.GetComponent<TextMeshProUGUI>().text = string.Format("{0}/{1}", server.spectatorCount, server.maxSpectators);
                 passwordIcon.gameObject.SetActive(server.passwordProtected);

@@ -7,9 +7,9 @@ public class SetlistState : GameplayStateBase
 {
 	private void OnSetlistUpdated()
 	{
-		GetReader().ReadMessage<SetlistMessage>(this.setlistMessage);
+		GetReader().ReadMessage(setlistMessage);
 		SetlistMenu setlistMenu = UnityEngine.Object.FindObjectOfType<SetlistMenu>();
-		if (this.setlistMessage.IsLocked)
+		if (setlistMessage.IsLocked)
 		{
 			setlistMenu.SetEditable(false);
 			return;
@@ -43,15 +43,15 @@ public class SetlistState : GameplayStateBase
 
 	public void SetSongReady(bool value)
 	{
-		this.setlistMessage.IsReady = value;
-		OnlineLobby.Instance.Send(this.setlistMessage, DeliveryMode.Unreliable, 1);
+		setlistMessage.IsReady = value;
+		OnlineLobby.Instance.Send(setlistMessage, DeliveryMode.Unreliable, 1);
 	}
 
 	public void SelectSong(SongEntry song)
 	{
-		this.songSelectionData.SongIndex = SongLibrary.GetChecksumIndex(song);
-		this.songSelectionData.EncoreSetting = (ushort)((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue;
-		OnlineLobby.Instance.Send(this.songSelectionData, DeliveryMode.ReliableOrdered, 0);
+		songSelectionData.SongIndex = SongLibrary.GetChecksumIndex(song);
+		songSelectionData.EncoreSetting = (ushort)SettingsController.EncoreSetting.CurrentValue;
+		OnlineLobby.Instance.Send(songSelectionData, DeliveryMode.ReliableOrdered, 0);
 	}
 
 	public override void OnPlayerReady(PlayerStatusMessage message)
@@ -60,23 +60,23 @@ public class SetlistState : GameplayStateBase
 
 	public void SetSongLocked(bool value)
 	{
-		this.setlistMessage.IsLocked = value;
-		OnlineLobby.Instance.Send(this.setlistMessage, DeliveryMode.ReliableOrdered, 0);
+		setlistMessage.IsLocked = value;
+		OnlineLobby.Instance.Send(setlistMessage, DeliveryMode.ReliableOrdered, 0);
 	}
 
 	private bool MatchesAddedSong(SongEntry entry)
 	{
-		return entry.checksum.Equals(this.songAddedMessage.Checksum);
+		return entry.checksum.Equals(songAddedMessage.Checksum);
 	}
 
 	private void OnSongAdded()
 	{
-		GetReader().ReadMessage<PlayerIndexMessage>(this.songAddedMessage);
-		SongEntry songEntry = SongLibrary.SongsByChecksum.Find(new Predicate<SongEntry>(this.MatchesAddedSong));
+		GetReader().ReadMessage(songAddedMessage);
+		SongEntry songEntry = SongLibrary.SongsByChecksum.Find(MatchesAddedSong);
 		string addedBy = "";
-		if (this.songAddedMessage.PlayerIndex < GlobalVariables.instance.CHPlayerList.Count)
+		if (songAddedMessage.PlayerIndex < GlobalVariables.instance.CHPlayerList.Count)
 		{
-			addedBy = GlobalVariables.instance.CHPlayerList[(int)this.songAddedMessage.PlayerIndex].playerProfile.playerName.CurrentValueNoTags;
+			addedBy = GlobalVariables.instance.CHPlayerList[songAddedMessage.PlayerIndex].playerProfile.playerName.CurrentValueNoTags;
 		}
 		else
 		{
@@ -87,7 +87,7 @@ public class SetlistState : GameplayStateBase
 			Debug.LogError("Server tried adding a song that doesn't exist!");
 			return;
 		}
-		UnityEngine.Object.FindObjectOfType<SetlistMenu>().AddSong(songEntry, this.songAddedMessage.EncoreSetting, addedBy);
+		UnityEngine.Object.FindObjectOfType<SetlistMenu>().AddSong(songEntry, songAddedMessage.EncoreSetting, addedBy);
 	}
 
 	public override void Load()
@@ -111,7 +111,7 @@ public class SetlistState : GameplayStateBase
 
 	protected override void RegisterHandlers()
 	{
-		EventManager.Subscribe(EventCode.SongAdded, new ActionCallback(this.OnSongAdded));
-		EventManager.Subscribe(EventCode.SetlistUpdated, new ActionCallback(this.OnSetlistUpdated));
+		EventManager.Subscribe(EventCode.SongAdded, OnSongAdded);
+		EventManager.Subscribe(EventCode.SetlistUpdated, OnSetlistUpdated);
 	}
 }

@@ -11,7 +11,7 @@ public class SongSyncSender
     {
         SongStartInfo startInfo = new SongStartInfo
         {
-            Hash = SongSyncSender.CurrentSongHash,
+            Hash = CurrentSongHash,
             SongCount = SongLibrary.SongCount
         };
         OnlineLobby.Instance.Send(startInfo, DeliveryMode.ReliableOrdered, 0);
@@ -19,58 +19,57 @@ public class SongSyncSender
 
     public void SendNextSongChunk()
     {
-        if (this.sentCount < SongLibrary.SongCount)
+        if (sentCount < SongLibrary.SongCount)
         {
-            int count = (SongLibrary.SongCount - this.sentCount > 50) ? 50 : (SongLibrary.SongCount - this.sentCount);
-            this.songChunk.Count = (byte)count;
-            this.songChunk.Checksums = SongLibrary.GetChecksums(this.sentCount, count);
-            this.sentCount += count;
-            SongChunk value = this.songChunk;
-            OnlineLobby.Instance.Send(value, DeliveryMode.ReliableOrdered, 1);
+            int count = (SongLibrary.SongCount - sentCount > 50) ? 50 : (SongLibrary.SongCount - sentCount);
+            songChunk.Count = (byte)count;
+            songChunk.Checksums = SongLibrary.GetChecksums(sentCount, count);
+            sentCount += count;
+            OnlineLobby.Instance.Send(songChunk, DeliveryMode.ReliableOrdered, 1);
         }
-        if (this.sentCount == SongLibrary.SongCount)
+        if (sentCount == SongLibrary.SongCount)
         {
-            this.isSyncing = false;
+            isSyncing = false;
         }
     }
 
     public void Tick()
     {
-        if (!this.isSyncing)
+        if (!isSyncing)
         {
             return;
         }
-        this.SendNextSongChunk();
+        SendNextSongChunk();
     }
 
     public void Load()
     {
-        this.sentCount = 0;
-        this.BeginSync();
+        sentCount = 0;
+        BeginSync();
     }
 
     public void BeginSync()
     {
-        this.isSyncing = true;
+        isSyncing = true;
         CHNetChatBox.AddMessage("beginsongsync", "8EDC4F", true);
     }
 
     public void RefreshOnlineAvailability()
     {
-        this.context.Read<SongBrowseState>(this.browseState);
+        context.Read(browseState);
         int read = 0;
-        this.browseState.ResetReader();
-        for (int i = this.availabilityIndex; i < SongLibrary.SongCount; i++)
+        browseState.ResetReader();
+        for (int i = availabilityIndex; i < SongLibrary.SongCount; i++)
         {
-            SongLibrary.SongsByChecksum[i].isAvailableOnline = this.browseState.ReadNextFlag();
+            SongLibrary.SongsByChecksum[i].isAvailableOnline = browseState.ReadNextFlag();
             read++;
-            if (read == this.browseState.Count)
+            if (read == browseState.Count)
             {
                 break;
             }
         }
-        this.availabilityIndex += read;
-        SongListProgress = this.availabilityIndex;
+        availabilityIndex += read;
+        SongListProgress = availabilityIndex;
         OnlineSongCount = 0;
         foreach (SongEntry songEntry in SongLibrary.SongsByChecksum)
         {
@@ -83,7 +82,7 @@ public class SongSyncSender
 
     public void ResetSongList()
     {
-        this.availabilityIndex = 0;
+        availabilityIndex = 0;
         SongLibrary.SetAllAvailableOnline(false);
     }
 

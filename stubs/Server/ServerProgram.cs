@@ -7,7 +7,7 @@ public static class ServerProgram
     public static int Main(string[] args)
     {
         GameServer server = new GameServer();
-        int port = 9050;
+        int port = ServerBrowser.DefaultPort;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             switch (args[i])
