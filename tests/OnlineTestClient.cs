@@ -71,7 +71,7 @@ public class OnlineTestClient : IChannel
     public List<T> Keep<T>() where T : INetMessage, new()
     {
         List<T> kept = new List<T>();
-        EventManager.Register(new T().Code, () => kept.Add(GetConnection().Read(new T())));
+        EventManager.Register(new T().Code, () => kept.Add(GetClientContext().Read(new T())));
         return kept;
     }
 
@@ -131,7 +131,7 @@ public class OnlineTestClient : IChannel
         TryEnterState(stateMessage.state);
     }
 
-    public override void OnConnectionFailed(NetPeer peer, DisconnectInfo disconnectInfo)
+    public override void OnDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
     {
         if (disconnectInfo.Reason == DisconnectReason.ConnectionRejected)
         {
@@ -139,7 +139,7 @@ public class OnlineTestClient : IChannel
         }
     }
 
-    public override void OnConnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
+    public override void OnUnconnectedMessage(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType messageType)
     {
         if (reader.GetByte() == (byte)EventCode.ServerInfo)
         {
@@ -165,20 +165,20 @@ public class OnlineTestClient : IChannel
     private void OnClientId()
     {
         received.Add(EventCode.ClientId);
-        clientId = GetConnection().Read(clientIdMessage).ClientId;
+        clientId = GetClientContext().Read(clientIdMessage).ClientId;
     }
 
     private void OnJoinAccepted()
     {
         received.Add(EventCode.JoinAccepted);
-        options = GetConnection().Read(new ConnectionOptions());
+        options = GetClientContext().Read(new ConnectionOptions());
         Send(new SongStartInfo { SongCount = songs.Length }, DeliveryMode.ReliableOrdered, 0);
     }
 
     // A new player's profile makes the availability start over, as SongSyncSender.ResetSongList does.
     private void OnProfile()
     {
-        profiles.Add(GetConnection().Read(new ProfileMessage()));
+        profiles.Add(GetClientContext().Read(new ProfileMessage()));
         availability.Clear();
     }
 
@@ -194,7 +194,7 @@ public class OnlineTestClient : IChannel
 
     private void OnAvailability()
     {
-        GetConnection().Read(browseState);
+        GetClientContext().Read(browseState);
         browseState.ResetReader();
         for (int i = 0; i < browseState.Count; i++)
         {

@@ -29,35 +29,35 @@ public class CHNetManager : MonoBehaviour
 
     public void OnReconnecting(ConnectionOptions options) {
         state = ConnectionState.Reconnecting;
-        tickInterval = 37f / options.TickRate;
+        tickInterval = 37f / options.tickRate;
         DiscordController.Instance.UpdatePresence();
     }
 
     public bool ConnectTo ( string host, ushort port, bool isLocal) {
-        ConnectRequest b = new ConnectRequest();
-        b.IsLocal = isLocal;
-        b.Host = host;
-        b.Port = port;
-        return ConnectSessionOnly(b);
+        ConnectRequest request = new ConnectRequest();
+        request.IsLocal = isLocal;
+        request.Host = host;
+        request.Port = port;
+        return ConnectSessionOnly(request);
     }
 
     public bool ConnectSubscribe ( ConnectRequest request) {
-        if (client != null && ((IChannel)client).IsOpen()) {
+        if (client != null && client.IsOpen()) {
             return false;
         }
-        HandshakePacket a = PacketFactory.CreateHandshake();
-        a.Mode = 4;
-        a.ClientId = ClientId;
-        a.Token = request.GetToken();
-        a.SessionId = request.GetSessionId();
-        LocalStorage b = new LocalStorage(Application.temporaryCachePath);
-        client = new SocketClient(a, request, b);
+        HandshakePacket handshake = PacketFactory.CreateHandshake();
+        handshake.Mode = 4;
+        handshake.ClientId = ClientId;
+        handshake.Token = request.GetToken();
+        handshake.SessionId = request.GetSessionId();
+        LocalStorage storage = new LocalStorage(Application.temporaryCachePath);
+        client = new SocketClient(handshake, request, storage);
         return client.Connect();
     }
 
     public void Disconnect() {
         if (client != null) {
-            ((IChannel)client).Close();
+            client.Close();
             client = null;
         }
         if (lobby != null) {
@@ -69,7 +69,7 @@ public class CHNetManager : MonoBehaviour
 
     public void Reset() {
         if (client != null) {
-            ((IChannel)client).Close();
+            client.Close();
             client = null;
         }
         if (lobby != null) {
@@ -81,7 +81,7 @@ public class CHNetManager : MonoBehaviour
 
     public void OnConnected(ConnectionOptions options) {
         state = ConnectionState.Connected;
-        tickInterval = 1f / options.TickRate;
+        tickInterval = 1f / options.tickRate;
         DiscordController.Instance.UpdatePresence();
     }
 
@@ -105,7 +105,7 @@ public class CHNetManager : MonoBehaviour
         timeSinceLastTick += Time.deltaTime;
         if ( timeSinceLastTick>=tickInterval) {
             if (client!=null) {
-                ((IChannel)client).Tick();
+                client.Tick();
             }
             if (lobby!=null) {
                 lobby.Tick();
@@ -134,7 +134,7 @@ public class CHNetManager : MonoBehaviour
         public bool HasActiveClient {
             get
             {
-                return client!=null && ((IChannel)client).IsOpen();
+                return client!=null && client.IsOpen();
             }
         }
 
@@ -152,20 +152,20 @@ public class CHNetManager : MonoBehaviour
             return false;
         }
         public bool IsClientIdle() {
-            return client == null || !((IChannel)client).IsOpen();
+            return client == null || !client.IsOpen();
         }
 
         public bool ConnectHandshake(ConnectRequest request) {
-            if (client != null && ((IChannel)client).IsOpen()) {
+            if (client != null && client.IsOpen()) {
                 return false;
             }
-            HandshakePacket a = PacketFactory.CreateHandshake();
-            a.Mode = 0;
-            a.ClientId = ClientId;
-            a.Token = request.GetToken();
-            a.SessionId = request.GetSessionId();
-            LocalStorage b = new LocalStorage(Application.temporaryCachePath);
-            client = new SocketClient(a, request, b);
+            HandshakePacket handshake = PacketFactory.CreateHandshake();
+            handshake.Mode = 0;
+            handshake.ClientId = ClientId;
+            handshake.Token = request.GetToken();
+            handshake.SessionId = request.GetSessionId();
+            LocalStorage storage = new LocalStorage(Application.temporaryCachePath);
+            client = new SocketClient(handshake, request, storage);
             return client.Connect();
         }
 
@@ -198,16 +198,16 @@ public class CHNetManager : MonoBehaviour
         }
 
         public bool ConnectAuthenticate(ConnectRequest request) {
-            if (client != null && ((IChannel)client).IsOpen()) {
+            if (client != null && client.IsOpen()) {
                 return false;
             }
-            HandshakePacket a = PacketFactory.CreateHandshake();
-            a.Mode = 2;
-            a.ClientId = ClientId;
-            a.Token = request.GetToken();
-            a.SessionId = request.GetSessionId();
-            LocalStorage b = new LocalStorage(Application.temporaryCachePath);
-            client = new SocketClient(a, request, b);
+            HandshakePacket handshake = PacketFactory.CreateHandshake();
+            handshake.Mode = 2;
+            handshake.ClientId = ClientId;
+            handshake.Token = request.GetToken();
+            handshake.SessionId = request.GetSessionId();
+            LocalStorage storage = new LocalStorage(Application.temporaryCachePath);
+            client = new SocketClient(handshake, request, storage);
             return client.Connect();
         }
 
@@ -239,18 +239,18 @@ public class CHNetManager : MonoBehaviour
     }
 
     public bool OpenSessionTo(string host, ushort port, bool isLocal) {
-        ConnectRequest b = new ConnectRequest();
-        b.IsLocal = isLocal;
-        b.Host = host;
-        b.Port = port;
-        return OpenSession(b);
+        ConnectRequest request = new ConnectRequest();
+        request.IsLocal = isLocal;
+        request.Host = host;
+        request.Port = port;
+        return OpenSession(request);
     }
 
     public bool ConnectAllTo(string host, ushort port, bool isLocal) {
-        ConnectRequest b = new ConnectRequest();
-        b.IsLocal = isLocal;
-        b.Host = host;
-        b.Port = port;
-        return ConnectAll(b);
+        ConnectRequest request = new ConnectRequest();
+        request.IsLocal = isLocal;
+        request.Host = host;
+        request.Port = port;
+        return ConnectAll(request);
     }
 }
