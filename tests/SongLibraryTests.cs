@@ -56,12 +56,12 @@ public class SongLibraryTests
         Assert.Same(beta.Charter, SongLibrary.AllSongs[2].Charter);
         Assert.Equal(125000, beta.songLength);
         Assert.Equal("Pack", beta.topLevelPlaylist);
-        Assert.True(beta.charts.ʳʲʶʺʲʼˀʺʹʾʸ(Instrument.Guitar, Difficulty.Hard));
-        Assert.False(beta.charts.ʳʲʶʺʲʼˀʺʹʾʸ(Instrument.Guitar, Difficulty.Easy));
-        Assert.True(beta.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.Drums));
-        Assert.False(beta.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.Keys));
-        Assert.Equal(5, beta.ʿʵʽʲʵʾʵʸʴʿʼ(Instrument.Drums));
-        Assert.Equal(-1, beta.ʿʵʽʲʵʾʵʸʴʿʼ(Instrument.Bass));
+        Assert.True(beta.charts.HasChart(Instrument.Guitar, Difficulty.Hard));
+        Assert.False(beta.charts.HasChart(Instrument.Guitar, Difficulty.Easy));
+        Assert.True(beta.charts.HasInstrument(Instrument.Drums));
+        Assert.False(beta.charts.HasInstrument(Instrument.Keys));
+        Assert.Equal(5, beta.GetIntensity(Instrument.Drums));
+        Assert.Equal(-1, beta.GetIntensity(Instrument.Bass));
         Assert.Equal("Amy", SongLibrary.AllSongs[0].Artist.Stripped);
         Assert.Equal("Unknown Artist", SongLibrary.AllSongs[3].Artist.Text2);
         Assert.Empty(SongLibrary.SongBuffer);
@@ -82,7 +82,7 @@ public class SongLibraryTests
         Assert.True(packed.isEnc);
         Assert.Equal("Song", packed.Name.Text2);
         Assert.Equal("Charter", packed.Charter.Text2);
-        Assert.True(packed.charts.ʳʲʶʺʲʼˀʺʹʾʸ(Instrument.Drums, Difficulty.Expert));
+        Assert.True(packed.charts.HasChart(Instrument.Drums, Difficulty.Expert));
         Assert.Equal(SongLibrary.AllSongs[0].checksum, packed.checksum);
         Assert.Equal(2, packed.LoadChart().GetTrack(Chart.Instrument2.Drums, Chart.Difficulty2.Expert).Notes.Count);
         packed.songEnc.Dispose();
@@ -99,7 +99,7 @@ public class SongLibraryTests
         Assert.Equal("One:Gamma,Alpha", Groups()[0]);
         SongLibrary.SelectTab("Playlist");
         Assert.Equal(new[] { "One:Alpha,Beta", "Unknown Playlist:Broken,Gamma" }, Groups());
-        SongLibrary.AllSongs[2].Playlist = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Playlist, "Pack/One");
+        SongLibrary.AllSongs[2].Playlist = SongLibrary.GetMetadataValue(MetadataType.Playlist, "Pack/One");
         SongLibrary.RefreshPlaylistGroups();
         Assert.Equal(new[] { "One:Gamma,Alpha,Beta", "Unknown Playlist:Broken" }, Groups());
         SongLibrary.SelectTab("Song Length");

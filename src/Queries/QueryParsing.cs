@@ -3,27 +3,27 @@ using StrikeCore;
 
 public static class SongFilters
 {
-    private static bool HasLeadGuitar(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.Guitar);
+    private static bool HasLeadGuitar(SongEntry s) => s.charts.HasInstrument(Instrument.Guitar);
 
-    private static bool HasDrums(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.Drums);
+    private static bool HasDrums(SongEntry s) => s.charts.HasInstrument(Instrument.Drums);
 
-    private static bool HasProDrums(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.ProDrums);
+    private static bool HasProDrums(SongEntry s) => s.charts.HasInstrument(Instrument.ProDrums);
 
-    private static bool HasBass(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.Bass);
+    private static bool HasBass(SongEntry s) => s.charts.HasInstrument(Instrument.Bass);
 
-    private static bool HasKeys(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.Keys);
+    private static bool HasKeys(SongEntry s) => s.charts.HasInstrument(Instrument.Keys);
 
-    private static bool HasSixFretGuitar(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.SixFretGuitar);
+    private static bool HasSixFretGuitar(SongEntry s) => s.charts.HasInstrument(Instrument.SixFretGuitar);
 
-    private static bool HasSixFretBass(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.SixFretBass);
+    private static bool HasSixFretBass(SongEntry s) => s.charts.HasInstrument(Instrument.SixFretBass);
 
-    private static bool HasSixFretCoop(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.SixFretCoop);
+    private static bool HasSixFretCoop(SongEntry s) => s.charts.HasInstrument(Instrument.SixFretCoop);
 
-    private static bool HasSixFretRhythm(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.SixFretRhythm);
+    private static bool HasSixFretRhythm(SongEntry s) => s.charts.HasInstrument(Instrument.SixFretRhythm);
 
-    private static bool HasRhythmGuitar(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.RhythmGuitar);
+    private static bool HasRhythmGuitar(SongEntry s) => s.charts.HasInstrument(Instrument.RhythmGuitar);
 
-    private static bool HasGuitarCoop(SongEntry s) => s.charts.ʿʻˀʻʲʶʵʸʸʲʻ(Instrument.GuitarCoop);
+    private static bool HasGuitarCoop(SongEntry s) => s.charts.HasInstrument(Instrument.GuitarCoop);
 
     private static bool HasLyrics(SongEntry s) => s.lyrics;
 
@@ -117,7 +117,7 @@ public static class SongFilters
                 }
             case "Current Source":
                 {
-                    if (context is SongEntry song && SongLibrary.Sources.ʹʽʺʼʹʷʳʳʶʼˀ(song.iconName))
+                    if (context is SongEntry song && SongLibrary.Sources.HasSource(song.iconName))
                     {
                         return (SongEntry _) => _.iconName == song.iconName;
                     }

@@ -65,7 +65,7 @@ public class TexturePreview : MonoBehaviour
 		string[] array2 = array;
 		foreach (string fileName in array2)
 		{
-			list.Add(ThumbnailCache.ʹˁʼʴʳˁʷʿʸʼʼ(fileName));
+			list.Add(ThumbnailCache.GetThumbnailPath(fileName));
 		}
 		int num2 = ((index >= -1 && index < num) ? index : (-1));
 		if (num2 - 1 >= 0)

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class ThumbnailCache
 {
-    public static string ʹˁʼʴʳˁʷʿʸʼʼ(string fileName)
+    public static string GetThumbnailPath(string fileName)
     {
         string thumbnail = Path.Combine(Application.persistentDataPath, "Thumbnails", Path.GetFileNameWithoutExtension(fileName) + ".png");
         return File.Exists(thumbnail) ? thumbnail : fileName;

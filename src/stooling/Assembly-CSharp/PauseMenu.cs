@@ -105,8 +105,8 @@ public class PauseMenu : BaseMenu
     {
         if (GlobalVariables.instance.isPracticeEnabled)
         {
-            APosText.text = "A: " + TimeSpan.FromSeconds(Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick)).ToString("hh\\:mm\\:ss");
-            BPosText.text = "B: " + TimeSpan.FromSeconds(Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick)).ToString("hh\\:mm\\:ss");
+            APosText.text = "A: " + TimeSpan.FromSeconds(Game.Chart.GetTimeAtTick(Game.sessionStartTick)).ToString("hh\\:mm\\:ss");
+            BPosText.text = "B: " + TimeSpan.FromSeconds(Game.Chart.GetTimeAtTick(Game.sessionEndTick)).ToString("hh\\:mm\\:ss");
         }
     }
 
@@ -182,7 +182,7 @@ public class PauseMenu : BaseMenu
             Game._basePlayer.notes = new List<Note>(Game._basePlayer.fullTrack.Notes);
         }
 
-        Game.displayTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(tick);
+        Game.displayTime = Game.Chart.GetTimeAtTick(tick);
     }
 
     protected override void UpdateAfterTwoFrames()
@@ -247,14 +247,14 @@ public class PauseMenu : BaseMenu
                 return;
             }
 
-            float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
+            float num3 = Game.Chart.GetTimeAtTick(Game.sessionEndTick) - SeekStep;
             float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
             if (num3 > num4)
             {
                 num3 = num4;
             }
 
-            uint num5 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num3, true);
+            uint num5 = Game.Chart.GetTickAtSeconds(num3, true);
             if (num5 <= Game.sessionStartTick)
             {
                 num5 = Game.sessionEndTick;
@@ -274,13 +274,13 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float num = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) - SeekStep;
+            float num = Game.Chart.GetTimeAtTick(Game.sessionStartTick) - SeekStep;
             if (num < 0f)
             {
                 num = 0f;
             }
 
-            uint num2 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num, true);
+            uint num2 = Game.Chart.GetTickAtSeconds(num, true);
             if (num2 >= Game.sessionEndTick)
             {
                 num2 = Game.sessionStartTick;
@@ -393,14 +393,14 @@ public class PauseMenu : BaseMenu
                 return;
             }
 
-            float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
+            float num3 = Game.Chart.GetTimeAtTick(Game.sessionEndTick) + SeekStep;
             float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
             if (num3 > num4)
             {
                 num3 = num4;
             }
 
-            uint num5 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num3, true);
+            uint num5 = Game.Chart.GetTickAtSeconds(num3, true);
             if (num5 <= Game.sessionStartTick)
             {
                 num5 = Game.sessionEndTick;
@@ -420,8 +420,8 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float num = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) + SeekStep;
-            uint num2 = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(num, true);
+            float num = Game.Chart.GetTimeAtTick(Game.sessionStartTick) + SeekStep;
+            uint num2 = Game.Chart.GetTickAtSeconds(num, true);
             if (num2 >= Game.sessionEndTick)
             {
                 num2 = Game.sessionStartTick;
@@ -588,7 +588,7 @@ public class PauseMenu : BaseMenu
                                             }
                                             else
                                             {
-                                                uint num = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true);
+                                                uint num = Game.Chart.GetTickAtSeconds((float)Game.displayTime, true);
                                                 if (num <= Game.sessionStartTick || bPositionAdjusted)
                                                 {
                                                     return;
@@ -608,7 +608,7 @@ public class PauseMenu : BaseMenu
                                                 return;
                                             }
 
-                                            Game.sessionStartTick = (Game.practiceStartTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true));
+                                            Game.sessionStartTick = (Game.practiceStartTick = Game.Chart.GetTickAtSeconds((float)Game.displayTime, true));
                                             UpdatePositionText();
                                             practiceUI.ResetBestHit();
                                             positionsChanged = true;

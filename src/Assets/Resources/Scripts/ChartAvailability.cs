@@ -39,12 +39,12 @@ public class ChartAvailability
         }
     }
 
-    public bool ʳʲʶʺʲʼˀʺʹʾʸ(Instrument instrument, Difficulty difficulty)
+    public bool HasChart(Instrument instrument, Difficulty difficulty)
     {
         return tracks.Contains((instrument, difficulty));
     }
 
-    public bool ʿʻˀʻʲʶʵʸʸʲʻ(Instrument instrument)
+    public bool HasInstrument(Instrument instrument)
     {
         foreach ((Instrument, Difficulty) track in tracks)
         {

@@ -7,20 +7,18 @@ public class MetadataValue : IComparable<MetadataValue>
 
     public readonly string Text2;
 
-    public readonly string ʿʻʸʻʲʷʴˁˁʸʴ;
+    public readonly string SortKey;
 
     private MetadataValue(string text)
     {
         Text2 = text;
-        ʿʻʸʻʲʷʴˁˁʸʴ = Strip(text).Trim().ToLowerInvariant();
+        SortKey = Strip(text).Trim().ToLowerInvariant();
     }
 
-    public static MetadataValue ˀʲʾʼʼʷʶʿʽʷʿ(ʵʷʷʸʴʳʳʴʿˁʼ type, string text, int index)
+    public static MetadataValue Create(MetadataType type, string text, int index)
     {
         return new MetadataValue(text);
     }
-
-    public string ʿʷˁʵʾʷʼˁʺʾʹ => Text2;
 
     public string Stripped => Strip(Text2);
 
@@ -31,6 +29,6 @@ public class MetadataValue : IComparable<MetadataValue>
 
     public int CompareTo(MetadataValue other)
     {
-        return string.CompareOrdinal(ʿʻʸʻʲʷʴˁˁʸʴ, other.ʿʻʸʻʲʷʴˁˁʸʴ);
+        return string.CompareOrdinal(SortKey, other.SortKey);
     }
 }

@@ -110,7 +110,7 @@ public class SongEntry
         string[] values = new string[7];
         for (int i = 0; i < values.Length; i++)
         {
-            values[i] = ini.ReadValue("song", ((ʵʷʷʸʴʳʳʴʿˁʼ)i).ToString().ToLowerInvariant(), string.Empty);
+            values[i] = ini.ReadValue("song", ((MetadataType)i).ToString().ToLowerInvariant(), string.Empty);
         }
         if (values[0].Length == 0)
         {
@@ -157,13 +157,13 @@ public class SongEntry
 
     private void Fill(string[] values, byte[] chart)
     {
-        Name = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Name, values[0]);
-        Artist = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Artist, values[1]);
-        Album = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Album, values[2]);
-        Genre = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Genre, values[3]);
-        Year = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Year, values[4]);
-        Charter = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Charter, values[5]);
-        Playlist = SongLibrary.GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ.Playlist, values[6]);
+        Name = SongLibrary.GetMetadataValue(MetadataType.Name, values[0]);
+        Artist = SongLibrary.GetMetadataValue(MetadataType.Artist, values[1]);
+        Album = SongLibrary.GetMetadataValue(MetadataType.Album, values[2]);
+        Genre = SongLibrary.GetMetadataValue(MetadataType.Genre, values[3]);
+        Year = SongLibrary.GetMetadataValue(MetadataType.Year, values[4]);
+        Charter = SongLibrary.GetMetadataValue(MetadataType.Charter, values[5]);
+        Playlist = SongLibrary.GetMetadataValue(MetadataType.Playlist, values[6]);
         topLevelPlaylist = values[6].Split('/', '\\')[0];
         charts = new ChartAvailability(Encoding.UTF8.GetString(chart));
         using (MD5 md5 = MD5.Create())
@@ -173,12 +173,12 @@ public class SongEntry
         scores.Hash = checksum;
     }
 
-    public MetadataValue ˀˀʳʼʼʻˀʴʼʻʿ(ʵʷʷʸʴʳʳʴʿˁʼ type)
+    public MetadataValue GetMetadata(MetadataType type)
     {
         return new[] { Name, Artist, Album, Genre, Year, Charter, Playlist }[(int)type];
     }
 
-    public int ʿʵʽʲʵʾʵʸʴʿʼ(Instrument instrument)
+    public int GetIntensity(Instrument instrument)
     {
         return intensities.TryGetValue(instrument, out int intensity) ? intensity : -1;
     }

@@ -28,15 +28,15 @@ public static class SongLibrary
         "Unknown Playlist"
     };
 
-    private static Dictionary<ʵʷʷʸʴʳʳʴʿˁʼ, List<MetadataValue>> metaLists = new Dictionary<ʵʷʷʸʴʳʳʴʿˁʼ, List<MetadataValue>>()
+    private static Dictionary<MetadataType, List<MetadataValue>> metaLists = new Dictionary<MetadataType, List<MetadataValue>>()
     {
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Name,     new List<MetadataValue>() },
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Artist,   new List<MetadataValue>() },
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Album,    new List<MetadataValue>() },
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Genre,    new List<MetadataValue>() },
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Year,     new List<MetadataValue>() },
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Charter,  new List<MetadataValue>() },
-        {ʵʷʷʸʴʳʳʴʿˁʼ.Playlist, new List<MetadataValue>() },
+        {MetadataType.Name,     new List<MetadataValue>() },
+        {MetadataType.Artist,   new List<MetadataValue>() },
+        {MetadataType.Album,    new List<MetadataValue>() },
+        {MetadataType.Genre,    new List<MetadataValue>() },
+        {MetadataType.Year,     new List<MetadataValue>() },
+        {MetadataType.Charter,  new List<MetadataValue>() },
+        {MetadataType.Playlist, new List<MetadataValue>() },
     };
 
     public static string[] TabNames = new string[]
@@ -370,7 +370,7 @@ public static class SongLibrary
         return 1;
     }
 
-    public static MetadataValue GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ metaType, string str)
+    public static MetadataValue GetMetadataValue(MetadataType metaType, string str)
     {
         string value = str;
         if (string.IsNullOrWhiteSpace(value) || string.IsNullOrEmpty(value))
@@ -383,13 +383,13 @@ public static class SongLibrary
 
         if (metaObject == null)
         {
-            metaObject = MetadataValue.ˀʲʾʼʼʷʶʿʽʷʿ(metaType, value, list.Count);
+            metaObject = MetadataValue.Create(metaType, value, list.Count);
             list.Add(metaObject);
         }
         return metaObject;
     }
 
-    public static MetadataValue GetMetadataValue(ʵʷʷʸʴʳʳʴʿˁʼ metaType, int index)
+    public static MetadataValue GetMetadataValue(MetadataType metaType, int index)
     {
         return metaLists[metaType][index];
     }
@@ -458,12 +458,12 @@ public static class SongLibrary
     public static int PickRandomChartIndex(Instrument instrument, Difficulty difficulty)
     {
         int index = -1;
-        if (!AllSongs.Exists(x => instrument == Instrument.None || x.charts.ʳʲʶʺʲʼˀʺʹʾʸ(instrument, difficulty)))
+        if (!AllSongs.Exists(x => instrument == Instrument.None || x.charts.HasChart(instrument, difficulty)))
             return index;
         while (index == -1)
         {
             index = random.NextInt(0, AllSongs.Count);
-            index = AllSongs.FindIndex(index, x => instrument == Instrument.None || x.charts.ʳʲʶʺʲʼˀʺʹʾʸ(instrument, difficulty));
+            index = AllSongs.FindIndex(index, x => instrument == Instrument.None || x.charts.HasChart(instrument, difficulty));
         }
         UnityEngine.Debug.Log(index);
         return index;
@@ -497,32 +497,32 @@ public static class SongLibrary
             switch (TabNames[CurrentTab])
             {
                 case "Song":
-                    CreateGroupsByProperty(x => x.Name.ʿʷˁʵʾʷʼˁʺʾʹ);
-                    SortSubGroups(CreateSortFunction(ʵʷʷʸʴʳʳʴʿˁʼ.Name));
+                    CreateGroupsByProperty(x => x.Name.Text2);
+                    SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Artist":
-                    CreateGroupsByProperty(x => x.Artist.ʿʻʸʻʲʷʴˁˁʸʴ, x => x.Artist.ʿʷˁʵʾʷʼˁʺʾʹ);
-                    SortSubGroups(CreateSortFunction(ʵʷʷʸʴʳʳʴʿˁʼ.Name));
+                    CreateGroupsByProperty(x => x.Artist.SortKey, x => x.Artist.Text2);
+                    SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Artist - Album":
-                    CreateGroupsByProperty(x => x.Artist.ʿʷˁʵʾʷʼˁʺʾʹ + x.Year.ʿʷˁʵʾʷʼˁʺʾʹ + x.Album.ʿʷˁʵʾʷʼˁʺʾʹ, x => x.Artist.ʿʷˁʵʾʷʼˁʺʾʹ + " - " + x.Album.ʿʷˁʵʾʷʼˁʺʾʹ);
+                    CreateGroupsByProperty(x => x.Artist.Text2 + x.Year.Text2 + x.Album.Text2, x => x.Artist.Text2 + " - " + x.Album.Text2);
                     SortSubGroups((x, y) => x.albumTrack.CompareTo(y.albumTrack));
                     break;
                 case "Album":
-                    CreateGroupsByProperty(x => x.Album.ʿʻʸʻʲʷʴˁˁʸʴ, x => x.Album.ʿʷˁʵʾʷʼˁʺʾʹ);
+                    CreateGroupsByProperty(x => x.Album.SortKey, x => x.Album.Text2);
                     SortSubGroups((x, y) => x.albumTrack.CompareTo(y.albumTrack));
                     break;
                 case "Year":
-                    CreateGroupsByProperty(x => x.Year.ʿʻʸʻʲʷʴˁˁʸʴ, x => x.Year.ʿʷˁʵʾʷʼˁʺʾʹ);
-                    SortSubGroups(CreateSortFunction(ʵʷʷʸʴʳʳʴʿˁʼ.Name));
+                    CreateGroupsByProperty(x => x.Year.SortKey, x => x.Year.Text2);
+                    SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Genre":
-                    CreateGroupsByProperty(x => x.Genre.ʿʻʸʻʲʷʴˁˁʸʴ, x => x.Genre.ʿʷˁʵʾʷʼˁʺʾʹ);
-                    SortSubGroups(CreateSortFunction(ʵʷʷʸʴʳʳʴʿˁʼ.Name));
+                    CreateGroupsByProperty(x => x.Genre.SortKey, x => x.Genre.Text2);
+                    SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Charter":
-                    CreateGroupsByProperty(x => x.Charter.ʿʻʸʻʲʷʴˁˁʸʴ, x => x.Charter.ʿʷˁʵʾʷʼˁʺʾʹ);
-                    SortSubGroups(CreateSortFunction(ʵʷʷʸʴʳʳʴʿˁʼ.Name));
+                    CreateGroupsByProperty(x => x.Charter.SortKey, x => x.Charter.Text2);
+                    SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Playlist":
                     SortByPlaylist();
@@ -653,9 +653,9 @@ public static class SongLibrary
         }
     }
 
-    private static Func<SongEntry, SongEntry, int> CreateSortFunction(ʵʷʷʸʴʳʳʴʿˁʼ type)
+    private static Func<SongEntry, SongEntry, int> CreateSortFunction(MetadataType type)
     {
-        return (x, y) => x.ˀˀʳʼʼʻˀʴʼʻʿ(type).CompareTo(y.ˀˀʳʼʼʻˀʴʼʻʿ(type));
+        return (x, y) => x.GetMetadata(type).CompareTo(y.GetMetadata(type));
     }
 
     public static void RebuildChecksumIndex()
@@ -710,7 +710,7 @@ public static class SongLibrary
         while (iter.MoveNext())
         {
             SongEntry song = iter.Current;
-            if (!song.charts.ʿʻˀʻʲʶʵʸʸʲʻ(instrument))
+            if (!song.charts.HasInstrument(instrument))
                 noPartSongs.Add(song);
             else
                 partSongs.Add(song);
@@ -718,7 +718,7 @@ public static class SongLibrary
 
         partSongs.Sort((x, y) =>
         {
-            int intensityComparison = y.ʿʵʽʲʵʾʵʸʴʿʼ(instrument).CompareTo(x.ʿʵʽʲʵʾʵʸʴʿʼ(instrument));
+            int intensityComparison = y.GetIntensity(instrument).CompareTo(x.GetIntensity(instrument));
             if (intensityComparison != 0)
                 return intensityComparison;
             return x.Name.CompareTo(y.Name);
@@ -726,7 +726,7 @@ public static class SongLibrary
 
         foreach (var song in partSongs)
         {
-            int songIntensity = song.ʿʵʽʲʵʾʵʸʴʿʼ(instrument);
+            int songIntensity = song.GetIntensity(instrument);
             if (songIntensity != lastIntensity && lastIntensity >= 0)
             {
                 lastIntensity = songIntensity;
@@ -879,11 +879,11 @@ public static class SongLibrary
     {
         if (File.Exists(Path.Combine(Application.persistentDataPath, "sources.txt")))
         {
-            StringHelpers.ʶˁʵʵʷʻʷˀˁʵʹ(File.ReadAllText(Path.Combine(Application.persistentDataPath, "sources.txt")));
+            StringHelpers.LoadSources(File.ReadAllText(Path.Combine(Application.persistentDataPath, "sources.txt")));
         }
         else
         {
-            StringHelpers.ʶˁʵʵʷʻʷˀˁʵʹ(Resources.Load<TextAsset>("sources").text);
+            StringHelpers.LoadSources(Resources.Load<TextAsset>("sources").text);
         }
     }
 
@@ -898,7 +898,7 @@ public static class SongLibrary
         // We remove the noIcon for a ensured possition at the end
         foreach (var song in source_songs)
         {
-            if (!StringHelpers.ʹʽʺʼʹʷʳʳʶʼˀ(song.iconName))
+            if (!Sources.HasSource(song.iconName))
                 removeNoSource.Add(song);
         }
         source_songs.RemoveAll(removeNoSource.Contains);
@@ -915,7 +915,7 @@ public static class SongLibrary
             if (!iconString.Equals(song.iconName))
             {
                 iconString = song.iconName;
-                currentGroup = new SongFolder(StringHelpers.ʳˁʾʼʼʷʸʳʲˀʻ(iconString));
+                currentGroup = new SongFolder(StringHelpers.GetSourceName(iconString));
                 result.Add(currentGroup);
             }
             currentGroup.Songs.Add(song);
@@ -965,7 +965,7 @@ public static class SongLibrary
 
     private static void SortByPlaylist()
     {
-        CreateGroupsByProperty(x => x.Playlist.ʿʻʸʻʲʷʴˁˁʸʴ, x => x.Playlist.ʿʷˁʵʾʷʼˁʺʾʹ);
+        CreateGroupsByProperty(x => x.Playlist.SortKey, x => x.Playlist.Text2);
         SortSubGroups((x, y) =>
         {
             int trackComparison = x.playlistTrack.CompareTo(y.playlistTrack);
@@ -1034,7 +1034,7 @@ public static class SongLibrary
     {
         for (int i = 0; i < 7; i++)
         {
-            ʵʷʷʸʴʳʳʴʿˁʼ type = (ʵʷʷʸʴʳʳʴʿˁʼ) stream.ReadByte();
+            MetadataType type = (MetadataType) stream.ReadByte();
             var map = metaLists[type];
 
             int num = stream.ReadInt32();
@@ -1043,7 +1043,7 @@ public static class SongLibrary
 
             for (int j = 0; j < num; j++)
             {
-                map.Add(MetadataValue.ˀʲʾʼʼʷʶʿʽʷʿ(type, stream.ReadString(), j));
+                map.Add(MetadataValue.Create(type, stream.ReadString(), j));
             }
         }
     }

@@ -1,6 +1,6 @@
 public class SourceCatalog
 {
-    public bool ʹʽʺʼʹʷʳʳʶʼˀ(string icon)
+    public bool HasSource(string icon)
     {
         return !string.IsNullOrEmpty(icon) && StringHelpers.Sources.ContainsKey(icon);
     }

@@ -5,7 +5,7 @@ public static class StringHelpers
 {
     internal static readonly Dictionary<string, string> Sources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-    public static void ʶˁʵʵʷʻʷˀˁʵʹ(string text)
+    public static void LoadSources(string text)
     {
         Sources.Clear();
         foreach (string line in text.Split('\n'))
@@ -18,13 +18,8 @@ public static class StringHelpers
         }
     }
 
-    public static bool ʹʽʺʼʹʷʳʳʶʼˀ(string icon)
+    public static string GetSourceName(string icon)
     {
-        return SongLibrary.Sources.ʹʽʺʼʹʷʳʳʶʼˀ(icon);
-    }
-
-    public static string ʳˁʾʼʼʷʸʳʲˀʻ(string icon)
-    {
-        return ʹʽʺʼʹʷʳʳʶʼˀ(icon) ? Sources[icon] : icon;
+        return SongLibrary.Sources.HasSource(icon) ? Sources[icon] : icon;
     }
 }

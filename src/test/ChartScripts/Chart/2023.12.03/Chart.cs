@@ -727,10 +727,6 @@ public class Chart {
 		return max + (uint)Resolution;
 	}
 
-	public float ʹʴʶʸʾʲʶˀʼʺʷ(uint tick) => GetTimeAtTick(tick);
-
-	public uint ʵʲˁˀʲʳʼʶʾˀʺ(float time, bool hitWindow) => GetTickAtSeconds(time, hitWindow);
-
 	public uint GetTickAtSeconds(float time, bool hitWindow = true) {
 		if (time < 0) {
 			time = 0;

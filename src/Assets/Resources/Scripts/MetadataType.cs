@@ -1,4 +1,4 @@
-public enum ʵʷʷʸʴʳʳʴʿˁʼ : byte
+public enum MetadataType : byte
 {
     Name,
     Artist,
