@@ -1386,7 +1386,7 @@ public class GameManager : MonoBehaviour
             yield break;
         }
         SongEntry song = GlobalVariables.instance.trackMetaData;
-        Debug.Log("Loading Song: " + song.Artist.Text2 + " - " + song.Name.Text2);
+        Debug.Log("Loading Song: " + song.Artist.Text + " - " + song.Name.Text);
         bool loadedLocally = false;
         GlobalVariables.instance.hasPausedSongAtEnd = false;
         bool allowSpeedChange = !((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue || GlobalVariables.instance.isPracticeEnabled;

@@ -41,7 +41,7 @@ public class SongLibraryTests
 
     private static string[] Groups()
     {
-        return SongLibrary.CurrentGroups.Select(g => g.FolderPath + ":" + string.Join(",", g.Songs.Select(s => s.Name.Text2))).ToArray();
+        return SongLibrary.CurrentGroups.Select(g => g.FolderPath + ":" + string.Join(",", g.Songs.Select(s => s.Name.Text))).ToArray();
     }
 
     [Fact]
@@ -49,10 +49,10 @@ public class SongLibraryTests
     {
         Library();
 
-        Assert.Equal(new[] { "Alpha", "Beta", "Gamma", "Broken" }, SongLibrary.AllSongs.Select(s => s.Name.Text2));
+        Assert.Equal(new[] { "Alpha", "Beta", "Gamma", "Broken" }, SongLibrary.AllSongs.Select(s => s.Name.Text));
         SongEntry beta = SongLibrary.AllSongs[1];
-        Assert.Equal("Zed", beta.Artist.Text2);
-        Assert.Equal("Ann", beta.Charter.Text2);
+        Assert.Equal("Zed", beta.Artist.Text);
+        Assert.Equal("Ann", beta.Charter.Text);
         Assert.Same(beta.Charter, SongLibrary.AllSongs[2].Charter);
         Assert.Equal(125000, beta.songLength);
         Assert.Equal("Pack", beta.topLevelPlaylist);
@@ -63,7 +63,7 @@ public class SongLibraryTests
         Assert.Equal(5, beta.GetIntensity(Instrument.Drums));
         Assert.Equal(-1, beta.GetIntensity(Instrument.Bass));
         Assert.Equal("Amy", SongLibrary.AllSongs[0].Artist.Stripped);
-        Assert.Equal("Unknown Artist", SongLibrary.AllSongs[3].Artist.Text2);
+        Assert.Equal("Unknown Artist", SongLibrary.AllSongs[3].Artist.Text);
         Assert.Empty(SongLibrary.SongBuffer);
         Assert.Equal(2, beta.LoadChart().GetTrack(Chart.Instrument2.Guitar, Chart.Difficulty2.Hard).Notes.Count);
     }
@@ -80,8 +80,8 @@ public class SongLibraryTests
 
         SongEntry packed = SongLibrary.AllSongs[1];
         Assert.True(packed.isEnc);
-        Assert.Equal("Song", packed.Name.Text2);
-        Assert.Equal("Charter", packed.Charter.Text2);
+        Assert.Equal("Song", packed.Name.Text);
+        Assert.Equal("Charter", packed.Charter.Text);
         Assert.True(packed.charts.HasChart(Instrument.Drums, Difficulty.Expert));
         Assert.Equal(SongLibrary.AllSongs[0].checksum, packed.checksum);
         Assert.Equal(2, packed.LoadChart().GetTrack(Chart.Instrument2.Drums, Chart.Difficulty2.Expert).Notes.Count);
@@ -146,11 +146,11 @@ public class SongLibraryTests
         SongLibrary.SelectTab("Song");
 
         SongLibrary.AddPredicateFilter(SongFilters.GetFilter("Lead Guitar"), "Lead Guitar");
-        Assert.Equal(new[] { "Alpha", "Beta" }, SongLibrary.GetFilteredSongs().Select(s => s.Name.Text2));
+        Assert.Equal(new[] { "Alpha", "Beta" }, SongLibrary.GetFilteredSongs().Select(s => s.Name.Text));
         Assert.Equal(2, SongLibrary.CurrentGroups.Sum(g => g.Songs.Count));
 
         SongLibrary.AddPredicateFilter(SongFilters.GetFilter("Current Charter", SongLibrary.AllSongs[1]), "Current Charter");
-        Assert.Equal(new[] { "Beta" }, SongLibrary.GetFilteredSongs().Select(s => s.Name.Text2));
+        Assert.Equal(new[] { "Beta" }, SongLibrary.GetFilteredSongs().Select(s => s.Name.Text));
         Assert.True(SongLibrary.HasFilter("Current Charter"));
         SongLibrary.AddPredicateFilter(s => false, "None");
         Assert.Null(SongLibrary.GetRandomSong(true));
@@ -163,7 +163,7 @@ public class SongLibraryTests
         Assert.Equal(4, SongLibrary.GetFilteredSongs().Count);
         Assert.Empty(SongLibrary.ActiveFilterKeys);
         Assert.Null(SongFilters.GetFilter("Current Source", SongLibrary.AllSongs[0]));
-        Assert.Equal("Beta", SongLibrary.GetFilteredSongs().Where(SongFilters.GetFilter("Current Source", SongLibrary.AllSongs[1])).Single().Name.Text2);
+        Assert.Equal("Beta", SongLibrary.GetFilteredSongs().Where(SongFilters.GetFilter("Current Source", SongLibrary.AllSongs[1])).Single().Name.Text);
     }
 
     [Fact]

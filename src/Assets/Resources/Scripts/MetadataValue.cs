@@ -5,13 +5,13 @@ public class MetadataValue : IComparable<MetadataValue>
 {
     private static readonly Regex Tags = new Regex("<[^>]*>");
 
-    public readonly string Text2;
+    public readonly string Text;
 
     public readonly string SortKey;
 
     private MetadataValue(string text)
     {
-        Text2 = text;
+        Text = text;
         SortKey = Strip(text).Trim().ToLowerInvariant();
     }
 
@@ -20,7 +20,7 @@ public class MetadataValue : IComparable<MetadataValue>
         return new MetadataValue(text);
     }
 
-    public string Stripped => Strip(Text2);
+    public string Stripped => Strip(Text);
 
     public static string Strip(string text)
     {

@@ -379,7 +379,7 @@ public static class SongLibrary
         }
 
         List<MetadataValue> list = metaLists[metaType];
-        MetadataValue metaObject = list.Find(x => x.Text2.Equals(value));
+        MetadataValue metaObject = list.Find(x => x.Text.Equals(value));
 
         if (metaObject == null)
         {
@@ -497,31 +497,31 @@ public static class SongLibrary
             switch (TabNames[CurrentTab])
             {
                 case "Song":
-                    CreateGroupsByProperty(x => x.Name.Text2);
+                    CreateGroupsByProperty(x => x.Name.Text);
                     SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Artist":
-                    CreateGroupsByProperty(x => x.Artist.SortKey, x => x.Artist.Text2);
+                    CreateGroupsByProperty(x => x.Artist.SortKey, x => x.Artist.Text);
                     SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Artist - Album":
-                    CreateGroupsByProperty(x => x.Artist.Text2 + x.Year.Text2 + x.Album.Text2, x => x.Artist.Text2 + " - " + x.Album.Text2);
+                    CreateGroupsByProperty(x => x.Artist.Text + x.Year.Text + x.Album.Text, x => x.Artist.Text + " - " + x.Album.Text);
                     SortSubGroups((x, y) => x.albumTrack.CompareTo(y.albumTrack));
                     break;
                 case "Album":
-                    CreateGroupsByProperty(x => x.Album.SortKey, x => x.Album.Text2);
+                    CreateGroupsByProperty(x => x.Album.SortKey, x => x.Album.Text);
                     SortSubGroups((x, y) => x.albumTrack.CompareTo(y.albumTrack));
                     break;
                 case "Year":
-                    CreateGroupsByProperty(x => x.Year.SortKey, x => x.Year.Text2);
+                    CreateGroupsByProperty(x => x.Year.SortKey, x => x.Year.Text);
                     SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Genre":
-                    CreateGroupsByProperty(x => x.Genre.SortKey, x => x.Genre.Text2);
+                    CreateGroupsByProperty(x => x.Genre.SortKey, x => x.Genre.Text);
                     SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Charter":
-                    CreateGroupsByProperty(x => x.Charter.SortKey, x => x.Charter.Text2);
+                    CreateGroupsByProperty(x => x.Charter.SortKey, x => x.Charter.Text);
                     SortSubGroups(CreateSortFunction(MetadataType.Name));
                     break;
                 case "Playlist":
@@ -965,7 +965,7 @@ public static class SongLibrary
 
     private static void SortByPlaylist()
     {
-        CreateGroupsByProperty(x => x.Playlist.SortKey, x => x.Playlist.Text2);
+        CreateGroupsByProperty(x => x.Playlist.SortKey, x => x.Playlist.Text);
         SortSubGroups((x, y) =>
         {
             int trackComparison = x.playlistTrack.CompareTo(y.playlistTrack);
@@ -1025,7 +1025,7 @@ public static class SongLibrary
 
             foreach (var metaObject in kvp.Value)
             {
-                stream.Write(metaObject.Text2);
+                stream.Write(metaObject.Text);
             }
         }
     }
