@@ -528,9 +528,9 @@ public class GameManager : MonoBehaviour
                 SongEntry song = GlobalVariables.instance.trackMetaData;
                 if (song.isEnc)
                 {
-                    if (song.songEnc.HasImage(ImageFlags.BACKGROUND))
+                    if (song.songEnc.HasFlag(ImageFlags.BACKGROUND))
                     {
-                        return GlobalVariables.SpriteFromTexture(song.songEnc.GetImage(ImageFlags.BACKGROUND));
+                        return GlobalVariables.SpriteFromTexture(song.songEnc.DecodeTexture(ImageFlags.BACKGROUND));
                     }
                 }
                 else
@@ -1396,7 +1396,7 @@ public class GameManager : MonoBehaviour
             bool metadataFailed = false;
             try
             {
-                GlobalVariables.instance.songSession.LoadMetadata(song);
+                GlobalVariables.instance.songSession.LoadFromIni(song);
             }
             catch (Exception ex)
             {
@@ -1434,7 +1434,7 @@ public class GameManager : MonoBehaviour
             engineFailedLoading = true;
             yield break;
         }
-        if (GlobalVariables.instance.songSession.useEndEvent && Chart.EndEvent != null)
+        if (GlobalVariables.instance.songSession.EndEvents && Chart.EndEvent != null)
         {
             songEndTime = Math.Min(Chart.GetTimeAtTick(Chart.EndEvent.Tick) + 1d, songEndTime);
         }

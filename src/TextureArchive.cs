@@ -269,12 +269,4 @@ public class TextureArchive : IDisposable {
 	public bool IsFlagSet(ImageFlags flag) {
 		return ((Flags & flag) != 0);
 	}
-
-	public EntryRecord Record => Catalog;
-
-	public ArchivePage[] streams => Pages;
-
-	public bool HasImage(ImageFlags flag) => HasFlag(flag);
-
-	public Texture2D GetImage(ImageFlags requestedType) => DecodeTexture(requestedType);
 }

@@ -140,16 +140,16 @@ public class TextureArchiveTests
         {
             using (TextureArchive archive = new TextureArchive(path))
             {
-                Assert.Equal("Song", archive.Record.Title);
-                Assert.Equal("Playlist", archive.Record.Path);
-                Assert.Equal(-150, archive.Record.Checksum);
+                Assert.Equal("Song", archive.Catalog.Title);
+                Assert.Equal("Playlist", archive.Catalog.Path);
+                Assert.Equal(-150, archive.Catalog.Checksum);
                 Assert.Equal(chart, archive.Payload);
 
-                Assert.True(archive.HasImage(ImageFlags.BACKGROUND));
+                Assert.True(archive.HasFlag(ImageFlags.BACKGROUND));
                 Assert.False(archive.HasAdditionalFlags(ImageFlags.PLAYBACK_INFO));
                 Assert.True(archive.HasAdditionalFlags(ImageFlags.ALBUM_ART));
 
-                Texture2D art = archive.GetImage(ImageFlags.ALBUM_ART);
+                Texture2D art = archive.DecodeTexture(ImageFlags.ALBUM_ART);
                 Assert.Equal(2, art.width);
                 Assert.Equal(2, art.height);
                 Assert.Equal(new uint[] { 0x0000FFFF, 0xFFFFFF80, 0xFF0000FF, 0x00FF00FF }, art.GetPixels32().Select(Rgba));
@@ -159,11 +159,11 @@ public class TextureArchiveTests
                 archive.DecodeTextureInto(ImageFlags.BACKGROUND, pixels, 6, 2);
                 Assert.Equal(new uint[] { 0x000000FF, 0x000000FF, 0x808080FF, 0x808080FF, 0xFFFF00FF, 0xFFFF00FF }, Enumerable.Range(6, 6).Select(i => Rgba(pixels[i])));
 
-                Assert.Equal(2, archive.streams.Length);
+                Assert.Equal(2, archive.Pages.Length);
                 for (int i = 0; i < pages.Length; i++)
                 {
                     MemoryStream read = new MemoryStream();
-                    ((MappedPage)archive.streams[i]).View.CopyTo(read);
+                    ((MappedPage)archive.Pages[i]).View.CopyTo(read);
                     Assert.Equal(pages[i], read.ToArray());
                 }
             }
@@ -200,11 +200,11 @@ public class TextureArchiveTests
         {
             using (TextureArchive archive = new TextureArchive(path))
             {
-                Assert.Equal("Artist", archive.Record.Author);
+                Assert.Equal("Artist", archive.Catalog.Author);
                 Assert.Empty(archive.Payload);
-                Assert.Empty(archive.streams);
-                Assert.False(archive.HasImage(ImageFlags.ALBUM_ART));
-                Assert.Null(archive.GetImage(ImageFlags.BACKGROUND));
+                Assert.Empty(archive.Pages);
+                Assert.False(archive.HasFlag(ImageFlags.ALBUM_ART));
+                Assert.Null(archive.DecodeTexture(ImageFlags.BACKGROUND));
             }
         }
         finally

@@ -995,7 +995,7 @@ public class BassAudioManager : MonoBehaviour
 			}
 			if (isEncrypted)
 			{
-				foreach (ArchivePage page in songEntry.songEnc.streams)
+				foreach (ArchivePage page in songEntry.songEnc.Pages)
 				{
 					if (page.StemIndex == i)
 					{

@@ -70,7 +70,7 @@ public class ChartSettings
         // Encrypted .ini file
         if (f.isEnc)
         {
-            this.LoadEncoded(f.songEnc.Record);
+            this.LoadEncoded(f.songEnc.Catalog);
             return;
         }
 
@@ -98,11 +98,7 @@ public class ChartSettings
         set { IsLoaded = value; }
     }
 
-    public void LoadMetadata(SongEntry song) => LoadFromIni(song);
-
     public int SongOffset => Delay;
-
-    public bool useEndEvent => EndEvents;
 
     public int timeOffset => VideoStartTime;
 }

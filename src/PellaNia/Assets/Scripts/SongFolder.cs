@@ -20,11 +20,6 @@ public class SongFolder
             FolderPath = FolderPath.Remove(0, lio + 1);
     }
 
-    public string GetFolderPath()
-    {
-        return _name;
-    }
-
     public string FolderPath
     {
         get

@@ -111,8 +111,6 @@ public class Note : INoteTiming
 		}
 	}
 
-	public float GetLength() => length;
-
 	public bool HasSoloEnd => (flags & NoteFlags.SOLO_END) != 0;
 
 	public bool IsDisjoint => (flags & NoteFlags.DISJOINT) != 0;
