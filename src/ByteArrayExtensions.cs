@@ -108,13 +108,13 @@ public static class ByteArrayExtensions
 
     public static unsafe int CopyArray<T>(this byte[] buffer, int offset, T[] destination, uint count) where T : unmanaged
     {
-        int num = Unsafe.SizeOf<T>() * (int)count;
-        if (num == 0)
+        int byteCount = Unsafe.SizeOf<T>() * (int)count;
+        if (byteCount == 0)
         {
             return 0;
         }
-        Unsafe.CopyBlockUnaligned(ref Unsafe.As<T, byte>(ref destination[0]), ref buffer[offset], (uint)num);
-        return num;
+        Unsafe.CopyBlockUnaligned(ref Unsafe.As<T, byte>(ref destination[0]), ref buffer[offset], (uint)byteCount);
+        return byteCount;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -148,7 +148,7 @@ public class ChartParser
 
 	private uint ReadNumber(ref ParseState state)
 	{
-		uint num = 0;
+		uint value = 0;
 		while (true)
 		{
 			char c = state.fullChart[state.position];
@@ -156,12 +156,12 @@ public class ChartParser
 			{
 				break;
 			}
-			num *= 10;
-			num += (uint)(c - '0');
+			value *= 10;
+			value += (uint)(c - '0');
 			state.position++;
 		}
 
-		return num;
+		return value;
 	}
 
 	public uint GetLastTick()
@@ -170,17 +170,17 @@ public class ChartParser
 		{
 			return 0u;
 		}
-		uint num = 0u;
+		uint lastTick = 0u;
 		foreach (ChartNote2 note in Notes)
 		{
-			uint num2 = note.Tick + note.Length;
-			if (num2 > num)
+			uint endTick = note.Tick + note.Length;
+			if (endTick > lastTick)
 			{
-				num = num2;
+				lastTick = endTick;
 			}
 		}
 
-		return num;
+		return lastTick;
 	}
 
 	internal int ParseTrack(string chartText, int position, Chart.Instrument2 instrument)
@@ -524,17 +524,17 @@ public class ChartParser
 		string text = state.fullChart.Substring(position, length);
 		if ((text.StartsWith("mix") || text.StartsWith("[mix")) && text.Contains("drums"))
 		{
-			string[] array = text.Split('_');
-			if (array.Length == 3)
+			string[] parts = text.Split('_');
+			if (parts.Length == 3)
 			{
-				int num = int.Parse(array[1]);
-				ChartProcessor.RegisterDrumMix(num);
-				string text2 = array[2];
-				if (text2.EndsWith("]"))
+				int difficultyIndex = int.Parse(parts[1]);
+				ChartProcessor.RegisterDrumMix(difficultyIndex);
+				string mixName = parts[2];
+				if (mixName.EndsWith("]"))
 				{
-					text2 = text2.Substring(0, text2.Length - 1);
+					mixName = mixName.Substring(0, mixName.Length - 1);
 				}
-				Add(new DrumEvent(num, text2, tick));
+				Add(new DrumEvent(difficultyIndex, mixName, tick));
 			}
 			return;
 		}

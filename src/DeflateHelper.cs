@@ -5,12 +5,12 @@ public static class DeflateHelper
 {
 	public static byte[] Decompress(byte[] data)
 	{
-		MemoryStream memoryStream = new MemoryStream(data);
-		MemoryStream memoryStream2 = new MemoryStream();
-		using (DeflateStream deflateStream = new DeflateStream(memoryStream, CompressionMode.Decompress))
+		MemoryStream input = new MemoryStream(data);
+		MemoryStream output = new MemoryStream();
+		using (DeflateStream deflateStream = new DeflateStream(input, CompressionMode.Decompress))
 		{
-			deflateStream.CopyTo(memoryStream2);
+			deflateStream.CopyTo(output);
 		}
-		return memoryStream2.ToArray();
+		return output.ToArray();
 	}
 }

@@ -16,20 +16,20 @@ public static class HeaderReader
     public static Header Parse(byte[] value)
     {
         if (value.Length == 8){
-            Header returnVal = default;
-            int i = 0;
-            byte[] test = new byte[3];
-            ByteArrayExtensions.CopyBlockAdvance(value, ref i, test, 3);
-            if (Enumerable.SequenceEqual(test, ExpectedPS1Magic))
+            Header header = default;
+            int offset = 0;
+            byte[] magic = new byte[3];
+            ByteArrayExtensions.CopyBlockAdvance(value, ref offset, magic, 3);
+            if (Enumerable.SequenceEqual(magic, ExpectedPS1Magic))
             {
-                returnVal.Version = ByteArrayExtensions.ReadByte(value, ref i);
-                if (returnVal.Version == (byte)0)
+                header.Version = ByteArrayExtensions.ReadByte(value, ref offset);
+                if (header.Version == 0)
                 {
-                    returnVal.Depth = ByteArrayExtensions.ReadByte(value, ref i);
-                    returnVal.Channels = ByteArrayExtensions.ReadByte(value, ref i);
-                    returnVal.ColorMode = ByteArrayExtensions.ReadByte(value, ref i);
-                    returnVal.IsValid = true;
-                    return returnVal;
+                    header.Depth = ByteArrayExtensions.ReadByte(value, ref offset);
+                    header.Channels = ByteArrayExtensions.ReadByte(value, ref offset);
+                    header.ColorMode = ByteArrayExtensions.ReadByte(value, ref offset);
+                    header.IsValid = true;
+                    return header;
                 }
             }
         }

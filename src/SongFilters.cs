@@ -103,7 +103,7 @@ public static class SongFilters
                 {
                     if (context is SongEntry song)
                     {
-                        return (SongEntry _) => _.Charter == song.Charter;
+                        return (SongEntry other) => other.Charter == song.Charter;
                     }
                     break;
                 }
@@ -111,7 +111,7 @@ public static class SongFilters
                 {
                     if (context is SongEntry song)
                     {
-                        return (SongEntry _) => _.topLevelPlaylist == song.topLevelPlaylist;
+                        return (SongEntry other) => other.topLevelPlaylist == song.topLevelPlaylist;
                     }
                     break;
                 }
@@ -119,7 +119,7 @@ public static class SongFilters
                 {
                     if (context is SongEntry song && SongLibrary.Sources.HasSource(song.iconName))
                     {
-                        return (SongEntry _) => _.iconName == song.iconName;
+                        return (SongEntry other) => other.iconName == song.iconName;
                     }
                     break;
                 }

@@ -442,8 +442,7 @@ public static class SongLibrary
         {
             ShiftGroupOffsets(CurrentGroups[index]);
         }
-        int rtnIndex = CurrentGroups[index].BaseIndex + 1 + UnityEngine.Random.Range(0, CurrentGroups[index].Songs.Count);
-        return rtnIndex;
+        return CurrentGroups[index].BaseIndex + 1 + UnityEngine.Random.Range(0, CurrentGroups[index].Songs.Count);
     }
 
     public static SongEntry GetRandomSong(bool filteredOnly = false)
@@ -1037,11 +1036,11 @@ public static class SongLibrary
             MetadataType type = (MetadataType) stream.ReadByte();
             var map = metaLists[type];
 
-            int num = stream.ReadInt32();
+            int count = stream.ReadInt32();
             map.Clear();
-            map.Capacity = num;
+            map.Capacity = count;
 
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < count; j++)
             {
                 map.Add(MetadataValue.Create(type, stream.ReadString(), j));
             }

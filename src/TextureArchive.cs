@@ -72,8 +72,7 @@ public class TextureArchive : IDisposable {
 					using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Decompress, false)) {
 						deflate.CopyTo(output);
 					}
-					Texture2D returnTexture = GlobalVariables.LoadTexture(output.ToArray(), false);
-					return returnTexture;
+					return GlobalVariables.LoadTexture(output.ToArray(), false);
 				}
 			}
 		}
@@ -119,8 +118,7 @@ public class TextureArchive : IDisposable {
 					deflate.CopyTo(output);
 				}
 
-				UnityEngine.Texture2D returnTexture = GlobalVariables.LoadTexture(output.ToArray(), true);
-				return returnTexture;
+				return GlobalVariables.LoadTexture(output.ToArray(), true);
 			}
 		}
 
@@ -155,9 +153,9 @@ public class TextureArchive : IDisposable {
 				using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Decompress, false)) {
 					deflate.CopyTo(output);
 				}
-				using (SLImage theImageForReal = new SLImage(output.ToArray())) {
-					theImageForReal.Resize(width, height);
-					theImageForReal.CopyPixelsTo(pixels);
+				using (SLImage image = new SLImage(output.ToArray())) {
+					image.Resize(width, height);
+					image.CopyPixelsTo(pixels);
 				}
 				return;
 			}
