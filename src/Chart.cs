@@ -783,7 +783,7 @@ public class Chart {
 	private void loadChart(byte[] datas) {
 		using MemoryStream mem = new(datas);
 		using StreamReader reader = new(mem);
-		this.ParseChartFile(reader);
+		ParseChartFile(reader);
 	}
 
 	private void LoadComplete() {

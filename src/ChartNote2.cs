@@ -185,7 +185,7 @@ public class ChartNote2
 			{
 				return (uint)settings.HopoFrequency;
 			}
-			return (uint)((settings.EighthnoteHopo ? 96 : 65) * Song.ResolutionInt / 192);
+			return (uint)((settings.EighthnoteHopo ? 96 : 65) * Song.ResolutionInt / ChartConstants.ResolutionDivisor);
 		}
 	}
 

@@ -70,7 +70,7 @@ public class ChartSettings
         // Encrypted .ini file
         if (f.isEnc)
         {
-            this.LoadEncoded(f.songEnc.Catalog);
+            LoadEncoded(f.songEnc.Catalog);
             return;
         }
 

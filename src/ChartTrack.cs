@@ -8,28 +8,28 @@ public class ChartTrack {
 
 	public NoteRecord GetNote(StrikeCore.Instrument instrument)
 	{
-		if (this.notes != null && this.notes.ContainsKey(instrument))
+		if (notes != null && notes.ContainsKey(instrument))
 		{
-			return this.notes[instrument];
+			return notes[instrument];
 		}
 		return new NoteRecord
 		{
-			Instrument = (StrikeCore.Instrument)(-1)
+			Instrument = StrikeCore.Instrument.None
 		};
 	}
 
 	public void Write(System.IO.BinaryWriter writer)
 	{
-		if (this.notes.Count == 0)
+		if (notes.Count == 0)
 		{
 			return;
 		}
-		byte[] array = this.Hash.ToArray();
-		writer.Write(array, 0, array.Length);
-		writer.Write(this.NoteCount);
-		writer.Write(this.Revision);
-		writer.Write(this.Version);
-		foreach (NoteRecord note in this.notes.Values)
+		byte[] hash = Hash.ToArray();
+		writer.Write(hash, 0, hash.Length);
+		writer.Write(NoteCount);
+		writer.Write(Revision);
+		writer.Write(Version);
+		foreach (NoteRecord note in notes.Values)
 		{
 			note.Write(writer);
 		}
@@ -39,29 +39,29 @@ public class ChartTrack {
 	{
 		byte[] hashData = new byte[16];
 		reader.Read(hashData, 0, 16);
-		this.Hash.SetData(hashData);
-		this.NoteCount = reader.ReadByte();
-		this.Revision = reader.ReadUInt16();
-		this.Version = reader.ReadByte();
-		for (int i = 0; i < (int)this.NoteCount; i++)
+		Hash.SetData(hashData);
+		NoteCount = reader.ReadByte();
+		Revision = reader.ReadUInt16();
+		Version = reader.ReadByte();
+		for (int i = 0; i < NoteCount; i++)
 		{
 			NoteRecord note = NoteRecord.Read(reader, true);
-			this.notes.Add(note.Instrument, note);
+			notes.Add(note.Instrument, note);
 		}
-		return this.NoteCount;
+		return NoteCount;
 	}
 
-	public bool HasNotes => this.notes.Count > 0;
+	public bool HasNotes => notes.Count > 0;
 
 	public void AddNote(NoteRecord note)
 	{
-		NoteRecord merged = NoteRecord.Merge(this.GetNote(note.Instrument), note);
-		if (this.Revision < ushort.MaxValue)
+		NoteRecord merged = NoteRecord.Merge(GetNote(note.Instrument), note);
+		if (Revision < ushort.MaxValue)
 		{
-			this.Revision++;
+			Revision++;
 		}
-		this.notes[merged.Instrument] = merged;
-		this.NoteCount = (byte)this.notes.Count;
+		notes[merged.Instrument] = merged;
+		NoteCount = (byte)notes.Count;
 	}
 
 	public byte ReadLegacy(System.IO.BinaryReader reader)
@@ -73,15 +73,15 @@ public class ChartTrack {
 			reader.BaseStream.Position = position + 50L;
 			return 0;
 		}
-		this.Hash.SetData(text);
-		this.NoteCount = reader.ReadByte();
-		this.Revision = reader.ReadUInt16();
-		this.Version = reader.ReadByte();
-		for (int i = 0; (int)i < (int)this.NoteCount; i++)
+		Hash.SetData(text);
+		NoteCount = reader.ReadByte();
+		Revision = reader.ReadUInt16();
+		Version = reader.ReadByte();
+		for (int i = 0; i < NoteCount; i++)
 		{
 			NoteRecord note = NoteRecord.Read(reader, false);
-			this.notes.Add(note.Instrument, note);
+			notes.Add(note.Instrument, note);
 		}
-		return this.NoteCount;
+		return NoteCount;
 	}
 }

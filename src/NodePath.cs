@@ -102,6 +102,6 @@ public struct NodePath : IComparable, IEquatable<NodePath>, IComparable<NodePath
             return -1;
         }
         
-        return this.CompareTo((NodePath)obj);
+        return CompareTo((NodePath)obj);
     }
 }

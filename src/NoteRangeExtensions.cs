@@ -70,9 +70,7 @@ public static class NoteRangeExtensions {
 	public static int FindPreviousIndex<T>(this IList<T> events, uint tickPosition, int startIndex = int.MaxValue, bool inclusive = false) where T : class, INoteTiming {
 		IndexedRangeEnumerator<T> enumerator = events.EnumerateRangeReversedIndexed(startIndex).GetEnumerator();
 		while (enumerator.MoveNext()) {
-			var entry = enumerator.Current;
-
-			(int i, var current) = entry;
+			(int i, var current) = enumerator.Current;
 			if (current.Tick < tickPosition || (current.Tick <= tickPosition & inclusive)) {
 				return i;
 			}
@@ -156,9 +154,7 @@ public static class NoteRangeExtensions {
 	public static int FindNextIndexWithFret<T>(this IList<T> events, uint tickPosition, ushort fretMask, int startIndex = 0) where T : class, INoteTiming {
 		var enumerator = events.EnumerateRangeIndexed(startIndex).GetEnumerator();
 		while (enumerator.MoveNext()) {
-			var entry = enumerator.Current;
-
-			(int i, T current) = entry;
+			(int i, T current) = enumerator.Current;
 			if (current.Tick > tickPosition || (current.Tick == tickPosition && i != startIndex)) {
 				if ((fretMask & current.FretMask) != 0) {
 					return i;

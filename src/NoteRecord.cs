@@ -10,35 +10,35 @@ public struct NoteRecord {
 
 	public void ReadLegacy(System.IO.BinaryReader reader)
 	{
-		this.Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
-		this.Difficulty = ChartProcessor.ToCoreDifficulty((Chart.Difficulty2)reader.ReadByte());
-		this.Channel = reader.ReadByte();
-		this.IsForced = reader.ReadBoolean();
-		this.Sustain = reader.ReadInt16();
-		this.Velocity = reader.ReadByte();
-		this.Modifiers = reader.ReadByte();
-		this.Tick = reader.ReadInt32();
+		Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
+		Difficulty = ChartProcessor.ToCoreDifficulty((Chart.Difficulty2)reader.ReadByte());
+		Channel = reader.ReadByte();
+		IsForced = reader.ReadBoolean();
+		Sustain = reader.ReadInt16();
+		Velocity = reader.ReadByte();
+		Modifiers = reader.ReadByte();
+		Tick = reader.ReadInt32();
 	}
 
 	public void ReadCurrent(System.IO.BinaryReader reader)
 	{
-		this.Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
-		this.Difficulty = (StrikeCore.Difficulty)(sbyte)reader.ReadByte();
-		this.Channel = reader.ReadByte();
-		this.IsForced = reader.ReadBoolean();
-		this.Sustain = reader.ReadInt16();
-		this.Velocity = reader.ReadByte();
-		this.Modifiers = reader.ReadUInt32();
-		this.Tick = reader.ReadInt32();
+		Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
+		Difficulty = (StrikeCore.Difficulty)(sbyte)reader.ReadByte();
+		Channel = reader.ReadByte();
+		IsForced = reader.ReadBoolean();
+		Sustain = reader.ReadInt16();
+		Velocity = reader.ReadByte();
+		Modifiers = reader.ReadUInt32();
+		Tick = reader.ReadInt32();
 	}
 
 	public static NoteRecord Merge(NoteRecord first, NoteRecord second)
 	{
-		if (first.Instrument == (StrikeCore.Instrument)(-1))
+		if (first.Instrument == StrikeCore.Instrument.None)
 		{
 			return second;
 		}
-		if (second.Instrument == (StrikeCore.Instrument)(-1))
+		if (second.Instrument == StrikeCore.Instrument.None)
 		{
 			return first;
 		}
@@ -54,18 +54,18 @@ public struct NoteRecord {
 		return result;
 	}
 
-	public bool IsValid => this.Instrument != (StrikeCore.Instrument)(-1);
+	public bool IsValid => Instrument != StrikeCore.Instrument.None;
 
 	public void Write(System.IO.BinaryWriter writer)
 	{
-		writer.Write((ushort)(sbyte)this.Instrument);
-		writer.Write((byte)this.Difficulty);
-		writer.Write(this.Channel);
-		writer.Write(this.IsForced);
-		writer.Write(this.Sustain);
-		writer.Write(this.Velocity);
-		writer.Write(this.Modifiers);
-		writer.Write(this.Tick);
+		writer.Write((ushort)(sbyte)Instrument);
+		writer.Write((byte)Difficulty);
+		writer.Write(Channel);
+		writer.Write(IsForced);
+		writer.Write(Sustain);
+		writer.Write(Velocity);
+		writer.Write(Modifiers);
+		writer.Write(Tick);
 	}
 
 	public static NoteRecord Read(System.IO.BinaryReader reader, bool useCurrentFormat = true)
@@ -84,13 +84,13 @@ public struct NoteRecord {
 
 	public NoteRecord(StrikeCore.Instrument instrument, StrikeCore.Difficulty difficulty, byte channel, bool isForced, byte velocity, StrikeCore.Modifier modifiers, int tick, short sustain)
 	{
-		this.Instrument = instrument;
-		this.Difficulty = difficulty;
-		this.Channel = channel;
-		this.IsForced = isForced;
-		this.Velocity = velocity;
-		this.Modifiers = (uint)modifiers;
-		this.Tick = tick;
-		this.Sustain = sustain;
+		Instrument = instrument;
+		Difficulty = difficulty;
+		Channel = channel;
+		IsForced = isForced;
+		Velocity = velocity;
+		Modifiers = (uint)modifiers;
+		Tick = tick;
+		Sustain = sustain;
 	}
 }

@@ -7,12 +7,12 @@ public struct SongEntryEnumerator {
 
 	public bool MoveNext()
 	{
-		this.index++;
-		while (!this.includeFiltered && this.index <= this.lastIndex && this.entries[this.index].filtered)
+		index++;
+		while (!includeFiltered && index <= lastIndex && entries[index].filtered)
 		{
-			this.index++;
+			index++;
 		}
-		if (this.index <= this.lastIndex)
+		if (index <= lastIndex)
 		{
 			return true;
 		}
