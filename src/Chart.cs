@@ -623,14 +623,14 @@ public class Chart {
 			return skipInstrumentTrack(data, offset);
 		}
 
-		ChartParser chart = GetTrack(instrument, difficulty);
+		ChartParser track = GetTrack(instrument, difficulty);
 		// A track that already holds data is a duplicate.
-		if (chart.TextEvents.Any() || chart.Notes.Any() || chart.TimeSignatures.Any()) {
+		if (track.TextEvents.Any() || track.Notes.Any() || track.TimeSignatures.Any()) {
 			Debug.LogWarning("Found duplicate instrument type for \"" + trackName + "\"");
 			return skipInstrumentTrack(data, offset);
 		}
 
-		return chart.ParseTrack(data, offset, instrument);
+		return track.ParseTrack(data, offset, instrument);
 	}
 
 	public List<SongSection> Sections { get; private set; }
@@ -718,10 +718,10 @@ public class Chart {
 
 	public uint GetLastTick() {
 		uint max = 0;
-		foreach (ChartParser inst in InstrumentChartsByType) {
-			uint c = inst.GetLastTick();
-			if (c > max) {
-				max = c;
+		foreach (ChartParser track in InstrumentChartsByType) {
+			uint lastTick = track.GetLastTick();
+			if (lastTick > max) {
+				max = lastTick;
 			}
 		}
 		return max + (uint)Resolution;
@@ -780,8 +780,8 @@ public class Chart {
 		}
 	}
 
-	private void loadChart(byte[] datas) {
-		using MemoryStream mem = new(datas);
+	private void loadChart(byte[] data) {
+		using MemoryStream mem = new(data);
 		using StreamReader reader = new(mem);
 		ParseChartFile(reader);
 	}

@@ -33,24 +33,24 @@ public class ChartSettings
     /// <summary>
     /// Copies metadata cache from existing <see cref="ChartMetadata"/> instance.
     /// </summary>
-    /// <param name="f"><see cref="ChartMetadata"/> to copy cache from.</param>
-    public void CopyFrom(ChartMetadata f)
+    /// <param name="metadata"><see cref="ChartMetadata"/> to copy cache from.</param>
+    public void CopyFrom(ChartMetadata metadata)
     {
-        EighthnoteHopo = f.HasEighthnoteHopo;
-        MultiplierNote = f.MultiplierNote;
-        HopoFrequency = f.HopoFrequency;
-        Delay = f.Delay;
-        VideoStartTime = f.VideoStartTime;
-        AudioOffset = f.AudioOffset;
-        EndEvents = f.EndEvents;
+        EighthnoteHopo = metadata.HasEighthnoteHopo;
+        MultiplierNote = metadata.MultiplierNote;
+        HopoFrequency = metadata.HopoFrequency;
+        Delay = metadata.Delay;
+        VideoStartTime = metadata.VideoStartTime;
+        AudioOffset = metadata.AudioOffset;
+        EndEvents = metadata.EndEvents;
         IsLoaded = true;
     }
 
     /// <summary>
     /// Resets metadata cache for an encrypted song's <see cref="EntryRecord"/>.
     /// </summary>
-    /// <param name="f"><see cref="EntryRecord"/> of the encrypted song.</param>
-    public void LoadEncoded(EntryRecord f)
+    /// <param name="record"><see cref="EntryRecord"/> of the encrypted song.</param>
+    public void LoadEncoded(EntryRecord record)
     {
         Delay = 0;
         HopoFrequency = 0;
@@ -64,25 +64,25 @@ public class ChartSettings
     /// <summary>
     /// Loads <see cref="ChartSettings"/> metadata from the song's .ini file.
     /// </summary>
-    /// <param name="f"><see cref="SongEntry"/> to load metadata cache from.</param>
-    public void LoadFromIni(SongEntry f)
+    /// <param name="song"><see cref="SongEntry"/> to load metadata cache from.</param>
+    public void LoadFromIni(SongEntry song)
     {
         // Encrypted .ini file
-        if (f.isEnc)
+        if (song.isEnc)
         {
-            LoadEncoded(f.songEnc.Catalog);
+            LoadEncoded(song.songEnc.Catalog);
             return;
         }
 
-        INIParser s = new INIParser();
-        s.Open(f.iniPath);
-        HopoFrequency = Mathf.Clamp(s.ReadValue("song", "hopo_frequency", 0), 0, 65535);
-        EighthnoteHopo = s.ReadValue("song", "eighthnote_hopo", false);
-        MultiplierNote = s.ReadValue("song", "multiplier_note", 0);
-        Delay = s.ReadValue("song", "delay", 0);
-        VideoStartTime = s.ReadValue("song", "video_start_time", 0);
-        EndEvents = s.ReadValue("song", "end_events", true);
-        s.Close();
+        INIParser ini = new INIParser();
+        ini.Open(song.iniPath);
+        HopoFrequency = Mathf.Clamp(ini.ReadValue("song", "hopo_frequency", 0), 0, 65535);
+        EighthnoteHopo = ini.ReadValue("song", "eighthnote_hopo", false);
+        MultiplierNote = ini.ReadValue("song", "multiplier_note", 0);
+        Delay = ini.ReadValue("song", "delay", 0);
+        VideoStartTime = ini.ReadValue("song", "video_start_time", 0);
+        EndEvents = ini.ReadValue("song", "end_events", true);
+        ini.Close();
 
     }
 

@@ -5,12 +5,12 @@ public static class HashHex
 {
     public static string ToHexString(byte[] bytes)
     {
-        string text = "";
+        string hex = "";
         foreach (byte b in bytes)
         {
-            text += $"{b:X2}";
+            hex += $"{b:X2}";
         }
-        return text;
+        return hex;
     }
 
     private static SHA512 sha512 = SHA512.Create();

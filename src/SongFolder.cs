@@ -14,10 +14,10 @@ public class SongFolder
         if (SettingsController.showFullPath)
             return;
 
-        int lio = FolderPath.LastIndexOf(Path.DirectorySeparatorChar);
+        int separatorIndex = FolderPath.LastIndexOf(Path.DirectorySeparatorChar);
 
-        if (lio != -1)
-            FolderPath = FolderPath.Remove(0, lio + 1);
+        if (separatorIndex != -1)
+            FolderPath = FolderPath.Remove(0, separatorIndex + 1);
     }
 
     public string FolderPath
@@ -32,9 +32,9 @@ public class SongFolder
         }
     }
 
-    public SongFolder(string _name)
+    public SongFolder(string name)
     {
-        FolderPath = _name;
+        FolderPath = name;
         Songs = new List<SongEntry>();
     }
 

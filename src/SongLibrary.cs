@@ -665,11 +665,11 @@ public static class SongLibrary
 
     private static void SortBySongLength()
     {
-        SongFolder curre_group = null;
+        SongFolder currGroup = null;
         List<SongFolder> result = new List<SongFolder>();
 
         var timegroup_songs = GetFilteredSongs();
-        int lastLenght = int.MaxValue;
+        int lastLength = int.MaxValue;
         timegroup_songs.Sort(delegate (SongEntry x, SongEntry y)
         {
             int lengthValue = y.songLength.CompareTo(x.songLength);
@@ -680,17 +680,17 @@ public static class SongLibrary
 
         foreach (var song in timegroup_songs)
         {
-            if (song.songLength < lastLenght)
+            if (song.songLength < lastLength)
             {
-                lastLenght = song.songLength / 1000 / 10 * 10 * 1000;
+                lastLength = song.songLength / 1000 / 10 * 10 * 1000;
 
-                TimeSpan t = TimeSpan.FromMilliseconds(lastLenght);
+                TimeSpan t = TimeSpan.FromMilliseconds(lastLength);
 
-                curre_group = new SongFolder($"{t.Hours:D2}:{t.Minutes:D2}:{t.Seconds:D2}");
-                result.Add(curre_group);
+                currGroup = new SongFolder($"{t.Hours:D2}:{t.Minutes:D2}:{t.Seconds:D2}");
+                result.Add(currGroup);
             }
 
-            curre_group.Songs.Add(song);
+            currGroup.Songs.Add(song);
         }
 
         groupsTypes[CurrentTab] = result;
