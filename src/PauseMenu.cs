@@ -105,8 +105,8 @@ public class PauseMenu : BaseMenu
     {
         if (GlobalVariables.instance.isPracticeEnabled)
         {
-            APosText.text = "A: " + TimeSpan.FromSeconds(Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick)).ToString("hh\\:mm\\:ss");
-            BPosText.text = "B: " + TimeSpan.FromSeconds(Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick)).ToString("hh\\:mm\\:ss");
+            APosText.text = "A: " + TimeSpan.FromSeconds(Game.Chart.GetTimeAtTick(Game.sessionStartTick)).ToString("hh\\:mm\\:ss");
+            BPosText.text = "B: " + TimeSpan.FromSeconds(Game.Chart.GetTimeAtTick(Game.sessionEndTick)).ToString("hh\\:mm\\:ss");
         }
     }
 
@@ -182,7 +182,7 @@ public class PauseMenu : BaseMenu
             Game._basePlayer.notes = new List<Note>(Game._basePlayer.fullTrack.Notes);
         }
 
-        Game.displayTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(tick);
+        Game.displayTime = Game.Chart.GetTimeAtTick(tick);
     }
 
     protected override void UpdateAfterTwoFrames()
@@ -247,14 +247,14 @@ public class PauseMenu : BaseMenu
                 return;
             }
 
-            float endTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
+            float endTime = Game.Chart.GetTimeAtTick(Game.sessionEndTick) - SeekStep;
             float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
             if (endTime > songEndTime)
             {
                 endTime = songEndTime;
             }
 
-            uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(endTime, true);
+            uint endTick = Game.Chart.GetTickAtSeconds(endTime, true);
             if (endTick <= Game.sessionStartTick)
             {
                 endTick = Game.sessionEndTick;
@@ -274,13 +274,13 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float startTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) - SeekStep;
+            float startTime = Game.Chart.GetTimeAtTick(Game.sessionStartTick) - SeekStep;
             if (startTime < 0f)
             {
                 startTime = 0f;
             }
 
-            uint startTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(startTime, true);
+            uint startTick = Game.Chart.GetTickAtSeconds(startTime, true);
             if (startTick >= Game.sessionEndTick)
             {
                 startTick = Game.sessionStartTick;
@@ -392,14 +392,14 @@ public class PauseMenu : BaseMenu
                 return;
             }
 
-            float endTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
+            float endTime = Game.Chart.GetTimeAtTick(Game.sessionEndTick) + SeekStep;
             float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
             if (endTime > songEndTime)
             {
                 endTime = songEndTime;
             }
 
-            uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(endTime, true);
+            uint endTick = Game.Chart.GetTickAtSeconds(endTime, true);
             if (endTick <= Game.sessionStartTick)
             {
                 endTick = Game.sessionEndTick;
@@ -419,8 +419,8 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            float startTime = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionStartTick) + SeekStep;
-            uint startTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ(startTime, true);
+            float startTime = Game.Chart.GetTimeAtTick(Game.sessionStartTick) + SeekStep;
+            uint startTick = Game.Chart.GetTickAtSeconds(startTime, true);
             if (startTick >= Game.sessionEndTick)
             {
                 startTick = Game.sessionStartTick;
@@ -587,7 +587,7 @@ public class PauseMenu : BaseMenu
                                             }
                                             else
                                             {
-                                                uint endTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true);
+                                                uint endTick = Game.Chart.GetTickAtSeconds((float)Game.displayTime, true);
                                                 if (endTick <= Game.sessionStartTick || bPositionAdjusted)
                                                 {
                                                     return;
@@ -607,7 +607,7 @@ public class PauseMenu : BaseMenu
                                                 return;
                                             }
 
-                                            Game.sessionStartTick = (Game.practiceStartTick = Game.Chart.ʵʲˁˀʲʳʼʶʾˀʺ((float)Game.displayTime, true));
+                                            Game.sessionStartTick = (Game.practiceStartTick = Game.Chart.GetTickAtSeconds((float)Game.displayTime, true));
                                             UpdatePositionText();
                                             practiceUI.ResetBestHit();
                                             positionsChanged = true;

@@ -64,7 +64,7 @@ public class TexturePreview : MonoBehaviour
 		List<string> thumbnailPaths = new List<string>();
 		foreach (string fileName in fileNames)
 		{
-			thumbnailPaths.Add(ThumbnailCache.ʹˁʼʴʳˁʷʿʸʼʼ(fileName));
+			thumbnailPaths.Add(ThumbnailCache.GetThumbnailPath(fileName));
 		}
 		int current = ((index >= -1 && index < count) ? index : (-1));
 		if (current - 1 >= 0)

@@ -1,0 +1,10 @@
+public enum MetadataType : byte
+{
+    Name,
+    Artist,
+    Album,
+    Genre,
+    Year,
+    Charter,
+    Playlist
+}
