@@ -65,11 +65,11 @@ public class GlobalVariables : MonoBehaviour
 
     public PlayerProfile profileTemplate = new PlayerProfile();
 
-    public bool ʼʶʺʿʲˁʳʵʲʵʶ;
+    public bool isSetlistActive;
 
-    public int ʹʷʾʿʴˁʼʲʼʸʴ = 100;
+    public int savedSongSpeed = 100;
 
-    public bool ˁʺʻʸʹˀʽʵʴʶʳ;
+    public bool returnWithoutPractice;
 
     public bool ʶʼʳʻʲʶʺʻʺʼʽ;
 
@@ -102,39 +102,13 @@ public class GlobalVariables : MonoBehaviour
 
     public ChartSettings networkState => chartSettings;
 
-    public ChartSettings ʸʲʹʴʲʷʴʳʹʶʿ => chartSettings;
-
-    public int ʻʴʽʲʼʷˀˁʸʴʽ => playerCount;
-
-    public StrikeCore.GameMode ʶʹʵʺʽʹʽʼʹʳˁ => gameMode;
-
     public SongEntry currentSong
     {
         get { return trackMetaData; }
         set { trackMetaData = value; }
     }
 
-    public SongEntry ʺʹʽʺʴʴʿʽʸʳˁ
-    {
-        get { return trackMetaData; }
-        set { trackMetaData = value; }
-    }
-
-    public int ʵʸʸʶʼʼʶʺʷʾʷ
-    {
-        get { return setlistIndex; }
-        set { setlistIndex = value; }
-    }
-
-    public bool ʹʴʼʸʷˀʻʹʹʵˀ
-    {
-        get { return isReturningToMenu; }
-        set { isReturningToMenu = value; }
-    }
-
     public void LockFrameRate(bool capped) => ApplyFPSCap(capped);
-
-    public void ʽʵʴʲʺʵʽʿʾʼʻ(bool inMenu) => SetMenuState(inMenu);
 
     public SongEntry CurrentSong => trackMetaData;
 
@@ -144,7 +118,7 @@ public class GlobalVariables : MonoBehaviour
 
     public SongEntry selectedSong => trackMetaData;
 
-    public StrikeCore.Instrument ʺʻʶʲʿˀʿʳʸʳʾ()
+    public StrikeCore.Instrument GetLocalInstrument()
     {
         CHPlayer player = CHPlayerList.Find(p => p.isPlaying && !p.IsRemote);
         return player != null ? player.playerProfile.instrument : StrikeCore.Instrument.Guitar;
@@ -185,10 +159,6 @@ public class GlobalVariables : MonoBehaviour
     public string videoFilePattern = "*.mp4|*.m4v|*.mov|*.webm|*.avi|*.ogv";
 
     public string[] videos = new string[0];
-
-    public string[] ʹʻʲʸʳʷʳʲʽʹʿ => backgroundPaths;
-
-    public string[] ʷʹʽʼʷʶʲʲʼʻʻ => videos;
 
     public Dictionary<string, Sprite> notesSprite;
 }

@@ -43,14 +43,14 @@ public class SongSelect : MonoBehaviour
 
     public void StartSetlist()
     {
-        GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = true;
+        GlobalVariables.instance.isSetlistActive = true;
         GlobalVariables.instance.setlistIndex = 0;
         GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[0];
     }
 
     public void CancelSetlist()
     {
-        GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = false;
+        GlobalVariables.instance.isSetlistActive = false;
         SongLibrary.SongBuffer.Clear();
     }
 }

@@ -148,7 +148,7 @@ public class PauseMenuTests : IDisposable
         SongLibrary.SongBuffer = new List<SongEntry> { songs.Song(GameplayTests.FiveNotes), songs.Song(GameplayTests.FiveNotes) };
         try
         {
-            Boot.Start(SongLibrary.SongBuffer[0], GameplayTests.Human).ʼʶʺʿʲˁʳʵʲʵʶ = true;
+            Boot.Start(SongLibrary.SongBuffer[0], GameplayTests.Human).isSetlistActive = true;
             UnityEngine.SceneManagement.SceneManager.LoadScene("Gameplay");
             Engine.Frame(1f / 60f);
             GameplayTests.RunTo(GameObject.Find("Game Manager").GetComponent<GameManager>(), 1);

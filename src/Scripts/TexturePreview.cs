@@ -54,12 +54,12 @@ public class TexturePreview : MonoBehaviour
 
 	public void ShowPageWithPreload(int index, bool useAlternate = false)
 	{
-		if (!useAlternate && GlobalVariables.instance.ʹʻʲʸʳʷʳʲʽʹʿ == null || (useAlternate && GlobalVariables.instance.ʷʹʽʼʷʶʲʲʼʻʻ == null))
+		if (!useAlternate && GlobalVariables.instance.backgroundPaths == null || (useAlternate && GlobalVariables.instance.videos == null))
 		{
 			SetImagesVisibleFifth(visible: false);
 			return;
 		}
-		string[] array = (useAlternate ? GlobalVariables.instance.ʷʹʽʼʷʶʲʲʼʻʻ : GlobalVariables.instance.ʹʻʲʸʳʷʳʲʽʹʿ);
+		string[] array = (useAlternate ? GlobalVariables.instance.videos : GlobalVariables.instance.backgroundPaths);
 		int num = array.Length;
 		List<string> list = new List<string>();
 		string[] array2 = array;

@@ -248,7 +248,7 @@ public class PauseMenu : BaseMenu
             }
 
             float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) - SeekStep;
-            float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            float num4 = (float)GlobalVariables.instance.chartSettings.songEndTime;
             if (num3 > num4)
             {
                 num3 = num4;
@@ -302,7 +302,7 @@ public class PauseMenu : BaseMenu
             base.menuStrings = practiceMenuStrings;
             APosText.text = "A: 00:00:00";
             BPosText.text = "B: 00:00:00";
-            if (GlobalVariables.instance.ʶʹʵʺʽʹʽʼʹʳˁ == GameMode.Versus)
+            if (GlobalVariables.instance.gameMode == GameMode.Versus)
             {
                 base.menuStrings[6] = "Versus";
             }
@@ -313,11 +313,11 @@ public class PauseMenu : BaseMenu
         else
         {
             currentSectionTitle.text = Localization.ˁʹʷʺʻˁʹʸʻʸʶ.ʳʵʻʾˁʷʲˀˀʻʶ("Current Section:");
-            if (GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ)
+            if (GlobalVariables.instance.isSetlistActive)
             {
                 base.menuStrings = setlistStrings;
             }
-            else if (GlobalVariables.instance.ʻʴʽʲʼʷˀˁʸʴʽ > 1)
+            else if (GlobalVariables.instance.playerCount > 1)
             {
                 base.menuStrings = quickplayMultiplayer;
             }
@@ -349,14 +349,14 @@ public class PauseMenu : BaseMenu
             return;
         }
 
-        GlobalVariables.instance.ʵʸʸʶʼʼʶʺʷʾʷ++;
-        if (GlobalVariables.instance.ʵʸʸʶʼʼʶʺʷʾʷ == SongLibrary.SongBuffer.Count)
+        GlobalVariables.instance.setlistIndex++;
+        if (GlobalVariables.instance.setlistIndex == SongLibrary.SongBuffer.Count)
         {
             ReturnToSongSelect();
             return;
         }
 
-        GlobalVariables.instance.ʺʹʽʺʴʴʿʽʸʳˁ = SongLibrary.SongBuffer[GlobalVariables.instance.ʵʸʸʶʼʼʶʺʷʾʷ];
+        GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[GlobalVariables.instance.setlistIndex];
         RestartSong();
     }
 
@@ -394,7 +394,7 @@ public class PauseMenu : BaseMenu
             }
 
             float num3 = Game.Chart.ʹʴʶʸʾʲʶˀʼʺʷ(Game.sessionEndTick) + SeekStep;
-            float num4 = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            float num4 = (float)GlobalVariables.instance.chartSettings.songEndTime;
             if (num3 > num4)
             {
                 num3 = num4;
@@ -659,7 +659,7 @@ public class PauseMenu : BaseMenu
 
     private void QuitToMainMenu()
     {
-        GlobalVariables.instance.ʽʵʴʲʺʵʽʿʾʼʻ(true);
+        GlobalVariables.instance.SetMenuState(true);
         Game.QuitToMenu(false);
         if (CHNetManager.instance.IsConnected)
         {
@@ -667,10 +667,10 @@ public class PauseMenu : BaseMenu
             return;
         }
 
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.ʹʷʾʿʴˁʼʲʼʸʴ;
+        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
         GlobalVariables.instance.ʶʼʳʻʲʶʺʻʺʼʽ = false;
-        GlobalVariables.instance.ʹʴʼʸʷˀʻʹʹʵˀ = false;
-        GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = false;
+        GlobalVariables.instance.isReturningToMenu = false;
+        GlobalVariables.instance.isSetlistActive = false;
         GlobalVariables.instance.ApplyFPSCap(true);
         BassAudioManager.instance.Unload();
         FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Main Menu");
@@ -678,11 +678,11 @@ public class PauseMenu : BaseMenu
 
     private void ReturnToSongSelect()
     {
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.ʹʷʾʿʴˁʼʲʼʸʴ;
-        GlobalVariables.instance.ʹʴʼʸʷˀʻʹʹʵˀ = true;
+        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
+        GlobalVariables.instance.isReturningToMenu = true;
         GlobalVariables.instance.ApplyFPSCap(true);
-        GlobalVariables.instance.isPracticeEnabled = !GlobalVariables.instance.ˁʺʻʸʹˀʽʵʴʶʳ;
-        GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = false;
+        GlobalVariables.instance.isPracticeEnabled = !GlobalVariables.instance.returnWithoutPractice;
+        GlobalVariables.instance.isSetlistActive = false;
         BassAudioManager.instance.Unload();
         FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Main Menu");
     }

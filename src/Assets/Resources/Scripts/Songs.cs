@@ -808,7 +808,7 @@ public static class SongLibrary
             result.Add(new SongFolder($"{i} {star}"));
         }
 
-        var instrument = GlobalVariables.instance.ʺʻʶʲʿˀʿʳʸʳʾ();
+        var instrument = GlobalVariables.instance.GetLocalInstrument();
 
         var iter = ActiveSongs.GetEnumerator();
         while (iter.MoveNext())
@@ -825,7 +825,7 @@ public static class SongLibrary
     private static void SortByPercentage()
     {
         var tosort_songs = GetFilteredSongs();
-        Instrument instrument = GlobalVariables.instance.ʺʻʶʲʿˀʿʳʸʳʾ();
+        Instrument instrument = GlobalVariables.instance.GetLocalInstrument();
         SongFolder currGroup = null;
         List<SongFolder> result = new List<SongFolder>();
         int lastPercent = -1;
