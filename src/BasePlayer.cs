@@ -93,9 +93,7 @@ public class BasePlayer : MonoBehaviour
         set { notes = value; }
     }
 
-    public Note ʳʼʸʹʾʼʼʸʽˁʽ => lastNote;
-
-    public Note ʹʿʴˁˀʷʶʹʼʽʳ => NextNote;
+    public Note LastNote => lastNote;
 
     public Note NextNote
     {

@@ -72,7 +72,7 @@ public class ComboColor : MonoBehaviour, IColorDisplay
         }
         if (spActive)
         {
-            if ((bool)SettingsController.ˁʿʼʴʾʷʽʼʵʼʷ)
+            if ((bool)SettingsController.comboSpColor)
             {
                 currentColor = colors[5];
                 currentGlowColor = glowColors[5];

@@ -12,9 +12,7 @@ public class FadeBehaviour : MonoBehaviour
 
     public bool isFading;
 
-    public static FadeBehaviour ʷʲʺʷʻʳʾʶˁˀʷ => Instance;
-
-    public void ʻʲʿʴʺʳˁʷʶʵʾ(string sceneName)
+    public void LoadScene(string sceneName)
     {
         FadeIntoSceneTransitionNoDestroy(sceneName, DefaultDuration);
     }

@@ -36,8 +36,6 @@ public class PlayerProfile
 
     public BoolGameSetting gamepadMode = new BoolGameSetting(null, "gamepad_mode", false);
 
-    public IntGameSetting ʺˀʼʻʷʳʸʺʲʹʺ => midiDevice;
-
     public IntGameSetting MidiDevice => midiDevice;
 
     public IntGameSetting highlightDynamics => playerFretMin;

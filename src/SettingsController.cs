@@ -7,11 +7,11 @@ public static class SettingsController
 
     public static readonly BoolGameSetting particles = new BoolGameSetting(SectionKey.Game, "particles", true);
 
-    public static readonly BoolGameSetting ʿʿʻʿʲʾʵʽˀʴʹ = new BoolGameSetting(SectionKey.Game, "camera_shake", true);
+    public static readonly BoolGameSetting cameraShake = new BoolGameSetting(SectionKey.Game, "camera_shake", true);
 
     public static readonly BoolGameSetting showFullPath = new BoolGameSetting(SectionKey.Game, "show_full_path", false);
 
-    public static readonly IntGameSetting ʹʽʹʴʹʻʳʺʿˀʵ = new IntGameSetting(SectionKey.Game, "song_list_tab", 0, 0, 24);
+    public static readonly IntGameSetting songListTab = new IntGameSetting(SectionKey.Game, "song_list_tab", 0, 0, 24);
 
     public static readonly BoolGameSetting musicVideoSongs = new BoolGameSetting(SectionKey.Game, "song_videos", true);
 
@@ -73,7 +73,7 @@ public static class SettingsController
 
     public static readonly BoolGameSetting inGameMenu = new BoolGameSetting(SectionKey.Game, "in_game_menu", false);
 
-    public static readonly BoolGameSetting ʶˀʼʾʲʶʸʹʲʹʲ = new BoolGameSetting(SectionKey.Game, "countdown_measures", false);
+    public static readonly BoolGameSetting countdownMeasures = new BoolGameSetting(SectionKey.Game, "countdown_measures", false);
 
     public static readonly IntGameSetting noteScale = new IntGameSetting(SectionKey.Game, "note_scale", 100, 50, 200);
 
@@ -85,7 +85,7 @@ public static class SettingsController
 
     public static readonly StringGameSetting colorProfile = new StringGameSetting(SectionKey.Game, "color_profile", "default");
 
-    public static readonly BoolGameSetting ˁʿʼʴʾʷʽʼʵʼʷ = new BoolGameSetting(SectionKey.Game, "combo_sp_color", true);
+    public static readonly BoolGameSetting comboSpColor = new BoolGameSetting(SectionKey.Game, "combo_sp_color", true);
 
     public static BoolGameSetting NeckParticleSettings => particles;
 
@@ -94,6 +94,4 @@ public static class SettingsController
     public static BoolGameSetting NoteParticles => noteFlames;
 
     public static BoolGameSetting disableNoteParticles => noteFlames;
-
-    public static BoolGameSetting ˀʶʼʿʿˀʿʼʴʳʼ => noteFlames;
 }

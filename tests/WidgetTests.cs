@@ -382,7 +382,7 @@ public class CameraShakeSettingTests : IDisposable
 
     public void Dispose()
     {
-        SettingsController.ʿʿʻʿʲʾʵʽˀʴʹ.Reset();
+        SettingsController.cameraShake.Reset();
         Environment.SetEnvironmentVariable("PROGRAM_DATA", null);
         Directory.Delete(folder, true);
     }

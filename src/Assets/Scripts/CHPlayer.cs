@@ -68,7 +68,7 @@ public class CHPlayer
             && this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 41, true) != null
             && this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 42, true) != null
             && this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 43, true) != null
-            && (int)this.playerProfile.ʺˀʼʻʷʳʸʺʲʹʺ == -1;
+            && (int)this.playerProfile.midiDevice == -1;
     }
 
     public static void SetKeyboardActiveFromZero(bool active)

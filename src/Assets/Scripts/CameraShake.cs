@@ -6,7 +6,7 @@ public class CameraShake : MonoBehaviour
     {
         this.cameraTransform = base.transform;
         this.originPosition = this.cameraTransform.localPosition;
-        this.shakeDisabled = !(bool)SettingsController.ʿʿʻʿʲʾʵʽˀʴʹ;
+        this.shakeDisabled = !(bool)SettingsController.cameraShake;
         this.lookTarget = base.gameObject.transform.position + base.gameObject.transform.forward * 16f;
     }
 

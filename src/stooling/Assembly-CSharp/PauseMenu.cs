@@ -215,7 +215,7 @@ public class PauseMenu : BaseMenu
     private void StartPractice()
     {
         GlobalVariables.instance.isPracticeEnabled = true;
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Gameplay");
+        FadeBehaviour.Instance.LoadScene("Gameplay");
     }
 
     protected override void ApplySeekNavigation(bool refresh = true)
@@ -454,7 +454,7 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Gameplay");
+            FadeBehaviour.Instance.LoadScene("Gameplay");
         }
     }
 
@@ -673,7 +673,7 @@ public class PauseMenu : BaseMenu
         GlobalVariables.instance.isSetlistActive = false;
         GlobalVariables.instance.ApplyFPSCap(true);
         BassAudioManager.instance.Unload();
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Main Menu");
+        FadeBehaviour.Instance.LoadScene("Main Menu");
     }
 
     private void ReturnToSongSelect()
@@ -684,12 +684,12 @@ public class PauseMenu : BaseMenu
         GlobalVariables.instance.isPracticeEnabled = !GlobalVariables.instance.returnWithoutPractice;
         GlobalVariables.instance.isSetlistActive = false;
         BassAudioManager.instance.Unload();
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Main Menu");
+        FadeBehaviour.Instance.LoadScene("Main Menu");
     }
 
     private void StopPractice()
     {
         GlobalVariables.instance.isPracticeEnabled = false;
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Gameplay");
+        FadeBehaviour.Instance.LoadScene("Gameplay");
     }
 }

@@ -479,7 +479,7 @@ public static class SongLibrary
             if (tabName == null)
             {
                 if (CurrentTab == -1)
-                    CurrentTab = SettingsController.ʹʽʹʴʹʻʳʺʿˀʵ.CurrentValue;
+                    CurrentTab = SettingsController.songListTab.CurrentValue;
                 else if (++CurrentTab >= TabNames.Length)
                     CurrentTab = 0;
             }

@@ -12,11 +12,11 @@ public class Countdown : MonoBehaviour
         Note lastNote = null;
         while (true)
         {
-            while (gameManager.songTime < player.ʳʼʸʹʾʼʼʸʽˁʽ.EndTime + StartDelay)
+            while (gameManager.songTime < player.LastNote.EndTime + StartDelay)
             {
                 yield return null;
             }
-            Note note = player.ʹʿʴˁˀʷʶʹʼʽʳ;
+            Note note = player.NextNote;
             if (note == null)
             {
                 gameObject.SetActive(value: false);
@@ -27,8 +27,8 @@ public class Countdown : MonoBehaviour
                 lastNote = note;
                 if (note.Time >= gameManager.songTime + CountdownThreshold)
                 {
-                    int targetMeasure = beatMap.GetMeasureIndex(player.ʹʿʴˁˀʷʶʹʼʽʳ);
-                    double gapStart = player.ʳʼʸʹʾʼʼʸʽˁʽ.EndTime;
+                    int targetMeasure = beatMap.GetMeasureIndex(player.NextNote);
+                    double gapStart = player.LastNote.EndTime;
                     double gapEnd = note.Time;
                     double gapLength = gapEnd - gapStart;
                     isCounting = true;
@@ -118,7 +118,7 @@ public class Countdown : MonoBehaviour
         timerImage.enabled = false;
         timerText.enabled = false;
         fill.enabled = false;
-        countInMeasures = SettingsController.ʶˀʼʾʲʶʸʹʲʹʲ;
+        countInMeasures = SettingsController.countdownMeasures;
         beatMap = gameManager.ChartTimeline;
         StartCoroutine(RunCountdown());
     }

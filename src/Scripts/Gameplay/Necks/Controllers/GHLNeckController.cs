@@ -19,7 +19,7 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void PlayNoteFlames(Note note, bool playLaneEffect, bool isSustain) {
-        if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
+        if (!SettingsController.noteFlames) return;
 
         if ((note.FretMask & 0b101) != 0) {
             flameAnimators[1].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
@@ -100,7 +100,7 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void PlayReleaseFlames(Note note, bool playLaneEffect, bool isSustain) {
-        if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
+        if (!SettingsController.noteFlames) return;
 
         if ((note.FretMask & ~0b1000000) != 0) {
             flameAnimators[1].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
@@ -147,7 +147,7 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void PlayStrumFlames(Note note, bool playLaneEffect, bool isSustain) {
-        if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
+        if (!SettingsController.noteFlames) return;
 
         if ((note.FretMask & 65 + 4) != 0) {
             flameAnimators[0].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
@@ -235,7 +235,7 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void PlayHitFlames(Note note, bool playLaneEffect, bool isSustain) {
-        if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
+        if (!SettingsController.noteFlames) return;
 
         if ((note.FretMask & 0b1 + 0b1000) != 0) {
             flameAnimators[0].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
