@@ -150,7 +150,7 @@ public class GameManager : MonoBehaviour
     public void LeaveToPadScreen()
     {
         BassAudioManager.instance.Unload();
-        GlobalVariables.instance.LockFrameRate(true);
+        GlobalVariables.instance.ApplyFPSCap(true);
         VersusScoring.RefreshTeamTotals();
         FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("SelectPad", 0f);
     }
@@ -741,9 +741,9 @@ public class GameManager : MonoBehaviour
         {
             offset = -Chart.SongOffset;
         }
-        if (globals.songSession.SongOffset != 0)
+        if (globals.chartSettings.SongOffset != 0)
         {
-            offset = -globals.songSession.SongOffset / 1000f;
+            offset = -globals.chartSettings.SongOffset / 1000f;
         }
         float speed = SettingsController.EncoreSetting.GetFloatPercent;
         offset /= speed;
@@ -985,7 +985,7 @@ public class GameManager : MonoBehaviour
         Tracker.Begin();
         if (CHNetManager.instance.IsConnected && !CHNetManager.instance.IsReady)
         {
-            while (!GlobalVariables.instance.songSession.isReady)
+            while (!GlobalVariables.instance.chartSettings.isReady)
             {
                 yield return null;
             }
@@ -995,7 +995,7 @@ public class GameManager : MonoBehaviour
         {
             yield return null;
         }
-        GlobalVariables.instance.songSession.isReady = false;
+        GlobalVariables.instance.chartSettings.isReady = false;
         if (engineFailedLoading)
         {
             if (CHNetManager.instance.IsConnected)
@@ -1114,7 +1114,7 @@ public class GameManager : MonoBehaviour
         BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
         startSongRoutine = StartCoroutine(ResumeRoutine());
         ResetSecondaryPlayers();
-        GlobalVariables.instance.LockFrameRate(true);
+        GlobalVariables.instance.ApplyFPSCap(true);
         sessionStartTick = startTick;
         sessionEndTick = endTick;
     }
@@ -1396,7 +1396,7 @@ public class GameManager : MonoBehaviour
             bool metadataFailed = false;
             try
             {
-                GlobalVariables.instance.songSession.LoadMetadata(song);
+                GlobalVariables.instance.chartSettings.LoadMetadata(song);
             }
             catch (Exception ex)
             {
@@ -1409,17 +1409,17 @@ public class GameManager : MonoBehaviour
                 yield break;
             }
             songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.EncoreSetting.GetFloatPercent;
-            globals.songSession.songEndTime = songEndTime;
+            globals.chartSettings.songEndTime = songEndTime;
             loadedLocally = true;
             if (CHNetManager.instance.IsConnected)
             {
-                OnlineLobby.Instance.ApplyProfile(globals.songSession);
+                OnlineLobby.Instance.ApplyProfile(globals.chartSettings);
             }
         }
         else
         {
-            songEndTime = GlobalVariables.instance.songSession.songEndTime;
-            chartOffset = GlobalVariables.instance.songSession.SongOffset;
+            songEndTime = GlobalVariables.instance.chartSettings.songEndTime;
+            chartOffset = GlobalVariables.instance.chartSettings.SongOffset;
         }
         if (songEndTime == 0d)
         {
@@ -1434,7 +1434,7 @@ public class GameManager : MonoBehaviour
             engineFailedLoading = true;
             yield break;
         }
-        if (GlobalVariables.instance.songSession.useEndEvent && Chart.EndEvent != null)
+        if (GlobalVariables.instance.chartSettings.useEndEvent && Chart.EndEvent != null)
         {
             songEndTime = Math.Min(Chart.GetTimeAtTick(Chart.EndEvent.Tick) + 1d, songEndTime);
         }

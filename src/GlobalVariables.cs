@@ -98,26 +98,6 @@ public class GlobalVariables : MonoBehaviour
         return CHPlayerList.Any(p => p.isPlaying && p.IsBot());
     }
 
-    public ChartSettings songSession => chartSettings;
-
-    public ChartSettings networkState => chartSettings;
-
-    public SongEntry currentSong
-    {
-        get { return trackMetaData; }
-        set { trackMetaData = value; }
-    }
-
-    public void LockFrameRate(bool capped) => ApplyFPSCap(capped);
-
-    public SongEntry CurrentSong => trackMetaData;
-
-    public SongEntry songSettings => trackMetaData;
-
-    public SongEntry songChecksumData => trackMetaData;
-
-    public SongEntry selectedSong => trackMetaData;
-
     public StrikeCore.Instrument GetLocalInstrument()
     {
         CHPlayer player = CHPlayerList.Find(p => p.isPlaying && !p.IsRemote);
@@ -153,8 +133,6 @@ public class GlobalVariables : MonoBehaviour
         ImageConversion.LoadImage(texture, data, markNonReadable);
         return texture;
     }
-
-    public ChartSettings checkpontmanager => chartSettings;
 
     public string videoFilePattern = "*.mp4|*.m4v|*.mov|*.webm|*.avi|*.ogv";
 

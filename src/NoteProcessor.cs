@@ -353,7 +353,7 @@ public static class NoteProcessor
     {
         BitRange ranFourBitsHelper = new BitRange();
         int seed = 0;
-        string text = GlobalVariables.instance.songChecksumData.checksumString;
+        string text = GlobalVariables.instance.trackMetaData.checksumString;
         for (int index = 0; index < text.Length; index++)
         {
             seed += (int)text[index];

@@ -209,7 +209,7 @@ public static class VersusScoring
 
         if (!DEBUG_hasWinner)
         {
-            Debug.Log("No Winner for " + GlobalVariables.instance.CurrentSong.Name_StrippedTags + "!");
+            Debug.Log("No Winner for " + GlobalVariables.instance.trackMetaData.Name_StrippedTags + "!");
             for (int j = 0; j < PlayerStats.Length; j++)
             {
                 if (GlobalVariables.instance.CHPlayerList[j].isPlaying)

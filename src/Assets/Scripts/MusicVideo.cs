@@ -84,7 +84,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 273f + timeadd;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 273f + timeadd;
         videoPlayer.time = seektime;
     }
 
@@ -114,7 +114,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1164f + timeadd;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 1164f + timeadd;
         videoPlayer.time = seektime;
     }
     
@@ -155,7 +155,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f + offset;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 1000f + offset;
 	    videoPlayer.time = seektime;
     }
 
@@ -220,11 +220,11 @@ public class MusicVideo : MonoBehaviour
         if (GlobalVariables.instance == null)
             return null;
 
-        if (SettingsController.musicVideoSongs && GlobalVariables.instance.songSettings.isEnc == false && GlobalVariables.instance.isPracticeEnabled == false)
+        if (SettingsController.musicVideoSongs && GlobalVariables.instance.trackMetaData.isEnc == false && GlobalVariables.instance.isPracticeEnabled == false)
         {
             try
             {
-                string[] vpath2 = FileUtility.GetFiles(GlobalVariables.instance.songSettings.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
+                string[] vpath2 = FileUtility.GetFiles(GlobalVariables.instance.trackMetaData.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
                 if (vpath2 != null && vpath2.Length != 0 && SettingsController.EncoreSetting.IsPresetValue)
                 {
                     for (int i = 0; i < vpath2.Length; i++)
@@ -232,7 +232,7 @@ public class MusicVideo : MonoBehaviour
                         var mvtrigger = vpath2[i];
                         if (Path.GetFileNameWithoutExtension(mvtrigger).ToLowerInvariant() == "video")
                         {
-                            seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f;
+                            seektime = GlobalVariables.instance.chartSettings.timeOffset / 1000f;
                             vpath = mvtrigger;
                             break;
                         }
@@ -289,7 +289,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 575f + offset;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 575f + offset;
 	    videoPlayer.time = seektime;
     }
 

@@ -182,7 +182,7 @@ public class PlayerGameplayState : GameplayStateBase
         this.localPlayer = null;
         this.endHandled = false;
         this.nextStatusTime = 2.0;
-        GlobalVariables.instance.networkState.isReady = false;
+        GlobalVariables.instance.chartSettings.isReady = false;
     }
 
     public override bool HandleCommand(GameCommand command)
@@ -206,7 +206,7 @@ public class PlayerGameplayState : GameplayStateBase
         {
             this.gameManager = null;
             this.localPlayer = null;
-            GlobalVariables.instance.currentSong = SongLibrary.SongBuffer[++GlobalVariables.instance.setlistIndex];
+            GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[++GlobalVariables.instance.setlistIndex];
             FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
             return true;
         }

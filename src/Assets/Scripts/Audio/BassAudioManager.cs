@@ -578,7 +578,7 @@ public class BassAudioManager : MonoBehaviour
 			if (streams[i] != null)
 			{
 				float num = ((volumePercent == -1) ? SettingsController.StemVolumeSettings[i].GetFloatPercent : ((float)volumePercent / 100f));
-				if (GlobalVariables.instance.selectedSong.isEnc && num < 0.325f)
+				if (GlobalVariables.instance.trackMetaData.isEnc && num < 0.325f)
 				{
 					num = 0.325f;
 				}
@@ -681,7 +681,7 @@ public class BassAudioManager : MonoBehaviour
 			mutedVolume = num;
 		}
 		float num2 = (unmuted ? num : mutedVolume);
-		if (GlobalVariables.instance.selectedSong.isEnc && num2 < 0.325f)
+		if (GlobalVariables.instance.trackMetaData.isEnc && num2 < 0.325f)
 		{
 			num2 = 0.325f;
 		}

@@ -594,7 +594,7 @@ public static class ChartProcessor
 			return notes;
 		}
 		int minSustainTicks = (int)chart.ResolutionInt / 3;
-		bool isMidiChart = GlobalVariables.instance.CurrentSong.isMIDIChart;
+		bool isMidiChart = GlobalVariables.instance.trackMetaData.isMIDIChart;
 		bool isGuitarController = controllerType == StrikeCore.ControllerType.Guitar;
 		ChartNote2 lastChordRoot = null;
 		ChartNote2 previousChartNote = null;
@@ -717,7 +717,7 @@ public static class ChartProcessor
 		}
 		if (profile.IsDrumsInstrument)
 		{
-			NoteProcessor.RemapExtendedLanes(track.Notes, instrument, GlobalVariables.instance.CurrentSong.forceFiveLane);
+			NoteProcessor.RemapExtendedLanes(track.Notes, instrument, GlobalVariables.instance.trackMetaData.forceFiveLane);
 			track.DrumLanes = BuildDrumLanes(track.Notes, parser);
 			if (!profile.HasModifier(StrikeCore.Modifier.ExtendedSustains))
 			{

@@ -791,8 +791,8 @@ public class Chart {
 	}
 
 	private void LoadComplete() {
-		if (GlobalVariables.instance.songSettings.SongOffset == 0) {
-			GlobalVariables.instance.songSettings.SongOffset = (int)(SongOffset * 1000f);
+		if (GlobalVariables.instance.trackMetaData.SongOffset == 0) {
+			GlobalVariables.instance.trackMetaData.SongOffset = (int)(SongOffset * 1000f);
 		}
 	}
 
