@@ -24,8 +24,6 @@ public class CHPlayer
         }
     }
 
-    public bool isRemotePlayer => IsRemote;
-
     public StrikeCore.PlayerStats Stats
     {
         get
@@ -33,8 +31,6 @@ public class CHPlayer
             return VersusScoring.PlayerStats[this.playerIndex];
         }
     }
-
-    public bool isVerifiedContext => IsRemote;
 
     public StrikeCore.ControllerType ControllerKind
     {

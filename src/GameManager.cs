@@ -273,7 +273,7 @@ public class GameManager : MonoBehaviour
 
     public List<Vector2> GetPlayerHighwayPoints(CHPlayer player)
     {
-        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).Points;
+        return Chart.GetTrack(player.playerProfile.ChartInstrument, player.playerProfile.ChartDifficulty).Points;
     }
 
     public float GetBeatProgress()
@@ -287,7 +287,7 @@ public class GameManager : MonoBehaviour
 
     public List<Vector2> GetPlayerHighwayOutline(CHPlayer player)
     {
-        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).Points;
+        return Chart.GetTrack(player.playerProfile.ChartInstrument, player.playerProfile.ChartDifficulty).Points;
     }
 
     public void QuitToMenu(bool isRestart)
@@ -941,7 +941,7 @@ public class GameManager : MonoBehaviour
             }
             if (players[j].canPitchShift)
             {
-                BassAudioManager.instance.EnablePitchShift(cHPlayer.playerProfile.chartInstrument);
+                BassAudioManager.instance.EnablePitchShift(cHPlayer.playerProfile.ChartInstrument);
             }
             num3 = ((num3 == -1) ? j : num3);
             classesFound.Add(cHPlayer.playerProfile.difficulty);

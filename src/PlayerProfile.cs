@@ -24,7 +24,7 @@ public class PlayerProfile
 
     public BoolGameSetting leftyFlip = new BoolGameSetting(null, "lefty_flip", false);
 
-    public IntGameSetting playerFretMin = new IntGameSetting(null, "dynamics_threshold", 64, 1, 127);
+    public IntGameSetting dynamicsThreshold = new IntGameSetting(null, "dynamics_threshold", 64, 1, 127);
 
     public IntGameSetting velocitySensitivity = new IntGameSetting(null, "velocity_sensitivity", 0, -1, 100);
 
@@ -36,17 +36,9 @@ public class PlayerProfile
 
     public BoolGameSetting gamepadMode = new BoolGameSetting(null, "gamepad_mode", false);
 
-    public IntGameSetting MidiDevice => midiDevice;
-
-    public IntGameSetting highlightDynamics => playerFretMin;
-
     public Chart.Instrument2 ChartInstrument => ChartProcessor.ToChartInstrument(instrument);
 
     public Chart.Difficulty2 ChartDifficulty => ChartProcessor.ToChartDifficulty(difficulty);
-
-    public Chart.Instrument2 chartInstrument => ChartInstrument;
-
-    public Chart.Difficulty2 chartDifficulty => ChartDifficulty;
 
     public bool HasModChartModifier => GlobalVariables.instance.trackMetaData.modchart && !HasModifier(Modifier.NoModCharts);
 

@@ -86,12 +86,4 @@ public static class SettingsController
     public static readonly StringGameSetting colorProfile = new StringGameSetting(SectionKey.Game, "color_profile", "default");
 
     public static readonly BoolGameSetting comboSpColor = new BoolGameSetting(SectionKey.Game, "combo_sp_color", true);
-
-    public static BoolGameSetting NeckParticleSettings => particles;
-
-    public static BoolGameSetting disableNonKitty => particles;
-
-    public static BoolGameSetting NoteParticles => noteFlames;
-
-    public static BoolGameSetting disableNoteParticles => noteFlames;
 }

@@ -59,7 +59,7 @@ public class SoloCounter : MonoBehaviour
 
 	public void LoadSections(Chart chart)
 	{
-		if (!Player.playerStuff.isRemotePlayer)
+		if (!Player.playerStuff.IsRemote)
 		{
 			Sections = ChartProcessor.GetSoloSections(chart, Player.notes, Player.playerStuff.playerProfile.ChartInstrument == Chart.Instrument2.ProDrums ? Chart.Instrument2.Drums : Player.playerStuff.playerProfile.ChartInstrument, Player.playerStuff.playerProfile.ChartDifficulty);
 		}
@@ -97,7 +97,7 @@ public class SoloCounter : MonoBehaviour
 		{
 			return;
 		}
-		if (!Player.playerStuff.isRemotePlayer)
+		if (!Player.playerStuff.IsRemote)
 		{
 			soloPoints = Mathf.Clamp(soloPoints + 1, 0, maxSoloPoints);
 			Percent = (int)((float)soloPoints / (float)maxSoloPoints * 100f);
@@ -219,7 +219,7 @@ public class SoloCounter : MonoBehaviour
 
 	private void Start()
 	{
-		if (CHNetManager.instance.IsConnected && !Player.playerStuff.isRemotePlayer)
+		if (CHNetManager.instance.IsConnected && !Player.playerStuff.IsRemote)
 		{
 			isOnline = true;
 			Hud = (PlayerGameplayState)OnlineLobby.Instance.GetState(GameCommand.Solo);
@@ -274,7 +274,7 @@ public class SoloCounter : MonoBehaviour
 		soloPoints = 0;
 		Percent = 0;
 		alphaValue = 0f;
-		if (CHNetManager.instance.IsConnected && Player.playerStuff.isRemotePlayer && (bool)SettingsController.inGameMenu)
+		if (CHNetManager.instance.IsConnected && Player.playerStuff.IsRemote && (bool)SettingsController.inGameMenu)
 		{
 			return;
 		}

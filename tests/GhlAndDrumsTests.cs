@@ -204,7 +204,7 @@ public class GhlAndDrumsTests : IDisposable
         string notes = Chart("768 1", "768 40", "1152 2", "1152 66", "1152 35", "1536 3", "1536 42", "1920 4");
         PlayerProfile profile = Profile(Instrument.ProDrums, false);
         profile.midiDevice.CurrentValue = 0;
-        profile.playerFretMin.CurrentValue = 50;
+        profile.dynamicsThreshold.CurrentValue = 50;
         GameManager game = GameplayTests.Load(Song("ExpertDrums", notes), profile);
         GameplayTests.RunTo(game, 0);
         DrumsPlayer player = (DrumsPlayer)game.players[0];

@@ -61,7 +61,7 @@ public class MidiTests : IDisposable
         string notes = GhlAndDrumsTests.Chart("768 1", "768 40", "1152 2", "1152 66", "1152 35", "1536 3", "1536 42", "1920 4", "2304 0");
         PlayerProfile profile = Boot.Profile(Instrument.ProDrums, Difficulty.Expert, false);
         profile.midiDevice.CurrentValue = 0;
-        profile.highlightDynamics.CurrentValue = 50;
+        profile.dynamicsThreshold.CurrentValue = 50;
         GameManager game = GameplayTests.Load(songs.Song("ExpertDrums", notes), profile);
         MidiDeviceList.Plug("Kit");
         MIDIInputManager.Instance.AssignDevice(Player(0), 0);
@@ -192,7 +192,7 @@ public class MidiTests : IDisposable
         Press(BaseMenu.UpAction, 6);
         Press(BaseMenu.SubmitAction);
         Press(BaseMenu.CancelAction);
-        Assert.Equal(70, Player(0).playerProfile.playerFretMin.CurrentValue);
+        Assert.Equal(70, Player(0).playerProfile.dynamicsThreshold.CurrentValue);
         Assert.False(menu.enabled);
 
         Kits("Kit");

@@ -128,14 +128,14 @@ public class MIDIInputManager : MonoBehaviour
 		{
 			if (selection > GetMidiDeviceCount() - 1)
 			{
-				player.playerProfile.MidiDevice.Reset();
+				player.playerProfile.midiDevice.Reset();
 				return;
 			}
 			string devName = _classicInputHandler.GetMIDIDeviceNameAt(selection);
 			CHPlayer deviceInCHPlayerName = FindPlayer(devName);
 			if (deviceInCHPlayerName != null)
 			{
-				player.playerProfile.MidiDevice.Reset();
+				player.playerProfile.midiDevice.Reset();
 				return;
 			}
 
@@ -158,7 +158,7 @@ public class MIDIInputManager : MonoBehaviour
 		catch (Exception e)
 		{
 			Debug.LogError(e.Message);
-			player.playerProfile.MidiDevice.Reset();
+			player.playerProfile.midiDevice.Reset();
 		}
 
 		if (_loadedPlayersMIDI.Count > 0)
@@ -531,9 +531,9 @@ public class MIDIInputManager : MonoBehaviour
 					if (_loadedPlayersMIDI[i].Subscription.DeviceName == deviceNames[j])
 					{
 						found = true;
-						if (_loadedPlayersMIDI[i].Player.playerProfile.MidiDevice.CurrentValue != j)
+						if (_loadedPlayersMIDI[i].Player.playerProfile.midiDevice.CurrentValue != j)
 						{
-							_loadedPlayersMIDI[i].Player.playerProfile.MidiDevice.CurrentValue = j;
+							_loadedPlayersMIDI[i].Player.playerProfile.midiDevice.CurrentValue = j;
 							AssignDevice(_loadedPlayersMIDI[i].Player, j);
 						}
 						break;
@@ -549,7 +549,7 @@ public class MIDIInputManager : MonoBehaviour
 
 			for (int i = 0; i < disconnectedPlayers.Count; i++)
 			{
-				disconnectedPlayers[i].playerProfile.MidiDevice.Reset();
+				disconnectedPlayers[i].playerProfile.midiDevice.Reset();
 				UnregisterPlayer(disconnectedPlayers[i]);
 			}
 		}

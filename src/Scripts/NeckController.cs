@@ -74,7 +74,7 @@ public class NeckController : BaseNeckController
         {
             return;
         }
-        if (!(bool)SettingsController.NeckParticleSettings)
+        if (!(bool)SettingsController.particles)
         {
             foreach (ParticleSystem p in noteParticles)
             {
@@ -192,7 +192,7 @@ public class NeckController : BaseNeckController
             __p = p.main;
             __p.startColor = hitParticleColor;
         }
-        particlesEnabled = (bool)SettingsController.NoteParticles;
+        particlesEnabled = (bool)SettingsController.noteFlames;
     }
     #endregion
 

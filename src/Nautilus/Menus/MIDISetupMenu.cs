@@ -227,9 +227,9 @@ public class MIDISetupMenu : BaseMenu
                 if (!isEditingDynamics)
                 {
                     isEditingDynamics = true;
-                    HighlightedDynamics = (byte)player.playerProfile.highlightDynamics.CurrentValue;
+                    HighlightedDynamics = (byte)player.playerProfile.dynamicsThreshold.CurrentValue;
                     editingOption = DynamicsThresholdStr;
-                    ConnectedSetting = player.playerProfile.highlightDynamics;
+                    ConnectedSetting = player.playerProfile.dynamicsThreshold;
                     UpdateDynamicsDisplay(0);
                     return;
                 }

@@ -35,7 +35,7 @@ public partial class DrumsNeckController : BaseNeckController
     {
         if (GlobalVariables.instance == null)
             return;
-        if (!SettingsController.disableNonKitty)
+        if (!SettingsController.particles)
         {
             foreach (var particle in noteParticles)
             {
@@ -259,7 +259,7 @@ public partial class DrumsNeckController : BaseNeckController
 
         if (firstNote.FretMask == (ushort)128)
         {
-            if (SettingsController.disableNoteParticles && !hideOpenHit)
+            if (SettingsController.noteFlames && !hideOpenHit)
                 openHitAnimator.DisableFlame(false);
             foreach (var item in fretAnimators)
             {
@@ -275,7 +275,7 @@ public partial class DrumsNeckController : BaseNeckController
                 if ((fourlaneBitmask & bitmaskToCheck) != 0)
                 {
                     fretAnimators[i].EnableSustainFlames(false, false);
-                    if (SettingsController.disableNoteParticles)
+                    if (SettingsController.noteFlames)
                     {
                         if (firstNote.IsSelected && firstNote.HasDrumsAccent)
                         {

@@ -39,7 +39,7 @@ public partial class DrumsPlayer : BasePlayer
         strummingToken = 0u;
         performedRuntimeStrum = false;
         performedRuntimeTap = false;
-        playerFretMin = (uint)playerStuff.playerProfile.playerFretMin.CurrentValue;
+        playerFretMin = (uint)playerStuff.playerProfile.dynamicsThreshold.CurrentValue;
         FastColorSimulator.ResetAllVelocities();
         isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
         base.Awake();
@@ -118,7 +118,7 @@ public partial class DrumsPlayer : BasePlayer
 
                     _clampedColor |= ec.FretMask;
                     
-                    if (!playerStuff.isVerifiedContext && calculatedEarlyHit & ec.HasDrumActivation) { ActivateStarPower(); }
+                    if (!playerStuff.IsRemote && calculatedEarlyHit & ec.HasDrumActivation) { ActivateStarPower(); }
 
                     if ((ec.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
                     {
@@ -983,7 +983,7 @@ public partial class DrumsPlayer : BasePlayer
         strummingToken = 0u;
         performedRuntimeStrum = false;
         performedRuntimeTap = false;
-        playerFretMin = (uint)playerStuff.playerProfile.playerFretMin.CurrentValue;
+        playerFretMin = (uint)playerStuff.playerProfile.dynamicsThreshold.CurrentValue;
         FastColorSimulator.ResetVelocities();
         isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
         base.Awake();
