@@ -130,7 +130,7 @@ public sealed class GHLPlayer
 		byte b = (byte)(note.FretMask >> 3);
 		byte b2 = (byte)(note.FretMask & 7);
 		byte b3 = (byte)(b | b2);
-		_GameManager.noteDispatcher.ReportNoteHit(this, note, b3);
+		_GameManager.noteAnimator.ReportNoteHit(this, note, b3);
 	}
 
 	public override ushort HoldFlag => 64;

@@ -92,16 +92,6 @@ public class GameManager : MonoBehaviour
     private int lastScreenHeight;
     public static GameManager instance;
 
-    public double currentTime => displayTime;
-
-    public double preciseSongTime => songTime;
-
-    public NoteAnimator noteEventHandler => noteAnimator;
-
-    public NoteAnimator noteDispatcher => noteAnimator;
-
-    public LaneIndexer whammyBuffer => Tracker;
-
     public GameManager()
     {
         timelineState = new AudioTimeSync();

@@ -135,7 +135,7 @@ public class GhlAndDrumsTests : IDisposable
         Strum(game, 2, 1);
         Strum(game, 3, 16);
         Strum(game, 4, 4 | 32);
-        Assert.Equal(4, game.noteEventHandler.effects.Last().frets);
+        Assert.Equal(4, game.noteAnimator.effects.Last().frets);
         Strum(game, 5, 0);
         Strum(game, 6, 2);
         Strum(game, 7, 8);

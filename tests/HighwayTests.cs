@@ -170,8 +170,8 @@ public class HighwayTests : IDisposable
         Vector4 sustain = block.GetVector(Shader.PropertyToID("_uSustainProperties"));
         int row = LaneIndexer.GetSustainLane(0, 0);
         Assert.Equal((row, 1f * Speed), ((int)sustain.x, sustain.y));
-        Assert.Equal(0.8f, game.whammyBuffer.values[row, game.whammyBuffer.writePosition]);
-        Assert.Equal((game.whammyBuffer.writePosition + 0.5f) / 1024f, sustain.w);
+        Assert.Equal(0.8f, game.Tracker.values[row, game.Tracker.writePosition]);
+        Assert.Equal((game.Tracker.writePosition + 0.5f) / 1024f, sustain.w);
 
         GameplayTests.Play(0, 0, false);
         GameplayTests.RunTo(game, 2.7);

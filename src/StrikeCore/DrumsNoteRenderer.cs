@@ -52,11 +52,11 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		while (shownNotes < this.maxNoteCount && j < this.basePlayer.notes.Count)
 		{
 			Note note = this.basePlayer.notes[j];
-			if (note.Time - this.gameManager.currentTime >= this.visibleDuration)
+			if (note.Time - this.gameManager.displayTime >= this.visibleDuration)
 			{
 				break;
 			}
-			float noteZ = NoteMath.TimeToPosition(note.Time, this.gameManager.currentTime, this.hitOffset, this.noteSpeed);
+			float noteZ = NoteMath.TimeToPosition(note.Time, this.gameManager.displayTime, this.hitOffset, this.noteSpeed);
 			if (j == this.noteIndex && note.Time < this.windowStartBeat)
 			{
 				this.noteIndex++;

@@ -63,7 +63,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		}
 		for (int i = 0; i < 6; i++)
 		{
-			gameManager.whammyBuffer.GhostFrets[i] = Mathf.Min(1f, Mathf.MoveTowards(gameManager.whammyBuffer.GhostFrets[i], 1f, Time.deltaTime * 20f));
+			gameManager.Tracker.GhostFrets[i] = Mathf.Min(1f, Mathf.MoveTowards(gameManager.Tracker.GhostFrets[i], 1f, Time.deltaTime * 20f));
 		}
 		visibleStartTime += Time.deltaTime * (float)((NumericGameSetting<int>)basePlayer.playerStuff.playerProfile.noteSpeed).CurrentValue * (gameManager.isPaused ? 0f : 1f);
 		UpdateWindowBeats();
@@ -75,7 +75,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		while (!isNoteLoopFinished())
 		{
 			Note note = basePlayer.notes[currentNote];
-			if (note.Time - gameManager.currentTime >= visibleDuration)
+			if (note.Time - gameManager.displayTime >= visibleDuration)
 			{
 				break;
 			}
@@ -92,7 +92,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			{
 				if (!note.IsAnchored)
 				{
-					float maxLiveTime = NoteMath.TimeToPosition(note.Time, gameManager.currentTime, hitOffset, noteSpeed);
+					float maxLiveTime = NoteMath.TimeToPosition(note.Time, gameManager.displayTime, hitOffset, noteSpeed);
 					if (!note.IsNotPlayable)
 					{
 						RenderNotesFlag64(note, maxLiveTime);
@@ -177,7 +177,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
 	protected void RenderSustainBodies(Note note, Vector3 remainingBigSustainPos)
 	{
-		float num = (gameManager.isPaused ? (note.EndTime - (float)gameManager.currentTime) : note.Length) * noteSpeed;
+		float num = (gameManager.isPaused ? (note.EndTime - (float)gameManager.displayTime) : note.Length) * noteSpeed;
 		NoteFlagBitIterator enumerator = NoteMath.GetSetBits(note.FretMask).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
@@ -256,7 +256,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			{
 				num3 = Mathf.Abs(num3);
 			}
-			gameManager.whammyBuffer.SetValue(num2, num3);
+			gameManager.Tracker.SetValue(num2, num3);
 			SpriteRenderer spriteRenderer;
 			Vector4 vector;
 			if (flag2)
@@ -269,7 +269,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				spriteRenderer = sustainCapRenderers[sustainIndex - 1];
 				vector = SustainUvRectC;
 			}
-			Vector4 value = new Vector4(num2, num, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f);
+			Vector4 value = new Vector4(num2, num, visibleStartTime, (gameManager.Tracker.writePosition + gameManager.Tracker.readOffset) / 1024f);
 			spriteRenderer.GetPropertyBlock(propertyBlock);
 			propertyBlock.SetVector(SustainPropertiesId, value);
 			propertyBlock.SetVector(UvPropertiesId, vector);
@@ -333,7 +333,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				}
 				spriteRenderer.sprite = Sustains[4];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
-				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, num, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
+				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, num, visibleStartTime, (gameManager.Tracker.writePosition + gameManager.Tracker.readOffset) / 1024f));
 				propertyBlock.SetVector(UvPropertiesId, openSustainBodyUv);
 				spriteRenderer.SetPropertyBlock(propertyBlock);
 				openSustainIndex++;

@@ -286,7 +286,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 	protected override void OnNoteStrummed(Note note)
 	{
 		base.OnNoteStrummed(note);
-		base._GameManager.noteEventHandler.ReportNoteHit(this, note, note.FretMask);
+		base._GameManager.noteAnimator.ReportNoteHit(this, note, note.FretMask);
 	}
 
 	protected override bool IsStrumValid(Note note, ushort pressed)
@@ -600,13 +600,13 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 	protected override void OnNoteReleased(Note note)
 	{
 		base.OnNoteMissed(note);
-		base._GameManager.noteEventHandler.ReportNoteMiss(this, note, note.FretMask);
+		base._GameManager.noteAnimator.ReportNoteMiss(this, note, note.FretMask);
 	}
 
 	protected override void OnNoteMissed(Note note)
 	{
 		base.OnNoteMissed(note);
-		base._GameManager.noteEventHandler.ReportNoteMiss(this, note, note.FretMask);
+		base._GameManager.noteAnimator.ReportNoteMiss(this, note, note.FretMask);
 	}
 
 	public override ushort HoldFlag

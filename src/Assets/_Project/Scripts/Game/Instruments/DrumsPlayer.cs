@@ -8,7 +8,7 @@ public partial class DrumsPlayer : BasePlayer
     {
         if (prevAudioSongTime < 0.5f && prevAudioSongTime + justHitOffset >= 0.5f && !consumeHold)
         {
-            HideExpiredTimelineMarkers(_GameManager.preciseSongTime);
+            HideExpiredTimelineMarkers(_GameManager.songTime);
         }
 
         base.AdvanceTime(justHitOffset, true);
@@ -105,7 +105,7 @@ public partial class DrumsPlayer : BasePlayer
                 if (note == null)
                     continue;
 
-                double rL = note.Time - _GameManager.preciseSongTime;
+                double rL = note.Time - _GameManager.songTime;
                 Note.ChordEnumerator _edge = note.Chain.GetEnumerator();
                 while (_edge.MoveNext())
                 {
@@ -135,8 +135,8 @@ public partial class DrumsPlayer : BasePlayer
             }
         }
 
-        if (_GameManager.preciseSongTime - timeOfLastStrum > 0.5 && expectedNoteMask != 0 && performedRuntimeTap) { FailLock(); }
-        if (_GameManager.preciseSongTime - timeOfLastTap > DoubleStrumSensitivity && expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeTap) { RegisterOverhit(true); FailLock(); }
+        if (_GameManager.songTime - timeOfLastStrum > 0.5 && expectedNoteMask != 0 && performedRuntimeTap) { FailLock(); }
+        if (_GameManager.songTime - timeOfLastTap > DoubleStrumSensitivity && expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeTap) { RegisterOverhit(true); FailLock(); }
         if (tappedTom != null && !tappedTom.IsMissing && calculatedEarlyHit && (inputBits ^ _clampedColor) != 0 && eagerPlayerTimeEnable)
         {
             if ((tappedTom.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
@@ -230,11 +230,11 @@ public partial class DrumsPlayer : BasePlayer
 
     private void ResetLaneTimer(ushort _lightFlags)
     {
-        timeOfLastNoteComplete = _GameManager.preciseSongTime;
+        timeOfLastNoteComplete = _GameManager.songTime;
         normalLaneTokens &= (ushort) ~_lightFlags;
         
         if (normalLaneTokens != 0) { return; }
-        timeOfLastTap = _GameManager.preciseSongTime;
+        timeOfLastTap = _GameManager.songTime;
         normalLaneTokens = expectedNoteMask;
     }
 
@@ -310,7 +310,7 @@ public partial class DrumsPlayer : BasePlayer
             performedRuntimeTap = false;
             expectedNoteMask |= _nReference.FretMask;
             normalLaneTokens |= _nReference.FretMask;
-            timeOfLastTap = _GameManager.preciseSongTime;
+            timeOfLastTap = _GameManager.songTime;
         }
     }
 
@@ -393,7 +393,7 @@ public partial class DrumsPlayer : BasePlayer
         if ((note.flags & Note.NoteFlags.DRUMS_LANE_END) != 0)
         {
             performedRuntimeTap = true;
-            timeOfLastStrum = _GameManager.preciseSongTime;
+            timeOfLastStrum = _GameManager.songTime;
         }
 
         int velocity = GetLaneVelocity(note);
@@ -514,7 +514,7 @@ public partial class DrumsPlayer : BasePlayer
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
+        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.songTime - timeOfLastNoteComplete < laneHitWindow)
         {
             PlayAndScoreNote(_nReference);
             return;
@@ -631,7 +631,7 @@ public partial class DrumsPlayer : BasePlayer
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
+        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.songTime - timeOfLastNoteComplete < laneHitWindow)
         {
             PlayAndScoreNote(_nReference);
             return;

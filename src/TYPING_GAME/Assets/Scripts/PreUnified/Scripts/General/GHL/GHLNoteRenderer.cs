@@ -155,9 +155,9 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					{
 						num8 = Mathf.Abs(num8);
 					}
-					gameManager.whammyBuffer.SetValue(num7, num8);
+					gameManager.Tracker.SetValue(num7, num8);
 					spriteRenderer2.GetPropertyBlock(propertyBlock);
-					propertyBlock.SetVector(SustainPropertiesId, new Vector4(num7, num6, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
+					propertyBlock.SetVector(SustainPropertiesId, new Vector4(num7, num6, visibleStartTime, (gameManager.Tracker.writePosition + gameManager.Tracker.readOffset) / 1024f));
 					propertyBlock.SetVector(UvPropertiesId, SustainUvRectC);
 					spriteRenderer2.SetPropertyBlock(propertyBlock);
 					spriteRenderer.GetPropertyBlock(propertyBlock);
