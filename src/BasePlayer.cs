@@ -25,7 +25,7 @@ public class BasePlayer : MonoBehaviour
 
     public BaseNeckController neckController;
 
-    public SoloCounter remoteDisplay;
+    public SoloCounter soloCounter;
 
     public ComboColor comboMeter;
 
@@ -134,10 +134,10 @@ public class BasePlayer : MonoBehaviour
         comboMeter = GetComponentInChildren<ComboColor>(true);
         rockMeter = GetComponentInChildren<HealthContainer>(true);
         ShowColors(ColorPalette.FromProfile(SettingsController.colorProfile.CurrentValue));
-        remoteDisplay = GetComponentInChildren<SoloCounter>(true);
-        if (remoteDisplay != null)
+        soloCounter = GetComponentInChildren<SoloCounter>(true);
+        if (soloCounter != null)
         {
-            remoteDisplay.Manager = _GameManager;
+            soloCounter.Manager = _GameManager;
         }
         Countdown countdown = GetComponentInChildren<Countdown>(true);
         if (countdown != null)
@@ -159,9 +159,9 @@ public class BasePlayer : MonoBehaviour
     public virtual void ConfigurePlayerSettings()
     {
         inputEnabled = !IsRemote;
-        if (remoteDisplay != null)
+        if (soloCounter != null)
         {
-            remoteDisplay.LoadSections(_GameManager.Chart);
+            soloCounter.LoadSections(_GameManager.Chart);
         }
     }
 
@@ -197,9 +197,9 @@ public class BasePlayer : MonoBehaviour
         {
             noteRenderer.Reset();
         }
-        if (remoteDisplay != null)
+        if (soloCounter != null)
         {
-            remoteDisplay.Reset();
+            soloCounter.Reset();
         }
     }
 
@@ -392,23 +392,23 @@ public class BasePlayer : MonoBehaviour
                 phraseFailed = false;
             }
         }
-        if (remoteDisplay == null || remoteDisplay.Sections == null)
+        if (soloCounter == null || soloCounter.Sections == null)
         {
             return;
         }
         if (note.HasSoloBegin && !inSolo)
         {
             inSolo = true;
-            remoteDisplay.StartSolo();
+            soloCounter.StartSolo();
         }
         if (inSolo && hit)
         {
-            remoteDisplay.AddPoint();
+            soloCounter.AddPoint();
         }
         if (note.HasSoloEnd && inSolo)
         {
             inSolo = false;
-            remoteDisplay.UpdateFeedback();
+            soloCounter.UpdateFeedback();
         }
     }
 
@@ -479,9 +479,9 @@ public class BasePlayer : MonoBehaviour
 
     public void OnRoundEnd()
     {
-        if (remoteDisplay != null)
+        if (soloCounter != null)
         {
-            remoteDisplay.Reset();
+            soloCounter.Reset();
         }
     }
 

@@ -28,9 +28,9 @@ public class SoloCounter : MonoBehaviour
 
 	private int soloPoints;
 
-	private int currentChoke;
+	private int soloIndex;
 
-	private float alphaValue;
+	private float soloEndTime;
 
 	private bool increasing;
 
@@ -100,7 +100,7 @@ public class SoloCounter : MonoBehaviour
 		if (!Player.playerStuff.IsRemote)
 		{
 			soloPoints = Mathf.Clamp(soloPoints + 1, 0, maxSoloPoints);
-			Percent = (int)((float)soloPoints / (float)maxSoloPoints * 100f);
+			Percent = (int)((float)soloPoints / maxSoloPoints * 100f);
 		}
 		if (Percent == lastPercent)
 		{
@@ -120,7 +120,7 @@ public class SoloCounter : MonoBehaviour
 	{
 		while (true)
 		{
-			if (!blockOutput || Manager.songTime < alphaValue)
+			if (!blockOutput || Manager.songTime < soloEndTime)
 			{
 				if (increasing)
 				{
@@ -141,7 +141,7 @@ public class SoloCounter : MonoBehaviour
 		yield return null;
 		textObject.text = challengeText;
 		yield return showtime;
-		textObject.text = SoloCounter.soloTexts[8].Replace("%points%", $"{soloScore}");
+		textObject.text = soloTexts[8].Replace("%points%", $"{soloScore}");
 		yield return showtime;
 		Solo_HUD.enabled = false;
 		textObject.text = "";
@@ -154,8 +154,8 @@ public class SoloCounter : MonoBehaviour
 		soloPoints = -1;
 		Percent = 0;
 		lastPercent = -1;
-		maxSoloPoints = Sections[currentChoke].soloSize;
-		alphaValue = Sections[currentChoke].initialTransformY;
+		maxSoloPoints = Sections[soloIndex].soloSize;
+		soloEndTime = Sections[soloIndex].initialTransformY;
 		AddPoint();
 		if (scaleCoroutine != null)
 		{
@@ -167,10 +167,10 @@ public class SoloCounter : MonoBehaviour
 	public void UpdateFeedback()
 	{
 		blockOutput = true;
-		currentChoke++;
+		soloIndex++;
 		if (Percent >= 50)
 		{
-			soloScore = (int)((float)soloPoints * ((float)((float)soloPoints / (float)maxSoloPoints - 0.5f) * 2f) * 10f) * 10;
+			soloScore = (int)((float)soloPoints * (((float)soloPoints / maxSoloPoints - 0.5f) * 2f) * 10f) * 10;
 		}
 		else
 		{
@@ -178,41 +178,41 @@ public class SoloCounter : MonoBehaviour
 		}
 		if (Percent == 100)
 		{
-			challengeText = SoloCounter.soloTexts[0];
+			challengeText = soloTexts[0];
 		}
 		else if (Percent >= 95)
 		{
-			challengeText = SoloCounter.soloTexts[1];
+			challengeText = soloTexts[1];
 		}
 		else if (Percent >= 90)
 		{
-			challengeText = SoloCounter.soloTexts[2];
+			challengeText = soloTexts[2];
 		}
 		else if (Percent >= 80)
 		{
-			challengeText = SoloCounter.soloTexts[3];
+			challengeText = soloTexts[3];
 		}
 		else if (Percent >= 70)
 		{
-			challengeText = SoloCounter.soloTexts[4];
+			challengeText = soloTexts[4];
 		}
 		else if (Percent >= 60)
 		{
-			challengeText = SoloCounter.soloTexts[5];
+			challengeText = soloTexts[5];
 		}
 		else
 		{
 			soloScore = 0;
-			challengeText = SoloCounter.soloTexts[6];
+			challengeText = soloTexts[6];
 		}
 		if (soloPoints == maxSoloPoints - 1)
 		{
-			challengeText = SoloCounter.soloTexts[7];
+			challengeText = soloTexts[7];
 		}
 		Player.challengeScore += soloScore;
 		if (isOnline)
 		{
-			Hud.SendSceneState(Percent, true, soloPoints, maxSoloPoints, alphaValue);
+			Hud.SendSceneState(Percent, true, soloPoints, maxSoloPoints, soloEndTime);
 		}
 		rectPointsTransform.localScale = initialScale;
 	}
@@ -226,9 +226,9 @@ public class SoloCounter : MonoBehaviour
 		}
 		if ((int)Player.playerStuff.playerProfile.highwayLength > Player.playerStuff.playerProfile.highwayLength.DefaultValue)
 		{
-			RectTransform component = base.transform.parent.Find("Solo Move").GetComponent<RectTransform>();
-			base.transform.localPosition = component.localPosition;
-			base.transform.localScale = component.localScale;
+			RectTransform soloMove = base.transform.parent.Find("Solo Move").GetComponent<RectTransform>();
+			base.transform.localPosition = soloMove.localPosition;
+			base.transform.localScale = soloMove.localScale;
 		}
 	}
 
@@ -244,7 +244,7 @@ public class SoloCounter : MonoBehaviour
 		{
 			soloPoints = soloInfo.soloPoints;
 			maxSoloPoints = soloInfo.soloSize;
-			alphaValue = soloInfo.soloPosY;
+			soloEndTime = soloInfo.soloPosY;
 			UpdateFeedback();
 		}
 	}
@@ -261,7 +261,7 @@ public class SoloCounter : MonoBehaviour
 		{
 			soloPoints = soloInfo.soloPoints;
 			maxSoloPoints = soloInfo.soloSize;
-			alphaValue = soloInfo.soloPosY;
+			soloEndTime = soloInfo.soloPosY;
 			UpdateFeedback();
 		}
 	}
@@ -273,7 +273,7 @@ public class SoloCounter : MonoBehaviour
 		lastPercent = -1;
 		soloPoints = 0;
 		Percent = 0;
-		alphaValue = 0f;
+		soloEndTime = 0f;
 		if (CHNetManager.instance.IsConnected && Player.playerStuff.IsRemote && (bool)SettingsController.inGameMenu)
 		{
 			return;
@@ -293,6 +293,6 @@ public class SoloCounter : MonoBehaviour
 		}
 		Solo_HUD.enabled = false;
 		textObject.text = "";
-		currentChoke = 0;
+		soloIndex = 0;
 	}
 }

@@ -10,7 +10,7 @@ public class PlayerGameplayState : GameplayStateBase
         {
             return;
         }
-        this.gameManager.players[(int)this.snapshot.PlayerIndex].remoteDisplay.ApplySnapshot(this.snapshot);
+        this.gameManager.players[(int)this.snapshot.PlayerIndex].soloCounter.ApplySnapshot(this.snapshot);
     }
 
     private bool IsPlayerIndexInRange(int index)
