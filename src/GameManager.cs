@@ -365,40 +365,40 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        int num = 0;
-        BasePlayer basePlayer = null;
-        BasePlayer basePlayer2 = null;
+        int shownCount = 0;
+        BasePlayer firstPlayer = null;
+        BasePlayer secondPlayer = null;
         BasePlayer localPlayer = players[OnlineLobby.Instance.LocalPlayerIndex];
         for (int i = 0; i < players.Length; i++)
         {
             if (!(players[i] == null))
             {
-                num++;
-                if (basePlayer == null)
+                shownCount++;
+                if (firstPlayer == null)
                 {
-                    basePlayer = players[i];
+                    firstPlayer = players[i];
                 }
-                else if (basePlayer2 == null)
+                else if (secondPlayer == null)
                 {
-                    basePlayer2 = players[i];
+                    secondPlayer = players[i];
                 }
             }
         }
-        if (num < 2 || localPlayer == null)
+        if (shownCount < 2 || localPlayer == null)
         {
             return;
         }
-        BasePlayer firstSlot = ((num == 2) ? basePlayer : basePlayer2);
+        BasePlayer firstSlot = ((shownCount == 2) ? firstPlayer : secondPlayer);
         if (localPlayer == firstSlot)
         {
             return;
         }
-        Camera component = firstSlot.transform.Find("Camera").GetComponent<Camera>();
-        Camera component2 = localPlayer.transform.Find("Camera").GetComponent<Camera>();
-        Rect rect = component.rect;
-        Rect rect2 = component2.rect;
-        component.rect = rect2;
-        component2.rect = rect;
+        Camera firstSlotCamera = firstSlot.transform.Find("Camera").GetComponent<Camera>();
+        Camera localCamera = localPlayer.transform.Find("Camera").GetComponent<Camera>();
+        Rect firstSlotRect = firstSlotCamera.rect;
+        Rect localRect = localCamera.rect;
+        firstSlotCamera.rect = localRect;
+        localCamera.rect = firstSlotRect;
     }
 
     private IEnumerator ResumeRoutine()
@@ -497,10 +497,9 @@ public class GameManager : MonoBehaviour
 
     private void ResetSecondaryPlayers()
     {
-        BasePlayer[] array = players;
-        for (int i = 1; i < array.Length; i++)
+        for (int i = 1; i < players.Length; i++)
         {
-            BasePlayer basePlayer = array[i];
+            BasePlayer basePlayer = players[i];
             if (!(basePlayer == null))
             {
                 basePlayer.playbackActive = false;
@@ -817,9 +816,9 @@ public class GameManager : MonoBehaviour
                 }
             }
         }
-        PauseMenu component = pauseMenu.GetComponent<PauseMenu>();
-        component.OverrideCheckPlayerIsViable(player);
-        component.ShowPauseMenu();
+        PauseMenu menu = pauseMenu.GetComponent<PauseMenu>();
+        menu.OverrideCheckPlayerIsViable(player);
+        menu.ShowPauseMenu();
         isPaused = true;
         pausedPosition = BassAudioManager.instance.GetPosition();
     }
@@ -831,8 +830,8 @@ public class GameManager : MonoBehaviour
             Destroy(existing);
         }
         GameObject playerObject = null;
-        float f = 0f;
-        float f2 = 0f;
+        float cameraX = 0f;
+        float cameraSpacing = 0f;
         activePlayerCount = GlobalVariables.instance.playerCount;
         if (GlobalVariables.instance.isPracticeEnabled)
         {
@@ -850,76 +849,76 @@ public class GameManager : MonoBehaviour
             }
         }
         players = new BasePlayer[4];
-        Transform transform = GameObject.Find("HUD").transform;
-        Vector3 position = transform.position;
-        transform.localPosition = GetHudPosition();
+        Transform hud = GameObject.Find("HUD").transform;
+        Vector3 hudPosition = hud.position;
+        hud.localPosition = GetHudPosition();
         switch (activePlayerCount)
         {
             case 1:
                 if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue)
                 {
-                    f = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue / 10f;
+                    cameraX = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue / 10f;
                 }
                 break;
             case 2:
-                f = -0.5f;
-                f2 = 1f;
+                cameraX = -0.5f;
+                cameraSpacing = 1f;
                 break;
             case 3:
-                f = -0.67f;
-                f2 = 0.67f;
+                cameraX = -0.67f;
+                cameraSpacing = 0.67f;
                 break;
             case 4:
-                f = -0.741f;
-                f2 = 0.494f;
+                cameraX = -0.741f;
+                cameraSpacing = 0.494f;
                 break;
         }
-        int num2 = 0;
-        int num3 = -1;
-        bool flag = true;
+        int spawnedCount = 0;
+        int firstPlayerIndex = -1;
+        bool allBots = true;
         hasBots = false;
         instrumentsFound.Clear();
         classesFound.Clear();
         for (int j = 0; j < 4; j++)
         {
-            CHPlayer cHPlayer = GlobalVariables.instance.CHPlayerList[j];
-            if (!cHPlayer.isPlaying)
+            CHPlayer chPlayer = GlobalVariables.instance.CHPlayerList[j];
+            if (!chPlayer.isPlaying)
             {
                 continue;
             }
-            GameObject obj = Resources.Load<GameObject>(GetPlayerPrefabPath(cHPlayer) + activePlayerCount.ToString());
-            obj.SetActive(false);
-            playerObject = Instantiate(obj, new Vector3(num2 * 100, 0f, 0f), Quaternion.identity);
-            float num4 = (float)Screen.width / (float)Screen.height / 1.7777778f;
-            if (GlobalVariables.instance.playerCount == 1 && cHPlayer.playerProfile.HasModChartModifier)
+            GameObject prefab = Resources.Load<GameObject>(GetPlayerPrefabPath(chPlayer) + activePlayerCount.ToString());
+            prefab.SetActive(false);
+            playerObject = Instantiate(prefab, new Vector3(spawnedCount * 100, 0f, 0f), Quaternion.identity);
+            float cameraHeight = (float)Screen.width / (float)Screen.height / 1.7777778f;
+            if (GlobalVariables.instance.playerCount == 1 && chPlayer.playerProfile.HasModChartModifier)
             {
-                transform.position = position;
-                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, num4);
+                hud.position = hudPosition;
+                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, cameraHeight);
             }
             else
             {
-                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(f + num2 * f2, 0f, 1f, num4);
+                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(cameraX + spawnedCount * cameraSpacing, 0f, 1f, cameraHeight);
             }
-            BasePlayer component = playerObject.GetComponent<BasePlayer>();
-            component.playerStuff = cHPlayer;
-            playerObject.GetComponent<TrackFadeManager>().player = cHPlayer;
+            BasePlayer basePlayer = playerObject.GetComponent<BasePlayer>();
+            basePlayer.playerStuff = chPlayer;
+            playerObject.GetComponent<TrackFadeManager>().player = chPlayer;
             playerObject.SetActive(true);
             if (!GlobalVariables.instance.isPracticeEnabled)
             {
-                component.ConfigurePlayerSettings();
-                starProgress.AddPointsFromStart(component.GetStarPoints());
+                basePlayer.ConfigurePlayerSettings();
+                starProgress.AddPointsFromStart(basePlayer.GetStarPoints());
             }
-            players[j] = component;
-            num2++;
-            if (globals.isPracticeEnabled || (int)(IntGameSetting)SettingsController.EncoreSetting > 100 || !(bool)SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || cHPlayer.playerProfile.instrument == Instrument.ProDrums || cHPlayer.playerProfile.instrument == Instrument.Drums)
+            players[j] = basePlayer;
+            spawnedCount++;
+            if (globals.isPracticeEnabled || (int)(IntGameSetting)SettingsController.EncoreSetting > 100 || !(bool)SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || chPlayer.playerProfile.instrument == Instrument.ProDrums || chPlayer.playerProfile.instrument == Instrument.Drums)
             {
                 players[j].canPitchShift = false;
             }
-            if (instrumentsFound.Contains(cHPlayer.playerProfile.instrument))
+            if (instrumentsFound.Contains(chPlayer.playerProfile.instrument))
             {
                 for (int k = 0; k < j; k++)
                 {
-                    if (players[j].playerStuff.playerProfile.instrument == cHPlayer.playerProfile.instrument)
+                    if (players[j].playerStuff.playerProfile.instrument == chPlayer.playerProfile.instrument)
                     {
                         players[j].canPitchShift = false;
                     }
@@ -927,32 +926,32 @@ public class GameManager : MonoBehaviour
             }
             else
             {
-                instrumentsFound.Add(cHPlayer.playerProfile.instrument);
+                instrumentsFound.Add(chPlayer.playerProfile.instrument);
             }
             if (players[j].canPitchShift)
             {
-                BassAudioManager.instance.EnablePitchShift(cHPlayer.playerProfile.ChartInstrument);
+                BassAudioManager.instance.EnablePitchShift(chPlayer.playerProfile.ChartInstrument);
             }
-            num3 = ((num3 == -1) ? j : num3);
-            classesFound.Add(cHPlayer.playerProfile.difficulty);
-            if (PlayerExtensions.IsBot(cHPlayer))
+            firstPlayerIndex = ((firstPlayerIndex == -1) ? j : firstPlayerIndex);
+            classesFound.Add(chPlayer.playerProfile.difficulty);
+            if (PlayerExtensions.IsBot(chPlayer))
             {
                 hasBots = true;
             }
-            if (flag && !PlayerExtensions.IsBot(cHPlayer))
+            if (allBots && !PlayerExtensions.IsBot(chPlayer))
             {
-                flag = false;
+                allBots = false;
             }
             if (GlobalVariables.instance.isPracticeEnabled)
             {
                 break;
             }
         }
-        if ((flag && !(bool)SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
+        if ((allBots && !(bool)SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
         {
-            transform.gameObject.SetActive(false);
+            hud.gameObject.SetActive(false);
         }
-        DiscordController.Instance.UpdatePresence(GlobalVariables.instance.isPracticeEnabled, GlobalVariables.instance.playerCount > 1, GlobalVariables.instance.trackMetaData, GlobalVariables.instance.CHPlayerList[num3]);
+        DiscordController.Instance.UpdatePresence(GlobalVariables.instance.isPracticeEnabled, GlobalVariables.instance.playerCount > 1, GlobalVariables.instance.trackMetaData, GlobalVariables.instance.CHPlayerList[firstPlayerIndex]);
         SwapLocalPlayerCamera();
         if (GlobalVariables.instance.isPracticeEnabled)
         {
@@ -1057,19 +1056,19 @@ public class GameManager : MonoBehaviour
         songEndTime = endTime;
         bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
-        List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
+        List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
         _basePlayer.Sustains = track.Sustains;
         int noteCount = 0;
         float noteSpan = 1648f;
-        if (list.Count > 0)
+        if (rangeNotes.Count > 0)
         {
-            _basePlayer.Notes = list;
-            noteCount = CountNotes(list);
-            Note note = list[0];
-            Note note2 = list[list.Count - 1];
-            noteSpan = ((noteCount > 1) ? (note2.Time - note.Time) : 271f);
+            _basePlayer.Notes = rangeNotes;
+            noteCount = CountNotes(rangeNotes);
+            Note firstNote = rangeNotes[0];
+            Note lastNote = rangeNotes[rangeNotes.Count - 1];
+            noteSpan = ((noteCount > 1) ? (lastNote.Time - firstNote.Time) : 271f);
         }
         else if (_basePlayer.Notes != null)
         {
@@ -1145,19 +1144,19 @@ public class GameManager : MonoBehaviour
         songEndTime = endTime;
         bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
-        List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
+        List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
         _basePlayer.Sustains = track.Sustains;
         int noteCount = 0;
         float noteSpan = 0f;
-        if (list.Count > 0)
+        if (rangeNotes.Count > 0)
         {
-            _basePlayer.Notes = list;
-            noteCount = CountNotes(list);
-            Note note = list[0];
-            Note note2 = list[list.Count - 1];
-            noteSpan = ((noteCount > 0) ? (note2.Time - note.Time) : 0f);
+            _basePlayer.Notes = rangeNotes;
+            noteCount = CountNotes(rangeNotes);
+            Note firstNote = rangeNotes[0];
+            Note lastNote = rangeNotes[rangeNotes.Count - 1];
+            noteSpan = ((noteCount > 0) ? (lastNote.Time - firstNote.Time) : 0f);
         }
         else if (_basePlayer.Notes != null)
         {
@@ -1233,15 +1232,15 @@ public class GameManager : MonoBehaviour
             case 1:
                 if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue && SettingsController.HudLayout.FollowHighway)
                 {
-                    int currentValue = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue;
-                    float num = 0.2f;
-                    if (currentValue < 0)
+                    int highwayPosition = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue;
+                    float x = 0.2f;
+                    if (highwayPosition < 0)
                     {
-                        num = (-1f + num * (currentValue + 5)) * 4.25f;
-                        return new Vector3(num, -1.38f, 0f);
+                        x = (-1f + x * (highwayPosition + 5)) * 4.25f;
+                        return new Vector3(x, -1.38f, 0f);
                     }
-                    num = (-2.7f + num * currentValue) * 4.25f;
-                    return new Vector3(num, -1.38f, 0f);
+                    x = (-2.7f + x * highwayPosition) * 4.25f;
+                    return new Vector3(x, -1.38f, 0f);
                 }
                 break;
             case 2:
@@ -1288,10 +1287,10 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        float num = Mathf.Round(1f / Time.unscaledDeltaTime);
-        if (200f / num < 1f)
+        float fps = Mathf.Round(1f / Time.unscaledDeltaTime);
+        if (200f / fps < 1f)
         {
-            Tracker.frameBudget += 200f / num;
+            Tracker.frameBudget += 200f / fps;
         }
         Tracker.Tick();
         timelineState.Update();
@@ -1327,13 +1326,13 @@ public class GameManager : MonoBehaviour
         UpdateCurrentSection();
         if (GlobalVariables.instance.isPracticeEnabled)
         {
-            foreach (CHPlayer cHPlayer in GlobalVariables.instance.CHPlayerList)
+            foreach (CHPlayer chPlayer in GlobalVariables.instance.CHPlayerList)
             {
-                if (!cHPlayer.isPlaying)
+                if (!chPlayer.isPlaying)
                 {
                     continue;
                 }
-                if (cHPlayer.rewiredPlayer.GetButtonDown(6))
+                if (chPlayer.rewiredPlayer.GetButtonDown(6))
                 {
                     RestartPractice();
                 }
@@ -1341,7 +1340,7 @@ public class GameManager : MonoBehaviour
                 {
                     return;
                 }
-                if (cHPlayer.rewiredPlayer.GetButtonDown(31))
+                if (chPlayer.rewiredPlayer.GetButtonDown(31))
                 {
                     if (speedOffset >= 4900f)
                     {
@@ -1353,7 +1352,7 @@ public class GameManager : MonoBehaviour
                     ApplyPracticeSpeed();
                     practiceUI.SetSpeed(100 + (int)speedOffset);
                 }
-                else if (cHPlayer.rewiredPlayer.GetButtonDown(32))
+                else if (chPlayer.rewiredPlayer.GetButtonDown(32))
                 {
                     if (speedOffset <= -90f)
                     {
