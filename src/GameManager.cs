@@ -233,7 +233,7 @@ public class GameManager : MonoBehaviour
         }
         if (GlobalVariables.instance.spdBypassAutosync)
         {
-            ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
+            SettingsController.EncoreSetting.CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
         }
         globals = GlobalVariables.instance;
         GlobalVariables.instance.SetMenuState(false);
@@ -272,7 +272,7 @@ public class GameManager : MonoBehaviour
         {
             return 0f;
         }
-        return (float)(int)(currentTicks - lastTicks) / (float)beatProgressTicks;
+        return (float)(int)(currentTicks - lastTicks) / beatProgressTicks;
     }
 
     public List<Vector2> GetPlayerHighwayOutline(CHPlayer player)
@@ -336,7 +336,7 @@ public class GameManager : MonoBehaviour
         data.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
         data.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
         data.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
-        data.Add("songSpeed", ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue);
+        data.Add("songSpeed", SettingsController.EncoreSetting.CurrentValue);
         data.Add("playTime", (float)songTime);
         data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
         data.Add("stars", VersusScoring.TeamStars);
@@ -353,7 +353,7 @@ public class GameManager : MonoBehaviour
 
     private void SwapLocalPlayerCamera()
     {
-        if (!CHNetManager.instance.IsConnected || !(bool)SettingsController.OnlineLocalFirst || GlobalVariables.instance.playerCount == 1)
+        if (!CHNetManager.instance.IsConnected || !SettingsController.OnlineLocalFirst || GlobalVariables.instance.playerCount == 1)
         {
             return;
         }
@@ -361,7 +361,7 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        if ((bool)SettingsController.OnlyShowLocalPlayer)
+        if (SettingsController.OnlyShowLocalPlayer)
         {
             return;
         }
@@ -480,7 +480,7 @@ public class GameManager : MonoBehaviour
     private string GetPlayerPrefabPath(CHPlayer player)
     {
         string path = "Prefabs/Gameplay/Players/";
-        switch ((StrikeCore.ControllerType)((NumericGameSetting<int>)player.playerProfile.controllerType).CurrentValue)
+        switch ((StrikeCore.ControllerType)player.playerProfile.controllerType.CurrentValue)
         {
             case StrikeCore.ControllerType.Guitar:
                 return path + "Guitar Player ";
@@ -510,7 +510,7 @@ public class GameManager : MonoBehaviour
     public Sprite LoadBackgroundSprite()
     {
         int index = 0;
-        if ((bool)SettingsController.SongBackgrounds)
+        if (SettingsController.SongBackgrounds)
         {
             try
             {
@@ -545,22 +545,22 @@ public class GameManager : MonoBehaviour
                 return null;
             }
         }
-        if (((NumericGameSetting<int>)SettingsController.BackgroundIndex).IsPresetValue)
+        if (SettingsController.BackgroundIndex.IsPresetValue)
         {
             return null;
         }
         try
         {
-            if (((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue == -1 || ((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue >= GlobalVariables.instance.backgroundPaths.Length)
+            if (SettingsController.BackgroundIndex.CurrentValue == -1 || SettingsController.BackgroundIndex.CurrentValue >= GlobalVariables.instance.backgroundPaths.Length)
             {
                 index = UnityEngine.Random.Range(0, GlobalVariables.instance.backgroundPaths.Length);
                 return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[index]));
             }
-            return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue]));
+            return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[SettingsController.BackgroundIndex.CurrentValue]));
         }
         catch (IndexOutOfRangeException ex)
         {
-            Debug.LogError(string.Format("Attempted to load non-existant background index {0}.\n{1}", ((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue, ex.ToString()));
+            Debug.LogError(string.Format("Attempted to load non-existant background index {0}.\n{1}", SettingsController.BackgroundIndex.CurrentValue, ex.ToString()));
             return null;
         }
     }
@@ -571,7 +571,7 @@ public class GameManager : MonoBehaviour
         {
             return 547f;
         }
-        return (float)(int)(currentTicks - lastTicks) / (float)measureTicks;
+        return (float)(int)(currentTicks - lastTicks) / measureTicks;
     }
 
     private void UpdateCameraAspect(float width, float height)
@@ -616,7 +616,7 @@ public class GameManager : MonoBehaviour
         }
         if (flush)
         {
-            float beats = (float)ticks / (float)tickStep;
+            float beats = (float)ticks / tickStep;
             ticks = 0;
             return Mathf.CeilToInt(beats);
         }
@@ -683,7 +683,7 @@ public class GameManager : MonoBehaviour
 
     public void PauseForRestart()
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -716,7 +716,7 @@ public class GameManager : MonoBehaviour
 
     public void PauseForPractice()
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -796,7 +796,7 @@ public class GameManager : MonoBehaviour
             }
             isPaused = true;
             Time.timeScale = 0f;
-            if ((object)startSongRoutine != null)
+            if (startSongRoutine != null)
             {
                 StopCoroutine(startSongRoutine);
             }
@@ -843,7 +843,7 @@ public class GameManager : MonoBehaviour
             {
                 activePlayerCount--;
             }
-            else if ((bool)SettingsController.OnlyShowLocalPlayer)
+            else if (SettingsController.OnlyShowLocalPlayer)
             {
                 activePlayerCount = 1;
             }
@@ -855,9 +855,9 @@ public class GameManager : MonoBehaviour
         switch (activePlayerCount)
         {
             case 1:
-                if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue)
+                if (!SettingsController.HighwayPosition.IsPresetValue)
                 {
-                    cameraX = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue / 10f;
+                    cameraX = SettingsController.HighwayPosition.CurrentValue / 10f;
                 }
                 break;
             case 2:
@@ -889,7 +889,7 @@ public class GameManager : MonoBehaviour
             GameObject prefab = Resources.Load<GameObject>(GetPlayerPrefabPath(chPlayer) + activePlayerCount.ToString());
             prefab.SetActive(false);
             playerObject = Instantiate(prefab, new Vector3(spawnedCount * 100, 0f, 0f), Quaternion.identity);
-            float cameraHeight = (float)Screen.width / (float)Screen.height / 1.7777778f;
+            float cameraHeight = (float)Screen.width / Screen.height / 1.7777778f;
             if (GlobalVariables.instance.playerCount == 1 && chPlayer.playerProfile.HasModChartModifier)
             {
                 hud.position = hudPosition;
@@ -910,7 +910,7 @@ public class GameManager : MonoBehaviour
             }
             players[j] = basePlayer;
             spawnedCount++;
-            if (globals.isPracticeEnabled || (int)(IntGameSetting)SettingsController.EncoreSetting > 100 || !(bool)SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || chPlayer.playerProfile.instrument == Instrument.ProDrums || chPlayer.playerProfile.instrument == Instrument.Drums)
+            if (globals.isPracticeEnabled || (int)SettingsController.EncoreSetting > 100 || !SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || chPlayer.playerProfile.instrument == Instrument.ProDrums || chPlayer.playerProfile.instrument == Instrument.Drums)
             {
                 players[j].canPitchShift = false;
             }
@@ -947,7 +947,7 @@ public class GameManager : MonoBehaviour
                 break;
             }
         }
-        if ((allBots && !(bool)SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
+        if ((allBots && !SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
         {
             hud.gameObject.SetActive(false);
         }
@@ -1042,7 +1042,7 @@ public class GameManager : MonoBehaviour
             endTick = Chart.GetLastTick();
         }
         practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
-        if (((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue)
+        if (SettingsController.EncoreSetting.IsPresetValue)
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
         }
@@ -1054,7 +1054,7 @@ public class GameManager : MonoBehaviour
         timelineState.SetElapsedTime(maxReachedTime = seekTime);
         endTime = Chart.GetTimeAtTick(endTick) + 1f;
         songEndTime = endTime;
-        bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
+        bool applyModifiers = SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
         List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
@@ -1130,7 +1130,7 @@ public class GameManager : MonoBehaviour
             endTick = Chart.GetLastTick();
         }
         practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
-        if (((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue)
+        if (SettingsController.EncoreSetting.IsPresetValue)
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
         }
@@ -1142,7 +1142,7 @@ public class GameManager : MonoBehaviour
         timelineState.ElapsedTime = maxReachedTime = seekTime;
         endTime = Chart.GetTimeAtTick(endTick) + 1f;
         songEndTime = endTime;
-        bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
+        bool applyModifiers = SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
         List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
@@ -1198,7 +1198,7 @@ public class GameManager : MonoBehaviour
 
     public void PauseForSeek()
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -1222,7 +1222,7 @@ public class GameManager : MonoBehaviour
         {
             return 0f;
         }
-        return (float)(int)(currentTicks - lastTicks) / (float)measureTicks;
+        return (float)(int)(currentTicks - lastTicks) / measureTicks;
     }
 
     public Vector3 GetHudPosition()
@@ -1230,9 +1230,9 @@ public class GameManager : MonoBehaviour
         switch (activePlayerCount)
         {
             case 1:
-                if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue && SettingsController.HudLayout.FollowHighway)
+                if (!SettingsController.HighwayPosition.IsPresetValue && SettingsController.HudLayout.FollowHighway)
                 {
-                    int highwayPosition = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue;
+                    int highwayPosition = SettingsController.HighwayPosition.CurrentValue;
                     float x = 0.2f;
                     if (highwayPosition < 0)
                     {
@@ -1255,7 +1255,7 @@ public class GameManager : MonoBehaviour
 
     public void RestartSectionRoutine(int startSection)
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -1336,7 +1336,7 @@ public class GameManager : MonoBehaviour
                 {
                     RestartPractice();
                 }
-                if (((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue != 100)
+                if (SettingsController.EncoreSetting.CurrentValue != 100)
                 {
                     return;
                 }
@@ -1378,7 +1378,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Loading Song: " + song.Artist.Text2 + " - " + song.Name.Text2);
         bool loadedLocally = false;
         GlobalVariables.instance.hasPausedSongAtEnd = false;
-        bool allowSpeedChange = !((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
+        bool allowSpeedChange = !SettingsController.EncoreSetting.IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
         BassAudioManager.instance.LoadSong(song, allowSpeedChange, GlobalVariables.instance.isPracticeEnabled ? Chart.Instrument2.Song : (Chart.Instrument2.Song | Chart.Instrument2.Crowd), Chart.Instrument2.None);
         if (!CHNetManager.instance.IsConnected || CHNetManager.instance.IsReady)
         {
@@ -1478,6 +1478,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         RhythmEvent timeSignature = Chart.GetTimeSignatureAt(currentTicks);
-        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.Denominator * (float)timeSignature.Numerator);
+        measureTicks = (int)(Chart.ResolutionInt * 4f / timeSignature.Denominator * timeSignature.Numerator);
     }
 }
