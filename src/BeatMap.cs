@@ -24,7 +24,7 @@ public class BeatMap
 				beatsSinceChange = 0;
 				beatInMeasure = 0;
 			}
-			if ((long)beatInMeasure == (long)((ulong)current.Numerator))
+			if (beatInMeasure == current.Numerator)
 			{
 				beatInMeasure = 0;
 			}
@@ -32,94 +32,73 @@ public class BeatMap
 			{
 				if (current.Numerator == 1u && beatsSinceChange > 0)
 				{
-					if (current.Denominator <= 4u || (long)beatsSinceChange % (long)((ulong)subdivision) == 0L)
+					if (current.Denominator <= 4u || beatsSinceChange % subdivision == 0L)
 					{
-						this.AddBeat(chart, tick, BeatKind.BEAT_STRONG);
+						AddBeat(chart, tick, BeatKind.BEAT_STRONG);
 					}
 					else
 					{
-						this.AddBeat(chart, tick, BeatKind.BEAT_WEAK);
+						AddBeat(chart, tick, BeatKind.BEAT_WEAK);
 					}
 				}
 				else
 				{
 					if (previous != null && previous.Denominator > 4u)
 					{
-						this.BeatTypes[this.BeatTypes.Count - 1] = BeatKind.BEAT_WEAK;
+						BeatTypes[BeatTypes.Count - 1] = BeatKind.BEAT_WEAK;
 					}
-					this.AddBeat(chart, tick, BeatKind.MEASURE);
+					AddBeat(chart, tick, BeatKind.MEASURE);
 				}
 			}
-			else if (current.Denominator <= 4u || (long)beatInMeasure % (long)((ulong)subdivision) == 0L)
+			else if (current.Denominator <= 4u || beatInMeasure % subdivision == 0L)
 			{
-				this.AddBeat(chart, tick, BeatKind.BEAT_STRONG);
+				AddBeat(chart, tick, BeatKind.BEAT_STRONG);
 			}
 			else
 			{
-				this.AddBeat(chart, tick, BeatKind.BEAT_WEAK);
+				AddBeat(chart, tick, BeatKind.BEAT_WEAK);
 			}
 			beatInMeasure++;
 			beatsSinceChange++;
-			tick += (uint)(chart.ResolutionInt * 4f / (float)current.Denominator);
+			tick += (uint)(chart.ResolutionInt * 4f / current.Denominator);
 			previous = current;
 		}
-		this.lastMeasureIndex = this.MeasureTimes.Count - 1;
+		lastMeasureIndex = MeasureTimes.Count - 1;
 	}
 	public BeatMap()
 	{
-		this.BeatTimes = new List<float>();
-		this.MeasureTimes = new List<float>();
-		this.BeatTypes = new List<BeatKind>();
+		BeatTimes = new List<float>();
+		MeasureTimes = new List<float>();
+		BeatTypes = new List<BeatKind>();
 	}
 	public int BeatCount
 	{
 		get
 		{
-			return this.BeatTimes.Count;
+			return BeatTimes.Count;
 		}
 	}
 	public void AdvanceTo(double time)
 	{
-		while (this.MeasureCursor <= this.lastMeasureIndex && time > (double)this.MeasureTimes[this.MeasureCursor])
+		while (MeasureCursor <= lastMeasureIndex && time > MeasureTimes[MeasureCursor])
 		{
-			this.MeasureCursor++;
+			MeasureCursor++;
 		}
 	}
 	public int MeasureCursor { get; private set; }
-	public int Length
-	{
-		get
-		{
-			return this.BeatTimes.Count;
-		}
-	}
-	public int EntryCount
-	{
-		get
-		{
-			return this.BeatTimes.Count;
-		}
-	}
 	private void AddBeat(Chart chart, uint tick, BeatKind kind)
 	{
-		this.BeatTimes.Add(chart.GetTimeAtTick(tick));
-		this.BeatTypes.Add(kind);
+		BeatTimes.Add(chart.GetTimeAtTick(tick));
+		BeatTypes.Add(kind);
 		if (kind == BeatKind.MEASURE)
 		{
-			this.MeasureTimes.Add(this.BeatTimes.Last<float>());
-		}
-	}
-	public int BeatTotal
-	{
-		get
-		{
-			return this.BeatTimes.Count;
+			MeasureTimes.Add(BeatTimes.Last());
 		}
 	}
 	public int GetMeasureIndex(Note note)
 	{
-		int index = this.MeasureCursor;
-		while (index < this.MeasureTimes.Count && (double)note.Time >= (double)this.MeasureTimes[index])
+		int index = MeasureCursor;
+		while (index < MeasureTimes.Count && note.Time >= MeasureTimes[index])
 		{
 			index++;
 		}

@@ -13,7 +13,7 @@ public class BeatPulse : MonoBehaviour
     {
         gameManager = FindObjectOfType<GameManager>();
         Timeline = gameManager.ChartTimeline;
-        if (Timeline.BeatTotal < 2) { base.enabled = false; return; }
+        if (Timeline.BeatCount < 2) { base.enabled = false; return; }
         AdvanceBeat();
     }
 

@@ -138,7 +138,7 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 				}
 			}
 		}
-		this.lastBeatIndex = this.beatMap.BeatTotal - 1;
+		this.lastBeatIndex = this.beatMap.BeatCount - 1;
 		while (this.lastBeatIndex > 0)
 		{
 			if (num > this.beatMap.BeatTimes[this.lastBeatIndex])
@@ -147,7 +147,7 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 			}
 			this.lastBeatIndex--;
 		}
-		if (this.lastBeatIndex < this.beatMap.BeatTotal - 1)
+		if (this.lastBeatIndex < this.beatMap.BeatCount - 1)
 		{
 			this.lastBeatIndex++;
 		}
