@@ -92,7 +92,7 @@ public static class NoteProcessor
 
     public static void ClearExtraFlags(List<Note> notes, StrikeCore.Instrument instrument)
     {
-        Note.NoteFlags keptFlags = ~(Note.NoteFlags)0xC000;
+        Note.NoteFlags keptFlags = ~(Note.NoteFlags.DRUMS_GHOST | Note.NoteFlags.DRUMS_ACCENT);
         for (int index = 0; index < notes.Count; index++)
         {
             notes[index].flags = notes[index].flags & keptFlags;
@@ -199,20 +199,20 @@ public static class NoteProcessor
 
     public static void SplitFlams(List<Note> notes, List<ChartNote> activationNotes)
     {
-        Dictionary<int, bool> leftHandFlipIndexRemovalDictionary = new Dictionary<int, bool>(500);
+        Dictionary<int, bool> insertedFlamIndices = new Dictionary<int, bool>(500);
         int activationIndex = 0;
         for (int index = 0; index < notes.Count; index++)
         {
-            if (leftHandFlipIndexRemovalDictionary.ContainsKey(index) == false && ((notes[index].flags & Note.NoteFlags.DRUMS_FLAM) != 0) && ((notes[index].FretMask & (256 + 128)) == 0))
+            if (insertedFlamIndices.ContainsKey(index) == false && ((notes[index].flags & Note.NoteFlags.DRUMS_FLAM) != 0) && ((notes[index].FretMask & (256 + 128)) == 0))
             {
                 if (!(notes[index].IsDisjoint == true) || notes[index].ChordSize <= 2 && ((notes[index].ChordFretMask & (256 + 128)) != 0))
                 {
                     notes[index].flags |= Note.NoteFlags.CHORD | Note.NoteFlags.DISJOINT | Note.NoteFlags.EXTENDED_SUSTAIN;
                     Note note = new Note(notes[index]);
-                    note.flags = note.flags & ~(Note.NoteFlags)0x0008;
+                    note.flags = note.flags & ~Note.NoteFlags.EXTENDED_SUSTAIN;
                     if ((notes[index].flags & Note.NoteFlags.DRUM_ACTIVATION) != 0)
                     {
-                        notes[index].flags = notes[index].flags & ~(Note.NoteFlags)0x0100;
+                        notes[index].flags = notes[index].flags & ~Note.NoteFlags.DRUM_ACTIVATION;
                         note.flags |= Note.NoteFlags.DRUM_ACTIVATION;
                         activationNotes[activationIndex].CurrentNote = note;
                         activationIndex++;
@@ -249,7 +249,7 @@ public static class NoteProcessor
                     notes[index].LinkedNext = note;
                     note.LinkedPrevious = notes[index];
                     notes.Insert(index + 1, note);
-                    leftHandFlipIndexRemovalDictionary[index + 1] = true;
+                    insertedFlamIndices[index + 1] = true;
                     index++;
                 }
             }
@@ -351,12 +351,12 @@ public static class NoteProcessor
 
     public static void RandomizeLanes(List<Note> notes, StrikeCore.Instrument instrument)
     {
-        BitRange ranFourBitsHelper = new BitRange();
+        BitRange laneRange = new BitRange();
         int seed = 0;
-        string text = GlobalVariables.instance.trackMetaData.checksumString;
-        for (int index = 0; index < text.Length; index++)
+        string checksum = GlobalVariables.instance.trackMetaData.checksumString;
+        for (int index = 0; index < checksum.Length; index++)
         {
-            seed += (int)text[index];
+            seed += checksum[index];
         }
         UnityEngine.Random.InitState(seed);
         ushort previousLanes = 0;
@@ -372,23 +372,23 @@ public static class NoteProcessor
             case StrikeCore.Instrument.BASS_LEFTY_FLIP:
             case StrikeCore.Instrument.GUITAR_5_LEFTY_FLIP:
             case StrikeCore.Instrument.BASS_5_LEFTY_FLIP:
-                ranFourBitsHelper.range = 6;
+                laneRange.range = 6;
                 break;
             case StrikeCore.Instrument.VOCALS:
             case StrikeCore.Instrument.KEYS:
             case StrikeCore.Instrument.GUITAR:
             case StrikeCore.Instrument.BASS:
             case StrikeCore.Instrument.GUITAR_5:
-                ranFourBitsHelper.range = 5;
+                laneRange.range = 5;
                 break;
             case StrikeCore.Instrument.DRUMS_PRO:
-                ranFourBitsHelper.range = 7;
+                laneRange.range = 7;
                 break;
             case StrikeCore.Instrument.DRUMS:
-                ranFourBitsHelper.range = 4;
+                laneRange.range = 4;
                 break;
         }
-        ushort fullMask = (ushort)((1 << ranFourBitsHelper.range) - 1);
+        ushort fullMask = (ushort)((1 << laneRange.range) - 1);
         ushort openMask = GetOpenNoteMask(instrument);
         foreach (Note note in notes)
         {
@@ -418,7 +418,7 @@ public static class NoteProcessor
                     {
                         do
                         {
-                            lanes = PickRandomLanes(laneCount, ref ranFourBitsHelper);
+                            lanes = PickRandomLanes(laneCount, ref laneRange);
                         }
                         while (isDrums
                             ? (lanes & ToPadAndCymbalBits(currentLanes)) != 0
@@ -792,17 +792,16 @@ public static class NoteProcessor
 
     internal static ushort ToPadAndCymbalBits(ushort lanes)
     {
-        ushort result = WithCymbalBits(ToPadBits(lanes));
-        return result;
+        return WithCymbalBits(ToPadBits(lanes));
     }
 
-    private static ushort PickRandomLanes(int laneCount, ref BitRange ranFourBitsHelper)
+    private static ushort PickRandomLanes(int laneCount, ref BitRange laneRange)
     {
         ushort lanes = 0;
         int i = 0;
         for (; i < laneCount; i++)
         {
-            int bit = UnityEngine.Random.Range(0, ranFourBitsHelper.range);
+            int bit = UnityEngine.Random.Range(0, laneRange.range);
             ushort lane = (ushort)(1 << bit);
             if ((lanes & lane) == 0)
             {
