@@ -8,9 +8,9 @@ public class CHPlayer
     {
         get
         {
-            if (this.rewiredPlayer == null)
+            if (rewiredPlayer == null)
             {
-                return this.playerProfile?.isRemotePlayer ?? false;
+                return playerProfile?.isRemotePlayer ?? false;
             }
             return true;
         }
@@ -20,7 +20,7 @@ public class CHPlayer
     {
         get
         {
-            return this.playerProfile.isRemotePlayer;
+            return playerProfile.isRemotePlayer;
         }
     }
 
@@ -28,7 +28,7 @@ public class CHPlayer
     {
         get
         {
-            return VersusScoring.PlayerStats[this.playerIndex];
+            return VersusScoring.PlayerStats[playerIndex];
         }
     }
 
@@ -36,7 +36,7 @@ public class CHPlayer
     {
         get
         {
-            return this.playerProfile.controllerType.GetControllerType;
+            return playerProfile.controllerType.GetControllerType;
         }
     }
 
@@ -45,26 +45,26 @@ public class CHPlayer
 
     public bool InputMethodIsController()
     {
-        return this.playerProfile.midiDevice.CurrentValue == -1;
+        return playerProfile.midiDevice.CurrentValue == -1;
     }
 
     public void ReleasePlayer()
     {
-        this.rewiredPlayer.isPlaying = false;
-        this.rewiredPlayer = null;
+        rewiredPlayer.isPlaying = false;
+        rewiredPlayer = null;
     }
 
     public bool HasFullKeyMapping()
     {
-        if (this.IsRemote)
+        if (IsRemote)
         {
             return false;
         }
-        return this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 40, true) != null
-            && this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 41, true) != null
-            && this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 42, true) != null
-            && this.rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 43, true) != null
-            && (int)this.playerProfile.midiDevice == -1;
+        return rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 40, true) != null
+            && rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 41, true) != null
+            && rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 42, true) != null
+            && rewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 43, true) != null
+            && (int)playerProfile.midiDevice == -1;
     }
 
     public static void SetKeyboardActiveFromZero(bool active)

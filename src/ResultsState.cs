@@ -9,12 +9,12 @@ internal class ResultsState : GameplayStateBase
 
 	protected override void RegisterHandlers()
 	{
-		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(this.OnPlayerSelected));
+		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(OnPlayerSelected));
 	}
 
 	public override void OnPlayerReady(PlayerStatusMessage message)
 	{
-		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes ?? new PlayerStatsBox[0])
+		foreach (PlayerStatsBox playerStatsBox in statsBoxes ?? new PlayerStatsBox[0])
 		{
 			if (playerStatsBox.PlayerIndex == message.PlayerIndex)
 			{
@@ -35,11 +35,11 @@ internal class ResultsState : GameplayStateBase
 			case GameCommand.Quit:
 				UnityEngine.Object.FindObjectOfType<EndOfSong>().CloseResults();
 				SongLibrary.ClearRecentLists();
-				this.statsBoxes = null;
+				statsBoxes = null;
 				return true;
 			case GameCommand.Continue:
 				UnityEngine.Object.FindObjectOfType<EndOfSong>().ContinueResults();
-				this.statsBoxes = null;
+				statsBoxes = null;
 				return true;
 			default:
 				return false;
@@ -48,7 +48,7 @@ internal class ResultsState : GameplayStateBase
 
 	public override void OnPlayerLeft(int playerIndex)
 	{
-		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes ?? new PlayerStatsBox[0])
+		foreach (PlayerStatsBox playerStatsBox in statsBoxes ?? new PlayerStatsBox[0])
 		{
 			if (playerStatsBox.PlayerIndex == playerIndex)
 			{
@@ -59,33 +59,33 @@ internal class ResultsState : GameplayStateBase
 
 	private void OnPlayerSelected()
 	{
-		GetReader().ReadMessage<PlayerSelectedMessage>(this.selectedMessage);
-		foreach (PlayerStatsBox playerStatsBox in this.statsBoxes ?? new PlayerStatsBox[0])
+		GetReader().ReadMessage<PlayerSelectedMessage>(selectedMessage);
+		foreach (PlayerStatsBox playerStatsBox in statsBoxes ?? new PlayerStatsBox[0])
 		{
-			if (playerStatsBox.PlayerIndex == this.selectedMessage.PlayerSlot)
+			if (playerStatsBox.PlayerIndex == selectedMessage.PlayerSlot)
 			{
-				playerStatsBox.ApplySelection(this.selectedMessage.Selection);
+				playerStatsBox.ApplySelection(selectedMessage.Selection);
 			}
 		}
 	}
 
 	public override void Refresh()
 	{
-		if (this.statsBoxes == null || this.statsBoxes.Length == 0)
+		if (statsBoxes == null || statsBoxes.Length == 0)
 		{
-			this.statsBoxes = UnityEngine.Object.FindObjectsOfType<PlayerStatsBox>();
+			statsBoxes = UnityEngine.Object.FindObjectsOfType<PlayerStatsBox>();
 			return;
 		}
-		if (OnlineLobby.Instance.IsSpectator && !this.startSent)
+		if (OnlineLobby.Instance.IsSpectator && !startSent)
 		{
-			this.startSent = true;
+			startSent = true;
 			OnlineLobby.Instance.SendStart();
 		}
 	}
 
 	public override void Load()
 	{
-		this.startSent = false;
+		startSent = false;
 	}
 
 	public override void Enter()

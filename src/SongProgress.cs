@@ -36,8 +36,8 @@ public class SongProgress : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GameObject gameObject = GameObject.Find("Game Manager");
-		gameManager = gameObject.GetComponent<GameManager>();
+		GameObject manager = GameObject.Find("Game Manager");
+		gameManager = manager.GetComponent<GameManager>();
 	}
 
 	private void FixedUpdate()
@@ -65,20 +65,19 @@ public class SongProgress : MonoBehaviour
 		}
 		if (!(gameManager.songTime < 0.0))
 		{
-			float num2;
+			float progress;
 			if (!GlobalVariables.instance.isPracticeEnabled)
 			{
-				double num = gameManager.songTime / gameManager.songEndTime;
-				num2 = (float)num;
+				progress = (float)(gameManager.songTime / gameManager.songEndTime);
 			}
 			else
 			{
-				num2 = (float)((gameManager.songTime - gameManager.practiceStartTime) / (gameManager.songEndTime - gameManager.practiceStartTime));
+				progress = (float)((gameManager.songTime - gameManager.practiceStartTime) / (gameManager.songEndTime - gameManager.practiceStartTime));
 			}
-			num2 = Mathf.Clamp(num2, 0f, 1f);
-			GlobalVariables.progress = Mathf.CeilToInt(num2 * 100f);
-			knobPosition.x = knobStartX + (knobEndX - knobStartX) * num2;
-			fillScale.x = fillMaxWidth * num2;
+			progress = Mathf.Clamp(progress, 0f, 1f);
+			GlobalVariables.progress = Mathf.CeilToInt(progress * 100f);
+			knobPosition.x = knobStartX + (knobEndX - knobStartX) * progress;
+			fillScale.x = fillMaxWidth * progress;
 			fillTransform.localScale = fillScale;
 			knobTransform.localPosition = knobPosition;
 		}

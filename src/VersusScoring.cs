@@ -40,15 +40,15 @@ public static class VersusScoring
 
     public static bool AllPlayersFullCombo()
     {
-        int Counter = 0;
+        int count = 0;
         for (int i = 0; i < PlayerStats.Length; i++)
         {
             if (GlobalVariables.instance.CHPlayerList[i].isPlaying && PlayerStats[i].IsFC)
             {
-                Counter++;
+                count++;
             }
         }
-        return Counter == GlobalVariables.instance.playerCount;
+        return count == GlobalVariables.instance.playerCount;
     }
 
     public static byte AverageAccuracy()
@@ -85,17 +85,17 @@ public static class VersusScoring
     {
         EnsurePlayerStats();
 
-        StrikeCore.PlayerStats oldStats = PlayerStats[(int)remoteProfile.PlayerSlot];
+        StrikeCore.PlayerStats oldStats = PlayerStats[remoteProfile.PlayerSlot];
 
-        PlayerStats[(int)remoteProfile.PlayerSlot] = remoteProfile.PlayerStats;
+        PlayerStats[remoteProfile.PlayerSlot] = remoteProfile.PlayerStats;
 
-        PlayerStats[(int)remoteProfile.PlayerSlot].chartBaseScore = oldStats.chartBaseScore;
-        PlayerStats[(int)remoteProfile.PlayerSlot].isRemotePlayer = true;
+        PlayerStats[remoteProfile.PlayerSlot].chartBaseScore = oldStats.chartBaseScore;
+        PlayerStats[remoteProfile.PlayerSlot].isRemotePlayer = true;
     }
 
     public static void UpdateFromPlayers(Chart chart, BasePlayer[] players)
     {
-        List<SongSection> notes = chart.Sections;
+        List<SongSection> sections = chart.Sections;
 
         EnsurePlayerStats();
 
@@ -104,18 +104,18 @@ public static class VersusScoring
         // As such, we don't actually want to include the marker
         if (chart.Sections[chart.Sections.Count - 1].Name.Equals("_endofsong", StringComparison.OrdinalIgnoreCase))
         {
-            notes = new List<SongSection>(chart.Sections.Count - 1);
+            sections = new List<SongSection>(chart.Sections.Count - 1);
 
             for (int i = 0; i < chart.Sections.Count - 1; i++)
             {
-                notes.Add(chart.Sections[i]);
+                sections.Add(chart.Sections[i]);
             }
         }
 
-        SectionNames = new string[notes.Count];
+        SectionNames = new string[sections.Count];
         for (int i = 0; i < SectionNames.Length; i++)
         {
-            SectionNames[i] = notes[i].Name;
+            SectionNames[i] = sections[i].Name;
         }
 
         for (int i = 0; i < players.Length; i++)
@@ -126,7 +126,7 @@ public static class VersusScoring
             {
                 if (!player.playerStuff.playerProfile.isRemotePlayer)
                 {
-                    PlayerStats[i] = player.BuildPlayerStats(notes);
+                    PlayerStats[i] = player.BuildPlayerStats(sections);
                 }
                 else
                 {
@@ -197,17 +197,17 @@ public static class VersusScoring
         TeamScore += tempSoloBonus;
 
         MarkVersusWinner();
-        bool DEBUG_hasWinner = false;
+        bool hasWinner = false;
         foreach (var stat in PlayerStats)
         {
             if (stat.versusWinner)
             {
-                DEBUG_hasWinner = true;
+                hasWinner = true;
                 break;
             }
         }
 
-        if (!DEBUG_hasWinner)
+        if (!hasWinner)
         {
             Debug.Log("No Winner for " + GlobalVariables.instance.trackMetaData.Name_StrippedTags + "!");
             for (int j = 0; j < PlayerStats.Length; j++)
