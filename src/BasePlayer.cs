@@ -87,12 +87,6 @@ public class BasePlayer : MonoBehaviour
 
     private bool shownStarPower;
 
-    public List<Note> Notes
-    {
-        get { return notes; }
-        set { notes = value; }
-    }
-
     public Note LastNote => lastNote;
 
     public Note NextNote
@@ -163,16 +157,6 @@ public class BasePlayer : MonoBehaviour
         {
             soloCounter.LoadSections(_GameManager.Chart);
         }
-    }
-
-    public int GetStarPoints()
-    {
-        return CalculateBaseScore();
-    }
-
-    public void ResetStats()
-    {
-        ResetCounters();
     }
 
     public virtual void ResetCounters()

@@ -306,7 +306,7 @@ public class GameManager : MonoBehaviour
             practiceData.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
             practiceData.Add("stars", VersusScoring.TeamStars);
             practiceData.Add("groupNotesHit", _basePlayer.notesHitCount);
-            practiceData.Add("groupNotesMissed", _basePlayer.Notes.Count);
+            practiceData.Add("groupNotesMissed", _basePlayer.notes.Count);
             practiceData.Add("groupScore", _basePlayer.score);
             practiceData.Add("groupOverHits", _basePlayer.overstrums);
             practiceData.Add("isRestart", isRestart);
@@ -418,7 +418,7 @@ public class GameManager : MonoBehaviour
 
     public void RestartPractice()
     {
-        if (_basePlayer.Notes.Count > 0 && songTime > _basePlayer.Notes[0].Time)
+        if (_basePlayer.notes.Count > 0 && songTime > _basePlayer.notes[0].Time)
         {
             Dictionary<string, object> data = new Dictionary<string, object>();
             data.Add("hasBots", hasBots);
@@ -442,13 +442,13 @@ public class GameManager : MonoBehaviour
             data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
             data.Add("stars", VersusScoring.TeamStars);
             data.Add("groupNotesHit", _basePlayer.notesHitCount);
-            data.Add("groupNotesMissed", _basePlayer.Notes.Count);
+            data.Add("groupNotesMissed", _basePlayer.notes.Count);
             data.Add("groupScore", _basePlayer.score);
             data.Add("groupOverHits", _basePlayer.overstrums);
             Analytics.CustomEvent("PracticeReset", data);
         }
         maxReachedTime = songTime = displayTime = 0d;
-        _basePlayer.ResetStats();
+        _basePlayer.ResetCounters();
         StartSongAt(practiceStart, practiceSectionCount, false);
         practiceUI.ResetHitDisplay();
     }
@@ -470,7 +470,7 @@ public class GameManager : MonoBehaviour
         while (true)
         {
             displayTime = 0d;
-            _basePlayer.ResetStats();
+            _basePlayer.ResetCounters();
             BassAudioManager.instance.SeekTo(sectionStart);
             BassAudioManager.instance.ResumeSong(true);
             yield return new WaitForSeconds((sectionEnd - sectionStart) / SettingsController.EncoreSetting.GetFloatPercent);
@@ -906,7 +906,7 @@ public class GameManager : MonoBehaviour
             if (!GlobalVariables.instance.isPracticeEnabled)
             {
                 basePlayer.ConfigurePlayerSettings();
-                starProgress.AddPointsFromStart(basePlayer.GetStarPoints());
+                starProgress.AddPointsFromStart(basePlayer.CalculateBaseScore());
             }
             players[j] = basePlayer;
             spawnedCount++;
@@ -1064,19 +1064,19 @@ public class GameManager : MonoBehaviour
         float noteSpan = 1648f;
         if (rangeNotes.Count > 0)
         {
-            _basePlayer.Notes = rangeNotes;
+            _basePlayer.notes = rangeNotes;
             noteCount = CountNotes(rangeNotes);
             Note firstNote = rangeNotes[0];
             Note lastNote = rangeNotes[rangeNotes.Count - 1];
             noteSpan = ((noteCount > 1) ? (lastNote.Time - firstNote.Time) : 271f);
         }
-        else if (_basePlayer.Notes != null)
+        else if (_basePlayer.notes != null)
         {
-            _basePlayer.Notes.Clear();
+            _basePlayer.notes.Clear();
         }
         else
         {
-            _basePlayer.Notes = new List<Note>();
+            _basePlayer.notes = new List<Note>();
         }
         _basePlayer.ResetNotes();
         _basePlayer.beatlines.Reset();
@@ -1152,19 +1152,19 @@ public class GameManager : MonoBehaviour
         float noteSpan = 0f;
         if (rangeNotes.Count > 0)
         {
-            _basePlayer.Notes = rangeNotes;
+            _basePlayer.notes = rangeNotes;
             noteCount = CountNotes(rangeNotes);
             Note firstNote = rangeNotes[0];
             Note lastNote = rangeNotes[rangeNotes.Count - 1];
             noteSpan = ((noteCount > 0) ? (lastNote.Time - firstNote.Time) : 0f);
         }
-        else if (_basePlayer.Notes != null)
+        else if (_basePlayer.notes != null)
         {
-            _basePlayer.Notes.Clear();
+            _basePlayer.notes.Clear();
         }
         else
         {
-            _basePlayer.Notes = new List<Note>();
+            _basePlayer.notes = new List<Note>();
         }
         _basePlayer.ResetNotes();
         _basePlayer.beatlines.Reset();

@@ -103,7 +103,7 @@ public class PracticeTests : IDisposable
         Assert.Equal(2, loops);
         Assert.InRange(low, 2.25, 2.4);
         Assert.InRange(high, 7.7, 7.8);
-        Assert.Equal(new[] { 5f, 6f }, game._basePlayer.Notes.Select(note => (float)Math.Round(note.Time, 2)));
+        Assert.Equal(new[] { 5f, 6f }, game._basePlayer.notes.Select(note => (float)Math.Round(note.Time, 2)));
         Assert.Equal(game.songTime < 4 ? "Intro" : "Verse", game.Chart.Sections[game.currentSectionIndex].Name);
 
         GameplayTests.RunTo(game, 5.5);
@@ -118,7 +118,7 @@ public class PracticeTests : IDisposable
         Engine.Frames(5, 1f / 60f);
         Assert.Equal(new[] { 0u, 0u }, new[] { game.practiceStartTick, game.practiceEndTick });
         Assert.InRange(game.songTime, -2, -1.8);
-        Assert.Equal(16, game._basePlayer.Notes.Count);
+        Assert.Equal(16, game._basePlayer.notes.Count);
 
         GameplayTests.RunTo(game, 4);
         menu = Pause();
@@ -132,7 +132,7 @@ public class PracticeTests : IDisposable
         Assert.Equal(1, loops);
         Assert.InRange(low, 6, 6.1);
         Assert.InRange(high, 12.9, 13);
-        Assert.Equal(new[] { 8f, 9f, 10f, 11f }, game._basePlayer.Notes.Select(note => (float)Math.Round(note.Time, 2)));
+        Assert.Equal(new[] { 8f, 9f, 10f, 11f }, game._basePlayer.notes.Select(note => (float)Math.Round(note.Time, 2)));
     }
 
     [Fact]
@@ -191,7 +191,7 @@ public class PracticeTests : IDisposable
 
         Assert.False(game.practiceUI.GetComponentInChildren<PracticeSectionDisplay>().enabled);
         Assert.InRange(game.songTime, 1.9, 2.1);
-        Assert.Equal(new[] { 3f, 4f, 5f, 6f }, game._basePlayer.Notes.Select(note => (float)Math.Round(note.Time, 2)));
+        Assert.Equal(new[] { 3f, 4f, 5f, 6f }, game._basePlayer.notes.Select(note => (float)Math.Round(note.Time, 2)));
     }
 
     [Fact]
