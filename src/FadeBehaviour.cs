@@ -17,11 +17,6 @@ public class FadeBehaviour : MonoBehaviour
         FadeIntoSceneTransitionNoDestroy(sceneName, DefaultDuration);
     }
 
-    public void LoadScene(string sceneName, float duration)
-    {
-        FadeIntoSceneTransitionNoDestroy(sceneName, duration);
-    }
-
     private void Awake()
     {
         Instance = this;

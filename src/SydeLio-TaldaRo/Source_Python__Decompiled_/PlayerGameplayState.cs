@@ -199,7 +199,7 @@ public class PlayerGameplayState : GameplayStateBase
         {
             this.gameManager = null;
             this.localPlayer = null;
-            FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Gameplay", 0f);
             return true;
         }
         if (command == GameCommand.NextSong)
@@ -207,7 +207,7 @@ public class PlayerGameplayState : GameplayStateBase
             this.gameManager = null;
             this.localPlayer = null;
             GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[++GlobalVariables.instance.setlistIndex];
-            FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Gameplay", 0f);
             return true;
         }
         if (command != GameCommand.ReturnToMenu)
@@ -225,7 +225,7 @@ public class PlayerGameplayState : GameplayStateBase
             SongLibrary.ClearRecentLists();
             BassAudioManager.instance.Unload();
 
-            FadeBehaviour.Instance.LoadScene("Main Menu", 0f);
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Main Menu", 0f);
             return true;
         }
 
