@@ -233,7 +233,7 @@ public class GameManager : MonoBehaviour
         }
         if (GlobalVariables.instance.spdBypassAutosync)
         {
-            SettingsController.EncoreSetting.CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
+            SettingsController.SongSpeedSetting.CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
         }
         globals = GlobalVariables.instance;
         GlobalVariables.instance.SetMenuState(false);
@@ -336,7 +336,7 @@ public class GameManager : MonoBehaviour
         data.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
         data.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
         data.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
-        data.Add("songSpeed", SettingsController.EncoreSetting.CurrentValue);
+        data.Add("songSpeed", SettingsController.SongSpeedSetting.CurrentValue);
         data.Add("playTime", (float)songTime);
         data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
         data.Add("stars", VersusScoring.TeamStars);
@@ -456,7 +456,7 @@ public class GameManager : MonoBehaviour
     private IEnumerator SectionPlaybackRoutine(int startSection)
     {
         yield return new WaitForSeconds(1f);
-        float sectionStart = Chart.Sections[startSection].time * SettingsController.EncoreSetting.GetFloatPercent;
+        float sectionStart = Chart.Sections[startSection].time * SettingsController.SongSpeedSetting.GetFloatPercent;
         float sectionEnd;
         if (startSection + 1 >= Chart.Sections.Count)
         {
@@ -466,14 +466,14 @@ public class GameManager : MonoBehaviour
         {
             sectionEnd = Chart.Sections[startSection + 1].time;
         }
-        sectionEnd *= SettingsController.EncoreSetting.GetFloatPercent;
+        sectionEnd *= SettingsController.SongSpeedSetting.GetFloatPercent;
         while (true)
         {
             displayTime = 0d;
             _basePlayer.ResetCounters();
             BassAudioManager.instance.SeekTo(sectionStart);
             BassAudioManager.instance.ResumeSong(true);
-            yield return new WaitForSeconds((sectionEnd - sectionStart) / SettingsController.EncoreSetting.GetFloatPercent);
+            yield return new WaitForSeconds((sectionEnd - sectionStart) / SettingsController.SongSpeedSetting.GetFloatPercent);
         }
     }
 
@@ -659,7 +659,7 @@ public class GameManager : MonoBehaviour
             ResumeAtPausedPosition();
             yield break;
         }
-        pausedPosition -= rewindSeconds * SettingsController.EncoreSetting.GetFloatPercent;
+        pausedPosition -= rewindSeconds * SettingsController.SongSpeedSetting.GetFloatPercent;
         double targetTime = songTime - rewindSeconds;
         BassAudioManager.instance.SeekTo((float)pausedPosition);
         GameAudioManager.PlaySound(SoundID.HighwayRewind);
@@ -676,7 +676,7 @@ public class GameManager : MonoBehaviour
             yield return null;
         }
         songTime = targetTime;
-        timelineState.ElapsedTime = pausedPosition / SettingsController.EncoreSetting.GetFloatPercent;
+        timelineState.ElapsedTime = pausedPosition / SettingsController.SongSpeedSetting.GetFloatPercent;
         displayTime = timelineState.OutputTime;
         yield return ResumeRoutine();
     }
@@ -734,7 +734,7 @@ public class GameManager : MonoBehaviour
         {
             offset = -globals.chartSettings.SongOffset / 1000f;
         }
-        float speed = SettingsController.EncoreSetting.GetFloatPercent;
+        float speed = SettingsController.SongSpeedSetting.GetFloatPercent;
         offset /= speed;
         return offset;
     }
@@ -910,7 +910,7 @@ public class GameManager : MonoBehaviour
             }
             players[j] = basePlayer;
             spawnedCount++;
-            if (globals.isPracticeEnabled || (int)SettingsController.EncoreSetting > 100 || !SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || chPlayer.playerProfile.instrument == Instrument.ProDrums || chPlayer.playerProfile.instrument == Instrument.Drums)
+            if (globals.isPracticeEnabled || (int)SettingsController.SongSpeedSetting > 100 || !SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || chPlayer.playerProfile.instrument == Instrument.ProDrums || chPlayer.playerProfile.instrument == Instrument.Drums)
             {
                 players[j].canPitchShift = false;
             }
@@ -1042,7 +1042,7 @@ public class GameManager : MonoBehaviour
             endTick = Chart.GetLastTick();
         }
         practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
-        if (SettingsController.EncoreSetting.IsPresetValue)
+        if (SettingsController.SongSpeedSetting.IsPresetValue)
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
         }
@@ -1100,7 +1100,7 @@ public class GameManager : MonoBehaviour
         }
         practiceUI.ResetHitDisplay();
         practiceOverlay.SetActive(true);
-        BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
+        BassAudioManager.instance.SeekTo(seekTime * SettingsController.SongSpeedSetting.GetFloatPercent);
         startSongRoutine = StartCoroutine(ResumeRoutine());
         ResetSecondaryPlayers();
         GlobalVariables.instance.ApplyFPSCap(true);
@@ -1130,7 +1130,7 @@ public class GameManager : MonoBehaviour
             endTick = Chart.GetLastTick();
         }
         practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
-        if (SettingsController.EncoreSetting.IsPresetValue)
+        if (SettingsController.SongSpeedSetting.IsPresetValue)
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
         }
@@ -1188,7 +1188,7 @@ public class GameManager : MonoBehaviour
         }
         practiceUI.ResetHitDisplay();
         practiceOverlay.SetActive(false);
-        BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
+        BassAudioManager.instance.SeekTo(seekTime * SettingsController.SongSpeedSetting.GetFloatPercent);
         startSongRoutine = StartCoroutine(ResumeRoutine());
         ResetAllPlayers();
         GlobalVariables.instance.ApplyFPSCap(false);
@@ -1336,7 +1336,7 @@ public class GameManager : MonoBehaviour
                 {
                     RestartPractice();
                 }
-                if (SettingsController.EncoreSetting.CurrentValue != 100)
+                if (SettingsController.SongSpeedSetting.CurrentValue != 100)
                 {
                     return;
                 }
@@ -1378,7 +1378,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Loading Song: " + song.Artist.Text2 + " - " + song.Name.Text2);
         bool loadedLocally = false;
         GlobalVariables.instance.hasPausedSongAtEnd = false;
-        bool allowSpeedChange = !SettingsController.EncoreSetting.IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
+        bool allowSpeedChange = !SettingsController.SongSpeedSetting.IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
         BassAudioManager.instance.LoadSong(song, allowSpeedChange, GlobalVariables.instance.isPracticeEnabled ? Chart.Instrument2.Song : (Chart.Instrument2.Song | Chart.Instrument2.Crowd), Chart.Instrument2.None);
         if (!CHNetManager.instance.IsConnected || CHNetManager.instance.IsReady)
         {
@@ -1397,7 +1397,7 @@ public class GameManager : MonoBehaviour
             {
                 yield break;
             }
-            songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.EncoreSetting.GetFloatPercent;
+            songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.SongSpeedSetting.GetFloatPercent;
             globals.chartSettings.songEndTime = songEndTime;
             loadedLocally = true;
             if (CHNetManager.instance.IsConnected)
@@ -1432,7 +1432,7 @@ public class GameManager : MonoBehaviour
         timelineState.LatencyOffset = chartOffset;
         timelineState.LeadTime = syncOffset;
         timelineState.CalibrationOffset = inputOffset;
-        timelineState.SampleRate = SettingsController.EncoreSetting.GetFloatPercent;
+        timelineState.SampleRate = SettingsController.SongSpeedSetting.GetFloatPercent;
         maxReachedTime = songTime = timelineState.PreviewTime;
         displayTime = timelineState.OutputTime;
         lyricDisplay.Initialize(this);

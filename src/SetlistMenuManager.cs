@@ -50,7 +50,7 @@ public class SetlistState : GameplayStateBase
 	public void SelectSong(SongEntry song)
 	{
 		this.songSelectionData.SongIndex = SongLibrary.GetChecksumIndex(song);
-		this.songSelectionData.EncoreSetting = (ushort)((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue;
+		this.songSelectionData.EncoreSetting = (ushort)((NumericGameSetting<int>)SettingsController.SongSpeedSetting).CurrentValue;
 		OnlineLobby.Instance.Send(this.songSelectionData, DeliveryMode.ReliableOrdered, 0);
 	}
 

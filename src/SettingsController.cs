@@ -3,7 +3,7 @@ using StrikeCore;
 
 public static class SettingsController
 {
-    public static readonly IntGameSetting EncoreSetting = new IntGameSetting(SectionKey.Game, "song_speed", 100, 5, 1000);
+    public static readonly IntGameSetting SongSpeedSetting = new IntGameSetting(SectionKey.Game, "song_speed", 100, 5, 1000);
 
     public static readonly BoolGameSetting particles = new BoolGameSetting(SectionKey.Game, "particles", true);
 
@@ -19,9 +19,9 @@ public static class SettingsController
 
     public static readonly IntGameSetting VolumeSetting = new IntGameSetting(SectionKey.Game, "master_volume", 100, 0, 100);
 
-    public static readonly IntGameSetting FadeInVolumeSetting = new IntGameSetting(SectionKey.Game, "preview_volume", 70, 0, 100);
+    public static readonly IntGameSetting PreviewVolumeSetting = new IntGameSetting(SectionKey.Game, "preview_volume", 70, 0, 100);
 
-    public static readonly IntGameSetting PreviewVolumeSetting = new IntGameSetting(SectionKey.Game, "mute_volume", 15, 0, 100);
+    public static readonly IntGameSetting MuteVolumeSetting = new IntGameSetting(SectionKey.Game, "mute_volume", 15, 0, 100);
 
     public static readonly IntGameSetting[] StemVolumeSettings = Array.ConvertAll(BassAudioManager.StemFileNames, stem => new IntGameSetting(SectionKey.Game, "vol_" + stem, 100, 0, 100));
 
@@ -29,7 +29,7 @@ public static class SettingsController
 
     public static readonly IntGameSetting ExternalSoundVolume = new IntGameSetting(SectionKey.Game, "external_sound_volume", 100, 0, 100);
 
-    public static readonly BoolGameSetting IsFxEnabled = new BoolGameSetting(SectionKey.Game, "mute_on_miss", true);
+    public static readonly BoolGameSetting MuteOnMiss = new BoolGameSetting(SectionKey.Game, "mute_on_miss", true);
 
     public static readonly BoolGameSetting PauseOnFocusLoss = new BoolGameSetting(SectionKey.Game, "pause_on_focus_loss", true);
 
@@ -37,7 +37,7 @@ public static class SettingsController
 
     public static readonly IntGameSetting OutputDeviceSetting = new IntGameSetting(SectionKey.Game, "output_device", -1, -1, 8);
 
-    public static readonly IntGameSetting LatencySetting = new IntGameSetting(SectionKey.Game, "audio_driver", 0, 0, 1);
+    public static readonly IntGameSetting AudioDriverSetting = new IntGameSetting(SectionKey.Game, "audio_driver", 0, 0, 1);
 
     public static readonly IntGameSetting BufferSizeSetting = new IntGameSetting(SectionKey.Game, "buffer_size", 1, 0, 2);
 

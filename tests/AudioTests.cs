@@ -23,7 +23,7 @@ public class AudioTests : IDisposable
 
     public void Dispose()
     {
-        IGameSetting[] settings = { SettingsController.EncoreSetting, SettingsController.VolumeSetting, SettingsController.BufferSizeSetting, SettingsController.OutputDeviceSetting };
+        IGameSetting[] settings = { SettingsController.SongSpeedSetting, SettingsController.VolumeSetting, SettingsController.BufferSizeSetting, SettingsController.OutputDeviceSetting };
         foreach (IGameSetting setting in settings.Concat(SettingsController.StemVolumeSettings))
         {
             setting.Reset();
@@ -146,7 +146,7 @@ public class AudioTests : IDisposable
         Play(600);
         Assert.Equal(10.0, audio.GetPosition(), 6);
 
-        SettingsController.EncoreSetting.CurrentValue = 150;
+        SettingsController.SongSpeedSetting.CurrentValue = 150;
         audio.LoadSong(song, true, Chart.Instrument2.Crowd);
         Assert.Equal(0, audio.CountActiveStreams(Chart.Instrument2.Crowd));
         audio.ResumeSong();
@@ -308,7 +308,7 @@ public class AudioTests : IDisposable
         BassAudioManager audio = StartAudio(song);
         foreach (int speed in new[] { 100, 150 })
         {
-            SettingsController.EncoreSetting.CurrentValue = speed;
+            SettingsController.SongSpeedSetting.CurrentValue = speed;
             audio.LoadSong(song, true);
             AudioTimeSync clock = new AudioTimeSync { SampleRate = speed / 100f, ElapsedTime = 0.0, CalibrationOffset = 0.05 };
             audio.ResumeSong();
@@ -400,7 +400,7 @@ public class AudioTests : IDisposable
     [Fact]
     public void At99PercentSpeedTheStemsStillPlay()
     {
-        SettingsController.EncoreSetting.CurrentValue = 99;
+        SettingsController.SongSpeedSetting.CurrentValue = 99;
         SongEntry song = new SongEntry { folderPath = SongFolder(("song", 60)) };
         BassAudioManager audio = StartAudio(song);
 

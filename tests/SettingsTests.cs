@@ -23,7 +23,7 @@ public class SettingsTests : IDisposable
 
     public void Dispose()
     {
-        SettingsController.EncoreSetting.Reset();
+        SettingsController.SongSpeedSetting.Reset();
         Environment.SetEnvironmentVariable("PROGRAM_DATA", null);
         Directory.Delete(folder, true);
     }
@@ -40,7 +40,7 @@ public class SettingsTests : IDisposable
         Settings.Load();
 
         Assert.Equal(30, volume.CurrentValue);
-        Assert.Equal(5, (int)SettingsController.EncoreSetting);
+        Assert.Equal(5, (int)SettingsController.SongSpeedSetting);
         Assert.False(volume.IsPresetValue);
         Assert.Equal(new Vector3(1f, 2.5f, -0.1f), camera.Value);
         string text = File.ReadAllText(SettingsFile);
@@ -56,18 +56,18 @@ public class SettingsTests : IDisposable
         Vector3Setting offset = new Vector3Setting(SectionKey.Game, "test_offset", Vector3.zero);
         Settings.Load();
         offset.Value = new Vector3(0.1f, -3f, 7.25f);
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = 150;
+        ((NumericGameSetting<int>)SettingsController.SongSpeedSetting).CurrentValue = 150;
         Assert.True(offset.IsDirty);
 
         Settings.Commit(false);
         Assert.False(offset.IsDirty);
         offset.Reset();
-        SettingsController.EncoreSetting.Reset();
+        SettingsController.SongSpeedSetting.Reset();
         Settings.Load();
 
         Assert.Equal(new Vector3(0.1f, -3f, 7.25f), offset.Value);
-        Assert.Equal(150, (int)SettingsController.EncoreSetting);
-        Assert.Equal(1.5f, SettingsController.EncoreSetting.GetFloatPercent);
+        Assert.Equal(150, (int)SettingsController.SongSpeedSetting);
+        Assert.Equal(1.5f, SettingsController.SongSpeedSetting.GetFloatPercent);
     }
 
     [Fact]

@@ -225,7 +225,7 @@ public class MusicVideo : MonoBehaviour
             try
             {
                 string[] vpath2 = FileUtility.GetFiles(GlobalVariables.instance.trackMetaData.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
-                if (vpath2 != null && vpath2.Length != 0 && SettingsController.EncoreSetting.IsPresetValue)
+                if (vpath2 != null && vpath2.Length != 0 && SettingsController.SongSpeedSetting.IsPresetValue)
                 {
                     for (int i = 0; i < vpath2.Length; i++)
                     {

@@ -210,7 +210,7 @@ public class PauseMenu : BaseMenu
         ʴʹʾʷʾʻʿʼʳʵʸ(true);
     }
 
-    private float SeekStep => 0.25f / SettingsController.EncoreSetting.GetFloatPercent;
+    private float SeekStep => 0.25f / SettingsController.SongSpeedSetting.GetFloatPercent;
 
     private void StartPractice()
     {
@@ -667,7 +667,7 @@ public class PauseMenu : BaseMenu
             return;
         }
 
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
+        ((NumericGameSetting<int>)SettingsController.SongSpeedSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
         GlobalVariables.instance.ʶʼʳʻʲʶʺʻʺʼʽ = false;
         GlobalVariables.instance.isReturningToMenu = false;
         GlobalVariables.instance.isSetlistActive = false;
@@ -678,7 +678,7 @@ public class PauseMenu : BaseMenu
 
     private void ReturnToSongSelect()
     {
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
+        ((NumericGameSetting<int>)SettingsController.SongSpeedSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
         GlobalVariables.instance.isReturningToMenu = true;
         GlobalVariables.instance.ApplyFPSCap(true);
         GlobalVariables.instance.isPracticeEnabled = !GlobalVariables.instance.returnWithoutPractice;

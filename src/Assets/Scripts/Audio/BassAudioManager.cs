@@ -337,7 +337,7 @@ public class BassAudioManager : MonoBehaviour
 
 	public void SetInstrumentVolume(Chart.Instrument2 instrument, bool unmuted, float mutedVolume = -1f)
 	{
-		if (!HasMultipleStreams || !SettingsController.IsFxEnabled)
+		if (!HasMultipleStreams || !SettingsController.MuteOnMiss)
 		{
 			return;
 		}
@@ -436,7 +436,7 @@ public class BassAudioManager : MonoBehaviour
 		if (isSongLoaded)
 		{
 			AudioEngine.ChannelSetAttribute(mixerHandle, ChannelAttribute.Volume, 0f);
-			AudioEngine.ChannelSlideAttribute(mixerHandle, ChannelAttribute.Volume, SettingsController.FadeInVolumeSetting.GetFloatPercent, 2000, false);
+			AudioEngine.ChannelSlideAttribute(mixerHandle, ChannelAttribute.Volume, SettingsController.PreviewVolumeSetting.GetFloatPercent, 2000, false);
 			ResumeSong(applyVolume: true);
 			isPreviewMode = true;
 		}
@@ -545,8 +545,8 @@ public class BassAudioManager : MonoBehaviour
 		AudioEngine.Configure(Configuration.AsyncFileBufferLength, 10000000);
 		AudioEngine.Configure(Configuration.TruePlayPosition, 2);
 		ApplyLatencySettings();
-		Debug.Log((object)GetOutputDriver(SettingsController.LatencySetting.CurrentValue));
-		if (!AudioEngine.Init((int)device, 48000, DeviceInitFlags.Latency | (DeviceInitFlags)GetOutputDriver(SettingsController.LatencySetting.CurrentValue), IntPtr.Zero, IntPtr.Zero))
+		Debug.Log((object)GetOutputDriver(SettingsController.AudioDriverSetting.CurrentValue));
+		if (!AudioEngine.Init((int)device, 48000, DeviceInitFlags.Latency | (DeviceInitFlags)GetOutputDriver(SettingsController.AudioDriverSetting.CurrentValue), IntPtr.Zero, IntPtr.Zero))
 		{
 			Debug.Log((object)AudioEngine.LastError());
 		}
@@ -665,7 +665,7 @@ public class BassAudioManager : MonoBehaviour
 
 	public void SetStreamVolume(int stemIndex, bool unmuted, float mutedVolume = -1f)
 	{
-		if (!HasMultipleStreams || !SettingsController.IsFxEnabled || stemIndex == -1 || stemIndex == 99)
+		if (!HasMultipleStreams || !SettingsController.MuteOnMiss || stemIndex == -1 || stemIndex == 99)
 		{
 			return;
 		}
@@ -674,7 +674,7 @@ public class BassAudioManager : MonoBehaviour
 			return;
 		}
 		int handle = streams[stemIndex].Handle;
-		mutedVolume = ((mutedVolume == -1f) ? SettingsController.PreviewVolumeSetting.GetFloatPercent : mutedVolume);
+		mutedVolume = ((mutedVolume == -1f) ? SettingsController.MuteVolumeSetting.GetFloatPercent : mutedVolume);
 		float num = SettingsController.StemVolumeSettings[stemIndex].GetFloatPercent;
 		if (mutedVolume > num)
 		{
@@ -897,7 +897,7 @@ public class BassAudioManager : MonoBehaviour
 		float num;
 		if (text == null)
 		{
-			LoadSong(songEntry, !SettingsController.EncoreSetting.IsPresetValue, Chart.Instrument2.Crowd, Chart.Instrument2.None);
+			LoadSong(songEntry, !SettingsController.SongSpeedSetting.IsPresetValue, Chart.Instrument2.Crowd, Chart.Instrument2.None);
 			num = songEntry.previewStart;
 			num = ((num == -1f) ? 20f : (num / 1000f));
 			if (maxStreamLength < 20.0)
@@ -907,7 +907,7 @@ public class BassAudioManager : MonoBehaviour
 		}
 		else
 		{
-			CreateMixer(SettingsController.EncoreSetting.CurrentValue - 100);
+			CreateMixer(SettingsController.SongSpeedSetting.CurrentValue - 100);
 			useTempo = true;
 			streams[0] = MappedPage.FromFile(text);
 			streams[0].CreateStream();
@@ -986,7 +986,7 @@ public class BassAudioManager : MonoBehaviour
 		useTempo = applyTempo;
 		StemRange excludedRange = GetStemRange(excludedInstrument);
 		StemRange excludedRange2 = GetStemRange(excludedInstrument2);
-		CreateMixer((!useTempo) ? int.MinValue : (SettingsController.EncoreSetting.CurrentValue - 100));
+		CreateMixer((!useTempo) ? int.MinValue : (SettingsController.SongSpeedSetting.CurrentValue - 100));
 		for (int i = 0; i < streams.Length; i++)
 		{
 			if ((i >= excludedRange.FirstStem && i <= excludedRange.LastStem) || (i >= excludedRange2.FirstStem && i <= excludedRange2.LastStem))

@@ -565,7 +565,7 @@ public class Chart {
 		}
 
 		if (DictionaryHelpers.TryGetValueAs<int>(props, RESOLUTION, out int resolution)) {
-			Resolution = resolution * SettingsController.EncoreSetting.GetFloatPercent;
+			Resolution = resolution * SettingsController.SongSpeedSetting.GetFloatPercent;
 			ResolutionInt = resolution;
 		}
 

@@ -99,7 +99,7 @@ public partial class DrumsPlayer
 
     private bool freestyleActive => GlobalVariables.instance.gameMode == GameMode.DrumTrainer;
 
-    private bool restoreStemVolume => !SettingsController.IsFxEnabled;
+    private bool restoreStemVolume => !SettingsController.MuteOnMiss;
 
     private int audioPartIndex => BassAudioManager.instance.CountActiveStreams(Chart.Instrument2.Drums);
 
