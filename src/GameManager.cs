@@ -64,7 +64,7 @@ public class GameManager : MonoBehaviour
     public uint practiceEndTick;
     private bool hasBots;
     private HashSet<Instrument> instrumentsFound = new HashSet<Instrument>();
-    private HashSet<Difficulty> classesFound = new HashSet<Difficulty>();
+    private HashSet<Difficulty> difficultiesFound = new HashSet<Difficulty>();
     private double pausedPosition;
     public int quickPauseCount;
     public uint sessionStartTick;
@@ -174,10 +174,10 @@ public class GameManager : MonoBehaviour
         data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
         data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
         data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-        data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-        data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-        data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-        data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+        data.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+        data.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+        data.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+        data.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
         data.Add("isOnline", CHNetManager.instance.IsConnected);
         data.Add("isSpectator", OnlineLobby.Instance?.IsSpectator ?? false);
         data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
@@ -290,10 +290,10 @@ public class GameManager : MonoBehaviour
             practiceData.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
             practiceData.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
             practiceData.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-            practiceData.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-            practiceData.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-            practiceData.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-            practiceData.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+            practiceData.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+            practiceData.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+            practiceData.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+            practiceData.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
             practiceData.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
             practiceData.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
             practiceData.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
@@ -323,10 +323,10 @@ public class GameManager : MonoBehaviour
         data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
         data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
         data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-        data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-        data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-        data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-        data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+        data.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+        data.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+        data.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+        data.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
         data.Add("isOnline", CHNetManager.instance.IsConnected);
         data.Add("isSpectator", OnlineLobby.Instance?.IsSpectator ?? false);
         data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
@@ -426,10 +426,10 @@ public class GameManager : MonoBehaviour
             data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
             data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
             data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-            data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-            data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-            data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-            data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+            data.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+            data.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+            data.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+            data.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
             data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
             data.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
             data.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
@@ -878,7 +878,7 @@ public class GameManager : MonoBehaviour
         bool allBots = true;
         hasBots = false;
         instrumentsFound.Clear();
-        classesFound.Clear();
+        difficultiesFound.Clear();
         for (int j = 0; j < 4; j++)
         {
             CHPlayer chPlayer = GlobalVariables.instance.CHPlayerList[j];
@@ -933,7 +933,7 @@ public class GameManager : MonoBehaviour
                 BassAudioManager.instance.EnablePitchShift(chPlayer.playerProfile.ChartInstrument);
             }
             firstPlayerIndex = ((firstPlayerIndex == -1) ? j : firstPlayerIndex);
-            classesFound.Add(chPlayer.playerProfile.difficulty);
+            difficultiesFound.Add(chPlayer.playerProfile.difficulty);
             if (PlayerExtensions.IsBot(chPlayer))
             {
                 hasBots = true;
