@@ -2,6 +2,6 @@ public static class PlayerExtensions
 {
     public static bool IsBot(this CHPlayer player)
     {
-        return (bool)player.playerProfile.isBot;
+        return player.playerProfile.isBot;
     }
 }

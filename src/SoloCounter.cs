@@ -274,7 +274,7 @@ public class SoloCounter : MonoBehaviour
 		soloPoints = 0;
 		Percent = 0;
 		soloEndTime = 0f;
-		if (CHNetManager.instance.IsConnected && Player.playerStuff.IsRemote && (bool)SettingsController.inGameMenu)
+		if (CHNetManager.instance.IsConnected && Player.playerStuff.IsRemote && SettingsController.inGameMenu)
 		{
 			return;
 		}
