@@ -336,7 +336,7 @@ public class BassAudioManager : MonoBehaviour
 
 	public void SetInstrumentVolume(Chart.Instrument2 instrument, bool unmuted, float mutedVolume = -1f)
 	{
-		if (!HasMultipleStreams || !SettingsController.IsFxEnabled)
+		if (!HasMultipleStreams || !SettingsController.MuteOnMiss)
 		{
 			return;
 		}
@@ -435,7 +435,7 @@ public class BassAudioManager : MonoBehaviour
 		if (isSongLoaded)
 		{
 			AudioEngine.ChannelSetAttribute(mixerHandle, ChannelAttribute.Volume, 0f);
-			AudioEngine.ChannelSlideAttribute(mixerHandle, ChannelAttribute.Volume, SettingsController.FadeInVolumeSetting.GetFloatPercent, 2000, false);
+			AudioEngine.ChannelSlideAttribute(mixerHandle, ChannelAttribute.Volume, SettingsController.PreviewVolumeSetting.GetFloatPercent, 2000, false);
 			ResumeSong(applyVolume: true);
 			isPreviewMode = true;
 		}
@@ -544,8 +544,8 @@ public class BassAudioManager : MonoBehaviour
 		AudioEngine.Configure(Configuration.AsyncFileBufferLength, 10000000);
 		AudioEngine.Configure(Configuration.TruePlayPosition, 2);
 		ApplyLatencySettings();
-		Debug.Log(GetOutputDriver(SettingsController.LatencySetting.CurrentValue));
-		if (!AudioEngine.Init((int)device, 48000, DeviceInitFlags.Latency | (DeviceInitFlags)GetOutputDriver(SettingsController.LatencySetting.CurrentValue), IntPtr.Zero, IntPtr.Zero))
+		Debug.Log(GetOutputDriver(SettingsController.AudioDriverSetting.CurrentValue));
+		if (!AudioEngine.Init((int)device, 48000, DeviceInitFlags.Latency | (DeviceInitFlags)GetOutputDriver(SettingsController.AudioDriverSetting.CurrentValue), IntPtr.Zero, IntPtr.Zero))
 		{
 			Debug.Log(AudioEngine.LastError());
 		}
@@ -577,7 +577,7 @@ public class BassAudioManager : MonoBehaviour
 			if (streams[i] != null)
 			{
 				float volume = ((volumePercent == -1) ? SettingsController.StemVolumeSettings[i].GetFloatPercent : (volumePercent / 100f));
-				if (GlobalVariables.instance.selectedSong.isEnc && volume < 0.325f)
+				if (GlobalVariables.instance.trackMetaData.isEnc && volume < 0.325f)
 				{
 					volume = 0.325f;
 				}
@@ -662,7 +662,7 @@ public class BassAudioManager : MonoBehaviour
 
 	public void SetStreamVolume(int stemIndex, bool unmuted, float mutedVolume = -1f)
 	{
-		if (!HasMultipleStreams || !SettingsController.IsFxEnabled || stemIndex == -1 || stemIndex == 99)
+		if (!HasMultipleStreams || !SettingsController.MuteOnMiss || stemIndex == -1 || stemIndex == 99)
 		{
 			return;
 		}
@@ -671,14 +671,14 @@ public class BassAudioManager : MonoBehaviour
 			return;
 		}
 		int handle = streams[stemIndex].Handle;
-		mutedVolume = ((mutedVolume == -1f) ? SettingsController.PreviewVolumeSetting.GetFloatPercent : mutedVolume);
+		mutedVolume = ((mutedVolume == -1f) ? SettingsController.MuteVolumeSetting.GetFloatPercent : mutedVolume);
 		float stemVolume = SettingsController.StemVolumeSettings[stemIndex].GetFloatPercent;
 		if (mutedVolume > stemVolume)
 		{
 			mutedVolume = stemVolume;
 		}
 		float volume = (unmuted ? stemVolume : mutedVolume);
-		if (GlobalVariables.instance.selectedSong.isEnc && volume < 0.325f)
+		if (GlobalVariables.instance.trackMetaData.isEnc && volume < 0.325f)
 		{
 			volume = 0.325f;
 		}
@@ -894,7 +894,7 @@ public class BassAudioManager : MonoBehaviour
 		float startTime;
 		if (previewPath == null)
 		{
-			LoadSong(songEntry, !SettingsController.EncoreSetting.IsPresetValue, Chart.Instrument2.Crowd, Chart.Instrument2.None);
+			LoadSong(songEntry, !SettingsController.SongSpeedSetting.IsPresetValue, Chart.Instrument2.Crowd, Chart.Instrument2.None);
 			startTime = songEntry.previewStart;
 			startTime = ((startTime == -1f) ? 20f : (startTime / 1000f));
 			if (maxStreamLength < 20.0)
@@ -904,7 +904,7 @@ public class BassAudioManager : MonoBehaviour
 		}
 		else
 		{
-			CreateMixer(SettingsController.EncoreSetting.CurrentValue - 100);
+			CreateMixer(SettingsController.SongSpeedSetting.CurrentValue - 100);
 			useTempo = true;
 			streams[0] = MappedPage.FromFile(previewPath);
 			streams[0].CreateStream();
@@ -983,7 +983,7 @@ public class BassAudioManager : MonoBehaviour
 		useTempo = applyTempo;
 		StemRange excludedRange = GetStemRange(excludedInstrument);
 		StemRange excludedRange2 = GetStemRange(excludedInstrument2);
-		CreateMixer((!useTempo) ? int.MinValue : (SettingsController.EncoreSetting.CurrentValue - 100));
+		CreateMixer((!useTempo) ? int.MinValue : (SettingsController.SongSpeedSetting.CurrentValue - 100));
 		for (int i = 0; i < streams.Length; i++)
 		{
 			if ((i >= excludedRange.FirstStem && i <= excludedRange.LastStem) || (i >= excludedRange2.FirstStem && i <= excludedRange2.LastStem))

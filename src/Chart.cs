@@ -565,7 +565,7 @@ public class Chart {
 		}
 
 		if (DictionaryHelpers.TryGetValueAs<int>(props, RESOLUTION, out int resolution)) {
-			Resolution = resolution * SettingsController.EncoreSetting.GetFloatPercent;
+			Resolution = resolution * SettingsController.SongSpeedSetting.GetFloatPercent;
 			ResolutionInt = resolution;
 		}
 
@@ -787,8 +787,8 @@ public class Chart {
 	}
 
 	private void LoadComplete() {
-		if (GlobalVariables.instance.songSettings.SongOffset == 0) {
-			GlobalVariables.instance.songSettings.SongOffset = (int)(SongOffset * 1000f);
+		if (GlobalVariables.instance.trackMetaData.SongOffset == 0) {
+			GlobalVariables.instance.trackMetaData.SongOffset = (int)(SongOffset * 1000f);
 		}
 	}
 

@@ -12,16 +12,9 @@ public class FadeBehaviour : MonoBehaviour
 
     public bool isFading;
 
-    public static FadeBehaviour ʷʲʺʷʻʳʾʶˁˀʷ => Instance;
-
-    public void ʻʲʿʴʺʳˁʷʶʵʾ(string sceneName)
+    public void LoadScene(string sceneName)
     {
         FadeIntoSceneTransitionNoDestroy(sceneName, DefaultDuration);
-    }
-
-    public void LoadScene(string sceneName, float duration)
-    {
-        FadeIntoSceneTransitionNoDestroy(sceneName, duration);
     }
 
     private void Awake()

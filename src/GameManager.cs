@@ -64,7 +64,7 @@ public class GameManager : MonoBehaviour
     public uint practiceEndTick;
     private bool hasBots;
     private HashSet<Instrument> instrumentsFound = new HashSet<Instrument>();
-    private HashSet<Difficulty> classesFound = new HashSet<Difficulty>();
+    private HashSet<Difficulty> difficultiesFound = new HashSet<Difficulty>();
     private double pausedPosition;
     public int quickPauseCount;
     public uint sessionStartTick;
@@ -91,16 +91,6 @@ public class GameManager : MonoBehaviour
     private int lastScreenWidth;
     private int lastScreenHeight;
     public static GameManager instance;
-
-    public double currentTime => displayTime;
-
-    public double preciseSongTime => songTime;
-
-    public NoteAnimator noteEventHandler => noteAnimator;
-
-    public NoteAnimator noteDispatcher => noteAnimator;
-
-    public LaneIndexer whammyBuffer => Tracker;
 
     public GameManager()
     {
@@ -150,7 +140,7 @@ public class GameManager : MonoBehaviour
     public void LeaveToPadScreen()
     {
         BassAudioManager.instance.Unload();
-        GlobalVariables.instance.LockFrameRate(true);
+        GlobalVariables.instance.ApplyFPSCap(true);
         VersusScoring.RefreshTeamTotals();
         FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("SelectPad", 0f);
     }
@@ -184,10 +174,10 @@ public class GameManager : MonoBehaviour
         data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
         data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
         data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-        data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-        data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-        data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-        data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+        data.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+        data.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+        data.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+        data.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
         data.Add("isOnline", CHNetManager.instance.IsConnected);
         data.Add("isSpectator", OnlineLobby.Instance?.IsSpectator ?? false);
         data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
@@ -243,7 +233,7 @@ public class GameManager : MonoBehaviour
         }
         if (GlobalVariables.instance.spdBypassAutosync)
         {
-            ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
+            SettingsController.SongSpeedSetting.CurrentValue = SongLibrary.RecentIndices[GlobalVariables.instance.songSpeed];
         }
         globals = GlobalVariables.instance;
         GlobalVariables.instance.SetMenuState(false);
@@ -273,7 +263,7 @@ public class GameManager : MonoBehaviour
 
     public List<Vector2> GetPlayerHighwayPoints(CHPlayer player)
     {
-        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).Points;
+        return Chart.GetTrack(player.playerProfile.ChartInstrument, player.playerProfile.ChartDifficulty).Points;
     }
 
     public float GetBeatProgress()
@@ -282,12 +272,12 @@ public class GameManager : MonoBehaviour
         {
             return 0f;
         }
-        return (float)(int)(currentTicks - lastTicks) / (float)beatProgressTicks;
+        return (float)(int)(currentTicks - lastTicks) / beatProgressTicks;
     }
 
     public List<Vector2> GetPlayerHighwayOutline(CHPlayer player)
     {
-        return Chart.GetTrack(player.playerProfile.chartInstrument, player.playerProfile.chartDifficulty).Points;
+        return Chart.GetTrack(player.playerProfile.ChartInstrument, player.playerProfile.ChartDifficulty).Points;
     }
 
     public void QuitToMenu(bool isRestart)
@@ -300,10 +290,10 @@ public class GameManager : MonoBehaviour
             practiceData.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
             practiceData.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
             practiceData.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-            practiceData.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-            practiceData.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-            practiceData.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-            practiceData.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+            practiceData.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+            practiceData.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+            practiceData.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+            practiceData.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
             practiceData.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
             practiceData.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
             practiceData.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
@@ -316,7 +306,7 @@ public class GameManager : MonoBehaviour
             practiceData.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
             practiceData.Add("stars", VersusScoring.TeamStars);
             practiceData.Add("groupNotesHit", _basePlayer.notesHitCount);
-            practiceData.Add("groupNotesMissed", _basePlayer.Notes.Count);
+            practiceData.Add("groupNotesMissed", _basePlayer.notes.Count);
             practiceData.Add("groupScore", _basePlayer.score);
             practiceData.Add("groupOverHits", _basePlayer.overstrums);
             practiceData.Add("isRestart", isRestart);
@@ -333,10 +323,10 @@ public class GameManager : MonoBehaviour
         data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
         data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
         data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-        data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-        data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-        data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-        data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+        data.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+        data.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+        data.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+        data.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
         data.Add("isOnline", CHNetManager.instance.IsConnected);
         data.Add("isSpectator", OnlineLobby.Instance?.IsSpectator ?? false);
         data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
@@ -346,7 +336,7 @@ public class GameManager : MonoBehaviour
         data.Add("chartHash", GlobalVariables.instance.trackMetaData.checksumString);
         data.Add("songBuiltIn", GlobalVariables.instance.trackMetaData.isEnc);
         data.Add("year", GlobalVariables.instance.trackMetaData.Year_Stripped);
-        data.Add("songSpeed", ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue);
+        data.Add("songSpeed", SettingsController.SongSpeedSetting.CurrentValue);
         data.Add("playTime", (float)songTime);
         data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
         data.Add("stars", VersusScoring.TeamStars);
@@ -363,7 +353,7 @@ public class GameManager : MonoBehaviour
 
     private void SwapLocalPlayerCamera()
     {
-        if (!CHNetManager.instance.IsConnected || !(bool)SettingsController.OnlineLocalFirst || GlobalVariables.instance.playerCount == 1)
+        if (!CHNetManager.instance.IsConnected || !SettingsController.OnlineLocalFirst || GlobalVariables.instance.playerCount == 1)
         {
             return;
         }
@@ -371,44 +361,44 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        if ((bool)SettingsController.OnlyShowLocalPlayer)
+        if (SettingsController.OnlyShowLocalPlayer)
         {
             return;
         }
-        int num = 0;
-        BasePlayer basePlayer = null;
-        BasePlayer basePlayer2 = null;
+        int shownCount = 0;
+        BasePlayer firstPlayer = null;
+        BasePlayer secondPlayer = null;
         BasePlayer localPlayer = players[OnlineLobby.Instance.LocalPlayerIndex];
         for (int i = 0; i < players.Length; i++)
         {
             if (!(players[i] == null))
             {
-                num++;
-                if (basePlayer == null)
+                shownCount++;
+                if (firstPlayer == null)
                 {
-                    basePlayer = players[i];
+                    firstPlayer = players[i];
                 }
-                else if (basePlayer2 == null)
+                else if (secondPlayer == null)
                 {
-                    basePlayer2 = players[i];
+                    secondPlayer = players[i];
                 }
             }
         }
-        if (num < 2 || localPlayer == null)
+        if (shownCount < 2 || localPlayer == null)
         {
             return;
         }
-        BasePlayer firstSlot = ((num == 2) ? basePlayer : basePlayer2);
+        BasePlayer firstSlot = ((shownCount == 2) ? firstPlayer : secondPlayer);
         if (localPlayer == firstSlot)
         {
             return;
         }
-        Camera component = firstSlot.transform.Find("Camera").GetComponent<Camera>();
-        Camera component2 = localPlayer.transform.Find("Camera").GetComponent<Camera>();
-        Rect rect = component.rect;
-        Rect rect2 = component2.rect;
-        component.rect = rect2;
-        component2.rect = rect;
+        Camera firstSlotCamera = firstSlot.transform.Find("Camera").GetComponent<Camera>();
+        Camera localCamera = localPlayer.transform.Find("Camera").GetComponent<Camera>();
+        Rect firstSlotRect = firstSlotCamera.rect;
+        Rect localRect = localCamera.rect;
+        firstSlotCamera.rect = localRect;
+        localCamera.rect = firstSlotRect;
     }
 
     private IEnumerator ResumeRoutine()
@@ -428,7 +418,7 @@ public class GameManager : MonoBehaviour
 
     public void RestartPractice()
     {
-        if (_basePlayer.Notes.Count > 0 && songTime > _basePlayer.Notes[0].Time)
+        if (_basePlayer.notes.Count > 0 && songTime > _basePlayer.notes[0].Time)
         {
             Dictionary<string, object> data = new Dictionary<string, object>();
             data.Add("hasBots", hasBots);
@@ -436,10 +426,10 @@ public class GameManager : MonoBehaviour
             data.Add("hasProDrums", instrumentsFound.Contains(Instrument.ProDrums));
             data.Add("hasGuitar", instrumentsFound.Contains(Instrument.Guitar) || instrumentsFound.Contains(Instrument.GuitarCoop) || instrumentsFound.Contains(Instrument.Bass) || instrumentsFound.Contains(Instrument.Rhythm) || instrumentsFound.Contains(Instrument.Keys));
             data.Add("hasSixFret", instrumentsFound.Contains(Instrument.GHL_Guitar) || instrumentsFound.Contains(Instrument.GHL_Bass) || instrumentsFound.Contains(Instrument.GHL_Rhythm) || instrumentsFound.Contains(Instrument.GHL_GuitarCoop));
-            data.Add("hasExpert", classesFound.Contains(Difficulty.Expert));
-            data.Add("hasHard", classesFound.Contains(Difficulty.Hard));
-            data.Add("hasMedium", classesFound.Contains(Difficulty.Medium));
-            data.Add("hasEasy", classesFound.Contains(Difficulty.Easy));
+            data.Add("hasExpert", difficultiesFound.Contains(Difficulty.Expert));
+            data.Add("hasHard", difficultiesFound.Contains(Difficulty.Hard));
+            data.Add("hasMedium", difficultiesFound.Contains(Difficulty.Medium));
+            data.Add("hasEasy", difficultiesFound.Contains(Difficulty.Easy));
             data.Add("artist", GlobalVariables.instance.trackMetaData.Artist_StrippedTags);
             data.Add("songName", GlobalVariables.instance.trackMetaData.Name_StrippedTags);
             data.Add("genre", GlobalVariables.instance.trackMetaData.Genre_StrippedTags);
@@ -452,13 +442,13 @@ public class GameManager : MonoBehaviour
             data.Add("scoreDisabled", GlobalVariables.instance.scoreDisableReason != ScoreDisableReason.None);
             data.Add("stars", VersusScoring.TeamStars);
             data.Add("groupNotesHit", _basePlayer.notesHitCount);
-            data.Add("groupNotesMissed", _basePlayer.Notes.Count);
+            data.Add("groupNotesMissed", _basePlayer.notes.Count);
             data.Add("groupScore", _basePlayer.score);
             data.Add("groupOverHits", _basePlayer.overstrums);
             Analytics.CustomEvent("PracticeReset", data);
         }
         maxReachedTime = songTime = displayTime = 0d;
-        _basePlayer.ResetStats();
+        _basePlayer.ResetCounters();
         StartSongAt(practiceStart, practiceSectionCount, false);
         practiceUI.ResetHitDisplay();
     }
@@ -466,7 +456,7 @@ public class GameManager : MonoBehaviour
     private IEnumerator SectionPlaybackRoutine(int startSection)
     {
         yield return new WaitForSeconds(1f);
-        float sectionStart = Chart.Sections[startSection].time * SettingsController.EncoreSetting.GetFloatPercent;
+        float sectionStart = Chart.Sections[startSection].time * SettingsController.SongSpeedSetting.GetFloatPercent;
         float sectionEnd;
         if (startSection + 1 >= Chart.Sections.Count)
         {
@@ -476,21 +466,21 @@ public class GameManager : MonoBehaviour
         {
             sectionEnd = Chart.Sections[startSection + 1].time;
         }
-        sectionEnd *= SettingsController.EncoreSetting.GetFloatPercent;
+        sectionEnd *= SettingsController.SongSpeedSetting.GetFloatPercent;
         while (true)
         {
             displayTime = 0d;
-            _basePlayer.ResetStats();
+            _basePlayer.ResetCounters();
             BassAudioManager.instance.SeekTo(sectionStart);
             BassAudioManager.instance.ResumeSong(true);
-            yield return new WaitForSeconds((sectionEnd - sectionStart) / SettingsController.EncoreSetting.GetFloatPercent);
+            yield return new WaitForSeconds((sectionEnd - sectionStart) / SettingsController.SongSpeedSetting.GetFloatPercent);
         }
     }
 
     private string GetPlayerPrefabPath(CHPlayer player)
     {
         string path = "Prefabs/Gameplay/Players/";
-        switch ((StrikeCore.ControllerType)((NumericGameSetting<int>)player.playerProfile.controllerType).CurrentValue)
+        switch ((StrikeCore.ControllerType)player.playerProfile.controllerType.CurrentValue)
         {
             case StrikeCore.ControllerType.Guitar:
                 return path + "Guitar Player ";
@@ -507,10 +497,9 @@ public class GameManager : MonoBehaviour
 
     private void ResetSecondaryPlayers()
     {
-        BasePlayer[] array = players;
-        for (int i = 1; i < array.Length; i++)
+        for (int i = 1; i < players.Length; i++)
         {
-            BasePlayer basePlayer = array[i];
+            BasePlayer basePlayer = players[i];
             if (!(basePlayer == null))
             {
                 basePlayer.playbackActive = false;
@@ -521,7 +510,7 @@ public class GameManager : MonoBehaviour
     public Sprite LoadBackgroundSprite()
     {
         int index = 0;
-        if ((bool)SettingsController.SongBackgrounds)
+        if (SettingsController.SongBackgrounds)
         {
             try
             {
@@ -556,22 +545,22 @@ public class GameManager : MonoBehaviour
                 return null;
             }
         }
-        if (((NumericGameSetting<int>)SettingsController.BackgroundIndex).IsPresetValue)
+        if (SettingsController.BackgroundIndex.IsPresetValue)
         {
             return null;
         }
         try
         {
-            if (((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue == -1 || ((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue >= GlobalVariables.instance.backgroundPaths.Length)
+            if (SettingsController.BackgroundIndex.CurrentValue == -1 || SettingsController.BackgroundIndex.CurrentValue >= GlobalVariables.instance.backgroundPaths.Length)
             {
                 index = UnityEngine.Random.Range(0, GlobalVariables.instance.backgroundPaths.Length);
                 return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[index]));
             }
-            return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue]));
+            return GlobalVariables.SpriteFromTexture(GlobalVariables.LoadTexture(GlobalVariables.instance.backgroundPaths[SettingsController.BackgroundIndex.CurrentValue]));
         }
         catch (IndexOutOfRangeException ex)
         {
-            Debug.LogError(string.Format("Attempted to load non-existant background index {0}.\n{1}", ((NumericGameSetting<int>)SettingsController.BackgroundIndex).CurrentValue, ex.ToString()));
+            Debug.LogError(string.Format("Attempted to load non-existant background index {0}.\n{1}", SettingsController.BackgroundIndex.CurrentValue, ex.ToString()));
             return null;
         }
     }
@@ -582,7 +571,7 @@ public class GameManager : MonoBehaviour
         {
             return 547f;
         }
-        return (float)(int)(currentTicks - lastTicks) / (float)measureTicks;
+        return (float)(int)(currentTicks - lastTicks) / measureTicks;
     }
 
     private void UpdateCameraAspect(float width, float height)
@@ -627,7 +616,7 @@ public class GameManager : MonoBehaviour
         }
         if (flush)
         {
-            float beats = (float)ticks / (float)tickStep;
+            float beats = (float)ticks / tickStep;
             ticks = 0;
             return Mathf.CeilToInt(beats);
         }
@@ -670,7 +659,7 @@ public class GameManager : MonoBehaviour
             ResumeAtPausedPosition();
             yield break;
         }
-        pausedPosition -= rewindSeconds * SettingsController.EncoreSetting.GetFloatPercent;
+        pausedPosition -= rewindSeconds * SettingsController.SongSpeedSetting.GetFloatPercent;
         double targetTime = songTime - rewindSeconds;
         BassAudioManager.instance.SeekTo((float)pausedPosition);
         GameAudioManager.PlaySound(SoundID.HighwayRewind);
@@ -687,14 +676,14 @@ public class GameManager : MonoBehaviour
             yield return null;
         }
         songTime = targetTime;
-        timelineState.ElapsedTime = pausedPosition / SettingsController.EncoreSetting.GetFloatPercent;
+        timelineState.ElapsedTime = pausedPosition / SettingsController.SongSpeedSetting.GetFloatPercent;
         displayTime = timelineState.OutputTime;
         yield return ResumeRoutine();
     }
 
     public void PauseForRestart()
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -727,7 +716,7 @@ public class GameManager : MonoBehaviour
 
     public void PauseForPractice()
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -741,11 +730,11 @@ public class GameManager : MonoBehaviour
         {
             offset = -Chart.SongOffset;
         }
-        if (globals.songSession.SongOffset != 0)
+        if (globals.chartSettings.SongOffset != 0)
         {
-            offset = -globals.songSession.SongOffset / 1000f;
+            offset = -globals.chartSettings.SongOffset / 1000f;
         }
-        float speed = SettingsController.EncoreSetting.GetFloatPercent;
+        float speed = SettingsController.SongSpeedSetting.GetFloatPercent;
         offset /= speed;
         return offset;
     }
@@ -807,7 +796,7 @@ public class GameManager : MonoBehaviour
             }
             isPaused = true;
             Time.timeScale = 0f;
-            if ((object)startSongRoutine != null)
+            if (startSongRoutine != null)
             {
                 StopCoroutine(startSongRoutine);
             }
@@ -827,9 +816,9 @@ public class GameManager : MonoBehaviour
                 }
             }
         }
-        PauseMenu component = pauseMenu.GetComponent<PauseMenu>();
-        component.OverrideCheckPlayerIsViable(player);
-        component.ShowPauseMenu();
+        PauseMenu menu = pauseMenu.GetComponent<PauseMenu>();
+        menu.OverrideCheckPlayerIsViable(player);
+        menu.ShowPauseMenu();
         isPaused = true;
         pausedPosition = BassAudioManager.instance.GetPosition();
     }
@@ -841,8 +830,8 @@ public class GameManager : MonoBehaviour
             Destroy(existing);
         }
         GameObject playerObject = null;
-        float f = 0f;
-        float f2 = 0f;
+        float cameraX = 0f;
+        float cameraSpacing = 0f;
         activePlayerCount = GlobalVariables.instance.playerCount;
         if (GlobalVariables.instance.isPracticeEnabled)
         {
@@ -854,82 +843,82 @@ public class GameManager : MonoBehaviour
             {
                 activePlayerCount--;
             }
-            else if ((bool)SettingsController.OnlyShowLocalPlayer)
+            else if (SettingsController.OnlyShowLocalPlayer)
             {
                 activePlayerCount = 1;
             }
         }
         players = new BasePlayer[4];
-        Transform transform = GameObject.Find("HUD").transform;
-        Vector3 position = transform.position;
-        transform.localPosition = GetHudPosition();
+        Transform hud = GameObject.Find("HUD").transform;
+        Vector3 hudPosition = hud.position;
+        hud.localPosition = GetHudPosition();
         switch (activePlayerCount)
         {
             case 1:
-                if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue)
+                if (!SettingsController.HighwayPosition.IsPresetValue)
                 {
-                    f = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue / 10f;
+                    cameraX = SettingsController.HighwayPosition.CurrentValue / 10f;
                 }
                 break;
             case 2:
-                f = -0.5f;
-                f2 = 1f;
+                cameraX = -0.5f;
+                cameraSpacing = 1f;
                 break;
             case 3:
-                f = -0.67f;
-                f2 = 0.67f;
+                cameraX = -0.67f;
+                cameraSpacing = 0.67f;
                 break;
             case 4:
-                f = -0.741f;
-                f2 = 0.494f;
+                cameraX = -0.741f;
+                cameraSpacing = 0.494f;
                 break;
         }
-        int num2 = 0;
-        int num3 = -1;
-        bool flag = true;
+        int spawnedCount = 0;
+        int firstPlayerIndex = -1;
+        bool allBots = true;
         hasBots = false;
         instrumentsFound.Clear();
-        classesFound.Clear();
+        difficultiesFound.Clear();
         for (int j = 0; j < 4; j++)
         {
-            CHPlayer cHPlayer = GlobalVariables.instance.CHPlayerList[j];
-            if (!cHPlayer.isPlaying)
+            CHPlayer chPlayer = GlobalVariables.instance.CHPlayerList[j];
+            if (!chPlayer.isPlaying)
             {
                 continue;
             }
-            GameObject obj = Resources.Load<GameObject>(GetPlayerPrefabPath(cHPlayer) + activePlayerCount.ToString());
-            obj.SetActive(false);
-            playerObject = Instantiate(obj, new Vector3(num2 * 100, 0f, 0f), Quaternion.identity);
-            float num4 = (float)Screen.width / (float)Screen.height / 1.7777778f;
-            if (GlobalVariables.instance.playerCount == 1 && cHPlayer.playerProfile.HasModChartModifier)
+            GameObject prefab = Resources.Load<GameObject>(GetPlayerPrefabPath(chPlayer) + activePlayerCount.ToString());
+            prefab.SetActive(false);
+            playerObject = Instantiate(prefab, new Vector3(spawnedCount * 100, 0f, 0f), Quaternion.identity);
+            float cameraHeight = (float)Screen.width / Screen.height / 1.7777778f;
+            if (GlobalVariables.instance.playerCount == 1 && chPlayer.playerProfile.HasModChartModifier)
             {
-                transform.position = position;
-                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, num4);
+                hud.position = hudPosition;
+                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(0f, 0f, 1f, cameraHeight);
             }
             else
             {
-                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(f + num2 * f2, 0f, 1f, num4);
+                playerObject.transform.Find("Camera").GetComponent<Camera>().rect = new Rect(cameraX + spawnedCount * cameraSpacing, 0f, 1f, cameraHeight);
             }
-            BasePlayer component = playerObject.GetComponent<BasePlayer>();
-            component.playerStuff = cHPlayer;
-            playerObject.GetComponent<TrackFadeManager>().player = cHPlayer;
+            BasePlayer basePlayer = playerObject.GetComponent<BasePlayer>();
+            basePlayer.playerStuff = chPlayer;
+            playerObject.GetComponent<TrackFadeManager>().player = chPlayer;
             playerObject.SetActive(true);
             if (!GlobalVariables.instance.isPracticeEnabled)
             {
-                component.ConfigurePlayerSettings();
-                starProgress.AddPointsFromStart(component.GetStarPoints());
+                basePlayer.ConfigurePlayerSettings();
+                starProgress.AddPointsFromStart(basePlayer.CalculateBaseScore());
             }
-            players[j] = component;
-            num2++;
-            if (globals.isPracticeEnabled || (int)(IntGameSetting)SettingsController.EncoreSetting > 100 || !(bool)SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || cHPlayer.playerProfile.instrument == Instrument.ProDrums || cHPlayer.playerProfile.instrument == Instrument.Drums)
+            players[j] = basePlayer;
+            spawnedCount++;
+            if (globals.isPracticeEnabled || (int)SettingsController.SongSpeedSetting > 100 || !SettingsController.WhammyPitchShift || !BassAudioManager.instance.HasMultipleStreams || chPlayer.playerProfile.instrument == Instrument.ProDrums || chPlayer.playerProfile.instrument == Instrument.Drums)
             {
                 players[j].canPitchShift = false;
             }
-            if (instrumentsFound.Contains(cHPlayer.playerProfile.instrument))
+            if (instrumentsFound.Contains(chPlayer.playerProfile.instrument))
             {
                 for (int k = 0; k < j; k++)
                 {
-                    if (players[j].playerStuff.playerProfile.instrument == cHPlayer.playerProfile.instrument)
+                    if (players[j].playerStuff.playerProfile.instrument == chPlayer.playerProfile.instrument)
                     {
                         players[j].canPitchShift = false;
                     }
@@ -937,32 +926,32 @@ public class GameManager : MonoBehaviour
             }
             else
             {
-                instrumentsFound.Add(cHPlayer.playerProfile.instrument);
+                instrumentsFound.Add(chPlayer.playerProfile.instrument);
             }
             if (players[j].canPitchShift)
             {
-                BassAudioManager.instance.EnablePitchShift(cHPlayer.playerProfile.chartInstrument);
+                BassAudioManager.instance.EnablePitchShift(chPlayer.playerProfile.ChartInstrument);
             }
-            num3 = ((num3 == -1) ? j : num3);
-            classesFound.Add(cHPlayer.playerProfile.difficulty);
-            if (PlayerExtensions.IsBot(cHPlayer))
+            firstPlayerIndex = ((firstPlayerIndex == -1) ? j : firstPlayerIndex);
+            difficultiesFound.Add(chPlayer.playerProfile.difficulty);
+            if (PlayerExtensions.IsBot(chPlayer))
             {
                 hasBots = true;
             }
-            if (flag && !PlayerExtensions.IsBot(cHPlayer))
+            if (allBots && !PlayerExtensions.IsBot(chPlayer))
             {
-                flag = false;
+                allBots = false;
             }
             if (GlobalVariables.instance.isPracticeEnabled)
             {
                 break;
             }
         }
-        if ((flag && !(bool)SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
+        if ((allBots && !SettingsController.ShowHudForBots) || (globals.gameMode == GameMode.DrumTrainer && !GlobalVariables.instance.isPracticeEnabled))
         {
-            transform.gameObject.SetActive(false);
+            hud.gameObject.SetActive(false);
         }
-        DiscordController.Instance.UpdatePresence(GlobalVariables.instance.isPracticeEnabled, GlobalVariables.instance.playerCount > 1, GlobalVariables.instance.trackMetaData, GlobalVariables.instance.CHPlayerList[num3]);
+        DiscordController.Instance.UpdatePresence(GlobalVariables.instance.isPracticeEnabled, GlobalVariables.instance.playerCount > 1, GlobalVariables.instance.trackMetaData, GlobalVariables.instance.CHPlayerList[firstPlayerIndex]);
         SwapLocalPlayerCamera();
         if (GlobalVariables.instance.isPracticeEnabled)
         {
@@ -985,7 +974,7 @@ public class GameManager : MonoBehaviour
         Tracker.Begin();
         if (CHNetManager.instance.IsConnected && !CHNetManager.instance.IsReady)
         {
-            while (!GlobalVariables.instance.songSession.isReady)
+            while (!GlobalVariables.instance.chartSettings.isReady)
             {
                 yield return null;
             }
@@ -995,7 +984,7 @@ public class GameManager : MonoBehaviour
         {
             yield return null;
         }
-        GlobalVariables.instance.songSession.isReady = false;
+        GlobalVariables.instance.chartSettings.isReady = false;
         if (engineFailedLoading)
         {
             if (CHNetManager.instance.IsConnected)
@@ -1053,7 +1042,7 @@ public class GameManager : MonoBehaviour
             endTick = Chart.GetLastTick();
         }
         practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
-        if (((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue)
+        if (SettingsController.SongSpeedSetting.IsPresetValue)
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
         }
@@ -1065,29 +1054,29 @@ public class GameManager : MonoBehaviour
         timelineState.SetElapsedTime(maxReachedTime = seekTime);
         endTime = Chart.GetTimeAtTick(endTick) + 1f;
         songEndTime = endTime;
-        bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
+        bool applyModifiers = SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
-        List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
+        List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
         _basePlayer.Sustains = track.Sustains;
         int noteCount = 0;
         float noteSpan = 1648f;
-        if (list.Count > 0)
+        if (rangeNotes.Count > 0)
         {
-            _basePlayer.Notes = list;
-            noteCount = CountNotes(list);
-            Note note = list[0];
-            Note note2 = list[list.Count - 1];
-            noteSpan = ((noteCount > 1) ? (note2.Time - note.Time) : 271f);
+            _basePlayer.notes = rangeNotes;
+            noteCount = CountNotes(rangeNotes);
+            Note firstNote = rangeNotes[0];
+            Note lastNote = rangeNotes[rangeNotes.Count - 1];
+            noteSpan = ((noteCount > 1) ? (lastNote.Time - firstNote.Time) : 271f);
         }
-        else if (_basePlayer.Notes != null)
+        else if (_basePlayer.notes != null)
         {
-            _basePlayer.Notes.Clear();
+            _basePlayer.notes.Clear();
         }
         else
         {
-            _basePlayer.Notes = new List<Note>();
+            _basePlayer.notes = new List<Note>();
         }
         _basePlayer.ResetNotes();
         _basePlayer.beatlines.Reset();
@@ -1111,10 +1100,10 @@ public class GameManager : MonoBehaviour
         }
         practiceUI.ResetHitDisplay();
         practiceOverlay.SetActive(true);
-        BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
+        BassAudioManager.instance.SeekTo(seekTime * SettingsController.SongSpeedSetting.GetFloatPercent);
         startSongRoutine = StartCoroutine(ResumeRoutine());
         ResetSecondaryPlayers();
-        GlobalVariables.instance.LockFrameRate(true);
+        GlobalVariables.instance.ApplyFPSCap(true);
         sessionStartTick = startTick;
         sessionEndTick = endTick;
     }
@@ -1141,7 +1130,7 @@ public class GameManager : MonoBehaviour
             endTick = Chart.GetLastTick();
         }
         practiceStartTime = seekTime = Chart.GetTimeAtTick(startTick) - chartOffset;
-        if (((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue)
+        if (SettingsController.SongSpeedSetting.IsPresetValue)
         {
             seekTime -= SettingsController.PracticeLeadIn.GetFloatSecond * practiceSpeed;
         }
@@ -1153,29 +1142,29 @@ public class GameManager : MonoBehaviour
         timelineState.ElapsedTime = maxReachedTime = seekTime;
         endTime = Chart.GetTimeAtTick(endTick) + 1f;
         songEndTime = endTime;
-        bool applyModifiers = (bool)SettingsController.ApplyPracticeModifiers;
+        bool applyModifiers = SettingsController.ApplyPracticeModifiers;
         ChartProcessor.PlayerTrack track = ChartProcessor.BuildPlayerTrack(_basePlayer, Chart, applyModifiers);
-        List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
+        List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
         _basePlayer.Sustains = track.Sustains;
         int noteCount = 0;
         float noteSpan = 0f;
-        if (list.Count > 0)
+        if (rangeNotes.Count > 0)
         {
-            _basePlayer.Notes = list;
-            noteCount = CountNotes(list);
-            Note note = list[0];
-            Note note2 = list[list.Count - 1];
-            noteSpan = ((noteCount > 0) ? (note2.Time - note.Time) : 0f);
+            _basePlayer.notes = rangeNotes;
+            noteCount = CountNotes(rangeNotes);
+            Note firstNote = rangeNotes[0];
+            Note lastNote = rangeNotes[rangeNotes.Count - 1];
+            noteSpan = ((noteCount > 0) ? (lastNote.Time - firstNote.Time) : 0f);
         }
-        else if (_basePlayer.Notes != null)
+        else if (_basePlayer.notes != null)
         {
-            _basePlayer.Notes.Clear();
+            _basePlayer.notes.Clear();
         }
         else
         {
-            _basePlayer.Notes = new List<Note>();
+            _basePlayer.notes = new List<Note>();
         }
         _basePlayer.ResetNotes();
         _basePlayer.beatlines.Reset();
@@ -1199,7 +1188,7 @@ public class GameManager : MonoBehaviour
         }
         practiceUI.ResetHitDisplay();
         practiceOverlay.SetActive(false);
-        BassAudioManager.instance.SeekTo(seekTime * SettingsController.EncoreSetting.GetFloatPercent);
+        BassAudioManager.instance.SeekTo(seekTime * SettingsController.SongSpeedSetting.GetFloatPercent);
         startSongRoutine = StartCoroutine(ResumeRoutine());
         ResetAllPlayers();
         GlobalVariables.instance.ApplyFPSCap(false);
@@ -1209,7 +1198,7 @@ public class GameManager : MonoBehaviour
 
     public void PauseForSeek()
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -1233,7 +1222,7 @@ public class GameManager : MonoBehaviour
         {
             return 0f;
         }
-        return (float)(int)(currentTicks - lastTicks) / (float)measureTicks;
+        return (float)(int)(currentTicks - lastTicks) / measureTicks;
     }
 
     public Vector3 GetHudPosition()
@@ -1241,17 +1230,17 @@ public class GameManager : MonoBehaviour
         switch (activePlayerCount)
         {
             case 1:
-                if (!((NumericGameSetting<int>)SettingsController.HighwayPosition).IsPresetValue && SettingsController.HudLayout.FollowHighway)
+                if (!SettingsController.HighwayPosition.IsPresetValue && SettingsController.HudLayout.FollowHighway)
                 {
-                    int currentValue = ((NumericGameSetting<int>)SettingsController.HighwayPosition).CurrentValue;
-                    float num = 0.2f;
-                    if (currentValue < 0)
+                    int highwayPosition = SettingsController.HighwayPosition.CurrentValue;
+                    float x = 0.2f;
+                    if (highwayPosition < 0)
                     {
-                        num = (-1f + num * (currentValue + 5)) * 4.25f;
-                        return new Vector3(num, -1.38f, 0f);
+                        x = (-1f + x * (highwayPosition + 5)) * 4.25f;
+                        return new Vector3(x, -1.38f, 0f);
                     }
-                    num = (-2.7f + num * currentValue) * 4.25f;
-                    return new Vector3(num, -1.38f, 0f);
+                    x = (-2.7f + x * highwayPosition) * 4.25f;
+                    return new Vector3(x, -1.38f, 0f);
                 }
                 break;
             case 2:
@@ -1266,7 +1255,7 @@ public class GameManager : MonoBehaviour
 
     public void RestartSectionRoutine(int startSection)
     {
-        if ((object)sectionRoutine != null)
+        if (sectionRoutine != null)
         {
             StopCoroutine(sectionRoutine);
         }
@@ -1298,10 +1287,10 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        float num = Mathf.Round(1f / Time.unscaledDeltaTime);
-        if (200f / num < 1f)
+        float fps = Mathf.Round(1f / Time.unscaledDeltaTime);
+        if (200f / fps < 1f)
         {
-            Tracker.frameBudget += 200f / num;
+            Tracker.frameBudget += 200f / fps;
         }
         Tracker.Tick();
         timelineState.Update();
@@ -1337,21 +1326,21 @@ public class GameManager : MonoBehaviour
         UpdateCurrentSection();
         if (GlobalVariables.instance.isPracticeEnabled)
         {
-            foreach (CHPlayer cHPlayer in GlobalVariables.instance.CHPlayerList)
+            foreach (CHPlayer chPlayer in GlobalVariables.instance.CHPlayerList)
             {
-                if (!cHPlayer.isPlaying)
+                if (!chPlayer.isPlaying)
                 {
                     continue;
                 }
-                if (cHPlayer.rewiredPlayer.GetButtonDown(6))
+                if (chPlayer.rewiredPlayer.GetButtonDown(6))
                 {
                     RestartPractice();
                 }
-                if (((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue != 100)
+                if (SettingsController.SongSpeedSetting.CurrentValue != 100)
                 {
                     return;
                 }
-                if (cHPlayer.rewiredPlayer.GetButtonDown(31))
+                if (chPlayer.rewiredPlayer.GetButtonDown(31))
                 {
                     if (speedOffset >= 4900f)
                     {
@@ -1363,7 +1352,7 @@ public class GameManager : MonoBehaviour
                     ApplyPracticeSpeed();
                     practiceUI.SetSpeed(100 + (int)speedOffset);
                 }
-                else if (cHPlayer.rewiredPlayer.GetButtonDown(32))
+                else if (chPlayer.rewiredPlayer.GetButtonDown(32))
                 {
                     if (speedOffset <= -90f)
                     {
@@ -1389,14 +1378,14 @@ public class GameManager : MonoBehaviour
         Debug.Log("Loading Song: " + song.Artist.Text + " - " + song.Name.Text);
         bool loadedLocally = false;
         GlobalVariables.instance.hasPausedSongAtEnd = false;
-        bool allowSpeedChange = !((NumericGameSetting<int>)SettingsController.EncoreSetting).IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
+        bool allowSpeedChange = !SettingsController.SongSpeedSetting.IsPresetValue || GlobalVariables.instance.isPracticeEnabled;
         BassAudioManager.instance.LoadSong(song, allowSpeedChange, GlobalVariables.instance.isPracticeEnabled ? Chart.Instrument2.Song : (Chart.Instrument2.Song | Chart.Instrument2.Crowd), Chart.Instrument2.None);
         if (!CHNetManager.instance.IsConnected || CHNetManager.instance.IsReady)
         {
             bool metadataFailed = false;
             try
             {
-                GlobalVariables.instance.songSession.LoadFromIni(song);
+                GlobalVariables.instance.chartSettings.LoadFromIni(song);
             }
             catch (Exception ex)
             {
@@ -1408,18 +1397,18 @@ public class GameManager : MonoBehaviour
             {
                 yield break;
             }
-            songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.EncoreSetting.GetFloatPercent;
-            globals.songSession.songEndTime = songEndTime;
+            songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.SongSpeedSetting.GetFloatPercent;
+            globals.chartSettings.songEndTime = songEndTime;
             loadedLocally = true;
             if (CHNetManager.instance.IsConnected)
             {
-                OnlineLobby.Instance.SendChartSettings(globals.songSession);
+                OnlineLobby.Instance.SendChartSettings(globals.chartSettings);
             }
         }
         else
         {
-            songEndTime = GlobalVariables.instance.songSession.songEndTime;
-            chartOffset = GlobalVariables.instance.songSession.SongOffset;
+            songEndTime = GlobalVariables.instance.chartSettings.songEndTime;
+            chartOffset = GlobalVariables.instance.chartSettings.SongOffset;
         }
         if (songEndTime == 0d)
         {
@@ -1434,7 +1423,7 @@ public class GameManager : MonoBehaviour
             engineFailedLoading = true;
             yield break;
         }
-        if (GlobalVariables.instance.songSession.EndEvents && Chart.EndEvent != null)
+        if (GlobalVariables.instance.chartSettings.EndEvents && Chart.EndEvent != null)
         {
             songEndTime = Math.Min(Chart.GetTimeAtTick(Chart.EndEvent.Tick) + 1d, songEndTime);
         }
@@ -1443,7 +1432,7 @@ public class GameManager : MonoBehaviour
         timelineState.LatencyOffset = chartOffset;
         timelineState.LeadTime = syncOffset;
         timelineState.CalibrationOffset = inputOffset;
-        timelineState.SampleRate = SettingsController.EncoreSetting.GetFloatPercent;
+        timelineState.SampleRate = SettingsController.SongSpeedSetting.GetFloatPercent;
         maxReachedTime = songTime = timelineState.PreviewTime;
         displayTime = timelineState.OutputTime;
         lyricDisplay.Initialize(this);
@@ -1489,6 +1478,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         RhythmEvent timeSignature = Chart.GetTimeSignatureAt(currentTicks);
-        measureTicks = (int)(Chart.ResolutionInt * 4f / (float)timeSignature.Denominator * (float)timeSignature.Numerator);
+        measureTicks = (int)(Chart.ResolutionInt * 4f / timeSignature.Denominator * timeSignature.Numerator);
     }
 }

@@ -84,7 +84,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 273f + timeadd;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 273f + timeadd;
         videoPlayer.time = seektime;
     }
 
@@ -114,7 +114,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1164f + timeadd;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 1164f + timeadd;
         videoPlayer.time = seektime;
     }
     
@@ -145,7 +145,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f + offset;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 1000f + offset;
 	    videoPlayer.time = seektime;
     }
 
@@ -195,19 +195,19 @@ public class MusicVideo : MonoBehaviour
         if (GlobalVariables.instance == null)
             return null;
 
-        if (SettingsController.musicVideoSongs && GlobalVariables.instance.songSettings.isEnc == false && GlobalVariables.instance.isPracticeEnabled == false)
+        if (SettingsController.musicVideoSongs && GlobalVariables.instance.trackMetaData.isEnc == false && GlobalVariables.instance.isPracticeEnabled == false)
         {
             try
             {
-                string[] videoFiles = FileUtility.GetFiles(GlobalVariables.instance.songSettings.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
-                if (videoFiles != null && videoFiles.Length != 0 && SettingsController.EncoreSetting.IsPresetValue)
+                string[] videoFiles = FileUtility.GetFiles(GlobalVariables.instance.trackMetaData.folderPath, GlobalVariables.instance.videoFilePattern, SearchOption.AllDirectories);
+                if (videoFiles != null && videoFiles.Length != 0 && SettingsController.SongSpeedSetting.IsPresetValue)
                 {
                     for (int i = 0; i < videoFiles.Length; i++)
                     {
                         var videoFile = videoFiles[i];
                         if (Path.GetFileNameWithoutExtension(videoFile).ToLowerInvariant() == "video")
                         {
-                            seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f;
+                            seektime = GlobalVariables.instance.chartSettings.timeOffset / 1000f;
                             vpath = videoFile;
                             break;
                         }
@@ -264,7 +264,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 575f + offset;
+        seektime = GlobalVariables.instance.chartSettings.timeOffset / 575f + offset;
 	    videoPlayer.time = seektime;
     }
 

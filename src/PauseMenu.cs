@@ -210,12 +210,12 @@ public class PauseMenu : BaseMenu
         SetHidden(true);
     }
 
-    private float SeekStep => 0.25f / SettingsController.EncoreSetting.GetFloatPercent;
+    private float SeekStep => 0.25f / SettingsController.SongSpeedSetting.GetFloatPercent;
 
     private void StartPractice()
     {
         GlobalVariables.instance.isPracticeEnabled = true;
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Gameplay");
+        FadeBehaviour.Instance.LoadScene("Gameplay");
     }
 
     protected override void ApplySeekNavigation(bool refresh = true)
@@ -248,7 +248,7 @@ public class PauseMenu : BaseMenu
             }
 
             float endTime = Game.Chart.GetTimeAtTick(Game.sessionEndTick) - SeekStep;
-            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            float songEndTime = (float)GlobalVariables.instance.chartSettings.songEndTime;
             if (endTime > songEndTime)
             {
                 endTime = songEndTime;
@@ -302,7 +302,7 @@ public class PauseMenu : BaseMenu
             base.menuStrings = practiceMenuStrings;
             APosText.text = "A: 00:00:00";
             BPosText.text = "B: 00:00:00";
-            if (GlobalVariables.instance.ʶʹʵʺʽʹʽʼʹʳˁ == GameMode.Versus)
+            if (GlobalVariables.instance.gameMode == GameMode.Versus)
             {
                 base.menuStrings[6] = "Versus";
             }
@@ -313,11 +313,11 @@ public class PauseMenu : BaseMenu
         else
         {
             currentSectionTitle.text = Localization.Instance.TranslateText("Current Section:");
-            if (GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ)
+            if (GlobalVariables.instance.isSetlistActive)
             {
                 base.menuStrings = setlistStrings;
             }
-            else if (GlobalVariables.instance.ʻʴʽʲʼʷˀˁʸʴʽ > 1)
+            else if (GlobalVariables.instance.playerCount > 1)
             {
                 base.menuStrings = quickplayMultiplayer;
             }
@@ -348,14 +348,14 @@ public class PauseMenu : BaseMenu
             return;
         }
 
-        GlobalVariables.instance.ʵʸʸʶʼʼʶʺʷʾʷ++;
-        if (GlobalVariables.instance.ʵʸʸʶʼʼʶʺʷʾʷ == SongLibrary.SongBuffer.Count)
+        GlobalVariables.instance.setlistIndex++;
+        if (GlobalVariables.instance.setlistIndex == SongLibrary.SongBuffer.Count)
         {
             ReturnToSongSelect();
             return;
         }
 
-        GlobalVariables.instance.ʺʹʽʺʴʴʿʽʸʳˁ = SongLibrary.SongBuffer[GlobalVariables.instance.ʵʸʸʶʼʼʶʺʷʾʷ];
+        GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[GlobalVariables.instance.setlistIndex];
         RestartSong();
     }
 
@@ -393,7 +393,7 @@ public class PauseMenu : BaseMenu
             }
 
             float endTime = Game.Chart.GetTimeAtTick(Game.sessionEndTick) + SeekStep;
-            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            float songEndTime = (float)GlobalVariables.instance.chartSettings.songEndTime;
             if (endTime > songEndTime)
             {
                 endTime = songEndTime;
@@ -453,7 +453,7 @@ public class PauseMenu : BaseMenu
         }
         else
         {
-            FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Gameplay");
+            FadeBehaviour.Instance.LoadScene("Gameplay");
         }
     }
 
@@ -658,7 +658,7 @@ public class PauseMenu : BaseMenu
 
     private void QuitToMainMenu()
     {
-        GlobalVariables.instance.ʽʵʴʲʺʵʽʿʾʼʻ(true);
+        GlobalVariables.instance.SetMenuState(true);
         Game.QuitToMenu(false);
         if (CHNetManager.instance.IsConnected)
         {
@@ -666,29 +666,29 @@ public class PauseMenu : BaseMenu
             return;
         }
 
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.ʹʷʾʿʴˁʼʲʼʸʴ;
+        ((NumericGameSetting<int>)SettingsController.SongSpeedSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
         GlobalVariables.instance.ʶʼʳʻʲʶʺʻʺʼʽ = false;
-        GlobalVariables.instance.ʹʴʼʸʷˀʻʹʹʵˀ = false;
-        GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = false;
+        GlobalVariables.instance.isReturningToMenu = false;
+        GlobalVariables.instance.isSetlistActive = false;
         GlobalVariables.instance.ApplyFPSCap(true);
         BassAudioManager.instance.Unload();
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Main Menu");
+        FadeBehaviour.Instance.LoadScene("Main Menu");
     }
 
     private void ReturnToSongSelect()
     {
-        ((NumericGameSetting<int>)SettingsController.EncoreSetting).CurrentValue = GlobalVariables.instance.ʹʷʾʿʴˁʼʲʼʸʴ;
-        GlobalVariables.instance.ʹʴʼʸʷˀʻʹʹʵˀ = true;
+        ((NumericGameSetting<int>)SettingsController.SongSpeedSetting).CurrentValue = GlobalVariables.instance.savedSongSpeed;
+        GlobalVariables.instance.isReturningToMenu = true;
         GlobalVariables.instance.ApplyFPSCap(true);
-        GlobalVariables.instance.isPracticeEnabled = !GlobalVariables.instance.ˁʺʻʸʹˀʽʵʴʶʳ;
-        GlobalVariables.instance.ʼʶʺʿʲˁʳʵʲʵʶ = false;
+        GlobalVariables.instance.isPracticeEnabled = !GlobalVariables.instance.returnWithoutPractice;
+        GlobalVariables.instance.isSetlistActive = false;
         BassAudioManager.instance.Unload();
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Main Menu");
+        FadeBehaviour.Instance.LoadScene("Main Menu");
     }
 
     private void StopPractice()
     {
         GlobalVariables.instance.isPracticeEnabled = false;
-        FadeBehaviour.ʷʲʺʷʻʳʾʶˁˀʷ.ʻʲʿʴʺʳˁʷʶʵʾ("Gameplay");
+        FadeBehaviour.Instance.LoadScene("Gameplay");
     }
 }

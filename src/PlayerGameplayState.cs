@@ -10,7 +10,7 @@ public class PlayerGameplayState : GameplayStateBase
         {
             return;
         }
-        gameManager.players[snapshot.PlayerIndex].remoteDisplay.ApplySnapshot(snapshot);
+        gameManager.players[snapshot.PlayerIndex].soloCounter.ApplySnapshot(snapshot);
     }
 
     private bool IsPlayerIndexInRange(int index)
@@ -182,7 +182,7 @@ public class PlayerGameplayState : GameplayStateBase
         localPlayer = null;
         endHandled = false;
         nextStatusTime = StatusInterval;
-        GlobalVariables.instance.networkState.isReady = false;
+        GlobalVariables.instance.chartSettings.isReady = false;
     }
 
     public override bool HandleCommand(GameCommand command)
@@ -199,15 +199,15 @@ public class PlayerGameplayState : GameplayStateBase
         {
             gameManager = null;
             localPlayer = null;
-            FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Gameplay", 0f);
             return true;
         }
         if (command == GameCommand.NextSong)
         {
             gameManager = null;
             localPlayer = null;
-            GlobalVariables.instance.currentSong = SongLibrary.SongBuffer[++GlobalVariables.instance.setlistIndex];
-            FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
+            GlobalVariables.instance.trackMetaData = SongLibrary.SongBuffer[++GlobalVariables.instance.setlistIndex];
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Gameplay", 0f);
             return true;
         }
         if (command != GameCommand.ReturnToMenu)
@@ -225,7 +225,7 @@ public class PlayerGameplayState : GameplayStateBase
             SongLibrary.ClearRecentLists();
             BassAudioManager.instance.Unload();
 
-            FadeBehaviour.Instance.LoadScene("Main Menu", 0f);
+            FadeBehaviour.Instance.FadeIntoSceneTransitionNoDestroy("Main Menu", 0f);
             return true;
         }
 

@@ -50,7 +50,7 @@ public class SetlistState : GameplayStateBase
 	public void SelectSong(SongEntry song)
 	{
 		songSelectionData.SongIndex = SongLibrary.GetChecksumIndex(song);
-		songSelectionData.EncoreSetting = (ushort)SettingsController.EncoreSetting.CurrentValue;
+		songSelectionData.EncoreSetting = (ushort)SettingsController.SongSpeedSetting.CurrentValue;
 		OnlineLobby.Instance.Send(songSelectionData, DeliveryMode.ReliableOrdered, 0);
 	}
 

@@ -478,7 +478,7 @@ public static class SongLibrary
             if (tabName == null)
             {
                 if (CurrentTab == -1)
-                    CurrentTab = SettingsController.ʹʽʹʴʹʻʳʺʿˀʵ.CurrentValue;
+                    CurrentTab = SettingsController.songListTab.CurrentValue;
                 else if (++CurrentTab >= TabNames.Length)
                     CurrentTab = 0;
             }
@@ -807,7 +807,7 @@ public static class SongLibrary
             result.Add(new SongFolder($"{i} {star}"));
         }
 
-        var instrument = GlobalVariables.instance.ʺʻʶʲʿˀʿʳʸʳʾ();
+        var instrument = GlobalVariables.instance.GetLocalInstrument();
 
         var iter = ActiveSongs.GetEnumerator();
         while (iter.MoveNext())
@@ -824,7 +824,7 @@ public static class SongLibrary
     private static void SortByPercentage()
     {
         var tosort_songs = GetFilteredSongs();
-        Instrument instrument = GlobalVariables.instance.ʺʻʶʲʿˀʿʳʸʳʾ();
+        Instrument instrument = GlobalVariables.instance.GetLocalInstrument();
         SongFolder currGroup = null;
         List<SongFolder> result = new List<SongFolder>();
         int lastPercent = -1;

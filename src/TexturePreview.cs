@@ -54,12 +54,12 @@ public class TexturePreview : MonoBehaviour
 
 	public void ShowPageWithPreload(int index, bool useAlternate = false)
 	{
-		if (!useAlternate && GlobalVariables.instance.ʹʻʲʸʳʷʳʲʽʹʿ == null || (useAlternate && GlobalVariables.instance.ʷʹʽʼʷʶʲʲʼʻʻ == null))
+		if (!useAlternate && GlobalVariables.instance.backgroundPaths == null || (useAlternate && GlobalVariables.instance.videos == null))
 		{
 			SetImagesVisibleFifth(visible: false);
 			return;
 		}
-		string[] fileNames = (useAlternate ? GlobalVariables.instance.ʷʹʽʼʷʶʲʲʼʻʻ : GlobalVariables.instance.ʹʻʲʸʳʷʳʲʽʹʿ);
+		string[] fileNames = (useAlternate ? GlobalVariables.instance.videos : GlobalVariables.instance.backgroundPaths);
 		int count = fileNames.Length;
 		List<string> thumbnailPaths = new List<string>();
 		foreach (string fileName in fileNames)

@@ -135,7 +135,7 @@ public class GhlAndDrumsTests : IDisposable
         Strum(game, 2, 1);
         Strum(game, 3, 16);
         Strum(game, 4, 4 | 32);
-        Assert.Equal(4, game.noteEventHandler.effects.Last().frets);
+        Assert.Equal(4, game.noteAnimator.effects.Last().frets);
         Strum(game, 5, 0);
         Strum(game, 6, 2);
         Strum(game, 7, 8);
@@ -204,7 +204,7 @@ public class GhlAndDrumsTests : IDisposable
         string notes = Chart("768 1", "768 40", "1152 2", "1152 66", "1152 35", "1536 3", "1536 42", "1920 4");
         PlayerProfile profile = Profile(Instrument.ProDrums, false);
         profile.midiDevice.CurrentValue = 0;
-        profile.playerFretMin.CurrentValue = 50;
+        profile.dynamicsThreshold.CurrentValue = 50;
         GameManager game = GameplayTests.Load(Song("ExpertDrums", notes), profile);
         GameplayTests.RunTo(game, 0);
         DrumsPlayer player = (DrumsPlayer)game.players[0];
