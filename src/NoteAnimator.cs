@@ -9,11 +9,7 @@ public class NoteAnimator : MonoBehaviour
 
     public const float EffectLength = 0.25f;
 
-    public static int ʵʸˁʿˁʺʷʴʹʷʺ;
-
-    public static int noteGlowBlue => ʵʸˁʿˁʺʷʴʹʷʺ;
-
-    public static int noteGlowHopoBlue => ʵʸˁʿˁʺʷʴʹʷʺ;
+    public static int currentFrame;
 
     public readonly List<NoteEffect> effects = new List<NoteEffect>();
 
@@ -35,7 +31,7 @@ public class NoteAnimator : MonoBehaviour
     public void UpdateAnimations()
     {
         elapsed += Time.deltaTime;
-        ʵʸˁʿˁʺʷʴʹʷʺ = (int)(elapsed * FrameRate) % FrameCount;
+        currentFrame = (int)(elapsed * FrameRate) % FrameCount;
         effects.RemoveAll(e => Time.time - e.startTime > EffectLength);
     }
 

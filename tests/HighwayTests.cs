@@ -82,7 +82,7 @@ public class HighwayTests : IDisposable
         Assert.Equal(new[] { X(0, 5), X(1, 5), X(2, 5), 0f, X(3, 5) }, shown.Select(n => n.transform.localPosition.x));
         Assert.Equal(new[] { 2f, 2.0833f, 2.25f, 2.5f, 2.75f }.Select(t => Depth(t, game.displayTime)), shown.Select(n => n.transform.localPosition.z), new Near(1e-3f));
         Assert.Equal(new[] { "HeadDefaultSprite", "HeadSpecialSprite", "HeadDefaultSprite", "HeadOpenSprite", "HeadPlainSprite" }, shown.Select(n => Part(n, "Head").sprite.name));
-        Assert.Equal(new[] { "BodyDefaultSprite", "BodyDefaultSprite", "BodyHopoSprite", "BodyOpenSprite", "BodyFrames " + NoteAnimator.noteGlowHopoBlue }, shown.Select(n => Part(n, "Body").sprite.name));
+        Assert.Equal(new[] { "BodyDefaultSprite", "BodyDefaultSprite", "BodyHopoSprite", "BodyOpenSprite", "BodyFrames " + NoteAnimator.currentFrame }, shown.Select(n => Part(n, "Body").sprite.name));
         Assert.Equal(new[] { Palette.guitarNoteGreen, Palette.guitarNoteRed, Palette.guitarNoteYellow, Color.white, Palette.guitarNoteBlue }, shown.Select(n => Part(n, "Body").color));
         Assert.Equal(Palette.guitarNoteOpen, Part(shown[3], "Head").color);
         Assert.Equal(Palette.GuitarNoteAnimSpPhrase, Part(shown[4], "Anim").color);
@@ -135,7 +135,7 @@ public class HighwayTests : IDisposable
             show();
             Assert.Equal((0.85f, Palette.DrumNoteTomRed * 2f, Palette.DrumNoteTomSpActive * 2f), (shown[3].transform.localScale.x, Part(shown[3], "Body").color, Part(shown[3], "Head").color));
         }
-        Assert.Equal("SustainHeadSprites " + NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ, Part(shown[4], "Overlay").sprite.name);
+        Assert.Equal("SustainHeadSprites " + NoteAnimator.currentFrame, Part(shown[4], "Overlay").sprite.name);
 
         GameplayTests.RunTo(game, 2.3);
 

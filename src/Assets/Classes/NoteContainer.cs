@@ -102,8 +102,8 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 Head.sprite = HeadPlainSprite;
             }
 
-            Body.sprite = trackDetails.IsTap ? HopoBodyFrames[NoteAnimator.noteGlowHopoBlue] : BodyFrames[NoteAnimator.noteGlowHopoBlue];
-            Anim.sprite = HopoAnimFrames[NoteAnimator.noteGlowHopoBlue];
+            Body.sprite = trackDetails.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
+            Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
             if (starNote)
             {
                 Anim.color = GetActiveTheme().GuitarNoteAnimSpPhraseActive;
@@ -134,7 +134,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             else
             {
                 Body.sprite = BodyDefaultSprite;
-                Anim.sprite = PlainAnimFrames[NoteAnimator.noteGlowBlue];
+                Anim.sprite = PlainAnimFrames[NoteAnimator.currentFrame];
                 Head.sprite = trackDetails.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
             }
 
@@ -185,8 +185,8 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 Head.sprite = HeadPlainSprite;
             }
 
-            Body.sprite = trackDetails.IsTap ? HopoBodyFrames[NoteAnimator.noteGlowHopoBlue] : BodyFrames[NoteAnimator.noteGlowHopoBlue];
-            Anim.sprite = HopoAnimFrames[NoteAnimator.noteGlowHopoBlue];
+            Body.sprite = trackDetails.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
+            Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
             if (starNote)
             {
                 Anim.color = Theme.GuitarNoteAnimSpPhraseActive;
@@ -217,7 +217,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             else
             {
                 Body.sprite = BodyDefaultSprite;
-                Anim.sprite = PlainAnimFrames[NoteAnimator.noteGlowBlue];
+                Anim.sprite = PlainAnimFrames[NoteAnimator.currentFrame];
                 Head.sprite = trackDetails.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
             }
 
@@ -270,7 +270,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Head.sprite = HeadOpenSprite;
         Head.color = Theme.guitarNoteOpen;
 
-        Anim.sprite = OpenAnimFrames[NoteAnimator.noteGlowBlue];
+        Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
         Body.sortingOrder = -3;
         Head.sortingOrder = -2;
         Anim.sortingOrder = -1;
@@ -278,13 +278,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Open_HOPO.sortingOrder = 0;
         if (trackDetails.HasStarPower)
         {
-            Anim.sprite = SustainAnimFrames[NoteAnimator.noteGlowHopoBlue];
+            Anim.sprite = SustainAnimFrames[NoteAnimator.currentFrame];
             Body.color = Theme.GuitarNoteSpPhrase;
             Anim.color = Theme.GuitarNoteSpPhrase;
         }
         else
         {
-            Anim.sprite = OpenAnimFrames[NoteAnimator.noteGlowBlue];
+            Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
             Body.color = Color.white;
             Anim.color = Theme.GuitarNoteAnimOpen;
         }

@@ -93,11 +93,11 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             Body.sprite = HighlightBodySprite;
             Head.sprite = HighlightHeadSprite;
-            Anim.sprite = HighlightAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+            Anim.sprite = HighlightAnimSprites[NoteAnimator.currentFrame];
 
             if (note.HasStarPower)
             {
-                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.currentFrame];
                 Overlay.color = GetPrimaryPalette().DrumsNoteKickOverlaySpPhrase;
             }
 
@@ -149,12 +149,12 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 else if (!IsMuted && note.HasDrumsAccent)
                 {
                     Body.sprite = TapBodySprite;
-                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.currentFrame];
                 }
                 else
                 {
                     Body.sprite = TapBodySprite;
-                    Anim.sprite = LongAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Anim.sprite = LongAnimSprites[NoteAnimator.currentFrame];
                     Head.sprite = LongHeadSprite;
                 }
 
@@ -187,15 +187,15 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     }
                     else if (!IsMuted && note.HasDrumsAccent)
                     {
-                        Head.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Head.sprite = SustainHeadSprites[NoteAnimator.currentFrame];
                     }
                     else
                     {
                         Head.sprite = PlainHeadSprite;
                     }
 
-                    Body.sprite = SustainBodySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
-                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Body.sprite = SustainBodySprites[NoteAnimator.currentFrame];
+                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.currentFrame];
                     Overlay.sortingOrder = -1;
 
                     if (starPowerActive)
@@ -219,13 +219,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     else
                     {
                         Body.sprite = NormalBodySprite;
-                        Anim.sprite = HoldAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Anim.sprite = HoldAnimSprites[NoteAnimator.currentFrame];
                         Head.sprite = NormalHeadSprite;
                     }
 
                     if (!IsMuted && note.HasDrumsAccent)
                     {
-                        Overlay.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Overlay.sprite = SustainHeadSprites[NoteAnimator.currentFrame];
                         Overlay.sortingOrder = 0;
                     }
 
@@ -253,7 +253,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 Overlay.sortingOrder = 0;
                 Body.sprite = FrontBodySprite;
                 Head.sprite = FrontHeadSprite;
-                Overlay.sprite = FrontOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = FrontOverlaySprites[NoteAnimator.currentFrame];
 
                 if (starPowerActive)
                 {
@@ -277,7 +277,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 {
                     Head.sprite = FrontHeadSprite;
                     Body.sprite = FrontBodySprite;
-                    Anim.sprite = ShortAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Anim.sprite = ShortAnimSprites[NoteAnimator.currentFrame];
                 }
 
                 Overlay.color = Color.white;
@@ -285,7 +285,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             if (!IsMuted && note.HasDrumsAccent)
             {
-                Overlay.sprite = ShortOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = ShortOverlaySprites[NoteAnimator.currentFrame];
                 Overlay.sortingOrder = 1;
             }
 
@@ -369,11 +369,11 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             Body.sprite = HighlightBodySprite;
             Head.sprite = HighlightHeadSprite;
-            Anim.sprite = HighlightAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+            Anim.sprite = HighlightAnimSprites[NoteAnimator.currentFrame];
 
             if (note.HasStarPower)
             {
-                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.currentFrame];
                 Overlay.color = Palette.DrumsNoteKickOverlaySpPhrase;
             }
 
@@ -425,12 +425,12 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 else if (!IsMuted && note.HasDrumsAccent)
                 {
                     Body.sprite = TapBodySprite;
-                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.currentFrame];
                 }
                 else
                 {
                     Body.sprite = TapBodySprite;
-                    Anim.sprite = LongAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Anim.sprite = LongAnimSprites[NoteAnimator.currentFrame];
                     Head.sprite = LongHeadSprite;
                 }
 
@@ -463,15 +463,15 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     }
                     else if (!IsMuted && note.HasDrumsAccent)
                     {
-                        Head.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Head.sprite = SustainHeadSprites[NoteAnimator.currentFrame];
                     }
                     else
                     {
                         Head.sprite = PlainHeadSprite;
                     }
 
-                    Body.sprite = SustainBodySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
-                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Body.sprite = SustainBodySprites[NoteAnimator.currentFrame];
+                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.currentFrame];
                     Overlay.sortingOrder = -1;
 
                     if (starPowerActive)
@@ -495,13 +495,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     else
                     {
                         Body.sprite = NormalBodySprite;
-                        Anim.sprite = HoldAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Anim.sprite = HoldAnimSprites[NoteAnimator.currentFrame];
                         Head.sprite = NormalHeadSprite;
                     }
 
                     if (!IsMuted && note.HasDrumsAccent)
                     {
-                        Overlay.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Overlay.sprite = SustainHeadSprites[NoteAnimator.currentFrame];
                         Overlay.sortingOrder = 1;
                     }
 
@@ -529,7 +529,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 Overlay.sortingOrder = 1;
                 Body.sprite = FrontBodySprite;
                 Head.sprite = FrontHeadSprite;
-                Overlay.sprite = FrontOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = FrontOverlaySprites[NoteAnimator.currentFrame];
 
                 if (starPowerActive)
                 {
@@ -553,7 +553,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 {
                     Head.sprite = FrontHeadSprite;
                     Body.sprite = FrontBodySprite;
-                    Anim.sprite = ShortAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Anim.sprite = ShortAnimSprites[NoteAnimator.currentFrame];
                 }
 
                 Overlay.color = Color.white;
@@ -561,7 +561,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             if (!IsMuted && note.HasDrumsAccent)
             {
-                Overlay.sprite = ShortOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = ShortOverlaySprites[NoteAnimator.currentFrame];
                 Overlay.sortingOrder = 1;
             }
 
@@ -668,11 +668,11 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             Body.sprite = HighlightBodySprite;
             Head.sprite = HighlightHeadSprite;
-            Anim.sprite = HighlightAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+            Anim.sprite = HighlightAnimSprites[NoteAnimator.currentFrame];
 
             if (note.HasStarPower)
             {
-                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = HighlightOverlaySprites[NoteAnimator.currentFrame];
                 Overlay.color = Palette.DrumsNoteKickOverlaySpPhrase;
             }
 
@@ -724,12 +724,12 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 else if (!IsMuted && note.HasDrumsAccent)
                 {
                     Body.sprite = TapBodySprite;
-                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Head.sprite = SustainReleaseHeadSprites[NoteAnimator.currentFrame];
                 }
                 else
                 {
                     Body.sprite = TapBodySprite;
-                    Anim.sprite = LongAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Anim.sprite = LongAnimSprites[NoteAnimator.currentFrame];
                     Head.sprite = LongHeadSprite;
                 }
 
@@ -762,15 +762,15 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     }
                     else if (!IsMuted && note.HasDrumsAccent)
                     {
-                        Head.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Head.sprite = SustainHeadSprites[NoteAnimator.currentFrame];
                     }
                     else
                     {
                         Head.sprite = PlainHeadSprite;
                     }
 
-                    Body.sprite = SustainBodySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
-                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Body.sprite = SustainBodySprites[NoteAnimator.currentFrame];
+                    Overlay.sprite = SustainOverlaySprites[NoteAnimator.currentFrame];
                     Overlay.sortingOrder = -1;
 
                     if (starPowerActive)
@@ -794,13 +794,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     else
                     {
                         Body.sprite = NormalBodySprite;
-                        Anim.sprite = HoldAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Anim.sprite = HoldAnimSprites[NoteAnimator.currentFrame];
                         Head.sprite = NormalHeadSprite;
                     }
 
                     if (!IsMuted && note.HasDrumsAccent)
                     {
-                        Overlay.sprite = SustainHeadSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                        Overlay.sprite = SustainHeadSprites[NoteAnimator.currentFrame];
                         Overlay.sortingOrder = 1;
                     }
 
@@ -828,7 +828,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 Overlay.sortingOrder = 1;
                 Body.sprite = FrontBodySprite;
                 Head.sprite = FrontHeadSprite;
-                Overlay.sprite = FrontOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = FrontOverlaySprites[NoteAnimator.currentFrame];
 
                 if (starPowerActive)
                 {
@@ -852,7 +852,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 {
                     Head.sprite = FrontHeadSprite;
                     Body.sprite = FrontBodySprite;
-                    Anim.sprite = ShortAnimSprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                    Anim.sprite = ShortAnimSprites[NoteAnimator.currentFrame];
                 }
 
                 Overlay.color = Color.white;
@@ -860,7 +860,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             if (!IsMuted && note.HasDrumsAccent)
             {
-                Overlay.sprite = ShortOverlaySprites[NoteAnimator.ʵʸˁʿˁʺʷʴʹʷʺ];
+                Overlay.sprite = ShortOverlaySprites[NoteAnimator.currentFrame];
                 Overlay.sortingOrder = 1;
             }
 
