@@ -112,7 +112,7 @@ public static class Highway
         neck.flameAnimators = Effects(strikeline, "Flame", player is GHLPlayer ? 7 : lanes);
         if (player is GHLPlayer)
         {
-            neck.ʶˀˁʺʴʷʷˁʾʳʼ = Effects(strikeline, "Lane Effect", lanes);
+            neck.laneEffectAnimators = Effects(strikeline, "Lane Effect", lanes);
             return;
         }
         OpenHitAnimator open = Child<OpenHitAnimator>(strikeline, "Open Hit");

@@ -19,13 +19,11 @@ public class BaseNeckController : MonoBehaviour
 
     public Animator[] sustainFlameAnimators;
 
-    public Animator[] ʶˀˁʺʴʷʷˁʾʳʼ;
+    public Animator[] laneEffectAnimators;
 
-    protected ushort ʷˀʻʿʹˀʽʺʷʸʻ;
+    protected ushort lastFretMask;
 
     public BaseFretAnimator[] fretObjects => fretAnimators;
-
-    protected BaseFretAnimator[] ʽʳʲʼʲʼʶʴʶʺʹ => fretAnimators;
 
     public virtual void PlayIntro()
     {

@@ -44,16 +44,6 @@ public class Animator : MonoBehaviour
 
     public void EnableSustainFlames(bool alt) => PlayAnimState(alt);
 
-    public void ʿʵˁʴʶʵʺʷˀʸʾ(bool alt) => PlayAnimState(alt);
-
-    public void ʿʵˁʴʶʵʺʷˀʸʾ() => PlayAnimState(false);
-
-    public void ʽʸʺʼʴʺˀʲʺʹʾ() => PlayAnimState(false);
-
-    public void ʷʻʼʾʷʵʲʽʴʺʽ() => PlayAnimState(false);
-
-    public void ʴʵʽʹˁʳʳʿʳʽʳ() => PlayAnimState(false);
-
     private void Update()
     {
         playedFor += Time.deltaTime;

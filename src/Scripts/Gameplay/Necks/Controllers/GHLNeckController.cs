@@ -7,10 +7,10 @@ public class GHLNeckController : BaseNeckController {
     private bool forcedOn;
 
     public override void ShowFlames() {
-        for (int i = 0; i < ʽʳʲʼʲʼʶʴʶʺʹ.Length; i += 1) {
-            ʽʳʲʼʲʼʶʴʶʺʹ[i].gameObject.SetActive(true);
+        for (int i = 0; i < fretAnimators.Length; i += 1) {
+            fretAnimators[i].gameObject.SetActive(true);
             flameAnimators[i].gameObject.SetActive(true);
-            ʶˀˁʺʴʷʷˁʾʳʼ[i].gameObject.SetActive(false);
+            laneEffectAnimators[i].gameObject.SetActive(false);
         }
 
         flameAnimators[6].gameObject.SetActive(false);
@@ -22,27 +22,27 @@ public class GHLNeckController : BaseNeckController {
         if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
 
         if ((note.FretMask & 0b101) != 0) {
-            flameAnimators[1].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[0].ʽʸʺʼʴʺˀʲʺʹʾ();
+            flameAnimators[1].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[0].PlayAnimState();
         }
         if ((note.FretMask & ~0b1) != 0) {
-            flameAnimators[0].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[0].ʷʻʼʾʷʵʲʽʴʺʽ();
+            flameAnimators[0].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[0].PlayAnimState();
         }
         if ((note.FretMask & 0b100011) != 0) {
-            flameAnimators[4].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[6].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[4].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[6].PlayAnimState();
         }
         if ((note.FretMask & ~0b11000) != 0) {
-            flameAnimators[5].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            flameAnimators[3].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[0].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[5].PlayAnimState(isSustain);
+            flameAnimators[3].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[0].PlayAnimState();
         }
     }
 
     public override void MirrorLayoutOne() {
-        System.Array.Reverse(ʽʳʲʼʲʼʶʴʶʺʹ);
-        System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
+        System.Array.Reverse(fretAnimators);
+        System.Array.Reverse(laneEffectAnimators);
         var first = flameAnimators[0];
         var second = flameAnimators[2];
         flameAnimators[0] = second;
@@ -66,7 +66,7 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void ApplyFretColors(ushort fretMask) {
-        if (fretMask == ʷˀʻʿʹˀʽʺʷʸʻ) return;
+        if (fretMask == lastFretMask) return;
 
         ushort firstLane = 0;
         ushort secondLane = 0;
@@ -89,10 +89,10 @@ public class GHLNeckController : BaseNeckController {
         }
 
 
-        (ʽʳʲʼʲʼʶʴʶʺʹ[0] as GHLFret_Animator).ShowFretFrameFour(gameColorSettings, 0, firstLane);
-        (ʽʳʲʼʲʼʶʴʶʺʹ[1] as GHLFret_Animator).ShowFretFrameFour(gameColorSettings, 1, secondLane);
-        (ʽʳʲʼʲʼʶʴʶʺʹ[2] as GHLFret_Animator).ShowFretFrameFour(gameColorSettings, 2, thirdLane);
-        ʷˀʻʿʹˀʽʺʷʸʻ = fretMask;
+        (fretAnimators[0] as GHLFret_Animator).ShowFretFrameFour(gameColorSettings, 0, firstLane);
+        (fretAnimators[1] as GHLFret_Animator).ShowFretFrameFour(gameColorSettings, 1, secondLane);
+        (fretAnimators[2] as GHLFret_Animator).ShowFretFrameFour(gameColorSettings, 2, thirdLane);
+        lastFretMask = fretMask;
     }
 
     public override void ApplyChordMask(ushort chordMask) {
@@ -103,27 +103,27 @@ public class GHLNeckController : BaseNeckController {
         if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
 
         if ((note.FretMask & ~0b1000000) != 0) {
-            flameAnimators[1].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[0].ʴʵʽʹˁʳʳʿʳʽʳ();
+            flameAnimators[1].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[0].PlayAnimState();
         }
         if ((note.FretMask & ~0b1100100) != 0) {
-            flameAnimators[0].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʽʸʺʼʴʺˀʲʺʹʾ();
+            flameAnimators[0].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
         if ((note.FretMask & 0b101111) != 0) {
-            flameAnimators[8].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[7].ʽʸʺʼʴʺˀʲʺʹʾ();
+            flameAnimators[8].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[7].PlayAnimState();
         }
         if ((note.FretMask & ~0b1010111) != 0) {
-            flameAnimators[4].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            flameAnimators[6].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʴʵʽʹˁʳʳʿʳʽʳ();
+            flameAnimators[4].PlayAnimState(isSustain);
+            flameAnimators[6].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
     }
 
     public override void MirrorLayoutTwo() {
-        System.Array.Reverse(ʽʳʲʼʲʼʶʴʶʺʹ);
-        System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
+        System.Array.Reverse(fretAnimators);
+        System.Array.Reverse(laneEffectAnimators);
         var first = flameAnimators[1];
         var second = flameAnimators[3];
         flameAnimators[1] = second;
@@ -150,29 +150,29 @@ public class GHLNeckController : BaseNeckController {
         if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
 
         if ((note.FretMask & 65 + 4) != 0) {
-            flameAnimators[0].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[0].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
         if ((note.FretMask & 8 + 2) != 0) {
-            flameAnimators[1].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʷʻʼʾʷʵʲʽʴʺʽ();
+            flameAnimators[1].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
         if ((note.FretMask & 16 + 32 + 8 + 4 + 1) != 0) {
-            flameAnimators[2].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[6].ʽʸʺʼʴʺˀʲʺʹʾ();
+            flameAnimators[2].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[6].PlayAnimState();
         }
         if ((note.FretMask & ~(2)) != 0) {
-            flameAnimators[4].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            flameAnimators[6].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʷʻʼʾʷʵʲʽʴʺʽ();
+            flameAnimators[4].PlayAnimState(isSustain);
+            flameAnimators[6].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
     }
 
     public override void HideAllFlames() {
-        for (int i = 0; i < ʽʳʲʼʲʼʶʴʶʺʹ.Length; i++) {
-            ʽʳʲʼʲʼʶʴʶʺʹ[i].gameObject.SetActive(false);
+        for (int i = 0; i < fretAnimators.Length; i++) {
+            fretAnimators[i].gameObject.SetActive(false);
             flameAnimators[i].gameObject.SetActive(false);
-            ʶˀˁʺʴʷʷˁʾʳʼ[i].gameObject.SetActive(false);
+            laneEffectAnimators[i].gameObject.SetActive(false);
         }
 
         flameAnimators[3].gameObject.SetActive(false);
@@ -213,8 +213,8 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void MirrorLayoutThree() {
-        System.Array.Reverse(ʽʳʲʼʲʼʶʴʶʺʹ);
-        System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
+        System.Array.Reverse(fretAnimators);
+        System.Array.Reverse(laneEffectAnimators);
         var first = flameAnimators[1];
         var second = flameAnimators[6];
         flameAnimators[1] = second;
@@ -224,8 +224,8 @@ public class GHLNeckController : BaseNeckController {
     }
 
     public override void MirrorLayoutFour() {
-        System.Array.Reverse(ʽʳʲʼʲʼʶʴʶʺʹ);
-        System.Array.Reverse(ʶˀˁʺʴʷʷˁʾʳʼ);
+        System.Array.Reverse(fretAnimators);
+        System.Array.Reverse(laneEffectAnimators);
         var first = flameAnimators[0];
         var second = flameAnimators[4];
         flameAnimators[0] = second;
@@ -238,21 +238,21 @@ public class GHLNeckController : BaseNeckController {
         if (!SettingsController.ˀʶʼʿʿˀʿʼʴʳʼ) return;
 
         if ((note.FretMask & 0b1 + 0b1000) != 0) {
-            flameAnimators[0].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[0].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[0].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[0].PlayAnimState();
         }
         if ((note.FretMask & 2 + 16) != 0) {
-            flameAnimators[1].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[1].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
         if ((note.FretMask & 4 + 32) != 0) {
-            flameAnimators[2].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[2].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[2].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[2].PlayAnimState();
         }
         if ((note.FretMask & 64) != 0) {
-            flameAnimators[3].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            flameAnimators[4].ʿʵˁʴʶʵʺʷˀʸʾ(isSustain);
-            if (playLaneEffect) ʶˀˁʺʴʷʷˁʾʳʼ[1].ʿʵˁʴʶʵʺʷˀʸʾ();
+            flameAnimators[3].PlayAnimState(isSustain);
+            flameAnimators[4].PlayAnimState(isSustain);
+            if (playLaneEffect) laneEffectAnimators[1].PlayAnimState();
         }
     }
 
