@@ -528,16 +528,6 @@ public class ColorPalette
     public Color drumNote => StrikerHitParticle;
     public Color drumAccentNote => StrikerHitParticleSpActive;
 
-    public Color[] ʿʽʶʴʸʷʶʺˀʸʴ => GuitarStrikerBaseColors;
-    public Color[] ʵʻʻʲʵʲʽʻʻʾʳ => GuitarStrikerHeadCoverColors;
-    public Color[] ʺʶˁʲˁʺʴʶʼʽʾ => GuitarStrikerHeadLightColors;
-    public Color ˁʴˀʳʽʲʼʽʵʽʺ => GuitarStrikerHeadLightOpen;
-    public Color[] ʾʻˁʷʺʵʽʻʶʺʻ => DrumStrikerBaseColors;
-    public Color[] ʹʹʿʷʷʸʴʿʾʽʲ => DrumStrikerCoverColors;
-    public Color[] ʻʺʳʷʵʸʳʿˁʲʸ => DrumStrikerHeadCoverColors;
-    public Color[] ʸʷʽʾʹʸʵʷʺʾʽ => DrumStrikerHeadLightColors;
-    public Color ʾʵʷˀʽʸʾʾʻʻʽ => DrumStrikerHeadLightKick;
-
     public static ColorPalette FromProfile(string name)
     {
         ColorPalette palette = new ColorPalette();

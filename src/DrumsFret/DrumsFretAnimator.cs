@@ -50,13 +50,13 @@ public class DrumsFretAnimator : Fret_Animator
 
 	protected override void RefreshFretColors2()
 	{
-		FretBack.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		FretBody.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		FretFront.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		fretRingTop.color = colorInfo.ʹʹʿʷʷʸʴʿʾʽʲ[fretIndex];
-		fretRingBottom.color = colorInfo.ʹʹʿʷʷʸʴʿʾʽʲ[fretIndex];
-		FretCore.color = colorInfo.ʻʺʳʷʵʸʳʿˁʲʸ[fretIndex];
-		FretGlow.color = colorInfo.ʸʷʽʾʹʸʵʷʺʾʽ[fretIndex];
+		FretBack.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		FretBody.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		FretFront.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		fretRingTop.color = colorInfo.DrumStrikerCoverColors[fretIndex];
+		fretRingBottom.color = colorInfo.DrumStrikerCoverColors[fretIndex];
+		FretCore.color = colorInfo.DrumStrikerHeadCoverColors[fretIndex];
+		FretGlow.color = colorInfo.DrumStrikerHeadLightColors[fretIndex];
 	}
 
 	protected override void ApplyVisibleFretColors()
@@ -64,26 +64,26 @@ public class DrumsFretAnimator : Fret_Animator
 		if (UseFlatColor)
 		{
 			FretCore.enabled = true;
-			FretCore.color = colorInfo.ʾʵʷˀʽʸʾʾʻʻʽ;
-			FretGlow.color = colorInfo.ʾʵʷˀʽʸʾʾʻʻʽ;
+			FretCore.color = colorInfo.DrumStrikerHeadLightKick;
+			FretGlow.color = colorInfo.DrumStrikerHeadLightKick;
 		}
 		else
 		{
 			FretGlow.enabled = true;
-			FretCore.color = colorInfo.ʻʺʳʷʵʸʳʿˁʲʸ[fretIndex];
-			FretGlow.color = colorInfo.ʸʷʽʾʹʸʵʷʺʾʽ[fretIndex];
+			FretCore.color = colorInfo.DrumStrikerHeadCoverColors[fretIndex];
+			FretGlow.color = colorInfo.DrumStrikerHeadLightColors[fretIndex];
 		}
 	}
 
 	protected override void ApplyFretColors()
 	{
-		FretBack.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		FretBody.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		FretFront.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		fretRingTop.color = colorInfo.ʹʹʿʷʷʸʴʿʾʽʲ[fretIndex];
-		fretRingBottom.color = colorInfo.ʹʹʿʷʷʸʴʿʾʽʲ[fretIndex];
-		FretCore.color = colorInfo.ʻʺʳʷʵʸʳʿˁʲʸ[fretIndex];
-		FretGlow.color = colorInfo.ʸʷʽʾʹʸʵʷʺʾʽ[fretIndex];
+		FretBack.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		FretBody.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		FretFront.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		fretRingTop.color = colorInfo.DrumStrikerCoverColors[fretIndex];
+		fretRingBottom.color = colorInfo.DrumStrikerCoverColors[fretIndex];
+		FretCore.color = colorInfo.DrumStrikerHeadCoverColors[fretIndex];
+		FretGlow.color = colorInfo.DrumStrikerHeadLightColors[fretIndex];
 	}
 	public override void StopAnimator()
 	{
@@ -102,13 +102,13 @@ public class DrumsFretAnimator : Fret_Animator
 
 	protected override void RefreshFretColors()
 	{
-		FretBack.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		FretBody.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		FretFront.color = colorInfo.ʾʻˁʷʺʵʽʻʶʺʻ[fretIndex];
-		fretRingTop.color = colorInfo.ʹʹʿʷʷʸʴʿʾʽʲ[fretIndex];
-		fretRingBottom.color = colorInfo.ʹʹʿʷʷʸʴʿʾʽʲ[fretIndex];
-		FretCore.color = colorInfo.ʻʺʳʷʵʸʳʿˁʲʸ[fretIndex];
-		FretGlow.color = colorInfo.ʸʷʽʾʹʸʵʷʺʾʽ[fretIndex];
+		FretBack.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		FretBody.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		FretFront.color = colorInfo.DrumStrikerBaseColors[fretIndex];
+		fretRingTop.color = colorInfo.DrumStrikerCoverColors[fretIndex];
+		fretRingBottom.color = colorInfo.DrumStrikerCoverColors[fretIndex];
+		FretCore.color = colorInfo.DrumStrikerHeadCoverColors[fretIndex];
+		FretGlow.color = colorInfo.DrumStrikerHeadLightColors[fretIndex];
 	}
 
 	public override void CheckRecoilUp()
@@ -126,7 +126,7 @@ public class DrumsFretAnimator : Fret_Animator
 
 	public override void OnNoteHit(bool pressed, bool hit)
 	{
-		base.SetAnimationState(ˁʸʶʶʿʿʽʿʴʶˀ, hit);
+		base.SetAnimationState(isAnchored, hit);
 		StartFlutter(905f);
 	}
 
@@ -135,14 +135,14 @@ public class DrumsFretAnimator : Fret_Animator
 		if (UseFlatColor)
 		{
 			FretCore.enabled = true;
-			FretCore.color = colorInfo.ʾʵʷˀʽʸʾʾʻʻʽ;
-			FretGlow.color = colorInfo.ʾʵʷˀʽʸʾʾʻʻʽ;
+			FretCore.color = colorInfo.DrumStrikerHeadLightKick;
+			FretGlow.color = colorInfo.DrumStrikerHeadLightKick;
 		}
 		else
 		{
 			FretGlow.enabled = false;
-			FretCore.color = colorInfo.ʻʺʳʷʵʸʳʿˁʲʸ[fretIndex];
-			FretGlow.color = colorInfo.ʸʷʽʾʹʸʵʷʺʾʽ[fretIndex];
+			FretCore.color = colorInfo.DrumStrikerHeadCoverColors[fretIndex];
+			FretGlow.color = colorInfo.DrumStrikerHeadLightColors[fretIndex];
 		}
 	}
 	public override void EnableAnimator()

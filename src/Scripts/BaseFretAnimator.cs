@@ -6,17 +6,17 @@ public class BaseFretAnimator : MonoBehaviour
 
     public int fretIndex;
 
-    protected bool ˁʸʶʶʿʿʽʿʴʶˀ;
+    protected bool isAnchored;
 
-    protected bool ʶʿʲʿʹʼʽʶʵʴʾ;
+    protected bool isPlaying;
 
     public bool IsAnchored
     {
-        get { return ˁʸʶʶʿʿʽʿʴʶˀ; }
-        set { ˁʸʶʶʿʿʽʿʴʶˀ = value; }
+        get { return isAnchored; }
+        set { isAnchored = value; }
     }
 
-    public bool IsPlaying => ʶʿʲʿʹʼʽʶʵʴʾ;
+    public bool IsPlaying => isPlaying;
 
     public void KeepPlaying() => SetActive();
 
@@ -32,17 +32,17 @@ public class BaseFretAnimator : MonoBehaviour
 
     public virtual void SetAnimationState(bool hold, bool flat)
     {
-        ˁʸʶʶʿʿʽʿʴʶˀ = hold;
+        isAnchored = hold;
     }
 
     public virtual void SetActive()
     {
-        ʶʿʲʿʹʼʽʶʵʴʾ = true;
+        isPlaying = true;
     }
 
     public virtual void SetInactive()
     {
-        ʶʿʲʿʹʼʽʶʵʴʾ = false;
+        isPlaying = false;
     }
 
     public virtual void OnNoteHit(bool pressed, bool hit) { }

@@ -48,20 +48,20 @@ public class Fret_Animator : BaseFretAnimator
 
 	protected virtual void ApplyFretColors()
 	{
-		FretBack.color = colorInfo.ʿʽʶʴʸʷʶʺˀʸʴ[fretIndex];
-		FretBody.color = colorInfo.ʿʽʶʴʸʷʶʺˀʸʴ[fretIndex];
-		FretFront.color = colorInfo.ʿʽʶʴʸʷʶʺˀʸʴ[fretIndex];
+		FretBack.color = colorInfo.GuitarStrikerBaseColors[fretIndex];
+		FretBody.color = colorInfo.GuitarStrikerBaseColors[fretIndex];
+		FretFront.color = colorInfo.GuitarStrikerBaseColors[fretIndex];
 		fretRingTop.color = colorInfo.fretColors[fretIndex];
 		fretRingBottom.color = colorInfo.fretColors[fretIndex];
-		FretCore.color = colorInfo.ʵʻʻʲʵʲʽʻʻʾʳ[fretIndex];
-		FretGlow.color = colorInfo.ʺʶˁʲˁʺʴʶʼʽʾ[fretIndex];
+		FretCore.color = colorInfo.GuitarStrikerHeadCoverColors[fretIndex];
+		FretGlow.color = colorInfo.GuitarStrikerHeadLightColors[fretIndex];
 	}
 
-	public override void SetAnimationState(bool ʵˁʽʸʻʲʸʹʸʴʺ, bool ʹʹʸˀʳʾʴʺʺʻʸ)
+	public override void SetAnimationState(bool hold, bool flat)
 	{
-		ˁʸʶʶʿʿʽʿʴʶˀ = ʵˁʽʸʻʲʸʹʸʴʺ;
+		isAnchored = hold;
 		CurrentPosition.y = raisedY;
-		UseFlatColor = ʹʹʸˀʳʾʴʺʺʻʸ;
+		UseFlatColor = flat;
 	}
 
 	private float pistonSpeed = 0.275f;
@@ -72,20 +72,16 @@ public class Fret_Animator : BaseFretAnimator
 		{
 			return;
 		}
-		if ((double)FretTransform.localPosition.y < restY)
+		if (FretTransform.localPosition.y < restY)
 		{
 			FretFront.enabled = false;
-			SpriteRenderer spriteRenderer = FretCore;
-			SpriteMaskInteraction spriteMaskInteraction = (FretGlow.maskInteraction = (FretBody.maskInteraction = SpriteMaskInteraction.VisibleInsideMask));
-			spriteRenderer.maskInteraction = spriteMaskInteraction;
+			FretCore.maskInteraction = (FretGlow.maskInteraction = (FretBody.maskInteraction = SpriteMaskInteraction.VisibleInsideMask));
 			FretMask.enabled = true;
 		}
 		else
 		{
 			FretFront.enabled = true;
-			SpriteRenderer spriteRenderer2 = FretCore;
-			SpriteMaskInteraction spriteMaskInteraction = (FretGlow.maskInteraction = (FretBody.maskInteraction = SpriteMaskInteraction.None));
-			spriteRenderer2.maskInteraction = spriteMaskInteraction;
+			FretCore.maskInteraction = (FretGlow.maskInteraction = (FretBody.maskInteraction = SpriteMaskInteraction.None));
 			FretMask.enabled = false;
 		}
 	}
@@ -101,7 +97,7 @@ public class Fret_Animator : BaseFretAnimator
 			UseFlatColor = false;
 			SetBackSortingOrder();
 		}
-		if (ʶʿʲʿʹʼʽʶʵʴʾ)
+		if (isPlaying)
 		{
 			UseFlatColor = false;
 			FretCore.enabled = true;
@@ -115,22 +111,21 @@ public class Fret_Animator : BaseFretAnimator
 
 	private void UpdatePiston()
 	{
-		if (ˁʸʶʶʿʿʽʿʴʶˀ)
+		if (isAnchored)
 		{
 			return;
 		}
-		float num = ((!ʶʿʲʿʹʼʽʶʵʴʾ) ? restY : pressedY);
-		TargetY = num;
+		TargetY = ((!isPlaying) ? restY : pressedY);
 		if (CurrentPosition.y > TargetY)
 		{
-			if (!ˁʸʶʶʿʿʽʿʴʶˀ)
+			if (!isAnchored)
 			{
-				float num2 = 1f;
+				float speedFactor = 1f;
 				if (CurrentPosition.y < restY)
 				{
-					num2 = 2f;
+					speedFactor = 2f;
 				}
-				CurrentPosition.y -= 0.008333334f * cUtilityClass.strikelinePistonSpeed * pistonSpeed * num2;
+				CurrentPosition.y -= 0.008333334f * cUtilityClass.strikelinePistonSpeed * pistonSpeed * speedFactor;
 			}
 		}
 		else
@@ -141,12 +136,12 @@ public class Fret_Animator : BaseFretAnimator
 
 	public override void SetInactive()
 	{
-		ʶʿʲʿʹʼʽʶʵʴʾ = false;
+		isPlaying = false;
 	}
 
 	public override void SetActive()
 	{
-		ʶʿʲʿʹʼʽʶʵʴʾ = true;
+		isPlaying = true;
 	}
 
 	protected virtual void ApplyVisibleFretColors()
@@ -154,13 +149,13 @@ public class Fret_Animator : BaseFretAnimator
 		if (UseFlatColor)
 		{
 			FretCore.enabled = true;
-			FretCore.color = colorInfo.ˁʴˀʳʽʲʼʽʵʽʺ;
-			FretGlow.color = colorInfo.ˁʴˀʳʽʲʼʽʵʽʺ;
+			FretCore.color = colorInfo.GuitarStrikerHeadLightOpen;
+			FretGlow.color = colorInfo.GuitarStrikerHeadLightOpen;
 			return;
 		}
 		FretGlow.enabled = true;
-		FretCore.color = colorInfo.ʵʻʻʲʵʲʽʻʻʾʳ[fretIndex];
-		FretGlow.color = colorInfo.ʺʶˁʲˁʺʴʶʼʽʾ[fretIndex];
+		FretCore.color = colorInfo.GuitarStrikerHeadCoverColors[fretIndex];
+		FretGlow.color = colorInfo.GuitarStrikerHeadLightColors[fretIndex];
 	}
 
 	public virtual void ApplyPosition()
@@ -168,11 +163,11 @@ public class Fret_Animator : BaseFretAnimator
 		FretTransform.localPosition = CurrentPosition;
 	}
 
-	public virtual void ApplyAnimationState(bool ʵˁʽʸʻʲʸʹʸʴʺ, bool ʹʹʸˀʳʾʴʺʺʻʸ)
+	public virtual void ApplyAnimationState(bool hold, bool flat)
 	{
-		ˁʸʶʶʿʿʽʿʴʶˀ = ʵˁʽʸʻʲʸʹʸʴʺ;
+		isAnchored = hold;
 		CurrentPosition.y = raisedY;
-		UseFlatColor = ʹʹʸˀʳʾʴʺʺʻʸ;
+		UseFlatColor = flat;
 	}
 
 	public virtual void SyncLocalPosition()
@@ -182,7 +177,7 @@ public class Fret_Animator : BaseFretAnimator
 
 	public virtual void Activate()
 	{
-		ʶʿʲʿʹʼʽʶʵʴʾ = true;
+		isPlaying = true;
 	}
 
 	public virtual void CommitPosition()
@@ -202,13 +197,13 @@ public class Fret_Animator : BaseFretAnimator
 
 	protected virtual void RefreshFretColors()
 	{
-		FretBack.color = colorInfo.ʿʽʶʴʸʷʶʺˀʸʴ[fretIndex];
-		FretBody.color = colorInfo.ʿʽʶʴʸʷʶʺˀʸʴ[fretIndex];
-		FretFront.color = colorInfo.ʿʽʶʴʸʷʶʺˀʸʴ[fretIndex];
+		FretBack.color = colorInfo.GuitarStrikerBaseColors[fretIndex];
+		FretBody.color = colorInfo.GuitarStrikerBaseColors[fretIndex];
+		FretFront.color = colorInfo.GuitarStrikerBaseColors[fretIndex];
 		fretRingTop.color = colorInfo.fretColors[fretIndex];
 		fretRingBottom.color = colorInfo.fretColors[fretIndex];
-		FretCore.color = colorInfo.ʵʻʻʲʵʲʽʻʻʾʳ[fretIndex];
-		FretGlow.color = colorInfo.ʺʶˁʲˁʺʴʶʼʽʾ[fretIndex];
+		FretCore.color = colorInfo.GuitarStrikerHeadCoverColors[fretIndex];
+		FretGlow.color = colorInfo.GuitarStrikerHeadLightColors[fretIndex];
 	}
 
 	private void SetBackSortingOrder()
