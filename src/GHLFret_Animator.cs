@@ -6,7 +6,7 @@ using UnityEngine.UI;
 public class GHLFret_Animator : BaseFretAnimator
 {
     public SpriteRenderer FretRenderer;
-    private SpriteRenderer modtimeOverlay;
+    private SpriteRenderer overlayRenderer;
     public Sprite DefaultSprite;
     public Sprite WhammySprite;
     public Sprite SfxSprite;
@@ -39,11 +39,11 @@ public class GHLFret_Animator : BaseFretAnimator
         overlayGO.transform.localScale = Vector3.one;
         overlayGO.layer = gameObject.layer;
 
-        modtimeOverlay = overlayGO.GetComponent<SpriteRenderer>();
-        modtimeOverlay.color = FretRenderer.color;
-        modtimeOverlay.sortingLayerName = FretRenderer.sortingLayerName;
-        modtimeOverlay.sortingOrder = FretRenderer.sortingOrder + 1;
-        modtimeOverlay.sharedMaterial = OverlayMaterial;
+        overlayRenderer = overlayGO.GetComponent<SpriteRenderer>();
+        overlayRenderer.color = FretRenderer.color;
+        overlayRenderer.sortingLayerName = FretRenderer.sortingLayerName;
+        overlayRenderer.sortingOrder = FretRenderer.sortingOrder + 1;
+        overlayRenderer.sharedMaterial = OverlayMaterial;
         
         normalColourNoVelo = FretRenderer.color;
     }
@@ -55,7 +55,7 @@ public class GHLFret_Animator : BaseFretAnimator
     public override void ClearFretSprites()
     {
         FretRenderer.sprite = null;
-        modtimeOverlay.sprite = null;
+        overlayRenderer.sprite = null;
     }
 
     public GHLFret_Animator()
@@ -67,7 +67,6 @@ public class GHLFret_Animator : BaseFretAnimator
         var isActive = (noteFlags & 4) > 0;
         var isSfx = (noteFlags & 3) == 3;
         var isWhammy = (noteFlags & 1) > 0;
-        var fretNum = fretIndex;
         
         if (isActive)
         {
@@ -77,7 +76,7 @@ public class GHLFret_Animator : BaseFretAnimator
         if (noteFlags == 0)
         {
             FretRenderer.sprite = null;
-            modtimeOverlay.sprite = null;
+            overlayRenderer.sprite = null;
 
             return;
         }
@@ -85,26 +84,26 @@ public class GHLFret_Animator : BaseFretAnimator
         if (isSfx)
         {
             FretRenderer.sprite = SfxSprite;
-            modtimeOverlay.sprite = isActive ? ActiveOverlaySprite : InactiveOverlaySprite;
-            FretMaterial.SetTexture("_CutoutTexture", modtimeOverlay.sprite.texture);
-            FretRenderer.color = NoteColors.SixFretStrikerBaseColors[fretNum] * normalColourNoVelo;
-            modtimeOverlay.color = NoteColors.SixFretStrikerBaseColors[fretNum + 3] * normalColourNoVelo;
+            overlayRenderer.sprite = isActive ? ActiveOverlaySprite : InactiveOverlaySprite;
+            FretMaterial.SetTexture("_CutoutTexture", overlayRenderer.sprite.texture);
+            FretRenderer.color = NoteColors.SixFretStrikerBaseColors[fretIndex] * normalColourNoVelo;
+            overlayRenderer.color = NoteColors.SixFretStrikerBaseColors[fretIndex + 3] * normalColourNoVelo;
         }
         else if (isWhammy)
         {
             FretRenderer.sprite = WhammySprite;
-            modtimeOverlay.sprite = WhammyOverlaySprite;
-            FretMaterial.SetTexture("_CutoutTexture", modtimeOverlay.sprite.texture);
-            FretRenderer.color = NoteColors.SixFretStrikerBaseColors[fretNum] * normalColourNoVelo;
-            modtimeOverlay.color = NoteColors.SixFretStrikerBaseColors[fretNum + 3] * normalColourNoVelo;
+            overlayRenderer.sprite = WhammyOverlaySprite;
+            FretMaterial.SetTexture("_CutoutTexture", overlayRenderer.sprite.texture);
+            FretRenderer.color = NoteColors.SixFretStrikerBaseColors[fretIndex] * normalColourNoVelo;
+            overlayRenderer.color = NoteColors.SixFretStrikerBaseColors[fretIndex + 3] * normalColourNoVelo;
         }
         else
         {
             FretRenderer.sprite = DefaultSprite;
-            modtimeOverlay.sprite = DefaultOverlaySprite;
-            FretMaterial.SetTexture("_CutoutTexture", modtimeOverlay.sprite.texture);
-            FretRenderer.color = NoteColors.SixFretStrikerBaseColors[fretNum + 3] * normalColourNoVelo;
-            modtimeOverlay.color = NoteColors.SixFretStrikerBaseColors[fretNum] * normalColourNoVelo;
+            overlayRenderer.sprite = DefaultOverlaySprite;
+            FretMaterial.SetTexture("_CutoutTexture", overlayRenderer.sprite.texture);
+            FretRenderer.color = NoteColors.SixFretStrikerBaseColors[fretIndex + 3] * normalColourNoVelo;
+            overlayRenderer.color = NoteColors.SixFretStrikerBaseColors[fretIndex] * normalColourNoVelo;
         }
     }
 }
