@@ -23,17 +23,17 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		UpdateWindowBeats();
 		visibleStartTime += Time.deltaTime * ((NumericGameSetting<int>)basePlayer.playerStuff.playerProfile.noteSpeed).CurrentValue * (gameManager.isPaused ? 0f : 1f);
 		int indexer = 0;
-		int num = 0;
-		int num2 = 0;
-		while (num < maxNoteCount && noteIndex + indexer < basePlayer.notes.Count)
+		int noteObjectIndex = 0;
+		int sustainIndex = 0;
+		while (noteObjectIndex < maxNoteCount && noteIndex + indexer < basePlayer.notes.Count)
 		{
 			Note note = basePlayer.notes[noteIndex + indexer];
 			if (note.Time - gameManager.songTime > visibleDuration)
 			{
 				break;
 			}
-			float num3 = NoteMath.TimeToPosition(note.Time, gameManager.songTime, hitOffset, noteSpeed);
-			float num4 = note.Length * noteSpeed;
+			float notePosition = NoteMath.TimeToPosition(note.Time, gameManager.songTime, hitOffset, noteSpeed);
+			float tailLength = note.Length * noteSpeed;
 			if (indexer == 0 && note.Time + note.Length < windowStartBeat)
 			{
 				noteIndex++;
@@ -54,58 +54,58 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					{
 						continue;
 					}
-					SpriteRenderer değiştirdi;
+					SpriteRenderer bodyRenderer;
 					if (!note.IsAnchored && !note.IsNotPlayable)
 					{
 						Vector3 localPosition = Vector3.zero;
-						localPosition.z = num3;
-						noteObjects[num].SetActive(!hasModChart);
-						localPosition.x = ((fretMask == 64) ? 0f : (firstNoteXPos + noteSpacing * (float)i));
-						noteViews[num].PlaceNote(localPosition, i, note, basePlayer.isStarPowerActive, basePlayer.playerStuff.playerProfile.leftyFlip.GetBoolValue);
-						num++;
+						localPosition.z = notePosition;
+						noteObjects[noteObjectIndex].SetActive(!hasModChart);
+						localPosition.x = ((fretMask == 64) ? 0f : (firstNoteXPos + noteSpacing * i));
+						noteViews[noteObjectIndex].PlaceNote(localPosition, i, note, basePlayer.isStarPowerActive, basePlayer.playerStuff.playerProfile.leftyFlip.GetBoolValue);
+						noteObjectIndex++;
 					}
 					if (note.Length > 0f)
 					{
-						GameObject gameObject = sustainObjects[num2];
-						değiştirdi = sustainBodyRenderers[num2];
-						sustainCapRenderers[num2].enabled = false;
-						gameObject.SetActive(!hasModChart);
+						GameObject sustainObject = sustainObjects[sustainIndex];
+						bodyRenderer = sustainBodyRenderers[sustainIndex];
+						sustainCapRenderers[sustainIndex].enabled = false;
+						sustainObject.SetActive(!hasModChart);
 						float x = 0f;
 						if (fretMask != 64)
 						{
-							x = firstNoteXPos + noteSpacing * (float)i;
+							x = firstNoteXPos + noteSpacing * i;
 						}
-						gameObject.transform.localPosition = new Vector3(x, 0f, num3);
-						değiştirdi.sortingOrder = -100;
-						sustainCapRenderers[num2].sortingOrder = 0;
+						sustainObject.transform.localPosition = new Vector3(x, 0f, notePosition);
+						bodyRenderer.sortingOrder = -100;
+						sustainCapRenderers[sustainIndex].sortingOrder = 0;
 						if (note.IsMissing)
 						{
-							değiştirdi.color = Color.white;
-							değiştirdi.sprite = base.Sustains[2];
+							bodyRenderer.color = Color.white;
+							bodyRenderer.sprite = base.Sustains[2];
 						}
 						else
 						{
 							if (basePlayer.isStarPowerActive)
 							{
-								değiştirdi.color = ColorSource.shiftChordNote;
+								bodyRenderer.color = ColorSource.shiftChordNote;
 							}
 							else
 							{
-								değiştirdi.color = ColorSource.noteColors[i];
+								bodyRenderer.color = ColorSource.noteColors[i];
 							}
 							if (note.IsTap)
 							{
-								değiştirdi.sprite = base.Sustains[1];
+								bodyRenderer.sprite = base.Sustains[1];
 							}
 							else
 							{
-								değiştirdi.sprite = base.Sustains[0];
+								bodyRenderer.sprite = base.Sustains[0];
 							}
 						}
-						değiştirdi.GetPropertyBlock(propertyBlock);
-						propertyBlock.SetFloat(TailLengthId, num4);
-						değiştirdi.SetPropertyBlock(propertyBlock);
-						num2++;
+						bodyRenderer.GetPropertyBlock(propertyBlock);
+						propertyBlock.SetFloat(TailLengthId, tailLength);
+						bodyRenderer.SetPropertyBlock(propertyBlock);
+						sustainIndex++;
 					}
 				}
 			}
@@ -113,62 +113,61 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		}
 		if (notes != null)
 		{
-			var array = notes;
-			foreach (Note note2 in array)
+			foreach (Note heldNote in notes)
 			{
-				float num6 = (gameManager.isPaused ? (note2.EndTime - (float)gameManager.songTime) : note2.Length) * noteSpeed;
-				byte b = (byte)(note2.FretMask >> 3);
-				byte b2 = (byte)(note2.FretMask & 7);
-				byte b3 = (byte)(b | b2);
+				float tailLength = (gameManager.isPaused ? (heldNote.EndTime - (float)gameManager.songTime) : heldNote.Length) * noteSpeed;
+				byte whiteLanes = (byte)(heldNote.FretMask >> 3);
+				byte blackLanes = (byte)(heldNote.FretMask & 7);
+				byte laneMask = (byte)(whiteLanes | blackLanes);
 				for (int k = 0; k < 4; k++)
 				{
-					if ((b3 & (1 << k)) == 0)
+					if ((laneMask & (1 << k)) == 0)
 					{
 						continue;
 					}
-					GameObject gameObject2 = sustainObjects[num2];
-					SpriteRenderer spriteRenderer = sustainBodyRenderers[num2];
-					spriteRenderer.sprite = base.Sustains[3];
-					SpriteRenderer spriteRenderer2 = sustainCapRenderers[num2];
-					spriteRenderer2.enabled = true;
-					gameObject2.SetActive(true);
-					float x2 = firstNoteXPos + noteSpacing * (float)k;
+					GameObject sustainObject = sustainObjects[sustainIndex];
+					SpriteRenderer bodyRenderer = sustainBodyRenderers[sustainIndex];
+					bodyRenderer.sprite = base.Sustains[3];
+					SpriteRenderer capRenderer = sustainCapRenderers[sustainIndex];
+					capRenderer.enabled = true;
+					sustainObject.SetActive(true);
+					float x = firstNoteXPos + noteSpacing * k;
 					if (k == 3)
 					{
-						x2 = 0f;
+						x = 0f;
 					}
-					gameObject2.transform.localPosition = new Vector3(x2, 0f, hitOffset);
-					if (basePlayer.isStarPowerActive || (note2.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f))
+					sustainObject.transform.localPosition = new Vector3(x, 0f, hitOffset);
+					if (basePlayer.isStarPowerActive || (heldNote.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f))
 					{
-						spriteRenderer.color = ColorSource.shiftChordNote;
+						bodyRenderer.color = ColorSource.shiftChordNote;
 					}
 					else
 					{
-						spriteRenderer.color = ColorSource.noteColors[k];
+						bodyRenderer.color = ColorSource.noteColors[k];
 					}
-					spriteRenderer.sortingOrder = -27001;
-					spriteRenderer2.sortingOrder = -27000;
-					spriteRenderer2.color = spriteRenderer.color;
-					int num7 = LaneIndexer.GetSustainLane(((b3 & 8) != 0) ? 1 : k, basePlayer.playerStuff.playerIndex);
-					float num8 = (basePlayer as BaseGuitarPlayer).whammyValue;
+					bodyRenderer.sortingOrder = -27001;
+					capRenderer.sortingOrder = -27000;
+					capRenderer.color = bodyRenderer.color;
+					int sustainLane = LaneIndexer.GetSustainLane(((laneMask & 8) != 0) ? 1 : k, basePlayer.playerStuff.playerIndex);
+					float whammy = (basePlayer as BaseGuitarPlayer).whammyValue;
 					if (isGamepadMode)
 					{
-						num8 = Mathf.Abs(num8);
+						whammy = Mathf.Abs(whammy);
 					}
-					gameManager.whammyBuffer.SetValue(num7, num8);
-					spriteRenderer2.GetPropertyBlock(propertyBlock);
-					propertyBlock.SetVector(SustainPropertiesId, new Vector4(num7, num6, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
+					gameManager.whammyBuffer.SetValue(sustainLane, whammy);
+					capRenderer.GetPropertyBlock(propertyBlock);
+					propertyBlock.SetVector(SustainPropertiesId, new Vector4(sustainLane, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
 					propertyBlock.SetVector(UvPropertiesId, SustainUvRectC);
-					spriteRenderer2.SetPropertyBlock(propertyBlock);
-					spriteRenderer.GetPropertyBlock(propertyBlock);
-					propertyBlock.SetFloat(TailLengthId, num6);
-					spriteRenderer.SetPropertyBlock(propertyBlock);
-					num2++;
+					capRenderer.SetPropertyBlock(propertyBlock);
+					bodyRenderer.GetPropertyBlock(propertyBlock);
+					propertyBlock.SetFloat(TailLengthId, tailLength);
+					bodyRenderer.SetPropertyBlock(propertyBlock);
+					sustainIndex++;
 				}
 			}
 		}
-		BaseNoteRenderer.DeactivateRemaining(noteObjects, num);
-		BaseNoteRenderer.DeactivateRemaining(sustainObjects, num2);
+		BaseNoteRenderer.DeactivateRemaining(noteObjects, noteObjectIndex);
+		BaseNoteRenderer.DeactivateRemaining(sustainObjects, sustainIndex);
 	}
 
 	protected override int GetLaneIndex(ushort fret)

@@ -65,7 +65,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		{
 			gameManager.whammyBuffer.GhostFrets[i] = Mathf.Min(1f, Mathf.MoveTowards(gameManager.whammyBuffer.GhostFrets[i], 1f, Time.deltaTime * 20f));
 		}
-		visibleStartTime += Time.deltaTime * (float)((NumericGameSetting<int>)basePlayer.playerStuff.playerProfile.noteSpeed).CurrentValue * (gameManager.isPaused ? 0f : 1f);
+		visibleStartTime += Time.deltaTime * ((NumericGameSetting<int>)basePlayer.playerStuff.playerProfile.noteSpeed).CurrentValue * (gameManager.isPaused ? 0f : 1f);
 		UpdateWindowBeats();
 		currentNote = noteIndex;
 		noteObjectIndex = 0;
@@ -92,14 +92,14 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			{
 				if (!note.IsAnchored)
 				{
-					float maxLiveTime = NoteMath.TimeToPosition(note.Time, gameManager.currentTime, hitOffset, noteSpeed);
+					float notePosition = NoteMath.TimeToPosition(note.Time, gameManager.currentTime, hitOffset, noteSpeed);
 					if (!note.IsNotPlayable)
 					{
-						RenderNotesFlag64(note, maxLiveTime);
+						RenderNotesFlag64(note, notePosition);
 					}
 					if (note.Length > 0f)
 					{
-						RenderSustainsFlag64(note, maxLiveTime);
+						RenderSustainsFlag64(note, notePosition);
 					}
 				}
 				currentNote++;
@@ -177,46 +177,46 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
 	protected void RenderSustainBodies(Note note, Vector3 remainingBigSustainPos)
 	{
-		float num = (gameManager.isPaused ? (note.EndTime - (float)gameManager.currentTime) : note.Length) * noteSpeed;
+		float tailLength = (gameManager.isPaused ? (note.EndTime - (float)gameManager.currentTime) : note.Length) * noteSpeed;
 		NoteFlagBitIterator enumerator = NoteMath.GetSetBits(note.FretMask).GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			byte current = (byte)enumerator.Current;
-			bool flag2 = (note.FretMask & 0x40) != 0;
-			SpriteRenderer spriteRenderer3;
-			SpriteRenderer spriteRenderer2;
+			bool isOpen = (note.FretMask & 0x40) != 0;
+			SpriteRenderer openBodyRenderer;
+			SpriteRenderer openCapRenderer;
 			Color color;
-			SpriteRenderer spriteRenderer5;
-			SpriteRenderer spriteRenderer4;
-			if (flag2)
+			SpriteRenderer capRenderer;
+			SpriteRenderer bodyRenderer;
+			if (isOpen)
 			{
 				if (openSustainIndex >= MaxOpenSustains)
 				{
 					break;
 				}
-				GameObject gameObject = openSustainObjects[openSustainIndex];
-				gameObject.SetActive(!hasModChart);
-				spriteRenderer3 = openSustainBodyRenderers[openSustainIndex];
-				spriteRenderer2 = openSustainCapRenderers[openSustainIndex];
-				spriteRenderer2.enabled = true;
+				GameObject openSustainObject = openSustainObjects[openSustainIndex];
+				openSustainObject.SetActive(!hasModChart);
+				openBodyRenderer = openSustainBodyRenderers[openSustainIndex];
+				openCapRenderer = openSustainCapRenderers[openSustainIndex];
+				openCapRenderer.enabled = true;
 				remainingBigSustainPos.x = 0f;
-				gameObject.transform.localPosition = remainingBigSustainPos;
-				spriteRenderer3.sprite = Sustains[4];
+				openSustainObject.transform.localPosition = remainingBigSustainPos;
+				openBodyRenderer.sprite = Sustains[4];
 				if (basePlayer.isStarPowerActive)
 				{
-					spriteRenderer2.color = ColorSource.mainMenuDefaultColor;
-					spriteRenderer3.color = ColorSource.mainMenuDefaultColor;
+					openCapRenderer.color = ColorSource.mainMenuDefaultColor;
+					openBodyRenderer.color = ColorSource.mainMenuDefaultColor;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
 					color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
-					spriteRenderer2.color = color;
-					spriteRenderer3.color = color;
+					openCapRenderer.color = color;
+					openBodyRenderer.color = color;
 				}
 				else
 				{
-					spriteRenderer2.color = ColorSource.bigSustain;
-					spriteRenderer3.color = ColorSource.bigSustain;
+					openCapRenderer.color = ColorSource.bigSustain;
+					openBodyRenderer.color = ColorSource.bigSustain;
 				}
 				openSustainIndex++;
 			}
@@ -226,66 +226,66 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				{
 					break;
 				}
-				GameObject gameObject2 = sustainObjects[sustainIndex];
-				gameObject2.SetActive(!hasModChart);
-				spriteRenderer4 = sustainBodyRenderers[sustainIndex];
-				spriteRenderer5 = sustainCapRenderers[sustainIndex];
-				spriteRenderer5.enabled = true;
-				remainingBigSustainPos.x = firstNoteXPos + noteSpacing * (float)current;
-				gameObject2.transform.localPosition = remainingBigSustainPos;
-				spriteRenderer4.sprite = Sustains[3];
+				GameObject sustainObject = sustainObjects[sustainIndex];
+				sustainObject.SetActive(!hasModChart);
+				bodyRenderer = sustainBodyRenderers[sustainIndex];
+				capRenderer = sustainCapRenderers[sustainIndex];
+				capRenderer.enabled = true;
+				remainingBigSustainPos.x = firstNoteXPos + noteSpacing * current;
+				sustainObject.transform.localPosition = remainingBigSustainPos;
+				bodyRenderer.sprite = Sustains[3];
 				if (basePlayer.isStarPowerActive)
 				{
-					spriteRenderer4.color = ColorSource.mainMenuDefaultColor;
+					bodyRenderer.color = ColorSource.mainMenuDefaultColor;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					spriteRenderer4.color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
+					bodyRenderer.color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
 				}
 				else
 				{
-					spriteRenderer4.color = ColorSource.noteColorsByIndex[current];
+					bodyRenderer.color = ColorSource.noteColorsByIndex[current];
 				}
-				spriteRenderer5.color = spriteRenderer4.color;
+				capRenderer.color = bodyRenderer.color;
 				sustainIndex++;
 			}
-			int cx = ((!flag2) ? current : 5);
-			int num2 = LaneIndexer.GetSustainLane(cx, basePlayer.playerStuff.playerIndex);
-			float num3 = ((BaseGuitarPlayer)basePlayer).whammyValue;
+			int laneIndex = ((!isOpen) ? current : 5);
+			int sustainLane = LaneIndexer.GetSustainLane(laneIndex, basePlayer.playerStuff.playerIndex);
+			float whammy = ((BaseGuitarPlayer)basePlayer).whammyValue;
 			if (isGamepadMode)
 			{
-				num3 = Mathf.Abs(num3);
+				whammy = Mathf.Abs(whammy);
 			}
-			gameManager.whammyBuffer.SetValue(num2, num3);
+			gameManager.whammyBuffer.SetValue(sustainLane, whammy);
 			SpriteRenderer spriteRenderer;
-			Vector4 vector;
-			if (flag2)
+			Vector4 uvRect;
+			if (isOpen)
 			{
 				spriteRenderer = openSustainCapRenderers[openSustainIndex - 1];
-				vector = openSustainCapUv;
+				uvRect = openSustainCapUv;
 			}
 			else
 			{
 				spriteRenderer = sustainCapRenderers[sustainIndex - 1];
-				vector = SustainUvRectC;
+				uvRect = SustainUvRectC;
 			}
-			Vector4 value = new Vector4(num2, num, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f);
+			Vector4 sustainProperties = new Vector4(sustainLane, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f);
 			spriteRenderer.GetPropertyBlock(propertyBlock);
-			propertyBlock.SetVector(SustainPropertiesId, value);
-			propertyBlock.SetVector(UvPropertiesId, vector);
+			propertyBlock.SetVector(SustainPropertiesId, sustainProperties);
+			propertyBlock.SetVector(UvPropertiesId, uvRect);
 			spriteRenderer.SetPropertyBlock(propertyBlock);
-			if (flag2)
+			if (isOpen)
 			{
 				spriteRenderer = openSustainBodyRenderers[openSustainIndex - 1];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
-				propertyBlock.SetVector(SustainPropertiesId, value);
+				propertyBlock.SetVector(SustainPropertiesId, sustainProperties);
 				propertyBlock.SetVector(UvPropertiesId, openSustainBodyUv);
 				spriteRenderer.SetPropertyBlock(propertyBlock);
 				continue;
 			}
 			spriteRenderer = sustainBodyRenderers[sustainIndex - 1];
 			spriteRenderer.GetPropertyBlock(propertyBlock);
-			propertyBlock.SetFloat(TailLengthId, num);
+			propertyBlock.SetFloat(TailLengthId, tailLength);
 			spriteRenderer.SetPropertyBlock(propertyBlock);
 		}
 	}
@@ -299,7 +299,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		return true;
 	}
 
-	protected void RenderSustainsFlag64(Note note, float maxLiveTime)
+	protected void RenderSustainsFlag64(Note note, float notePosition)
 	{
 		SpriteRenderer spriteRenderer;
 		float length = note.Length * noteSpeed;
@@ -307,18 +307,18 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		while (enumerator.MoveNext())
 		{
 			byte current = (byte)enumerator.Current;
-			float num = length + Mathf.Min(0f, maxLiveTime - -0.7f);
+			float tailLength = length + Mathf.Min(0f, notePosition - -0.7f);
 			if (note.FretMask == 64)
 			{
 				if (isOpenSustainLoopFinished())
 				{
 					break;
 				}
-				GameObject gameObject = openSustainObjects[openSustainIndex];
+				GameObject openSustainObject = openSustainObjects[openSustainIndex];
 				spriteRenderer = openSustainBodyRenderers[openSustainIndex];
 				openSustainCapRenderers[openSustainIndex].enabled = false;
-				gameObject.SetActive(!hasModChart);
-				gameObject.transform.localPosition = new Vector3(0f, 0f, Mathf.Max(maxLiveTime, -0.7f));
+				openSustainObject.SetActive(!hasModChart);
+				openSustainObject.transform.localPosition = new Vector3(0f, 0f, Mathf.Max(notePosition, -0.7f));
 				if (note.IsMissing)
 				{
 					spriteRenderer.color = Color.gray;
@@ -333,7 +333,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				}
 				spriteRenderer.sprite = Sustains[4];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
-				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, num, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
+				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
 				propertyBlock.SetVector(UvPropertiesId, openSustainBodyUv);
 				spriteRenderer.SetPropertyBlock(propertyBlock);
 				openSustainIndex++;
@@ -344,12 +344,12 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				{
 					break;
 				}
-				GameObject gameObject2 = sustainObjects[sustainIndex];
+				GameObject sustainObject = sustainObjects[sustainIndex];
 				spriteRenderer = sustainBodyRenderers[sustainIndex];
 				spriteRenderer.enabled = true;
 				sustainCapRenderers[sustainIndex].enabled = false;
-				gameObject2.SetActive(!hasModChart);
-				gameObject2.transform.localPosition = new Vector3(firstNoteXPos + noteSpacing * (float)current, 0f, Mathf.Max(maxLiveTime, -0.7f));
+				sustainObject.SetActive(!hasModChart);
+				sustainObject.transform.localPosition = new Vector3(firstNoteXPos + noteSpacing * current, 0f, Mathf.Max(notePosition, -0.7f));
 				if (note.IsMissing)
 				{
 					spriteRenderer.color = Color.white;
@@ -368,7 +368,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 					spriteRenderer.sprite = (note.IsTap ? Sustains[1] : Sustains[0]);
 				}
 				spriteRenderer.GetPropertyBlock(propertyBlock);
-				propertyBlock.SetFloat(TailLengthId, num);
+				propertyBlock.SetFloat(TailLengthId, tailLength);
 				spriteRenderer.SetPropertyBlock(propertyBlock);
 				sustainIndex++;
 			}
@@ -386,42 +386,42 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
 	private void createSustainObjects()
 	{
-		float a = SettingsController.sustainSettingsValue.GetFloatPercent;
-		Vector2 newSustainSize = new Vector2(0.13f * a, 100.2f);
-		Vector2 newSustainPartSize = new Vector2(0.3f * a, 101.2f);
-		Vector2 newOpenSustainSize = new Vector2(0.9f * a, 100.2f);
-		Vector2 newOpenSustainPartSize = new Vector2(0.85f * a, 100.2f);
+		float sustainWidth = SettingsController.sustainSettingsValue.GetFloatPercent;
+		Vector2 newSustainSize = new Vector2(0.13f * sustainWidth, 100.2f);
+		Vector2 newSustainPartSize = new Vector2(0.3f * sustainWidth, 101.2f);
+		Vector2 newOpenSustainSize = new Vector2(0.9f * sustainWidth, 100.2f);
+		Vector2 newOpenSustainPartSize = new Vector2(0.85f * sustainWidth, 100.2f);
 		sustainObjects = new GameObject[MaxSustains];
-		GameObject original = Resources.Load("Prefabs/Gameplay/Notes/Sustain") as GameObject;
+		GameObject sustainPrefab = Resources.Load("Prefabs/Gameplay/Notes/Sustain") as GameObject;
 		sustainBodyRenderers = new SpriteRenderer[MaxSustains];
 		sustainCapRenderers = new SpriteRenderer[MaxSustains];
 		for (int i = 0; i < sustainObjects.Length; i++)
 		{
-			sustainObjects[i] = UnityEngine.Object.Instantiate(original, Vector3.zero, original.transform.rotation);
+			sustainObjects[i] = UnityEngine.Object.Instantiate(sustainPrefab, Vector3.zero, sustainPrefab.transform.rotation);
 			sustainObjects[i].SetActive(false);
 			sustainObjects[i].transform.parent = base.transform;
-			SpriteRenderer[] componentsInChildren = sustainObjects[i].GetComponentsInChildren<SpriteRenderer>();
-			sustainBodyRenderers[i] = componentsInChildren[0];
+			SpriteRenderer[] renderers = sustainObjects[i].GetComponentsInChildren<SpriteRenderer>();
+			sustainBodyRenderers[i] = renderers[0];
 			sustainBodyRenderers[i].sortingOrder = -1000;
 			sustainBodyRenderers[i].size = newSustainSize;
-			sustainCapRenderers[i] = componentsInChildren[1];
+			sustainCapRenderers[i] = renderers[1];
 			sustainCapRenderers[i].sortingOrder = -999;
 			sustainCapRenderers[i].size = newSustainPartSize;
 		}
 		openSustainObjects = new GameObject[MaxOpenSustains];
-		GameObject original2 = Resources.Load("Prefabs/Gameplay/Notes/Open_Sustain") as GameObject;
+		GameObject openSustainPrefab = Resources.Load("Prefabs/Gameplay/Notes/Open_Sustain") as GameObject;
 		openSustainBodyRenderers = new SpriteRenderer[MaxOpenSustains];
 		openSustainCapRenderers = new SpriteRenderer[MaxOpenSustains];
 		for (int j = 0; j < openSustainObjects.Length; j++)
 		{
-			openSustainObjects[j] = UnityEngine.Object.Instantiate(original2, Vector3.zero, original2.transform.rotation);
+			openSustainObjects[j] = UnityEngine.Object.Instantiate(openSustainPrefab, Vector3.zero, openSustainPrefab.transform.rotation);
 			openSustainObjects[j].SetActive(false);
 			openSustainObjects[j].transform.parent = base.transform;
-			SpriteRenderer[] componentsInChildren2 = openSustainObjects[j].GetComponentsInChildren<SpriteRenderer>();
-			openSustainBodyRenderers[j] = componentsInChildren2[0];
+			SpriteRenderer[] openRenderers = openSustainObjects[j].GetComponentsInChildren<SpriteRenderer>();
+			openSustainBodyRenderers[j] = openRenderers[0];
 			openSustainBodyRenderers[j].sortingOrder = -1000;
 			openSustainBodyRenderers[j].size = newOpenSustainSize;
-			openSustainCapRenderers[j] = componentsInChildren2[1];
+			openSustainCapRenderers[j] = openRenderers[1];
 			openSustainCapRenderers[j].sortingOrder = -999;
 			openSustainCapRenderers[j].size = newOpenSustainPartSize;
 		}
@@ -433,16 +433,16 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		SustainBorderRatio = Sustains[0].border[3] / 2f / Sustains[0].rect.height;
 		SustainPixelScale = 1f / (Sustains[0].rect.height / Sustains[0].pixelsPerUnit);
 		propertyBlock = new MaterialPropertyBlock();
-		Vector2[] uv = Sustains[5].uv;
-		openSustainCapUv = new Vector4(uv[0].x, uv[0].y, uv[3].x, uv[3].y);
-		Vector2[] uv2 = Sustains[4].uv;
-		openSustainBodyUv = new Vector4(uv2[0].x, uv2[0].y, uv2[3].x, uv2[3].y);
-		Vector2[] uv3 = Sustains[3].uv;
-		SustainUvRectC = new Vector4(uv3[0].x, uv3[0].y, uv3[3].x, uv3[3].y);
+		Vector2[] openCapUvs = Sustains[5].uv;
+		openSustainCapUv = new Vector4(openCapUvs[0].x, openCapUvs[0].y, openCapUvs[3].x, openCapUvs[3].y);
+		Vector2[] openBodyUvs = Sustains[4].uv;
+		openSustainBodyUv = new Vector4(openBodyUvs[0].x, openBodyUvs[0].y, openBodyUvs[3].x, openBodyUvs[3].y);
+		Vector2[] sustainUvs = Sustains[3].uv;
+		SustainUvRectC = new Vector4(sustainUvs[0].x, sustainUvs[0].y, sustainUvs[3].x, sustainUvs[3].y);
 		base.Start();
 	}
 
-	protected void RenderNotesFlag64(Note note, float maxLiveTimeToRemove)
+	protected void RenderNotesFlag64(Note note, float notePosition)
 	{
 		Vector3 position = default(Vector3);
 		NoteFlagBitIterator enumerator = NoteMath.GetSetBits(note.FretMask).GetEnumerator();
@@ -453,19 +453,19 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 			{
 				break;
 			}
-			bool flag = note.FretMask == 64;
+			bool isOpen = note.FretMask == 64;
 			noteObjects[noteObjectIndex].SetActive(!hasModChart);
 			if (BaseMenu.isBenchmarkMode && UnityEngine.Random.Range(0, 33) == 23)
 			{
-				position.x = firstNoteXPos + noteSpacing * (float)UnityEngine.Random.Range(0, 5);
+				position.x = firstNoteXPos + noteSpacing * UnityEngine.Random.Range(0, 5);
 				position.y = 0f;
 				position.z = UnityEngine.Random.Range(trackStartTime, trackEndTime);
 			}
 			else
 			{
-				position.x = (flag ? 0f : (firstNoteXPos + noteSpacing * (float)current));
+				position.x = (isOpen ? 0f : (firstNoteXPos + noteSpacing * current));
 				position.y = 0f;
-				position.z = maxLiveTimeToRemove;
+				position.z = notePosition;
 			}
 			noteViews[noteObjectIndex].PlaceNote(position, current, note, basePlayer.isStarPowerActive, false);
 			noteObjectIndex++;
