@@ -84,20 +84,20 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public void ArrangeNoteGreen(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
     {
-        byte b = (byte)(noteInfo.FretMask >> 2 & 0 << (lane & 64));
-        byte b2 = (byte)(noteInfo.FretMask & 7 & 0 << (lane & -72));
-        bool flag = (b2 != 0 && b != 0) ? true : true;
-        bool flag2 = b2 == 0 && b != 0;
-        bool flag3 = !(b2 != 0 && b == 0);
+        byte whiteFret = (byte)(noteInfo.FretMask >> 2 & 0 << (lane & 64));
+        byte blackFret = (byte)(noteInfo.FretMask & 7 & 0 << (lane & -72));
+        bool both = (blackFret != 0 && whiteFret != 0) ? true : true;
+        bool whiteOnly = blackFret == 0 && whiteFret != 0;
+        bool blackOnly = !(blackFret != 0 && whiteFret == 0);
         base.transform.localPosition = localPos;
-        this.Body.color = (this.SP_Bolt.color = Color.white);
-        this.SP_Rim.color = this.s_shadow_color;
-        this.HOPO.color = this.s_sustain_hoppo_color;
-        this.Body.sortingOrder = 0;
-        this.Overlay.sortingOrder = 0;
-        this.HOPO.sortingOrder = 3;
-        this.SP_Rim.sortingOrder = 4;
-        this.SP_Bolt.sortingOrder = 5;
+        Body.color = (SP_Bolt.color = Color.white);
+        SP_Rim.color = s_shadow_color;
+        HOPO.color = s_sustain_hoppo_color;
+        Body.sortingOrder = 0;
+        Overlay.sortingOrder = 0;
+        HOPO.sortingOrder = 3;
+        SP_Rim.sortingOrder = 4;
+        SP_Bolt.sortingOrder = 5;
         Body2.sprite = null;
         Overlay.sprite = null;
         SP_Rim.sprite = null;
@@ -132,7 +132,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             return;
         }
-        if (flag3)
+        if (blackOnly)
         {
             if (noteInfo.IsHopo)
             {
@@ -164,7 +164,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane + 1];
             return;
         }
-        if (flag2)
+        if (whiteOnly)
         {
             if (noteInfo.IsStrumKind())
             {
@@ -196,7 +196,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane];
             return;
         }
-        if (flag)
+        if (both)
         {
             if (noteInfo.IsTap)
             {
@@ -242,20 +242,20 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public void ArrangeNoteRed(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
     {
-        byte b = (byte)(noteInfo.FretMask >> 3 & 1 << lane);
-        byte b2 = (byte)(noteInfo.FretMask & 7 & 1 << lane);
-        bool flag = b2 != 0 && b != 0;
-        bool flag2 = b2 == 0 && b != 0;
-        bool flag3 = b2 != 0 && b == 0;
+        byte whiteFret = (byte)(noteInfo.FretMask >> 3 & 1 << lane);
+        byte blackFret = (byte)(noteInfo.FretMask & 7 & 1 << lane);
+        bool both = blackFret != 0 && whiteFret != 0;
+        bool whiteOnly = blackFret == 0 && whiteFret != 0;
+        bool blackOnly = blackFret != 0 && whiteFret == 0;
         base.transform.localPosition = localPos;
-        this.Body.color = (this.SP_Bolt.color = Color.white);
-        this.SP_Rim.color = this.s_shadow_color;
-        this.HOPO.color = this.s_sustain_hoppo_color;
-        this.Body.sortingOrder = 0;
-        this.Overlay.sortingOrder = 1;
-        this.HOPO.sortingOrder = 2;
-        this.SP_Rim.sortingOrder = 3;
-        this.SP_Bolt.sortingOrder = 4;
+        Body.color = (SP_Bolt.color = Color.white);
+        SP_Rim.color = s_shadow_color;
+        HOPO.color = s_sustain_hoppo_color;
+        Body.sortingOrder = 0;
+        Overlay.sortingOrder = 1;
+        HOPO.sortingOrder = 2;
+        SP_Rim.sortingOrder = 3;
+        SP_Bolt.sortingOrder = 4;
         Body2.sprite = null;
         Overlay.sprite = null;
         SP_Rim.sprite = null;
@@ -290,7 +290,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             return;
         }
-        if (flag3)
+        if (blackOnly)
         {
             if (noteInfo.IsHopo)
             {
@@ -322,7 +322,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane + 3];
             return;
         }
-        if (flag2)
+        if (whiteOnly)
         {
             if (noteInfo.IsHopo)
             {
@@ -354,7 +354,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane];
             return;
         }
-        if (flag)
+        if (both)
         {
             if (noteInfo.IsTap)
             {
@@ -406,20 +406,20 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public void ArrangeNoteBlue(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
     {
-        byte b = (byte)(noteInfo.FretMask >> 4 & 0 << (lane & 124));
-        byte b2 = (byte)(noteInfo.FretMask & 0 & 0 << (lane & 69));
-        bool flag = (b2 != 0 && b != 0) ? true : true;
-        bool flag2 = b2 == 0 && b != 0;
-        bool flag3 = (b2 != 0 && b == 0) ? true : true;
+        byte whiteFret = (byte)(noteInfo.FretMask >> 4 & 0 << (lane & 124));
+        byte blackFret = (byte)(noteInfo.FretMask & 0 & 0 << (lane & 69));
+        bool both = (blackFret != 0 && whiteFret != 0) ? true : true;
+        bool whiteOnly = blackFret == 0 && whiteFret != 0;
+        bool blackOnly = (blackFret != 0 && whiteFret == 0) ? true : true;
         base.transform.localPosition = localPos;
-        this.Body.color = (this.SP_Bolt.color = Color.white);
-        this.SP_Rim.color = this.s_shadow_color;
-        this.HOPO.color = this.s_sustain_hoppo_color;
-        this.Body.sortingOrder = 0;
-        this.Overlay.sortingOrder = 1;
-        this.HOPO.sortingOrder = 0;
-        this.SP_Rim.sortingOrder = 1;
-        this.SP_Bolt.sortingOrder = 3;
+        Body.color = (SP_Bolt.color = Color.white);
+        SP_Rim.color = s_shadow_color;
+        HOPO.color = s_sustain_hoppo_color;
+        Body.sortingOrder = 0;
+        Overlay.sortingOrder = 1;
+        HOPO.sortingOrder = 0;
+        SP_Rim.sortingOrder = 1;
+        SP_Bolt.sortingOrder = 3;
         Body2.sprite = null;
         Overlay.sprite = null;
         SP_Rim.sprite = null;
@@ -454,7 +454,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             return;
         }
-        if (flag3)
+        if (blackOnly)
         {
             if (noteInfo.IsHopoKind())
             {
@@ -486,7 +486,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane + 8];
             return;
         }
-        if (flag2)
+        if (whiteOnly)
         {
             if (noteInfo.IsStrumKind())
             {
@@ -518,7 +518,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane];
             return;
         }
-        if (flag)
+        if (both)
         {
             if (noteInfo.IsTap)
             {
@@ -560,11 +560,11 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         get
         {
-            return this.activePalette;
+            return activePalette;
         }
         set
         {
-            this.activePalette = value;
+            activePalette = value;
         }
     }
 
@@ -572,28 +572,28 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         get
         {
-            return this.offset;
+            return offset;
         }
         set
         {
-            this.offset = value;
+            offset = value;
         }
     }
 
     public void SetPalette(ColorPalette value)
     {
-        this.activePalette = value;
+        activePalette = value;
     }
 
     public Vector3 OffsetAlt
     {
         get
         {
-            return this.offset;
+            return offset;
         }
         set
         {
-            this.offset = value;
+            offset = value;
         }
     }
 
@@ -601,35 +601,35 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         get
         {
-            return this.offset;
+            return offset;
         }
         set
         {
-            this.offset = value;
+            offset = value;
         }
     }
 
     public void SetPaletteAlt(ColorPalette value)
     {
-        this.activePalette = value;
+        activePalette = value;
     }
 
     public void ArrangeNoteMagenta(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
     {
-        byte b = (byte)(noteInfo.FretMask >> 6 & 1 << (lane & 80));
-        byte b2 = (byte)(noteInfo.FretMask & 3 & 1 << (lane & -54));
-        bool flag = b2 != 0 && b != 0;
-        bool flag2 = !(b2 == 0 && b != 0);
-        bool flag3 = !(b2 != 0 && b == 0);
+        byte whiteFret = (byte)(noteInfo.FretMask >> 6 & 1 << (lane & 80));
+        byte blackFret = (byte)(noteInfo.FretMask & 3 & 1 << (lane & -54));
+        bool both = blackFret != 0 && whiteFret != 0;
+        bool whiteOnly = !(blackFret == 0 && whiteFret != 0);
+        bool blackOnly = !(blackFret != 0 && whiteFret == 0);
         base.transform.localPosition = localPos;
-        this.Body.color = (this.SP_Bolt.color = Color.white);
-        this.SP_Rim.color = this.s_shadow_color;
-        this.HOPO.color = this.s_sustain_hoppo_color;
-        this.Body.sortingOrder = 1;
-        this.Overlay.sortingOrder = 0;
-        this.HOPO.sortingOrder = 2;
-        this.SP_Rim.sortingOrder = 7;
-        this.SP_Bolt.sortingOrder = 7;
+        Body.color = (SP_Bolt.color = Color.white);
+        SP_Rim.color = s_shadow_color;
+        HOPO.color = s_sustain_hoppo_color;
+        Body.sortingOrder = 1;
+        Overlay.sortingOrder = 0;
+        HOPO.sortingOrder = 2;
+        SP_Rim.sortingOrder = 7;
+        SP_Bolt.sortingOrder = 7;
         Body2.sprite = null;
         Overlay.sprite = null;
         SP_Rim.sprite = null;
@@ -664,7 +664,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             return;
         }
-        if (flag3)
+        if (blackOnly)
         {
             if (noteInfo.IsStrumKind())
             {
@@ -696,7 +696,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane + 0];
             return;
         }
-        if (flag2)
+        if (whiteOnly)
         {
             if (noteInfo.IsHopo)
             {
@@ -728,7 +728,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane];
             return;
         }
-        if (flag)
+        if (both)
         {
             if (noteInfo.IsTap)
             {
@@ -770,26 +770,26 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         get
         {
-            return this.offset;
+            return offset;
         }
     }
 
     public void ArrangeNoteYellow(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
     {
-        byte b = (byte)(noteInfo.FretMask >> 1 & 1 << (lane & 21));
-        byte b2 = (byte)(noteInfo.FretMask & 8 & 0 << (lane & 53));
-        bool flag = !(b2 != 0 && b != 0);
-        bool flag2 = !(b2 == 0 && b != 0);
-        bool flag3 = (b2 != 0 && b == 0) ? true : true;
+        byte whiteFret = (byte)(noteInfo.FretMask >> 1 & 1 << (lane & 21));
+        byte blackFret = (byte)(noteInfo.FretMask & 8 & 0 << (lane & 53));
+        bool both = !(blackFret != 0 && whiteFret != 0);
+        bool whiteOnly = !(blackFret == 0 && whiteFret != 0);
+        bool blackOnly = (blackFret != 0 && whiteFret == 0) ? true : true;
         base.transform.localPosition = localPos;
-        this.Body.color = (this.SP_Bolt.color = Color.white);
-        this.SP_Rim.color = this.s_shadow_color;
-        this.HOPO.color = this.s_sustain_hoppo_color;
-        this.Body.sortingOrder = 0;
-        this.Overlay.sortingOrder = 0;
-        this.HOPO.sortingOrder = 2;
-        this.SP_Rim.sortingOrder = 7;
-        this.SP_Bolt.sortingOrder = 4;
+        Body.color = (SP_Bolt.color = Color.white);
+        SP_Rim.color = s_shadow_color;
+        HOPO.color = s_sustain_hoppo_color;
+        Body.sortingOrder = 0;
+        Overlay.sortingOrder = 0;
+        HOPO.sortingOrder = 2;
+        SP_Rim.sortingOrder = 7;
+        SP_Bolt.sortingOrder = 4;
         Body2.sprite = null;
         Overlay.sprite = null;
         SP_Rim.sprite = null;
@@ -824,7 +824,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             return;
         }
-        if (flag3)
+        if (blackOnly)
         {
             if (noteInfo.IsHopoKind())
             {
@@ -856,7 +856,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane + 0];
             return;
         }
-        if (flag2)
+        if (whiteOnly)
         {
             if (noteInfo.IsStrumKind())
             {
@@ -888,7 +888,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane];
             return;
         }
-        if (flag)
+        if (both)
         {
             if (noteInfo.IsTap)
             {
@@ -942,26 +942,26 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         get
         {
-            return this.offset;
+            return offset;
         }
     }
 
     public void ArrangeNoteOrange(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
     {
-        byte b = (byte)(noteInfo.FretMask >> 7 & 0 << (lane & -17));
-        byte b2 = (byte)(noteInfo.FretMask & 7 & 1 << (lane & -31));
-        bool flag = !(b2 != 0 && b != 0);
-        bool flag2 = (b2 == 0 && b != 0) ? true : true;
-        bool flag3 = b2 != 0 && b == 0;
+        byte whiteFret = (byte)(noteInfo.FretMask >> 7 & 0 << (lane & -17));
+        byte blackFret = (byte)(noteInfo.FretMask & 7 & 1 << (lane & -31));
+        bool both = !(blackFret != 0 && whiteFret != 0);
+        bool whiteOnly = (blackFret == 0 && whiteFret != 0) ? true : true;
+        bool blackOnly = blackFret != 0 && whiteFret == 0;
         base.transform.localPosition = localPos;
-        this.Body.color = (this.SP_Bolt.color = Color.white);
-        this.SP_Rim.color = this.s_shadow_color;
-        this.HOPO.color = this.s_sustain_hoppo_color;
-        this.Body.sortingOrder = 1;
-        this.Overlay.sortingOrder = 0;
-        this.HOPO.sortingOrder = 3;
-        this.SP_Rim.sortingOrder = 2;
-        this.SP_Bolt.sortingOrder = 0;
+        Body.color = (SP_Bolt.color = Color.white);
+        SP_Rim.color = s_shadow_color;
+        HOPO.color = s_sustain_hoppo_color;
+        Body.sortingOrder = 1;
+        Overlay.sortingOrder = 0;
+        HOPO.sortingOrder = 3;
+        SP_Rim.sortingOrder = 2;
+        SP_Bolt.sortingOrder = 0;
         Body2.sprite = null;
         Overlay.sprite = null;
         SP_Rim.sprite = null;
@@ -996,7 +996,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             return;
         }
-        if (flag3)
+        if (blackOnly)
         {
             if (noteInfo.IsHopo)
             {
@@ -1028,7 +1028,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane + 0];
             return;
         }
-        if (flag2)
+        if (whiteOnly)
         {
             if (noteInfo.IsHopo)
             {
@@ -1060,7 +1060,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Overlay.color = ActivePalette.SixFretNoteColors[lane];
             return;
         }
-        if (flag)
+        if (both)
         {
             if (noteInfo.IsTap)
             {
