@@ -6,47 +6,47 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 {
 	protected override void PollFretInput()
 	{
-		if (!this.inputEnabled)
+		if (!inputEnabled)
 		{
 			return;
 		}
-		if (this.playerStuff.playerProfile.isRemotePlayer)
+		if (playerStuff.playerProfile.isRemotePlayer)
 		{
 			return;
 		}
-		this.inputBits = 0;
-		if (this.playerStuff.rewiredPlayer.GetButton(0))
+		inputBits = 0;
+		if (playerStuff.rewiredPlayer.GetButton(0))
 		{
-			this.inputBits |= 1;
+			inputBits |= GreenFret;
 		}
-		if (this.playerStuff.rewiredPlayer.GetButton(1))
+		if (playerStuff.rewiredPlayer.GetButton(1))
 		{
-			this.inputBits |= 2;
+			inputBits |= RedFret;
 		}
-		if (this.playerStuff.rewiredPlayer.GetButton(2))
+		if (playerStuff.rewiredPlayer.GetButton(2))
 		{
-			this.inputBits |= 4;
+			inputBits |= YellowFret;
 		}
-		if (this.playerStuff.rewiredPlayer.GetButton(3))
+		if (playerStuff.rewiredPlayer.GetButton(3))
 		{
-			this.inputBits |= 8;
+			inputBits |= BlueFret;
 		}
-		if (this.playerStuff.rewiredPlayer.GetButton(4))
+		if (playerStuff.rewiredPlayer.GetButton(4))
 		{
-			this.inputBits |= 16;
+			inputBits |= OrangeFret;
 		}
-		if (this.inputBits == 0 && this.playerStuff.rewiredPlayer.GetButton(8))
+		if (inputBits == 0 && playerStuff.rewiredPlayer.GetButton(8))
 		{
-			this.openStrumCounter = 0;
-			this.inputBits |= 64;
+			openStrumCounter = 0;
+			inputBits |= StrumFlag;
 		}
 		base.PollFretInput();
 	}
 
 	protected override bool IsHitValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return true;
 		}
@@ -54,49 +54,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.LowestFret((int)num);
-					if (num2 > num3)
+					int lowestFret = LowestFret(noteFrets);
+					if (extraFrets > lowestFret)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return true;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return true;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 1);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 1;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return true;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 1)
+				if (extraFrets > 1)
 				{
 					return false;
 				}
@@ -104,26 +104,26 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return true;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return true;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return false;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override bool IsHoldValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return true;
 		}
@@ -131,49 +131,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.LowestFret((int)num);
-					if (num2 > num3)
+					int lowestFret = LowestFret(noteFrets);
+					if (extraFrets > lowestFret)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return false;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return false;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 1);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 1;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return true;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 0)
+				if (extraFrets > 0)
 				{
 					return false;
 				}
@@ -181,26 +181,26 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return false;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return false;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return true;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override bool IsReleaseValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return false;
 		}
@@ -208,49 +208,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return true;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.ReleaseFretLimit((int)num);
-					if (num2 > num3)
+					int fretLimit = ReleaseFretLimit(noteFrets);
+					if (extraFrets > fretLimit)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return false;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return false;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 0);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 0;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return true;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 0)
+				if (extraFrets > 0)
 				{
 					return false;
 				}
@@ -258,28 +258,28 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return true;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return true;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return true;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override void Start()
 	{
 		base.Start();
-		if ((bool)this.playerStuff.playerProfile.leftyFlip && this.neckController != null)
+		if ((bool)playerStuff.playerProfile.leftyFlip && neckController != null)
 		{
-			this.neckController.MirrorLayoutFour();
+			neckController.MirrorLayoutFour();
 		}
 	}
 
@@ -291,8 +291,8 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsStrumValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return false;
 		}
@@ -300,49 +300,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return true;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.LowestFret((int)num);
-					if (num2 > num3)
+					int lowestFret = LowestFret(noteFrets);
+					if (extraFrets > lowestFret)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return true;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return true;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 1);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 1;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return false;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 0)
+				if (extraFrets > 0)
 				{
 					return true;
 				}
@@ -350,26 +350,26 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return true;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return true;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return false;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override bool IsSustainValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return false;
 		}
@@ -377,49 +377,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.LowestFret((int)num);
-					if (num2 > num3)
+					int lowestFret = LowestFret(noteFrets);
+					if (extraFrets > lowestFret)
 					{
 						return true;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return true;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return true;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 0);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 0;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return false;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 1)
+				if (extraFrets > 1)
 				{
 					return true;
 				}
@@ -427,26 +427,26 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return false;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return true;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return false;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override bool IsFlickValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return true;
 		}
@@ -454,49 +454,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.LowestFret((int)num);
-					if (num2 > num3)
+					int lowestFret = LowestFret(noteFrets);
+					if (extraFrets > lowestFret)
 					{
 						return false;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return false;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return false;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 1);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 1;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return true;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 0)
+				if (extraFrets > 0)
 				{
 					return true;
 				}
@@ -504,26 +504,26 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return true;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return true;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return false;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override bool IsTapValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
-		if (pressed == num)
+		ushort noteFrets = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		if (pressed == noteFrets)
 		{
 			return true;
 		}
@@ -531,49 +531,49 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		{
 			if (note.IsTapOrHopo)
 			{
-				int num2 = (int)(pressed ^ num);
-				if (this.anchoringEnabled && num2 > GuitarPlayer.HighestFret(num))
+				int extraFrets = pressed ^ noteFrets;
+				if (anchoringEnabled && extraFrets > HighestFret(noteFrets))
 				{
-					if (pressed == this.HoldFlag && num != this.HoldFlag)
+					if (pressed == HoldFlag && noteFrets != HoldFlag)
 					{
 						return true;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 				else
 				{
-					int num3 = GuitarPlayer.LowestFret((int)num);
-					if (num2 > num3)
+					int lowestFret = LowestFret(noteFrets);
+					if (extraFrets > lowestFret)
 					{
 						return true;
 					}
-					return (int)(pressed - num2) == (int)num;
+					return pressed - extraFrets == noteFrets;
 				}
 			}
 		}
-		else if (this.anchoringEnabled)
+		else if (anchoringEnabled)
 		{
-			if (pressed != num && (int)(pressed & num) == (int)num)
+			if (pressed != noteFrets && (pressed & noteFrets) == noteFrets)
 			{
-				if (pressed == this.HoldFlag && num != this.HoldFlag)
+				if (pressed == HoldFlag && noteFrets != HoldFlag)
 				{
 					return true;
 				}
-				if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+				if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 				{
 					return false;
 				}
-				int num2 = (int)pressed & ~(int)num;
-				int num4 = (int)(num - 0);
-				if (num2 > (int)num && ((int)pressed & num4) == 0)
+				int extraFrets = pressed & ~noteFrets;
+				int lowerFrets = noteFrets - 0;
+				if (extraFrets > noteFrets && (pressed & lowerFrets) == 0)
 				{
 					return true;
 				}
-				if (num2 < (int)num)
+				if (extraFrets < noteFrets)
 				{
 					return true;
 				}
-				if (num2 > 0)
+				if (extraFrets > 0)
 				{
 					return false;
 				}
@@ -581,20 +581,20 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		}
 		else
 		{
-			if (pressed == this.HoldFlag && num != this.HoldFlag)
+			if (pressed == HoldFlag && noteFrets != HoldFlag)
 			{
 				return false;
 			}
-			if ((pressed & this.HoldFlag) != 0 && pressed != this.HoldFlag && num == this.HoldFlag)
+			if ((pressed & HoldFlag) != 0 && pressed != HoldFlag && noteFrets == HoldFlag)
 			{
 				return false;
 			}
-			if (pressed > num && (int)(pressed ^ num) < (int)num)
+			if (pressed > noteFrets && (pressed ^ noteFrets) < noteFrets)
 			{
 				return true;
 			}
 		}
-		return pressed == num;
+		return pressed == noteFrets;
 	}
 
 	protected override void OnNoteReleased(Note note)
