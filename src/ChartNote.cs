@@ -4,27 +4,27 @@ using UnityEngine;
 
 public class ChartNote : INoteTiming
 {
-	public float Offset
+	public float Length
 	{
 		get
 		{
-			return this.offset;
+			return length;
 		}
 		set
 		{
-			this.offset = value;
+			length = value;
 		}
 	}
 
-	public float Speed
+	public float Time
 	{
 		get
 		{
-			return this.speed;
+			return time;
 		}
 		set
 		{
-			this.speed = value;
+			time = value;
 		}
 	}
 
@@ -32,7 +32,7 @@ public class ChartNote : INoteTiming
 	{
 		get
 		{
-			return this.CurrentNote.FretMask;
+			return CurrentNote.FretMask;
 		}
 	}
 
@@ -40,11 +40,11 @@ public class ChartNote : INoteTiming
 	{
 		get
 		{
-			return this.isActive;
+			return isActive;
 		}
 		set
 		{
-			this.isActive = value;
+			isActive = value;
 		}
 	}
 
@@ -52,11 +52,11 @@ public class ChartNote : INoteTiming
 	{
 		get
 		{
-			return this.tick;
+			return tick;
 		}
 		set
 		{
-			this.tick = value;
+			tick = value;
 		}
 	}
 
@@ -64,11 +64,11 @@ public class ChartNote : INoteTiming
 	{
 		get
 		{
-			return this.index;
+			return index;
 		}
 		set
 		{
-			this.index = value;
+			index = value;
 		}
 	}
 
@@ -80,19 +80,19 @@ public class ChartNote : INoteTiming
 
 	int INoteTiming.Sequence => Index;
 
-	float INoteTiming.Time => Speed;
+	float INoteTiming.Time => Time;
 
-	float INoteTiming.Length => Offset;
+	float INoteTiming.Length => Length;
 
 	[SpecialName]
 	public bool GetIsActive()
 	{
-		return this.isActive;
+		return isActive;
 	}
 
-	private float speed;
+	private float time;
 
-	private float offset;
+	private float length;
 
 	public Note CurrentNote;
 

@@ -240,18 +240,18 @@ public partial class DrumsPlayer : BasePlayer
 
     public void HideExpiredTimelineMarkers(double _audioHitOffset)
     {
-        foreach (ChartNote sStuff in DrumFills)
+        foreach (ChartNote fill in DrumFills)
         {
-            if (sStuff.Speed > _audioHitOffset + markerLookahead)
+            if (fill.Time > _audioHitOffset + markerLookahead)
             {
                 return;
             }
 
-            if (sStuff.Speed < _audioHitOffset + sStuff.Offset * 1f ||
-                sStuff.Speed < _audioHitOffset + hitDetectionAdvanceOffset)
+            if (fill.Time < _audioHitOffset + fill.Length * 1f ||
+                fill.Time < _audioHitOffset + hitDetectionAdvanceOffset)
             {
-                sStuff.IsActive = false;
-                sStuff.CurrentNote.flags &= ~Note.NoteFlags.CHORD;
+                fill.IsActive = false;
+                fill.CurrentNote.flags &= ~Note.NoteFlags.CHORD;
             }
         }
     }

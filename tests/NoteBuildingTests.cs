@@ -98,7 +98,7 @@ public class NoteBuildingTests
         ChartNote fill = Assert.Single(track.DrumFills);
         Assert.Same(notes[6], fill.CurrentNote);
         Assert.True(notes[6].HasDrumActivation);
-        Assert.Equal(1.5f, fill.Speed);
+        Assert.Equal(1.5f, fill.Time);
 
         DrumLaneSection lane = Assert.Single(track.DrumLanes);
         Assert.Equal(960u, lane.Tick);

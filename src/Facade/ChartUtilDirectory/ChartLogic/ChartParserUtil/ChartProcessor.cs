@@ -239,8 +239,8 @@ public static class ChartProcessor
 				uint startTick = parser.ParsedSong.GetTickAtSeconds(fillStart, true);
 				ChartNote item = new ChartNote
 				{
-					Speed = fillStart,
-					Offset = parser.ParsedSong.GetTimeBetweenTicks(startTick, activationNote.Tick + tailTicks),
+					Time = fillStart,
+					Length = parser.ParsedSong.GetTimeBetweenTicks(startTick, activationNote.Tick + tailTicks),
 					CurrentNote = activationNote,
 					Tick = startTick,
 					Index = (int)(activationNote.Tick + tailTicks - startTick),
@@ -275,8 +275,8 @@ public static class ChartProcessor
 				activationNote.flags |= Note.NoteFlags.DRUM_ACTIVATION;
 				ChartNote item = new ChartNote
 				{
-					Speed = fillPhrase.Time,
-					Offset = parser.ParsedSong.GetTimeBetweenTicks(fillPhrase.Tick, activationNote.Tick + tailTicks),
+					Time = fillPhrase.Time,
+					Length = parser.ParsedSong.GetTimeBetweenTicks(fillPhrase.Tick, activationNote.Tick + tailTicks),
 					CurrentNote = activationNote,
 					Tick = fillPhrase.Tick,
 					Index = (int)(activationNote.Tick - fillPhrase.Tick + tailTicks),
