@@ -16,38 +16,38 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 	{
 		get
 		{
-			return this.Section;
+			return Section;
 		}
 	}
 
 	public void Start()
 	{
-		this.fadeManager = base.GetComponent<TrackFadeManager>();
-		this.player = base.gameObject.GetComponent<BasePlayer>();
-		if (this.player.playerStuff.playerProfile.HasModChartModifier)
+		fadeManager = base.GetComponent<TrackFadeManager>();
+		player = base.gameObject.GetComponent<BasePlayer>();
+		if (player.playerStuff.playerProfile.HasModChartModifier)
 		{
 			base.enabled = false;
 		}
-		this.gameManager = GameObject.Find("Game Manager").GetComponent<GameManager>();
-		this.noteSpeed = this.player.playerStuff.playerProfile.noteSpeed.CurrentValue;
-		this.beatMap = this.gameManager.ChartTimeline;
-		this.UpdateLastBeatIndex();
-		this.CreateNotePool();
-		this.fadeManager.RegisterFadeListener(this);
+		gameManager = GameObject.Find("Game Manager").GetComponent<GameManager>();
+		noteSpeed = player.playerStuff.playerProfile.noteSpeed.CurrentValue;
+		beatMap = gameManager.ChartTimeline;
+		UpdateLastBeatIndex();
+		CreateNotePool();
+		fadeManager.RegisterFadeListener(this);
 	}
 
 	public void Update()
 	{
-		this.RenderVisibleNotes();
+		RenderVisibleNotes();
 	}
 
 	public void OnDisable()
 	{
-		if (this.NoteObjects == null)
+		if (NoteObjects == null)
 		{
 			return;
 		}
-		foreach (GameObject noteObject in this.NoteObjects)
+		foreach (GameObject noteObject in NoteObjects)
 		{
 			noteObject.SetActive(false);
 		}
@@ -55,101 +55,101 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 
 	private void CreateNotePool()
 	{
-		this.NoteObjects = new GameObject[this.PoolSize];
-		this.NoteTransforms = new Transform[this.PoolSize];
-		this.NoteRenderers = new SpriteRenderer[this.PoolSize];
+		NoteObjects = new GameObject[PoolSize];
+		NoteTransforms = new Transform[PoolSize];
+		NoteRenderers = new SpriteRenderer[PoolSize];
 		GameObject prefab = Resources.Load("Prefabs/Gameplay/Notes/Beatline") as GameObject;
-		for (int i = 0; i < this.PoolSize; i++)
+		for (int i = 0; i < PoolSize; i++)
 		{
-			this.NoteObjects[i] = Object.Instantiate<GameObject>(prefab, Vector3.zero, prefab.transform.rotation);
-			this.NoteObjects[i].SetActive(false);
-			this.NoteObjects[i].transform.parent = base.transform;
-			this.NoteObjects[i].transform.localScale = new Vector3(this.NoteScale, 1f);
-			this.NoteTransforms[i] = this.NoteObjects[i].transform;
-			this.NoteRenderers[i] = this.NoteObjects[i].GetComponent<SpriteRenderer>();
+			NoteObjects[i] = Object.Instantiate<GameObject>(prefab, Vector3.zero, prefab.transform.rotation);
+			NoteObjects[i].SetActive(false);
+			NoteObjects[i].transform.parent = base.transform;
+			NoteObjects[i].transform.localScale = new Vector3(NoteScale, 1f);
+			NoteTransforms[i] = NoteObjects[i].transform;
+			NoteRenderers[i] = NoteObjects[i].GetComponent<SpriteRenderer>();
 		}
 	}
 
 	public void RenderVisibleNotes()
 	{
 		int i = 0;
-		while (i < this.PoolSize)
+		while (i < PoolSize)
 		{
-			int index = this.NoteCursor + i;
-			if (index > this.lastBeatIndex)
+			int index = NoteCursor + i;
+			if (index > lastBeatIndex)
 			{
 				break;
 			}
-			double offset = this.beatMap.BeatTimes[index] - this.gameManager.displayTime;
-			float position = (float)(this.ScrollOffset + offset * this.noteSpeed) + this.TimingOffset;
-			if (position > this.visibleEnd)
+			double offset = beatMap.BeatTimes[index] - gameManager.displayTime;
+			float position = (float)(ScrollOffset + offset * noteSpeed) + TimingOffset;
+			if (position > visibleEnd)
 			{
 				break;
 			}
-			if (position <= this.visibleStart)
+			if (position <= visibleStart)
 			{
-				this.NoteCursor++;
+				NoteCursor++;
 				continue;
 			}
-			BeatKind kind = this.beatMap.BeatTypes[index];
-			this.NoteObjects[i].SetActive(true);
-			this.NoteTransforms[i].localScale = new Vector3(this.NoteScale, this.GetBeatScale(kind));
-			this.NoteTransforms[i].localPosition = new Vector3(0f, 0f, position);
+			BeatKind kind = beatMap.BeatTypes[index];
+			NoteObjects[i].SetActive(true);
+			NoteTransforms[i].localScale = new Vector3(NoteScale, GetBeatScale(kind));
+			NoteTransforms[i].localPosition = new Vector3(0f, 0f, position);
 			Color color;
 			if (kind == BeatKind.MEASURE)
 			{
-				color = this.measureColor;
+				color = measureColor;
 			}
 			else if (kind == BeatKind.BEAT_WEAK)
 			{
-				color = this.weakBeatColor;
+				color = weakBeatColor;
 			}
 			else
 			{
-				color = this.strongBeatColor;
+				color = strongBeatColor;
 			}
-			this.NoteRenderers[i].color = color;
+			NoteRenderers[i].color = color;
 			i++;
 		}
-		while (i < this.NoteObjects.Length && this.NoteObjects[i].activeSelf)
+		while (i < NoteObjects.Length && NoteObjects[i].activeSelf)
 		{
-			this.NoteObjects[i].SetActive(false);
+			NoteObjects[i].SetActive(false);
 			i++;
 		}
 	}
 
 	private void UpdateLastBeatIndex()
 	{
-		this.player = base.GetComponent<BasePlayer>();
-		if (this.player.notes == null || this.player.notes.Count == 0)
+		player = base.GetComponent<BasePlayer>();
+		if (player.notes == null || player.notes.Count == 0)
 		{
-			this.lastBeatIndex = -1;
+			lastBeatIndex = -1;
 			return;
 		}
-		float num = 0f;
-		using (List<Note>.Enumerator enumerator = this.player.notes.GetEnumerator())
+		float lastNoteEnd = 0f;
+		using (List<Note>.Enumerator enumerator = player.notes.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				Note note = enumerator.Current;
-				if (note.EndTime > num)
+				if (note.EndTime > lastNoteEnd)
 				{
-					num = note.EndTime;
+					lastNoteEnd = note.EndTime;
 				}
 			}
 		}
-		this.lastBeatIndex = this.beatMap.BeatTotal - 1;
-		while (this.lastBeatIndex > 0)
+		lastBeatIndex = beatMap.BeatTotal - 1;
+		while (lastBeatIndex > 0)
 		{
-			if (num > this.beatMap.BeatTimes[this.lastBeatIndex])
+			if (lastNoteEnd > beatMap.BeatTimes[lastBeatIndex])
 			{
 				break;
 			}
-			this.lastBeatIndex--;
+			lastBeatIndex--;
 		}
-		if (this.lastBeatIndex < this.beatMap.BeatTotal - 1)
+		if (lastBeatIndex < beatMap.BeatTotal - 1)
 		{
-			this.lastBeatIndex++;
+			lastBeatIndex++;
 		}
 	}
 
@@ -157,35 +157,35 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 	{
 		if (kind == BeatKind.BEAT_STRONG)
 		{
-			return StrongBeatScale * this.NoteScale;
+			return StrongBeatScale * NoteScale;
 		}
 		if (kind == BeatKind.BEAT_WEAK)
 		{
-			return WeakBeatScale * this.NoteScale;
+			return WeakBeatScale * NoteScale;
 		}
 		if (kind == BeatKind.MEASURE)
 		{
-			return MeasureScale * this.NoteScale;
+			return MeasureScale * NoteScale;
 		}
 		return 1f;
 	}
 
 	public void SetPlayWindow(float start, float end, float fadeStart, float fadeEnd)
 	{
-		this.visibleEnd = end;
-		this.visibleStart = start;
+		visibleEnd = end;
+		visibleStart = start;
 	}
 
 	public void SetVisibleWindow(float start, float end, float fadeStart, float fadeEnd)
 	{
-		this.visibleEnd = end;
-		this.visibleStart = start;
+		visibleEnd = end;
+		visibleStart = start;
 	}
 
 	public void SetLookAheadWindow(float start, float end, float fadeStart, float fadeEnd)
 	{
-		this.visibleEnd = end;
-		this.visibleStart = start;
+		visibleEnd = end;
+		visibleStart = start;
 	}
 
 	public void Reset()
@@ -194,8 +194,8 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 		{
 			return;
 		}
-		this.NoteCursor = 0;
-		this.UpdateLastBeatIndex();
+		NoteCursor = 0;
+		UpdateLastBeatIndex();
 	}
 
 	private const float MeasureScale = 2.2f;

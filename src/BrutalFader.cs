@@ -5,9 +5,9 @@ public class BrutalFader : MonoBehaviour
 {
     private void Start()
     {
-        if (this.isArmed)
+        if (isArmed)
         {
-            this.Begin();
+            Begin();
             return;
         }
         base.enabled = false;
@@ -15,44 +15,44 @@ public class BrutalFader : MonoBehaviour
 
     public void Arm()
     {
-        this.isArmed = true;
+        isArmed = true;
     }
 
     public void Activate()
     {
-        this.isArmed = true;
+        isArmed = true;
         base.enabled = true;
-        this.Begin();
+        Begin();
     }
 
     public void Begin()
     {
-        this.FadePosition = 63;
-        this.FadeLevel = this.FadePosition / StepDivisor;
-        this.brutalPropThreshold = this.brutalStepProps[this.FadeLevel];
-        this.trackFader.fadeTarget = ChartData.Notes;
-        this.trackFader.near = this.brutalPropThreshold;
-        this.trackFader.SetFadeDefault(0f);
+        FadePosition = 63;
+        FadeLevel = FadePosition / StepDivisor;
+        brutalPropThreshold = brutalStepProps[FadeLevel];
+        trackFader.fadeTarget = ChartData.Notes;
+        trackFader.near = brutalPropThreshold;
+        trackFader.SetFadeDefault(0f);
     }
 
     public void StepUp()
     {
-        this.FadePosition += 3;
-        if (this.FadePosition > MaxPosition)
+        FadePosition += 3;
+        if (FadePosition > MaxPosition)
         {
-            this.FadePosition = MaxPosition;
+            FadePosition = MaxPosition;
         }
-        this.FadeLevel = this.FadePosition / StepDivisor;
+        FadeLevel = FadePosition / StepDivisor;
     }
 
     public void StepBackOne()
     {
-        this.FadePosition--;
-        if (this.FadePosition < 0)
+        FadePosition--;
+        if (FadePosition < 0)
         {
-            this.FadePosition = 0;
+            FadePosition = 0;
         }
-        this.FadeLevel = this.FadePosition / StepDivisor;
+        FadeLevel = FadePosition / StepDivisor;
     }
 
     private void Update()
@@ -61,14 +61,14 @@ public class BrutalFader : MonoBehaviour
         {
             return;
         }
-        float num = this.brutalStepProps[this.FadeLevel];
-        float num2 = (this.FadeLevel == 4) ? 0f : 1.75f;
-        if (Mathf.Abs(this.brutalPropThreshold - num) > float.Epsilon)
+        float stepThreshold = brutalStepProps[FadeLevel];
+        float fadeDefault = (FadeLevel == 4) ? 0f : 1.75f;
+        if (Mathf.Abs(brutalPropThreshold - stepThreshold) > float.Epsilon)
         {
-            this.brutalPropThreshold = Mathf.MoveTowards(this.brutalPropThreshold, num, Time.deltaTime / 2f);
-            this.trackFader.near = Mathf.Lerp(0f, this.trackFader.far, this.brutalPropThreshold);
-            this.trackFader.fadeTarget = ChartData.Notes;
-            this.trackFader.SetFadeDefault(num2);
+            brutalPropThreshold = Mathf.MoveTowards(brutalPropThreshold, stepThreshold, Time.deltaTime / 2f);
+            trackFader.near = Mathf.Lerp(0f, trackFader.far, brutalPropThreshold);
+            trackFader.fadeTarget = ChartData.Notes;
+            trackFader.SetFadeDefault(fadeDefault);
         }
     }
 

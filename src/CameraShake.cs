@@ -4,75 +4,75 @@ public class CameraShake : MonoBehaviour
 {
     private void Start()
     {
-        this.cameraTransform = base.transform;
-        this.originPosition = this.cameraTransform.localPosition;
-        this.shakeDisabled = !(bool)SettingsController.ʿʿʻʿʲʾʵʽˀʴʹ;
-        this.lookTarget = base.gameObject.transform.position + base.gameObject.transform.forward * 16f;
+        cameraTransform = base.transform;
+        originPosition = cameraTransform.localPosition;
+        shakeDisabled = !(bool)SettingsController.ʿʿʻʿʲʾʵʽˀʴʹ;
+        lookTarget = base.gameObject.transform.position + base.gameObject.transform.forward * 16f;
     }
 
     public void ShakeAt(Vector3 offset, float speed = 0.25f)
     {
-        if (this.shakeDisabled)
+        if (shakeDisabled)
         {
             return;
         }
-        this.shakeTarget = this.ToOriginOffset(offset);
-        this.isShaking = true;
-        this.moveSpeed = speed;
-        if (this.isReturning)
+        shakeTarget = ToOriginOffset(offset);
+        isShaking = true;
+        moveSpeed = speed;
+        if (isReturning)
         {
-            this.isReturning = false;
+            isReturning = false;
         }
     }
 
     public void ShakeFromOffset(Vector3 offset, float speed = 0.25f)
     {
-        if (this.shakeDisabled)
+        if (shakeDisabled)
         {
             return;
         }
-        this.shakeTarget = this.OffsetFromOrigin(offset);
-        this.isShaking = true;
-        this.moveSpeed = speed;
-        if (this.isReturning)
+        shakeTarget = OffsetFromOrigin(offset);
+        isShaking = true;
+        moveSpeed = speed;
+        if (isReturning)
         {
-            this.isReturning = false;
+            isReturning = false;
         }
     }
 
     public void ShakeRelative(Vector3 offset, float speed = 0.25f)
     {
-        if (this.shakeDisabled)
+        if (shakeDisabled)
         {
             return;
         }
-        this.shakeTarget = this.ResolveOffset(offset);
-        this.isShaking = true;
-        this.moveSpeed = speed;
-        if (this.isReturning)
+        shakeTarget = ResolveOffset(offset);
+        isShaking = true;
+        moveSpeed = speed;
+        if (isReturning)
         {
-            this.isReturning = false;
+            isReturning = false;
         }
     }
 
     private void Update()
     {
-        if (this.isShaking)
+        if (isShaking)
         {
-            if (!this.isReturning)
+            if (!isReturning)
             {
-                if (this.MoveTowardsTarget(this.cameraTransform.localPosition, this.shakeTarget) < 0.001f)
+                if (MoveTowardsTarget(cameraTransform.localPosition, shakeTarget) < 0.001f)
                 {
-                    this.moveSpeed *= 0.8f;
-                    this.isReturning = true;
+                    moveSpeed *= 0.8f;
+                    isReturning = true;
                     return;
                 }
             }
-            else if (this.MoveTowardsTarget(this.cameraTransform.localPosition, this.originPosition) < 0.001f)
+            else if (MoveTowardsTarget(cameraTransform.localPosition, originPosition) < 0.001f)
             {
-                this.cameraTransform.localPosition = this.originPosition;
-                this.isShaking = false;
-                this.isReturning = false;
+                cameraTransform.localPosition = originPosition;
+                isShaking = false;
+                isReturning = false;
             }
         }
     }
@@ -84,28 +84,28 @@ public class CameraShake : MonoBehaviour
 
     public Vector3 OffsetFromOrigin(Vector3 offset)
     {
-        return this.originPosition + offset;
+        return originPosition + offset;
     }
 
     public Vector3 ResolveOffset(Vector3 offset)
     {
-        return this.originPosition + offset;
+        return originPosition + offset;
     }
 
     public Vector3 ShiftFromOrigin(Vector3 offset)
     {
-        return this.originPosition + offset;
+        return originPosition + offset;
     }
 
     public Vector3 ToOriginOffset(Vector3 offset)
     {
-        return this.originPosition + offset;
+        return originPosition + offset;
     }
 
     private float MoveTowardsTarget(Vector3 from, Vector3 to)
     {
-        this.cameraTransform.localPosition = Vector3.MoveTowards(from, to, this.moveSpeed * Time.deltaTime);
-        this.cameraTransform.LookAt(this.lookTarget);
+        cameraTransform.localPosition = Vector3.MoveTowards(from, to, moveSpeed * Time.deltaTime);
+        cameraTransform.LookAt(lookTarget);
         return Vector3.Distance(from, to);
     }
 

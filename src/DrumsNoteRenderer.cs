@@ -11,18 +11,18 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 
 	protected override void FlipNotePositions()
 	{
-		this.isFlipped = true;
+		isFlipped = true;
 	}
 
 	protected override void CreateNoteObjects()
 	{
 		base.CreateNoteObjects();
-		this.CreateLaneObjects();
-		foreach (INoteView noteView in this.noteViews)
+		CreateLaneObjects();
+		foreach (INoteView noteView in noteViews)
 		{
 			DrumsNoteContainer drumsNoteContainer = (DrumsNoteContainer)noteView;
-			drumsNoteContainer.IsMuted = this.basePlayer.playerStuff.playerProfile.drumDynamicsHidden;
-			drumsNoteContainer.IsMirrored = this.basePlayer.playerStuff.playerProfile.squareTomNotes;
+			drumsNoteContainer.IsMuted = basePlayer.playerStuff.playerProfile.drumDynamicsHidden;
+			drumsNoteContainer.IsMirrored = basePlayer.playerStuff.playerProfile.squareTomNotes;
 		}
 	}
 
@@ -37,30 +37,30 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 
 	protected override void Update()
 	{
-		if (this.basePlayer.notes == null)
+		if (basePlayer.notes == null)
 		{
 			return;
 		}
-		if (this.basePlayer.Sustains != null && this.extraNoteGroups.Count == 0)
+		if (basePlayer.Sustains != null && extraNoteGroups.Count == 0)
 		{
-			this.extraNoteGroups.Add(this.basePlayer.Sustains);
+			extraNoteGroups.Add(basePlayer.Sustains);
 		}
-		this.UpdateWindowBeats();
+		UpdateWindowBeats();
 		int shownNotes = 0;
-		int j = this.noteIndex;
+		int j = noteIndex;
 		Vector3 position = Vector3.zero;
-		while (shownNotes < this.maxNoteCount && j < this.basePlayer.notes.Count)
+		while (shownNotes < maxNoteCount && j < basePlayer.notes.Count)
 		{
-			Note note = this.basePlayer.notes[j];
-			if (note.Time - this.gameManager.currentTime >= this.visibleDuration)
+			Note note = basePlayer.notes[j];
+			if (note.Time - gameManager.currentTime >= visibleDuration)
 			{
 				break;
 			}
-			float noteZ = NoteMath.TimeToPosition(note.Time, this.gameManager.currentTime, this.hitOffset, this.noteSpeed);
-			if (j == this.noteIndex && note.Time < this.windowStartBeat)
+			float noteZ = NoteMath.TimeToPosition(note.Time, gameManager.currentTime, hitOffset, noteSpeed);
+			if (j == noteIndex && note.Time < windowStartBeat)
 			{
-				this.noteIndex++;
-				j = this.noteIndex;
+				noteIndex++;
+				j = noteIndex;
 			}
 			else if (note.IsNotPlayable)
 			{
@@ -70,20 +70,20 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 			{
 				if (note.IsValidTarget())
 				{
-					int lane = this.GetLaneIndex(note.FretMask);
-					this.noteObjects[shownNotes].SetActive(!this.hasModChart);
-					DrumsNoteContainer drumsNoteContainer = this.noteViews[shownNotes] as DrumsNoteContainer;
-					drumsNoteContainer.ApplyBrightness = this.basePlayer.activationLanesEnabled;
+					int lane = GetLaneIndex(note.FretMask);
+					noteObjects[shownNotes].SetActive(!hasModChart);
+					DrumsNoteContainer drumsNoteContainer = noteViews[shownNotes] as DrumsNoteContainer;
+					drumsNoteContainer.ApplyBrightness = basePlayer.activationLanesEnabled;
 					if (lane == 4)
 					{
 						position.x = 0f;
 					}
 					else
 					{
-						position.x = this.firstNoteXPos + this.noteSpacing * (float)lane;
+						position.x = firstNoteXPos + noteSpacing * (float)lane;
 					}
 					position.z = noteZ;
-					drumsNoteContainer.ShowPongNote(position, lane, note, this.basePlayer.isStarPowerActive, false);
+					drumsNoteContainer.ShowPongNote(position, lane, note, basePlayer.isStarPowerActive, false);
 					shownNotes++;
 				}
 				j++;
@@ -91,27 +91,27 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		}
 		int shownActivations = 0;
 		int shownLanes = 0;
-		ValueTuple<int, int> laneRange = this.GetVisibleRange<DrumLaneSection>(this.basePlayer.DrumLanes, ref this.laneCursor);
+		ValueTuple<int, int> laneRange = GetVisibleRange<DrumLaneSection>(basePlayer.DrumLanes, ref laneCursor);
 		int laneStart = laneRange.Item1;
 		int laneEnd = laneRange.Item2;
 		if (laneStart != -1)
 		{
-			shownLanes = this.RenderNotes<DrumLaneSection>(this.basePlayer.DrumLanes, this.laneObjects, this.laneRenderers, laneStart, laneEnd, 0);
+			shownLanes = RenderNotes<DrumLaneSection>(basePlayer.DrumLanes, laneObjects, laneRenderers, laneStart, laneEnd, 0);
 		}
-		if (this.extraNoteGroups.Count > 0)
+		if (extraNoteGroups.Count > 0)
 		{
-			shownLanes = this.RenderNotes<NoteData>(this.extraNoteGroups, this.laneObjects, this.laneRenderers, 0, 1, shownLanes);
+			shownLanes = RenderNotes<NoteData>(extraNoteGroups, laneObjects, laneRenderers, 0, 1, shownLanes);
 		}
-		if (this.basePlayer.activationLanesEnabled)
+		if (basePlayer.activationLanesEnabled)
 		{
-			ValueTuple<int, int> activationRange = this.GetVisibleRange<ChartNote>(this.basePlayer.DrumFills, ref this.activationCursor);
+			ValueTuple<int, int> activationRange = GetVisibleRange<ChartNote>(basePlayer.DrumFills, ref activationCursor);
 			int activationStart = activationRange.Item1;
 			int activationEnd = activationRange.Item2;
 			if (activationStart != -1)
 			{
 				for (int i = activationStart; i <= activationEnd; i++)
 				{
-					if (this.basePlayer.DrumFills[i].IsActive)
+					if (basePlayer.DrumFills[i].IsActive)
 					{
 						break;
 					}
@@ -119,46 +119,46 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 				}
 				if (activationStart <= activationEnd)
 				{
-					shownActivations = this.RenderNotes<ChartNote>(this.basePlayer.DrumFills, this.activationObjects, this.activationRenderers, activationStart, activationEnd, 0);
+					shownActivations = RenderNotes<ChartNote>(basePlayer.DrumFills, activationObjects, activationRenderers, activationStart, activationEnd, 0);
 				}
 			}
 		}
-		BaseNoteRenderer.DeactivateRemaining(this.noteObjects, shownNotes);
-		BaseNoteRenderer.DeactivateRemaining(this.laneObjects, shownLanes);
-		BaseNoteRenderer.DeactivateRemaining(this.activationObjects, shownActivations);
+		BaseNoteRenderer.DeactivateRemaining(noteObjects, shownNotes);
+		BaseNoteRenderer.DeactivateRemaining(laneObjects, shownLanes);
+		BaseNoteRenderer.DeactivateRemaining(activationObjects, shownActivations);
 	}
 
 	public override void Reset()
 	{
-		this.laneCursor = 0;
-		this.activationCursor = 0;
+		laneCursor = 0;
+		activationCursor = 0;
 		base.Reset();
 	}
 
 	private void CreateLaneObjects()
 	{
-		this.laneSpriteSize = new Vector2(0.25f, 100f);
-		this.laneObjects = new GameObject[this.laneCount2];
-		this.laneRenderers = new SpriteRenderer[this.laneCount2];
-		for (int i = 0; i < this.laneObjects.Length; i++)
+		laneSpriteSize = new Vector2(0.25f, 100f);
+		laneObjects = new GameObject[laneCount2];
+		laneRenderers = new SpriteRenderer[laneCount2];
+		for (int i = 0; i < laneObjects.Length; i++)
 		{
-			this.laneObjects[i] = UnityEngine.Object.Instantiate<GameObject>(this.laneModel, Vector3.zero, this.laneModel.transform.rotation);
-			this.laneObjects[i].SetActive(false);
-			this.laneObjects[i].transform.parent = base.transform;
-			this.laneRenderers[i] = this.laneObjects[i].GetComponentInChildren<SpriteRenderer>();
-			this.laneRenderers[i].sortingOrder = -1000;
-			this.laneRenderers[i].size = this.laneSpriteSize;
+			laneObjects[i] = UnityEngine.Object.Instantiate<GameObject>(laneModel, Vector3.zero, laneModel.transform.rotation);
+			laneObjects[i].SetActive(false);
+			laneObjects[i].transform.parent = base.transform;
+			laneRenderers[i] = laneObjects[i].GetComponentInChildren<SpriteRenderer>();
+			laneRenderers[i].sortingOrder = -1000;
+			laneRenderers[i].size = laneSpriteSize;
 		}
-		this.activationObjects = new GameObject[this.activationCount];
-		this.activationRenderers = new SpriteRenderer[this.activationCount];
-		for (int j = 0; j < this.activationObjects.Length; j++)
+		activationObjects = new GameObject[activationCount];
+		activationRenderers = new SpriteRenderer[activationCount];
+		for (int j = 0; j < activationObjects.Length; j++)
 		{
-			this.activationObjects[j] = UnityEngine.Object.Instantiate<GameObject>(this.activationModel, Vector3.zero, this.activationModel.transform.rotation);
-			this.activationObjects[j].SetActive(false);
-			this.activationObjects[j].transform.parent = base.transform;
-			this.activationRenderers[j] = this.activationObjects[j].GetComponentInChildren<SpriteRenderer>();
-			this.activationRenderers[j].sortingOrder = -10000;
-			this.activationRenderers[j].size = this.laneSpriteSize;
+			activationObjects[j] = UnityEngine.Object.Instantiate<GameObject>(activationModel, Vector3.zero, activationModel.transform.rotation);
+			activationObjects[j].SetActive(false);
+			activationObjects[j].transform.parent = base.transform;
+			activationRenderers[j] = activationObjects[j].GetComponentInChildren<SpriteRenderer>();
+			activationRenderers[j].sortingOrder = -10000;
+			activationRenderers[j].size = laneSpriteSize;
 		}
 	}
 
@@ -168,7 +168,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		{
 			return base.GetNoteSpriteWidth(lane);
 		}
-		return this.defaultNoteWidth * 4f;
+		return defaultNoteWidth * 4f;
 	}
 
 	protected override Color GetNoteColor(ushort fretMask)
@@ -223,9 +223,9 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 
 	protected override int GetLaneIndex(ushort fretMask)
 	{
-		if (this.isFlipped)
+		if (isFlipped)
 		{
-			return this.GetLegacyLaneIndex(fretMask);
+			return GetLegacyLaneIndex(fretMask);
 		}
 		switch (fretMask)
 		{

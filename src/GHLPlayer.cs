@@ -127,10 +127,10 @@ public sealed class GHLPlayer
 	protected override void DispatchMidBitsNote(Note note)
 	{
 		base.DispatchMidBitsNote(note);
-		byte b = (byte)(note.FretMask >> 3);
-		byte b2 = (byte)(note.FretMask & 7);
-		byte b3 = (byte)(b | b2);
-		_GameManager.noteDispatcher.ReportNoteHit(this, note, b3);
+		byte whiteLanes = (byte)(note.FretMask >> 3);
+		byte blackLanes = (byte)(note.FretMask & 7);
+		byte laneMask = (byte)(whiteLanes | blackLanes);
+		_GameManager.noteDispatcher.ReportNoteHit(this, note, laneMask);
 	}
 
 	public override ushort HoldFlag => 64;

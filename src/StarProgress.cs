@@ -5,25 +5,25 @@ public class StarProgress : MonoBehaviour
 {
 	public void Start()
 	{
-		this.sr = this.BarTransform.gameObject.GetComponent<SpriteRenderer>();
-		Debug.Log(this.sr.color.ToString() + " starprogress");
-		this.origColor = this.sr.color;
-		this.HeadRenderer.sprite = (this.TailRenderer.sprite = null);
-		this.widthAdderStart -= this.starSize;
-		this.starpartOffsetY = this.starparticleTransform.localPosition.y;
+		sr = BarTransform.gameObject.GetComponent<SpriteRenderer>();
+		Debug.Log(sr.color.ToString() + " starprogress");
+		origColor = sr.color;
+		HeadRenderer.sprite = (TailRenderer.sprite = null);
+		widthAdderStart -= starSize;
+		starpartOffsetY = starparticleTransform.localPosition.y;
 		if (!SettingsController.particles)
 		{
-			this.v = this.starParticles.emission;
-			this.v.enabled = false;
+			v = starParticles.emission;
+			v.enabled = false;
 		}
 	}
 
 	public void Reset()
 	{
-		this.currentStarNumber = 0;
-		this.scoreRange = 0;
-		this.oldBracket = 0;
-		this.HeadRenderer.sprite = (this.TailRenderer.sprite = null);
+		currentStarNumber = 0;
+		scoreRange = 0;
+		oldBracket = 0;
+		HeadRenderer.sprite = (TailRenderer.sprite = null);
 	}
 
 	public void AddPointsFromStart(int newScore)
@@ -32,82 +32,80 @@ public class StarProgress : MonoBehaviour
 		{
 			return;
 		}
-		this.progressScore += newScore;
-		this.Reset();
-		for (int i = 0; i < this.starBrackets.Length; i++)
+		progressScore += newScore;
+		Reset();
+		for (int i = 0; i < starBrackets.Length; i++)
 		{
-			this.starBrackets[i] = Mathf.CeilToInt((float)this.progressScore * StarProgress.StepMultipliers[i]);
+			starBrackets[i] = Mathf.CeilToInt((float)progressScore * StarProgress.StepMultipliers[i]);
 		}
 	}
 
 	public void UpdateProgress(int newScore)
 	{
-		this.ticker += Time.deltaTime;
-		if (this.ticker > 0.3f)
+		ticker += Time.deltaTime;
+		if (ticker > 0.3f)
 		{
-			this.ticker -= 0.3f;
-			string text = cUtilityClass.starProgressColor;
-			if (this.lastColor != text)
+			ticker -= 0.3f;
+			string colorHex = cUtilityClass.starProgressColor;
+			if (lastColor != colorHex)
 			{
-				this.lastColor = text;
-				StrikeCore.HexColor hexColor = StrikeCore.HexColor.FromHexString(this.lastColor);
+				lastColor = colorHex;
+				StrikeCore.HexColor hexColor = StrikeCore.HexColor.FromHexString(lastColor);
 				Color color = new Color((float)hexColor.Red, (float)hexColor.Green, (float)hexColor.Blue, 1f);
 				if (color == new Color(1f, 1f, 1f, 1f))
 				{
-					color = this.origColor;
+					color = origColor;
 				}
 				if (color == Color.black)
 				{
 					color = Color.clear;
 				}
-				this.sr.color = color;
+				sr.color = color;
 			}
 		}
-		if (this.starBrackets == null)
+		if (starBrackets == null)
 		{
 			return;
 		}
-		if (this.currentStarNumber == this.maxStarNumber)
+		if (currentStarNumber == maxStarNumber)
 		{
 			return;
 		}
-		if (newScore == this.newScorePreviousFrame)
+		if (newScore == newScorePreviousFrame)
 		{
 			return;
 		}
-		int num = this.starBrackets[this.currentStarNumber];
-		this.newScorePreviousFrame = newScore;
-		while (this.currentStarNumber < this.maxStarNumber && newScore >= num)
+		int nextBracket = starBrackets[currentStarNumber];
+		newScorePreviousFrame = newScore;
+		while (currentStarNumber < maxStarNumber && newScore >= nextBracket)
 		{
-			this.oldBracket = num;
-			int[] array = this.starBrackets;
-			int num2 = this.currentStarNumber + 1;
-			this.currentStarNumber = num2;
-			num = array[num2];
-			this.HeadRenderer.sprite = (this.TailRenderer.sprite = this.Frames[this.currentStarNumber]);
-			this.starParticles.Play();
-			if (this.currentStarNumber == this.maxStarNumber)
+			oldBracket = nextBracket;
+			currentStarNumber++;
+			nextBracket = starBrackets[currentStarNumber];
+			HeadRenderer.sprite = (TailRenderer.sprite = Frames[currentStarNumber]);
+			starParticles.Play();
+			if (currentStarNumber == maxStarNumber)
 			{
-				this.BarTransform.localScale = new Vector3(this.barWidthStart, 0.15f, 1f);
-				this.starparticleTransform.localPosition = new Vector3(this.starSize + this.widthAdderStart, this.starpartOffsetY, 0f);
+				BarTransform.localScale = new Vector3(barWidthStart, 0.15f, 1f);
+				starparticleTransform.localPosition = new Vector3(starSize + widthAdderStart, starpartOffsetY, 0f);
 				return;
 			}
-			this.scoreRange = num - this.oldBracket;
+			scoreRange = nextBracket - oldBracket;
 		}
-		this.prevPercentage = this.percentage;
-		if (this.scoreRange > 0)
+		prevPercentage = percentage;
+		if (scoreRange > 0)
 		{
-			this.percentage = (float)newScore - (float)this.oldBracket;
-			this.percentage /= (float)this.scoreRange;
+			percentage = (float)newScore - (float)oldBracket;
+			percentage /= (float)scoreRange;
 		}
 		else
 		{
-			this.percentage = (float)newScore / (float)num;
+			percentage = (float)newScore / (float)nextBracket;
 		}
-		if (this.percentage != this.prevPercentage)
+		if (percentage != prevPercentage)
 		{
-			this.BarTransform.localScale = new Vector3(this.barWidthStart * this.percentage, 0.15f, 1f);
-			this.starparticleTransform.localPosition = new Vector3(this.starSize + this.widthAdderStart * this.percentage, this.starpartOffsetY, 0f);
+			BarTransform.localScale = new Vector3(barWidthStart * percentage, 0.15f, 1f);
+			starparticleTransform.localPosition = new Vector3(starSize + widthAdderStart * percentage, starpartOffsetY, 0f);
 		}
 	}
 

@@ -166,24 +166,24 @@ public class TrackFadeManager : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = false;
+		bool changed = false;
 		if (fadeDistance != lastFadeDistance)
 		{
-			flag = true;
+			changed = true;
 		}
 		if (fadeCloseDistance != lastFadeCloseDistance)
 		{
-			flag = true;
+			changed = true;
 		}
 		if (far != lastFar)
 		{
-			flag = true;
+			changed = true;
 		}
 		if (near != lastNear)
 		{
-			flag = true;
+			changed = true;
 		}
-		if (flag)
+		if (changed)
 		{
 			SetFadeDefault(fadeCloseDistance);
 		}
