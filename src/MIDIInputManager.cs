@@ -90,10 +90,10 @@ public class MIDIInputManager : MonoBehaviour
 		string devName = _classicInputHandler.GetMIDIDeviceNameAt(selection);
 		if (devName != "")
 		{
-			CHPlayer deviceInCHPlayerName = FindPlayer(devName);
-			if (deviceInCHPlayerName != null && deviceInCHPlayerName != player)
+			CHPlayer deviceOwner = FindPlayer(devName);
+			if (deviceOwner != null && deviceOwner != player)
 			{
-				return GetDeviceInUseMessage() + (string)deviceInCHPlayerName.playerProfile.playerName;
+				return GetDeviceInUseMessage() + (string)deviceOwner.playerProfile.playerName;
 			}
 			return devName;
 		}
@@ -132,8 +132,8 @@ public class MIDIInputManager : MonoBehaviour
 				return;
 			}
 			string devName = _classicInputHandler.GetMIDIDeviceNameAt(selection);
-			CHPlayer deviceInCHPlayerName = FindPlayer(devName);
-			if (deviceInCHPlayerName != null)
+			CHPlayer deviceOwner = FindPlayer(devName);
+			if (deviceOwner != null)
 			{
 				player.playerProfile.MidiDevice.Reset();
 				return;
@@ -374,7 +374,7 @@ public class MIDIInputManager : MonoBehaviour
 		return loadedProfile;
 	}
 
-	public List<NoteMapping> GetNoteHits(CHPlayer player, string key)
+	public List<NoteMapping> GetNoteMappings(CHPlayer player, string key)
 	{
 		for (int i = 0; i < _loadedPlayersMIDI.Count; i++)
 		{
@@ -568,56 +568,56 @@ public class MIDIInputManager : MonoBehaviour
 
 			ReAddDevice(playerMIDIPair);
 
-			foreach (NoteHit signals in playerMIDIPair.PendingHits)
+			foreach (NoteHit hit in playerMIDIPair.PendingHits)
 			{
-				float axisValue = (float)signals.Velocity / 127f / 2f + .5f;
+				float axisValue = hit.Velocity / 127f / 2f + .5f;
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, RedPad, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, RedPad, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Snare", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, YellowPad, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, YellowPad, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Tom1", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, BluePad, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, BluePad, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Tom2", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, GreenPad, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, GreenPad, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Tom3", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, YellowCymbal, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, YellowCymbal, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Cymbal1", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, BlueCymbal, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, BlueCymbal, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Cymbal2", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, GreenCymbal, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, GreenCymbal, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Cymbal3", axisValue);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, KickPad, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, KickPad, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("Kick", 1f);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, StartButton, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, StartButton, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("StartPad", 1f);
 				}
 
-				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, SelectButton, signals))
+				if (DoesPlayerHaveMidiKeyPair(playerMIDIPair, SelectButton, hit))
 				{
 					playerMIDIPair.Controller.SetAxisValue("SelectPad", 1f);
 				}

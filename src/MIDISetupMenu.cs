@@ -152,7 +152,7 @@ public class MIDISetupMenu : BaseMenu
     {
         if (!keepMappings)
         {
-            ConnectedMappings = MIDIInputManager.Instance.GetNoteHits(player, selectedSection);
+            ConnectedMappings = MIDIInputManager.Instance.GetNoteMappings(player, selectedSection);
         }
         if (ConnectedMappings != null)
         {

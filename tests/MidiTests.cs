@@ -131,7 +131,7 @@ public class MidiTests : IDisposable
 
     private static MIDIInputManager.NoteMapping[] Mappings(string pad)
     {
-        return MIDIInputManager.Instance.GetNoteHits(Player(0), pad).ToArray();
+        return MIDIInputManager.Instance.GetNoteMappings(Player(0), pad).ToArray();
     }
 
     [Fact]
