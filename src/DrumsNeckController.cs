@@ -186,7 +186,7 @@ public partial class DrumsNeckController : BaseNeckController
         if (bitmask == lastBitmask)
             return;
 
-        if ((bitmask & 0b10000000) != 0)
+        if ((bitmask & (ushort)DrumAndBassFretFlags.AnySustain) != 0)
         {
             for (int i = 0; i < fretAnimators.Length; i++)
             {
@@ -233,31 +233,31 @@ public partial class DrumsNeckController : BaseNeckController
             while (nextNote.MoveNext())
             {
                 var checkNote = nextNote.CurrentNode;
-                int trumDir = 4;
+                int lane = 4;
                 ushort checkNoteMask = checkNote.FretMask;
                 if (isProDrumsChart)
                     checkNoteMask = SwapFretBits(checkNoteMask);
-                if (checkNoteMask != (ushort)128)
+                if (checkNoteMask != 128)
                 {
-                    for (trumDir = 0; trumDir < fretAnimators.Length; trumDir++)
+                    for (lane = 0; lane < fretAnimators.Length; lane++)
                     {
                         int fourlaneBitmask = (checkNoteMask & 0b1110000) != 0 ? checkNoteMask >> 3 : checkNoteMask;
-                        int bitmaskToCheck = 1 << trumDir;
+                        int bitmaskToCheck = 1 << lane;
                         if ((fourlaneBitmask & bitmaskToCheck) != 0)
                         {
-                            SecondaryFlameAnimators[trumDir].EnableFlame();
+                            SecondaryFlameAnimators[lane].EnableFlame();
                             break;
                         }
                     }
                 }
-                sustainFlameAnimators[trumDir].EnableFlame();
+                sustainFlameAnimators[lane].EnableFlame();
             }
         }
         ushort currentBitMask = firstNote.FretMask;
         if (isProDrumsChart)
             currentBitMask = SwapFretBits(currentBitMask);
 
-        if (firstNote.FretMask == (ushort)128)
+        if (firstNote.FretMask == 128)
         {
             if (SettingsController.disableNoteParticles && !hideOpenHit)
                 openHitAnimator.DisableFlame(false);

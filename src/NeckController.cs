@@ -22,7 +22,7 @@ public class NeckController : BaseNeckController
 
     private float timeLeft = 0.15f;
 
-    private ushort _interalStrum = 0;
+    private ushort lastHeldFrets = 0;
 
     private bool hideStrum;
 
@@ -31,9 +31,9 @@ public class NeckController : BaseNeckController
     private ParticleSystem.MinMaxGradient hitParticleColor;
 
     private static bool particlesEnabled = true;
-    private ParticleSystem.MainModule __p;
+    private ParticleSystem.MainModule particleMain;
 
-    Color[] nc;
+    Color[] noteColors;
     float ticker;
     bool colorsReset;
     #region strum
@@ -50,7 +50,7 @@ public class NeckController : BaseNeckController
     }
     public override void SetFretHeldState(ushort value)
     {
-        if (value == _interalStrum)
+        if (value == lastHeldFrets)
         {
             return;
         }
@@ -66,7 +66,7 @@ public class NeckController : BaseNeckController
                 fretObjects[i].QuickFadeOut();
             }
         }
-        _interalStrum = value;
+        lastHeldFrets = value;
     }
     private void Awake()
     {
@@ -116,9 +116,9 @@ public class NeckController : BaseNeckController
     #endregion
 
     #region Color Assign Functions
-    private void SetHitColor(ParticleSystem.MainModule ps, bool islightning)
+    private void SetHitColor(ParticleSystem.MainModule ps, bool starPower)
     {
-        if (islightning)
+        if (starPower)
         {
             ps.startColor = noteParticleColor;
             return;
@@ -136,13 +136,13 @@ public class NeckController : BaseNeckController
         }
     }
 
-    public override void SetHighlightAll(bool islightning)
+    public override void SetHighlightAll(bool starPower)
     {
         for (int q = 0; q < 5; ++q)
         {
-            SetHitColor(sustainParticles[q].main, islightning);
-            SetHitColor(noteParticles[q].main, islightning);
-            noteAnimators[q].LockInPlaceAnim(islightning);
+            SetHitColor(sustainParticles[q].main, starPower);
+            SetHitColor(noteParticles[q].main, starPower);
+            noteAnimators[q].LockInPlaceAnim(starPower);
         }
     }
 
@@ -154,7 +154,7 @@ public class NeckController : BaseNeckController
         Color yellow = gameColorSettings.guitarNoteYellow;
         Color blue = gameColorSettings.guitarNoteBlue;
         Color orange = gameColorSettings.guitarNoteOrange;
-        nc = new Color[] { green, red, yellow, blue, orange };
+        noteColors = new Color[] { green, red, yellow, blue, orange };
         openHitAnimator.spHitColor = gameColorSettings.strikerFlameSP;
         openHitAnimator.hitColor = gameColorSettings.openHitColor;
         int index = 0;
@@ -166,7 +166,7 @@ public class NeckController : BaseNeckController
             }
             else
             {
-                animator.particleColor = nc[index];
+                animator.particleColor = noteColors[index];
             }
             index++;
             animator.altparticleColor = gameColorSettings.strikerFlameSP;
@@ -184,27 +184,27 @@ public class NeckController : BaseNeckController
         hitParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.greenparticlesYellow);
         foreach (ParticleSystem p in noteParticles)
         {
-            __p = p.main;
-            __p.startColor = hitParticleColor;
+            particleMain = p.main;
+            particleMain.startColor = hitParticleColor;
         }
         foreach (ParticleSystem p in sustainParticles)
         {
-            __p = p.main;
-            __p.startColor = hitParticleColor;
+            particleMain = p.main;
+            particleMain.startColor = hitParticleColor;
         }
         particlesEnabled = (bool)SettingsController.NoteParticles;
     }
     #endregion
 
     #region Open Hit animators
-    public override void HandleSustainHit(Note note, bool showStriker, bool islightning)
+    public override void HandleSustainHit(Note note, bool showStriker, bool starPower)
     {
-        bool isOpen = note.Length > 0;
+        bool isSustain = note.Length > 0;
         if (note.FretMask == 64)
         {
             if (particlesEnabled && !hideStrum)
             {
-                openHitAnimator.PlayAnimState(isOpen);
+                openHitAnimator.PlayAnimState(isSustain);
             }
             if (showStriker)
             {
@@ -225,22 +225,22 @@ public class NeckController : BaseNeckController
         while (mask.MoveNext())
         {
             int curr = mask.Current;
-            fretObjects[curr].PlayAnimState(isOpen, false);
+            fretObjects[curr].PlayAnimState(isSustain, false);
             if (particlesEnabled)
             {
-                flameAnimators[curr].PlayAnimState(islightning);
-                if (isOpen == true)
+                flameAnimators[curr].PlayAnimState(starPower);
+                if (isSustain == true)
                 {
-                    SetHitColor(sustainParticles[curr].main, islightning);
+                    SetHitColor(sustainParticles[curr].main, starPower);
                     sustainParticles[curr].gameObject.SetActive(false);
                     sustainParticles[curr].gameObject.SetActive(true);
                     sustainParticles[curr].Play();
-                    noteAnimators[curr].PlayAnimState(islightning);
+                    noteAnimators[curr].PlayAnimState(starPower);
                     sustainAnimators[curr].PlayAnimState();
                 }
                 else
                 {
-                    SetHitColor(noteParticles[curr].main, islightning);
+                    SetHitColor(noteParticles[curr].main, starPower);
                     noteParticles[curr].Play();
                 }
             }
@@ -248,8 +248,8 @@ public class NeckController : BaseNeckController
             {
                 glowAnimators[curr].PlayAnimState();
                 strikerAnimators[curr].PlayAnimState();
-                SetHitColor(sustainParticles[curr].main, islightning);
-                SetHitColor(noteParticles[curr].main, islightning);
+                SetHitColor(sustainParticles[curr].main, starPower);
+                SetHitColor(noteParticles[curr].main, starPower);
             }
         }
     }
@@ -312,26 +312,26 @@ public class NeckController : BaseNeckController
             Animator[] animators = flameAnimators;
             for (int i = 0; i < animators.Length; i++)
             {
-                Color temp = nc[i];
-                float pfi = cUtilityClass.colorIntensity;
-                if (pfi <= -1)
+                Color color = noteColors[i];
+                float intensity = cUtilityClass.colorIntensity;
+                if (intensity <= -1)
                 {
-                    temp = Color.black;
+                    color = Color.black;
                 }
-                else if (pfi > 0)
+                else if (intensity > 0)
                 {
-                    float max = temp.maxColorComponent;
+                    float max = color.maxColorComponent;
                     if (max > 0)
                     {
-                        temp = Color.Lerp(temp, temp * (1 / max), pfi);
+                        color = Color.Lerp(color, color * (1 / max), intensity);
                     }
                 }
                 else
                 {
-                    temp *= 1 + pfi;
+                    color *= 1 + intensity;
                 }
-                temp.a = 1;
-                animators[i].particleColor = temp;
+                color.a = 1;
+                animators[i].particleColor = color;
             }
         }
     }
