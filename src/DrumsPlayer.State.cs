@@ -39,7 +39,7 @@ public partial class DrumsPlayer
 
     private ushort inputHeldTracker;
 
-    private LaneVelocities FastColorSimulator;
+    private LaneVelocities laneVelocities;
 
     private uint playerFretMin;
 
@@ -91,11 +91,7 @@ public partial class DrumsPlayer
 
     private int noteCount => notes.Count;
 
-    private bool calculatedEarlyHit => starPower >= 0.5f && !isStarPowerActive;
-
-    private float prevAudioSongTime => starPower;
-
-    private bool consumeHold => isStarPowerActive;
+    private bool canActivateStarPower => starPower >= 0.5f && !isStarPowerActive;
 
     private bool freestyleActive => GlobalVariables.instance.gameMode == GameMode.DrumTrainer;
 

@@ -4,27 +4,27 @@ using UnityEngine;
 
 public partial class DrumsPlayer : BasePlayer
 {
-    protected override void AdvanceTime(float justHitOffset, bool SkipMouseCursorChecks)
+    protected override void AdvanceTime(float starPowerGained, bool fillsHidden)
     {
-        if (prevAudioSongTime < 0.5f && prevAudioSongTime + justHitOffset >= 0.5f && !consumeHold)
+        if (starPower < 0.5f && starPower + starPowerGained >= 0.5f && !isStarPowerActive)
         {
             HideExpiredTimelineMarkers(_GameManager.preciseSongTime);
         }
 
-        base.AdvanceTime(justHitOffset, true);
+        base.AdvanceTime(starPowerGained, true);
     }
     
-    protected override void ApplyScoreMultipliers(Note note, int earlypointReduction = 50)
+    protected override void ApplyScoreMultipliers(Note note, int pointsPerGem = 50)
     {
-        if (note.HasHighFrets) { earlypointReduction += starPowerPoints; }
-        if (note.IsSelected) { earlypointReduction *= 2; }
+        if (note.HasHighFrets) { pointsPerGem += starPowerPoints; }
+        if (note.IsSelected) { pointsPerGem *= 2; }
         
-        base.AddScore(note, earlypointReduction);
+        base.AddScore(note, pointsPerGem);
     }
 
-    protected override bool IsNoteFlagged(Note _note, ushort _lightFlags)
+    protected override bool IsNoteFlagged(Note note, ushort pressed)
     {
-        return (_lightFlags & _note.FretMask) == _note.FretMask;
+        return (pressed & note.FretMask) == note.FretMask;
     }
 
     protected override void InitializeDrums()
@@ -40,7 +40,7 @@ public partial class DrumsPlayer : BasePlayer
         performedRuntimeStrum = false;
         performedRuntimeTap = false;
         playerFretMin = (uint)playerStuff.playerProfile.playerFretMin.CurrentValue;
-        FastColorSimulator.ResetAllVelocities();
+        laneVelocities.ResetAllVelocities();
         isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
         base.Awake();
 
@@ -65,25 +65,25 @@ public partial class DrumsPlayer : BasePlayer
     
     #region Score Algorithm - Mechanics
 
-    private void UpdateLaneColors(ushort _clampedColor)
+    private void UpdateLaneColors(ushort extraFrets)
     {
         if (freestyleActive) { return; }
 
-        if ((_clampedColor & expectedNoteMask) == _clampedColor)
+        if ((extraFrets & expectedNoteMask) == extraFrets)
         {
-            ResetLaneTimer(_clampedColor);
+            ResetLaneTimer(extraFrets);
             tappingToken = 0u;
             return;
         }
 
-        if (expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeStrum && (_clampedColor & 0b110000000) != 0)
+        if (expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeStrum && (extraFrets & 0b110000000) != 0)
         { 
             performedRuntimeStrum = true;
             tappingToken = 0u;
             return;
         }
 
-        if (isLefty && (inputBits & 0b01) == 0b01 && (inputBits & 0b01000000) == 0b01000000 && _clampedColor != 0 && (_clampedColor & idleAnimationTrigger) != 0u)
+        if (isLefty && (inputBits & 0b01) == 0b01 && (inputBits & 0b01000000) == 0b01000000 && extraFrets != 0 && (extraFrets & idleAnimationTrigger) != 0u)
         {
             return;
         }
@@ -95,8 +95,8 @@ public partial class DrumsPlayer : BasePlayer
 
     private void UpdateScore()
     {
-        ushort _clampedColor = 0;
-        Note tappedTom = null;
+        ushort hitFrets = 0;
+        Note activationNote = null;
 
         if (noteCount > 0)
         {
@@ -105,57 +105,57 @@ public partial class DrumsPlayer : BasePlayer
                 if (note == null)
                     continue;
 
-                double rL = note.Time - _GameManager.preciseSongTime;
-                Note.ChordEnumerator _edge = note.Chain.GetEnumerator();
-                while (_edge.MoveNext())
+                double timeToNote = note.Time - _GameManager.preciseSongTime;
+                Note.ChordEnumerator chord = note.Chain.GetEnumerator();
+                while (chord.MoveNext())
                 {
-                    Note ec = _edge.CurrentNode;
-                    if (ec.IsNotPlayable)
+                    Note chordNote = chord.CurrentNode;
+                    if (chordNote.IsNotPlayable)
                         continue;
-                    if ((ec.flags & Note.NoteFlags.DRUM_ACTIVATION) != 0) { tappedTom = ec; }
-                    if (((ushort)((inputBits ^ _clampedColor) & inputBits) & ec.FretMask) == 0)
+                    if ((chordNote.flags & Note.NoteFlags.DRUM_ACTIVATION) != 0) { activationNote = chordNote; }
+                    if (((ushort)((inputBits ^ hitFrets) & inputBits) & chordNote.FretMask) == 0)
                         continue;
 
-                    _clampedColor |= ec.FretMask;
+                    hitFrets |= chordNote.FretMask;
                     
-                    if (!playerStuff.isVerifiedContext && calculatedEarlyHit & ec.HasDrumActivation) { ActivateStarPower(); }
+                    if (!playerStuff.isVerifiedContext && canActivateStarPower & chordNote.HasDrumActivation) { ActivateStarPower(); }
 
-                    if ((ec.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
+                    if ((chordNote.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
                     {
                         tappingToken = 0u;
                         strummingToken = 0u;
-                        ResetLaneTimer(ec.FretMask);
-                        UpdateLaneStreamingEffect(ec);
+                        ResetLaneTimer(chordNote.FretMask);
+                        UpdateLaneStreamingEffect(chordNote);
                     }
 
-                    timeSinceNoteHappen = (float) rL;
+                    timeSinceNoteHappen = (float) timeToNote;
                     IncrementMultiplier();
-                    PlayAndScoreNote(ec);
+                    PlayAndScoreNote(chordNote);
                 }
             }
         }
 
         if (_GameManager.preciseSongTime - timeOfLastStrum > 0.5 && expectedNoteMask != 0 && performedRuntimeTap) { FailLock(); }
         if (_GameManager.preciseSongTime - timeOfLastTap > DoubleStrumSensitivity && expectedNoteMask != 0 && hasValidPlayerState && !performedRuntimeTap) { RegisterOverhit(true); FailLock(); }
-        if (tappedTom != null && !tappedTom.IsMissing && calculatedEarlyHit && (inputBits ^ _clampedColor) != 0 && eagerPlayerTimeEnable)
+        if (activationNote != null && !activationNote.IsMissing && canActivateStarPower && (inputBits ^ hitFrets) != 0 && eagerPlayerTimeEnable)
         {
-            if ((tappedTom.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
+            if ((activationNote.flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0)
             {
                 tappingToken = 0u;
                 strummingToken = 0u;
-                ResetLaneTimer(tappedTom.FretMask);
-                UpdateLaneStreamingEffect(tappedTom);
+                ResetLaneTimer(activationNote.FretMask);
+                UpdateLaneStreamingEffect(activationNote);
             }
-            PlayAndScoreNote(tappedTom);
+            PlayAndScoreNote(activationNote);
             return;
         }
 
-        if ((inputBits ^ _clampedColor) != 0 && eagerPlayerTimeEnable) { UpdateLaneColors((ushort) (inputBits ^ _clampedColor)); }
+        if ((inputBits ^ hitFrets) != 0 && eagerPlayerTimeEnable) { UpdateLaneColors((ushort) (inputBits ^ hitFrets)); }
     }
 
-    protected override bool IsInputMatched(Note _note, ushort _lightFlags)
+    protected override bool IsInputMatched(Note note, ushort pressed)
     {
-        return (_lightFlags & _note.FretMask) == _note.FretMask;
+        return (pressed & note.FretMask) == note.FretMask;
     }
 
     protected override void UpdateInputState()
@@ -163,53 +163,53 @@ public partial class DrumsPlayer : BasePlayer
         inputBits = 0;
         if (noteCount == 0) { return; }
 
-        for (var _note = notes[0].Chain.GetEnumerator(); _note.MoveNext();)
+        for (var chord = notes[0].Chain.GetEnumerator(); chord.MoveNext();)
         {
-            Note ec = _note.CurrentNode;
-            inputBits |= ec.FretMask;
+            Note chordNote = chord.CurrentNode;
+            inputBits |= chordNote.FretMask;
 
-            if (!ec.HasDrumsAccent && !ec.HasDrumsGhost) { continue; }
-            int _colour = ec.HasDrumsGhost ? (int) playerFretMin - 1 : ec.HasDrumsAccent ? 127 : 0;
-            switch (ec.FretMask)
+            if (!chordNote.HasDrumsAccent && !chordNote.HasDrumsGhost) { continue; }
+            int velocity = chordNote.HasDrumsGhost ? (int) playerFretMin - 1 : chordNote.HasDrumsAccent ? 127 : 0;
+            switch (chordNote.FretMask)
             {
                 case 1:
                 {
-                    FastColorSimulator.r = _colour;
+                    laneVelocities.r = velocity;
                     break;
                 }
                 case 2:
                 {
-                    FastColorSimulator.g = _colour;
+                    laneVelocities.g = velocity;
                     break;
                 }
                 case 4:
                 {
-                    FastColorSimulator.b = _colour;
+                    laneVelocities.b = velocity;
                     break;
                 }
                 case 8:
                 {
-                    FastColorSimulator.y = _colour;
+                    laneVelocities.y = velocity;
                     break;
                 }
                 case 128:
                 {
-                    FastColorSimulator.bl = _colour;
+                    laneVelocities.bl = velocity;
                     break;
                 }
                 case 32:
                 {
-                    FastColorSimulator.p = _colour;
+                    laneVelocities.p = velocity;
                     break;
                 }
                 case 64:
                 {
-                    FastColorSimulator.o = _colour;
+                    laneVelocities.o = velocity;
                     break;
                 }
                 case 16:
                 {
-                    FastColorSimulator.replaceOpenNote = _colour;
+                    laneVelocities.replaceOpenNote = velocity;
                     break;
                 }
                 default:
@@ -228,10 +228,10 @@ public partial class DrumsPlayer : BasePlayer
         idleAnimationTrigger = 0b1000001;
     }
 
-    private void ResetLaneTimer(ushort _lightFlags)
+    private void ResetLaneTimer(ushort frets)
     {
         timeOfLastNoteComplete = _GameManager.preciseSongTime;
-        normalLaneTokens &= (ushort) ~_lightFlags;
+        normalLaneTokens &= (ushort) ~frets;
         
         if (normalLaneTokens != 0) { return; }
         timeOfLastTap = _GameManager.preciseSongTime;
@@ -256,9 +256,9 @@ public partial class DrumsPlayer : BasePlayer
         }
     }
 
-    protected override bool IsNoteInputActive(Note _note)
+    protected override bool IsNoteInputActive(Note note)
     {
-        return IsInputMatched(_note, inputBits);
+        return IsInputMatched(note, inputBits);
     }
 
     protected override float ConvertMsToPosition(float _Ed)
@@ -278,38 +278,38 @@ public partial class DrumsPlayer : BasePlayer
 
     #region Score Algorithm - Input States
 
-    private ushort CorrectFlagsForDrums(ushort _customFlag)
+    private ushort CorrectFlagsForDrums(ushort frets)
     {
-        ushort _cFlag = 0;
+        ushort flipped = 0;
 
-        if ((_customFlag & 0b1000) != 0) { _cFlag |= 0b1; }
-        if ((_customFlag & 0b0010) != 0) { _cFlag |= 0b100; }
-        if ((_customFlag & 0b0100) != 0) { _cFlag |= 0b010; }
-        if ((_customFlag & 0b0001) != 0) { _cFlag |= 0b1000; }
-        if ((_customFlag & 0b01000000) != 0) { _cFlag |= 0b01000000; }
-        if ((_customFlag & 0b00010000) != 0) { _cFlag |= 0b00100000; }
-        if ((_customFlag & 0b00100000) != 0) { _cFlag |= 0b00010000; }
-        if ((_customFlag & 0b10000000) != 0) { _cFlag |= 0b10000000; }
-        return _cFlag;
+        if ((frets & 0b1000) != 0) { flipped |= 0b1; }
+        if ((frets & 0b0010) != 0) { flipped |= 0b100; }
+        if ((frets & 0b0100) != 0) { flipped |= 0b010; }
+        if ((frets & 0b0001) != 0) { flipped |= 0b1000; }
+        if ((frets & 0b01000000) != 0) { flipped |= 0b01000000; }
+        if ((frets & 0b00010000) != 0) { flipped |= 0b00100000; }
+        if ((frets & 0b00100000) != 0) { flipped |= 0b00010000; }
+        if ((frets & 0b10000000) != 0) { flipped |= 0b10000000; }
+        return flipped;
     }
 
     #endregion
 
     #region Score Algorithm
 
-    private void UpdateLaneStreamingEffect(Note _nReference)
+    private void UpdateLaneStreamingEffect(Note note)
     {
         if (performedRuntimeTap)
         {
             FailLock();
         }
 
-        if ((expectedNoteMask & _nReference.FretMask) == 0)
+        if ((expectedNoteMask & note.FretMask) == 0)
         {
-            hasValidPlayerState = (_nReference.flags & Note.NoteFlags.DRUMS_LANE_DOUBLE) != 0;
+            hasValidPlayerState = (note.flags & Note.NoteFlags.DRUMS_LANE_DOUBLE) != 0;
             performedRuntimeTap = false;
-            expectedNoteMask |= _nReference.FretMask;
-            normalLaneTokens |= _nReference.FretMask;
+            expectedNoteMask |= note.FretMask;
+            normalLaneTokens |= note.FretMask;
             timeOfLastTap = _GameManager.preciseSongTime;
         }
     }
@@ -440,42 +440,42 @@ public partial class DrumsPlayer : BasePlayer
 
         if ((analogInput & 0b00001000) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom3, (short) (FastColorSimulator.y < 0 ? 127 : FastColorSimulator.y));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom3, (short) (laneVelocities.y < 0 ? 127 : laneVelocities.y));
         }
 
         if ((analogInput & 0b00000010) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom1, (short) (FastColorSimulator.g < 0 ? 127 : FastColorSimulator.g));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom1, (short) (laneVelocities.g < 0 ? 127 : laneVelocities.g));
         }
 
         if ((analogInput & 0b00000100) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom2, (short) (FastColorSimulator.b < 0 ? 127 : FastColorSimulator.b));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleTom2, (short) (laneVelocities.b < 0 ? 127 : laneVelocities.b));
         }
 
         if ((analogInput & 0b00000001) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleSnare, (short) (FastColorSimulator.r < 0 ? 127 : FastColorSimulator.r));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleSnare, (short) (laneVelocities.r < 0 ? 127 : laneVelocities.r));
         }
 
         if ((analogInput & 0b01000000) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal3, (short) (FastColorSimulator.o < 0 ? 127 : FastColorSimulator.o));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal3, (short) (laneVelocities.o < 0 ? 127 : laneVelocities.o));
         }
 
         if ((analogInput & 0b00010000) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal1, (short) (FastColorSimulator.replaceOpenNote < 0 ? 127 : FastColorSimulator.replaceOpenNote));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal1, (short) (laneVelocities.replaceOpenNote < 0 ? 127 : laneVelocities.replaceOpenNote));
         }
 
         if ((analogInput & 0b00100000) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal2, (short) (FastColorSimulator.p < 0 ? 127 : FastColorSimulator.p));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleCymbal2, (short) (laneVelocities.p < 0 ? 127 : laneVelocities.p));
         }
 
         if ((analogInput & 0b10000000) != 0)
         {
-            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleKick, (short) (FastColorSimulator.bl < 0 ? 127 : FastColorSimulator.bl));
+            BassAudioManager.instance.PlaySoundWithOffset(SoundID.FreestyleKick, (short) (laneVelocities.bl < 0 ? 127 : laneVelocities.bl));
         }
     }
 
@@ -489,44 +489,44 @@ public partial class DrumsPlayer : BasePlayer
         performedRuntimeTap = false;
     }
 
-    public override void HandleNoteHit(Note _nReference)
+    public override void HandleNoteHit(Note note)
     {
-        if (calculatedEarlyHit && _nReference.HasDrumActivation)
+        if (canActivateStarPower && note.HasDrumActivation)
         {
-            PlayAndScoreNote(_nReference);
+            PlayAndScoreNote(note);
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0)
+        if ((note.FretMask & expectedNoteMask) != 0)
         {
             if (tappingToken < (hasValidPlayerState ? 6u : 7u))
             {
-                PlayAndScoreNote(_nReference);
+                PlayAndScoreNote(note);
                 return;
             }
         }
 
-        if ((_nReference.flags & (Note.NoteFlags.CHORD | Note.NoteFlags.DISJOINT | Note.NoteFlags.SLAVE | Note.NoteFlags.STAR_POWER_END | Note.NoteFlags.SOLO_BEGIN)) != 0 && expectedNoteMask != 0 && (expectedNoteMask & _nReference.FretMask) == 0)
+        if ((note.flags & (Note.NoteFlags.CHORD | Note.NoteFlags.DISJOINT | Note.NoteFlags.SLAVE | Note.NoteFlags.STAR_POWER_END | Note.NoteFlags.SOLO_BEGIN)) != 0 && expectedNoteMask != 0 && (expectedNoteMask & note.FretMask) == 0)
         {
-            UpdateLaneStreamingEffect(_nReference);
+            UpdateLaneStreamingEffect(note);
             tappingToken++;
-            PlayAndScoreNote(_nReference);
+            PlayAndScoreNote(note);
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
+        if ((note.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
         {
-            PlayAndScoreNote(_nReference);
+            PlayAndScoreNote(note);
             return;
         }
 
-        if ((_nReference.FretMask & 0b110000000) == 0)
+        if ((note.FretMask & 0b110000000) == 0)
         {
             ResetLaneStatePartial();
         }
 
-        base.HandleDoubleLaneHit(_nReference);
-        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 128, _nReference.HasDrumsSnare);
+        base.HandleDoubleLaneHit(note);
+        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, note.HasDrumsTom, note.HasDrumsCymbal, note.FretMask == 128, note.HasDrumsSnare);
         if (!freestyleActive)
         {
             BassAudioManager.instance.SetStreamVolume(fxId, false, -1f);
@@ -570,9 +570,9 @@ public partial class DrumsPlayer : BasePlayer
         UpdateScore();
     }
 
-    protected override bool IsGuitarInputMatched(Note _note, ushort _lightFlags)
+    protected override bool IsGuitarInputMatched(Note note, ushort pressed)
     {
-        return (_lightFlags & _note.FretMask) == _note.FretMask;
+        return (pressed & note.FretMask) == note.FretMask;
     }
 
     protected void ShowNeckFlash(Note note)
@@ -592,58 +592,58 @@ public partial class DrumsPlayer : BasePlayer
         }
     }
 
-    private int GetLaneVelocity(Note _note)
+    private int GetLaneVelocity(Note note)
     {
-        if (_note.FretMask == 1) { return FastColorSimulator.r; }
-        if (_note.FretMask == 2) { return FastColorSimulator.g; }
-        if (_note.FretMask == 4) { return FastColorSimulator.b; }
-        if (_note.FretMask == 8) { return FastColorSimulator.y; }
-        if (_note.FretMask == 128) { return FastColorSimulator.bl; }
-        if (_note.FretMask == 16) { return FastColorSimulator.replaceOpenNote; }
-        if (_note.FretMask == 32) { return FastColorSimulator.p; }
-        if (_note.FretMask == 64) { return FastColorSimulator.o; }
-        return FastColorSimulator.r;
+        if (note.FretMask == 1) { return laneVelocities.r; }
+        if (note.FretMask == 2) { return laneVelocities.g; }
+        if (note.FretMask == 4) { return laneVelocities.b; }
+        if (note.FretMask == 8) { return laneVelocities.y; }
+        if (note.FretMask == 128) { return laneVelocities.bl; }
+        if (note.FretMask == 16) { return laneVelocities.replaceOpenNote; }
+        if (note.FretMask == 32) { return laneVelocities.p; }
+        if (note.FretMask == 64) { return laneVelocities.o; }
+        return laneVelocities.r;
     }
 
-    public override void HandleDoubleLaneHit(Note _nReference)
+    public override void HandleDoubleLaneHit(Note note)
     {
-        if (calculatedEarlyHit && _nReference.HasDrumActivation)
+        if (canActivateStarPower && note.HasDrumActivation)
         {
-            PlayAndScoreNote(_nReference);
+            PlayAndScoreNote(note);
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0)
+        if ((note.FretMask & expectedNoteMask) != 0)
         {
             if (tappingToken < (hasValidPlayerState ? 4u : 2u))
             {
                 tappingToken++;
-                PlayAndScoreNote(_nReference);
+                PlayAndScoreNote(note);
                 return;
             }
         }
 
-        if ((_nReference.flags & Note.NoteFlags.DRUMS_LANE_DOUBLE) != 0 && expectedNoteMask != 0 && (expectedNoteMask & _nReference.FretMask) == 0)
+        if ((note.flags & Note.NoteFlags.DRUMS_LANE_DOUBLE) != 0 && expectedNoteMask != 0 && (expectedNoteMask & note.FretMask) == 0)
         {
-            UpdateLaneStreamingEffect(_nReference);
+            UpdateLaneStreamingEffect(note);
             tappingToken++;
-            PlayAndScoreNote(_nReference);
+            PlayAndScoreNote(note);
             return;
         }
 
-        if ((_nReference.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
+        if ((note.FretMask & expectedNoteMask) != 0 && _GameManager.preciseSongTime - timeOfLastNoteComplete < laneHitWindow)
         {
-            PlayAndScoreNote(_nReference);
+            PlayAndScoreNote(note);
             return;
         }
 
-        if ((_nReference.FretMask & 0b110000000) == 0)
+        if ((note.FretMask & 0b110000000) == 0)
         {
             FailLock();
         }
 
-        base.HandleDoubleLaneHit(_nReference);
-        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, _nReference.HasDrumsTom, _nReference.HasDrumsCymbal, _nReference.FretMask == 128, _nReference.HasDrumsSnare);
+        base.HandleDoubleLaneHit(note);
+        int fxId = BassAudioManager.GetFxIdForPart(audioPartIndex, note.HasDrumsTom, note.HasDrumsCymbal, note.FretMask == 128, note.HasDrumsSnare);
         if (!freestyleActive)
         {
             BassAudioManager.instance.SetStreamVolume(fxId, false, -1f);
@@ -718,49 +718,49 @@ public partial class DrumsPlayer : BasePlayer
             if (playerStuff.rewiredPlayer.GetButtonDown(1))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(1);
-                FastColorSimulator.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b001;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(2))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(2);
-                FastColorSimulator.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b0010;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(3))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(3);
-                FastColorSimulator.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b0100;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(0))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(0);
-                FastColorSimulator.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b01000;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(37))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(37);
-                FastColorSimulator.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b0010000;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(38))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(38);
-                FastColorSimulator.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b0100000;
             }
             
             if (playerStuff.rewiredPlayer.GetButtonDown(39))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(39);
-                FastColorSimulator.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b1000000;
             }
         }
@@ -776,9 +776,9 @@ public partial class DrumsPlayer : BasePlayer
         }
     }
 
-    protected override bool IsNoteHeld(Note _headerBits)
+    protected override bool IsNoteHeld(Note note)
     {
-        return IsInputMatched(_headerBits, inputBits);
+        return IsInputMatched(note, inputBits);
     }
 
     private void PlayLegacyFreestyleSounds()
@@ -792,7 +792,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleTom1,
-                (short) (FastColorSimulator.y < 1 ? 127 : FastColorSimulator.y)
+                (short) (laneVelocities.y < 1 ? 127 : laneVelocities.y)
             );
         }
 
@@ -800,7 +800,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleTom3,
-                (short) (FastColorSimulator.g < 1 ? 101 : FastColorSimulator.g)
+                (short) (laneVelocities.g < 1 ? 101 : laneVelocities.g)
             );
         }
 
@@ -808,7 +808,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySoundWithOffset(
                 SoundID.FreestyleKick,
-                (short) (FastColorSimulator.b < 0 ? 55 : FastColorSimulator.b)
+                (short) (laneVelocities.b < 0 ? 55 : laneVelocities.b)
             );
         }
 
@@ -816,7 +816,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleCymbal3,
-                (short) (FastColorSimulator.o < 0 ? 127 : FastColorSimulator.o)
+                (short) (laneVelocities.o < 0 ? 127 : laneVelocities.o)
             );
         }
 
@@ -824,7 +824,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleCymbal2,
-                (short) (FastColorSimulator.replaceOpenNote < 0 ? 77 : FastColorSimulator.replaceOpenNote)
+                (short) (laneVelocities.replaceOpenNote < 0 ? 77 : laneVelocities.replaceOpenNote)
             );
         }
 
@@ -832,7 +832,7 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySoundWithOffset(
                 SoundID.FreestyleCymbal1,
-                (short) (FastColorSimulator.p < 1 ? 127 : FastColorSimulator.p)
+                (short) (laneVelocities.p < 1 ? 127 : laneVelocities.p)
             );
         }
 
@@ -840,23 +840,23 @@ public partial class DrumsPlayer : BasePlayer
         {
             BassAudioManager.instance.PlaySound(
                 SoundID.FreestyleHiHat,
-                (short) (FastColorSimulator.bl < 1 ? 127 : FastColorSimulator.bl)
+                (short) (laneVelocities.bl < 1 ? 127 : laneVelocities.bl)
             );
         }
     }
 
-    private ushort FlipLeftHandBitsV2(ushort _customFlag)
+    private ushort FlipLeftHandBitsV2(ushort frets)
     {
-        ushort _cFlag = 0;
+        ushort flipped = 0;
 
-        if ((_customFlag & 0b1000) != 0) { _cFlag |= 0b1; }
-        if ((_customFlag & 0b0010) != 0) { _cFlag |= 0b100; }
-        if ((_customFlag & 0b0100) != 0) { _cFlag |= 0b10; }
-        if ((_customFlag & 0b0001) != 0) { _cFlag |= 0b1000; }
-        if ((_customFlag & 0b01000000) != 0) { _cFlag |= 0b01000000; }
-        if ((_customFlag & 0b00010000) != 0) { _cFlag |= 0b00100000; }
-        if ((_customFlag & 0b00100000) != 0) { _cFlag |= 0b00010000; }
-        return _cFlag;
+        if ((frets & 0b1000) != 0) { flipped |= 0b1; }
+        if ((frets & 0b0010) != 0) { flipped |= 0b100; }
+        if ((frets & 0b0100) != 0) { flipped |= 0b10; }
+        if ((frets & 0b0001) != 0) { flipped |= 0b1000; }
+        if ((frets & 0b01000000) != 0) { flipped |= 0b01000000; }
+        if ((frets & 0b00010000) != 0) { flipped |= 0b00100000; }
+        if ((frets & 0b00100000) != 0) { flipped |= 0b00010000; }
+        return flipped;
     }
 
     protected override void ReadGuitarInput()
@@ -913,49 +913,49 @@ public partial class DrumsPlayer : BasePlayer
             if (playerStuff.rewiredPlayer.GetButtonDown(1))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(1);
-                FastColorSimulator.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.r = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b00000001;
             }
 
             if (playerStuff.rewiredPlayer.GetButtonDown(2))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(2);
-                FastColorSimulator.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.g = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b00000010;
             }
 
             if (playerStuff.rewiredPlayer.GetButtonDown(3))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(3);
-                FastColorSimulator.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.b = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b00000100;
             }
 
             if (playerStuff.rewiredPlayer.GetButtonDown(0))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(0);
-                FastColorSimulator.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.y = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b00001000;
             }
 
             if (playerStuff.rewiredPlayer.GetButtonDown(37))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(37);
-                FastColorSimulator.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.replaceOpenNote = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b00010000;
             }
 
             if (playerStuff.rewiredPlayer.GetButtonDown(38))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(38);
-                FastColorSimulator.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.p = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b00100000;
             }
 
             if (playerStuff.rewiredPlayer.GetButtonDown(39))
             {
                 float axis = playerStuff.rewiredPlayer.GetAxis(39);
-                FastColorSimulator.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
+                laneVelocities.o = playerStuff.playerProfile.velocitySensitivity.CurrentValue == -1 ? -1 : (int)Math.Round((axis - 0.5f) * 2f * 127f, 0);
                 inputBits |= 0b01000000;
             }
         }
@@ -984,7 +984,7 @@ public partial class DrumsPlayer : BasePlayer
         performedRuntimeStrum = false;
         performedRuntimeTap = false;
         playerFretMin = (uint)playerStuff.playerProfile.playerFretMin.CurrentValue;
-        FastColorSimulator.ResetVelocities();
+        laneVelocities.ResetVelocities();
         isLefty = playerStuff.playerProfile.leftyFlip.GetBoolValue;
         base.Awake();
         isPro = playerStuff.playerProfile.instrument == StrikeCore.Instrument.ProDrums;

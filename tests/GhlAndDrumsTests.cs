@@ -283,7 +283,7 @@ public class GhlAndDrumsTests : IDisposable
         GameplayTests.RunTo(game, 0);
         DrumsPlayer player = (DrumsPlayer)game.players[0];
         System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-        System.Reflection.FieldInfo velocities = typeof(DrumsPlayer).GetField("FastColorSimulator", own);
+        System.Reflection.FieldInfo velocities = typeof(DrumsPlayer).GetField("laneVelocities", own);
         int[][] hits = { new int[0], new[] { Green }, new[] { Red }, new[] { Yellow }, new[] { Blue }, new[] { Kick }, new[] { 37, 38, 39 },
             new[] { Yellow, CymbalFlag }, new[] { Blue, Green, CymbalFlag }, new[] { Red, Yellow, PadFlag, CymbalFlag, 42 },
             new[] { Blue, Green, PadFlag, CymbalFlag, 43 }, new[] { Red, Green, PadFlag, CymbalFlag }, new[] { Green, PadFlag, CymbalFlag } };
