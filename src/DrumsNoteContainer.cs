@@ -48,7 +48,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
     public Vector3 baseScale { set => Scale = value; }
 
-    public void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool flag) => ShowPongNote(position, lane, note, starPowerActive, flag);
+    public void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty) => ShowPongNote(position, lane, note, starPowerActive, lefty);
     public Vector3 Scale
     {
         get

@@ -82,7 +82,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     [SerializeField]
     private SpriteRenderer SP_Bolt;
 
-    public void ArrangeNoteGreen(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
+    public void ArrangeNoteGreen(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 2 & 0 << (lane & 64));
         byte blackFret = (byte)(noteInfo.FretMask & 7 & 0 << (lane & -72));
@@ -115,7 +115,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteSecond;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
                 Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
@@ -139,7 +139,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteE;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -171,7 +171,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteC;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -179,7 +179,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
@@ -208,7 +208,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteBAlt;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -216,15 +216,15 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
-            Overlay.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+            Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
-                Body2.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+                Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
                 Body2.color = ActivePalette.SixFretTapNoteColors[lane + 1];
-                Overlay.sprite = (forceSustain ? Overlay2SpriteA : Overlay2SpriteB);
+                Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
                 Body.color = ActivePalette.SixFretNoteColors[lane];
                 Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(1264f, 1080f, 580f, 723f);
                 return;
@@ -240,7 +240,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Body.flipX = true;
     }
 
-    public void ArrangeNoteRed(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
+    public void ArrangeNoteRed(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 3 & 1 << lane);
         byte blackFret = (byte)(noteInfo.FretMask & 7 & 1 << lane);
@@ -273,7 +273,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteSecond;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
                 Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
@@ -297,7 +297,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteE;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -329,7 +329,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteC;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -337,7 +337,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
@@ -366,7 +366,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteBAlt;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -374,15 +374,15 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
-            Overlay.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+            Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
-                Body2.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+                Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
                 Body2.color = ActivePalette.SixFretTapNoteColors[lane + 3];
-                Overlay.sprite = (forceSustain ? Overlay2SpriteA : Overlay2SpriteB);
+                Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
                 Body.color = ActivePalette.SixFretNoteColors[lane];
                 Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(1f, 1f, 1f, 0.7f);
                 return;
@@ -404,7 +404,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Body.flipX = false;
     }
 
-    public void ArrangeNoteBlue(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
+    public void ArrangeNoteBlue(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 4 & 0 << (lane & 124));
         byte blackFret = (byte)(noteInfo.FretMask & 0 & 0 << (lane & 69));
@@ -437,7 +437,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteSecond;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
                 Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
@@ -461,7 +461,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteE;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -493,7 +493,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteC;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -501,7 +501,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
@@ -530,7 +530,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteBAlt;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -538,15 +538,15 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
-            Overlay.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+            Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
-                Body2.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+                Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
                 Body2.color = ActivePalette.SixFretTapNoteColors[lane + 8];
-                Overlay.sprite = (forceSustain ? Overlay2SpriteA : Overlay2SpriteB);
+                Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
                 Body.color = ActivePalette.SixFretNoteColors[lane];
                 Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 1] * new Color(603f, 201f, 597f, 484f);
                 return;
@@ -614,7 +614,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         activePalette = value;
     }
 
-    public void ArrangeNoteMagenta(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
+    public void ArrangeNoteMagenta(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 6 & 1 << (lane & 80));
         byte blackFret = (byte)(noteInfo.FretMask & 3 & 1 << (lane & -54));
@@ -647,7 +647,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteSecond;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
                 Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
@@ -671,7 +671,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteE;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -703,7 +703,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteC;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -711,7 +711,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
@@ -740,7 +740,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteBAlt;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -748,15 +748,15 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
-            Overlay.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+            Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
-                Body2.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+                Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
                 Body2.color = ActivePalette.SixFretTapNoteColors[lane + 4];
-                Overlay.sprite = (forceSustain ? Overlay2SpriteA : Overlay2SpriteB);
+                Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
                 Body.color = ActivePalette.SixFretNoteColors[lane];
                 Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 0] * new Color(1288f, 1220f, 561f, 1309f);
                 return;
@@ -774,7 +774,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         }
     }
 
-    public void ArrangeNoteYellow(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
+    public void ArrangeNoteYellow(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 1 & 1 << (lane & 21));
         byte blackFret = (byte)(noteInfo.FretMask & 8 & 0 << (lane & 53));
@@ -807,7 +807,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteSecond;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
                 Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
@@ -831,7 +831,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteE;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -863,7 +863,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteC;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -871,7 +871,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
@@ -900,7 +900,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteBAlt;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -908,15 +908,15 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
-            Overlay.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+            Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
-                Body2.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+                Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
                 Body2.color = ActivePalette.SixFretTapNoteColors[lane + 4];
-                Overlay.sprite = (forceSustain ? Overlay2SpriteA : Overlay2SpriteB);
+                Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
                 Body.color = ActivePalette.SixFretNoteColors[lane];
                 Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 4] * new Color(626f, 783f, 1824f, 1613f);
                 return;
@@ -946,7 +946,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         }
     }
 
-    public void ArrangeNoteOrange(Vector3 localPos, int lane, Note noteInfo, bool forceHat, bool forceSustain)
+    public void ArrangeNoteOrange(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 7 & 0 << (lane & -17));
         byte blackFret = (byte)(noteInfo.FretMask & 7 & 1 << (lane & -31));
@@ -979,7 +979,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteSecond;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
                 Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
@@ -1003,7 +1003,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteE;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -1035,7 +1035,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteC;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -1043,7 +1043,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
@@ -1072,7 +1072,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 HOPO.sprite = HopoSpriteBAlt;
                 HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
             }
-            if (forceHat)
+            if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
                 SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
@@ -1080,15 +1080,15 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (forceHat ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
-            Overlay.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+            Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
-                Body2.sprite = (forceSustain ? OverlaySpriteFlagA : OverlaySpriteFlagB);
+                Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
                 Body2.color = ActivePalette.SixFretTapNoteColors[lane + 0];
-                Overlay.sprite = (forceSustain ? Overlay2SpriteA : Overlay2SpriteB);
+                Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
                 Body.color = ActivePalette.SixFretNoteColors[lane];
                 Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 6] * new Color(1682f, 27f, 1638f, 754f);
                 return;

@@ -26,9 +26,9 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Sprite[] HopoAnimFrames;
 
-    private Vector3 _3DPos = default;
+    private Vector3 _positionOffset = default;
 
-    private ColorPalette _noteSprite = default;
+    private ColorPalette _theme = default;
 
     [SerializeField]
     protected SpriteRenderer Head;
@@ -52,48 +52,48 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public void SetActiveTheme(ColorPalette settings)
     {
-        _noteSprite = settings;
+        _theme = settings;
     }
 
     public ColorPalette GetActiveTheme()
     {
-        return _noteSprite;
+        return _theme;
     }
 
     public void SetPositionOffset(Vector3 position)
     {
-        _3DPos = position;
+        _positionOffset = position;
     }
 
-    public virtual void PlaceNote(Vector3 notePos, int note2DType, Note trackDetails, bool starNote, bool isDraggingOpenNote)
+    public virtual void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty)
     {
-        transform.localPosition = notePos;
-        if (trackDetails.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
+        transform.localPosition = position;
+        if (note.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
         {
-            ChangeToUnreal(trackDetails, starNote);
+            ChangeToUnreal(note, starPowerActive);
             return;
         }
-        ChangeToRealisticNote(note2DType, trackDetails, starNote);
+        ChangeToRealisticNote(lane, note, starPowerActive);
     }
 
     public Vector3 GetPositionOffset()
     {
-        return _3DPos;
+        return _positionOffset;
     }
 
-    private void ChangeToRealisticNote2(int note2DType, Note trackDetails, bool starNote)
+    private void ChangeToRealisticNote2(int lane, Note note, bool starPowerActive)
     {
         Head.sortingOrder = 1;
         Anim.sortingOrder = -1;
         Body.sortingOrder = -106;
 
-        if (trackDetails.HasStarPower)
+        if (note.HasStarPower)
         {
-            if (trackDetails.IsStrumKind())
+            if (note.IsStrumKind())
             {
                 Head.sprite = HeadChordSprite;
             }
-            else if (trackDetails.IsTap)
+            else if (note.IsTap)
             {
                 Head.sprite = UseAlternateHead ? HeadHopoSprite : HeadPlainSprite;
             }
@@ -102,9 +102,9 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 Head.sprite = HeadPlainSprite;
             }
 
-            Body.sprite = trackDetails.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
+            Body.sprite = note.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
             Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
-            if (starNote)
+            if (starPowerActive)
             {
                 Anim.color = GetActiveTheme().GuitarNoteAnimSpPhraseActive;
                 Body.color = GetActiveTheme().GuitarNoteSpPhraseActive;
@@ -112,13 +112,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             else
             {
                 Anim.color = Theme.GuitarNoteAnimSpPhrase;
-                Body.color = Theme.GuitarNoteColors[note2DType];
+                Body.color = Theme.GuitarNoteColors[lane];
             }
         }
         else
         {
             Head.color = Color.white;
-            if (trackDetails.IsTap)
+            if (note.IsTap)
             {
                 Body.sprite = BodyHopoSprite;
                 Anim.sprite = null;
@@ -135,48 +135,48 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             {
                 Body.sprite = BodyDefaultSprite;
                 Anim.sprite = PlainAnimFrames[NoteAnimator.currentFrame];
-                Head.sprite = trackDetails.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
+                Head.sprite = note.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
             }
 
-            if (starNote)
+            if (starPowerActive)
             {
                 Anim.color = Theme.GuitarNoteAnimSpActive;
                 Body.color = GetActiveTheme().GuitarNoteSpActive;
             }
             else
             {
-                Anim.color = GetCurrentTheme().GuitarNoteAnimColors[note2DType];
-                Body.color = Theme.GuitarNoteColors[note2DType];
+                Anim.color = GetCurrentTheme().GuitarNoteAnimColors[lane];
+                Body.color = Theme.GuitarNoteColors[lane];
             }
         }
 
         Head.color = Color.white;
         Open_HOPO.sprite = null;
     }
-    public virtual void PlaceNoteAlt(Vector3 notePos, int note2DType, Note trackDetails, bool starNote, bool isDraggingOpenNote)
+    public virtual void PlaceNoteAlt(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty)
     {
-        transform.localPosition = notePos;
-        if (trackDetails.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
+        transform.localPosition = position;
+        if (note.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
         {
-            ChangeToUnreal(trackDetails, starNote);
+            ChangeToUnreal(note, starPowerActive);
             return;
         }
-        ChangeToRealisticNote2(note2DType, trackDetails, starNote);
+        ChangeToRealisticNote2(lane, note, starPowerActive);
     }
 
-    private void ChangeToRealisticNote(int note2DType, Note trackDetails, bool starNote)
+    private void ChangeToRealisticNote(int lane, Note note, bool starPowerActive)
     {
         Head.sortingOrder = 0;
         Anim.sortingOrder = -1;
         Body.sortingOrder = -2;
 
-        if (trackDetails.HasStarPower)
+        if (note.HasStarPower)
         {
-            if (trackDetails.IsHopo)
+            if (note.IsHopo)
             {
                 Head.sprite = HeadChordSprite;
             }
-            else if (trackDetails.IsTap)
+            else if (note.IsTap)
             {
                 Head.sprite = UseAlternateHead ? HeadHopoSprite : HeadPlainSprite;
             }
@@ -185,9 +185,9 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
                 Head.sprite = HeadPlainSprite;
             }
 
-            Body.sprite = trackDetails.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
+            Body.sprite = note.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
             Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
-            if (starNote)
+            if (starPowerActive)
             {
                 Anim.color = Theme.GuitarNoteAnimSpPhraseActive;
                 Body.color = Theme.GuitarNoteSpPhraseActive;
@@ -195,13 +195,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             else
             {
                 Anim.color = Theme.GuitarNoteAnimSpPhrase;
-                Body.color = Theme.GuitarNoteColors[note2DType];
+                Body.color = Theme.GuitarNoteColors[lane];
             }
         }
         else
         {
             Head.color = Color.white;
-            if (trackDetails.IsTap)
+            if (note.IsTap)
             {
                 Body.sprite = BodyHopoSprite;
                 Anim.sprite = null;
@@ -218,18 +218,18 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             {
                 Body.sprite = BodyDefaultSprite;
                 Anim.sprite = PlainAnimFrames[NoteAnimator.currentFrame];
-                Head.sprite = trackDetails.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
+                Head.sprite = note.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
             }
 
-            if (starNote)
+            if (starPowerActive)
             {
                 Anim.color = Theme.GuitarNoteAnimSpActive;
                 Body.color = Theme.GuitarNoteSpActive;
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimColors[note2DType];
-                Body.color = Theme.GuitarNoteColors[note2DType];
+                Anim.color = Theme.GuitarNoteAnimColors[lane];
+                Body.color = Theme.GuitarNoteColors[lane];
             }
         }
         Head.color = Color.white;
@@ -237,32 +237,32 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
     }
     public ColorPalette GetCurrentTheme()
     {
-        return _noteSprite;
+        return _theme;
     }
 
     public void SetCurrentTheme(ColorPalette settings)
     {
-        _noteSprite = settings;
+        _theme = settings;
     }
 
     public ColorPalette Theme
     {
-        get { return _noteSprite; }
-        set { _noteSprite = value; }
+        get { return _theme; }
+        set { _theme = value; }
     }
 
     public void SetOffsetValue(Vector3 position)
     {
-        _3DPos = position;
+        _positionOffset = position;
     }
 
     public Vector3 PositionOffset
     {
-        get { return _3DPos; }
-        set { _3DPos = value; }
+        get { return _positionOffset; }
+        set { _positionOffset = value; }
     }
 
-    private void ChangeToUnreal(Note trackDetails, bool starNote)
+    private void ChangeToUnreal(Note note, bool starPowerActive)
     {
         Body.sprite = BodyOpenSprite;
         Body.color = Color.white;
@@ -276,7 +276,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Anim.sortingOrder = -1;
 
         Open_HOPO.sortingOrder = 0;
-        if (trackDetails.HasStarPower)
+        if (note.HasStarPower)
         {
             Anim.sprite = SustainAnimFrames[NoteAnimator.currentFrame];
             Body.color = Theme.GuitarNoteSpPhrase;
@@ -289,9 +289,9 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Anim.color = Theme.GuitarNoteAnimOpen;
         }
 
-        Open_HOPO.sprite = trackDetails.IsTapOrHopo ? HopoMarkerSprite : null;
+        Open_HOPO.sprite = note.IsTapOrHopo ? HopoMarkerSprite : null;
 
-        if (starNote)
+        if (starPowerActive)
         {
             Head.color = Theme.GuitarNoteSpActive;
         }
@@ -300,6 +300,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public void SetOffsetAlt(Vector3 position)
     {
-        _3DPos = position;
+        _positionOffset = position;
     }
 }
