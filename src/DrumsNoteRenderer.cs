@@ -80,7 +80,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 					}
 					else
 					{
-						position.x = firstNoteXPos + noteSpacing * (float)lane;
+						position.x = firstNoteXPos + noteSpacing * lane;
 					}
 					position.z = noteZ;
 					drumsNoteContainer.ShowPongNote(position, lane, note, basePlayer.isStarPowerActive, false);
@@ -138,8 +138,8 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 	private void CreateLaneObjects()
 	{
 		laneSpriteSize = new Vector2(0.25f, 100f);
-		laneObjects = new GameObject[laneCount2];
-		laneRenderers = new SpriteRenderer[laneCount2];
+		laneObjects = new GameObject[laneObjectCount];
+		laneRenderers = new SpriteRenderer[laneObjectCount];
 		for (int i = 0; i < laneObjects.Length; i++)
 		{
 			laneObjects[i] = UnityEngine.Object.Instantiate<GameObject>(laneModel, Vector3.zero, laneModel.transform.rotation);
@@ -281,7 +281,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 
 	private bool isFlipped;
 
-	protected int laneCount2 = 32;
+	protected int laneObjectCount = 32;
 
 	protected GameObject[] laneObjects;
 

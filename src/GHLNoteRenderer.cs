@@ -156,7 +156,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					}
 					gameManager.whammyBuffer.SetValue(sustainLane, whammy);
 					capRenderer.GetPropertyBlock(propertyBlock);
-					propertyBlock.SetVector(SustainPropertiesId, new Vector4(sustainLane, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
+					propertyBlock.SetVector(SustainPropertiesId, new Vector4(sustainLane, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / LaneIndexer.Columns));
 					propertyBlock.SetVector(UvPropertiesId, SustainUvRectC);
 					capRenderer.SetPropertyBlock(propertyBlock);
 					bodyRenderer.GetPropertyBlock(propertyBlock);

@@ -269,7 +269,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				spriteRenderer = sustainCapRenderers[sustainIndex - 1];
 				uvRect = SustainUvRectC;
 			}
-			Vector4 sustainProperties = new Vector4(sustainLane, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f);
+			Vector4 sustainProperties = new Vector4(sustainLane, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / LaneIndexer.Columns);
 			spriteRenderer.GetPropertyBlock(propertyBlock);
 			propertyBlock.SetVector(SustainPropertiesId, sustainProperties);
 			propertyBlock.SetVector(UvPropertiesId, uvRect);
@@ -333,7 +333,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				}
 				spriteRenderer.sprite = Sustains[4];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
-				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / 1024f));
+				propertyBlock.SetVector(SustainPropertiesId, new Vector4(1f, tailLength, visibleStartTime, (gameManager.whammyBuffer.writePosition + gameManager.whammyBuffer.readOffset) / LaneIndexer.Columns));
 				propertyBlock.SetVector(UvPropertiesId, openSustainBodyUv);
 				spriteRenderer.SetPropertyBlock(propertyBlock);
 				openSustainIndex++;
