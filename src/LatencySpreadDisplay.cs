@@ -56,26 +56,26 @@ public class LatencySpreadDisplay : MonoBehaviour
 
     public void SpawnSampleAt875(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 875f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 875f);
+        spawnedSamples.Add(sample);
     }
 
     public void SpawnSampleAt1396(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 1396f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 1396f);
+        spawnedSamples.Add(sample);
     }
 
     public void SpawnSampleAt1384(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 1384f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 1384f);
+        spawnedSamples.Add(sample);
     }
 
     public void DestroySpawnedSamples()
@@ -98,10 +98,10 @@ public class LatencySpreadDisplay : MonoBehaviour
 
     public void SpawnSampleAt0(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 0f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 0f);
+        spawnedSamples.Add(sample);
     }
 
     public void ClearSpawnedSamples()
@@ -115,26 +115,26 @@ public class LatencySpreadDisplay : MonoBehaviour
 
     public void SpawnSampleAt734(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 734f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 734f);
+        spawnedSamples.Add(sample);
     }
 
     public void SpawnSampleAt60(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 60f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 60f);
+        spawnedSamples.Add(sample);
     }
 
     public void SpawnSampleAt271(float time)
     {
-        GameObject gameObject = Object.Instantiate(samplePrefab);
-        gameObject.transform.SetParent(base.transform);
-        gameObject.transform.localPosition = new Vector2(time * sampleSpacing, 271f);
-        spawnedSamples.Add(gameObject);
+        GameObject sample = Object.Instantiate(samplePrefab);
+        sample.transform.SetParent(base.transform);
+        sample.transform.localPosition = new Vector2(time * sampleSpacing, 271f);
+        spawnedSamples.Add(sample);
     }
 
     public void DestroyAllSamples()

@@ -6,7 +6,7 @@ public class VisibleHitWindow : MonoBehaviour
     public float DepthOffset = 0.0f;
     BasePlayer localplayer;
     GameManager GM;
-    int YourModifier;
+    int noteSpeed;
     SpriteRenderer[] windows;
     // Use this for initialization
     void Start()
@@ -14,7 +14,7 @@ public class VisibleHitWindow : MonoBehaviour
         mypos = transform;
         localplayer = mypos.parent.GetComponent<BasePlayer>();
 
-        YourModifier = localplayer.playerStuff.playerProfile.noteSpeed.CurrentValue;
+        noteSpeed = localplayer.playerStuff.playerProfile.noteSpeed.CurrentValue;
 
         GM = localplayer._GameManager;
 
@@ -31,11 +31,11 @@ public class VisibleHitWindow : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        mypos.localScale = new Vector3(mypos.localScale.x, Mathf.Min(cUtilityClass.judgementHitWindowSize,0.07f) * 2 * ((YourModifier)));
+        mypos.localScale = new Vector3(mypos.localScale.x, Mathf.Min(cUtilityClass.judgementHitWindowSize,0.07f) * 2 * ((noteSpeed)));
 
-        float druleft = (-GM.syncOffset - GM.inputOffset);
+        float totalOffset = (-GM.syncOffset - GM.inputOffset);
 
-        mypos.localPosition = new Vector3(0, 0, druleft * (YourModifier) + DepthOffset);
+        mypos.localPosition = new Vector3(0, 0, totalOffset * (noteSpeed) + DepthOffset);
 
     }
 }
