@@ -18,16 +18,16 @@ public class IniFile : IIniSource {
             var noErrors = true;
 
             var defs = new Dictionary<string, IniSection>();
-            foreach (var tClass in skinDat.Sections) {
-                var skinElemDefKeys = tClass.Keys;
+            foreach (var section in skinDat.Sections) {
+                var skinElemDefKeys = section.Keys;
 
                 // unpack KeyData class objects to string,string pairs
                 var skinElemModMap = new Dictionary<string, string>();
                 foreach (var elemKey in skinElemDefKeys)
                     skinElemModMap.Add(elemKey.KeyName, elemKey.Value);
 
-                defs.Add(tClass.SectionName, new IniSection {
-                    SectionName = tClass.SectionName,
+                defs.Add(section.SectionName, new IniSection {
+                    SectionName = section.SectionName,
                     Keys = skinElemModMap
                 });
             }
