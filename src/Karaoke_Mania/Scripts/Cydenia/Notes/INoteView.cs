@@ -1,8 +1,0 @@
-using UnityEngine;
-
-public interface INoteView : IColorDisplay
-{
-    Vector3 baseScale { set; }
-
-    void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool flag);
-}

@@ -1,0 +1,305 @@
+using UnityEngine;
+
+public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
+{
+    public Sprite HeadDefaultSprite;
+    public Sprite HeadAlternateSprite;
+    public Sprite HeadSpecialSprite;
+    public Sprite BodyDefaultSprite;
+    public Sprite BodyHopoSprite;
+    public Sprite HeadPlainSprite;
+    public Sprite HeadHopoSprite;
+    public Sprite HeadChordSprite;
+    public Sprite BodyOpenSprite;
+    public Sprite HeadOpenSprite;
+    public Sprite HopoMarkerSprite;
+
+    public Sprite[] PlainAnimFrames;
+
+    public Sprite[] OpenAnimFrames;
+
+    public Sprite[] BodyFrames;
+
+    public Sprite[] SustainAnimFrames;
+
+    public Sprite[] HopoBodyFrames;
+
+    public Sprite[] HopoAnimFrames;
+
+    private Vector3 _positionOffset = default;
+
+    private ColorPalette _theme = default;
+
+    [SerializeField]
+    protected SpriteRenderer Head;
+
+    [SerializeField]
+    protected SpriteRenderer Body;
+
+    [SerializeField]
+    protected SpriteRenderer Anim;
+
+    [SerializeField]
+    protected SpriteRenderer Open_HOPO;
+
+    public Note CurrentNote;
+
+    public ColorPalette ColorSource { get => Theme; set => Theme = value; }
+
+    public Vector3 baseScale { set => PositionOffset = value; }
+
+    public bool UseAlternateHead;
+
+    public void SetActiveTheme(ColorPalette settings)
+    {
+        _theme = settings;
+    }
+
+    public ColorPalette GetActiveTheme()
+    {
+        return _theme;
+    }
+
+    public void SetPositionOffset(Vector3 position)
+    {
+        _positionOffset = position;
+    }
+
+    public virtual void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty)
+    {
+        transform.localPosition = position;
+        if (note.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
+        {
+            ChangeToUnreal(note, starPowerActive);
+            return;
+        }
+        ChangeToRealisticNote(lane, note, starPowerActive);
+    }
+
+    public Vector3 GetPositionOffset()
+    {
+        return _positionOffset;
+    }
+
+    private void ChangeToRealisticNote2(int lane, Note note, bool starPowerActive)
+    {
+        Head.sortingOrder = 1;
+        Anim.sortingOrder = -1;
+        Body.sortingOrder = -106;
+
+        if (note.HasStarPower)
+        {
+            if (note.IsStrumKind())
+            {
+                Head.sprite = HeadChordSprite;
+            }
+            else if (note.IsTap)
+            {
+                Head.sprite = UseAlternateHead ? HeadHopoSprite : HeadPlainSprite;
+            }
+            else
+            {
+                Head.sprite = HeadPlainSprite;
+            }
+
+            Body.sprite = note.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
+            Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
+            if (starPowerActive)
+            {
+                Anim.color = GetActiveTheme().GuitarNoteAnimSpPhraseActive;
+                Body.color = GetActiveTheme().GuitarNoteSpPhraseActive;
+            }
+            else
+            {
+                Anim.color = Theme.GuitarNoteAnimSpPhrase;
+                Body.color = Theme.GuitarNoteColors[lane];
+            }
+        }
+        else
+        {
+            Head.color = Color.white;
+            if (note.IsTap)
+            {
+                Body.sprite = BodyHopoSprite;
+                Anim.sprite = null;
+                if (UseAlternateHead)
+                {
+                    Head.sprite = HeadAlternateSprite;
+                }
+                else
+                {
+                    Head.sprite = HeadDefaultSprite;
+                }
+            }
+            else
+            {
+                Body.sprite = BodyDefaultSprite;
+                Anim.sprite = PlainAnimFrames[NoteAnimator.currentFrame];
+                Head.sprite = note.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
+            }
+
+            if (starPowerActive)
+            {
+                Anim.color = Theme.GuitarNoteAnimSpActive;
+                Body.color = GetActiveTheme().GuitarNoteSpActive;
+            }
+            else
+            {
+                Anim.color = GetCurrentTheme().GuitarNoteAnimColors[lane];
+                Body.color = Theme.GuitarNoteColors[lane];
+            }
+        }
+
+        Head.color = Color.white;
+        Open_HOPO.sprite = null;
+    }
+    public virtual void PlaceNoteAlt(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty)
+    {
+        transform.localPosition = position;
+        if (note.FretMask == 64 || (BaseMenu.unrealNotes && UnityEngine.Random.Range(0, 40) == 10))
+        {
+            ChangeToUnreal(note, starPowerActive);
+            return;
+        }
+        ChangeToRealisticNote2(lane, note, starPowerActive);
+    }
+
+    private void ChangeToRealisticNote(int lane, Note note, bool starPowerActive)
+    {
+        Head.sortingOrder = 0;
+        Anim.sortingOrder = -1;
+        Body.sortingOrder = -2;
+
+        if (note.HasStarPower)
+        {
+            if (note.IsHopo)
+            {
+                Head.sprite = HeadChordSprite;
+            }
+            else if (note.IsTap)
+            {
+                Head.sprite = UseAlternateHead ? HeadHopoSprite : HeadPlainSprite;
+            }
+            else
+            {
+                Head.sprite = HeadPlainSprite;
+            }
+
+            Body.sprite = note.IsTap ? HopoBodyFrames[NoteAnimator.currentFrame] : BodyFrames[NoteAnimator.currentFrame];
+            Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
+            if (starPowerActive)
+            {
+                Anim.color = Theme.GuitarNoteAnimSpPhraseActive;
+                Body.color = Theme.GuitarNoteSpPhraseActive;
+            }
+            else
+            {
+                Anim.color = Theme.GuitarNoteAnimSpPhrase;
+                Body.color = Theme.GuitarNoteColors[lane];
+            }
+        }
+        else
+        {
+            Head.color = Color.white;
+            if (note.IsTap)
+            {
+                Body.sprite = BodyHopoSprite;
+                Anim.sprite = null;
+                if (UseAlternateHead)
+                {
+                    Head.sprite = HeadAlternateSprite;
+                }
+                else
+                {
+                    Head.sprite = HeadDefaultSprite;
+                }
+            }
+            else
+            {
+                Body.sprite = BodyDefaultSprite;
+                Anim.sprite = PlainAnimFrames[NoteAnimator.currentFrame];
+                Head.sprite = note.IsHopo ? HeadSpecialSprite : HeadDefaultSprite;
+            }
+
+            if (starPowerActive)
+            {
+                Anim.color = Theme.GuitarNoteAnimSpActive;
+                Body.color = Theme.GuitarNoteSpActive;
+            }
+            else
+            {
+                Anim.color = Theme.GuitarNoteAnimColors[lane];
+                Body.color = Theme.GuitarNoteColors[lane];
+            }
+        }
+        Head.color = Color.white;
+        Open_HOPO.sprite = null;
+    }
+    public ColorPalette GetCurrentTheme()
+    {
+        return _theme;
+    }
+
+    public void SetCurrentTheme(ColorPalette settings)
+    {
+        _theme = settings;
+    }
+
+    public ColorPalette Theme
+    {
+        get { return _theme; }
+        set { _theme = value; }
+    }
+
+    public void SetOffsetValue(Vector3 position)
+    {
+        _positionOffset = position;
+    }
+
+    public Vector3 PositionOffset
+    {
+        get { return _positionOffset; }
+        set { _positionOffset = value; }
+    }
+
+    private void ChangeToUnreal(Note note, bool starPowerActive)
+    {
+        Body.sprite = BodyOpenSprite;
+        Body.color = Color.white;
+
+        Head.sprite = HeadOpenSprite;
+        Head.color = Theme.guitarNoteOpen;
+
+        Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
+        Body.sortingOrder = -3;
+        Head.sortingOrder = -2;
+        Anim.sortingOrder = -1;
+
+        Open_HOPO.sortingOrder = 0;
+        if (note.HasStarPower)
+        {
+            Anim.sprite = SustainAnimFrames[NoteAnimator.currentFrame];
+            Body.color = Theme.GuitarNoteSpPhrase;
+            Anim.color = Theme.GuitarNoteSpPhrase;
+        }
+        else
+        {
+            Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
+            Body.color = Color.white;
+            Anim.color = Theme.GuitarNoteAnimOpen;
+        }
+
+        Open_HOPO.sprite = note.IsTapOrHopo ? HopoMarkerSprite : null;
+
+        if (starPowerActive)
+        {
+            Head.color = Theme.GuitarNoteSpActive;
+        }
+
+    }
+
+    public void SetOffsetAlt(Vector3 position)
+    {
+        _positionOffset = position;
+    }
+}
