@@ -625,7 +625,7 @@ public class Chart {
 
 		ChartParser track = GetTrack(instrument, difficulty);
 		// A track that already holds data is a duplicate.
-		if (track.TextEvents.Any() || track.Notes.Any() || track.TimeSignatures.Any()) {
+		if (track.TextEvents.Any() || track.Notes.Any() || track.StarPowerPhrases.Any()) {
 			Debug.LogWarning("Found duplicate instrument type for \"" + trackName + "\"");
 			return skipInstrumentTrack(data, offset);
 		}

@@ -8,9 +8,9 @@ public class ChartParser
 {
 	private readonly Chart song;
 	private List<ChartNote2> notes;
-	private List<ChartLane> timeSignatures;
+	private List<ChartLane> starPowerPhrases;
 	private List<CodaMarker> textEvents;
-	private List<Bpm> bpms;
+	private List<Bpm> drumFills;
 	public List<Vector2> Points;
 	public Chart.Instrument2 instrument2;
 	public Chart.Difficulty2 difficulty;
@@ -21,8 +21,8 @@ public class ChartParser
 	private const char SpecialEventChar = 'S';
 	private const char TextEventChar = 'E';
 
-	private List<Section> specialEvents = new();
-	private List<PhraseMarker> starPowerMarkers = new();
+	private List<Section> soloSections = new();
+	private List<PhraseMarker> drumLanes = new();
 	private List<DrumEvent> drumMixes = new();
 
 	public ChartParser(
@@ -33,9 +33,9 @@ public class ChartParser
 	{
 		song = chart;
 		Notes = new();
-		TimeSignatures = new();
+		StarPowerPhrases = new();
 		TextEvents = new();
-		Bpms = new();
+		DrumFills = new();
 		this.instrument2 = instrument2;
 		this.difficulty = difficulty;
 	}
@@ -43,8 +43,8 @@ public class ChartParser
 	public Chart ParsedSong => song;
 
 	public List<DrumEvent> DrumMixes => drumMixes;
-	public List<Section> SpecialEvents => specialEvents;
-	public List<PhraseMarker> StarPowerMarkers => starPowerMarkers;
+	public List<Section> SoloSections => soloSections;
+	public List<PhraseMarker> DrumLanes => drumLanes;
 
 	public List<ChartNote2> Notes
 	{
@@ -52,10 +52,10 @@ public class ChartParser
 		private set => notes = value;
 	}
 
-	public List<ChartLane> TimeSignatures
+	public List<ChartLane> StarPowerPhrases
 	{
-		get => timeSignatures;
-		private set => timeSignatures = value;
+		get => starPowerPhrases;
+		private set => starPowerPhrases = value;
 	}
 
 	public List<CodaMarker> TextEvents
@@ -64,10 +64,10 @@ public class ChartParser
 		private set => textEvents = value;
 	}
 
-	public List<Bpm> Bpms
+	public List<Bpm> DrumFills
 	{
-		get => bpms;
-		private set => bpms = value;
+		get => drumFills;
+		private set => drumFills = value;
 	}
 
 	public bool HasFiveLaneNotes
@@ -86,7 +86,7 @@ public class ChartParser
 	{
 		item.Song = song;
 		item.Track = this;
-		TimeSignatures.Add(item);
+		StarPowerPhrases.Add(item);
 	}
 
 	public void Add(ChartNote2 item)
@@ -113,14 +113,14 @@ public class ChartParser
 	{
 		item.Song = song;
 		item.Track = this;
-		StarPowerMarkers.Add(item);
+		DrumLanes.Add(item);
 	}
 
 	public void Add(Bpm item)
 	{
 		item.Song = song;
 		item.Track = this;
-		Bpms.Add(item);
+		DrumFills.Add(item);
 	}
 
 	public void Add(DrumEvent item)

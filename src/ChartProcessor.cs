@@ -113,7 +113,7 @@ public static class ChartProcessor
 							TickLength = (int)(endTicks - startTick),
 							EndTick = endTicks
 						};
-						parser.SpecialEvents.Add(item);
+						parser.SoloSections.Add(item);
 						i = k;
 						break;
 					}
@@ -185,7 +185,7 @@ public static class ChartProcessor
 	{
 		if (chart.CodaEvent != null)
 		{
-			foreach (Bpm phrase in parser.Bpms)
+			foreach (Bpm phrase in parser.DrumFills)
 			{
 				if (chart.CodaEvent.Tick == phrase.Tick)
 				{
@@ -254,10 +254,10 @@ public static class ChartProcessor
 
 	public static List<ChartNote> BuildDrumFillsFromPhrases(List<Note> notes, Chart chart, ChartParser parser)
 	{
-		List<ChartNote> fills = new List<ChartNote>(parser.Bpms.Count);
+		List<ChartNote> fills = new List<ChartNote>(parser.DrumFills.Count);
 		uint searchTicks = (uint)Mathf.RoundToInt((6f * chart.ResolutionInt) / ChartConstants.ResolutionDivisor);
 		uint tailTicks = (uint)Mathf.RoundToInt((12f * parser.ParsedSong.ResolutionInt) / ChartConstants.ResolutionDivisor);
-		foreach (Bpm fillPhrase in parser.Bpms)
+		foreach (Bpm fillPhrase in parser.DrumFills)
 		{
 			if (chart.CodaEvent != null && chart.CodaEvent.Tick == fillPhrase.Tick)
 			{
@@ -292,9 +292,9 @@ public static class ChartProcessor
 	{
 		int noteIndex = 0;
 		bool isDrums = parser.instrument2 == Chart.Instrument2.Drums || parser.instrument2 == Chart.Instrument2.ProDrums;
-		for (int i = 0; i < parser.SpecialEvents.Count; i++)
+		for (int i = 0; i < parser.SoloSections.Count; i++)
 		{
-			Section section = parser.SpecialEvents[i];
+			Section section = parser.SoloSections[i];
 			Note firstNote = null;
 			int noteCount = 0;
 			for (; noteIndex < notes.Count; noteIndex++)
@@ -315,7 +315,7 @@ public static class ChartProcessor
 			}
 			if (noteCount == 0)
 			{
-				parser.SpecialEvents.RemoveAt(i);
+				parser.SoloSections.RemoveAt(i);
 				i--;
 				continue;
 			}
@@ -430,14 +430,14 @@ public static class ChartProcessor
 
 	public static List<DrumLaneSection> BuildDrumLanes(List<Note> notes, ChartParser parser)
 	{
-		List<DrumLaneSection> lanes = new List<DrumLaneSection>(parser.StarPowerMarkers.Count);
+		List<DrumLaneSection> lanes = new List<DrumLaneSection>(parser.DrumLanes.Count);
 		if (notes.Count == 0)
 		{
 			return lanes;
 		}
 		ushort laneMask = 127;
 		uint paddingTicks = (uint)Mathf.RoundToInt((12f * parser.ParsedSong.ResolutionInt) / ChartConstants.ResolutionDivisor);
-		foreach (PhraseMarker marker in parser.StarPowerMarkers)
+		foreach (PhraseMarker marker in parser.DrumLanes)
 		{
 			int startIndex = NoteRangeExtensions.FindNextIndexWithFret(notes, marker.Tick - 1, laneMask, 0);
 			Note firstNote = notes[startIndex];
@@ -756,7 +756,7 @@ public static class ChartProcessor
 			{
 				NoteProcessor.ConvertAllToKicks(track.Notes, instrument);
 			}
-			if (parser.Bpms.Count == 0)
+			if (parser.DrumFills.Count == 0)
 			{
 				track.DrumFills = BuildDrumFillsFromMarkers(track.Notes, parser);
 			}
@@ -801,7 +801,7 @@ public static class ChartProcessor
 				NoteProcessor.ConvertHoposToTaps(track.Notes, instrument);
 			}
 		}
-		List<ChartLane> starPowerPhrases = parser.TimeSignatures;
+		List<ChartLane> starPowerPhrases = parser.StarPowerPhrases;
 		applyStarPower = (starPowerPhrases.Count > 0) & applyStarPower;
 		if (applyStarPower)
 		{
@@ -941,7 +941,7 @@ public static class ChartProcessor
 
 	public static List<Section> GetSoloSections(Chart chart, List<Note> notes, Chart.Instrument2 instrument, Chart.Difficulty2 difficulty)
 	{
-		List<Section> trackSections = chart.GetTrack(instrument, difficulty).SpecialEvents;
+		List<Section> trackSections = chart.GetTrack(instrument, difficulty).SoloSections;
 		bool isDrums = instrument == Chart.Instrument2.Drums || instrument == Chart.Instrument2.ProDrums;
 		List<Section> sections = new List<Section>();
 		if (notes.Count == 0)

@@ -141,7 +141,7 @@ public static class VersusScoring
                 ChartParser track = chart.GetTrack(soloInstrument, player.playerStuff.playerProfile.ChartDifficulty);
                 PlayerStats[i].chartBaseScore = player.CalculateBaseScore();
 
-                PlayerStats[i].totalStarPowers = track.TimeSignatures.Count;
+                PlayerStats[i].totalStarPowers = track.StarPowerPhrases.Count;
             }
         }
     }
