@@ -1,16 +1,16 @@
 public class ChartTrack {
 	public SongHash Hash;
 	public ushort Revision;
-	public byte NoteCount;
+	public byte ScoreCount;
 	public byte Version;
 	public bool IsModified;
-	public System.Collections.Generic.Dictionary<StrikeCore.Instrument, NoteRecord> notes = new System.Collections.Generic.Dictionary<StrikeCore.Instrument, NoteRecord>();
+	public System.Collections.Generic.Dictionary<StrikeCore.Instrument, NoteRecord> scores = new System.Collections.Generic.Dictionary<StrikeCore.Instrument, NoteRecord>();
 
-	public NoteRecord GetNote(StrikeCore.Instrument instrument)
+	public NoteRecord GetScore(StrikeCore.Instrument instrument)
 	{
-		if (notes != null && notes.ContainsKey(instrument))
+		if (scores != null && scores.ContainsKey(instrument))
 		{
-			return notes[instrument];
+			return scores[instrument];
 		}
 		return new NoteRecord
 		{
@@ -20,18 +20,18 @@ public class ChartTrack {
 
 	public void Write(System.IO.BinaryWriter writer)
 	{
-		if (notes.Count == 0)
+		if (scores.Count == 0)
 		{
 			return;
 		}
 		byte[] hash = Hash.ToArray();
 		writer.Write(hash, 0, hash.Length);
-		writer.Write(NoteCount);
+		writer.Write(ScoreCount);
 		writer.Write(Revision);
 		writer.Write(Version);
-		foreach (NoteRecord note in notes.Values)
+		foreach (NoteRecord score in scores.Values)
 		{
-			note.Write(writer);
+			score.Write(writer);
 		}
 	}
 
@@ -40,28 +40,28 @@ public class ChartTrack {
 		byte[] hashData = new byte[16];
 		reader.Read(hashData, 0, 16);
 		Hash.SetData(hashData);
-		NoteCount = reader.ReadByte();
+		ScoreCount = reader.ReadByte();
 		Revision = reader.ReadUInt16();
 		Version = reader.ReadByte();
-		for (int i = 0; i < NoteCount; i++)
+		for (int i = 0; i < ScoreCount; i++)
 		{
-			NoteRecord note = NoteRecord.Read(reader, true);
-			notes.Add(note.Instrument, note);
+			NoteRecord score = NoteRecord.Read(reader, true);
+			scores.Add(score.Instrument, score);
 		}
-		return NoteCount;
+		return ScoreCount;
 	}
 
-	public bool HasNotes => notes.Count > 0;
+	public bool HasNotes => scores.Count > 0;
 
-	public void AddNote(NoteRecord note)
+	public void AddScore(NoteRecord score)
 	{
-		NoteRecord merged = NoteRecord.Merge(GetNote(note.Instrument), note);
+		NoteRecord merged = NoteRecord.Merge(GetScore(score.Instrument), score);
 		if (Revision < ushort.MaxValue)
 		{
 			Revision++;
 		}
-		notes[merged.Instrument] = merged;
-		NoteCount = (byte)notes.Count;
+		scores[merged.Instrument] = merged;
+		ScoreCount = (byte)scores.Count;
 	}
 
 	public byte ReadLegacy(System.IO.BinaryReader reader)
@@ -74,14 +74,14 @@ public class ChartTrack {
 			return 0;
 		}
 		Hash.SetData(text);
-		NoteCount = reader.ReadByte();
+		ScoreCount = reader.ReadByte();
 		Revision = reader.ReadUInt16();
 		Version = reader.ReadByte();
-		for (int i = 0; i < NoteCount; i++)
+		for (int i = 0; i < ScoreCount; i++)
 		{
-			NoteRecord note = NoteRecord.Read(reader, false);
-			notes.Add(note.Instrument, note);
+			NoteRecord score = NoteRecord.Read(reader, false);
+			scores.Add(score.Instrument, score);
 		}
-		return NoteCount;
+		return ScoreCount;
 	}
 }

@@ -1,35 +1,35 @@
 public struct NoteRecord {
 	public StrikeCore.Instrument Instrument;
 	public StrikeCore.Difficulty Difficulty;
-	public int Tick;
-	public bool IsForced;
+	public int Score;
+	public bool IsFullCombo;
 	public short Sustain;
-	public byte Velocity;
+	public byte Stars;
 	public uint Modifiers;
-	public byte Channel;
+	public byte Percent;
 
 	public void ReadLegacy(System.IO.BinaryReader reader)
 	{
 		Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
 		Difficulty = ChartProcessor.ToCoreDifficulty((Chart.Difficulty2)reader.ReadByte());
-		Channel = reader.ReadByte();
-		IsForced = reader.ReadBoolean();
+		Percent = reader.ReadByte();
+		IsFullCombo = reader.ReadBoolean();
 		Sustain = reader.ReadInt16();
-		Velocity = reader.ReadByte();
+		Stars = reader.ReadByte();
 		Modifiers = reader.ReadByte();
-		Tick = reader.ReadInt32();
+		Score = reader.ReadInt32();
 	}
 
 	public void ReadCurrent(System.IO.BinaryReader reader)
 	{
 		Instrument = (StrikeCore.Instrument)(sbyte)reader.ReadInt16();
 		Difficulty = (StrikeCore.Difficulty)(sbyte)reader.ReadByte();
-		Channel = reader.ReadByte();
-		IsForced = reader.ReadBoolean();
+		Percent = reader.ReadByte();
+		IsFullCombo = reader.ReadBoolean();
 		Sustain = reader.ReadInt16();
-		Velocity = reader.ReadByte();
+		Stars = reader.ReadByte();
 		Modifiers = reader.ReadUInt32();
-		Tick = reader.ReadInt32();
+		Score = reader.ReadInt32();
 	}
 
 	public static NoteRecord Merge(NoteRecord first, NoteRecord second)
@@ -44,13 +44,13 @@ public struct NoteRecord {
 		}
 		NoteRecord result = default(NoteRecord);
 		result.Instrument = first.Instrument;
-		result.Channel = System.Math.Max(first.Channel, second.Channel);
-		result.IsForced = (first.IsForced || second.IsForced);
-		result.Velocity = System.Math.Max(first.Velocity, second.Velocity);
-		result.Tick = System.Math.Max(first.Tick, second.Tick);
-		result.Difficulty = ((first.Tick > second.Tick) ? first.Difficulty : second.Difficulty);
-		result.Modifiers = ((first.Tick > second.Tick) ? first.Modifiers : second.Modifiers);
-		result.Sustain = ((first.Tick > second.Tick) ? first.Sustain : second.Sustain);
+		result.Percent = System.Math.Max(first.Percent, second.Percent);
+		result.IsFullCombo = (first.IsFullCombo || second.IsFullCombo);
+		result.Stars = System.Math.Max(first.Stars, second.Stars);
+		result.Score = System.Math.Max(first.Score, second.Score);
+		result.Difficulty = ((first.Score > second.Score) ? first.Difficulty : second.Difficulty);
+		result.Modifiers = ((first.Score > second.Score) ? first.Modifiers : second.Modifiers);
+		result.Sustain = ((first.Score > second.Score) ? first.Sustain : second.Sustain);
 		return result;
 	}
 
@@ -60,12 +60,12 @@ public struct NoteRecord {
 	{
 		writer.Write((ushort)(sbyte)Instrument);
 		writer.Write((byte)Difficulty);
-		writer.Write(Channel);
-		writer.Write(IsForced);
+		writer.Write(Percent);
+		writer.Write(IsFullCombo);
 		writer.Write(Sustain);
-		writer.Write(Velocity);
+		writer.Write(Stars);
 		writer.Write(Modifiers);
-		writer.Write(Tick);
+		writer.Write(Score);
 	}
 
 	public static NoteRecord Read(System.IO.BinaryReader reader, bool useCurrentFormat = true)
@@ -82,15 +82,15 @@ public struct NoteRecord {
 		return result;
 	}
 
-	public NoteRecord(StrikeCore.Instrument instrument, StrikeCore.Difficulty difficulty, byte channel, bool isForced, byte velocity, StrikeCore.Modifier modifiers, int tick, short sustain)
+	public NoteRecord(StrikeCore.Instrument instrument, StrikeCore.Difficulty difficulty, byte percent, bool isFullCombo, byte stars, StrikeCore.Modifier modifiers, int score, short sustain)
 	{
 		Instrument = instrument;
 		Difficulty = difficulty;
-		Channel = channel;
-		IsForced = isForced;
-		Velocity = velocity;
+		Percent = percent;
+		IsFullCombo = isFullCombo;
+		Stars = stars;
 		Modifiers = (uint)modifiers;
-		Tick = tick;
+		Score = score;
 		Sustain = sustain;
 	}
 }

@@ -813,7 +813,7 @@ public static class SongLibrary
         while (iter.MoveNext())
         {
             SongEntry song = iter.Current;
-            result[song.scores.GetNote(instrument).Velocity].Songs.Add(song);
+            result[song.scores.GetScore(instrument).Stars].Songs.Add(song);
         }
 
         result.Reverse();
@@ -832,24 +832,24 @@ public static class SongLibrary
 
         tosort_songs.Sort((x, y) =>
         {
-            NoteRecord xScore = x.scores.GetNote(instrument);
-            NoteRecord yScore = y.scores.GetNote(instrument);
-            int diff = yScore.IsForced.CompareTo(xScore.IsForced);
+            NoteRecord xScore = x.scores.GetScore(instrument);
+            NoteRecord yScore = y.scores.GetScore(instrument);
+            int diff = yScore.IsFullCombo.CompareTo(xScore.IsFullCombo);
             if (diff != 0)
                 return diff;
-            diff = yScore.Channel.CompareTo(xScore.Channel);
+            diff = yScore.Percent.CompareTo(xScore.Percent);
             if (diff == 0)
                 return x.Name.CompareTo(y.Name);
             return diff;
         });
 
-        if (tosort_songs.Count > 0 && tosort_songs[0].scores.GetNote(instrument).IsForced)
+        if (tosort_songs.Count > 0 && tosort_songs[0].scores.GetScore(instrument).IsFullCombo)
         {
             // fc group
             currGroup = new SongFolder("FULL COMBO");
             for (; i < tosort_songs.Count; i++)
             {
-                if (!tosort_songs[i].scores.GetNote(instrument).IsForced)
+                if (!tosort_songs[i].scores.GetScore(instrument).IsFullCombo)
                     break;
                 currGroup.Songs.Add(tosort_songs[i]);
             }
@@ -861,10 +861,10 @@ public static class SongLibrary
         // percentages
         for (; i < tosort_songs.Count; i++)
         {
-            var score = tosort_songs[i].scores.GetNote(instrument);
-            if (lastPercent != score.Channel)
+            var score = tosort_songs[i].scores.GetScore(instrument);
+            if (lastPercent != score.Percent)
             {
-                lastPercent = score.Channel;
+                lastPercent = score.Percent;
                 currGroup = new SongFolder($"{lastPercent}%");
                 result.Add(currGroup);
             }

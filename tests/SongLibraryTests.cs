@@ -231,9 +231,9 @@ public class SongLibraryTests
     {
         ChartTrack track = new ChartTrack();
         track.Hash.SetData(Enumerable.Range(1, 16).Select(i => (byte)i).ToArray());
-        track.AddNote(new NoteRecord(Instrument.Guitar, Difficulty.Hard, 90, false, 4, Modifier.AltStrum, 50000, 0));
-        track.AddNote(new NoteRecord(Instrument.Guitar, Difficulty.Expert, 80, true, 3, 0, 40000, 0));
-        track.AddNote(new NoteRecord(Instrument.Drums, Difficulty.Easy, 100, true, 5, 0, 1000, 0));
+        track.AddScore(new NoteRecord(Instrument.Guitar, Difficulty.Hard, 90, false, 4, Modifier.AltStrum, 50000, 0));
+        track.AddScore(new NoteRecord(Instrument.Guitar, Difficulty.Expert, 80, true, 3, 0, 40000, 0));
+        track.AddScore(new NoteRecord(Instrument.Drums, Difficulty.Easy, 100, true, 5, 0, 1000, 0));
         MemoryStream stream = new MemoryStream();
         track.Write(new BinaryWriter(stream));
         stream.Position = 0;
@@ -243,14 +243,14 @@ public class SongLibraryTests
 
         Assert.Equal(track.Hash, read.Hash);
         Assert.Equal(3, read.Revision);
-        NoteRecord guitar = read.GetNote(Instrument.Guitar);
-        Assert.Equal(90, guitar.Channel);
-        Assert.True(guitar.IsForced);
-        Assert.Equal(4, guitar.Velocity);
-        Assert.Equal(50000, guitar.Tick);
+        NoteRecord guitar = read.GetScore(Instrument.Guitar);
+        Assert.Equal(90, guitar.Percent);
+        Assert.True(guitar.IsFullCombo);
+        Assert.Equal(4, guitar.Stars);
+        Assert.Equal(50000, guitar.Score);
         Assert.Equal(Difficulty.Hard, guitar.Difficulty);
         Assert.Equal((uint)Modifier.AltStrum, guitar.Modifiers);
-        Assert.False(read.GetNote(Instrument.Keys).IsValid);
+        Assert.False(read.GetScore(Instrument.Keys).IsValid);
     }
 
     [Fact]
@@ -281,9 +281,9 @@ public class SongLibraryTests
 
         Assert.Equal(Enumerable.Range(1, 16).Select(i => (byte)i), track.Hash.ToArray());
         Assert.Equal(7, track.Revision);
-        NoteRecord bass = track.GetNote(Instrument.Bass);
+        NoteRecord bass = track.GetScore(Instrument.Bass);
         Assert.Equal(Difficulty.Medium, bass.Difficulty);
-        Assert.Equal(75, bass.Channel);
-        Assert.Equal(12345, bass.Tick);
+        Assert.Equal(75, bass.Percent);
+        Assert.Equal(12345, bass.Score);
     }
 }
