@@ -70,7 +70,7 @@ public class ChartSettings
         // Encrypted .ini file
         if (song.isEnc)
         {
-            LoadEncoded(song.songEnc.Catalog);
+            LoadEncoded(song.songEnc.Metadata);
             return;
         }
 

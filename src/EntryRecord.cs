@@ -5,45 +5,45 @@ public class EntryRecord
 {
 	public string Title;
 
-	public string Author;
+	public string Artist;
 
-	public string Description;
+	public string Album;
 
-	public string Category;
+	public string Genre;
 
-	public string Label;
+	public string Year;
 
-	public string Tag;
+	public string Charter;
 
-	public string Path;
+	public string Playlist;
 
 	public string Notes;
 
-	public sbyte Code1;
+	public sbyte GuitarIntensity;
 
-	public sbyte Code2;
+	public sbyte BassIntensity;
 
-	public sbyte Code3;
+	public sbyte RhythmIntensity;
 
-	public sbyte Code4;
+	public sbyte GuitarCoopIntensity;
 
-	public sbyte Code5;
+	public sbyte KeysIntensity;
 
-	public sbyte Code6;
+	public sbyte DrumsIntensity;
 
-	public sbyte Code7;
+	public sbyte ProDrumsIntensity;
 
-	public sbyte Code8;
+	public sbyte GHLGuitarIntensity;
 
-	public sbyte Code9;
+	public sbyte GHLBassIntensity;
 
-	public sbyte Code10;
+	public sbyte GHLRhythmIntensity;
 
-	public sbyte Code11;
+	public sbyte GHLGuitarCoopIntensity;
 
 	public sbyte Code12;
 
-	public int Count;
+	public int SongLength;
 
 	public string Comment;
 
@@ -60,26 +60,26 @@ public class EntryRecord
 	public void Read(byte[] data, ref int offset)
 	{
 		Title = ReadString(data, ref offset);
-		Author = ReadString(data, ref offset);
-		Description = ReadString(data, ref offset);
-		Category = ReadString(data, ref offset);
-		Label = ReadString(data, ref offset);
-		Tag = ReadString(data, ref offset);
-		Path = ReadString(data, ref offset);
+		Artist = ReadString(data, ref offset);
+		Album = ReadString(data, ref offset);
+		Genre = ReadString(data, ref offset);
+		Year = ReadString(data, ref offset);
+		Charter = ReadString(data, ref offset);
+		Playlist = ReadString(data, ref offset);
 		Notes = ReadString(data, ref offset);
-		Code1 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code2 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code3 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code4 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code5 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code6 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code7 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code8 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code9 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code10 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Code11 = ByteArrayExtensions.ReadSByte(data, ref offset);
+		GuitarIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		BassIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		RhythmIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		GuitarCoopIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		KeysIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		DrumsIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		ProDrumsIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		GHLGuitarIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		GHLBassIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		GHLRhythmIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
+		GHLGuitarCoopIntensity = ByteArrayExtensions.ReadSByte(data, ref offset);
 		Code12 = ByteArrayExtensions.ReadSByte(data, ref offset);
-		Count = ByteArrayExtensions.ReadInt32(data, ref offset);
+		SongLength = ByteArrayExtensions.ReadInt32(data, ref offset);
 		Comment = ReadString(data, ref offset);
 		Width = ByteArrayExtensions.ReadInt32(data, ref offset);
 		Height = ByteArrayExtensions.ReadInt32(data, ref offset);

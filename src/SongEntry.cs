@@ -142,16 +142,16 @@ public class SongEntry
     public static SongEntry FromPackedFile(string path)
     {
         TextureArchive archive = new TextureArchive(path);
-        EntryRecord record = archive.Catalog;
+        EntryRecord record = archive.Metadata;
         SongEntry song = new SongEntry { folderPath = Path.GetDirectoryName(path), isEnc = true, songEnc = archive };
-        sbyte[] codes = { record.Code1, record.Code2, record.Code3, record.Code4, record.Code5, record.Code6, record.Code7, record.Code8, record.Code9, record.Code10, record.Code11 };
-        for (int i = 0; i < codes.Length; i++)
+        sbyte[] intensities = { record.GuitarIntensity, record.BassIntensity, record.RhythmIntensity, record.GuitarCoopIntensity, record.KeysIntensity, record.DrumsIntensity, record.ProDrumsIntensity, record.GHLGuitarIntensity, record.GHLBassIntensity, record.GHLRhythmIntensity, record.GHLGuitarCoopIntensity };
+        for (int i = 0; i < intensities.Length; i++)
         {
-            song.intensities[(Instrument)i] = codes[i];
+            song.intensities[(Instrument)i] = intensities[i];
         }
-        song.songLength = record.Count;
+        song.songLength = record.SongLength;
         song.dateAdded = File.GetCreationTime(path).Date;
-        song.Fill(new[] { record.Title, record.Author, record.Description, record.Category, record.Label, record.Tag, record.Path }, archive.Payload);
+        song.Fill(new[] { record.Title, record.Artist, record.Album, record.Genre, record.Year, record.Charter, record.Playlist }, archive.Payload);
         return song;
     }
 

@@ -11,7 +11,7 @@ public class TextureArchive : IDisposable {
 	public const uint FileMagic = (uint)20210228;
 
 	public MemoryMappedFile MappedFile;
-	public EntryRecord Catalog;
+	public EntryRecord Metadata;
 	public byte[] Payload;
 	public ulong[] ChunkSizes;
 	public ulong[] PageLengths;
@@ -200,7 +200,7 @@ public class TextureArchive : IDisposable {
 				ulong headerLength = (KeyDecoder.Decode(accessor.ReadUInt64(position), key));
 				position += Unsafe.SizeOf<ulong>();
 
-				Catalog = new EntryRecord();
+				Metadata = new EntryRecord();
 
 				byte[] header = new byte[headerLength];
 				ReadBytes(accessor, header, (uint)headerLength, ref position);
@@ -213,7 +213,7 @@ public class TextureArchive : IDisposable {
 					return;
 				}
 
-				Catalog.Read(header, ref headerPosition);
+				Metadata.Read(header, ref headerPosition);
 
 				long dataLength = ByteArrayExtensions.ReadInt64(header, ref headerPosition);
 				int pageCount = ByteArrayExtensions.ReadInt32(header, ref headerPosition);

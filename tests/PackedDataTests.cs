@@ -102,13 +102,13 @@ public class PackedDataTests
 
         Assert.Equal(data.Length, offset);
         Assert.Equal("Song", record.Title);
-        Assert.Equal("Artist", record.Author);
-        Assert.Equal("Charter", record.Tag);
-        Assert.Equal("Playlist", record.Path);
+        Assert.Equal("Artist", record.Artist);
+        Assert.Equal("Charter", record.Charter);
+        Assert.Equal("Playlist", record.Playlist);
         Assert.Equal("", record.Notes);
-        Assert.Equal(1, record.Code1);
+        Assert.Equal(1, record.GuitarIntensity);
         Assert.Equal(-1, record.Code12);
-        Assert.Equal(42, record.Count);
+        Assert.Equal(42, record.SongLength);
         Assert.Equal(new string('c', 100), record.Comment);
         Assert.Equal(512, record.Width);
         Assert.Equal(256, record.Height);

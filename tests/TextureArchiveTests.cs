@@ -140,9 +140,9 @@ public class TextureArchiveTests
         {
             using (TextureArchive archive = new TextureArchive(path))
             {
-                Assert.Equal("Song", archive.Catalog.Title);
-                Assert.Equal("Playlist", archive.Catalog.Path);
-                Assert.Equal(-150, archive.Catalog.Checksum);
+                Assert.Equal("Song", archive.Metadata.Title);
+                Assert.Equal("Playlist", archive.Metadata.Playlist);
+                Assert.Equal(-150, archive.Metadata.Checksum);
                 Assert.Equal(chart, archive.Payload);
 
                 Assert.True(archive.HasFlag(ImageFlags.BACKGROUND));
@@ -200,7 +200,7 @@ public class TextureArchiveTests
         {
             using (TextureArchive archive = new TextureArchive(path))
             {
-                Assert.Equal("Artist", archive.Catalog.Author);
+                Assert.Equal("Artist", archive.Metadata.Artist);
                 Assert.Empty(archive.Payload);
                 Assert.Empty(archive.Pages);
                 Assert.False(archive.HasFlag(ImageFlags.ALBUM_ART));
