@@ -195,7 +195,7 @@ public static class ChartProcessor
 						Time = phrase.Time,
 						Length = parser.ParsedSong.GetTimeBetweenTicks(phrase.Tick, endTick),
 						Tick = phrase.Tick,
-						Lane = (int)phrase.Length
+						TickLength = (int)phrase.Length
 					};
 				}
 			}
@@ -951,7 +951,7 @@ public static class ChartProcessor
 		int searchStart = 0;
 		uint firstTick = notes[0].Tick;
 		Note lastNote = notes[notes.Count - 1];
-		uint lastTick = lastNote.Tick + (uint)lastNote.Sequence;
+		uint lastTick = lastNote.Tick + (uint)lastNote.TickLength;
 		foreach (Section section in trackSections)
 		{
 			if (section.EndTick < firstTick || section.Tick > lastTick)
@@ -995,7 +995,7 @@ public static class ChartProcessor
 						Duration = (note.Time + note.Length) - soloStart.Time,
 						NoteCount = noteCount,
 						Tick = soloStart.Tick,
-						TickLength = (int)((long)note.Tick + note.Sequence - (long)soloStart.Tick)
+						TickLength = (int)((long)note.Tick + note.TickLength - (long)soloStart.Tick)
 					};
 					trimmed.EndTick = trimmed.Tick + (uint)trimmed.TickLength;
 					sections.Add(trimmed);
@@ -1079,7 +1079,7 @@ public static class ChartProcessor
 			{
 				continue;
 			}
-			uint endTick = (uint)((int)note.Tick + note.Sequence);
+			uint endTick = (uint)((int)note.Tick + note.TickLength);
 			for (int k = i + 1; k < notes.Count; k++)
 			{
 				Note other = notes[k];
@@ -1087,7 +1087,7 @@ public static class ChartProcessor
 				{
 					break;
 				}
-				if ((other.Tick > note.Tick && other.Tick < endTick) || (other.Sequence == 0 && other.Tick <= endTick))
+				if ((other.Tick > note.Tick && other.Tick < endTick) || (other.TickLength == 0 && other.Tick <= endTick))
 				{
 					note.flags |= Note.NoteFlags.EXTENDED_SUSTAIN;
 					other.flags |= Note.NoteFlags.EXTENDED_SUSTAIN;

@@ -16,5 +16,5 @@ public class DrumLaneSection : INoteTiming
 
 	public ushort FretMask => (ushort)(FirstNote.FretMask | (SecondNote?.FretMask ?? 0));
 
-	public int Sequence => TickLength;
+	int INoteTiming.TickLength => TickLength;
 }

@@ -78,7 +78,7 @@ public class ChartNote : INoteTiming
 
 	ushort INoteTiming.FretMask => Lane;
 
-	int INoteTiming.Sequence => Index;
+	int INoteTiming.TickLength => Index;
 
 	float INoteTiming.Time => Speed;
 

@@ -4,7 +4,7 @@ public interface INoteTiming
 
 	ushort FretMask { get; }
 
-	int Sequence { get; }
+	int TickLength { get; }
 
 	float Time { get; }
 

@@ -32,7 +32,7 @@ public class Note : INoteTiming
 
 	private uint tick;
 
-	private int sequence;
+	private int tickLength;
 
 	private bool disabled;
 
@@ -167,19 +167,19 @@ public class Note : INoteTiming
 		}
 	}
 
-	public int Sequence
+	public int TickLength
 	{
 		get
 		{
-			return sequence;
+			return tickLength;
 		}
 		set
 		{
-			sequence = value;
+			tickLength = value;
 		}
 	}
 
-	public Note(float time, float length, ushort fretMask, ChartNote2.Technique kind, NoteFlags flags, uint tick, int sequence)
+	public Note(float time, float length, ushort fretMask, ChartNote2.Technique kind, NoteFlags flags, uint tick, int tickLength)
 	{
 		this.Time = time;
 		this.Length = length;
@@ -187,7 +187,7 @@ public class Note : INoteTiming
 		this.kind = kind;
 		this.flags = flags;
 		this.Tick = tick;
-		this.Sequence = sequence;
+		this.TickLength = tickLength;
 	}
 
 	public Note(Note other)
@@ -198,7 +198,7 @@ public class Note : INoteTiming
 		kind = other.kind;
 		flags = other.flags;
 		Tick = other.Tick;
-		Sequence = other.Sequence;
+		TickLength = other.TickLength;
 	}
 
 	public ChordEnumerator Chain => new ChordEnumerator(this);

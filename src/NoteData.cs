@@ -6,9 +6,7 @@ public class NoteData : INoteTiming {
 
     public uint Tick { get; set; }
 
-    public int Lane { get; set; }
+    public int TickLength { get; set; }
 
     ushort INoteTiming.FretMask => NoteType;
-
-    int INoteTiming.Sequence => Lane;
 }

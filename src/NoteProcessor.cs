@@ -653,9 +653,9 @@ public static class NoteProcessor
                             }
                             back--;
                         }
-                        if (anchor.Sequence > 0)
+                        if (anchor.TickLength > 0)
                         {
-                            foreach (Note rangeNote in NoteRangeExtensions.EnumerateTickRange<Note>(notes, anchor.Tick, (uint)anchor.Sequence, rangeStart))
+                            foreach (Note rangeNote in NoteRangeExtensions.EnumerateTickRange<Note>(notes, anchor.Tick, (uint)anchor.TickLength, rangeStart))
                             {
                                 blockedLanes |= rangeNote.FretMask;
                             }

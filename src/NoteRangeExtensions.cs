@@ -178,7 +178,7 @@ public static class NoteRangeExtensions {
 			}
 
 			if (current.Tick >= currentTickPosition) {
-				if (current.Tick < rangeEndTick || (current.Tick == rangeEndTick && current.Sequence == 0)) {
+				if (current.Tick < rangeEndTick || (current.Tick == rangeEndTick && current.TickLength == 0)) {
 					yield return (index, current);
 					continue;
 				}
@@ -202,7 +202,7 @@ public static class NoteRangeExtensions {
 			}
 
 			if (current.Tick >= currentTickPosition) {
-				if (current.Tick < rangeEndTick || (current.Tick == rangeEndTick && current.Sequence == 0)) {
+				if (current.Tick < rangeEndTick || (current.Tick == rangeEndTick && current.TickLength == 0)) {
 					yield return current;
 					continue;
 				}
@@ -224,7 +224,7 @@ public static class NoteRangeExtensions {
 				break;
 			}
 
-			if (current.Tick <= tickPosition && current.Tick + current.Sequence >= tickPosition) {
+			if (current.Tick <= tickPosition && current.Tick + current.TickLength >= tickPosition) {
 				heldFrets |= current.FretMask;
 			}
 		}

@@ -70,7 +70,7 @@ public class NoteBuildingTests
         Assert.Equal(new[] { S, S, H, S, S, S, H, S, T, S, S, S, S, S }, notes.Select(n => n.kind));
         Assert.True(notes[4].IsChord);
         Assert.Equal(0.25f, notes[5].Length);
-        Assert.Equal(96, notes[5].Sequence);
+        Assert.Equal(96, notes[5].TickLength);
         Assert.True(notes[5].HasExtendedSustain);
         Note green = notes[9], yellow = notes[10];
         Assert.True(green.IsDisjoint && yellow.IsDisjoint && yellow.HasSlave && !green.HasSlave);

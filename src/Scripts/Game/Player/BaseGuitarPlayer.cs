@@ -236,7 +236,7 @@ public abstract class BaseGuitarPlayer : BasePlayer
         }
         Note note = sustainNote;
         float held = Mathf.Clamp01((float)(time - note.Time) / note.Length);
-        float points = 25f * note.Sequence / _GameManager.Chart.ResolutionInt * held;
+        float points = 25f * note.TickLength / _GameManager.Chart.ResolutionInt * held;
         score += ((int)points - (int)sustainScored) * Multiplier;
         sustainScored = points;
         if (held >= 1f)
