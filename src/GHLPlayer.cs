@@ -80,7 +80,7 @@ public sealed class GHLPlayer
 
 	protected override bool IsHitValid(Note note, ushort pressedBits)
 	{
-		ushort noteMask = ((!note.IsDisjoint) ? note.FretMask : note.DisjointMask);
+		ushort noteMask = ((!note.IsDisjoint) ? note.FretMask : note.ChordFretMask);
 		if (strictFretting && pressedBits != noteMask && (pressedBits & noteMask) == noteMask)
 		{
 			return false;

@@ -6,10 +6,6 @@ public class Note : INoteTiming
 
 	public Note NextInChord;
 
-	public Note LinkedPrevious { get => PreviousInChord; set => PreviousInChord = value; }
-
-	public Note LinkedNext { get => NextInChord; set => NextInChord = value; }
-
 	public bool IsMissing;
 
 	public bool IsPlayable;
@@ -217,8 +213,6 @@ public class Note : INoteTiming
 			return mask;
 		}
 	}
-
-	public ushort DisjointMask => ChordFretMask;
 
 	public int ChordSize
 	{

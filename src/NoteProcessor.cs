@@ -246,8 +246,8 @@ public static class NoteProcessor
                         default:
                             continue;
                     }
-                    notes[index].LinkedNext = note;
-                    note.LinkedPrevious = notes[index];
+                    notes[index].NextInChord = note;
+                    note.PreviousInChord = notes[index];
                     notes.Insert(index + 1, note);
                     leftHandFlipIndexRemovalDictionary[index + 1] = true;
                     index++;
@@ -262,13 +262,13 @@ public static class NoteProcessor
         {
             if (notes[index].FretMask == 0x0100)
             {
-                if (notes[index].LinkedPrevious != null)
+                if (notes[index].PreviousInChord != null)
                 {
-                    notes[index].LinkedPrevious.LinkedNext = notes[index].LinkedNext;
+                    notes[index].PreviousInChord.NextInChord = notes[index].NextInChord;
                 }
-                if (notes[index].LinkedNext != null)
+                if (notes[index].NextInChord != null)
                 {
-                    notes[index].LinkedNext.LinkedPrevious = notes[index].LinkedPrevious;
+                    notes[index].NextInChord.PreviousInChord = notes[index].PreviousInChord;
                 }
                 notes[index] = null;
             }
@@ -295,13 +295,13 @@ public static class NoteProcessor
             Note note = notes[index];
             if (note.FretMask == 0x0080)
             {
-                if (note.LinkedPrevious != null)
+                if (note.PreviousInChord != null)
                 {
-                    note.LinkedPrevious.LinkedNext = note.LinkedNext;
+                    note.PreviousInChord.NextInChord = note.NextInChord;
                 }
-                if (note.LinkedNext != null)
+                if (note.NextInChord != null)
                 {
-                    note.LinkedNext.LinkedPrevious = note.LinkedPrevious;
+                    note.NextInChord.PreviousInChord = note.PreviousInChord;
                 }
                 notes[index] = null;
             }
@@ -326,13 +326,13 @@ public static class NoteProcessor
                 {
                     note.FretMask = 0x0080;
                 }
-                if (note.LinkedNext != null)
+                if (note.NextInChord != null)
                 {
-                    note.LinkedNext = null;
+                    note.NextInChord = null;
                 }
-                if (note.LinkedPrevious != null)
+                if (note.PreviousInChord != null)
                 {
-                    note.LinkedPrevious = null;
+                    note.PreviousInChord = null;
                 }
             }
         }

@@ -12,7 +12,5 @@ public class Section
 
 	public int NoteCount;
 
-	public int soloSize => NoteCount;
-
-	public float initialTransformY => Time + Duration;
+	public float EndTime => Time + Duration;
 }

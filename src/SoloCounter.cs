@@ -154,8 +154,8 @@ public class SoloCounter : MonoBehaviour
 		soloPoints = -1;
 		Percent = 0;
 		lastPercent = -1;
-		maxSoloPoints = Sections[currentChoke].soloSize;
-		alphaValue = Sections[currentChoke].initialTransformY;
+		maxSoloPoints = Sections[currentChoke].NoteCount;
+		alphaValue = Sections[currentChoke].EndTime;
 		AddPoint();
 		if (scaleCoroutine != null)
 		{

@@ -262,6 +262,6 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
     private static ushort NoteMask(Note note)
     {
-        return note.IsDisjoint ? note.DisjointMask : note.FretMask;
+        return note.IsDisjoint ? note.ChordFretMask : note.FretMask;
     }
 }

@@ -45,7 +45,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsHitValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return true;
@@ -122,7 +122,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsHoldValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return true;
@@ -199,7 +199,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsReleaseValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return false;
@@ -291,7 +291,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsStrumValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return false;
@@ -368,7 +368,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsSustainValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return false;
@@ -445,7 +445,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsFlickValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return true;
@@ -522,7 +522,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 
 	protected override bool IsTapValid(Note note, ushort pressed)
 	{
-		ushort num = note.IsDisjoint ? note.DisjointMask : note.FretMask;
+		ushort num = note.IsDisjoint ? note.ChordFretMask : note.FretMask;
 		if (pressed == num)
 		{
 			return true;
