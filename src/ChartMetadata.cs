@@ -10,7 +10,7 @@ public class ChartMetadata
 
     public int VideoStartTime;
 
-    public double AudioOffset;
+    public double SongEndTime;
 
     public bool EndEvents;
 }

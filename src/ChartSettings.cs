@@ -11,7 +11,7 @@ public class ChartSettings
     public int HopoFrequency;
     public int Delay;
     public int VideoStartTime;
-    public double AudioOffset;
+    public double SongEndTime;
     public bool EndEvents;
     public bool IsLoaded;
 
@@ -25,7 +25,7 @@ public class ChartSettings
         HopoFrequency = 0;
         Delay = 0;
         VideoStartTime = 0;
-        AudioOffset = 0.0d;
+        SongEndTime = 0.0d;
         IsLoaded = false;
         EndEvents = true;
     }
@@ -41,7 +41,7 @@ public class ChartSettings
         HopoFrequency = metadata.HopoFrequency;
         Delay = metadata.Delay;
         VideoStartTime = metadata.VideoStartTime;
-        AudioOffset = metadata.AudioOffset;
+        SongEndTime = metadata.SongEndTime;
         EndEvents = metadata.EndEvents;
         IsLoaded = true;
     }
@@ -55,7 +55,7 @@ public class ChartSettings
         Delay = 0;
         HopoFrequency = 0;
         EighthnoteHopo = false;
-        AudioOffset = 0.0d;
+        SongEndTime = 0.0d;
         MultiplierNote = 0;
         VideoStartTime = 0;
         EndEvents = true;
@@ -85,20 +85,4 @@ public class ChartSettings
         ini.Close();
 
     }
-
-    public double songEndTime
-    {
-        get { return AudioOffset; }
-        set { AudioOffset = value; }
-    }
-
-    public bool isReady
-    {
-        get { return IsLoaded; }
-        set { IsLoaded = value; }
-    }
-
-    public int SongOffset => Delay;
-
-    public int timeOffset => VideoStartTime;
 }

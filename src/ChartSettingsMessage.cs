@@ -7,7 +7,7 @@ public class ChartSettingsMessage : ChartMetadata, INetMessage
     public void Serialize(NetDataWriter writer)
     {
         writer.Put((ushort)HopoFrequency);
-        writer.Put(AudioOffset);
+        writer.Put(SongEndTime);
         writer.Put(HasEighthnoteHopo);
         writer.Put((byte)MultiplierNote);
         writer.Put(Delay);
@@ -18,7 +18,7 @@ public class ChartSettingsMessage : ChartMetadata, INetMessage
     public void Deserialize(NetDataReader reader)
     {
         HopoFrequency = reader.GetUShort();
-        AudioOffset = reader.GetDouble();
+        SongEndTime = reader.GetDouble();
         HasEighthnoteHopo = reader.GetBool();
         MultiplierNote = reader.GetByte();
         Delay = reader.GetInt();

@@ -741,9 +741,9 @@ public class GameManager : MonoBehaviour
         {
             offset = -Chart.SongOffset;
         }
-        if (globals.songSession.SongOffset != 0)
+        if (globals.songSession.Delay != 0)
         {
-            offset = -globals.songSession.SongOffset / 1000f;
+            offset = -globals.songSession.Delay / 1000f;
         }
         float speed = SettingsController.EncoreSetting.GetFloatPercent;
         offset /= speed;
@@ -985,7 +985,7 @@ public class GameManager : MonoBehaviour
         Tracker.Begin();
         if (CHNetManager.instance.IsConnected && !CHNetManager.instance.IsReady)
         {
-            while (!GlobalVariables.instance.songSession.isReady)
+            while (!GlobalVariables.instance.songSession.IsLoaded)
             {
                 yield return null;
             }
@@ -995,7 +995,7 @@ public class GameManager : MonoBehaviour
         {
             yield return null;
         }
-        GlobalVariables.instance.songSession.isReady = false;
+        GlobalVariables.instance.songSession.IsLoaded = false;
         if (engineFailedLoading)
         {
             if (CHNetManager.instance.IsConnected)
@@ -1409,7 +1409,7 @@ public class GameManager : MonoBehaviour
                 yield break;
             }
             songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.EncoreSetting.GetFloatPercent;
-            globals.songSession.songEndTime = songEndTime;
+            globals.songSession.SongEndTime = songEndTime;
             loadedLocally = true;
             if (CHNetManager.instance.IsConnected)
             {
@@ -1418,8 +1418,8 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            songEndTime = GlobalVariables.instance.songSession.songEndTime;
-            chartOffset = GlobalVariables.instance.songSession.SongOffset;
+            songEndTime = GlobalVariables.instance.songSession.SongEndTime;
+            chartOffset = GlobalVariables.instance.songSession.Delay;
         }
         if (songEndTime == 0d)
         {

@@ -84,7 +84,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 273f + timeadd;
+        seektime = GlobalVariables.instance.checkpontmanager.VideoStartTime / 273f + timeadd;
         videoPlayer.time = seektime;
     }
 
@@ -114,7 +114,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1164f + timeadd;
+        seektime = GlobalVariables.instance.checkpontmanager.VideoStartTime / 1164f + timeadd;
         videoPlayer.time = seektime;
     }
     
@@ -145,7 +145,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f + offset;
+        seektime = GlobalVariables.instance.checkpontmanager.VideoStartTime / 1000f + offset;
 	    videoPlayer.time = seektime;
     }
 
@@ -207,7 +207,7 @@ public class MusicVideo : MonoBehaviour
                         var videoFile = videoFiles[i];
                         if (Path.GetFileNameWithoutExtension(videoFile).ToLowerInvariant() == "video")
                         {
-                            seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 1000f;
+                            seektime = GlobalVariables.instance.checkpontmanager.VideoStartTime / 1000f;
                             vpath = videoFile;
                             break;
                         }
@@ -264,7 +264,7 @@ public class MusicVideo : MonoBehaviour
         if (!videoReady || videoPlayer.isLooping)
             return;
 
-        seektime = GlobalVariables.instance.checkpontmanager.timeOffset / 575f + offset;
+        seektime = GlobalVariables.instance.checkpontmanager.VideoStartTime / 575f + offset;
 	    videoPlayer.time = seektime;
     }
 

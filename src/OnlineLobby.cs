@@ -271,7 +271,7 @@ public class OnlineLobby : IChannel
     public void SendChartSettings(ChartSettings settings)
     {
         chartSettingsMessage.HopoFrequency = (ushort)settings.HopoFrequency;
-        chartSettingsMessage.AudioOffset = settings.AudioOffset;
+        chartSettingsMessage.SongEndTime = settings.SongEndTime;
         chartSettingsMessage.HasEighthnoteHopo = settings.EighthnoteHopo;
         chartSettingsMessage.MultiplierNote = (byte)settings.MultiplierNote;
         chartSettingsMessage.Delay = settings.Delay;

@@ -248,7 +248,7 @@ public class PauseMenu : BaseMenu
             }
 
             float endTime = Game.Chart.GetTimeAtTick(Game.sessionEndTick) - SeekStep;
-            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.SongEndTime;
             if (endTime > songEndTime)
             {
                 endTime = songEndTime;
@@ -393,7 +393,7 @@ public class PauseMenu : BaseMenu
             }
 
             float endTime = Game.Chart.GetTimeAtTick(Game.sessionEndTick) + SeekStep;
-            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.songEndTime;
+            float songEndTime = (float)GlobalVariables.instance.ʸʲʹʴʲʷʴʳʹʶʿ.SongEndTime;
             if (endTime > songEndTime)
             {
                 endTime = songEndTime;

@@ -182,7 +182,7 @@ public class PlayerGameplayState : GameplayStateBase
         localPlayer = null;
         endHandled = false;
         nextStatusTime = StatusInterval;
-        GlobalVariables.instance.networkState.isReady = false;
+        GlobalVariables.instance.networkState.IsLoaded = false;
     }
 
     public override bool HandleCommand(GameCommand command)

@@ -25,7 +25,7 @@ public class OnlineProtocolTests
             new PeerDisconnectedMessage { playerIndex = 3 },
             new ClientIdMessage { ClientId = 42 },
             new ChatMessage { playerIndex = 1, text = "hello" },
-            new ChartSettingsMessage { HopoFrequency = 170, AudioOffset = -0.25, HasEighthnoteHopo = true, MultiplierNote = 116, Delay = 300, VideoStartTime = -1200, EndEvents = false },
+            new ChartSettingsMessage { HopoFrequency = 170, SongEndTime = -0.25, HasEighthnoteHopo = true, MultiplierNote = 116, Delay = 300, VideoStartTime = -1200, EndEvents = false },
             new ScoresMessage { Scores = new short[] { 12, -3, 400 } },
             new PlayerStatusMessage { PlayerIndex = 2 },
             new PlayerStatus { PlayerIndex = 1, score = 12345, combo = 67, notesHit = 89, starPower = 0.75f, starPowerActive = true },

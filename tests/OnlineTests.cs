@@ -242,7 +242,7 @@ public class OnlineTests : IDisposable
         GameManager game = GameObject.Find("Game Manager").GetComponent<GameManager>();
         bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
         Assert.True(RunUntil(() => statuses.Any(status => status.PlayerIndex == GameServer.SongStartIndex) && game.songTime > 0));
-        Assert.Equal(game.songEndTime - 1d, settings[0].AudioOffset, 3);
+        Assert.Equal(game.songEndTime - 1d, settings[0].SongEndTime, 3);
 
         bob.Send(new PlayerStatus { score = 100, combo = 2, notesHit = 2 }, DeliveryMode.ReliableOrdered, 0);
         bob.Send(new SoloSnapshot { State = 40 }, DeliveryMode.ReliableOrdered, 0);
@@ -293,7 +293,7 @@ public class OnlineTests : IDisposable
         RunUntil(() => false, 300);
         Assert.False(game.playersSpawned);
 
-        bob.Send(new ChartSettingsMessage { AudioOffset = 5d }, DeliveryMode.ReliableOrdered, 0);
+        bob.Send(new ChartSettingsMessage { SongEndTime = 5d }, DeliveryMode.ReliableOrdered, 0);
         bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
         Assert.True(RunUntil(() => game.playersSpawned && game.songTime > 0));
         Assert.Equal(6d, game.songEndTime);

@@ -116,7 +116,7 @@ public class PackedDataTests
         Assert.Equal(key, record.Key);
         ChartSettings settings = new ChartSettings { EndEvents = false };
         settings.LoadEncoded(record);
-        Assert.Equal(0d, settings.AudioOffset);
+        Assert.Equal(0d, settings.SongEndTime);
         Assert.True(settings.EndEvents);
     }
 
