@@ -150,7 +150,7 @@ public class BasePlayer : MonoBehaviour
         notes = fullTrack.Notes;
         DrumFills = fullTrack.DrumFills;
         DrumLanes = fullTrack.DrumLanes;
-        Sustains = fullTrack.Sustains;
+        Sustains = fullTrack.CodaSection;
         ResetNotes();
     }
 

@@ -204,7 +204,7 @@ public class Chart {
 		LoadComplete();
 
 		if (!mirror) {
-			Listener.Build(this);
+			BeatMap.Build(this);
 		}
 	}
 
@@ -226,7 +226,7 @@ public class Chart {
 		LoadComplete();
 
 		if (!mirror) {
-			Listener.Build(this);
+			BeatMap.Build(this);
 		}
 	}
 
@@ -356,7 +356,7 @@ public class Chart {
 	public string Year = string.Empty;
 	public bool LoadSucceeded = true;
 
-	private BeatMap _listener = new BeatMap();
+	private BeatMap _beatMap = new BeatMap();
 
 	public readonly string[] Player2Options = { "Bass", "Rhythm" };
 
@@ -382,7 +382,7 @@ public class Chart {
 		}
 	}
 
-	public BeatMap Listener => _listener;
+	public BeatMap BeatMap => _beatMap;
 
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	private int ParseEventTrackEntries(string data, int offset) {

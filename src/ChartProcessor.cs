@@ -205,7 +205,7 @@ public static class ChartProcessor
 
 	public static List<ChartNote> BuildDrumFillsFromMarkers(List<Note> notes, ChartParser parser)
 	{
-		List<float> markerTimes = parser.ParsedSong.Listener.MeasureTimes;
+		List<float> markerTimes = parser.ParsedSong.BeatMap.MeasureTimes;
 		List<ChartNote> fills = new List<ChartNote>();
 		if (notes?.Count == 0)
 		{
@@ -808,7 +808,7 @@ public static class ChartProcessor
 			ApplyStarPower(track.Notes, starPowerPhrases);
 		}
 		MarkSoloNotes(track.Notes, parser);
-		track.Sustains = BuildCodaSection(track.Notes, chart, parser);
+		track.CodaSection = BuildCodaSection(track.Notes, chart, parser);
 		return track;
 	}
 
@@ -856,7 +856,7 @@ public static class ChartProcessor
 		public List<Note> Notes;
 		public List<DrumLaneSection> DrumLanes;
 		public List<ChartNote> DrumFills;
-		public NoteData Sustains;
+		public NoteData CodaSection;
 	}
 
 	[StructLayout(LayoutKind.Auto)]

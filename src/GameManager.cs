@@ -135,7 +135,7 @@ public class GameManager : MonoBehaviour
     {
         get
         {
-            return Chart.Listener;
+            return Chart.BeatMap;
         }
     }
 
@@ -1070,7 +1070,7 @@ public class GameManager : MonoBehaviour
         List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
-        _basePlayer.Sustains = track.Sustains;
+        _basePlayer.Sustains = track.CodaSection;
         int noteCount = 0;
         float noteSpan = 1648f;
         if (list.Count > 0)
@@ -1158,7 +1158,7 @@ public class GameManager : MonoBehaviour
         List<Note> list = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
-        _basePlayer.Sustains = track.Sustains;
+        _basePlayer.Sustains = track.CodaSection;
         int noteCount = 0;
         float noteSpan = 0f;
         if (list.Count > 0)

@@ -2,43 +2,43 @@ using System.Collections.Generic;
 
 public class RouteTable
 {
-    private Dictionary<PathSegment, RouteTable> _mapClientKeyToFlowManager;
-    private Dictionary<PathSegment, Dictionary<RouteKey, string>> _mapActionToButtonKey;
+    private Dictionary<PathSegment, RouteTable> _children;
+    private Dictionary<PathSegment, Dictionary<RouteKey, string>> _routes;
     
     public Dictionary<PathSegment, Dictionary<RouteKey, string>> GetRoutes()
     {
-        if (_mapActionToButtonKey == null)
+        if (_routes == null)
         {
-            _mapActionToButtonKey = new Dictionary<PathSegment, Dictionary<RouteKey, string>>();
+            _routes = new Dictionary<PathSegment, Dictionary<RouteKey, string>>();
         }
         
-        return _mapActionToButtonKey;
+        return _routes;
     }
 
     public Dictionary<PathSegment, Dictionary<RouteKey, string>> Routes
     {
         get
         {
-            if (_mapActionToButtonKey == null)
+            if (_routes == null)
             {
-                _mapActionToButtonKey = new Dictionary<PathSegment, Dictionary<RouteKey, string>>();
+                _routes = new Dictionary<PathSegment, Dictionary<RouteKey, string>>();
             }
             
-            return _mapActionToButtonKey;
+            return _routes;
         }
-        set => _mapActionToButtonKey = value;
+        set => _routes = value;
     }
 
     public Dictionary<PathSegment, RouteTable> Children
     {
         get
         {
-            if (_mapClientKeyToFlowManager == null)
+            if (_children == null)
             {
-                _mapClientKeyToFlowManager = new Dictionary<PathSegment, RouteTable>();
+                _children = new Dictionary<PathSegment, RouteTable>();
             }
 
-            return _mapClientKeyToFlowManager;
+            return _children;
         }
     }
 }

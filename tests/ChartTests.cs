@@ -183,7 +183,7 @@ public class ChartTests
     {
         TestWorld.Start();
         Chart chart = Load();
-        BeatMap beats = chart.Listener;
+        BeatMap beats = chart.BeatMap;
 
         Assert.Equal(new[] { 0f, 0.5f, 1f, 1.5f, 2f }, beats.BeatTimes.Take(5));
         Assert.Equal(new[] { BeatKind.MEASURE, BeatKind.BEAT_STRONG, BeatKind.BEAT_STRONG, BeatKind.BEAT_STRONG, BeatKind.MEASURE }, beats.BeatTypes.Take(5));

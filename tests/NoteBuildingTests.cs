@@ -80,7 +80,7 @@ public class NoteBuildingTests
         Assert.Equal(new[] { 768u, 960u, 960u }, notes.Where(n => n.HasStarPower).Select(n => n.Tick));
         Assert.True(green.HasStarPowerEnd && yellow.HasStarPowerEnd);
         Assert.True(notes[8].HasSoloBegin && notes[11].HasSoloEnd);
-        Assert.Null(Build(Instrument.Guitar).Sustains);
+        Assert.Null(Build(Instrument.Guitar).CodaSection);
     }
 
     [Fact]
@@ -106,8 +106,8 @@ public class NoteBuildingTests
         Assert.Equal(new[] { 960u, 1056u, 1152u, 1248u, 1344u }, notes.Where(n => (n.flags & Note.NoteFlags.DRUMS_LANE) != 0).Select(n => n.Tick));
         Assert.True((notes[11].flags & Note.NoteFlags.DRUMS_LANE_END) != 0);
 
-        Assert.Equal(1536u, track.Sustains.Tick);
-        Assert.Equal(1f, track.Sustains.Length);
+        Assert.Equal(1536u, track.CodaSection.Tick);
+        Assert.Equal(1f, track.CodaSection.Length);
     }
 
     [Fact]
