@@ -125,7 +125,7 @@ public class GameManager : MonoBehaviour
     {
         get
         {
-            return Chart.Listener;
+            return Chart.BeatMap;
         }
     }
 
@@ -730,9 +730,9 @@ public class GameManager : MonoBehaviour
         {
             offset = -Chart.SongOffset;
         }
-        if (globals.chartSettings.SongOffset != 0)
+        if (globals.chartSettings.Delay != 0)
         {
-            offset = -globals.chartSettings.SongOffset / 1000f;
+            offset = -globals.chartSettings.Delay / 1000f;
         }
         float speed = SettingsController.SongSpeedSetting.GetFloatPercent;
         offset /= speed;
@@ -974,7 +974,7 @@ public class GameManager : MonoBehaviour
         Tracker.Begin();
         if (CHNetManager.instance.IsConnected && !CHNetManager.instance.IsReady)
         {
-            while (!GlobalVariables.instance.chartSettings.isReady)
+            while (!GlobalVariables.instance.chartSettings.IsLoaded)
             {
                 yield return null;
             }
@@ -984,7 +984,7 @@ public class GameManager : MonoBehaviour
         {
             yield return null;
         }
-        GlobalVariables.instance.chartSettings.isReady = false;
+        GlobalVariables.instance.chartSettings.IsLoaded = false;
         if (engineFailedLoading)
         {
             if (CHNetManager.instance.IsConnected)
@@ -1059,7 +1059,7 @@ public class GameManager : MonoBehaviour
         List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
-        _basePlayer.Sustains = track.Sustains;
+        _basePlayer.Sustains = track.CodaSection;
         int noteCount = 0;
         float noteSpan = 1648f;
         if (rangeNotes.Count > 0)
@@ -1147,7 +1147,7 @@ public class GameManager : MonoBehaviour
         List<Note> rangeNotes = ChartProcessor.GetNotesInRange(track.Notes, startTick, endTick);
         _basePlayer.DrumFills = track.DrumFills;
         _basePlayer.DrumLanes = track.DrumLanes;
-        _basePlayer.Sustains = track.Sustains;
+        _basePlayer.Sustains = track.CodaSection;
         int noteCount = 0;
         float noteSpan = 0f;
         if (rangeNotes.Count > 0)
@@ -1398,7 +1398,7 @@ public class GameManager : MonoBehaviour
                 yield break;
             }
             songEndTime = BassAudioManager.instance.maxStreamLength / SettingsController.SongSpeedSetting.GetFloatPercent;
-            globals.chartSettings.songEndTime = songEndTime;
+            globals.chartSettings.SongEndTime = songEndTime;
             loadedLocally = true;
             if (CHNetManager.instance.IsConnected)
             {
@@ -1407,8 +1407,8 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            songEndTime = GlobalVariables.instance.chartSettings.songEndTime;
-            chartOffset = GlobalVariables.instance.chartSettings.SongOffset;
+            songEndTime = GlobalVariables.instance.chartSettings.SongEndTime;
+            chartOffset = GlobalVariables.instance.chartSettings.Delay;
         }
         if (songEndTime == 0d)
         {

@@ -182,7 +182,7 @@ public class PlayerGameplayState : GameplayStateBase
         localPlayer = null;
         endHandled = false;
         nextStatusTime = StatusInterval;
-        GlobalVariables.instance.chartSettings.isReady = false;
+        GlobalVariables.instance.chartSettings.IsLoaded = false;
     }
 
     public override bool HandleCommand(GameCommand command)

@@ -154,8 +154,8 @@ public class SoloCounter : MonoBehaviour
 		soloPoints = -1;
 		Percent = 0;
 		lastPercent = -1;
-		maxSoloPoints = Sections[soloIndex].soloSize;
-		soloEndTime = Sections[soloIndex].initialTransformY;
+		maxSoloPoints = Sections[soloIndex].NoteCount;
+		soloEndTime = Sections[soloIndex].EndTime;
 		AddPoint();
 		if (scaleCoroutine != null)
 		{

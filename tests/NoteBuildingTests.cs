@@ -70,7 +70,7 @@ public class NoteBuildingTests
         Assert.Equal(new[] { S, S, H, S, S, S, H, S, T, S, S, S, S, S }, notes.Select(n => n.kind));
         Assert.True(notes[4].IsChord);
         Assert.Equal(0.25f, notes[5].Length);
-        Assert.Equal(96, notes[5].Sequence);
+        Assert.Equal(96, notes[5].TickLength);
         Assert.True(notes[5].HasExtendedSustain);
         Note green = notes[9], yellow = notes[10];
         Assert.True(green.IsDisjoint && yellow.IsDisjoint && yellow.HasSlave && !green.HasSlave);
@@ -80,7 +80,7 @@ public class NoteBuildingTests
         Assert.Equal(new[] { 768u, 960u, 960u }, notes.Where(n => n.HasStarPower).Select(n => n.Tick));
         Assert.True(green.HasStarPowerEnd && yellow.HasStarPowerEnd);
         Assert.True(notes[8].HasSoloBegin && notes[11].HasSoloEnd);
-        Assert.Null(Build(Instrument.Guitar).Sustains);
+        Assert.Null(Build(Instrument.Guitar).CodaSection);
     }
 
     [Fact]
@@ -106,8 +106,8 @@ public class NoteBuildingTests
         Assert.Equal(new[] { 960u, 1056u, 1152u, 1248u, 1344u }, notes.Where(n => (n.flags & Note.NoteFlags.DRUMS_LANE) != 0).Select(n => n.Tick));
         Assert.True((notes[11].flags & Note.NoteFlags.DRUMS_LANE_END) != 0);
 
-        Assert.Equal(1536u, track.Sustains.Tick);
-        Assert.Equal(1f, track.Sustains.Length);
+        Assert.Equal(1536u, track.CodaSection.Tick);
+        Assert.Equal(1f, track.CodaSection.Length);
     }
 
     [Fact]
