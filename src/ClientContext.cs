@@ -17,9 +17,4 @@ public class ClientContext
         message.Deserialize(reader);
         return message;
     }
-
-    public T ReadMessage<T>(T message) where T : INetMessage
-    {
-        return Read(message);
-    }
 }

@@ -9,11 +9,6 @@ public class EventManager
         handlers[code] = handlers.TryGetValue(code, out ActionCallback registered) ? registered + callback : callback;
     }
 
-    public void Subscribe(EventCode code, ActionCallback callback)
-    {
-        Register(code, callback);
-    }
-
     public bool Invoke(EventCode code)
     {
         if (!handlers.TryGetValue(code, out ActionCallback callback))

@@ -4,11 +4,6 @@ public abstract class GameplayModule
 
     protected abstract ClientContext Context { get; }
 
-    protected ClientContext GetReader()
-    {
-        return Context;
-    }
-
     internal void Attach()
     {
         RegisterHandlers();

@@ -38,7 +38,7 @@ internal class PlayerSelectionScreen : GameplayStateBase
 
 	private void OnPlayerSelected()
 	{
-		GetReader().ReadMessage<PlayerSelectedMessage>(selectedMessage);
+		Context.Read<PlayerSelectedMessage>(selectedMessage);
 		foreach (PlayerSelectionMenu playerSelectionMenu in selectionMenus)
 		{
 			if (playerSelectionMenu.PlayerIndex == selectedMessage.PlayerSlot)
@@ -55,7 +55,7 @@ internal class PlayerSelectionScreen : GameplayStateBase
 
 	protected override void RegisterHandlers()
 	{
-		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(OnPlayerSelected));
+		EventManager.Register(EventCode.PlayerSelected, new ActionCallback(OnPlayerSelected));
 	}
 
 	public override void OnPlayerReady(PlayerStatusMessage message)

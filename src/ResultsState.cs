@@ -9,7 +9,7 @@ internal class ResultsState : GameplayStateBase
 
 	protected override void RegisterHandlers()
 	{
-		EventManager.Subscribe(EventCode.PlayerSelected, new ActionCallback(OnPlayerSelected));
+		EventManager.Register(EventCode.PlayerSelected, new ActionCallback(OnPlayerSelected));
 	}
 
 	public override void OnPlayerReady(PlayerStatusMessage message)
@@ -59,7 +59,7 @@ internal class ResultsState : GameplayStateBase
 
 	private void OnPlayerSelected()
 	{
-		GetReader().ReadMessage<PlayerSelectedMessage>(selectedMessage);
+		Context.Read<PlayerSelectedMessage>(selectedMessage);
 		foreach (PlayerStatsBox playerStatsBox in statsBoxes ?? new PlayerStatsBox[0])
 		{
 			if (playerStatsBox.PlayerIndex == selectedMessage.PlayerSlot)

@@ -7,7 +7,7 @@ public class SetlistState : GameplayStateBase
 {
 	private void OnSetlistUpdated()
 	{
-		GetReader().ReadMessage(setlistMessage);
+		Context.Read(setlistMessage);
 		SetlistMenu setlistMenu = UnityEngine.Object.FindObjectOfType<SetlistMenu>();
 		if (setlistMessage.IsLocked)
 		{
@@ -71,7 +71,7 @@ public class SetlistState : GameplayStateBase
 
 	private void OnSongAdded()
 	{
-		GetReader().ReadMessage(songAddedMessage);
+		Context.Read(songAddedMessage);
 		SongEntry songEntry = SongLibrary.SongsByChecksum.Find(MatchesAddedSong);
 		string addedBy = "";
 		if (songAddedMessage.PlayerIndex < GlobalVariables.instance.CHPlayerList.Count)
@@ -111,7 +111,7 @@ public class SetlistState : GameplayStateBase
 
 	protected override void RegisterHandlers()
 	{
-		EventManager.Subscribe(EventCode.SongAdded, OnSongAdded);
-		EventManager.Subscribe(EventCode.SetlistUpdated, OnSetlistUpdated);
+		EventManager.Register(EventCode.SongAdded, OnSongAdded);
+		EventManager.Register(EventCode.SetlistUpdated, OnSetlistUpdated);
 	}
 }
