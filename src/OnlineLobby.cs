@@ -232,7 +232,7 @@ public class OnlineLobby : IChannel
 
     public void SetPlayerStatus(byte status)
     {
-        playerSelectedMessage.status = status;
+        playerSelectedMessage.Selection = status;
         Send(playerSelectedMessage, DeliveryMode.ReliableOrdered, 0);
     }
 

@@ -4,25 +4,19 @@ public class PlayerSelectedMessage : INetMessage
 {
     public byte PlayerSlot;
 
-    public byte status;
-
-    public byte Selection
-    {
-        get => status;
-        set => status = value;
-    }
+    public byte Selection;
 
     public EventCode Code => EventCode.PlayerSelected;
 
     public void Serialize(NetDataWriter writer)
     {
         writer.Put(PlayerSlot);
-        writer.Put(status);
+        writer.Put(Selection);
     }
 
     public void Deserialize(NetDataReader reader)
     {
         PlayerSlot = reader.GetByte();
-        status = reader.GetByte();
+        Selection = reader.GetByte();
     }
 }

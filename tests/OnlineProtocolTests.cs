@@ -38,7 +38,7 @@ public class OnlineProtocolTests
             new SetlistMessage { IsLocked = true },
             new PlayerIndexMessage { PlayerIndex = 3, Checksum = Hash(9), EncoreSetting = 125 },
             new SongSelectionData { SongIndex = 77, EncoreSetting = 90 },
-            new PlayerSelectedMessage { PlayerSlot = 2, status = 4 },
+            new PlayerSelectedMessage { PlayerSlot = 2, Selection = 4 },
             new SoloSnapshot { PlayerIndex = 1, State = 87, Flag = true, ValueA = 45, ValueB = 52, Time = 61.5f },
             new RoundEndPacket { PlayerIndex = 3 },
             new PlayerProfile2 { PlayerSlot = 2, PlayerStats = new PlayerStats { score = 9000, soloScore = 300, combo = 120, notesHit = 400, totalNotes = 410, overstrums = 3, activations = 2, timeInSP = 15, stars = 5, chartBaseScore = 8000, totalStarPowers = 4, versusWinner = true } },

@@ -226,14 +226,14 @@ public class OnlineTests : IDisposable
         Assert.True(RunUntil(() => lobby.GetCurrentModule() is PlayerSelectionScreen && bob.CurrentState == GameCommand.PlayerSelection));
         Assert.Same(alpha, globals.trackMetaData);
 
-        bob.Send(new PlayerSelectedMessage { status = 3 }, DeliveryMode.ReliableOrdered, 0);
+        bob.Send(new PlayerSelectedMessage { Selection = 3 }, DeliveryMode.ReliableOrdered, 0);
         bob.Send(new PlayerStatusMessage(), DeliveryMode.ReliableOrdered, 0);
         lobby.SetPlayerStatus(2);
         lobby.SendStart();
         PlayerSelectionMenu bobsPanel = UnityEngine.Object.FindObjectsOfType<PlayerSelectionMenu>().Single(menu => menu.PlayerIndex == 1);
         Assert.True(RunUntil(() => bobsPanel.isReady && selections.Count == 1 && statuses.Count == 1));
         Assert.Equal(3, bobsPanel.selection);
-        Assert.Equal(new[] { 0, 2 }, new int[] { selections[0].PlayerSlot, selections[0].status });
+        Assert.Equal(new[] { 0, 2 }, new int[] { selections[0].PlayerSlot, selections[0].Selection });
         Assert.Equal(0, statuses[0].PlayerIndex);
 
         List<PlayerStatus> plays = bob.Keep<PlayerStatus>();
