@@ -84,11 +84,11 @@ public class PlayerGameplayState : GameplayStateBase
 
     public void SendGameplayUpdate(int state, bool flag = false, int valueA = 0, int valueB = 0, float time = 0f)
     {
-        snapshot.State = (byte)state;
-        snapshot.Flag = flag;
-        snapshot.ValueA = valueA;
-        snapshot.ValueB = valueB;
-        snapshot.Time = time;
+        snapshot.percent = (byte)state;
+        snapshot.soloActive = flag;
+        snapshot.soloPoints = valueA;
+        snapshot.soloSize = valueB;
+        snapshot.soloEndTime = time;
         OnlineLobby.Instance.Send(snapshot, DeliveryMode.ReliableSequenced, 0);
     }
 
@@ -234,11 +234,11 @@ public class PlayerGameplayState : GameplayStateBase
 
     public void SendSceneState(int state, bool flag = false, int valueA = 0, int valueB = 0, float time = 0f)
     {
-        snapshot.State = (byte)state;
-        snapshot.Flag = flag;
-        snapshot.ValueA = valueA;
-        snapshot.ValueB = valueB;
-        snapshot.Time = time;
+        snapshot.percent = (byte)state;
+        snapshot.soloActive = flag;
+        snapshot.soloPoints = valueA;
+        snapshot.soloSize = valueB;
+        snapshot.soloEndTime = time;
         OnlineLobby.Instance.Send(snapshot, DeliveryMode.ReliableOrdered, 0);
     }
 

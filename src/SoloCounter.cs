@@ -238,13 +238,13 @@ public class SoloCounter : MonoBehaviour
 		{
 			ResetSolo();
 		}
-		Percent = soloInfo.initialTransformY;
+		Percent = soloInfo.percent;
 		AddPoint();
 		if (soloInfo.soloActive)
 		{
 			soloPoints = soloInfo.soloPoints;
 			maxSoloPoints = soloInfo.soloSize;
-			soloEndTime = soloInfo.soloPosY;
+			soloEndTime = soloInfo.soloEndTime;
 			UpdateFeedback();
 		}
 	}
@@ -255,13 +255,13 @@ public class SoloCounter : MonoBehaviour
 		{
 			ResetSolo();
 		}
-		Percent = soloInfo.initialTransformY;
+		Percent = soloInfo.percent;
 		AddPoint();
 		if (soloInfo.soloActive)
 		{
 			soloPoints = soloInfo.soloPoints;
 			maxSoloPoints = soloInfo.soloSize;
-			soloEndTime = soloInfo.soloPosY;
+			soloEndTime = soloInfo.soloEndTime;
 			UpdateFeedback();
 		}
 	}

@@ -4,45 +4,35 @@ public class SoloSnapshot : INetMessage
 {
     public byte PlayerIndex;
 
-    public byte State;
+    public byte percent;
 
-    public bool Flag;
+    public bool soloActive;
 
-    public int ValueA;
+    public int soloPoints;
 
-    public int ValueB;
+    public int soloSize;
 
-    public float Time;
-
-    public int initialTransformY => State;
-
-    public bool soloActive => Flag;
-
-    public int soloPoints => ValueA;
-
-    public int soloSize => ValueB;
-
-    public float soloPosY => Time;
+    public float soloEndTime;
 
     public EventCode Code => EventCode.SoloSnapshot;
 
     public void Serialize(NetDataWriter writer)
     {
         writer.Put(PlayerIndex);
-        writer.Put(State);
-        writer.Put(Flag);
-        writer.Put(ValueA);
-        writer.Put(ValueB);
-        writer.Put(Time);
+        writer.Put(percent);
+        writer.Put(soloActive);
+        writer.Put(soloPoints);
+        writer.Put(soloSize);
+        writer.Put(soloEndTime);
     }
 
     public void Deserialize(NetDataReader reader)
     {
         PlayerIndex = reader.GetByte();
-        State = reader.GetByte();
-        Flag = reader.GetBool();
-        ValueA = reader.GetInt();
-        ValueB = reader.GetInt();
-        Time = reader.GetFloat();
+        percent = reader.GetByte();
+        soloActive = reader.GetBool();
+        soloPoints = reader.GetInt();
+        soloSize = reader.GetInt();
+        soloEndTime = reader.GetFloat();
     }
 }

@@ -39,7 +39,7 @@ public class OnlineProtocolTests
             new PlayerIndexMessage { PlayerIndex = 3, Checksum = Hash(9), EncoreSetting = 125 },
             new SongSelectionData { SongIndex = 77, EncoreSetting = 90 },
             new PlayerSelectedMessage { PlayerSlot = 2, Selection = 4 },
-            new SoloSnapshot { PlayerIndex = 1, State = 87, Flag = true, ValueA = 45, ValueB = 52, Time = 61.5f },
+            new SoloSnapshot { PlayerIndex = 1, percent = 87, soloActive = true, soloPoints = 45, soloSize = 52, soloEndTime = 61.5f },
             new RoundEndPacket { PlayerIndex = 3 },
             new PlayerProfile2 { PlayerSlot = 2, PlayerStats = new PlayerStats { score = 9000, soloScore = 300, combo = 120, notesHit = 400, totalNotes = 410, overstrums = 3, activations = 2, timeInSP = 15, stars = 5, chartBaseScore = 8000, totalStarPowers = 4, versusWinner = true } },
             new ServerEntry { serverDisplayName = "Loopback", joinable = true, passwordProtected = true, playerCount = 2, maxPlayers = 4, spectatorCount = 1, maxSpectators = 4, gameMode = GameMode.Versus, relayKey = "127.0.0.1:9050" },

@@ -245,7 +245,7 @@ public class OnlineTests : IDisposable
         Assert.Equal(game.songEndTime - 1d, settings[0].SongEndTime, 3);
 
         bob.Send(new PlayerStatus { score = 100, combo = 2, notesHit = 2 }, DeliveryMode.ReliableOrdered, 0);
-        bob.Send(new SoloSnapshot { State = 40 }, DeliveryMode.ReliableOrdered, 0);
+        bob.Send(new SoloSnapshot { percent = 40 }, DeliveryMode.ReliableOrdered, 0);
         UnityEngine.UI.Text solo = game.players[1].soloCounter.GetComponentInChildren<UnityEngine.UI.Text>();
         Assert.True(RunUntil(() => game.players[1].score == 100 && solo.text == "40%"));
         Assert.Equal(new[] { 2, 2 }, new[] { game.players[1].combo, game.players[1].notesHitCount });
