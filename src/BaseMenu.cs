@@ -70,8 +70,6 @@ public class BaseMenu : MonoBehaviour
 
     protected CHPlayer player => controllingPlayer;
 
-    protected int selectedTextIndex => selectedIndex;
-
     public void SetSelection(int index, bool refresh)
     {
         selectedIndex = index;

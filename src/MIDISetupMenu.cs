@@ -264,7 +264,7 @@ public class MIDISetupMenu : BaseMenu
             HighlightedDynamics = MenuSelect;
         }
         updatedText += HighlightedDynamics.ToString();
-        textObjects[selectedTextIndex].text = updatedText + "></noparse>";
+        textObjects[selectedIndex].text = updatedText + "></noparse>";
     }
 
     void SelectSectionMapping()
@@ -395,7 +395,7 @@ public class MIDISetupMenu : BaseMenu
             ThresholdOffset = ThresholdBuffer;
         }
         updatedText += Mathf.RoundToInt(ThresholdOffset * 1000).ToString();
-        textObjects[selectedTextIndex].text = updatedText + "></noparse>";
+        textObjects[selectedIndex].text = updatedText + "></noparse>";
     }
 
     void ShowMappingsSettings()
@@ -581,7 +581,7 @@ public class MIDISetupMenu : BaseMenu
                 }
             }
         }
-        textObjects[selectedTextIndex].text = updatedText + ">";
+        textObjects[selectedIndex].text = updatedText + ">";
     }
 
     void FinishEditingOption()
