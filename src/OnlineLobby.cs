@@ -549,11 +549,6 @@ public class OnlineLobby : IChannel
         return index >= 0 && index < GlobalVariables.instance.CHPlayerList.Count;
     }
 
-    public bool IsServerRole()
-    {
-        return connectRequest.IsSpectator();
-    }
-
     protected override void RegisterHandlers()
     {
         EventManager.Register(EventCode.JoinAccepted, OnJoinAccepted);
