@@ -232,7 +232,7 @@ public class OnlineLobby : IChannel
 
     public void SetPlayerStatus(byte status)
     {
-        playerSelectedMessage.status = status;
+        playerSelectedMessage.Selection = status;
         Send(playerSelectedMessage, DeliveryMode.ReliableOrdered, 0);
     }
 
@@ -547,11 +547,6 @@ public class OnlineLobby : IChannel
     private static bool IsValidPlayerIndex(int index)
     {
         return index >= 0 && index < GlobalVariables.instance.CHPlayerList.Count;
-    }
-
-    public bool IsServerRole()
-    {
-        return connectRequest.IsSpectator();
     }
 
     protected override void RegisterHandlers()
