@@ -496,38 +496,6 @@ public class ColorPalette
         FillColorArrays();
     }
 
-    public Color mainMenuDefaultColor => GuitarSustainSpActive;
-    public Color starPowerUsedColor => GuitarSustainSpPhraseActive;
-    public Color starPowerAvailable => GuitarSustainSpPhrase;
-    public Color bigSustain => GuitarSustainOpen;
-    public Color[] noteColorsByIndex => GuitarSustainColors;
-    public Color shiftChordNote => SixFretGuitarSustainSpActive;
-    public Color[] noteColors => SixFretSustainColors;
-    public Color green => SixFretGuitarNoteBlackLeft;
-    public Color red => SixFretGuitarNoteBlackMiddle;
-    public Color yellow => SixFretGuitarNoteBlackRight;
-    public Color blue => SixFretGuitarNoteWhiteLeft;
-    public Color orange => SixFretGuitarNoteWhiteMiddle;
-    public Color purple => SixFretGuitarNoteWhiteRight;
-    public Color kickColor => DrumNoteKick;
-    public Color redColor => DrumNoteTomRed;
-    public Color yellowColor => DrumNoteTomYellow;
-    public Color blueColor => DrumNoteTomBlue;
-    public Color greenColor => DrumNoteTomGreen;
-    public Color redCymbalColor => DrumNoteCymRed;
-    public Color yellowCymbalColor => DrumNoteCymYellow;
-    public Color blueCymbalColor => DrumNoteCymBlue;
-    public Color greenCymbalColor => DrumNoteCymGreen;
-    public Color greenfrets => StrikerHoldSpark;
-    public Color greenfretsSP => StrikerHoldSparkSpActive;
-    public Color greenmenusmoke => StrikerHitParticle;
-    public Color greenparticlesBlue => StrikerHitParticleSpActive;
-    public Color greenparticlesYellow => StrikerHitParticle;
-    public Color drumBase => StrikerHitFlameKick;
-    public Color sustainFlame => StrikerHoldSpark;
-    public Color drumNote => StrikerHitParticle;
-    public Color drumAccentNote => StrikerHitParticleSpActive;
-
     public static ColorPalette FromProfile(string name)
     {
         ColorPalette palette = new ColorPalette();

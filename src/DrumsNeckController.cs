@@ -140,7 +140,7 @@ public partial class DrumsNeckController : BaseNeckController
     private void Start()
     {
         openHitAnimator.spHitColor = gameColorSettings.strikerFlameSP;
-        openHitAnimator.hitColor = gameColorSettings.drumBase;
+        openHitAnimator.hitColor = gameColorSettings.StrikerHitFlameKick;
 
         foreach (var item in flameAnimators)
         {
@@ -149,11 +149,11 @@ public partial class DrumsNeckController : BaseNeckController
         }
         foreach (var item in SecondaryFlameAnimators)
         {
-            item.particleColor = gameColorSettings.sustainFlame;
+            item.particleColor = gameColorSettings.StrikerHoldSpark;
         }
 
-        nonAccentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.drumNote);
-        accentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.drumAccentNote);
+        nonAccentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.StrikerHitParticle);
+        accentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.StrikerHitParticleSpActive);
 
         foreach (var note in noteParticles)
         {

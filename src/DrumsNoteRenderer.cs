@@ -176,21 +176,21 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.redColor;
+			return ColorSource.DrumNoteTomRed;
 		case 2:
-			return ColorSource.yellowColor;
+			return ColorSource.DrumNoteTomYellow;
 		case 4:
-			return ColorSource.blueColor;
+			return ColorSource.DrumNoteTomBlue;
 		case 8:
-			return ColorSource.greenColor;
+			return ColorSource.DrumNoteTomGreen;
 		case 128:
-			return ColorSource.kickColor;
+			return ColorSource.DrumNoteKick;
 		case 16:
-			return ColorSource.yellowCymbalColor;
+			return ColorSource.DrumNoteCymYellow;
 		case 32:
-			return ColorSource.blueCymbalColor;
+			return ColorSource.DrumNoteCymBlue;
 		case 64:
-			return ColorSource.greenCymbalColor;
+			return ColorSource.DrumNoteCymGreen;
 		default:
 			return Color.white;
 		}
@@ -201,21 +201,21 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.blueColor;
+			return ColorSource.DrumNoteTomBlue;
 		case 2:
-			return ColorSource.yellowColor;
+			return ColorSource.DrumNoteTomYellow;
 		case 4:
-			return ColorSource.redColor;
+			return ColorSource.DrumNoteTomRed;
 		case 8:
-			return ColorSource.kickColor;
+			return ColorSource.DrumNoteKick;
 		case 128:
-			return ColorSource.greenColor;
+			return ColorSource.DrumNoteTomGreen;
 		case 16:
-			return ColorSource.yellowCymbalColor;
+			return ColorSource.DrumNoteCymYellow;
 		case 32:
-			return ColorSource.redCymbalColor;
+			return ColorSource.DrumNoteCymRed;
 		case 64:
-			return ColorSource.greenCymbalColor;
+			return ColorSource.DrumNoteCymGreen;
 		default:
 			return Color.white;
 		}

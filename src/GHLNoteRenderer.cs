@@ -87,11 +87,11 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						{
 							if (basePlayer.isStarPowerActive)
 							{
-								bodyRenderer.color = ColorSource.shiftChordNote;
+								bodyRenderer.color = ColorSource.SixFretGuitarSustainSpActive;
 							}
 							else
 							{
-								bodyRenderer.color = ColorSource.noteColors[i];
+								bodyRenderer.color = ColorSource.SixFretSustainColors[i];
 							}
 							if (note.IsTap)
 							{
@@ -139,11 +139,11 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					sustainObject.transform.localPosition = new Vector3(x, 0f, hitOffset);
 					if (basePlayer.isStarPowerActive || (heldNote.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f))
 					{
-						bodyRenderer.color = ColorSource.shiftChordNote;
+						bodyRenderer.color = ColorSource.SixFretGuitarSustainSpActive;
 					}
 					else
 					{
-						bodyRenderer.color = ColorSource.noteColors[k];
+						bodyRenderer.color = ColorSource.SixFretSustainColors[k];
 					}
 					bodyRenderer.sortingOrder = -27001;
 					capRenderer.sortingOrder = -27000;
@@ -195,17 +195,17 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		switch (fret)
 		{
 		case 1:
-			return ColorSource.green;
+			return ColorSource.SixFretGuitarNoteBlackLeft;
 		case 2:
-			return ColorSource.red;
+			return ColorSource.SixFretGuitarNoteBlackMiddle;
 		case 4:
-			return ColorSource.yellow;
+			return ColorSource.SixFretGuitarNoteBlackRight;
 		case 8:
-			return ColorSource.blue;
+			return ColorSource.SixFretGuitarNoteWhiteLeft;
 		case 16:
-			return ColorSource.orange;
+			return ColorSource.SixFretGuitarNoteWhiteMiddle;
 		case 32:
-			return ColorSource.purple;
+			return ColorSource.SixFretGuitarNoteWhiteRight;
 		default:
 			return Color.white;
 		}

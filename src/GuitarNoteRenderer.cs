@@ -204,19 +204,19 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				openBodyRenderer.sprite = Sustains[4];
 				if (basePlayer.isStarPowerActive)
 				{
-					openCapRenderer.color = ColorSource.mainMenuDefaultColor;
-					openBodyRenderer.color = ColorSource.mainMenuDefaultColor;
+					openCapRenderer.color = ColorSource.GuitarSustainSpActive;
+					openBodyRenderer.color = ColorSource.GuitarSustainSpActive;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
+					color = (basePlayer.isStarPowerActive ? ColorSource.GuitarSustainSpPhraseActive : ColorSource.GuitarSustainSpPhrase);
 					openCapRenderer.color = color;
 					openBodyRenderer.color = color;
 				}
 				else
 				{
-					openCapRenderer.color = ColorSource.bigSustain;
-					openBodyRenderer.color = ColorSource.bigSustain;
+					openCapRenderer.color = ColorSource.GuitarSustainOpen;
+					openBodyRenderer.color = ColorSource.GuitarSustainOpen;
 				}
 				openSustainIndex++;
 			}
@@ -236,15 +236,15 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				bodyRenderer.sprite = Sustains[3];
 				if (basePlayer.isStarPowerActive)
 				{
-					bodyRenderer.color = ColorSource.mainMenuDefaultColor;
+					bodyRenderer.color = ColorSource.GuitarSustainSpActive;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					bodyRenderer.color = (basePlayer.isStarPowerActive ? ColorSource.starPowerUsedColor : ColorSource.starPowerAvailable);
+					bodyRenderer.color = (basePlayer.isStarPowerActive ? ColorSource.GuitarSustainSpPhraseActive : ColorSource.GuitarSustainSpPhrase);
 				}
 				else
 				{
-					bodyRenderer.color = ColorSource.noteColorsByIndex[current];
+					bodyRenderer.color = ColorSource.GuitarSustainColors[current];
 				}
 				capRenderer.color = bodyRenderer.color;
 				sustainIndex++;
@@ -325,11 +325,11 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				}
 				else if (basePlayer.isStarPowerActive)
 				{
-					spriteRenderer.color = ColorSource.mainMenuDefaultColor;
+					spriteRenderer.color = ColorSource.GuitarSustainSpActive;
 				}
 				else
 				{
-					spriteRenderer.color = ColorSource.bigSustain;
+					spriteRenderer.color = ColorSource.GuitarSustainOpen;
 				}
 				spriteRenderer.sprite = Sustains[4];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
@@ -359,11 +359,11 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				{
 					if (basePlayer.isStarPowerActive)
 					{
-						spriteRenderer.color = ColorSource.mainMenuDefaultColor;
+						spriteRenderer.color = ColorSource.GuitarSustainSpActive;
 					}
 					else
 					{
-						spriteRenderer.color = ColorSource.noteColorsByIndex[current];
+						spriteRenderer.color = ColorSource.GuitarSustainColors[current];
 					}
 					spriteRenderer.sprite = (note.IsTap ? Sustains[1] : Sustains[0]);
 				}

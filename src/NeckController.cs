@@ -173,15 +173,15 @@ public class NeckController : BaseNeckController
         }
         foreach (Animator animator in noteAnimators)
         {
-            animator.particleColor = gameColorSettings.greenfrets;
-            animator.altparticleColor = gameColorSettings.greenfretsSP;
+            animator.particleColor = gameColorSettings.StrikerHoldSpark;
+            animator.altparticleColor = gameColorSettings.StrikerHoldSparkSpActive;
         }
         foreach (Animator animator in strikerAnimators)
         {
-            animator.particleColor = gameColorSettings.greenmenusmoke;
+            animator.particleColor = gameColorSettings.StrikerHitParticle;
         }
-        noteParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.greenparticlesBlue);
-        hitParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.greenparticlesYellow);
+        noteParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.StrikerHitParticleSpActive);
+        hitParticleColor = new ParticleSystem.MinMaxGradient(gameColorSettings.StrikerHitParticle);
         foreach (ParticleSystem p in noteParticles)
         {
             particleMain = p.main;
