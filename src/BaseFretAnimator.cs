@@ -18,18 +18,6 @@ public class BaseFretAnimator : MonoBehaviour
 
     public bool IsPlaying => isPlaying;
 
-    public void KeepPlaying() => SetActive();
-
-    public void QuickFadeOut() => SetInactive();
-
-    public void PlayAnimState(bool hold, bool flat) => SetAnimationState(hold, flat);
-
-    public void EnableSustainFlames(bool hold, bool flat) => SetAnimationState(hold, flat);
-
-    public void StopAllAnimations() => SetInactive();
-
-    public void PlayHitAnimaton() => SetAnimationState(false, false);
-
     public virtual void SetAnimationState(bool hold, bool flat)
     {
         isAnchored = hold;

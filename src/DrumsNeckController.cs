@@ -62,7 +62,7 @@ public partial class DrumsNeckController : BaseNeckController
         {
             for (int i = 0; i < fretAnimators.Length; i++)
             {
-                fretAnimators[i].EnableSustainFlames(true, true);
+                fretAnimators[i].SetAnimationState(true, true);
             }
         }
 
@@ -72,7 +72,7 @@ public partial class DrumsNeckController : BaseNeckController
             int fretBitmask = 1 << i;
             if ((maskToCheck & fretBitmask) != 0)
             {
-                fretAnimators[i].StopAllAnimations();
+                fretAnimators[i].SetInactive();
                 StartCoroutine(PlayStrumAnimationOnFret(fretAnimators[i]));
             }
         }
@@ -171,7 +171,7 @@ public partial class DrumsNeckController : BaseNeckController
     {
         for (int i = firstFret; i < fretAnimators.Length; i++)
         {
-            fretAnimators[i].EnableSustainFlames(false, false);
+            fretAnimators[i].SetAnimationState(false, false);
             yield return new WaitForSeconds(0.1f);
         }
     }
@@ -190,7 +190,7 @@ public partial class DrumsNeckController : BaseNeckController
         {
             for (int i = 0; i < fretAnimators.Length; i++)
             {
-                fretAnimators[i].EnableSustainFlames(false, true);
+                fretAnimators[i].SetAnimationState(false, true);
             }
         }
 
@@ -200,7 +200,7 @@ public partial class DrumsNeckController : BaseNeckController
             int fretBitmask = 1 << i;
             if ((maskToCheck & fretBitmask) != 0)
             {
-                fretAnimators[i].StopAllAnimations();
+                fretAnimators[i].SetInactive();
                 StartCoroutine(PlayStrumAnimationOnFret(fretAnimators[i]));
             }
         }
@@ -263,7 +263,7 @@ public partial class DrumsNeckController : BaseNeckController
                 openHitAnimator.DisableFlame(false);
             foreach (var item in fretAnimators)
             {
-                item.EnableSustainFlames(false, true);
+                item.SetAnimationState(false, true);
             }
         }
         else
@@ -274,7 +274,7 @@ public partial class DrumsNeckController : BaseNeckController
                 int bitmaskToCheck = 1 << i;
                 if ((fourlaneBitmask & bitmaskToCheck) != 0)
                 {
-                    fretAnimators[i].EnableSustainFlames(false, false);
+                    fretAnimators[i].SetAnimationState(false, false);
                     if (SettingsController.noteFlames)
                     {
                         if (firstNote.IsSelected && firstNote.HasDrumsAccent)
@@ -314,7 +314,7 @@ public partial class DrumsNeckController : BaseNeckController
     private IEnumerator PlayStrumAnimationOnFret(BaseFretAnimator fret)
     {
         yield return _strumWaitTime;
-        fret.PlayHitAnimaton();
+        fret.SetAnimationState(false, false);
     }
 
     public override void SetRemapOff()

@@ -59,11 +59,11 @@ public class NeckController : BaseNeckController
             int mask = 1 << i;
             if ((value & mask) != 0)
             {
-                fretObjects[i].KeepPlaying();
+                fretObjects[i].SetActive();
             }
             else if (fretObjects[i].IsPlaying)
             {
-                fretObjects[i].QuickFadeOut();
+                fretObjects[i].SetInactive();
             }
         }
         lastHeldFrets = value;
@@ -131,7 +131,7 @@ public class NeckController : BaseNeckController
     {
         for (int i = 0; i < fretObjects.Length; i++)
         {
-            fretObjects[i].PlayAnimState(false, false);
+            fretObjects[i].SetAnimationState(false, false);
             yield return new WaitForSeconds(0.1f);
         }
     }
@@ -215,7 +215,7 @@ public class NeckController : BaseNeckController
             {
                 if (fretObjects[q].IsPlaying == false && fretObjects[q].IsAnchored == false)
                 {
-                    fretObjects[q].PlayAnimState(false, true);
+                    fretObjects[q].SetAnimationState(false, true);
                 }
             }
             return;
@@ -225,7 +225,7 @@ public class NeckController : BaseNeckController
         while (mask.MoveNext())
         {
             int curr = mask.Current;
-            fretObjects[curr].PlayAnimState(isSustain, false);
+            fretObjects[curr].SetAnimationState(isSustain, false);
             if (particlesEnabled)
             {
                 flameAnimators[curr].PlayAnimState(starPower);
