@@ -40,10 +40,6 @@ public class Animator : MonoBehaviour
         IsPlaying = false;
     }
 
-    public void EnableFlame() => PlayAnimState(false);
-
-    public void EnableSustainFlames(bool alt) => PlayAnimState(alt);
-
     private void Update()
     {
         playedFor += Time.deltaTime;

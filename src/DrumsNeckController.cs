@@ -245,12 +245,12 @@ public partial class DrumsNeckController : BaseNeckController
                         int bitmaskToCheck = 1 << lane;
                         if ((fourlaneBitmask & bitmaskToCheck) != 0)
                         {
-                            SecondaryFlameAnimators[lane].EnableFlame();
+                            SecondaryFlameAnimators[lane].PlayAnimState();
                             break;
                         }
                     }
                 }
-                sustainFlameAnimators[lane].EnableFlame();
+                sustainFlameAnimators[lane].PlayAnimState();
             }
         }
         ushort currentBitMask = firstNote.FretMask;
@@ -279,16 +279,16 @@ public partial class DrumsNeckController : BaseNeckController
                     {
                         if (firstNote.IsSelected && firstNote.HasDrumsAccent)
                         {
-                            AccentAnimators[i].EnableSustainFlames(flame);
+                            AccentAnimators[i].PlayAnimState(flame);
                             accentParticles[i].Play();
                         }
                         else if (firstNote.IsSelected && firstNote.HasDrumsGhost)
                         {
-                            HopoAnimators[i].EnableSustainFlames(flame);
+                            HopoAnimators[i].PlayAnimState(flame);
                         }
                         else
                         {
-                            flameAnimators[i].EnableSustainFlames(flame);
+                            flameAnimators[i].PlayAnimState(flame);
                         }
                         var emissionModule = noteParticles[i].main;
                         if (flame)
