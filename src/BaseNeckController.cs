@@ -23,8 +23,6 @@ public class BaseNeckController : MonoBehaviour
 
     protected ushort lastFretMask;
 
-    public BaseFretAnimator[] fretObjects => fretAnimators;
-
     public virtual void PlayIntro()
     {
         StartCoroutine(IntroRoutine(neck != null ? neck : transform));

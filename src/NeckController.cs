@@ -42,7 +42,7 @@ public class NeckController : BaseNeckController
         openHitAnimator.ResetPersistent();
         for (int i = 0; i < 5; i++)
         {
-            fretObjects[i].IsAnchored = false;
+            fretAnimators[i].IsAnchored = false;
             sustainParticles[i].Stop();
             noteAnimators[i].ResetPersistent();
             sustainAnimators[i].ResetPersistent();
@@ -59,11 +59,11 @@ public class NeckController : BaseNeckController
             int mask = 1 << i;
             if ((value & mask) != 0)
             {
-                fretObjects[i].SetActive();
+                fretAnimators[i].SetActive();
             }
-            else if (fretObjects[i].IsPlaying)
+            else if (fretAnimators[i].IsPlaying)
             {
-                fretObjects[i].SetInactive();
+                fretAnimators[i].SetInactive();
             }
         }
         lastHeldFrets = value;
@@ -100,17 +100,17 @@ public class NeckController : BaseNeckController
         System.Array.Reverse(sustainParticles);
         for (int i = 0; i < 2; i++)
         {
-            Vector3 localPos = fretObjects[i].transform.localPosition;
-            Vector3 localPos2 = fretObjects[4 - i].transform.localPosition;
+            Vector3 localPos = fretAnimators[i].transform.localPosition;
+            Vector3 localPos2 = fretAnimators[4 - i].transform.localPosition;
 
-            Vector3 localScale = fretObjects[i].transform.localScale;
-            Vector3 localScale2 = fretObjects[4 - i].transform.localScale;
+            Vector3 localScale = fretAnimators[i].transform.localScale;
+            Vector3 localScale2 = fretAnimators[4 - i].transform.localScale;
 
-            fretObjects[i].transform.localPosition = localPos2;
-            fretObjects[i].transform.localScale = new Vector3(-localScale2.x, localScale2.y, 1);
+            fretAnimators[i].transform.localPosition = localPos2;
+            fretAnimators[i].transform.localScale = new Vector3(-localScale2.x, localScale2.y, 1);
 
-            fretObjects[4 - i].transform.localPosition = localPos;
-            fretObjects[4 - i].transform.localScale = new Vector3(-localScale.x, localScale.y, 1);
+            fretAnimators[4 - i].transform.localPosition = localPos;
+            fretAnimators[4 - i].transform.localScale = new Vector3(-localScale.x, localScale.y, 1);
         }
     }
     #endregion
@@ -129,9 +129,9 @@ public class NeckController : BaseNeckController
 
     protected override IEnumerator ResetFretsRoutineLate()
     {
-        for (int i = 0; i < fretObjects.Length; i++)
+        for (int i = 0; i < fretAnimators.Length; i++)
         {
-            fretObjects[i].SetAnimationState(false, false);
+            fretAnimators[i].SetAnimationState(false, false);
             yield return new WaitForSeconds(0.1f);
         }
     }
@@ -213,9 +213,9 @@ public class NeckController : BaseNeckController
             }
             for (int q = 0; q < 5; ++q)
             {
-                if (fretObjects[q].IsPlaying == false && fretObjects[q].IsAnchored == false)
+                if (fretAnimators[q].IsPlaying == false && fretAnimators[q].IsAnchored == false)
                 {
-                    fretObjects[q].SetAnimationState(false, true);
+                    fretAnimators[q].SetAnimationState(false, true);
                 }
             }
             return;
@@ -225,7 +225,7 @@ public class NeckController : BaseNeckController
         while (mask.MoveNext())
         {
             int curr = mask.Current;
-            fretObjects[curr].SetAnimationState(isSustain, false);
+            fretAnimators[curr].SetAnimationState(isSustain, false);
             if (particlesEnabled)
             {
                 flameAnimators[curr].PlayAnimState(starPower);
@@ -266,7 +266,7 @@ public class NeckController : BaseNeckController
         while (mask.MoveNext())
         {
             int curr = mask.Current;
-            fretObjects[curr].IsAnchored = false;
+            fretAnimators[curr].IsAnchored = false;
             sustainParticles[curr].Stop();
             noteAnimators[curr].ResetPersistent();
             sustainAnimators[curr].ResetPersistent();
@@ -276,9 +276,9 @@ public class NeckController : BaseNeckController
 
     public override void DeactivateAll()
     {
-        for (int i = 0; i < fretObjects.Length; i++)
+        for (int i = 0; i < fretAnimators.Length; i++)
         {
-            fretObjects[i].gameObject.SetActive(false);
+            fretAnimators[i].gameObject.SetActive(false);
             noteAnimators[i].gameObject.SetActive(false);
             sustainAnimators[i].gameObject.SetActive(false);
             strikerAnimators[i].gameObject.SetActive(false);

@@ -214,15 +214,15 @@ public class HighwayTests : IDisposable
         GameplayTests.Play(0, 1 | 2, false);
         GameplayTests.RunTo(game, 1.98);
 
-        Assert.Equal(new[] { true, true, false, false, false }, neck.fretObjects.Select(f => f.IsPlaying));
+        Assert.Equal(new[] { true, true, false, false, false }, neck.fretAnimators.Select(f => f.IsPlaying));
         GameplayTests.Play(0, 1 | 2, true);
         Engine.Frame(1f / 60f);
-        Assert.Equal(new[] { true, true, false, false, false }, neck.fretObjects.Select(f => f.IsAnchored));
-        Assert.True(((Fret_Animator)neck.fretObjects[0]).FretBody.transform.localPosition.y > 0.03f);
+        Assert.Equal(new[] { true, true, false, false, false }, neck.fretAnimators.Select(f => f.IsAnchored));
+        Assert.True(((Fret_Animator)neck.fretAnimators[0]).FretBody.transform.localPosition.y > 0.03f);
         Assert.Equal(new[] { true, true, false, false, false }, neck.flameAnimators.Select(f => f.IsPlaying));
         Assert.Equal(new[] { true, true, false, false, false }, neck.noteAnimators.Select(f => f.IsPlaying));
         GameplayTests.RunTo(game, 2.6);
-        Assert.Equal(new[] { false, false }, new[] { neck.fretObjects[0].IsAnchored, neck.noteAnimators[0].IsPlaying });
+        Assert.Equal(new[] { false, false }, new[] { neck.fretAnimators[0].IsAnchored, neck.noteAnimators[0].IsPlaying });
         GameplayTests.Play(0, 0, false);
         GameplayTests.RunTo(game, 2.98);
         GameplayTests.Play(0, 0, true);
@@ -249,8 +249,8 @@ public class HighwayTests : IDisposable
         game = LoadWithFretScales(Song("ExpertSingle", new[] { "768 0" }), Profile(Instrument.Guitar, true, true));
         GameplayTests.RunTo(game, 1.5);
         neck = (NeckController)game.players[0].neckController;
-        Assert.Equal(new[] { X(4, 5), X(3, 5), X(2, 5), X(1, 5), X(0, 5) }, neck.fretObjects.Select(f => f.transform.localPosition.x));
-        Assert.Equal(new[] { -1.4f, -1.3f, 1.2f, -1.1f, -1f }, neck.fretObjects.Select(f => f.transform.localScale.x), new Near(1e-4f));
+        Assert.Equal(new[] { X(4, 5), X(3, 5), X(2, 5), X(1, 5), X(0, 5) }, neck.fretAnimators.Select(f => f.transform.localPosition.x));
+        Assert.Equal(new[] { -1.4f, -1.3f, 1.2f, -1.1f, -1f }, neck.fretAnimators.Select(f => f.transform.localScale.x), new Near(1e-4f));
         Assert.Equal(X(4, 5), Shown<NoteContainer>(game.players[0]).Single().transform.localPosition.x);
     }
 
@@ -525,7 +525,7 @@ public class HighwayTests : IDisposable
     private static GameManager LoadWithFretScales(SongEntry song, PlayerProfile profile)
     {
         Boot.Start(song, profile);
-        BaseFretAnimator[] frets = Resources.Load<GameObject>("Prefabs/Gameplay/Players/Guitar Player 1").GetComponent<NeckController>().fretObjects;
+        BaseFretAnimator[] frets = Resources.Load<GameObject>("Prefabs/Gameplay/Players/Guitar Player 1").GetComponent<NeckController>().fretAnimators;
         for (int i = 0; i < frets.Length; i++)
         {
             frets[i].transform.localScale = new Vector3(1f + i * 0.1f, 1f, 1f);
