@@ -12,14 +12,6 @@ public class BeatRenderer : MonoBehaviour, IChartSectionProvider
 		}
 	}
 
-	ChartData IChartSectionProvider.Section
-	{
-		get
-		{
-			return Section;
-		}
-	}
-
 	public void Start()
 	{
 		fadeManager = base.GetComponent<TrackFadeManager>();

@@ -34,9 +34,9 @@ public class TrackFadeManager : MonoBehaviour
 	{
 		foreach (IChartSectionProvider item in listeners)
 		{
-			if (target == ChartData.All || item.ChartData == target)
+			if (target == ChartData.All || item.Section == target)
 			{
-				item.ApplyFade(nearValue, farValue, distance, closeDistance);
+				item.SetVisibleWindow(nearValue, farValue, distance, closeDistance);
 			}
 		}
 	}
@@ -62,9 +62,9 @@ public class TrackFadeManager : MonoBehaviour
 	{
 		foreach (IChartSectionProvider item in listeners)
 		{
-			if (target == ChartData.All || item.ChartData == target)
+			if (target == ChartData.All || item.Section == target)
 			{
-				item.ApplyFade(nearValue, farValue, distance, closeDistance);
+				item.SetVisibleWindow(nearValue, farValue, distance, closeDistance);
 			}
 		}
 	}
@@ -94,9 +94,9 @@ public class TrackFadeManager : MonoBehaviour
 	{
 		foreach (IChartSectionProvider item in listeners)
 		{
-			if (target == ChartData.All || item.ChartData == target)
+			if (target == ChartData.All || item.Section == target)
 			{
-				item.ApplyFade(nearValue, farValue, distance, closeDistance);
+				item.SetVisibleWindow(nearValue, farValue, distance, closeDistance);
 			}
 		}
 	}
@@ -105,9 +105,9 @@ public class TrackFadeManager : MonoBehaviour
 	{
 		foreach (IChartSectionProvider item in listeners)
 		{
-			if (target == ChartData.All || item.ChartData == target)
+			if (target == ChartData.All || item.Section == target)
 			{
-				item.ApplyFade(nearValue, farValue, distance, closeDistance);
+				item.SetVisibleWindow(nearValue, farValue, distance, closeDistance);
 			}
 		}
 	}
@@ -157,9 +157,9 @@ public class TrackFadeManager : MonoBehaviour
 	{
 		foreach (IChartSectionProvider item in listeners)
 		{
-			if (target == ChartData.All || item.ChartData == target)
+			if (target == ChartData.All || item.Section == target)
 			{
-				item.ApplyFade(nearValue, farValue, distance, closeDistance);
+				item.SetVisibleWindow(nearValue, farValue, distance, closeDistance);
 			}
 		}
 	}

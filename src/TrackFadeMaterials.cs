@@ -20,12 +20,10 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
     protected int fadeDistanceCloseId;
     protected MaterialPropertyBlock propertyBlock;
 
-    public virtual ChartData ChartData
+    public virtual ChartData Section
     {
         get { return ChartData.Highway; }
     }
-
-    public ChartData Section => ChartData;
 
     public void SetVisibleWindow(float near, float far, float fadeDistance, float closeDistance) => SetFadeDistancesAndRefresh(near, far, fadeDistance, closeDistance);
 
