@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class ChartNote : INoteTiming
@@ -28,7 +27,7 @@ public class ChartNote : INoteTiming
 		}
 	}
 
-	public ushort Lane
+	public ushort FretMask
 	{
 		get
 		{
@@ -60,34 +59,20 @@ public class ChartNote : INoteTiming
 		}
 	}
 
-	public int Index
+	public int TickLength
 	{
 		get
 		{
-			return index;
+			return tickLength;
 		}
 		set
 		{
-			index = value;
+			tickLength = value;
 		}
 	}
 
 	public ChartNote()
 	{
-	}
-
-	ushort INoteTiming.FretMask => Lane;
-
-	int INoteTiming.TickLength => Index;
-
-	float INoteTiming.Time => Time;
-
-	float INoteTiming.Length => Length;
-
-	[SpecialName]
-	public bool GetIsActive()
-	{
-		return isActive;
 	}
 
 	private float time;
@@ -98,7 +83,7 @@ public class ChartNote : INoteTiming
 
 	private uint tick;
 
-	private int index;
+	private int tickLength;
 
 	private bool isActive;
 }

@@ -243,7 +243,7 @@ public static class ChartProcessor
 					Length = parser.ParsedSong.GetTimeBetweenTicks(startTick, activationNote.Tick + tailTicks),
 					CurrentNote = activationNote,
 					Tick = startTick,
-					Index = (int)(activationNote.Tick + tailTicks - startTick),
+					TickLength = (int)(activationNote.Tick + tailTicks - startTick),
 					IsActive = true
 				};
 				fills.Add(item);
@@ -279,7 +279,7 @@ public static class ChartProcessor
 					Length = parser.ParsedSong.GetTimeBetweenTicks(fillPhrase.Tick, activationNote.Tick + tailTicks),
 					CurrentNote = activationNote,
 					Tick = fillPhrase.Tick,
-					Index = (int)(activationNote.Tick - fillPhrase.Tick + tailTicks),
+					TickLength = (int)(activationNote.Tick - fillPhrase.Tick + tailTicks),
 					IsActive = true
 				};
 				fills.Add(item);
