@@ -34,7 +34,7 @@ public abstract class BaseNoteRenderer : MonoBehaviour, IChartSectionProvider, I
     protected int maxNoteCount = 500;
     protected float defaultNoteWidth = 0.25f;
     public ChartData Section => ChartData.Notes;
-    public ColorPalette ColorSource { get; set; }
+    public ColorPalette Palette { get; set; }
 
     protected abstract int GetLaneIndex(ushort noteType);
     protected abstract Color GetNoteColor(ushort noteType);
@@ -82,7 +82,7 @@ public abstract class BaseNoteRenderer : MonoBehaviour, IChartSectionProvider, I
             noteObjects[i].transform.parent = transform;
             noteObjects[i].transform.localScale = scale;
             noteViews[i] = noteObjects[i].GetComponent<INoteView>();
-            noteViews[i].ColorSource = ColorSource;
+            noteViews[i].Palette = Palette;
 
             if (BaseMenu.isLefty && Random.Range(0, 2) == 1) noteObjects[i].transform.localScale = new Vector2(width, -height);
             noteViews[i].baseScale = noteObjects[i].transform.localScale;

@@ -400,7 +400,7 @@ public class BasePlayer : MonoBehaviour
     {
         foreach (IColorDisplay display in GetComponentsInChildren<IColorDisplay>(true))
         {
-            display.ColorSource = palette;
+            display.Palette = palette;
         }
         foreach (BaseFretAnimator fret in GetComponentsInChildren<BaseFretAnimator>(true))
         {

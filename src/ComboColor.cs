@@ -32,7 +32,7 @@ public class ComboColor : MonoBehaviour, IColorDisplay
 
     private ColorPalette scheme;
 
-    public ColorPalette Scheme
+    public ColorPalette Palette
     {
         get
         {
@@ -43,8 +43,6 @@ public class ComboColor : MonoBehaviour, IColorDisplay
             scheme = value;
         }
     }
-
-    public ColorPalette ColorSource { get => Scheme; set => Scheme = value; }
 
     public void ActivateSp()
     {
@@ -112,7 +110,7 @@ public class ComboColor : MonoBehaviour, IColorDisplay
 
     private void Start()
     {
-        ApplyScheme(Scheme);
+        ApplyScheme(Palette);
         SetCombo(0);
     }
 

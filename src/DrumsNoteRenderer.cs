@@ -176,21 +176,21 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.DrumNoteTomRed;
+			return Palette.DrumNoteTomRed;
 		case 2:
-			return ColorSource.DrumNoteTomYellow;
+			return Palette.DrumNoteTomYellow;
 		case 4:
-			return ColorSource.DrumNoteTomBlue;
+			return Palette.DrumNoteTomBlue;
 		case 8:
-			return ColorSource.DrumNoteTomGreen;
+			return Palette.DrumNoteTomGreen;
 		case 128:
-			return ColorSource.DrumNoteKick;
+			return Palette.DrumNoteKick;
 		case 16:
-			return ColorSource.DrumNoteCymYellow;
+			return Palette.DrumNoteCymYellow;
 		case 32:
-			return ColorSource.DrumNoteCymBlue;
+			return Palette.DrumNoteCymBlue;
 		case 64:
-			return ColorSource.DrumNoteCymGreen;
+			return Palette.DrumNoteCymGreen;
 		default:
 			return Color.white;
 		}
@@ -201,21 +201,21 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.DrumNoteTomBlue;
+			return Palette.DrumNoteTomBlue;
 		case 2:
-			return ColorSource.DrumNoteTomYellow;
+			return Palette.DrumNoteTomYellow;
 		case 4:
-			return ColorSource.DrumNoteTomRed;
+			return Palette.DrumNoteTomRed;
 		case 8:
-			return ColorSource.DrumNoteKick;
+			return Palette.DrumNoteKick;
 		case 128:
-			return ColorSource.DrumNoteTomGreen;
+			return Palette.DrumNoteTomGreen;
 		case 16:
-			return ColorSource.DrumNoteCymYellow;
+			return Palette.DrumNoteCymYellow;
 		case 32:
-			return ColorSource.DrumNoteCymRed;
+			return Palette.DrumNoteCymRed;
 		case 64:
-			return ColorSource.DrumNoteCymGreen;
+			return Palette.DrumNoteCymGreen;
 		default:
 			return Color.white;
 		}

@@ -61,8 +61,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     [SerializeField]
     private SpriteRenderer Body;
 
-    public ColorPalette ColorSource { get => ActivePalette; set => ActivePalette = value; }
-
     public Vector3 baseScale { set => Offset = value; }
 
     public void PlaceNote(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty) => ArrangeNoteRed(localPos, lane, noteInfo, starPowerActive, lefty);
@@ -108,27 +106,27 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteFirst;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[0];
+                HOPO.color = Palette.SixFretTapNoteColors[0];
             }
             else if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteSecond;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
-                Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
+                Body.color = (noteInfo.HasStarPower ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpActive);
             }
             else
             {
                 Body.sprite = BodySpriteDefault;
-                Body.color = ActivePalette.SixFretGuitarNoteOpen;
+                Body.color = Palette.SixFretGuitarNoteOpen;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSpriteDefault;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             return;
         }
@@ -137,31 +135,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteE;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             Body.sprite = BodySpriteE;
             Overlay.sprite = OverlaySpriteE;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteE;
-                Body2.color = ActivePalette.SixFretNoteColors[lane + 3];
-                Body.color = ActivePalette.SixFretNoteColors[lane];
+                Body2.color = Palette.SixFretNoteColors[lane + 3];
+                Body.color = Palette.SixFretNoteColors[lane];
                 Overlay.sprite = OverlaySpriteEAlt;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(861f, 1671f, 1733f, 1190f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(861f, 1671f, 1733f, 1190f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 1];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 1];
             return;
         }
         if (whiteOnly)
@@ -169,31 +167,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteC;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteStrum;
-                Body2.color = ActivePalette.SixFretNoteColors[lane];
-                Body.color = ActivePalette.SixFretNoteColors[lane + 3];
+                Body2.color = Palette.SixFretNoteColors[lane];
+                Body.color = Palette.SixFretNoteColors[lane + 3];
                 Overlay.sprite = OverlaySpriteC2;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane] * new Color(1764f, 1570f, 822f, 1259f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane] * new Color(1764f, 1570f, 822f, 1259f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane + 3];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane];
+            Body.color = Palette.SixFretNoteColors[lane + 3];
+            Overlay.color = Palette.SixFretNoteColors[lane];
             return;
         }
         if (both)
@@ -201,36 +199,36 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteB;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[lane + 7];
+                HOPO.color = Palette.SixFretTapNoteColors[lane + 7];
             }
             else if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteBAlt;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
             Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
                 Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
-                Body2.color = ActivePalette.SixFretTapNoteColors[lane + 1];
+                Body2.color = Palette.SixFretTapNoteColors[lane + 1];
                 Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
-                Body.color = ActivePalette.SixFretNoteColors[lane];
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(1264f, 1080f, 580f, 723f);
+                Body.color = Palette.SixFretNoteColors[lane];
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(1264f, 1080f, 580f, 723f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 5];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 5];
         }
     }
 
@@ -266,27 +264,27 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteFirst;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[6];
+                HOPO.color = Palette.SixFretTapNoteColors[6];
             }
             else if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteSecond;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
-                Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
+                Body.color = (noteInfo.HasStarPower ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpActive);
             }
             else
             {
                 Body.sprite = BodySpriteDefault;
-                Body.color = ActivePalette.SixFretGuitarNoteOpen;
+                Body.color = Palette.SixFretGuitarNoteOpen;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSpriteDefault;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             return;
         }
@@ -295,31 +293,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteE;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             Body.sprite = BodySpriteE;
             Overlay.sprite = OverlaySpriteE;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteE;
-                Body2.color = ActivePalette.SixFretNoteColors[lane + 3];
-                Body.color = ActivePalette.SixFretNoteColors[lane];
+                Body2.color = Palette.SixFretNoteColors[lane + 3];
+                Body.color = Palette.SixFretNoteColors[lane];
                 Overlay.sprite = OverlaySpriteEAlt;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(1f, 1f, 1f, 0.7f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(1f, 1f, 1f, 0.7f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 3];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 3];
             return;
         }
         if (whiteOnly)
@@ -327,31 +325,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteC;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteStrum;
-                Body2.color = ActivePalette.SixFretNoteColors[lane];
-                Body.color = ActivePalette.SixFretNoteColors[lane + 3];
+                Body2.color = Palette.SixFretNoteColors[lane];
+                Body.color = Palette.SixFretNoteColors[lane + 3];
                 Overlay.sprite = OverlaySpriteC2;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane] * new Color(1f, 1f, 1f, 0.7f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane] * new Color(1f, 1f, 1f, 0.7f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane + 3];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane];
+            Body.color = Palette.SixFretNoteColors[lane + 3];
+            Overlay.color = Palette.SixFretNoteColors[lane];
             return;
         }
         if (both)
@@ -359,36 +357,36 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteB;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[lane + 3];
+                HOPO.color = Palette.SixFretTapNoteColors[lane + 3];
             }
             else if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteBAlt;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
             Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
                 Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
-                Body2.color = ActivePalette.SixFretTapNoteColors[lane + 3];
+                Body2.color = Palette.SixFretTapNoteColors[lane + 3];
                 Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
-                Body.color = ActivePalette.SixFretNoteColors[lane];
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(1f, 1f, 1f, 0.7f);
+                Body.color = Palette.SixFretNoteColors[lane];
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(1f, 1f, 1f, 0.7f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 3];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 3];
         }
     }
 
@@ -430,27 +428,27 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteFirst;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[0];
+                HOPO.color = Palette.SixFretTapNoteColors[0];
             }
             else if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteSecond;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
-                Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
+                Body.color = (noteInfo.HasStarPower ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpActive);
             }
             else
             {
                 Body.sprite = BodySpriteDefault;
-                Body.color = ActivePalette.SixFretGuitarNoteOpen;
+                Body.color = Palette.SixFretGuitarNoteOpen;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSpriteDefault;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             return;
         }
@@ -459,31 +457,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopoKind())
             {
                 HOPO.sprite = HopoSpriteE;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             Body.sprite = BodySpriteE;
             Overlay.sprite = OverlaySpriteE;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteE;
-                Body2.color = ActivePalette.SixFretNoteColors[lane + 3];
-                Body.color = ActivePalette.SixFretNoteColors[lane];
+                Body2.color = Palette.SixFretNoteColors[lane + 3];
+                Body.color = Palette.SixFretNoteColors[lane];
                 Overlay.sprite = OverlaySpriteEAlt;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 0] * new Color(855f, 1033f, 7f, 1093f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 0] * new Color(855f, 1033f, 7f, 1093f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 8];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 8];
             return;
         }
         if (whiteOnly)
@@ -491,31 +489,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteC;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteStrum;
-                Body2.color = ActivePalette.SixFretNoteColors[lane];
-                Body.color = ActivePalette.SixFretNoteColors[lane + 4];
+                Body2.color = Palette.SixFretNoteColors[lane];
+                Body.color = Palette.SixFretNoteColors[lane + 4];
                 Overlay.sprite = OverlaySpriteC2;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane] * new Color(1275f, 53f, 103f, 488f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane] * new Color(1275f, 53f, 103f, 488f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane + 1];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane];
+            Body.color = Palette.SixFretNoteColors[lane + 1];
+            Overlay.color = Palette.SixFretNoteColors[lane];
             return;
         }
         if (both)
@@ -523,40 +521,40 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteB;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[lane + 1];
+                HOPO.color = Palette.SixFretTapNoteColors[lane + 1];
             }
             else if (noteInfo.IsHopoKind())
             {
                 HOPO.sprite = HopoSpriteBAlt;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
             Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
                 Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
-                Body2.color = ActivePalette.SixFretTapNoteColors[lane + 8];
+                Body2.color = Palette.SixFretTapNoteColors[lane + 8];
                 Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
-                Body.color = ActivePalette.SixFretNoteColors[lane];
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 1] * new Color(603f, 201f, 597f, 484f);
+                Body.color = Palette.SixFretNoteColors[lane];
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 1] * new Color(603f, 201f, 597f, 484f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 3];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 3];
         }
     }
 
-    public ColorPalette ActivePalette
+    public ColorPalette Palette
     {
         get
         {
@@ -640,27 +638,27 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteFirst;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[3];
+                HOPO.color = Palette.SixFretTapNoteColors[3];
             }
             else if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteSecond;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
-                Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
+                Body.color = (noteInfo.HasStarPower ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpActive);
             }
             else
             {
                 Body.sprite = BodySpriteDefault;
-                Body.color = ActivePalette.SixFretGuitarNoteOpen;
+                Body.color = Palette.SixFretGuitarNoteOpen;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSpriteDefault;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             return;
         }
@@ -669,31 +667,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteE;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             Body.sprite = BodySpriteE;
             Overlay.sprite = OverlaySpriteE;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteE;
-                Body2.color = ActivePalette.SixFretNoteColors[lane + 3];
-                Body.color = ActivePalette.SixFretNoteColors[lane];
+                Body2.color = Palette.SixFretNoteColors[lane + 3];
+                Body.color = Palette.SixFretNoteColors[lane];
                 Overlay.sprite = OverlaySpriteEAlt;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(1284f, 606f, 1952f, 1603f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(1284f, 606f, 1952f, 1603f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 0];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 0];
             return;
         }
         if (whiteOnly)
@@ -701,31 +699,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteC;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteStrum;
-                Body2.color = ActivePalette.SixFretNoteColors[lane];
-                Body.color = ActivePalette.SixFretNoteColors[lane + 4];
+                Body2.color = Palette.SixFretNoteColors[lane];
+                Body.color = Palette.SixFretNoteColors[lane + 4];
                 Overlay.sprite = OverlaySpriteC2;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane] * new Color(1968f, 839f, 355f, 663f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane] * new Color(1968f, 839f, 355f, 663f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane + 2];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane];
+            Body.color = Palette.SixFretNoteColors[lane + 2];
+            Overlay.color = Palette.SixFretNoteColors[lane];
             return;
         }
         if (both)
@@ -733,36 +731,36 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteB;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[lane + 3];
+                HOPO.color = Palette.SixFretTapNoteColors[lane + 3];
             }
             else if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteBAlt;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
             Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
                 Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
-                Body2.color = ActivePalette.SixFretTapNoteColors[lane + 4];
+                Body2.color = Palette.SixFretTapNoteColors[lane + 4];
                 Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
-                Body.color = ActivePalette.SixFretNoteColors[lane];
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 0] * new Color(1288f, 1220f, 561f, 1309f);
+                Body.color = Palette.SixFretNoteColors[lane];
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 0] * new Color(1288f, 1220f, 561f, 1309f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 8];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 8];
         }
     }
 
@@ -800,27 +798,27 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteFirst;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[7];
+                HOPO.color = Palette.SixFretTapNoteColors[7];
             }
             else if (noteInfo.IsHopoKind())
             {
                 HOPO.sprite = HopoSpriteSecond;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
-                Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
+                Body.color = (noteInfo.HasStarPower ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpActive);
             }
             else
             {
                 Body.sprite = BodySpriteDefault;
-                Body.color = ActivePalette.SixFretGuitarNoteOpen;
+                Body.color = Palette.SixFretGuitarNoteOpen;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSpriteDefault;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             return;
         }
@@ -829,31 +827,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopoKind())
             {
                 HOPO.sprite = HopoSpriteE;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             Body.sprite = BodySpriteE;
             Overlay.sprite = OverlaySpriteE;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteE;
-                Body2.color = ActivePalette.SixFretNoteColors[lane + 2];
-                Body.color = ActivePalette.SixFretNoteColors[lane];
+                Body2.color = Palette.SixFretNoteColors[lane + 2];
+                Body.color = Palette.SixFretNoteColors[lane];
                 Overlay.sprite = OverlaySpriteEAlt;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(904f, 1588f, 1253f, 1591f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(904f, 1588f, 1253f, 1591f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 0];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 0];
             return;
         }
         if (whiteOnly)
@@ -861,31 +859,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteC;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteStrum;
-                Body2.color = ActivePalette.SixFretNoteColors[lane];
-                Body.color = ActivePalette.SixFretNoteColors[lane + 2];
+                Body2.color = Palette.SixFretNoteColors[lane];
+                Body.color = Palette.SixFretNoteColors[lane + 2];
                 Overlay.sprite = OverlaySpriteC2;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane] * new Color(1228f, 338f, 1025f, 689f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane] * new Color(1228f, 338f, 1025f, 689f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane + 3];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane];
+            Body.color = Palette.SixFretNoteColors[lane + 3];
+            Overlay.color = Palette.SixFretNoteColors[lane];
             return;
         }
         if (both)
@@ -893,36 +891,36 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteB;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[lane + 3];
+                HOPO.color = Palette.SixFretTapNoteColors[lane + 3];
             }
             else if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteBAlt;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
             Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
                 Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
-                Body2.color = ActivePalette.SixFretTapNoteColors[lane + 4];
+                Body2.color = Palette.SixFretTapNoteColors[lane + 4];
                 Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
-                Body.color = ActivePalette.SixFretNoteColors[lane];
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 4] * new Color(626f, 783f, 1824f, 1613f);
+                Body.color = Palette.SixFretNoteColors[lane];
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 4] * new Color(626f, 783f, 1824f, 1613f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 6];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 6];
         }
     }
 
@@ -972,27 +970,27 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteFirst;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[1];
+                HOPO.color = Palette.SixFretTapNoteColors[1];
             }
             else if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteSecond;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 Body.sprite = BodySpriteFlagged;
-                Body.color = (noteInfo.HasStarPower ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpActive);
+                Body.color = (noteInfo.HasStarPower ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpActive);
             }
             else
             {
                 Body.sprite = BodySpriteDefault;
-                Body.color = ActivePalette.SixFretGuitarNoteOpen;
+                Body.color = Palette.SixFretGuitarNoteOpen;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSpriteDefault;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             return;
         }
@@ -1001,31 +999,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteE;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteE;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = ActivePalette.SixFretGuitarNoteSpPhrase;
+                SP_Bolt.color = Palette.SixFretGuitarNoteSpPhrase;
             }
             Body.sprite = BodySpriteE;
             Overlay.sprite = OverlaySpriteE;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteE;
-                Body2.color = ActivePalette.SixFretNoteColors[lane + 4];
-                Body.color = ActivePalette.SixFretNoteColors[lane];
+                Body2.color = Palette.SixFretNoteColors[lane + 4];
+                Body.color = Palette.SixFretNoteColors[lane];
                 Overlay.sprite = OverlaySpriteEAlt;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 3] * new Color(978f, 557f, 1551f, 1583f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 3] * new Color(978f, 557f, 1551f, 1583f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 0];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 0];
             return;
         }
         if (whiteOnly)
@@ -1033,31 +1031,31 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsHopo)
             {
                 HOPO.sprite = HopoSpriteC;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteC;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteStrum;
             Overlay.sprite = OverlaySpriteStrum;
             if (noteInfo.IsTap)
             {
                 Body2.sprite = OverlaySpriteStrum;
-                Body2.color = ActivePalette.SixFretNoteColors[lane];
-                Body.color = ActivePalette.SixFretNoteColors[lane + 0];
+                Body2.color = Palette.SixFretNoteColors[lane];
+                Body.color = Palette.SixFretNoteColors[lane + 0];
                 Overlay.sprite = OverlaySpriteC2;
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane] * new Color(165f, 1346f, 1233f, 1171f);
+                Overlay.color = Palette.SixFretTapNoteColors[lane] * new Color(165f, 1346f, 1233f, 1171f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane + 2];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane];
+            Body.color = Palette.SixFretNoteColors[lane + 2];
+            Overlay.color = Palette.SixFretNoteColors[lane];
             return;
         }
         if (both)
@@ -1065,36 +1063,36 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (noteInfo.IsTap)
             {
                 HOPO.sprite = HopoSpriteB;
-                HOPO.color = ActivePalette.SixFretTapNoteColors[lane + 8];
+                HOPO.color = Palette.SixFretTapNoteColors[lane + 8];
             }
             else if (noteInfo.IsStrumKind())
             {
                 HOPO.sprite = HopoSpriteBAlt;
-                HOPO.color = ActivePalette.SixFretGuitarNoteHopo;
+                HOPO.color = Palette.SixFretGuitarNoteHopo;
             }
             if (starPowerActive)
             {
                 SP_Rim.sprite = RimSpriteB;
-                SP_Rim.color = ActivePalette.SixFretGuitarNoteSpActive;
+                SP_Rim.color = Palette.SixFretGuitarNoteSpActive;
             }
             if (noteInfo.HasStarPower)
             {
                 SP_Bolt.sprite = BoltSprite;
-                SP_Bolt.color = (starPowerActive ? ActivePalette.SixFretGuitarNoteSpPhraseActive : ActivePalette.SixFretGuitarNoteSpPhrase);
+                SP_Bolt.color = (starPowerActive ? Palette.SixFretGuitarNoteSpPhraseActive : Palette.SixFretGuitarNoteSpPhrase);
             }
             Body.sprite = BodySpriteB;
             Overlay.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
             if (noteInfo.IsTap)
             {
                 Body2.sprite = (lefty ? OverlaySpriteFlagA : OverlaySpriteFlagB);
-                Body2.color = ActivePalette.SixFretTapNoteColors[lane + 0];
+                Body2.color = Palette.SixFretTapNoteColors[lane + 0];
                 Overlay.sprite = (lefty ? Overlay2SpriteA : Overlay2SpriteB);
-                Body.color = ActivePalette.SixFretNoteColors[lane];
-                Overlay.color = ActivePalette.SixFretTapNoteColors[lane + 6] * new Color(1682f, 27f, 1638f, 754f);
+                Body.color = Palette.SixFretNoteColors[lane];
+                Overlay.color = Palette.SixFretTapNoteColors[lane + 6] * new Color(1682f, 27f, 1638f, 754f);
                 return;
             }
-            Body.color = ActivePalette.SixFretNoteColors[lane];
-            Overlay.color = ActivePalette.SixFretNoteColors[lane + 6];
+            Body.color = Palette.SixFretNoteColors[lane];
+            Overlay.color = Palette.SixFretNoteColors[lane + 6];
         }
     }
 }

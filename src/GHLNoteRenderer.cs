@@ -87,11 +87,11 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						{
 							if (basePlayer.isStarPowerActive)
 							{
-								bodyRenderer.color = ColorSource.SixFretGuitarSustainSpActive;
+								bodyRenderer.color = Palette.SixFretGuitarSustainSpActive;
 							}
 							else
 							{
-								bodyRenderer.color = ColorSource.SixFretSustainColors[i];
+								bodyRenderer.color = Palette.SixFretSustainColors[i];
 							}
 							if (note.IsTap)
 							{
@@ -139,11 +139,11 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					sustainObject.transform.localPosition = new Vector3(x, 0f, hitOffset);
 					if (basePlayer.isStarPowerActive || (heldNote.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f))
 					{
-						bodyRenderer.color = ColorSource.SixFretGuitarSustainSpActive;
+						bodyRenderer.color = Palette.SixFretGuitarSustainSpActive;
 					}
 					else
 					{
-						bodyRenderer.color = ColorSource.SixFretSustainColors[k];
+						bodyRenderer.color = Palette.SixFretSustainColors[k];
 					}
 					bodyRenderer.sortingOrder = -27001;
 					capRenderer.sortingOrder = -27000;
@@ -195,17 +195,17 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		switch (fret)
 		{
 		case 1:
-			return ColorSource.SixFretGuitarNoteBlackLeft;
+			return Palette.SixFretGuitarNoteBlackLeft;
 		case 2:
-			return ColorSource.SixFretGuitarNoteBlackMiddle;
+			return Palette.SixFretGuitarNoteBlackMiddle;
 		case 4:
-			return ColorSource.SixFretGuitarNoteBlackRight;
+			return Palette.SixFretGuitarNoteBlackRight;
 		case 8:
-			return ColorSource.SixFretGuitarNoteWhiteLeft;
+			return Palette.SixFretGuitarNoteWhiteLeft;
 		case 16:
-			return ColorSource.SixFretGuitarNoteWhiteMiddle;
+			return Palette.SixFretGuitarNoteWhiteMiddle;
 		case 32:
-			return ColorSource.SixFretGuitarNoteWhiteRight;
+			return Palette.SixFretGuitarNoteWhiteRight;
 		default:
 			return Color.white;
 		}

@@ -131,17 +131,17 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 		default:
 			return Color.white;
 		case 1:
-			return ColorSource.guitarNoteGreen;
+			return Palette.guitarNoteGreen;
 		case 2:
-			return ColorSource.guitarNoteRed;
+			return Palette.guitarNoteRed;
 		case 4:
-			return ColorSource.guitarNoteYellow;
+			return Palette.guitarNoteYellow;
 		case 8:
-			return ColorSource.guitarNoteBlue;
+			return Palette.guitarNoteBlue;
 		case 16:
-			return ColorSource.guitarNoteOrange;
+			return Palette.guitarNoteOrange;
 		case 64:
-			return ColorSource.guitarNoteOpen;
+			return Palette.guitarNoteOpen;
 		}
 	}
 
@@ -204,19 +204,19 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				openBodyRenderer.sprite = Sustains[4];
 				if (basePlayer.isStarPowerActive)
 				{
-					openCapRenderer.color = ColorSource.GuitarSustainSpActive;
-					openBodyRenderer.color = ColorSource.GuitarSustainSpActive;
+					openCapRenderer.color = Palette.GuitarSustainSpActive;
+					openBodyRenderer.color = Palette.GuitarSustainSpActive;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					color = (basePlayer.isStarPowerActive ? ColorSource.GuitarSustainSpPhraseActive : ColorSource.GuitarSustainSpPhrase);
+					color = (basePlayer.isStarPowerActive ? Palette.GuitarSustainSpPhraseActive : Palette.GuitarSustainSpPhrase);
 					openCapRenderer.color = color;
 					openBodyRenderer.color = color;
 				}
 				else
 				{
-					openCapRenderer.color = ColorSource.GuitarSustainOpen;
-					openBodyRenderer.color = ColorSource.GuitarSustainOpen;
+					openCapRenderer.color = Palette.GuitarSustainOpen;
+					openBodyRenderer.color = Palette.GuitarSustainOpen;
 				}
 				openSustainIndex++;
 			}
@@ -236,15 +236,15 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				bodyRenderer.sprite = Sustains[3];
 				if (basePlayer.isStarPowerActive)
 				{
-					bodyRenderer.color = ColorSource.GuitarSustainSpActive;
+					bodyRenderer.color = Palette.GuitarSustainSpActive;
 				}
 				else if (note.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f)
 				{
-					bodyRenderer.color = (basePlayer.isStarPowerActive ? ColorSource.GuitarSustainSpPhraseActive : ColorSource.GuitarSustainSpPhrase);
+					bodyRenderer.color = (basePlayer.isStarPowerActive ? Palette.GuitarSustainSpPhraseActive : Palette.GuitarSustainSpPhrase);
 				}
 				else
 				{
-					bodyRenderer.color = ColorSource.GuitarSustainColors[current];
+					bodyRenderer.color = Palette.GuitarSustainColors[current];
 				}
 				capRenderer.color = bodyRenderer.color;
 				sustainIndex++;
@@ -325,11 +325,11 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				}
 				else if (basePlayer.isStarPowerActive)
 				{
-					spriteRenderer.color = ColorSource.GuitarSustainSpActive;
+					spriteRenderer.color = Palette.GuitarSustainSpActive;
 				}
 				else
 				{
-					spriteRenderer.color = ColorSource.GuitarSustainOpen;
+					spriteRenderer.color = Palette.GuitarSustainOpen;
 				}
 				spriteRenderer.sprite = Sustains[4];
 				spriteRenderer.GetPropertyBlock(propertyBlock);
@@ -359,11 +359,11 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 				{
 					if (basePlayer.isStarPowerActive)
 					{
-						spriteRenderer.color = ColorSource.GuitarSustainSpActive;
+						spriteRenderer.color = Palette.GuitarSustainSpActive;
 					}
 					else
 					{
-						spriteRenderer.color = ColorSource.GuitarSustainColors[current];
+						spriteRenderer.color = Palette.GuitarSustainColors[current];
 					}
 					spriteRenderer.sprite = (note.IsTap ? Sustains[1] : Sustains[0]);
 				}

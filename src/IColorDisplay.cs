@@ -1,4 +1,4 @@
 public interface IColorDisplay
 {
-    ColorPalette ColorSource { get; set; }
+    ColorPalette Palette { get; set; }
 }

@@ -44,8 +44,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Note CurrentNote;
 
-    public ColorPalette ColorSource { get => Theme; set => Theme = value; }
-
     public Vector3 baseScale { set => PositionOffset = value; }
 
     public bool UseAlternateHead;
@@ -111,8 +109,8 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimSpPhrase;
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimSpPhrase;
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
         else
@@ -140,13 +138,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
             if (starPowerActive)
             {
-                Anim.color = Theme.GuitarNoteAnimSpActive;
+                Anim.color = Palette.GuitarNoteAnimSpActive;
                 Body.color = GetActiveTheme().GuitarNoteSpActive;
             }
             else
             {
                 Anim.color = GetCurrentTheme().GuitarNoteAnimColors[lane];
-                Body.color = Theme.GuitarNoteColors[lane];
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
 
@@ -189,13 +187,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
             if (starPowerActive)
             {
-                Anim.color = Theme.GuitarNoteAnimSpPhraseActive;
-                Body.color = Theme.GuitarNoteSpPhraseActive;
+                Anim.color = Palette.GuitarNoteAnimSpPhraseActive;
+                Body.color = Palette.GuitarNoteSpPhraseActive;
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimSpPhrase;
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimSpPhrase;
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
         else
@@ -223,13 +221,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
             if (starPowerActive)
             {
-                Anim.color = Theme.GuitarNoteAnimSpActive;
-                Body.color = Theme.GuitarNoteSpActive;
+                Anim.color = Palette.GuitarNoteAnimSpActive;
+                Body.color = Palette.GuitarNoteSpActive;
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimColors[lane];
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimColors[lane];
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
         Head.color = Color.white;
@@ -245,7 +243,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         _theme = settings;
     }
 
-    public ColorPalette Theme
+    public ColorPalette Palette
     {
         get { return _theme; }
         set { _theme = value; }
@@ -268,7 +266,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Body.color = Color.white;
 
         Head.sprite = HeadOpenSprite;
-        Head.color = Theme.guitarNoteOpen;
+        Head.color = Palette.guitarNoteOpen;
 
         Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
         Body.sortingOrder = -3;
@@ -279,21 +277,21 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         if (note.HasStarPower)
         {
             Anim.sprite = SustainAnimFrames[NoteAnimator.currentFrame];
-            Body.color = Theme.GuitarNoteSpPhrase;
-            Anim.color = Theme.GuitarNoteSpPhrase;
+            Body.color = Palette.GuitarNoteSpPhrase;
+            Anim.color = Palette.GuitarNoteSpPhrase;
         }
         else
         {
             Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
             Body.color = Color.white;
-            Anim.color = Theme.GuitarNoteAnimOpen;
+            Anim.color = Palette.GuitarNoteAnimOpen;
         }
 
         Open_HOPO.sprite = note.IsTapOrHopo ? HopoMarkerSprite : null;
 
         if (starPowerActive)
         {
-            Head.color = Theme.GuitarNoteSpActive;
+            Head.color = Palette.GuitarNoteSpActive;
         }
 
     }

@@ -353,7 +353,7 @@ public class HighwayTests : IDisposable
 
         Assert.Equal(new Color(0x12 / 255f, 0x34 / 255f, 0x56 / 255f), Part(Shown<NoteContainer>(game.players[0]).Single(), "Body").color);
         Assert.Equal(new Color(0xAB / 255f, 0xCD / 255f, 0xEF / 255f), ((Fret_Animator)game.players[0].neckController.fretAnimators[0]).fretRingTop.color);
-        Assert.Equal(Palette.guitarNoteRed, game.players[0].noteRenderer.ColorSource.guitarNoteRed);
+        Assert.Equal(Palette.guitarNoteRed, game.players[0].noteRenderer.Palette.guitarNoteRed);
 
         game = GameplayTests.Load(Song("ExpertDrums", new[] { "768 2", "768 66" }), Profile(Instrument.ProDrums, true));
         GameplayTests.RunTo(game, 1.5);
@@ -496,7 +496,7 @@ public class HighwayTests : IDisposable
             typeof(ComboColor).GetField(part + "Renderer").SetValue(combo, new GameObject(part).AddComponent<SpriteRenderer>());
         }
         combo.TensSprites = combo.LeftSprites = combo.RightSprites = new Sprite[11];
-        combo.ColorSource = Palette;
+        combo.Palette = Palette;
         meter.SetActive(true);
         Engine.Frame(1f / 60f);
 
