@@ -85,7 +85,7 @@ public abstract class BaseNoteRenderer : MonoBehaviour, IChartSectionProvider, I
             noteViews[i].Palette = Palette;
 
             if (BaseMenu.isLefty && Random.Range(0, 2) == 1) noteObjects[i].transform.localScale = new Vector2(width, -height);
-            noteViews[i].baseScale = noteObjects[i].transform.localScale;
+            noteViews[i].Scale = noteObjects[i].transform.localScale;
         }
     }
 

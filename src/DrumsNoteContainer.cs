@@ -44,8 +44,6 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
     public bool IsMuted;
     public bool IsMirrored;
 
-    public Vector3 baseScale { set => Scale = value; }
-
     public void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty) => ShowPongNote(position, lane, note, starPowerActive, lefty);
     public Vector3 Scale
     {

@@ -61,8 +61,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     [SerializeField]
     private SpriteRenderer Body;
 
-    public Vector3 baseScale { set => Offset = value; }
-
     public void PlaceNote(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty) => ArrangeNoteRed(localPos, lane, noteInfo, starPowerActive, lefty);
 
     [SerializeField]
@@ -566,7 +564,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         }
     }
 
-    public Vector3 Offset
+    public Vector3 Scale
     {
         get
         {

@@ -44,8 +44,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Note CurrentNote;
 
-    public Vector3 baseScale { set => PositionOffset = value; }
-
     public bool UseAlternateHead;
 
     public void SetActiveTheme(ColorPalette settings)
@@ -254,7 +252,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         _positionOffset = position;
     }
 
-    public Vector3 PositionOffset
+    public Vector3 Scale
     {
         get { return _positionOffset; }
         set { _positionOffset = value; }
