@@ -44,7 +44,6 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
     public bool IsMuted;
     public bool IsMirrored;
 
-    public void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty) => ShowPongNote(position, lane, note, starPowerActive, lefty);
     public Vector3 Scale
     {
         get
@@ -340,7 +339,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
         }
     }
 
-    public void ShowPongNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extraFlag = false)
+    public void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extraFlag = false)
     {
         transform.localPosition = position;
         Body.sprite = null;

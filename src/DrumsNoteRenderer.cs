@@ -83,7 +83,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 						position.x = firstNoteXPos + noteSpacing * lane;
 					}
 					position.z = noteZ;
-					drumsNoteContainer.ShowPongNote(position, lane, note, basePlayer.isStarPowerActive, false);
+					drumsNoteContainer.PlaceNote(position, lane, note, basePlayer.isStarPowerActive, false);
 					shownNotes++;
 				}
 				j++;

@@ -61,8 +61,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     [SerializeField]
     private SpriteRenderer Body;
 
-    public void PlaceNote(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty) => ArrangeNoteRed(localPos, lane, noteInfo, starPowerActive, lefty);
-
     [SerializeField]
     private SpriteRenderer Body2;
 
@@ -236,7 +234,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Body.flipX = true;
     }
 
-    public void ArrangeNoteRed(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
+    public void PlaceNote(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)
     {
         byte whiteFret = (byte)(noteInfo.FretMask >> 3 & 1 << lane);
         byte blackFret = (byte)(noteInfo.FretMask & 7 & 1 << lane);
