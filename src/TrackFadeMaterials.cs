@@ -25,8 +25,6 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
         get { return ChartData.Highway; }
     }
 
-    public void SetVisibleWindow(float near, float far, float fadeDistance, float closeDistance) => SetFadeDistancesAndRefresh(near, far, fadeDistance, closeDistance);
-
     protected void Awake()
     {
         fadeManager = GetComponent<TrackFadeManager>();
@@ -74,7 +72,7 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
         }
     }
 
-    public void SetFadeDistancesAndRefresh(float closeLimit, float farLimit, float fadeDistance, float fadeDistanceClose)
+    public void SetVisibleWindow(float closeLimit, float farLimit, float fadeDistance, float fadeDistanceClose)
     {
         this.fadeDistance = fadeDistance;
         this.fadeDistanceClose = fadeDistanceClose;
