@@ -28,11 +28,6 @@ public class BaseNeckController : MonoBehaviour
         StartCoroutine(IntroRoutine(neck != null ? neck : transform));
     }
 
-    public virtual void PlayHitEffect(Note note, bool starPower, bool flame)
-    {
-        OnNoteHit(note, starPower, flame);
-    }
-
     protected ushort TranslateFretCode(ushort fretCode)
     {
         return fretCode;

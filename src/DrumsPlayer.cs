@@ -359,11 +359,11 @@ public partial class DrumsPlayer : BasePlayer
     {
         if (isStarPowerActive)
         {
-            neckController.PlayHitEffect(note, true, noteHitColor);
+            neckController.OnNoteHit(note, true, noteHitColor);
         }
         else
         {
-            neckController.PlayHitEffect(note, false, noteHitColor);
+            neckController.OnNoteHit(note, false, noteHitColor);
         }
 
         if (note.FretMask == 128)
@@ -579,11 +579,11 @@ public partial class DrumsPlayer : BasePlayer
     {
         if (isStarPowerActive)
         {
-            neckController.PlayHitEffect(note, true, noteHitColor);
+            neckController.OnNoteHit(note, true, noteHitColor);
         }
         else
         {
-            neckController.PlayHitEffect(note, false, noteHitColor);
+            neckController.OnNoteHit(note, false, noteHitColor);
         }
 
         if (note.FretMask == 8)
@@ -654,11 +654,11 @@ public partial class DrumsPlayer : BasePlayer
     {
         if (isStarPowerActive)
         {
-            neckController.PlayHitEffect(note, true, noteHitColor);
+            neckController.OnNoteHit(note, true, noteHitColor);
         }
         else
         {
-            neckController.PlayHitEffect(note, true, noteHitColor);
+            neckController.OnNoteHit(note, true, noteHitColor);
         }
     }
 
