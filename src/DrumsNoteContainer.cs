@@ -93,32 +93,32 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
             if (note.HasStarPower)
             {
                 Overlay.sprite = HighlightOverlaySprites[NoteAnimator.currentFrame];
-                Overlay.color = GetPrimaryPalette().DrumsNoteKickOverlaySpPhrase;
+                Overlay.color = Palette.DrumsNoteKickOverlaySpPhrase;
             }
 
             if (starPowerActive)
             {
                 if (note.HasStarPower)
                 {
-                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpPhraseActive;
-                    Body.color = GetTertiaryPalette().DrumNoteKickSpPhraseActive;
+                    Anim.color = Palette.DrumNoteAnimKickSpPhraseActive;
+                    Body.color = Palette.DrumNoteKickSpPhraseActive;
                 }
                 else
                 {
-                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpActive;
-                    Body.color = GetPrimaryPalette().DrumNoteKickSpActive;
+                    Anim.color = Palette.DrumNoteAnimKickSpActive;
+                    Body.color = Palette.DrumNoteKickSpActive;
                 }
             }
             else
             {
                 if (note.HasStarPower)
                 {
-                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpPhrase;
-                    Body.color = GetTertiaryPalette().DrumNoteKickSpPhrase;
+                    Anim.color = Palette.DrumNoteAnimKickSpPhrase;
+                    Body.color = Palette.DrumNoteKickSpPhrase;
                 }
                 else
                 {
-                    Anim.color = GetPrimaryPalette().DrumNoteAnimKick;
+                    Anim.color = Palette.DrumNoteAnimKick;
                     Body.color = Palette.DrumNoteKick;
                 }
             }
@@ -155,21 +155,21 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
                 if (note.HasStarPower)
                 {
-                    Body.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
-                    Anim.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Body.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Anim.color = Palette.DrumNoteAnimTomSpPhraseActive;
                     Head.color = starPowerActive
-                        ? GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive
-                        : GetSecondaryPalette().DrumNoteTomSpActive;
+                        ? Palette.DrumNoteAnimTomSpPhraseActive
+                        : Palette.DrumNoteTomSpActive;
                 }
                 else if (starPowerActive)
                 {
-                    Anim.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
-                    Body.color = GetPrimaryPalette().DrumNoteTomSpPhraseActive;
+                    Anim.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Body.color = Palette.DrumNoteTomSpPhraseActive;
                 }
                 else
                 {
-                    Body.color = GetPrimaryPalette().DrumTomColors[lane];
-                    Anim.color = GetPrimaryPalette().DrumAnimTomColors[lane];
+                    Body.color = Palette.DrumTomColors[lane];
+                    Anim.color = Palette.DrumAnimTomColors[lane];
                 }
             }
             else
@@ -195,13 +195,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
                     if (starPowerActive)
                     {
-                        Overlay.color = GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive;
+                        Overlay.color = Palette.DrumNoteAnimTomSpPhraseActive;
                         Body.color = Palette.DrumNoteTomSpPhraseActive;
                     }
                     else
                     {
                         Overlay.color = Palette.DrumNoteAnimTomSpPhrase;
-                        Body.color = GetTertiaryPalette().DrumTomColors[lane];
+                        Body.color = Palette.DrumTomColors[lane];
                     }
                 }
                 else
@@ -229,12 +229,12 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     if (starPowerActive)
                     {
                         Body.color = Palette.DrumNoteTomSpActive;
-                        Anim.color = GetSecondaryPalette().DrumNoteAnimTomSpActive;
+                        Anim.color = Palette.DrumNoteAnimTomSpActive;
                     }
                     else
                     {
                         Body.color = Palette.DrumTomColors[lane];
-                        Anim.color = GetTertiaryPalette().DrumAnimTomColors[lane];
+                        Anim.color = Palette.DrumAnimTomColors[lane];
                     }
                 }
 
@@ -252,13 +252,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
                 if (starPowerActive)
                 {
-                    Overlay.color = GetPrimaryPalette().DrumNoteAnimCymSpPhraseActive;
+                    Overlay.color = Palette.DrumNoteAnimCymSpPhraseActive;
                     Body.color = Palette.DrumNoteCymSpPhraseActive;
                 }
                 else
                 {
                     Overlay.color = Palette.DrumNoteAnimCymSpPhrase;
-                    Body.color = GetTertiaryPalette().DrumCymColors[lane];
+                    Body.color = Palette.DrumCymColors[lane];
                 }
             }
             else
@@ -286,13 +286,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             if (starPowerActive)
             {
-                Body.color = GetPrimaryPalette().DrumNoteCymSpActive;
+                Body.color = Palette.DrumNoteCymSpActive;
                 Anim.color = Palette.DrumNoteAnimCymSpActive;
             }
             else
             {
-                Body.color = GetPrimaryPalette().DrumCymColors[lane];
-                Anim.color = GetSecondaryPalette().DrumAnimCymColors[lane];
+                Body.color = Palette.DrumCymColors[lane];
+                Anim.color = Palette.DrumAnimCymColors[lane];
             }
         }
 
@@ -614,19 +614,6 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
             }
         }
     }
-    public ColorPalette GetPrimaryPalette()
-    {
-        return palette;
-    }
-
-    public ColorPalette GetSecondaryPalette()
-    {
-        return palette;
-    }
-    public ColorPalette GetTertiaryPalette()
-    {
-        return palette;
-    }
     public ColorPalette Palette
     {
         get
@@ -676,24 +663,24 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 if (note.HasStarPower)
                 {
                     Anim.color = Palette.DrumNoteAnimKickSpPhraseActive;
-                    Body.color = GetPrimaryPalette().DrumNoteKickSpPhraseActive;
+                    Body.color = Palette.DrumNoteKickSpPhraseActive;
                 }
                 else
                 {
-                    Anim.color = GetTertiaryPalette().DrumNoteAnimKickSpActive;
-                    Body.color = GetSecondaryPalette().DrumNoteKickSpActive;
+                    Anim.color = Palette.DrumNoteAnimKickSpActive;
+                    Body.color = Palette.DrumNoteKickSpActive;
                 }
             }
             else
             {
                 if (note.HasStarPower)
                 {
-                    Anim.color = GetSecondaryPalette().DrumNoteAnimKickSpPhrase;
-                    Body.color = GetTertiaryPalette().DrumNoteKickSpPhrase;
+                    Anim.color = Palette.DrumNoteAnimKickSpPhrase;
+                    Body.color = Palette.DrumNoteKickSpPhrase;
                 }
                 else
                 {
-                    Anim.color = GetTertiaryPalette().DrumNoteAnimKick;
+                    Anim.color = Palette.DrumNoteAnimKick;
                     Body.color = Palette.DrumNoteKick;
                 }
             }
@@ -730,10 +717,10 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
                 if (note.HasStarPower)
                 {
-                    Body.color = GetPrimaryPalette().DrumNoteAnimTomSpPhraseActive;
-                    Anim.color = GetTertiaryPalette().DrumNoteAnimTomSpPhraseActive;
+                    Body.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                    Anim.color = Palette.DrumNoteAnimTomSpPhraseActive;
                     Head.color = starPowerActive
-                        ? GetSecondaryPalette().DrumNoteAnimTomSpPhraseActive
+                        ? Palette.DrumNoteAnimTomSpPhraseActive
                         : Palette.DrumNoteTomSpActive;
                 }
                 else if (starPowerActive)
@@ -744,7 +731,7 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                 else
                 {
                     Body.color = Palette.DrumTomColors[lane];
-                    Anim.color = GetSecondaryPalette().DrumAnimTomColors[lane];
+                    Anim.color = Palette.DrumAnimTomColors[lane];
                 }
             }
             else
@@ -770,12 +757,12 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
                     if (starPowerActive)
                     {
-                        Overlay.color = GetPrimaryPalette().DrumNoteAnimTomSpPhraseActive;
-                        Body.color = GetTertiaryPalette().DrumNoteTomSpPhraseActive;
+                        Overlay.color = Palette.DrumNoteAnimTomSpPhraseActive;
+                        Body.color = Palette.DrumNoteTomSpPhraseActive;
                     }
                     else
                     {
-                        Overlay.color = GetPrimaryPalette().DrumNoteAnimTomSpPhrase;
+                        Overlay.color = Palette.DrumNoteAnimTomSpPhrase;
                         Body.color = Palette.DrumTomColors[lane];
                     }
                 }
@@ -804,12 +791,12 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
                     if (starPowerActive)
                     {
                         Body.color = Palette.DrumNoteTomSpActive;
-                        Anim.color = GetPrimaryPalette().DrumNoteAnimTomSpActive;
+                        Anim.color = Palette.DrumNoteAnimTomSpActive;
                     }
                     else
                     {
                         Body.color = Palette.DrumTomColors[lane];
-                        Anim.color = GetSecondaryPalette().DrumAnimTomColors[lane];
+                        Anim.color = Palette.DrumAnimTomColors[lane];
                     }
                 }
 
@@ -827,13 +814,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
                 if (starPowerActive)
                 {
-                    Overlay.color = GetSecondaryPalette().DrumNoteAnimCymSpPhraseActive;
+                    Overlay.color = Palette.DrumNoteAnimCymSpPhraseActive;
                     Body.color = Palette.DrumNoteCymSpPhraseActive;
                 }
                 else
                 {
-                    Overlay.color = GetSecondaryPalette().DrumNoteAnimCymSpPhrase;
-                    Body.color = GetPrimaryPalette().DrumCymColors[lane];
+                    Overlay.color = Palette.DrumNoteAnimCymSpPhrase;
+                    Body.color = Palette.DrumCymColors[lane];
                 }
             }
             else
@@ -861,13 +848,13 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             if (starPowerActive)
             {
-                Body.color = GetTertiaryPalette().DrumNoteCymSpActive;
-                Anim.color = GetPrimaryPalette().DrumNoteAnimCymSpActive;
+                Body.color = Palette.DrumNoteCymSpActive;
+                Anim.color = Palette.DrumNoteAnimCymSpActive;
             }
             else
             {
-                Body.color = GetSecondaryPalette().DrumCymColors[lane];
-                Anim.color = GetTertiaryPalette().DrumAnimCymColors[lane];
+                Body.color = Palette.DrumCymColors[lane];
+                Anim.color = Palette.DrumAnimCymColors[lane];
             }
         }
 
@@ -905,11 +892,11 @@ public class DrumsNoteContainer : UnityEngine.MonoBehaviour, INoteView, IColorDi
 
             if (note.HasBasicFrets)
             {
-                Head.color = GetTertiaryPalette().DrumNoteTomSpActive * 2f;
+                Head.color = Palette.DrumNoteTomSpActive * 2f;
             }
             else
             {
-                Head.color = GetTertiaryPalette().DrumNoteCymSpActive * 2f;
+                Head.color = Palette.DrumNoteCymSpActive * 2f;
             }
         }
     }

@@ -574,11 +574,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         }
     }
 
-    public void SetPalette(ColorPalette value)
-    {
-        activePalette = value;
-    }
-
     public Vector3 OffsetAlt
     {
         get
@@ -601,11 +596,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
         {
             offset = value;
         }
-    }
-
-    public void SetPaletteAlt(ColorPalette value)
-    {
-        activePalette = value;
     }
 
     public void ArrangeNoteMagenta(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)

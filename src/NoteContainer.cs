@@ -46,16 +46,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public bool UseAlternateHead;
 
-    public void SetActiveTheme(ColorPalette settings)
-    {
-        _theme = settings;
-    }
-
-    public ColorPalette GetActiveTheme()
-    {
-        return _theme;
-    }
-
     public void SetPositionOffset(Vector3 position)
     {
         _positionOffset = position;
@@ -102,8 +92,8 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
             if (starPowerActive)
             {
-                Anim.color = GetActiveTheme().GuitarNoteAnimSpPhraseActive;
-                Body.color = GetActiveTheme().GuitarNoteSpPhraseActive;
+                Anim.color = Palette.GuitarNoteAnimSpPhraseActive;
+                Body.color = Palette.GuitarNoteSpPhraseActive;
             }
             else
             {
@@ -137,11 +127,11 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             if (starPowerActive)
             {
                 Anim.color = Palette.GuitarNoteAnimSpActive;
-                Body.color = GetActiveTheme().GuitarNoteSpActive;
+                Body.color = Palette.GuitarNoteSpActive;
             }
             else
             {
-                Anim.color = GetCurrentTheme().GuitarNoteAnimColors[lane];
+                Anim.color = Palette.GuitarNoteAnimColors[lane];
                 Body.color = Palette.GuitarNoteColors[lane];
             }
         }
@@ -231,16 +221,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Head.color = Color.white;
         Open_HOPO.sprite = null;
     }
-    public ColorPalette GetCurrentTheme()
-    {
-        return _theme;
-    }
-
-    public void SetCurrentTheme(ColorPalette settings)
-    {
-        _theme = settings;
-    }
-
     public ColorPalette Palette
     {
         get { return _theme; }
