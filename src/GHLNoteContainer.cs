@@ -54,7 +54,7 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     private Color s_sustain_hoppo_color = new Color(1f, 1f, 1f, 0.5f);
 
-    private Vector3 offset;
+    private Vector3 scale;
 
     private ColorPalette activePalette;
 
@@ -566,35 +566,11 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         get
         {
-            return offset;
+            return scale;
         }
         set
         {
-            offset = value;
-        }
-    }
-
-    public Vector3 OffsetAlt
-    {
-        get
-        {
-            return offset;
-        }
-        set
-        {
-            offset = value;
-        }
-    }
-
-    public Vector3 OffsetB
-    {
-        get
-        {
-            return offset;
-        }
-        set
-        {
-            offset = value;
+            scale = value;
         }
     }
 
@@ -747,14 +723,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
             }
             Body.color = Palette.SixFretNoteColors[lane];
             Overlay.color = Palette.SixFretNoteColors[lane + 8];
-        }
-    }
-
-    public Vector3 OffsetC
-    {
-        get
-        {
-            return offset;
         }
     }
 
@@ -920,14 +888,6 @@ public class GHLNoteContainer : MonoBehaviour, INoteView, IColorDisplay
     {
         Body.flipY = false;
         Body.flipX = false;
-    }
-
-    public Vector3 OffsetD
-    {
-        get
-        {
-            return offset;
-        }
     }
 
     public void ArrangeNoteOrange(Vector3 localPos, int lane, Note noteInfo, bool starPowerActive, bool lefty)

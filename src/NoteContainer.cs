@@ -26,7 +26,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Sprite[] HopoAnimFrames;
 
-    private Vector3 _positionOffset = default;
+    private Vector3 _scale = default;
 
     private ColorPalette _theme = default;
 
@@ -46,11 +46,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public bool UseAlternateHead;
 
-    public void SetPositionOffset(Vector3 position)
-    {
-        _positionOffset = position;
-    }
-
     public virtual void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty)
     {
         transform.localPosition = position;
@@ -60,11 +55,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             return;
         }
         ChangeToRealisticNote(lane, note, starPowerActive);
-    }
-
-    public Vector3 GetPositionOffset()
-    {
-        return _positionOffset;
     }
 
     private void ChangeToRealisticNote2(int lane, Note note, bool starPowerActive)
@@ -227,15 +217,10 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         set { _theme = value; }
     }
 
-    public void SetOffsetValue(Vector3 position)
-    {
-        _positionOffset = position;
-    }
-
     public Vector3 Scale
     {
-        get { return _positionOffset; }
-        set { _positionOffset = value; }
+        get { return _scale; }
+        set { _scale = value; }
     }
 
     private void ChangeToUnreal(Note note, bool starPowerActive)
@@ -272,10 +257,5 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Head.color = Palette.GuitarNoteSpActive;
         }
 
-    }
-
-    public void SetOffsetAlt(Vector3 position)
-    {
-        _positionOffset = position;
     }
 }
