@@ -23,16 +23,9 @@ public class BaseNeckController : MonoBehaviour
 
     protected ushort lastFretMask;
 
-    public BaseFretAnimator[] fretObjects => fretAnimators;
-
     public virtual void PlayIntro()
     {
         StartCoroutine(IntroRoutine(neck != null ? neck : transform));
-    }
-
-    public virtual void PlayHitEffect(Note note, bool starPower, bool flame)
-    {
-        OnNoteHit(note, starPower, flame);
     }
 
     protected ushort TranslateFretCode(ushort fretCode)

@@ -62,7 +62,7 @@ public partial class DrumsNeckController : BaseNeckController
         {
             for (int i = 0; i < fretAnimators.Length; i++)
             {
-                fretAnimators[i].EnableSustainFlames(true, true);
+                fretAnimators[i].SetAnimationState(true, true);
             }
         }
 
@@ -72,7 +72,7 @@ public partial class DrumsNeckController : BaseNeckController
             int fretBitmask = 1 << i;
             if ((maskToCheck & fretBitmask) != 0)
             {
-                fretAnimators[i].StopAllAnimations();
+                fretAnimators[i].SetInactive();
                 StartCoroutine(PlayStrumAnimationOnFret(fretAnimators[i]));
             }
         }
@@ -140,7 +140,7 @@ public partial class DrumsNeckController : BaseNeckController
     private void Start()
     {
         openHitAnimator.spHitColor = gameColorSettings.strikerFlameSP;
-        openHitAnimator.hitColor = gameColorSettings.drumBase;
+        openHitAnimator.hitColor = gameColorSettings.StrikerHitFlameKick;
 
         foreach (var item in flameAnimators)
         {
@@ -149,11 +149,11 @@ public partial class DrumsNeckController : BaseNeckController
         }
         foreach (var item in SecondaryFlameAnimators)
         {
-            item.particleColor = gameColorSettings.sustainFlame;
+            item.particleColor = gameColorSettings.StrikerHoldSpark;
         }
 
-        nonAccentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.drumNote);
-        accentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.drumAccentNote);
+        nonAccentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.StrikerHitParticle);
+        accentNote = new ParticleSystem.MinMaxGradient(gameColorSettings.StrikerHitParticleSpActive);
 
         foreach (var note in noteParticles)
         {
@@ -171,7 +171,7 @@ public partial class DrumsNeckController : BaseNeckController
     {
         for (int i = firstFret; i < fretAnimators.Length; i++)
         {
-            fretAnimators[i].EnableSustainFlames(false, false);
+            fretAnimators[i].SetAnimationState(false, false);
             yield return new WaitForSeconds(0.1f);
         }
     }
@@ -190,7 +190,7 @@ public partial class DrumsNeckController : BaseNeckController
         {
             for (int i = 0; i < fretAnimators.Length; i++)
             {
-                fretAnimators[i].EnableSustainFlames(false, true);
+                fretAnimators[i].SetAnimationState(false, true);
             }
         }
 
@@ -200,7 +200,7 @@ public partial class DrumsNeckController : BaseNeckController
             int fretBitmask = 1 << i;
             if ((maskToCheck & fretBitmask) != 0)
             {
-                fretAnimators[i].StopAllAnimations();
+                fretAnimators[i].SetInactive();
                 StartCoroutine(PlayStrumAnimationOnFret(fretAnimators[i]));
             }
         }
@@ -245,12 +245,12 @@ public partial class DrumsNeckController : BaseNeckController
                         int bitmaskToCheck = 1 << lane;
                         if ((fourlaneBitmask & bitmaskToCheck) != 0)
                         {
-                            SecondaryFlameAnimators[lane].EnableFlame();
+                            SecondaryFlameAnimators[lane].PlayAnimState();
                             break;
                         }
                     }
                 }
-                sustainFlameAnimators[lane].EnableFlame();
+                sustainFlameAnimators[lane].PlayAnimState();
             }
         }
         ushort currentBitMask = firstNote.FretMask;
@@ -263,7 +263,7 @@ public partial class DrumsNeckController : BaseNeckController
                 openHitAnimator.DisableFlame(false);
             foreach (var item in fretAnimators)
             {
-                item.EnableSustainFlames(false, true);
+                item.SetAnimationState(false, true);
             }
         }
         else
@@ -274,21 +274,21 @@ public partial class DrumsNeckController : BaseNeckController
                 int bitmaskToCheck = 1 << i;
                 if ((fourlaneBitmask & bitmaskToCheck) != 0)
                 {
-                    fretAnimators[i].EnableSustainFlames(false, false);
+                    fretAnimators[i].SetAnimationState(false, false);
                     if (SettingsController.noteFlames)
                     {
                         if (firstNote.IsSelected && firstNote.HasDrumsAccent)
                         {
-                            AccentAnimators[i].EnableSustainFlames(flame);
+                            AccentAnimators[i].PlayAnimState(flame);
                             accentParticles[i].Play();
                         }
                         else if (firstNote.IsSelected && firstNote.HasDrumsGhost)
                         {
-                            HopoAnimators[i].EnableSustainFlames(flame);
+                            HopoAnimators[i].PlayAnimState(flame);
                         }
                         else
                         {
-                            flameAnimators[i].EnableSustainFlames(flame);
+                            flameAnimators[i].PlayAnimState(flame);
                         }
                         var emissionModule = noteParticles[i].main;
                         if (flame)
@@ -314,7 +314,7 @@ public partial class DrumsNeckController : BaseNeckController
     private IEnumerator PlayStrumAnimationOnFret(BaseFretAnimator fret)
     {
         yield return _strumWaitTime;
-        fret.PlayHitAnimaton();
+        fret.SetAnimationState(false, false);
     }
 
     public override void SetRemapOff()

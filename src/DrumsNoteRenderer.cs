@@ -83,7 +83,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 						position.x = firstNoteXPos + noteSpacing * lane;
 					}
 					position.z = noteZ;
-					drumsNoteContainer.ShowPongNote(position, lane, note, basePlayer.isStarPowerActive, false);
+					drumsNoteContainer.PlaceNote(position, lane, note, basePlayer.isStarPowerActive, false);
 					shownNotes++;
 				}
 				j++;
@@ -176,21 +176,21 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.redColor;
+			return Palette.DrumNoteTomRed;
 		case 2:
-			return ColorSource.yellowColor;
+			return Palette.DrumNoteTomYellow;
 		case 4:
-			return ColorSource.blueColor;
+			return Palette.DrumNoteTomBlue;
 		case 8:
-			return ColorSource.greenColor;
+			return Palette.DrumNoteTomGreen;
 		case 128:
-			return ColorSource.kickColor;
+			return Palette.DrumNoteKick;
 		case 16:
-			return ColorSource.yellowCymbalColor;
+			return Palette.DrumNoteCymYellow;
 		case 32:
-			return ColorSource.blueCymbalColor;
+			return Palette.DrumNoteCymBlue;
 		case 64:
-			return ColorSource.greenCymbalColor;
+			return Palette.DrumNoteCymGreen;
 		default:
 			return Color.white;
 		}
@@ -201,21 +201,21 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 		switch (fretMask)
 		{
 		case 1:
-			return ColorSource.blueColor;
+			return Palette.DrumNoteTomBlue;
 		case 2:
-			return ColorSource.yellowColor;
+			return Palette.DrumNoteTomYellow;
 		case 4:
-			return ColorSource.redColor;
+			return Palette.DrumNoteTomRed;
 		case 8:
-			return ColorSource.kickColor;
+			return Palette.DrumNoteKick;
 		case 128:
-			return ColorSource.greenColor;
+			return Palette.DrumNoteTomGreen;
 		case 16:
-			return ColorSource.yellowCymbalColor;
+			return Palette.DrumNoteCymYellow;
 		case 32:
-			return ColorSource.redCymbalColor;
+			return Palette.DrumNoteCymRed;
 		case 64:
-			return ColorSource.greenCymbalColor;
+			return Palette.DrumNoteCymGreen;
 		default:
 			return Color.white;
 		}

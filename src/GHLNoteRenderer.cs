@@ -87,11 +87,11 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						{
 							if (basePlayer.isStarPowerActive)
 							{
-								bodyRenderer.color = ColorSource.shiftChordNote;
+								bodyRenderer.color = Palette.SixFretGuitarSustainSpActive;
 							}
 							else
 							{
-								bodyRenderer.color = ColorSource.noteColors[i];
+								bodyRenderer.color = Palette.SixFretSustainColors[i];
 							}
 							if (note.IsTap)
 							{
@@ -139,11 +139,11 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					sustainObject.transform.localPosition = new Vector3(x, 0f, hitOffset);
 					if (basePlayer.isStarPowerActive || (heldNote.HasStarPower && ((BaseGuitarPlayer)basePlayer).starPower > 0f))
 					{
-						bodyRenderer.color = ColorSource.shiftChordNote;
+						bodyRenderer.color = Palette.SixFretGuitarSustainSpActive;
 					}
 					else
 					{
-						bodyRenderer.color = ColorSource.noteColors[k];
+						bodyRenderer.color = Palette.SixFretSustainColors[k];
 					}
 					bodyRenderer.sortingOrder = -27001;
 					capRenderer.sortingOrder = -27000;
@@ -195,17 +195,17 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		switch (fret)
 		{
 		case 1:
-			return ColorSource.green;
+			return Palette.SixFretGuitarNoteBlackLeft;
 		case 2:
-			return ColorSource.red;
+			return Palette.SixFretGuitarNoteBlackMiddle;
 		case 4:
-			return ColorSource.yellow;
+			return Palette.SixFretGuitarNoteBlackRight;
 		case 8:
-			return ColorSource.blue;
+			return Palette.SixFretGuitarNoteWhiteLeft;
 		case 16:
-			return ColorSource.orange;
+			return Palette.SixFretGuitarNoteWhiteMiddle;
 		case 32:
-			return ColorSource.purple;
+			return Palette.SixFretGuitarNoteWhiteRight;
 		default:
 			return Color.white;
 		}

@@ -26,7 +26,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Sprite[] HopoAnimFrames;
 
-    private Vector3 _positionOffset = default;
+    private Vector3 _scale = default;
 
     private ColorPalette _theme = default;
 
@@ -44,26 +44,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
     public Note CurrentNote;
 
-    public ColorPalette ColorSource { get => Theme; set => Theme = value; }
-
-    public Vector3 baseScale { set => PositionOffset = value; }
-
     public bool UseAlternateHead;
-
-    public void SetActiveTheme(ColorPalette settings)
-    {
-        _theme = settings;
-    }
-
-    public ColorPalette GetActiveTheme()
-    {
-        return _theme;
-    }
-
-    public void SetPositionOffset(Vector3 position)
-    {
-        _positionOffset = position;
-    }
 
     public virtual void PlaceNote(Vector3 position, int lane, Note note, bool starPowerActive, bool lefty)
     {
@@ -74,11 +55,6 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             return;
         }
         ChangeToRealisticNote(lane, note, starPowerActive);
-    }
-
-    public Vector3 GetPositionOffset()
-    {
-        return _positionOffset;
     }
 
     private void ChangeToRealisticNote2(int lane, Note note, bool starPowerActive)
@@ -106,13 +82,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
             if (starPowerActive)
             {
-                Anim.color = GetActiveTheme().GuitarNoteAnimSpPhraseActive;
-                Body.color = GetActiveTheme().GuitarNoteSpPhraseActive;
+                Anim.color = Palette.GuitarNoteAnimSpPhraseActive;
+                Body.color = Palette.GuitarNoteSpPhraseActive;
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimSpPhrase;
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimSpPhrase;
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
         else
@@ -140,13 +116,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
             if (starPowerActive)
             {
-                Anim.color = Theme.GuitarNoteAnimSpActive;
-                Body.color = GetActiveTheme().GuitarNoteSpActive;
+                Anim.color = Palette.GuitarNoteAnimSpActive;
+                Body.color = Palette.GuitarNoteSpActive;
             }
             else
             {
-                Anim.color = GetCurrentTheme().GuitarNoteAnimColors[lane];
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimColors[lane];
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
 
@@ -189,13 +165,13 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
             Anim.sprite = HopoAnimFrames[NoteAnimator.currentFrame];
             if (starPowerActive)
             {
-                Anim.color = Theme.GuitarNoteAnimSpPhraseActive;
-                Body.color = Theme.GuitarNoteSpPhraseActive;
+                Anim.color = Palette.GuitarNoteAnimSpPhraseActive;
+                Body.color = Palette.GuitarNoteSpPhraseActive;
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimSpPhrase;
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimSpPhrase;
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
         else
@@ -223,43 +199,28 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
 
             if (starPowerActive)
             {
-                Anim.color = Theme.GuitarNoteAnimSpActive;
-                Body.color = Theme.GuitarNoteSpActive;
+                Anim.color = Palette.GuitarNoteAnimSpActive;
+                Body.color = Palette.GuitarNoteSpActive;
             }
             else
             {
-                Anim.color = Theme.GuitarNoteAnimColors[lane];
-                Body.color = Theme.GuitarNoteColors[lane];
+                Anim.color = Palette.GuitarNoteAnimColors[lane];
+                Body.color = Palette.GuitarNoteColors[lane];
             }
         }
         Head.color = Color.white;
         Open_HOPO.sprite = null;
     }
-    public ColorPalette GetCurrentTheme()
-    {
-        return _theme;
-    }
-
-    public void SetCurrentTheme(ColorPalette settings)
-    {
-        _theme = settings;
-    }
-
-    public ColorPalette Theme
+    public ColorPalette Palette
     {
         get { return _theme; }
         set { _theme = value; }
     }
 
-    public void SetOffsetValue(Vector3 position)
+    public Vector3 Scale
     {
-        _positionOffset = position;
-    }
-
-    public Vector3 PositionOffset
-    {
-        get { return _positionOffset; }
-        set { _positionOffset = value; }
+        get { return _scale; }
+        set { _scale = value; }
     }
 
     private void ChangeToUnreal(Note note, bool starPowerActive)
@@ -268,7 +229,7 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         Body.color = Color.white;
 
         Head.sprite = HeadOpenSprite;
-        Head.color = Theme.guitarNoteOpen;
+        Head.color = Palette.guitarNoteOpen;
 
         Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
         Body.sortingOrder = -3;
@@ -279,27 +240,22 @@ public class NoteContainer : MonoBehaviour, INoteView, IColorDisplay
         if (note.HasStarPower)
         {
             Anim.sprite = SustainAnimFrames[NoteAnimator.currentFrame];
-            Body.color = Theme.GuitarNoteSpPhrase;
-            Anim.color = Theme.GuitarNoteSpPhrase;
+            Body.color = Palette.GuitarNoteSpPhrase;
+            Anim.color = Palette.GuitarNoteSpPhrase;
         }
         else
         {
             Anim.sprite = OpenAnimFrames[NoteAnimator.currentFrame];
             Body.color = Color.white;
-            Anim.color = Theme.GuitarNoteAnimOpen;
+            Anim.color = Palette.GuitarNoteAnimOpen;
         }
 
         Open_HOPO.sprite = note.IsTapOrHopo ? HopoMarkerSprite : null;
 
         if (starPowerActive)
         {
-            Head.color = Theme.GuitarNoteSpActive;
+            Head.color = Palette.GuitarNoteSpActive;
         }
 
-    }
-
-    public void SetOffsetAlt(Vector3 position)
-    {
-        _positionOffset = position;
     }
 }

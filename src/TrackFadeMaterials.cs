@@ -20,14 +20,10 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
     protected int fadeDistanceCloseId;
     protected MaterialPropertyBlock propertyBlock;
 
-    public virtual ChartData ChartData
+    public virtual ChartData Section
     {
         get { return ChartData.Highway; }
     }
-
-    public ChartData Section => ChartData;
-
-    public void SetVisibleWindow(float near, float far, float fadeDistance, float closeDistance) => SetFadeDistancesAndRefresh(near, far, fadeDistance, closeDistance);
 
     protected void Awake()
     {
@@ -76,7 +72,7 @@ public class TrackFadeMaterials : MonoBehaviour, IChartSectionProvider
         }
     }
 
-    public void SetFadeDistancesAndRefresh(float closeLimit, float farLimit, float fadeDistance, float fadeDistanceClose)
+    public void SetVisibleWindow(float closeLimit, float farLimit, float fadeDistance, float fadeDistanceClose)
     {
         this.fadeDistance = fadeDistance;
         this.fadeDistanceClose = fadeDistanceClose;
